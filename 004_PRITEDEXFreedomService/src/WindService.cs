@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using PRITEDEX.Freedom.DataAccess.WeatherTypes;
+using PRITEDEX.Freedom.Settings;
+using Garvelin.Common.SystemReporter;
+using Garvelin.Components.Common;
+
+namespace PRITEDEX.Freedom.Service
+{
+    public class WindService
+    {
+        /// <summary>
+        /// Read once when the type initialises, so later changes to the setting are not seen.
+        /// Filename is appended directly, so the setting must carry its own trailing separator.
+        /// </summary>
+        static readonly string s_weatherPath = SystemSettings.Current.WindDataUrl;
+
+        readonly WindPointReader _windPointReader;
+        readonly IDictionary<string, WindPointCategoryReader> _cachedCategories;
+        readonly int[] _altitudes;
+
+        public static IList<WeatherDataArchive> GetAvailableWindDataAtUrl(String url)
+        {
+            IList<WeatherDataArchive> archive = new List<WeatherDataArchive>();
+            using (AvailableWeatherDataReader reader = AvailableWeatherDataReader.FromUrl(url))
+            {
+                // A null reader leaves the result as an empty list.
+                if (reader != null)
+                {
+                    archive = reader.GetAvailableWeatherDataArchives();
+                }
+            }
+            return archive;
+        }
+
+        public static IList<WeatherDataArchive> GetAvailableWindDataFromFile(string path)
+        {
+            using (AvailableWeatherDataReader weatherDataReader =
+                AvailableWeatherDataReader.FromFile(path))
+            {
+                return weatherDataReader.GetAvailableWeatherDataArchives();
+            }
+        }
+
+        public static int GetHoursRelativeToUtc()
+        {
+            // Truncated to whole hours at the current daylight-saving state. For example, +5:30
+            // gives 5.
+            return (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalHours;
+        }
+
+        public static bool IsWindDataAvailable()
+        {
+            return NetworkInfo.IsConnectedToTheInternet();
+        }
+        public static IList<WeatherDataArchive> GetAvailableWindData(bool shouldOnlyGetFutureData)
+        {
+            return new List<WeatherDataArchive>();
+        }
+
+        public static WindService FromArchiveInfo(WeatherDataArchive archiveInfo)
+        {
+            return new WindService(WindPointReader.FromUrl(s_weatherPath + archiveInfo.Filename));
+        }
+
+        /// <summary>
+        /// Keys starting with "_" hold metadata such as _DATEGENERATED. Every other key must parse
+        /// as an integer altitude in feet, or int.Parse throws. The altitudes are sorted ascending
+        /// for the above/below scans.
+        /// </summary>
+        public WindService(WindPointReader windPointReader)
+        {
+            _windPointReader = windPointReader;
+            _cachedCategories = new Dictionary<string, WindPointCategoryReader>();
+
+            List<int> altitudes = new List<int>();
+            for (int index = 0; index < _windPointReader.UnorderedKeys.Length; index++)
+            {
+                string key = _windPointReader.UnorderedKeys[index];
+                if(!key.StartsWith("_")) {
+                    altitudes.Add(int.Parse(key));
+                }
+            }
+            _altitudes = altitudes.ToArray();
+            Array.Sort(_altitudes, (x, y) => x.CompareTo(y));
+        }
+
+        WindPointCategoryReader GetCategory(string name)
+        {
+            // Each category is read from the reader at most once per service instance and then
+            // served from the dictionary.
+            if (!_cachedCategories.ContainsKey(name))
+            {
+                _cachedCategories.Add(name, _windPointReader.GetCategory(name));
+            }
+            return _cachedCategories[name];
+        }
+
+        /// <summary>
+        /// Bilinear interpolation on a one-degree grid. For lat 51.25 and lon 0.75, the cell is
+        /// (51, 0) with fractionX 0.25 and fractionY 0.75.
+        /// </summary>
+        public WindPoint GetPointAt(
+            float lat,
+            float lon,
+            string categoryId)
+        {
+            //Load relevant category file
+            WindPointCategoryReader category = GetCategory(categoryId);
+
+            //Get indexes of four surrounding wind data points                        
+
+            int x = (int)lat;
+            int y = (int)lon;
+
+            float fractionX = Math.Abs(lat - x);
+            float fractionY = Math.Abs(lon - y);
+
+            WindPoint point11 = category.GetPoint(x,     y);
+            WindPoint point12 = category.GetPoint(x,     y + 1);
+            WindPoint point21 = category.GetPoint(x + 1, y);
+            WindPoint point22 = category.GetPoint(x + 1, y + 1);
+
+            //Interpolate between incrementing point values
+
+            float westToEastOne = point11.WestToEast * (1.0f - fractionY) + point12.WestToEast * fractionY;
+            float westToEastTwo = point21.WestToEast * (1.0f - fractionY) + point22.WestToEast * fractionY;
+
+            float totalWestToEast = westToEastOne * (1.0f - fractionX) + westToEastTwo * fractionX;
+
+            float southToNorthOne = point11.SouthToNorth * (1.0f - fractionX) + point21.SouthToNorth * fractionX;
+            float southToNorthTwo = point12.SouthToNorth * (1.0f - fractionX) + point22.SouthToNorth * fractionX;
+
+            float totalSouthToNorth = southToNorthOne * (1.0f - fractionY) + southToNorthTwo * fractionY;
+
+            WindPoint total = new WindPoint();
+            total.SouthToNorth = totalSouthToNorth;
+            total.WestToEast = totalWestToEast;
+
+            return total;
+        }
+
+        /// <summary>
+        /// Linear blend between the nearest altitude levels. With levels 1000 and 2000 and 1500 ft,
+        /// below is 1000, above is 2000 and frac is 0.5.
+        /// </summary>
+        public WindPoint GetPointAt(float lat, float lon, Distance altitude)
+        {
+            float feet = altitude.GetValue(DistanceUnit.Feet);
+
+            //Altitudes available in the category files
+            int below = GetAltitudeCategoryBelow(feet);
+            WindPoint one = GetPointAt(lat, lon, below.ToString());
+
+            int above = GetAltitudeCategoryAbove(feet);
+            WindPoint two = GetPointAt(lat, lon, above.ToString());
+
+            float alt = (float)(above - below);
+            float frac = (feet - below) / alt;
+
+            WindPoint summary = new WindPoint(
+                one.SouthToNorth * (1 - frac) + two.SouthToNorth * frac,
+                one.WestToEast * (1 - frac) + two.WestToEast * frac);
+
+            return summary;
+        }
+
+        /// <summary>
+        /// Preloads the two levels around the altitude so later lookups find them cached.
+        /// </summary>
+        public void LoadCategoriesForAltitude(Distance altitude)
+        {
+            int feet = (int)altitude.GetValue(DistanceUnit.Feet);
+
+            GetCategory(GetAltitudeCategoryAbove(feet).ToString());
+            GetCategory(GetAltitudeCategoryBelow(feet).ToString());
+        }
+
+        /// <summary>
+        /// Smallest level strictly above feet, or 0 when none is.
+        /// </summary>
+        int GetAltitudeCategoryAbove(float feet)
+        {
+            int above = 0;
+            for (int index = _altitudes.Length - 1; index >= 0; index--)
+            {
+                int altitude = _altitudes[index];
+                if (altitude <= feet) break;
+                above = altitude;
+            }
+            return above;
+        }
+
+        /// <summary>
+        /// Largest level strictly below feet, or 0 when none is.
+        /// </summary>
+        int GetAltitudeCategoryBelow(float feet)
+        {
+            int below = 0;
+            for (int index = 0; index < _altitudes.Length; index++)
+            {
+                int altitude = _altitudes[index];
+                if (altitude >= feet) break;
+                below = altitude;
+            }
+            return below;
+        }
+
+        public DateTime GeneratedDate
+        {
+            get
+            {
+                // The metadata stream must read exactly yyyyMMddHHmmss, or ParseExact throws
+                // FormatException. The result has DateTimeKind.Unspecified.
+                return DateTime.ParseExact(_windPointReader.GetStream("_DATEGENERATED").GetString(), "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
+            }
+        }
+    }
+}

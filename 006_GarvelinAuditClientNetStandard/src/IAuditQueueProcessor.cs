@@ -1,0 +1,9 @@
+namespace Garvelin.Audit.Client.NetStandard;
+
+public interface IAuditQueueProcessor
+{
+    /// <summary>
+    /// Runs until the token is cancelled.
+    /// </summary>
+    Task ProcessQueueAsync(CancellationToken cancellationToken);
+}

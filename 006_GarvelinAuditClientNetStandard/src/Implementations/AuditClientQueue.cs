@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Garvelin.Audit.Client.NetStandard.State;
+using Garvelin.Audit.Contracts.Models;
+
+namespace Garvelin.Audit.Client.NetStandard.Implementations
+{
+    /// <summary>
+    /// Two bounded FIFO queues share one limit of 10000 pending items; rejected items go to
+    /// separate bags that do not count against it.
+    /// </summary>
+    public class AuditClientQueue : IAuditClientQueue, IDisposable
+    {
+        private readonly ConcurrentQueue<CreateAuditEntryRequest> _auditEntryQueue = new();
+        private readonly ConcurrentQueue<CreateAuditEventRequest> _auditEventQueue = new();
+        private readonly ConcurrentBag<CreateAuditEventRequest> _unprocessableEvents = new();
+        private readonly ConcurrentBag<CreateAuditEntryRequest> _unprocessableEntries = new();
+        private readonly SemaphoreSlim _itemLimiter = new(MaxItems, MaxItems);
+        private const int MaxItems = 10000;
+
+        /// <summary>
+        /// Pending count is derived from the free permits, e.g. 9990 free gives 10 pending.
+        /// </summary>
+        public int Count => MaxItems - _itemLimiter.CurrentCount;
+        
+        public void EnqueueAddAuditEntry(CreateAuditEntryRequest request)
+        {
+            // Blocks the caller when the limit is reached until a dequeue releases a permit.
+            _itemLimiter.Wait();
+            _auditEntryQueue.Enqueue(request);
+        }
+
+        public void EnqueueAddAuditEvent(CreateAuditEventRequest request)
+        {
+            _itemLimiter.Wait();
+            _auditEventQueue.Enqueue(request);
+        }
+
+        public bool TryDequeueAuditEntry(out CreateAuditEntryRequest? request)
+        {
+            if (!_auditEntryQueue.TryDequeue(out request))
+                return false;
+            // A permit is released only after a successful dequeue, so failed attempts never
+            // inflate the limit.
+            _itemLimiter.Release();
+            return true;
+        }
+
+        public bool TryDequeueAuditEvent(out CreateAuditEventRequest? request)
+        {
+            if (!_auditEventQueue.TryDequeue(out request))
+                return false;
+            _itemLimiter.Release();
+            return true;
+        }
+
+        public void AddUnprocessableEntry(CreateAuditEntryRequest unprocessableEntries) =>
+            _unprocessableEntries.Add(unprocessableEntries);
+
+        public void AddUnprocessableEvent(CreateAuditEventRequest unprocessableEvents) =>
+            _unprocessableEvents.Add(unprocessableEvents);
+
+        /// <summary>
+        /// A null state, or null lists, load as empty. Loading more than the limit blocks here.
+        /// </summary>
+        public void LoadFromState(AuditQueueState? state)
+        {
+            var entryRequests = state?.Entries ?? new List<CreateAuditEntryRequest>();
+            foreach (var entry in entryRequests)
+            {
+                _itemLimiter.Wait();
+                _auditEntryQueue.Enqueue(entry);
+            }
+            
+            var eventRequests = state?.Events ?? new List<CreateAuditEventRequest>();
+            foreach (var auditEvent in eventRequests)
+            {
+                _itemLimiter.Wait();
+                _auditEventQueue.Enqueue(auditEvent); 
+            }
+        }
+
+        /// <summary>
+        /// Set-aside items are appended after pending ones, so a reload puts them back into the
+        /// pending queues.
+        /// </summary>
+        public AuditQueueState GetQueueState()
+        {
+            var entries = _auditEntryQueue.ToList();
+            var events = _auditEventQueue.ToList();
+            
+            entries.AddRange(_unprocessableEntries.ToList());
+            events.AddRange(_unprocessableEvents.ToList());
+
+            return new AuditQueueState(entries, events);
+        }
+
+        public void Dispose() => _itemLimiter?.Dispose();
+    }
+}

@@ -1,0 +1,28 @@
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Garvelin.IO.Validation
+{
+    public static class ValidationHelper
+    {
+        /// <summary>
+        /// Returns the lowercase hex MD5 of the file, two digits per byte, so always 32 characters;
+        /// a byte 0x0A becomes "0a". A missing file throws.
+        /// </summary>
+        public static string Md5(string path)
+        {
+            using (var file = new FileStream(path, FileMode.Open))
+            using (var md5 = new MD5CryptoServiceProvider())
+            {
+                byte[] retVal = md5.ComputeHash(file);
+                var str = new StringBuilder();
+                for (int i = 0; i < retVal.Length; i++)
+                {
+                    str.Append(retVal[i].ToString("x2"));
+                }
+                return str.ToString();
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Foundation
+{
+    /// <summary>
+    /// An empty base type with no members.
+    /// </summary>
+    public class NSObject
+    {
+        public NSObject()
+        {
+
+        }
+    }
+}

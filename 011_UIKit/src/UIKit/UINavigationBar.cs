@@ -1,0 +1,10 @@
+namespace UIKit
+{
+    public class UINavigationBar
+    {
+        public UINavigationBar()
+            : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Forms;
+
+namespace UIKit
+{
+    public class UISearchBar
+        : UITextField
+    {
+        public UISearchBar()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Garvelin.Components.Common
+{
+    /// <summary>
+    /// Log severity, from least to most severe.
+    /// </summary>
+    public enum TalnotixLogLevel
+    {
+        Debug,
+        Info,
+        Warn,
+        Error
+    }
+}

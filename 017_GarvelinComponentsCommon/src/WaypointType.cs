@@ -1,0 +1,16 @@
+namespace Garvelin.Components.Common
+{
+	/// <summary>
+	/// All is 6, a filter value rather than a real point type.
+	/// </summary>
+	public enum WaypointType
+	{
+		Standard = 0,
+		User = 1,
+		Airfield = 2,
+		Postcode = 3,
+		VRP = 4,
+		NavigationAid = 5,
+		All = 6
+	}
+}

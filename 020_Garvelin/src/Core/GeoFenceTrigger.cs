@@ -1,0 +1,14 @@
+namespace Garvelin.Core
+{
+	using System;
+
+	/// <summary>
+	/// Single bits, so entering and exiting together are 0x03.
+	/// </summary>
+	[Flags]
+	public enum GeofenceTrigger
+	{
+		Entering		= 0x01,
+		Exiting			= 0x02
+	}
+}

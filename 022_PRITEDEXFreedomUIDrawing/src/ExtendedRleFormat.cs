@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using Garvelin.Components.Common;
+
+namespace PRITEDEX.Freedom.UI.Drawing
+{
+	unsafe internal class ExtendedRleFormat : ImageFormat
+	{
+		readonly ushort _countFilter;
+
+		protected readonly byte _indexShift;
+		private readonly short[] _colorIndex;
+		private readonly byte[] _compressedBytes;
+
+		private ExtendedRleFormat(int width, int height, int bytesPerPixel,
+			byte indexShift, short[] colorIndex, byte[] compressedBytes)
+			: base(width, height, bytesPerPixel)
+		{
+			_indexShift = indexShift;
+			_countFilter = (ushort)(0xffff >> this._indexShift);
+			if(colorIndex.Length != (1 << _indexShift))
+			{
+				throw new System.ArgumentException("Color index is invalid.");
+			}
+			if(bytesPerPixel != 2)
+			{
+				throw new System.NotSupportedException("Only 2 bpp is supported.");
+			}
+			if(compressedBytes.Length % 2 != 0)
+			{
+				throw new System.ArgumentException("Data provided is invalid.");
+			}
+			_colorIndex = colorIndex;
+			_compressedBytes = compressedBytes;
+		}
+
+		public ExtendedRleFormat(NativeBitmap bmp)
+			: base(bmp)
+		{
+			_compressedBytes = new byte[0];
+			if(bmp.PointerToBytes != IntPtr.Zero)
+			{
+				var totalPixels = bmp.Width * bmp.Height;
+				IList<short> colorBuilder = CreateColorIndex((byte*)bmp.PointerToBytes.ToPointer(), totalPixels * bmp.BytesPerPixel, bmp.BytesPerPixel);
+
+				// We only support maximum of 16 bpp
+
+				_indexShift = 1;
+				while(colorBuilder.Count > (1 << _indexShift))
+				{
+					++_indexShift;
+				}
+				if(_indexShift > 15)
+				{
+					throw new System.ArgumentException("This image contains too many colors");
+				}
+				this._countFilter = (ushort)(0xffff >> this._indexShift);
+
+				_colorIndex = new short[1 << _indexShift];
+				if(colorBuilder.Count > _colorIndex.Length)
+				{
+					throw new System.ArgumentException("This image contains too many colors");
+				}
+
+				while(colorBuilder.Count > (_colorIndex.Length))
+				{
+					colorBuilder.RemoveAt(colorBuilder.Count - 1);
+				}
+
+				var scan0 = (short*)bmp.PointerToBytes.ToPointer();
+
+				colorBuilder.CopyTo(_colorIndex, 0);
+
+				_compressedBytes = Compress(scan0, colorBuilder);
+			}
+		}
+
+		private byte[] Compress(short* pImageBytes, IList<short> colorIndex)
+		{
+			var totalPixels = this.Width * this.Height;
+			var bytes = new byte[totalPixels * 2];
+			var count = 0;
+			fixed(byte* ret = bytes)
+			{
+				var retWords = (ushort*)ret;
+				var val = *pImageBytes;
+				ushort pixelCount = 0;
+				for(var i = 0; i < totalPixels; i++)
+				{
+					if(val != pImageBytes[i] || pixelCount >= this._countFilter)
+					{
+						var indexByte = (ushort)(colorIndex.IndexOf(val) << (0x10 - this._indexShift));
+						var final = (ushort)(indexByte | pixelCount);
+						retWords[count++] = final;
+						val = pImageBytes[i];
+						pixelCount = 0;
+					}
+					pixelCount++;
+				}
+				var indexByte2 = (ushort)(colorIndex.IndexOf(val) << (0x10 - this._indexShift));
+				var final2 = (ushort)(indexByte2 + pixelCount);
+				retWords[count++] = final2;
+			}
+			var ret2 = new byte[count * 2];
+			System.Array.Copy(bytes, ret2, ret2.Length);
+
+			return ret2;
+		}
+
+		public override int RawSize
+		{
+			get { return _compressedBytes.Length + _colorIndex.Length * 2 + 1; }
+		}
+
+		protected override unsafe void CopyToPointer(byte* pointer)
+		{
+			short* output = (short*)pointer;
+			fixed(byte* pamPtr = _compressedBytes)
+			fixed(short* pLookup = _colorIndex)
+			{
+				ushort* pamPtr2 = (ushort*)pamPtr;
+				int length = _compressedBytes.Length >> 1;
+				int dShift = 16 - _indexShift;
+				ushort cmpMask = _countFilter;
+				ushort* pamPtr3 = pamPtr2 + length;
+				short* outputEnd = output + (Width * Height);
+				while(pamPtr2 < pamPtr3 && output < outputEnd)
+				{
+					short* pOutTo = output + (*pamPtr2 & cmpMask);
+					if(pOutTo > outputEnd)
+					{
+						pOutTo = outputEnd;
+					}
+					short color = pLookup[(*pamPtr2 >> dShift)];
+					do
+					{
+						*output++ = color;
+					} while(output < pOutTo);
+					pamPtr2++;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using System.Runtime.Serialization;
+
+namespace Garvelin.Components.Notification.DataTransferObjects
+{
+    /// <summary>
+    /// Wire shape of an asset-added push; member names must match the JSON field names exactly.
+    /// </summary>
+    [DataContract]
+    public class AssetAddedToOperationDTO : PushNotificationBaseDTO
+    {
+        [DataMember(Name = "OperationId")]
+        public string OperationId { get; set; }
+
+        [DataMember(Name = "AssetId")]
+        public string AssetId { get; set; }
+
+        [DataMember(Name = "AssetName")]
+        public string AssetName { get; set; }
+
+        [DataMember(Name = "AssetDisplayName")]
+        public string AssetDisplayName { get; set; }
+
+        public override string ToString()
+        {
+            return GetType().Name + " : " + AssetId + " : " + OperationId + " : " + AssetName;
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace Garvelin.Components.ThunderCloud.Client
+{
+    public class ParentGroup
+    {
+        [XmlAttribute("id")]
+        public int Id { get; set; }
+
+        [XmlAttribute("name")]
+        public string Name { get; set; }
+
+        /// <summary>
+        /// XmlAttribute on a complex type cannot map to an attribute, so creating an XmlSerializer
+        /// for this type may fail when it is first built.
+        /// </summary>
+        [XmlAttribute("parent")]
+        public ParentGroup Parent { get; set; }
+    }
+
+    [XmlRoot("root")]
+    public class RemoteConfigSettingsDTO
+    {
+        [XmlElement("config")]
+        public RemoteConfigDTO Config { get; set; }
+    }
+
+    public class User
+    {
+        /// <summary>
+        /// Gets / sets the user id
+        /// </summary>
+        [XmlAttribute("id")]
+        public int Id { get; set; }
+
+        /// <summary>
+        /// Gets / sets the user uid
+        /// </summary>
+        [XmlAttribute("uid")]
+        public string Uid { get; set; }
+
+        /// <summary>
+        /// Gets / sets the user name
+        /// </summary>
+        [XmlAttribute("username")]
+        public string UserName { get; set; }
+    }
+
+    public class UserGroup
+    {
+        /// <summary>
+        /// The items are typed as UserFile, so each user element is read with UserFile's
+        /// attributes, not User's.
+        /// </summary>
+        [XmlArray("users")]
+        [XmlArrayItem("user")]
+        public List<UserFile> Users { get; set; }
+
+        [XmlArray("groups")]
+        [XmlArrayItem("group")]
+        public List<UserGroup> ChildGroups { get; set; }
+
+        [XmlAttribute("id")]
+        public int Id { get; set; }
+
+        [XmlAttribute("name")]
+        public string Name { get; set; }
+
+        [XmlAttribute("colour")]
+        public string ColourData { get; set; }
+
+        [XmlAttribute("parent")]
+        public ParentGroup Parent { get; set; }
+    }
+
+    [XmlRoot("root")]
+    public class UserGroupCollection
+    {
+        [XmlElement("group")]
+        public UserGroup RootGroup { get; set; }
+    }
+}

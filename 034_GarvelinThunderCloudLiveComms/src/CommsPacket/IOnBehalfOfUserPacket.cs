@@ -1,0 +1,7 @@
+namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
+{
+    public interface IOnBehalfOfUserPacket
+    {
+        int UserId { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
+{
+    public interface ISaveablePacket
+    {
+        long PacketId { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
+{
+    public enum NotificationType
+    {
+        UserAliasChanged,
+        SuperuserChanged,
+        TrackingIconChanged,
+        GeofenceChanged,
+        PointsOfInterestChanged
+    }
+}

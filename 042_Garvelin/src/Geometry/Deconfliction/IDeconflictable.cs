@@ -1,0 +1,11 @@
+using Garvelin.Shapes;
+
+namespace Garvelin.Geometry.Deconfliction
+{
+    public interface IDeconflictable
+    {
+        Polygon Shape { get; }
+
+        int Weight { get; }
+    }
+}

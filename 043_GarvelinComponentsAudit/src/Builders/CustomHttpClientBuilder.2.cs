@@ -1,0 +1,21 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using Garvelin.Audit.Client.NetStandard.Http;
+
+namespace Garvelin.Components.Audit.Builders
+{
+    public class CustomHttpClientBuilder : IHttpClientBuilder
+    {
+        /// <summary>
+        /// The proxy argument is ignored; every request is given up after 20 seconds.
+        /// </summary>
+        public HttpClient Build(IWebProxy proxy)
+        {
+            return new HttpClient
+            {
+                Timeout = TimeSpan.FromSeconds(20)
+            };
+        }
+    }
+}
