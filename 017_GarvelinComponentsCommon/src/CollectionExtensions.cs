@@ -98,7 +98,7 @@ namespace Garvelin.Components.Common
         /// <param name="arg">A generic collection.</param>
         /// <param name="p">A procedure to perform for each element in <paramref name="arg"/>.</param>
         /// <typeparam name="T">Type of collection element.</typeparam>
-        public static void Iterate<T>([NotNull] IEnumerable<T> arg, [NotNull] Procedure<T> p)
+        public static void Iterate<T>([NotNull] this IEnumerable<T> arg, [NotNull] Procedure<T> p)
         {
             // ToList will create a temporary copy of the list to use as we
             // modify the original.

@@ -623,6 +623,37 @@ namespace Garvelin.Components.Common
 
 		#endregion
 
+		/// <summary>
+		/// The legs between consecutive waypoints, numbered from 0.
+		/// </summary>
+		public System.Collections.Generic.List<Models.RouteLeg> GetLegs()
+		{
+			var legs = new System.Collections.Generic.List<Models.RouteLeg>(Math.Max(0, Count - 1));
+			for (int i = 1; i < Count; i++)
+			{
+				legs.Add(new Models.RouteLeg(this[i - 1], this[i], i - 1));
+			}
+			return legs;
+		}
+
+		/// <summary>
+		/// True when a leg takes the shorter way round across the 180 meridian.
+		/// </summary>
+		public bool DoesCross180
+		{
+			get
+			{
+				for (int i = 1; i < Count; i++)
+				{
+					if (Math.Abs(this[i].Longitude - this[i - 1].Longitude) > 180)
+					{
+						return true;
+					}
+				}
+				return false;
+			}
+		}
+
 		public Location Alternate { get; set; }
 
         public DateTime? TargetTime { get; set; }

@@ -10,6 +10,10 @@ namespace Garvelin.Components.Common
     {
         public const string PROJECTION_TYPE = "SMC";
         public const int ZOOM_LEVEL = 18;
+        /// <summary>
+        /// Latitude at which the square Mercator world ends.
+        /// </summary>
+        public const double MAX_LATITUDE = 85.05112878;
 
         public SphericalMercator(
             int id,
@@ -87,6 +91,23 @@ namespace Garvelin.Components.Common
             return loc;
         }
 
+        /// <summary>
+        /// As <see cref="ProjectionToLatLon(double, double)"/>; with clampLatitude the latitude is
+        /// held within the Mercator limit (±85.0511°).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        [NotNull]
+        public static Location ProjectionToLatLon(double x, double y, bool clampLatitude)
+        {
+            var loc = ProjectionToLatLon(x, y);
+            if (clampLatitude)
+            {
+                loc.Y = System.Math.Max(-MAX_LATITUDE, System.Math.Min(MAX_LATITUDE, loc.Y));
+            }
+
+            return loc;
+        }
+
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         [NotNull]
         public override PrecisionPoint ProjectionToGeodetic(double lon, double lat)
@@ -116,6 +137,22 @@ namespace Garvelin.Components.Common
                         System.Math.PI) * 131072;
 
             return new PrecisionPoint(x, y);
+        }
+
+        /// <summary>
+        /// As <see cref="LatLonToProjection(double, double)"/>; with clampLatitude the latitude is
+        /// first held within the Mercator limit (±85.0511°), so the poles give a finite y.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        [NotNull]
+        public static PrecisionPoint LatLonToProjection(double lat, double lon, bool clampLatitude)
+        {
+            if (clampLatitude)
+            {
+                lat = System.Math.Max(-MAX_LATITUDE, System.Math.Min(MAX_LATITUDE, lat));
+            }
+
+            return LatLonToProjection(lat, lon);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -11,6 +11,7 @@ namespace Garvelin.Components.Common
 		Postcode = 3,
 		VRP = 4,
 		NavigationAid = 5,
-		All = 6
+		All = 6,
+		Blank = 7
 	}
 }

@@ -1,0 +1,35 @@
+using System;
+using System.Threading;
+using System.Windows.Forms;
+using PRITEDEX.Freedom.Desktop.UI;
+
+namespace Garvelin.MissionControl
+{
+    internal static class Program
+    {
+        /// <summary>
+        /// Starts the program and shows the main window.
+        /// </summary>
+        [STAThread]
+        private static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+            Application.ThreadException += OnThreadException;
+            AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
+
+            Application.Run(new GarvelinMainForm());
+        }
+
+        private static void OnThreadException(object sender, ThreadExceptionEventArgs e)
+        {
+            Console.Error.WriteLine("Unhandled exception on the UI thread: " + e.Exception);
+        }
+
+        private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
+        {
+            Console.Error.WriteLine("Unhandled exception: " + e.ExceptionObject);
+        }
+    }
+}
