@@ -353,7 +353,7 @@ namespace Garvelin.Components.Common.Extensions
         /// comparer gets the new item first and the kept item second.
         /// </summary>
         [NotNull]
-        public static IList<T> Distinct<T>([NotNull] ICollection<T> items, Function<T, T, bool> comparer)
+        public static IList<T> Distinct<T>([NotNull] this ICollection<T> items, Function<T, T, bool> comparer)
         {
             var list = new List<T>();
 

@@ -66,7 +66,7 @@ namespace Garvelin.Components.Common.Extensions
                 context?.GetLogPrefix(tag) + ": " + msg + " " + exc + " " + exc?.InnerException);
         }
 
-        public static void Error(this ITalnotixContext context, string msg, string tag = null)
+        public static void Error(this ITalnotixContext context, string msg, string tag)
         {
             context?.Error(msg, null, tag);
         }

@@ -73,7 +73,7 @@ namespace Garvelin.Components.Notams.NotamParserV2
 				{
 					// The radius is always treated as nautical miles; RadiusUnits is kept only for
 					// display.
-					Location nextPoint = CalculationService.PointAtBearingFrom(Centre, Bearing.FromDegrees(bearing), new Distance(Radius, DistanceUnit.NauticalMile));
+					Location nextPoint = CalculationService.PointAtBearingFrom(Centre, Bearing.FromDegrees(bearing), new Distance(Radius, DistanceUnit.NauticalMiles));
 					currentLocations.Add(nextPoint);
 				}
 			}

@@ -25,7 +25,7 @@ namespace Garvelin.Components.Notams.NotamParserV2
 			if (matchRouting.Success || matchCorridor.Success || matchRoute.Success || matchEither.Success)
 			{
 				var waypoints = new List<Location>();
-				var width = new Distance(5, DistanceUnit.NauticalMile);
+				var width = new Distance(5, DistanceUnit.NauticalMiles);
 
 				if (matchRouting.Success)
 				{
@@ -98,19 +98,19 @@ namespace Garvelin.Components.Notams.NotamParserV2
 				switch (units)
 				{
 					case "M":
-						return new Distance(distance, DistanceUnit.Metre);
+						return new Distance(distance, DistanceUnit.Metres);
 					case "KM":
-						return new Distance(distance, DistanceUnit.KiloMetre);
+						return new Distance(distance, DistanceUnit.Kilometres);
 					case "FT":
 						return new Distance(distance, DistanceUnit.Feet);
 					case "NM":
-						return new Distance(distance, DistanceUnit.NauticalMile);
+						return new Distance(distance, DistanceUnit.NauticalMiles);
 					default:
-						return new Distance(distance, DistanceUnit.NauticalMile);
+						return new Distance(distance, DistanceUnit.NauticalMiles);
 				}
 			}
 
-			return new Distance(5, DistanceUnit.NauticalMile);
+			return new Distance(5, DistanceUnit.NauticalMiles);
 		}
 
 		public override void AddLocations(List<Location> currentLocations)

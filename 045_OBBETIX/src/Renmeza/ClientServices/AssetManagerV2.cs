@@ -1,7 +1,7 @@
 using Renmeza.ClientServices.TransportJson;
 using Renmeza.ServiceInterface;
 using OBBETIX.Standard.RESTServices;
-using OBBETIX.Standard.RESTServices.Extensions;
+using Garvelin.Components.Common.Extensions;
 using Talnotix.Core.Extensions;
 using Garvelin.Components.Common;
 using System;
@@ -56,8 +56,8 @@ namespace Renmeza.ClientServices
             Tag = tag;
             //Check assumption
             _actx.ValidateService<ITalnotixDiscoveryManager>();
-            _actx.ValidateService<Talnotix.Core.ITalnotixNetworkManager>();
-            _actx.ValidateService<Talnotix.Core.ITalnotixJsonManager>();
+            _actx.ValidateService<ITalnotixNetworkManager>();
+            _actx.ValidateService<ITalnotixJsonManager>();
         }
 
         public List<AssetInfoV2> GetAssetList(string organisationId)

@@ -1,4 +1,4 @@
-using OBBETIX.Standard.RESTServices.Extensions;
+using Garvelin.Components.Common.Extensions;
 using Renmeza.ClientServices.TransportJson;
 using Renmeza.ServiceInterface;
 using Talnotix.Core;
@@ -55,8 +55,8 @@ namespace Renmeza.ClientServices
             _actx = actx ?? throw new ArgumentException();
             _credGetter = credGetter ?? throw new ArgumentException();
             Tag = tag;
-            _actx.ValidateService<Talnotix.Core.ITalnotixNetworkManager>();
-            _actx.ValidateService<Talnotix.Core.ITalnotixJsonManager>();
+            _actx.ValidateService<ITalnotixNetworkManager>();
+            _actx.ValidateService<ITalnotixJsonManager>();
             _actx.ValidateService<ITalnotixTcClient>();
         }
 

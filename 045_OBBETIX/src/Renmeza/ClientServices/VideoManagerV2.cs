@@ -1,5 +1,5 @@
 using Renmeza.ServiceInterface;
-using OBBETIX.Standard.RESTServices.Extensions;
+using Garvelin.Components.Common.Extensions;
 using Talnotix.Core.Extensions;
 using Garvelin.Components.Common;
 using System;
@@ -34,8 +34,8 @@ namespace Renmeza.ClientServices
             _actx = actx ?? throw new ArgumentException();
             Tag = tag;
             _actx.ValidateService<ITalnotixDiscoveryManager>();
-            _actx.ValidateService<Talnotix.Core.ITalnotixNetworkManager>();
-            _actx.ValidateService<Talnotix.Core.ITalnotixJsonManager>();
+            _actx.ValidateService<ITalnotixNetworkManager>();
+            _actx.ValidateService<ITalnotixJsonManager>();
         }
         
         public string StartVideoStream(string assetId, string displayName, int groupId, string groupName)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using OBBETIX.Standard.RESTServices.Extensions;
+using Garvelin.Components.Common.Extensions;
 using Garvelin.Components.Common;
 
 namespace Talnotix.Core

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Renmeza.ClientServices.TransportJson;
-using Talnotix.Core;
+using Garvelin.Components.Common;
 using Renmeza.ServiceInterface;
 using OBBETIX.Standard.RESTServices.DataTransferObjects;
 using OBBETIX.Standard.RESTServices.Extensions;

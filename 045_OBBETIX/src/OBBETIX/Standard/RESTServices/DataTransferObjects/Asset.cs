@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
+using Garvelin.Components.Common;
 
 namespace OBBETIX.Standard.RESTServices.DataTransferObjects
 {

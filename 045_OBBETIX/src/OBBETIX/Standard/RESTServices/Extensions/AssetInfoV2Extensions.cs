@@ -1,4 +1,4 @@
-using Renmeza.ClientServices.TransportJson;
+using Garvelin.Components.Common;
 using OBBETIX.Standard.RESTServices.DataTransferObjects;
 using System;
 using System.Collections.Generic;

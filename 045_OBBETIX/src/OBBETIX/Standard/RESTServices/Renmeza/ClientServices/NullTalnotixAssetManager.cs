@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Renmeza.ClientServices.TransportJson;
+using Garvelin.Components.Common;
 using Renmeza.ServiceInterface;
 namespace OBBETIX.Standard.RESTServices.Renmeza.ClientServices
 {
