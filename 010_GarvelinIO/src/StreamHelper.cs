@@ -72,7 +72,7 @@ namespace Garvelin.IO {
         }
 
         [NotNull]
-        public static byte[] ReadBytes([NotNull] Stream stream, int length)
+        public static byte[] ReadBytes([NotNull] this Stream stream, int length)
         {
             byte[] bytes = new byte[length];
             // The result of Read is ignored, so a short read leaves trailing zero bytes in the
@@ -87,7 +87,7 @@ namespace Garvelin.IO {
             Copy(source, sourceStart, length, destination);
         }
 
-        public static void WriteBytes([NotNull] Stream stream, [NotNull] byte[] bytes)
+        public static void WriteBytes([NotNull] this Stream stream, [NotNull] byte[] bytes)
         {
             stream.Write(bytes, 0, bytes.Length);
         }
@@ -116,7 +116,7 @@ namespace Garvelin.IO {
             }
         }
 
-        public static void WriteBytes(Stream stream, [NotNull] ArrayView bytes)
+        public static void WriteBytes(this Stream stream, [NotNull] ArrayView bytes)
         {
             WriteBytes(stream, bytes, 0, bytes.Length);
         }
@@ -148,7 +148,7 @@ namespace Garvelin.IO {
             return encoding.GetString(bytes, 0, bytes.Length);
         }
 
-        public static void WriteInt(Stream outputStream, int toWrite)
+        public static void WriteInt(this Stream outputStream, int toWrite)
         {
             byte[] bytes = new byte[4];
             unsafe
@@ -159,7 +159,7 @@ namespace Garvelin.IO {
             WriteBytes(outputStream, bytes);
         }
 
-        public static int ReadInt(Stream inputStream)
+        public static int ReadInt(this Stream inputStream)
         {
             byte[] bytes = ReadBytes(inputStream, 4);
             unsafe

@@ -21,7 +21,7 @@ namespace Garvelin.IO
         }
 
         [NotNull]
-        public static byte[] StructToBuffer<T>(T val) where T : struct
+        public static byte[] StructToBuffer<T>(this T val) where T : struct
         {
             var bytes = new byte[Marshal.SizeOf(typeof(T))];
             StructToBuffer(val, bytes, 0);
@@ -57,8 +57,13 @@ namespace Garvelin.IO
             return (T)Marshal.PtrToStructure(new IntPtr(bytes), typeof(T));
         }
 
+        public static T BufferToStruct<T>([NotNull] this byte[] buffer) where T : struct
+        {
+            return BufferToStruct<T>(buffer, 0);
+        }
+
         [NotNull]
-        unsafe public static T BufferToStruct<T>([NotNull] byte[] buffer, int startIndex) where T : struct
+        unsafe public static T BufferToStruct<T>([NotNull] this byte[] buffer, int startIndex) where T : struct
         {
             fixed (byte* p = &buffer[startIndex])
             {
@@ -66,7 +71,7 @@ namespace Garvelin.IO
             }
         }
 
-        public static T[] BufferToStructArray<T>([NotNull] byte[] buffer, int startIndex, int length)
+        public static T[] BufferToStructArray<T>([NotNull] this byte[] buffer, int startIndex, int length)
             where T : struct
         {
             return BufferToStructArray<T>(buffer, startIndex, length, GetSize<T>());
@@ -158,7 +163,7 @@ namespace Garvelin.IO
             return StructArrayToBuffer(structures, 0, structures.Length);
         }
         
-        public static T ReadStructFromStream<T>(System.IO.Stream stream) where T : struct
+        public static T ReadStructFromStream<T>(this System.IO.Stream stream) where T : struct
         {
             var structSize = GetSize<T>();
             return BufferToStruct<T>(StreamHelper.ReadBytes(stream, structSize), 0);
@@ -167,7 +172,7 @@ namespace Garvelin.IO
         /// <summary>
         /// Reads count records in one block of count * size bytes.
         /// </summary>
-        public static T[] ReadStructsFromStream<T>(System.IO.Stream stream, int count) where T: struct
+        public static T[] ReadStructsFromStream<T>(this System.IO.Stream stream, int count) where T: struct
         {
             var structSize = GetSize<T>();
             return BufferToStructArray<T>(StreamHelper.ReadBytes(stream, structSize*count), 0, count);
