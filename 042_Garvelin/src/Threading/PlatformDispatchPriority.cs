@@ -5,5 +5,7 @@ namespace Garvelin.Threading
         Low = 0,
         Default = 1,
         High = 2,
+        Background = 3,
+        LocalDB = 4,
     }
 }
