@@ -518,7 +518,7 @@ namespace CoreGraphics
 
     public enum CGLineJoin
     {
-        
+        Bevel
     }
 
     public enum CGLineCap
@@ -538,14 +538,6 @@ namespace CoreGraphics
             FillClip,
             StrokeClip,
             FillStrokeClip
-    }
-
-    public enum CGColorSpace
-    {
-        DeviceCMYK,
-        DeviceRGB,
-		DeviceGray,
-        Pattern,
     }
 
         public enum CGPatternTiling

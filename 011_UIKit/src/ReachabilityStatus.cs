@@ -1,0 +1,8 @@
+/// <summary>
+/// Network state carried by ReachabilityEventArgs.
+/// </summary>
+public enum ReachabilityStatus
+{
+    NotReachable,
+    Wifi
+}

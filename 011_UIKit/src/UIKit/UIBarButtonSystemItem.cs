@@ -1,0 +1,6 @@
+namespace UIKit
+{
+    public enum UIBarButtonSystemItem
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace UIKit
+{
+    /// <summary>
+    /// One row of a SectionControl.
+    /// </summary>
+    public class UITableViewCell
+        : UIView
+    {
+    }
+}
