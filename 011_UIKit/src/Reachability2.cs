@@ -81,7 +81,7 @@ public class Reachability2
     /// <summary>
     /// Test network status
     /// </summary>
-    public bool IsInternetAvailable(bool include3G)
+    public bool IsInternetAvailable(bool include3G = true)
     {
         return _networkIsAvailable;
     }

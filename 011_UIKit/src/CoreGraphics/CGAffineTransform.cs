@@ -11,21 +11,21 @@ namespace CoreGraphics
     /// </summary>
     public struct CGAffineTransform
     {
-        public nfloat xx;
-        public nfloat yx;
-        public nfloat xy;
-        public nfloat yy;
-        public nfloat x0;
-        public nfloat y0;
+        private nfloat _xx;
+        private nfloat _yx;
+        private nfloat _xy;
+        private nfloat _yy;
+        private nfloat _x0;
+        private nfloat _y0;
 
         public CGAffineTransform(nfloat xx, nfloat yx, nfloat xy, nfloat yy, nfloat x0, nfloat y0)
         {
-            this.xx = xx;
-            this.yx = yx;
-            this.xy = xy;
-            this.yy = yy;
-            this.x0 = x0;
-            this.y0 = y0;
+            _xx = xx;
+            _yx = yx;
+            _xy = xy;
+            _yy = yy;
+            _x0 = x0;
+            _y0 = y0;
         }
 
         public static CGAffineTransform MakeIdentity()
@@ -63,7 +63,7 @@ namespace CoreGraphics
         /// </summary>
         private void Change(Action<Matrix> change)
         {
-            using (var matrix = new Matrix((float)xx, (float)yx, (float)xy, (float)yy, (float)x0, (float)y0))
+            using (var matrix = new Matrix((float)_xx, (float)_yx, (float)_xy, (float)_yy, (float)_x0, (float)_y0))
             {
                 change(matrix);
                 var e = matrix.Elements;

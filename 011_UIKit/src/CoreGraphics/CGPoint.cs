@@ -7,7 +7,7 @@ namespace CoreGraphics
     /// A point in user space. Converts implicitly to and from System.Drawing.PointF, so it can be
     /// handed straight to GDI+ calls.
     /// </summary>
-    public struct CGPoint : IEquatable<CGPoint>
+    public struct CGPoint
     {
         public static readonly CGPoint Empty = new CGPoint();
 
@@ -20,7 +20,6 @@ namespace CoreGraphics
             X = x;
             Y = y;
         }
-
 
         public CGPoint(double x, double y)
             : this((nfloat)x, (nfloat)y)
@@ -47,11 +46,6 @@ namespace CoreGraphics
             return !(l == r);
         }
 
-        public bool Equals(CGPoint other)
-        {
-            return this == other;
-        }
-
         public override bool Equals(object obj)
         {
             return obj is CGPoint other && this == other;
@@ -60,11 +54,6 @@ namespace CoreGraphics
         public override int GetHashCode()
         {
             return X.GetHashCode() ^ (Y.GetHashCode() * 397);
-        }
-
-        public override string ToString()
-        {
-            return $"{{X={X}, Y={Y}}}";
         }
     }
 }

@@ -8,17 +8,15 @@ namespace CoreGraphics
     /// from System.Drawing.RectangleF, and explicitly from a whole-pixel Rectangle such as a
     /// control's Bounds. The members that change or test it use RectangleF's own rules.
     /// </summary>
-    public struct CGRect : IEquatable<CGRect>
+    public struct CGRect
     {
-        public static readonly CGRect Empty = new CGRect();
-
         public nfloat X { get; set; }
 
         public nfloat Y { get; set; }
 
-        public nfloat Width { get; set; }
+        public nfloat Width { get; }
 
-        public nfloat Height { get; set; }
+        public nfloat Height { get; }
 
         public CGRect(nfloat x, nfloat y, nfloat width, nfloat height)
         {
@@ -28,28 +26,14 @@ namespace CoreGraphics
             Height = height;
         }
 
-
-        public CGRect(double x, double y, double width, double height)
-            : this((nfloat)x, (nfloat)y, (nfloat)width, (nfloat)height)
-        {
-        }
-
         public CGRect(CGPoint location, CGSize size)
             : this(location.X, location.Y, size.Width, size.Height)
         {
         }
 
-        public CGPoint Location
-        {
-            get { return new CGPoint(X, Y); }
-            set { X = value.X; Y = value.Y; }
-        }
+        public CGPoint Location => new CGPoint(X, Y);
 
-        public CGSize Size
-        {
-            get { return new CGSize(Width, Height); }
-            set { Width = value.Width; Height = value.Height; }
-        }
+        public CGSize Size => new CGSize(Width, Height);
 
         public nfloat Left => X;
 
@@ -95,36 +79,6 @@ namespace CoreGraphics
         public static explicit operator CGRect(Rectangle rect)
         {
             return new CGRect(rect.X, rect.Y, rect.Width, rect.Height);
-        }
-
-        public static bool operator ==(CGRect l, CGRect r)
-        {
-            return l.X == r.X && l.Y == r.Y && l.Width == r.Width && l.Height == r.Height;
-        }
-
-        public static bool operator !=(CGRect l, CGRect r)
-        {
-            return !(l == r);
-        }
-
-        public bool Equals(CGRect other)
-        {
-            return this == other;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is CGRect other && this == other;
-        }
-
-        public override int GetHashCode()
-        {
-            return X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Width.GetHashCode() * 7919) ^ (Height.GetHashCode() * 104729);
-        }
-
-        public override string ToString()
-        {
-            return $"{{X={X}, Y={Y}, Width={Width}, Height={Height}}}";
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Foundation
 	/// A line of text with the attributes it is drawn with. Holds no native resources, so
 	/// Dispose releases nothing.
 	/// </summary>
-	public class NSAttributedString : NSObject, IDisposable
+	public class NSAttributedString : IDisposable
 	{
 		public string Line { get; private set; }
 

@@ -4,10 +4,11 @@ namespace System
 {
     /// <summary>
     /// The iOS native float. On the desktop it holds a double. Whole numbers and floats convert to
-    /// it implicitly and it converts implicitly to double; a double needs an explicit cast, so
-    /// mixed sums such as nfloat + double stay double and are never ambiguous.
+    /// it implicitly and it converts implicitly to double (and from there by cast to float or
+    /// int); a double needs an explicit cast, so mixed sums such as nfloat + double stay double
+    /// and are never ambiguous.
     /// </summary>
-    public struct nfloat : IComparable<nfloat>, IEquatable<nfloat>
+    public struct nfloat : IEquatable<nfloat>
     {
         private readonly double _value;
 
@@ -16,29 +17,15 @@ namespace System
             _value = value;
         }
 
-        public static readonly nfloat MaxValue = new nfloat(double.MaxValue);
-
-        public static readonly nfloat MinValue = new nfloat(double.MinValue);
-
         #region Conversions
-        public static implicit operator nfloat(int value) => new nfloat(value);
-
-        public static implicit operator nfloat(long value) => new nfloat(value);
-
         public static implicit operator nfloat(float value) => new nfloat(value);
 
         public static explicit operator nfloat(double value) => new nfloat(value);
 
         public static implicit operator double(nfloat value) => value._value;
-
-        public static explicit operator float(nfloat value) => (float)value._value;
-
-        public static explicit operator int(nfloat value) => (int)value._value;
         #endregion
 
         #region Operators
-        public static nfloat operator +(nfloat value) => value;
-
         public static nfloat operator -(nfloat value) => new nfloat(-value._value);
 
         public static nfloat operator +(nfloat l, nfloat r) => new nfloat(l._value + r._value);
@@ -61,8 +48,6 @@ namespace System
 
         public static bool operator >=(nfloat l, nfloat r) => l._value >= r._value;
         #endregion
-
-        public int CompareTo(nfloat other) => _value.CompareTo(other._value);
 
         public bool Equals(nfloat other) => _value.Equals(other._value);
 

@@ -229,7 +229,7 @@ namespace Garvelin.Core
                 return;
             }
 
-            if (e.Status == ReachabilityStatus.Offline)
+            if (e.Status == ReachabilityStatus.NotReachable)
             {
                 Logging.Instance.LogInformation("*** DocumentManager has lost internet ***");
                 LogCurrentPositionData();
