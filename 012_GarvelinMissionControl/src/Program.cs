@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
+using Garvelin.Common;
 using PRITEDEX.Freedom.Desktop.UI;
 
 namespace Garvelin.MissionControl
@@ -24,12 +25,12 @@ namespace Garvelin.MissionControl
 
         private static void OnThreadException(object sender, ThreadExceptionEventArgs e)
         {
-            Console.Error.WriteLine("Unhandled exception on the UI thread: " + e.Exception);
+            Logging.Instance.LogException("Unhandled exception on the UI thread", e.Exception);
         }
 
         private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            Console.Error.WriteLine("Unhandled exception: " + e.ExceptionObject);
+            Logging.Instance.LogException("Unhandled exception", e.ExceptionObject as Exception);
         }
     }
 }
