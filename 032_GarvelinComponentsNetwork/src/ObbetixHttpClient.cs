@@ -54,7 +54,7 @@ namespace Garvelin.Components.Network
 
             if (requestParams != null && requestParams.Any())
             {
-                string contentString = requestParams.ToQueryString();
+                string contentString = Common.Extensions.DictionaryExtensions.ToQueryString(requestParams);
                 webRequest.Content = Encoding.UTF8.GetBytes(contentString);
                 webRequest.Method = "POST";
                 webRequest.ContentType = "application/x-www-form-urlencoded";

@@ -1,3 +1,5 @@
+using System.Threading;
+using System.Threading.Tasks;
 using Garvelin.Components.Authentication.Models;
 
 namespace Garvelin.Components.Authentication.Services

@@ -1,4 +1,7 @@
+using System;
 using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Text.Json;
 using Garvelin.Components.Authentication.Models;
 using Garvelin.Components.Common;
@@ -42,6 +45,12 @@ namespace Garvelin.Components.Authentication.Services
             _serviceProfileManager = serviceProfileManager;
             _logger = logger;
         }
+
+        /// <summary>
+        /// Shared by every instance. The login route decides who goes straight to Entra; setting
+        /// this false sends every sign-in through Keycloak.
+        /// </summary>
+        public static bool IsDirectIdentityProviderLoginAllowed { get; set; } = true;
 
         public LoginModeChoice LoginModeChoice { get; private set; }
 
