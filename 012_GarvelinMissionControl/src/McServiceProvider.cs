@@ -233,7 +233,7 @@ namespace Garvelin.MissionControl
                                                                       logger)
                                           {ResumeOnError = true,
                                            OnError = error => logger.LogException("Error in keep-alive", error),
-                                           OnWarning = warning => logger.Log(TalnotixLogLevel.Warning, warning),
+                                           OnWarning = warning => logger.Log(TalnotixLogLevel.Warn, warning),
                                            OnMessage = message => logger.Log(TalnotixLogLevel.Debug, message),};
 
             return keepNetworkAliveService;

@@ -82,7 +82,7 @@ public class WebAuthenticatorBrowser : IBrowser
             }
             catch (Exception ex)
             {
-                _logger.Log(TalnotixLogLevel.Warning, "WebAuthenticatorBrowser.InvokeAsync failed: " + ex.Message);
+                _logger.Log(TalnotixLogLevel.Warn, "WebAuthenticatorBrowser.InvokeAsync failed: " + ex.Message);
                 tcs.SetException(ex);
             }
             finally

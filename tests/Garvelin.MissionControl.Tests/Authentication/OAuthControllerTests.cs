@@ -1,0 +1,94 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Garvelin.Components.Authentication;
+using Garvelin.Components.Authentication.Models;
+using Garvelin.Components.Authentication.Services;
+using Garvelin.Components.Common;
+using Garvelin.Components.Common.Services;
+using Garvelin.Components.Network;
+using IdentityModel.OidcClient.Browser;
+using Moq;
+using Moq.Protected;
+using Xunit;
+
+namespace Garvelin.MissionControl.Tests.Authentication
+{
+    /// <summary>
+    /// Token refresh through OAuthController and the OIDC identity service, against an identity
+    /// server on 127.0.0.1 whose token endpoint gives the answer under test. The login window is a
+    /// fake that the user closes.
+    /// </summary>
+    public class OAuthControllerTests
+    {
+        private static async Task<(IOAuthCredentials result, Exception error, IOidcCredentials stored, string refreshSent)> Refresh(int status, string tokenAnswer)
+        {
+            string authority = null, refreshSent = null;
+            using (var server = new LocalHttpServer(context =>
+            {
+                var path = context.Request.Url.AbsolutePath;
+                if (path.EndsWith("/.well-known/openid-configuration"))
+                    LocalHttpServer.Reply(context.Response, 200, $"{{\"issuer\":\"{authority}\",\"authorization_endpoint\":\"{authority}/auth\",\"token_endpoint\":\"{authority}/token\",\"jwks_uri\":\"{authority}/certs\"}}");
+                else if (path.EndsWith("/certs"))
+                    LocalHttpServer.Reply(context.Response, 200, "{\"keys\":[]}");
+                else
+                {
+                    refreshSent = System.Text.RegularExpressions.Regex.Match(LocalHttpServer.ReadBody(context.Request), "refresh_token=([^&]*)").Groups[1].Value;
+                    LocalHttpServer.Reply(context.Response, status, tokenAnswer);
+                }
+            }))
+            {
+                authority = server.Url + "realms/test";
+                var logger = Mock.Of<ITalnotixLogManager>();
+                var profile = Mock.Of<IOAuthServiceProfile>(p => p.AuthorityUrl == authority && p.ClientId == "mission-control"
+                    && p.Scope == "openid offline_access" && p.RedirectUrl == "panda:/authenticated");
+                var profiles = Mock.Of<IOAuthServiceProfileManager>(m => m.GetProfile() == profile);
+                var closedWindow = new Mock<IBrowser>();
+                closedWindow.Setup(b => b.InvokeAsync(It.IsAny<BrowserOptions>(), It.IsAny<CancellationToken>())).ThrowsAsync(new TaskCanceledException());
+                var service = new Mock<OpenIDConnectIdentityService>(profile) { CallBase = true };
+                service.Protected().Setup<IBrowser>("GetBrowser", ItExpr.IsAny<string>()).Returns(closedWindow.Object);
+                var factory = Mock.Of<IOidcServiceFactory>(f => f.CreateService(profile, It.IsAny<LoginMode>()) == service.Object);
+                var loginModes = Mock.Of<ILoginModeStorage>(s => s.GetLoginMode(It.IsAny<CancellationToken>()) == Task.FromResult(new LoginMode()));
+                var storage = new MemoryCredentialsStorage();
+                await storage.PutCredentials(new OidcCredentials { AccessToken = "a1", RefreshToken = "r1", AccessTokenExpiration = DateTimeOffset.UtcNow.AddMinutes(-1) }, CancellationToken.None);
+                var controller = new OAuthController(factory, profiles, storage, logger, Mock.Of<ITaskLauncherService>(), loginModes,
+                    new LoginModeService(loginModes, Mock.Of<IObbetixWebClient>(), profiles, logger));
+
+                IOAuthCredentials result = null;
+                Exception error = null;
+                try { result = await controller.GetOAuthCredentials(CancellationToken.None); }
+                catch (Exception ex) { error = ex; }
+                return (result, error, await storage.GetCredentials(CancellationToken.None), refreshSent);
+            }
+        }
+
+        [Fact]
+        public async Task ExpiredAccessTokenIsRefreshedAndStored()
+        {
+            var (result, error, stored, refreshSent) = await Refresh(200,
+                "{\"access_token\":\"a2\",\"refresh_token\":\"r2\",\"token_type\":\"Bearer\",\"expires_in\":300}");
+
+            Assert.Null(error);
+            Assert.Equal("r1", refreshSent);
+            Assert.Equal("a2", result.AccessToken);
+            Assert.Equal("r2", stored.RefreshToken);
+            Assert.InRange(result.AccessTokenLifespan, TimeSpan.FromMinutes(4), TimeSpan.FromMinutes(5));
+        }
+
+        /// <summary>
+        /// invalid_grant drops the stored tokens and starts a new login (here the user closes the
+        /// window); any other refusal keeps them and reports the failure.
+        /// </summary>
+        [Theory]
+        [InlineData("invalid_grant", AuthenticationError.Cancelled, false)]
+        [InlineData("invalid_request", AuthenticationError.Unknown, true)]
+        public async Task RefusedRefresh(string refusal, AuthenticationError expected, bool tokensKept)
+        {
+            var (result, error, stored, refreshSent) = await Refresh(400, $"{{\"error\":\"{refusal}\"}}");
+
+            Assert.Equal("r1", refreshSent);
+            Assert.Equal(expected, Assert.IsType<AuthenticationException>(error).Error);
+            Assert.Equal(tokensKept, stored != null);
+        }
+    }
+}
