@@ -474,7 +474,7 @@ namespace Garvelin.ThunderCloud.LiveComms
                     client.MessageArrived += client_MessageArrived;
                     client.SetupRecieveCallback();
 
-                    client.SetLogger(s => Display(s, false));
+                    client.SetLogger((s, userId) => Display(s, false));
                 }
                 else
                 {

@@ -21,6 +21,10 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
 		// Secure Connection Commands
 		
 		SecureConnect					= 20,
-		UpdateToken				   		= 21
+		UpdateToken				   		= 21,
+
+		// Annotation playback
+
+		CompleteLiveAnnotationPlayback	= 15
     }
 }
