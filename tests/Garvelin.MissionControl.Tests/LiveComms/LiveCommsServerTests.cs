@@ -60,6 +60,31 @@ namespace Garvelin.MissionControl.Tests.LiveComms
         }
 
         [Fact]
+        public void WhiteboardPlaysBackWhatWasNotDeleted()
+        {
+            using (var host = StartHostWithTwoUsersOfOneGroup())
+            using (var alice = new CodecClient(host.WhiteboardPort, 1))
+            {
+                Assert.NotNull(alice.ReceiveCommand(Command.ConnectionEstablished));
+                var first = new TextPacket(DateTime.UtcNow.Ticks, 1, "0,alice|~|first");
+                var second = new TextPacket(first.PacketId + 1, 1, "0,alice|~|second");
+                alice.Send(first);
+                alice.Send(second);
+                alice.Send(new DeletePacket(second.PacketId + 1, first.PacketId));
+                Assert.NotNull(alice.Receive<AckPacket>(a => a.AckId == second.PacketId + 1));
+
+                using (var bob = new CodecClient(host.WhiteboardPort, 2))
+                {
+                    Assert.NotNull(bob.ReceiveCommand(Command.ConnectionEstablished));
+                    bob.Send(new PlaybackPacket(DateTime.UtcNow.Ticks, 500));
+
+                    Assert.Equal("0,alice|~|second", bob.Receive<TextPacket>().Text);
+                    Assert.Null(bob.Receive<TextPacket>());
+                }
+            }
+        }
+
+        [Fact]
         public void UnknownUserIsRefused()
         {
             using (var host = StartHostWithTwoUsersOfOneGroup())
