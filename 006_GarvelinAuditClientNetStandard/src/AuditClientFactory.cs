@@ -28,10 +28,10 @@ namespace Garvelin.Audit.Client.NetStandard
             if (options == null) throw new ArgumentNullException(nameof(options));
 
             // A copy is taken so the caller's instance is never modified by the defaults below.
-            // BaseAuditDirectory is not copied, so it is always null on the copy.
             var cleanedOptions = new AuditClientOptions
             {
                 AuditServerBaseAddress = options.AuditServerBaseAddress,
+                BaseAuditDirectory = options.BaseAuditDirectory,
                 HttpClientRefreshIntervalMinutes = options.HttpClientRefreshIntervalMinutes,
                 LogError = options.LogError,
                 LogInformation = options.LogInformation,

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Garvelin.Audit.Contracts.Models;
 
 namespace Garvelin.Audit.Client.NetStandard;

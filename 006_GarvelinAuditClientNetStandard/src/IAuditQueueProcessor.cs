@@ -1,3 +1,6 @@
+using System.Threading;
+using System.Threading.Tasks;
+
 namespace Garvelin.Audit.Client.NetStandard;
 
 public interface IAuditQueueProcessor

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Garvelin.Audit.Client.NetStandard.State;
 
 namespace Garvelin.Audit.Client.NetStandard;

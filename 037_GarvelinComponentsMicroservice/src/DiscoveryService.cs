@@ -15,7 +15,7 @@ namespace Garvelin.Components.Microservice
     /// Caches microservice configs under lower-cased names. The cache is filled lazily by the first
     /// ResolveEndpointUrl call that finds it empty, and nothing here refreshes it afterwards.
     /// </summary>
-    public class DiscoveryService: IDiscoveryService
+    public partial class DiscoveryService: IDiscoveryService
     {
         private readonly ITalnotixSettingsManager _settingsManager;
         private readonly ITalnotixNetworkManager _networkManager;
@@ -137,6 +137,7 @@ namespace Garvelin.Components.Microservice
                     }
 
                     IsReady = true;
+                    OnReady?.Invoke();
                 }
                 
                 if (_microserviceConfigCache.TryGetValue(microserviceName.ToLowerInvariant(), out var microservice))
@@ -257,7 +258,7 @@ namespace Garvelin.Components.Microservice
                 return null;
             }
 
-            return new TalnotixAuthHolder(TalnotixAuthKind.Static, webServiceConfig.AccessToken);
+            return new TalnotixAuthHolder(TalnotixAuthKind.Bearer, webServiceConfig.AccessToken);
         }
 
         /// <summary>

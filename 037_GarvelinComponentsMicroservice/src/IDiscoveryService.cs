@@ -23,7 +23,7 @@ namespace Garvelin.Components.Microservice
         /// </summary>
         List<string> GetAddresses(string name);
         
-        Task<string> ResolveEndpointUrl(string microserviceName, string endpointName, CancellationToken cancellationToken);
+        Task<string> ResolveEndpointUrl(string microserviceName, string endpointName = null, CancellationToken cancellationToken = default);
 
         Task<string> ResolveEndpointUrl(string microserviceName, string endpointName, NameValueCollection endpointParams, CancellationToken cancellationToken);
     }

@@ -35,7 +35,7 @@ namespace Garvelin.Components.Microservice
                         // duplicates already threw above.
                         if (!microserviceConfig.AddEnpointPath(ep.Name, ep.Path) && logger != null)
                         {
-                            logger.Log(TalnotixLogLevel.Warning,  $"MicroserviceConfigTranslator.ToMicroserviceConfig: Endpoint already exists name={ep.Name}, path={ep.Path}");
+                            logger.Log(TalnotixLogLevel.Warn,  $"MicroserviceConfigTranslator.ToMicroserviceConfig: Endpoint already exists name={ep.Name}, path={ep.Path}");
                         }
                     }
 

@@ -1,4 +1,4 @@
-using Talnotix.Core;
+using Garvelin.Components.Common;
 using Garvelin.Components.Analytics.Clients;
 using Garvelin.Components.Analytics.Services;
 

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
 using System.Text.Json;
 using Garvelin.Audit.Client.NetStandard.State;
 using Garvelin.Audit.Contracts.Models;

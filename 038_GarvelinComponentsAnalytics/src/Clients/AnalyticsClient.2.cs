@@ -1,6 +1,6 @@
-using OBBETIX.Standard.RESTServices.Extensions;
+using Garvelin.Components.Common.Extensions;
 using OBBETIX.Standard.RESTServices.Models;
-using Talnotix.Core;
+using Garvelin.Components.Common;
 using Garvelin.Components.Analytics.Models;
 using System;
 using System.Collections.Generic;

@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Garvelin.Components.Analytics.Models;
 using Garvelin.Components.Common;
+using Garvelin.Components.Common.Extensions;
 
 namespace Garvelin.Components.Analytics.Clients
 {

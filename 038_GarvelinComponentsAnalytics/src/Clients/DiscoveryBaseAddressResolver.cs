@@ -1,5 +1,5 @@
-using Talnotix.Core;
-using OBBETIX.Standard.RESTServices.Extensions;
+using Garvelin.Components.Common;
+using Garvelin.Components.Common.Extensions;
 using Garvelin.Components.Microservice;
 using System;
 using System.Threading;

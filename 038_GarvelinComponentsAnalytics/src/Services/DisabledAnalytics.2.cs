@@ -1,5 +1,5 @@
-using OBBETIX.Standard.RESTServices.Extensions;
-using Talnotix.Core;
+using Garvelin.Components.Common.Extensions;
+using Garvelin.Components.Common;
 using Garvelin.Components.Analytics.Models;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,8 @@
 using System;
-using Talnotix.Core;
+using Garvelin.Components.Common;
 using Garvelin.Audit.Client.NetStandard;
 using Garvelin.Components.Audit.Builders;
-using OBBETIX.Standard.RESTServices.Extensions;
+using Garvelin.Components.Common.Extensions;
 using Garvelin.Components.Audit.Services;
 
 namespace Garvelin.Components.Audit.Factories

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Talnotix.Core;
+using Garvelin.Components.Common;
 using Garvelin.Audit.Client.NetStandard;
 using Garvelin.Audit.Contracts.Models;
 using Garvelin.Components.Audit.Factories;

@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Threading;
+using Garvelin.Audit.Client.NetStandard;
+using Garvelin.Audit.Contracts.Models;
+using Xunit;
+
+namespace Garvelin.MissionControl.Tests.Audit
+{
+    /// <summary>
+    /// The audit client's queue against an audit server on 127.0.0.1, with its queue file in a
+    /// folder of the test's own.
+    /// </summary>
+    [Collection(BlockingCallsCollection.Name)]
+    public class AuditClientTests
+    {
+        [Fact]
+        public void EntryRefusedByTheServerIsPersistedAndSentAfterARestart()
+        {
+            var status = 503;
+            string received = null, auth = null;
+            var dir = Path.Combine(Path.GetTempPath(), "audit-" + Guid.NewGuid().ToString("N"));
+            using (var server = new LocalHttpServer(context =>
+            {
+                if (status == 200)
+                {
+                    auth = context.Request.Headers["Authorization"];
+                    received = LocalHttpServer.ReadBody(context.Request);
+                }
+                LocalHttpServer.Reply(context.Response, status, "");
+            }))
+            {
+                var options = new AuditClientOptions
+                {
+                    AuditServerBaseAddress = server.Url + "api/audit",
+                    BaseAuditDirectory = dir,
+                    LogInformation = message => { },
+                    LogError = (ex, message) => { }
+                };
+                var fileId = Guid.NewGuid();
+                var queueFile = Path.Combine(dir, "audit", "audit_queue.json");
+
+                var client = AuditClientFactory.CreateAuditClient(options);
+                client.EnqueueAuditEntryRequest(new CreateAuditEntryRequest
+                {
+                    EventSource = EventSource.MissionControl, ActionType = ActionType.ViewFileViaDocumentManager,
+                    SubjectType = SubjectType.File, SubjectId = fileId, Value = "plans/route.pdf"
+                });
+                client.StartQueueProcessing();
+                Thread.Sleep(1000);
+                client.StopQueueProcessing();
+                Assert.Contains(fileId.ToString(), File.ReadAllText(queueFile));
+
+                status = 200;
+                var restarted = AuditClientFactory.CreateAuditClient(options);
+                restarted.UpdateAccessToken("a1");
+                restarted.StartQueueProcessing();
+                for (var i = 0; i < 50 && received == null; i++) Thread.Sleep(100);
+                restarted.StopQueueProcessing();
+
+                Assert.Contains(fileId.ToString(), received);
+                Assert.Equal("Bearer a1", auth);
+                Assert.DoesNotContain(fileId.ToString(), File.ReadAllText(queueFile));
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}

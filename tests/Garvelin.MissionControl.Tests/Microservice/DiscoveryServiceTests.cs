@@ -1,0 +1,70 @@
+using System.Collections.Specialized;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Garvelin.Components.Common;
+using Garvelin.Components.Microservice;
+using Garvelin.Components.ThunderCloud.Client;
+using ICSharpCode.SharpZipLib.Zip;
+using Moq;
+using Renmeza.ServiceInterface;
+using Xunit;
+
+namespace Garvelin.MissionControl.Tests.Microservice
+{
+    /// <summary>
+    /// The ThunderCloud answer (zipped XML) names a discovery service on 127.0.0.1, which answers
+    /// with the service list; endpoints resolve from it.
+    /// </summary>
+    [Collection(BlockingCallsCollection.Name)]
+    public class DiscoveryServiceTests
+    {
+        private static byte[] Zip(string text)
+        {
+            var memory = new MemoryStream();
+            using (var zip = new ZipOutputStream(memory))
+            {
+                zip.PutNextEntry(new ZipEntry("config.xml"));
+                var bytes = Encoding.UTF8.GetBytes(text);
+                zip.Write(bytes, 0, bytes.Length);
+            }
+            return memory.ToArray();
+        }
+
+        [Fact]
+        public async Task EndpointUrlIsResolvedFromTheDiscoveryReplyWithItsParameterFilledIn()
+        {
+            string auth = null;
+            using (var server = new LocalHttpServer(context =>
+            {
+                auth = context.Request.Headers["Authorization"];
+                LocalHttpServer.Reply(context.Response, 200, "[{\"name\":\"Garvelin.Task.V3\",\"addresses\":[\"http://127.0.0.1:9/tasks/\"]," +
+                    "\"endpoints\":[{\"name\":\"get task by id\",\"path\":\"api/task/{obbetixTaskId}\"}]}]");
+            }))
+            {
+                var settings = Mock.Of<ITalnotixSettingsManager>(s => s.BaseServerUrl == "http://127.0.0.1:9/tc/" && s.HasInternetConnection);
+                var ashx = Mock.Of<IThunderCloudWebClientResponse>(r => r.Data == Zip($"<root ConfigDiscoveryUrl=\"{server.Url}discovery\" Token=\"legacy-token\" />"));
+                var webClient = new Mock<IThunderCloudWebClient>();
+                webClient.Setup(c => c.ObbetixDownloadData("http://127.0.0.1:9/tc/GetAuthenticationToken.ashx", null, null, false, default, null)).ReturnsAsync(ashx);
+                var context = new TalnotixCoreContext();
+                var logger = Mock.Of<ITalnotixLogManager>();
+                var discovery = new DiscoveryService(settings, webClient.Object, new XmlSerialisationService(logger),
+                    new TalnotixNetworkManager(context), logger, new TalnotixJsonNewton(context));
+                var ready = false;
+                discovery.OnReady = () => ready = true;
+
+                var url = await discovery.ResolveEndpointUrl("garvelin.task.v3", "Get Task By Id",
+                    new NameValueCollection { { "obbetixTaskId", "42" } }, CancellationToken.None);
+
+                Assert.Equal("http://127.0.0.1:9/tasks/api/task/42", url);
+                Assert.Equal("Bearer legacy-token", auth);
+                Assert.True(ready);
+                Assert.Equal("http://127.0.0.1:9/tasks/", await ((IDiscoveryService)discovery).ResolveEndpointUrl("garvelin.task.v3"));
+                var legacy = (ITalnotixDiscoveryManager)discovery;
+                Assert.Equal("http://127.0.0.1:9/tasks/api/task/{obbetixTaskId}", legacy.GetAddress("garvelin.task.v3", "get task by id"));
+                Assert.Equal(TalnotixAuthKind.Bearer, legacy.GetAuth().Kind);
+            }
+        }
+    }
+}
