@@ -15,7 +15,7 @@ namespace Garvelin.Components.Common
         /// <typeparam name="T1">Type to convert from.</typeparam>
         /// <typeparam name="T2">Type to convert to.</typeparam>
         /// <returns>Source items converted to type T2.</returns>
-        public static IList<T2> Convert<T1, T2>([NotNull] ICollection<T1> c, [NotNull] TypeConvert<T1, T2> typeConvertor)
+        public static IList<T2> Convert<T1, T2>([NotNull] this ICollection<T1> c, [NotNull] TypeConvert<T1, T2> typeConvertor)
         {
             // Capacity is the source count, since every item is converted.
             var l = new List<T2>(c.Count);

@@ -35,6 +35,30 @@ namespace PRITEDEX.Freedom.UI.Drawing
 			_compressedBytes = compressedBytes;
 		}
 
+		/// <summary>
+		/// Reads the layout GetRawBytes writes: one byte of index shift, the colour index
+		/// (1 &lt;&lt; index shift colours of two bytes each), then the compressed words.
+		/// </summary>
+		public ExtendedRleFormat(byte[] allData, int allDataLength, int width, int height, int bytesPerPixel)
+			: base(width, height, bytesPerPixel)
+		{
+			_indexShift = allData[0];
+			_countFilter = (ushort)(0xffff >> this._indexShift);
+			_colorIndex = new short[1 << _indexShift];
+			int indexBytes = _colorIndex.Length * 2;
+			_compressedBytes = new byte[allDataLength - 1 - indexBytes];
+			if(bytesPerPixel != 2)
+			{
+				throw new System.NotSupportedException("Only 2 bpp is supported.");
+			}
+			if(_compressedBytes.Length % 2 != 0)
+			{
+				throw new System.ArgumentException("Data provided is invalid.");
+			}
+			Buffer.BlockCopy(allData, 1, _colorIndex, 0, indexBytes);
+			Array.Copy(allData, 1 + indexBytes, _compressedBytes, 0, _compressedBytes.Length);
+		}
+
 		public ExtendedRleFormat(NativeBitmap bmp)
 			: base(bmp)
 		{
@@ -111,6 +135,15 @@ namespace PRITEDEX.Freedom.UI.Drawing
 		public override int RawSize
 		{
 			get { return _compressedBytes.Length + _colorIndex.Length * 2 + 1; }
+		}
+
+		protected override byte[] GetRawBytes()
+		{
+			byte[] bytes = new byte[RawSize];
+			bytes[0] = _indexShift;
+			Buffer.BlockCopy(_colorIndex, 0, bytes, 1, _colorIndex.Length * 2);
+			Array.Copy(_compressedBytes, 0, bytes, 1 + _colorIndex.Length * 2, _compressedBytes.Length);
+			return bytes;
 		}
 
 		protected override unsafe void CopyToPointer(byte* pointer)

@@ -67,7 +67,7 @@ namespace Garvelin.Vector
         /// Control whether this VectorFilter is enabled <br />
         /// Redraw the Vector layer if true and the property changes
         /// </summary>
-        [ExcludeOption(DeviceType.All)]
+        [ExcludeOption(DeviceType.Any)]
         public bool ShowOnMap
         {
             get { return _showOnMap; }

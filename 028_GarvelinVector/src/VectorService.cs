@@ -420,9 +420,9 @@ namespace Garvelin.Vector
             // Half the check width gives the sideways offset on each side of the leg. Any result
             // under one metre, for example a zero width, falls back to 500 metres so the polygon
             // never collapses into a line.
-            Distance adjustment = new Distance(checkWidth.Metres / 2.0f, DistanceUnit.Meter);
+            Distance adjustment = new Distance(checkWidth.Metres / 2.0f, DistanceUnit.Metres);
             if (adjustment.Metres < 1)
-                adjustment = new Distance(500, DistanceUnit.Meter);
+                adjustment = new Distance(500, DistanceUnit.Metres);
 
             Bearing ninety = Bearing.Degrees90;
 
@@ -665,7 +665,7 @@ namespace Garvelin.Vector
         #endregion
 
         [NotNull]
-        public List<VectorWrapper<T>> GetShapes([NotNull] string search, int maxResults, Function<string, string, bool> comparer)
+        public List<VectorWrapper<T>> GetShapes([NotNull] string search, int maxResults, Garvelin.Components.Common.Function<string, string, bool> comparer)
         {
             lock (_tileLoader)
             {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Garvelin.Components.Common;
+using Extensions = Garvelin.Components.Common.Extensions;
 
 namespace Garvelin.Vector.Cache
 {

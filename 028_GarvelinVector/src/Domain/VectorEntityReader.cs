@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using PRITEDEX.Freedom.Desktop.Vocabulary.Styles;
 using PRITEDEX.Freedom.Domain;
 using Garvelin.IO;
 

@@ -1,4 +1,3 @@
-using PRITEDEX.Freedom.Desktop.Vocabulary.Styles;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Drawing;
 

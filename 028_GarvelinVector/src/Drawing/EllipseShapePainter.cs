@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using PRITEDEX.Freedom.Drawing;
+using RectangleF = System.Drawing.RectangleF;
 
 namespace Garvelin.Vector.Drawing
 {

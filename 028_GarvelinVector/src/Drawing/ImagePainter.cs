@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using PRITEDEX.Freedom.Drawing;
+using RectangleF = System.Drawing.RectangleF;
 using PRITEDEX.Freedom.Settings;
 
 namespace Garvelin.Vector.Drawing

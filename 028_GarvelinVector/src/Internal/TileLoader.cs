@@ -168,7 +168,7 @@ namespace Garvelin.Vector.Internal
 		/// <param name="comparer"> The custom comparer to use to determine if a shape is a match </param>
 		/// <returns> The list of shapes that fit the query specified </returns>
 		[NotNull]
-		public List<VectorWrapper<T>> GetShapes([NotNull]string search, int maxResults, Function<string, string, bool> comparer)
+		public List<VectorWrapper<T>> GetShapes([NotNull]string search, int maxResults, Garvelin.Components.Common.Function<string, string, bool> comparer)
 		{
 			lock (s_tileLock)
 			{

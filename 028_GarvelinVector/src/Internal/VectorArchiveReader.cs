@@ -7,7 +7,6 @@ using PRITEDEX.Freedom.Drawing;
 using PRITEDEX.Freedom.Settings;
 using Garvelin.Components.Common;
 using Garvelin.Components.Common.Extensions;
-using Garvelin.Desktop.Common.Extensions;
 using Garvelin.IO;
 using Garvelin.IO.Archive;
 using Garvelin.IO.Serialisation;
@@ -312,7 +311,7 @@ namespace Garvelin.Vector.Internal
       }
 
       [NotNull]
-      public List<VectorWrapper<T>> GetShapes([NotNull] string searchTerm, int maxResults, Function<string, string, bool> compares)
+      public List<VectorWrapper<T>> GetShapes([NotNull] string searchTerm, int maxResults, Garvelin.Components.Common.Function<string, string, bool> compares)
       {
          if (maxResults <= 0)
          {
