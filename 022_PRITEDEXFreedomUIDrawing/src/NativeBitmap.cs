@@ -22,6 +22,15 @@ namespace PRITEDEX.Freedom.UI.Drawing
         /// </summary>
         private BitmapData _bitmapData;
 
+        /// <summary>
+        /// libgdiplus (Mono) can neither lock a bitmap as 16-bit nor draw on a 16-bit bitmap. There
+        /// the bitmaps are 32-bit, and PointerToBytes hands out a 16-bit RGB555 copy of the pixels
+        /// that UnlockBits writes back.
+        /// </summary>
+        private static readonly bool s_convertPixels = Type.GetType("Mono.Runtime") != null;
+
+        private IntPtr _convertedPixels;
+
         public NativeBitmap(Bitmap bitmap)
 		{
 			_bitmap = bitmap;
@@ -30,6 +39,8 @@ namespace PRITEDEX.Freedom.UI.Drawing
         public void Dispose()
 		{
 			GC.SuppressFinalize(this);
+			if (_convertedPixels != IntPtr.Zero)
+				System.Runtime.InteropServices.Marshal.FreeHGlobal(_convertedPixels);
 			_bitmap.Dispose();
 		}
 
@@ -82,7 +93,7 @@ namespace PRITEDEX.Freedom.UI.Drawing
 		public static NativeBitmap FromScreen(int width, int height)
 		{
 			// Uses the same 16-bit RGB555 format that PointerToBytes locks with.
-			return new NativeBitmap(new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format16bppRgb555));
+			return new NativeBitmap(new Bitmap(width, height, s_convertPixels ? PixelFormat.Format32bppRgb : System.Drawing.Imaging.PixelFormat.Format16bppRgb555));
 		}
 
 		public Color GetPixel(int x, int y)
@@ -109,7 +120,12 @@ namespace PRITEDEX.Freedom.UI.Drawing
 		{
 			get
 			{
+				// Locked once until UnlockBits: a second LockBits on a locked bitmap fails.
+				if (_bitmapData != null)
+					return s_convertPixels ? _convertedPixels : _bitmapData.Scan0;
                 Rectangle area = new Rectangle(0, 0, Width, Height);
+				if (s_convertPixels)
+					return LockConverted(area);
                 // Locking as Format16bppRgb555 gives two bytes per pixel, matching BytesPerPixel;
                 // _bitmapData is kept so UnlockBits can release this lock.
                 _bitmapData = _bitmap.LockBits(area, ImageLockMode.ReadWrite, PixelFormat.Format16bppRgb555);
@@ -117,8 +133,45 @@ namespace PRITEDEX.Freedom.UI.Drawing
 			}
 		}
 
+		private unsafe IntPtr LockConverted(Rectangle area)
+		{
+			_bitmapData = _bitmap.LockBits(area, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+			_convertedPixels = System.Runtime.InteropServices.Marshal.AllocHGlobal(Width * Height * 2);
+			short* pixels = (short*)_convertedPixels;
+			for (int y = 0; y < Height; y++)
+			{
+				uint* row = (uint*)((byte*)_bitmapData.Scan0 + y * _bitmapData.Stride);
+				for (int x = 0; x < Width; x++)
+				{
+					uint argb = row[x];
+					*pixels++ = (short)(((argb >> 9) & 0x7C00) | ((argb >> 6) & 0x03E0) | ((argb >> 3) & 0x001F));
+				}
+			}
+			return _convertedPixels;
+		}
+
+		private unsafe void UnlockConverted()
+		{
+			short* pixels = (short*)_convertedPixels;
+			for (int y = 0; y < Height; y++)
+			{
+				uint* row = (uint*)((byte*)_bitmapData.Scan0 + y * _bitmapData.Stride);
+				for (int x = 0; x < Width; x++)
+				{
+					// Each 5-bit channel widens to 8 bits by repeating its top bits.
+					uint r = (uint)(*pixels >> 10) & 0x1F, g = (uint)(*pixels >> 5) & 0x1F, b = (uint)*pixels & 0x1F;
+					row[x] = 0xFF000000 | (r << 19 | r << 14) & 0xFF0000 | (g << 11 | g << 6) & 0xFF00 | (b << 3 | b >> 2);
+					pixels++;
+				}
+			}
+			System.Runtime.InteropServices.Marshal.FreeHGlobal(_convertedPixels);
+			_convertedPixels = IntPtr.Zero;
+		}
+
 		public void UnlockBits()
 		{
+			if (_convertedPixels != IntPtr.Zero)
+				UnlockConverted();
             _bitmap.UnlockBits(_bitmapData);
             _bitmapData = null;
 		}
