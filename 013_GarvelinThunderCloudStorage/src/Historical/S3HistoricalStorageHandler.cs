@@ -3,6 +3,7 @@ using Amazon.S3.Model;
 using Amazon.S3.Transfer;
 using Garvelin.ThunderCloud.DataAccess;
 using Garvelin.ThunderCloud.Storage.StorageResolver.Config;
+using Garvelin.ThunderCloud.Storage.Exceptions;
 using Garvelin.ThunderCloud.Storage.Utilities;
 using NLog;
 using System;

@@ -1,5 +1,4 @@
 using Garvelin.ThunderCloud.Storage.Historical;
-using Garvelin.ThunderCloud.DataAccess.Enums;
 using Garvelin.ThunderCloud.Storage.StorageResolver.Config;
 using Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers;
 using Garvelin.ThunderCloud.Storage.Utilities;

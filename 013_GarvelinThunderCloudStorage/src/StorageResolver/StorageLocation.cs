@@ -1,5 +1,3 @@
-using Garvelin.ThunderCloud.DataAccess.Enums;
-
 namespace Garvelin.ThunderCloud.Storage.StorageResolver
 {
     /// <summary>

@@ -144,7 +144,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
             ArchiveManifestResult result = _archiveManifestGenerator.GenerateFeedManifestForFile(filePath, filelastWriteTimeUtc, manifestLastWriteTimeUtc);
             // The manifest file is rewritten only when the generator reports success and returns
             // content. Otherwise the old file, if any, is left as it was.
-            if (result.Status == ArchiveManifestCreationStatus.Success && result.CreatedManifest != null)
+            if (result.Status == ManifestStatus.ManifestCreated && result.CreatedManifest != null)
             {
                 WriteArchiveManifest(manifestFilePath, result.CreatedManifest);
             }

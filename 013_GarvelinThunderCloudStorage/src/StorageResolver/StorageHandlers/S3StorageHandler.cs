@@ -475,7 +475,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
             // ComputeManifest or the earlier upload left the position at the end of the stream.
             seekableStream.Seek(0, SeekOrigin.Begin);
             var result = _archiveManifestGenerator.GenerateFeedManifestForStream(seekableStream, fileLastWriteTime);
-            if (result.Status == ManifestStatus.CreatedManifest && result.CreatedManifest != null)
+            if (result.Status == ManifestStatus.ManifestCreated && result.CreatedManifest != null)
             {
                 using (var ms = new MemoryStream())
                 {
