@@ -74,11 +74,11 @@ namespace PRITEDEX.Freedom.Domain
 			this.WeightBalanceArms = new List<WeightBalanceArm>();
 			this._emptyWeight = new Weight(0.0f, WeightUnit.Kilograms);
 			this._maximumTakeoffWeight = new Weight(0.0f, WeightUnit.Kilograms);
-			this.SpeedUnits = SpeedUnit.KnotsTrueAirspeed;
+			this.SpeedUnits = SpeedUnit.Knots;
 			this._maneuveringSpeed = Speed.Zero;
-			this._cruiseSpeed = new Speed(100.0f, SpeedUnit.KnotsTrueAirspeed);
-			this._neverExeedSpeed = new Speed(100.0f, SpeedUnit.KnotsTrueAirspeed);
-			this._bestClimbSpeed = new Speed(80.0f, SpeedUnit.KnotsTrueAirspeed);
+			this._cruiseSpeed = new Speed(100.0f, SpeedUnit.Knots);
+			this._neverExeedSpeed = new Speed(100.0f, SpeedUnit.Knots);
+			this._bestClimbSpeed = new Speed(80.0f, SpeedUnit.Knots);
 			this._userfulLoad = new Weight(0.0f, WeightUnit.Kilograms);
 			this._emptyCentreOfGravity = new Distance();
 			this._centreOfGravityMax = new Distance();
@@ -86,11 +86,11 @@ namespace PRITEDEX.Freedom.Domain
 			this._lowestCentreOfGravityAtMaxWeight = new Distance();
 			this._maxWeightAtMinCentreOfGravity = new Weight();
 			this._bestClimbRateOfClimb = new Speed(1000.0f, SpeedUnit.FeetPerMinute);
-			this._fuelType = FuelType.AvGas100;
+			this._fuelType = FuelType.Avgas100LL;
             // Fuel Information
-            this._maximumFuel = new Volume(100.0f, VolumeUnit.UsGallons);
-            this._cruiseHourlyFuelBurn = new Volume(25.0f, VolumeUnit.UsGallons);
-            this._climbHourlyFuelBurn = new Volume(35.0f, VolumeUnit.UsGallons);
+            this._maximumFuel = new Volume(100.0f, VolumeUnit.USGallons);
+            this._cruiseHourlyFuelBurn = new Volume(25.0f, VolumeUnit.USGallons);
+            this._climbHourlyFuelBurn = new Volume(35.0f, VolumeUnit.USGallons);
             this._fuelArm = new Distance(0.0f, DistanceUnit.Inches);
         }
 

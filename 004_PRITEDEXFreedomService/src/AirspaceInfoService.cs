@@ -643,7 +643,7 @@ namespace PRITEDEX.Freedom.Service
 			{
 				airspaceBulbPoints = new List<Location>( 12 );
 				// 1000 / 4000 gives a radius of 0.25 nautical miles.
-				Distance bulbWidth = new Distance( 1000 / 4000.0f, DistanceUnit.Nautical );
+				Distance bulbWidth = new Distance( 1000 / 4000.0f, DistanceUnit.NauticalMiles );
 				// Bearings 0 to 360 in 30-degree steps give 13 points. 0 and 360 coincide, which
 				// closes the ring.
 				for ( int bearing = 0; bearing <= 360; bearing += 30 )
@@ -668,14 +668,14 @@ namespace PRITEDEX.Freedom.Service
 					// In Tracking mode the length is used as a distance in nautical miles along
 					// the track. The other mode passes it to LocationFromCurrent together with the
 					// fix.
-					forwardPoint = CalculationService.PointAtBearingFrom( gpsData.Location, gpsData.TrackingBearing, new Distance( forwardTime, DistanceUnit.Nautical ) );
+					forwardPoint = CalculationService.PointAtBearingFrom( gpsData.Location, gpsData.TrackingBearing, new Distance( forwardTime, DistanceUnit.NauticalMiles ) );
 				}
 				else
 				{
 					forwardPoint = CalculationService.LocationFromCurrent( forwardTime, gpsData );
 				}
 
-				Distance bulbWidth = new Distance( 1000 / 4000.0f, DistanceUnit.Nautical );
+				Distance bulbWidth = new Distance( 1000 / 4000.0f, DistanceUnit.NauticalMiles );
 				float headingBearing = gpsData.TrackingBearing.Degrees;
 
 				airspaceBulbPoints = new List<Location>(7); //7 points for a circle

@@ -27,7 +27,7 @@ namespace PRITEDEX.Freedom.Service
         private DateTime _nextLog = DateTime.MinValue;
 
         private Speed _logStopBelowSpeed;
-        private readonly Speed _enableEndingFlightLogMinSpeed = new Speed(30, SpeedUnit.Kts);
+        private readonly Speed _enableEndingFlightLogMinSpeed = new Speed(30, SpeedUnit.Knots);
 
         private TimeSpan _timeLimit;
         private TimeSpan _loggingInterval;
@@ -218,7 +218,7 @@ namespace PRITEDEX.Freedom.Service
         {
             // Fixed values are reapplied, and the interval is reread each time either settings
             // object is about to save. An interval of 0 turns logging off through LoggingEnabled.
-            _logStopBelowSpeed = new Speed(5, SpeedUnit.Kts);
+            _logStopBelowSpeed = new Speed(5, SpeedUnit.Knots);
             _timeLimit = new TimeSpan(0, 5, 0);
             _loggingInterval = TimeSpan.FromSeconds((double) DeviceSettings.Current.FlightLoggingInterval);
         }

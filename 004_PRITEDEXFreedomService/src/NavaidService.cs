@@ -19,7 +19,7 @@ namespace PRITEDEX.Freedom.Service
                 wrapper.Frequency,
                 wrapper.CenterLocation.Latitude,
                 wrapper.CenterLocation.Longitude,
-                WaypointType.Navaid,
+                WaypointType.NavigationAid,
                 wrapper.FrequencyUnit,
                 wrapper.IcaoCode,
                 wrapper.NavaidType);
@@ -87,7 +87,7 @@ namespace PRITEDEX.Freedom.Service
             {
                 Waypoint waypoint = new NavaidWrapper(vectorResults[i]).ToWaypoint();
                 // Type is forced to Navaid whatever ToWaypoint set.
-                waypoint.Type = WaypointType.Navaid;
+                waypoint.Type = WaypointType.NavigationAid;
                 waypoints.Add(waypoint);
             }
             return waypoints;

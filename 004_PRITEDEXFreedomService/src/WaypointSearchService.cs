@@ -30,7 +30,7 @@ namespace PRITEDEX.Freedom.Service
                 SystemSettings settings = SystemSettings.Current;
                 switch (type)
                 {
-                    case WaypointType.UserDefined:
+                    case WaypointType.User:
                         break;
                     case WaypointType.Towns :
                         collection = new WaypointCollection();
@@ -41,7 +41,7 @@ namespace PRITEDEX.Freedom.Service
                     case WaypointType.Postcode:
                         collection = _postcodeMapper.Search(name, settings.PageLength);
                         break;
-                    case WaypointType.Navaid:
+                    case WaypointType.NavigationAid:
                         // A new NavaidService is created per search.
                         collection = new NavaidService().Search(name, settings.PageLength);
                         break;

@@ -49,21 +49,21 @@ namespace PRITEDEX.Freedom.Service
                 // detail method, and that method then throws when it reads a member.
                 switch (waypoint.Type)
                 {
-                    case WaypointType.Regular:
+                    case WaypointType.Standard:
                         CreateWaypointDetails(builder, waypoint);
                         break;
-                    case WaypointType.Airport:
+                    case WaypointType.Airfield:
                         // Airports are looked up again by Id, so the text comes from the airfield
                         // record and not from the waypoint itself.
                         CreateAirfieldDetails(builder, waypoint.Id);
                         break;
-                    case WaypointType.VisualReference:
+                    case WaypointType.VRP:
                         CreateVisualReferenceDetails(builder, waypoint as IVisualReferencePoint);
                         break;
                     case WaypointType.Postcode:
                         CreatePostcodeDetails(builder, waypoint as IPostcode);
                         break;
-                    case WaypointType.Navaid:
+                    case WaypointType.NavigationAid:
                         CreateNavaidDetails(builder, waypoint as NAVAID);
                         break;
                     // An unhandled type gives an empty string, the same result as a null waypoint.
@@ -153,7 +153,7 @@ namespace PRITEDEX.Freedom.Service
 
                 // Altitude is stored in metres. Feet are derived through Distance and rounded to
                 // whole numbers, so 100 m shows as "100 m (328 ft)".
-                Distance distance = new Distance(airfield.Location.AltitudeMetres, DistanceUnit.M);
+                Distance distance = new Distance(airfield.Location.AltitudeMetres, DistanceUnit.Metres);
                 builder.Append(" ");
                 builder.Append(vocabularyService.GetText("AirportInfoWindow._lblAirfieldAltitude"));
                 builder.Append(string.Format(" {0:F0} m ({1:F0} ft)", airfield.Location.AltitudeMetres, distance.GetValue(DistanceUnit.Feet)));

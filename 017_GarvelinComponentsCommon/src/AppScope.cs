@@ -9,6 +9,12 @@ namespace Garvelin.Components.Common
     public enum AppScope
     {
         Ground = 0x1,
-        Air = 0x2
+        Air = 0x2,
+        ACANS = 0x4,
+        MOSAIC = 0x8,
+        Desktop = 0x10,
+        Server = 0x20,
+        Airport = 0x40,
+        Civil = 0x80
     }
 }

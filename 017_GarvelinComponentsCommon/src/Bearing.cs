@@ -60,7 +60,7 @@ namespace Garvelin.Components.Common
         /// <summary>
         /// Takes degrees as they are, with no unit conversion and no normalising.
         /// </summary>
-        private Bearing(float degrees)
+        public Bearing(float degrees)
         {
             _degrees = degrees;
         }

@@ -92,6 +92,71 @@ namespace Garvelin.Components.Common
         MissionControl = 0x8000,
 
         /// <summary>
+        /// A device that has not been recognised; the same value as None.
+        /// </summary>
+        Unknown = None,
+
+        /// <summary>
+        /// XB device.
+        /// </summary>
+        XB = 0x10000,
+
+        /// <summary>
+        /// XBA device.
+        /// </summary>
+        XBA = 0x20000,
+
+        /// <summary>
+        /// XF device.
+        /// </summary>
+        XF = 0x40000,
+
+        /// <summary>
+        /// The web client.
+        /// </summary>
+        Web = 0x80000,
+
+        /// <summary>
+        /// The desktop software.
+        /// </summary>
+        Desktop = 0x100000,
+
+        /// <summary>
+        /// Flightdeck device.
+        /// </summary>
+        Flightdeck = 0x200000,
+
+        /// <summary>
+        /// Odyssey device.
+        /// </summary>
+        Odyssey = 0x400000,
+
+        /// <summary>
+        /// A device with a text-only display.
+        /// </summary>
+        Text = 0x800000,
+
+        /// <summary>
+        /// A touch-screen device.
+        /// </summary>
+        Touch = 0x1000000,
+
+        /// <summary>
+        /// A device whose GPS is on COM2.
+        /// </summary>
+        Type1 = 0x2000000,
+
+        /// <summary>
+        /// A device whose GPS is on another port.
+        /// </summary>
+        Type2 = 0x4000000,
+
+        /// <summary>
+        /// A Windows CE 5 device.
+        /// </summary>
+        WinCe5 = 0x8000000,
+
+        /// <summary>
         /// Any device.
         /// </summary>
         Any = 0xffffffff,

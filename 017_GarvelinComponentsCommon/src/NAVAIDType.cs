@@ -12,6 +12,9 @@ namespace Garvelin.Components.Common
         NDB = 2,
         TerminalNDB = 4,
         IfrIntersection = 8,
-        Vrp = 16
+        Vrp = 16,
+        TACAN = 32,
+        NDB_DME = 64,
+        VOR_DME = 128
     }
 }

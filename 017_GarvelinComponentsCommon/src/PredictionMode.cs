@@ -9,6 +9,8 @@ namespace Garvelin.Components.Common
         /// Zero is Minutes, so an unset value measures the prediction line in time.
         /// </summary>
         Minutes = 0,
-        NauticalMiles = 1
+        NauticalMiles = 1,
+        URDD = 2,
+        Staged = 3
     }
 }

@@ -12,6 +12,9 @@ namespace Garvelin.Components.Common
 		VRP = 4,
 		NavigationAid = 5,
 		All = 6,
-		Blank = 7
+		Blank = 7,
+		Towns = 8,
+		Coordinate = 9,
+		Unknown = 10
 	}
 }

@@ -16,7 +16,8 @@ namespace PRITEDEX.Freedom.Domain
         PtPt          = 2070,
         EsEs          = 3082,
         ElGR          = 1032,
-        TrTr          = 1055
+        TrTr          = 1055,
+        NotSelected   = 0
     }
 
     /// <summary>

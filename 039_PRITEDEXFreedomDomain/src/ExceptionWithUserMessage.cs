@@ -13,7 +13,12 @@ namespace PRITEDEX.Freedom.Domain
         private readonly object _verboseObject;
     #endregion Variables
 
-    #region Constructors (3)
+    #region Constructors (4)
+
+        public ExceptionWithUserMessage(string internalMessage, string userMessage)
+            : this(internalMessage, userMessage, (Exception)null)
+        {
+        }
 
         public ExceptionWithUserMessage(string internalMessage, string userMessage, Exception innerException)
             : base(internalMessage, innerException)

@@ -51,7 +51,11 @@ namespace PRITEDEX.Freedom.Domain
         N = 1,
         R = 2,
         C = 4,
-        S = 8
+        S = 8,
+        NavigationWarning = 16,
+        Allocation = 32,
+        Gunnery = 64,
+        Civil = 128
     }
 
     /// <summary>
@@ -66,7 +70,10 @@ namespace PRITEDEX.Freedom.Domain
         W = 4,
         AE = 8,
         AW = 16,
-        K = 32
+        K = 32,
+        FIR = 64,
+        Local = 128,
+        Military = 256
     }
 
     [Flags]
@@ -75,7 +82,9 @@ namespace PRITEDEX.Freedom.Domain
         I = 1,
         V = 2,
         IV = 4,
-        K = 8
+        K = 8,
+        Military = 16,
+        VisualUnknown = 32
     }
 
     /// <summary>
@@ -91,7 +100,12 @@ namespace PRITEDEX.Freedom.Domain
         M = 0x8,
         K = 0x10,
         NBO = 0x20,
-        B = 0x40
+        B = 0x40,
+        Operational = 0x80,
+        Obstructions = 0x100,
+        Navigation = 0x200,
+        Communications = 0x400,
+        Information = 0x800
     }
 
     /// <summary>
@@ -129,6 +143,18 @@ namespace PRITEDEX.Freedom.Domain
         G = 4096,
         [Description("Plain Language")]
         X = 8192,
+        QMNXX = 16384,
+        QMUXX = 32768,
+        QMXXX = 65536,
+        QSAXX = 131072,
+        QSTXX = 262144,
+        QSXXX = 524288,
+        QWEXX = 1048576,
+        QWUXX = 2097152,
+        QWPXX = 4194304,
+        QWELW = 8388608,
+        QWMLW = 16777216,
+        QWXLW = 33554432,
     }
 
     /// <summary>

@@ -21,10 +21,10 @@ namespace PRITEDEX.Freedom.Domain
             switch (unit)
             {
                 // The Meter case takes the value in centimetres: 25.4 gives 10 inches.
-                case DistanceUnit.Meter:
+                case DistanceUnit.Metres:
                     _inches = (value/inch_in_cm);
                     break;
-                case DistanceUnit.Inch:
+                case DistanceUnit.Inches:
                     _inches = value;
                     break;
             }
@@ -49,10 +49,10 @@ namespace PRITEDEX.Freedom.Domain
             double returnValue = 0;
             switch (unit)
             {
-                case DistanceUnit.Meter:
+                case DistanceUnit.Metres:
                     returnValue = Cm;
                     break;
-                case DistanceUnit.Inch:
+                case DistanceUnit.Inches:
                     returnValue = Inches;
                     break;
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PRITEDEX.Freedom.Projection.Common;
 using Garvelin.Components.Common;
 
 namespace PRITEDEX.Freedom.Domain

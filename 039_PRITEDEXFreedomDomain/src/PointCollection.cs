@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using PRITEDEX.Freedom.Projection.Common;
-using PRITEDEX.Freedom.Projection.Interface;
 using Garvelin.Components.Common;
 
 namespace PRITEDEX.Freedom.Domain

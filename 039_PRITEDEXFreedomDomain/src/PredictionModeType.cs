@@ -8,6 +8,8 @@ namespace PRITEDEX.Freedom.Domain
     {
 
         Minutes       = 0,
-        NauticalMiles = 1
+        NauticalMiles = 1,
+        Tracking      = 2,
+        URDD          = 3
     }
 }

@@ -21,7 +21,11 @@ namespace PRITEDEX.Freedom.Domain
                 Connecting = 8,
                 Extracting = 9,
                 Disconnecting = 10,
-                Registering = 11
+                Registering = 11,
+                Initial = 12,
+                DataPartial = 13,
+                MapGroup = 14,
+                UpgradingChart = 15
     }
 
     /// <summary>
@@ -34,7 +38,8 @@ namespace PRITEDEX.Freedom.Domain
         KiloBytes     = 1,
         MegaBytes     = 2,
         Seconds       = 3,
-        None          = 4
+        None          = 4,
+        DBQueryPer100 = 5
     }
 
 }

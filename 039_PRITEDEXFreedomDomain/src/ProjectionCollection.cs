@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PRITEDEX.Freedom.Projection.Common;
-using PRITEDEX.Freedom.Projection.Interface;
 using Garvelin.Components.Common;
 
 namespace PRITEDEX.Freedom.Domain

@@ -10,7 +10,7 @@ namespace PRITEDEX.Freedom.Domain
         /// Every town is built as WaypointType.Waypoint, with both numeric base arguments fixed at
         /// 0.
         /// </summary>
-        public Town(int id, string name, double latitude, double longitude, int countryId) : base(id, name, latitude, longitude, 0, 0, WaypointType.Waypoint)
+        public Town(int id, string name, double latitude, double longitude, int countryId) : base(id, name, latitude, longitude, 0, 0, WaypointType.Standard)
         {
             _countryId = countryId;
         }

@@ -325,8 +325,8 @@ namespace PRITEDEX.Freedom.Domain {
                 var ceiling = ((_clouds.Count == 0) || (_clouds.Count == 1) && (_clouds[0].Coverage == WeatherCloudCoverage.NoSignificantCloud)) ? 10000 : Ceiling.Feet;
                 // The first band met wins. Example: 4 statute miles with a 2500 ft ceiling is
                 // marginal VFR.
-                if ((Visibility.GetValue(DistanceUnit.StatuteMile) < 3f) || (ceiling < 1000)) return WeatherFlightRules.InstrumentFlightRules;
-                else if ((Visibility.GetValue(DistanceUnit.StatuteMile) < 5) || (ceiling < 3000)) return WeatherFlightRules.MarginalVisualFlightRules;
+                if ((Visibility.GetValue(DistanceUnit.StatuteMiles) < 3f) || (ceiling < 1000)) return WeatherFlightRules.InstrumentFlightRules;
+                else if ((Visibility.GetValue(DistanceUnit.StatuteMiles) < 5) || (ceiling < 3000)) return WeatherFlightRules.MarginalVisualFlightRules;
                 return WeatherFlightRules.VisualFlightRules;
             }
         }

@@ -15,7 +15,9 @@ namespace PRITEDEX.Freedom.Domain
         Thunderstorm,
         Danger,
         Overcast,
-        SunnySpells
+        SunnySpells,
+        MediumRain,
+        HeavySnow
     }
 
     /// <summary>

@@ -21,7 +21,7 @@ namespace PRITEDEX.Freedom.Domain {
             var wind = str.Split('/');
             int speed, direction;
             if (wind.Length == 2 && int.TryParse(wind[0], out direction) && int.TryParse(wind[1], out speed)) {
-                return new WindVelocity(new Bearing(direction), new Speed(speed));
+                return new WindVelocity(new Bearing(direction), new Speed(speed, SpeedUnit.Knots));
             }
             return Calm;
         }
@@ -69,7 +69,7 @@ namespace PRITEDEX.Freedom.Domain {
             var airspeedMps = airspeed.MetresPerSecond;
             var bearingDegrees = crs.Degrees;
             var groundSpeed = Math.Sqrt(Math.Pow(airspeedMps, 2) + Math.Pow(windSpeed, 2) - 2 * airspeedMps * windSpeed * Math.Cos(DegreesToRadians(180 + windDirectionDegrees - bearingDegrees)));
-            return new Speed(groundSpeed, SpeedUnit.MetresPerSecond);
+            return new Speed(groundSpeed, SpeedUnit.MetersPerSecond);
         }
 
         public Bearing CalculateWindCorrectedHeading(Bearing crs, Speed groundspeed) {
@@ -79,7 +79,7 @@ namespace PRITEDEX.Freedom.Domain {
             var idk2 = Speed.MetresPerSecond * Math.Sin(DegreesToRadians(idk));
             var idk3 = idk2 / groundspeed.MetresPerSecond;
             // Math.Asin returns NaN once the ratio leaves -1 to 1.
-            return new Bearing(crs.Radians - (float) Math.Asin(idk3), BearingUnit.Radian);
+            return new Bearing(crs.Radians - (float) Math.Asin(idk3), BearingUnit.Radians);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace PRITEDEX.Freedom.Domain {
         /// 5.74 degrees. A zero TAS or a crosswind above TAS yields NaN.
         /// </summary>
         public Bearing CalculateRequiredHeading(Bearing track, Speed trueAirSpeed) {
-            return new Bearing((float) (track.Radians + Math.Asin(Speed.Knots * Math.Sin(track.Radians - (Direction.Radians + Math.PI))/trueAirSpeed.Knots)), BearingUnit.Radian);
+            return new Bearing((float) (track.Radians + Math.Asin(Speed.Knots * Math.Sin(track.Radians - (Direction.Radians + Math.PI))/trueAirSpeed.Knots)), BearingUnit.Radians);
         }
 
         [Obsolete]
@@ -97,7 +97,7 @@ namespace PRITEDEX.Freedom.Domain {
             var winddirectionRads = DegreesToRadians(winddirection);
             var hdgKnots = airspeed.Knots;
             var gs = hdgKnots * Math.Sqrt(1.0 - Math.Pow((windspeed/hdgKnots)*Math.Sin(winddirectionRads), 2.0)) - windspeed*Math.Cos(winddirectionRads);
-            return new Speed((float) gs);
+            return new Speed((float) gs, SpeedUnit.Knots);
         }
 
         [Obsolete]

@@ -416,7 +416,7 @@ public class AirfieldMapper : MapperBase
                     {
                         var location = new Waypoint(Convert.ToInt32(reader[0]), Convert.ToString(reader[1]),
                             Convert.ToDouble(reader[2]), Convert.ToDouble(reader[3]), Convert.ToInt32(reader[4]),
-                            -1, WaypointType.Waypoint).Location;
+                            -1, WaypointType.Standard).Location;
 
                         res.Add(location);
                     }

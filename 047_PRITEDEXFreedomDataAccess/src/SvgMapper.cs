@@ -315,7 +315,7 @@ namespace PRITEDEX.Freedom.DataAccess
                                                 new PointF(centerX - radiusX, centerY - radiusX),
                                                 new PointF(centerX + radiusX, centerY + radiusX)
                                             }, 
-                                            SvgShapeType.Circle
+                                            SvgShapeType.Ellipse
                                         ));
                                         break;
 
@@ -344,7 +344,7 @@ namespace PRITEDEX.Freedom.DataAccess
                                                 new PointF(centerX - radiusX, centerY - radiusY),
                                                 new PointF(centerX + radiusX, centerY + radiusY)
                                             }, 
-                                            SvgShapeType.Circle
+                                            SvgShapeType.Ellipse
                                         ));
                                         break;
                                 }

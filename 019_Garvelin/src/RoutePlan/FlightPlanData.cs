@@ -285,7 +285,7 @@ namespace Garvelin.RoutePlan
                     Waypoint w = _route[i];
                     
                     NavaidWrapper navaid = ns.GetClosestNavaidTo(w.Location, Distance.FromMeters(waypointRange));
-                    if (navaid != null && navaid.NavaidType == NAVAIDType.Reporting_point)
+                    if (navaid != null && navaid.NavaidType == NAVAIDType.Vrp)
                     {
                         w.Identification = navaid.Name;
                     }

@@ -334,11 +334,11 @@ namespace Garvelin.RoutePlan
 
       // Magnetic declination and wind are sampled at the great-circle midpoint of the leg.
       var midPoint = CalculationService.PointAtBearingFrom(FromWaypoint.Location, Bearing,
-        new Distance(Distance.Metres/2, DistanceUnit.Metre));
+        new Distance(Distance.Metres/2, DistanceUnit.Metres));
       MagneticCorrectionDegrees = MagneticDeclinationService.GetDegrees(midPoint.Latitude, midPoint.Longitude);
 
       AverageAltitude = new Distance((fromWaypoint.Location.AltitudeMetres + toWaypoint.Location.AltitudeMetres)/2,
-        DistanceUnit.Metre);
+        DistanceUnit.Metres);
 
       // In Normal scope a missing wind service falls back to the given wind, or to calm. A failing
       // service also falls back to calm. Any other scope uses the fixed offline wind settings.

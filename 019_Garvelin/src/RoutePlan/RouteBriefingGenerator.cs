@@ -432,11 +432,11 @@ namespace Garvelin.RoutePlan
 				// Type =>  TACAN = 1, VOR_DME =2, VOR=4, NDB_DME=8, INT=16, Marker=32, LOM=64, MOM=128, IM=256, OM=512, NDB=1024, OM_NDB=2048, CIV_NDB=4096, DME=8192, DME_I=16384, DME_NDB=32768, DME_Normal=65536, DME_Only=131072, DME_Accurate=262144
 				// Frequency = 0 then no show. Not valid for display
 				if (navaid.Frequency != 0 &&
-					navaid.NavaidType != NAVAIDType.INT &&
+					navaid.NavaidType != NAVAIDType.IfrIntersection &&
 					navaid.NavaidType != NAVAIDType.NDB_DME)
 				{
 					// TACAN frequencies are labelled in kHz; every other type in MHz.
-					var freqUnits = navaid.NavaidType == NAVAIDType.TACAN ? FrequencyUnit.KiloHertz : FrequencyUnit.MegaHertz;
+					var freqUnits = navaid.NavaidType == NAVAIDType.TACAN ? FrequencyUnit.kHz : FrequencyUnit.mHz;
 					rows.AppendFormat(@"<div class='{0}'>
 	<span class='text'>{1}</span><span class='text'>{2}</span><span class='text'>{3}</span><span class='text'>{4}</span>
 </div>", altRow ? "rowalternate" : "row",

@@ -30,7 +30,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airfields
 		/// Shared instance. Whether it runs in cockpit mode depends on the app scope when the type
 		/// is first used, and it loads the saved filters once.
 		/// </summary>
-		public static readonly AirfieldReader Default = new AirfieldReader(SettingsManager.AppScope == AppScope.Cockpit, AirfieldFilters.Load());
+		public static readonly AirfieldReader Default = new AirfieldReader(SettingsManager.AppScope == AppScope.Air, AirfieldFilters.Load());
 
 		public AirfieldFilters Filters
 		{

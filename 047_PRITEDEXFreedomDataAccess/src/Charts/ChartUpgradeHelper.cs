@@ -77,7 +77,7 @@ namespace PRITEDEX.Freedom.DataAccess.Charts
 
                 if (percent != _lastPercent)
                 {
-                    UpgradeProgress(new ProgressEventArgs(percent, 100, progressType, ProgressUnits.Percent,
+                    UpgradeProgress(new ProgressEventArgs(percent, 100, progressType, ProgressUnits.Percentage,
                         VocabularyService.Instance.GetText(chartCode)));
                     _lastPercent = percent;
                 }

@@ -20,7 +20,7 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers {
 		private static readonly string SYNC_TRANSFER_GET_COM_PORT						= String.Format("SELECT {1} FROM {0} WHERE {2} = '{3}' ", DEVICE_TABLE_SYSTEM_SETTINGS, SETTING_VALUE, SETTING_KEY, "COM_PORT");
 
 		public static DeviceVersion GetDeviceType(string destPath2) {
-			DeviceType deviceType = DeviceType.UNKNOWN;
+			DeviceType deviceType = DeviceType.Unknown;
 			string comPort = string.Empty;
 
 			//read device type from device database

@@ -145,7 +145,7 @@ namespace PRITEDEX.Freedom.DataAccess.Navaids
             // Overrides the base waypoint identity with the beacon's own id, type, name and
             // identifier.
             waypoint.Id = NavaidId;
-            waypoint.Type = WaypointType.Navaid;
+            waypoint.Type = WaypointType.NavigationAid;
             waypoint.Name = Name;
             waypoint.Identification = Identifier;
             return waypoint;

@@ -75,7 +75,7 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
 			get { return _qCodeDecodes; }
 		}
 
-		[ExcludeOption(DeviceType.All)]
+		[ExcludeOption(DeviceType.Any)]
 		public Distance Bottom
 		{
 			get { return _bottom; }
@@ -87,7 +87,7 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
 			}
 		}
 
-		[ExcludeOption(DeviceType.All)]
+		[ExcludeOption(DeviceType.Any)]
 		public Distance Top
 		{
 			get { return _top; }

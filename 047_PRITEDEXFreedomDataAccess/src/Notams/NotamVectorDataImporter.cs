@@ -53,7 +53,7 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
                         CancelNumber = notam.CancelNumber,
                         CancelSeries = notam.CancelSeries.HasValue
                              ? (NOTAMSeries)notam.CancelSeries.Value
-                             : NOTAMSeries.Unknown,
+                             : NOTAMSeries.None,
                         CancelYear = notam.CancelYear,
                         Code = notam.Code,
                         Description = notam.Description,

@@ -17,7 +17,9 @@ namespace Garvelin.Core
     {
         Forecasted,
         Manual,
-        None
+        None,
+        Low,
+        Normal
     }
 
     public enum DatabarShowMode
@@ -65,6 +67,38 @@ namespace Garvelin.Core
         FastPlan = 1 << 3,
 
         MissionControl = 1 << 4,
+
+        Atlas = 1 << 5,
+
+        AtlasPilot = 1 << 6,
+
+        AtlasPilotLite = 1 << 7,
+
+        Garvelin = 1 << 8,
+
+        GarvelinPrime = 1 << 9,
+
+        GarvelinEdge = 1 << 10,
+
+        C2 = 1 << 11,
+
+        Lanyard = 1 << 12,
+
+        iOSGarvelinPro = 1 << 13,
+
+        MacOSGarvelinPro = 1 << 14,
+
+        MacOSPlanner = 1 << 15,
+
+        Vector = 1 << 16,
+
+        RHD = 1 << 17,
+
+        Pixhawk = 1 << 18,
+
+        Opsboard = 1 << 19,
+
+        OpsboardPro = 1 << 20,
 
         /// <summary>
         /// Every bit set, so any product value, including future bits, is contained in All.

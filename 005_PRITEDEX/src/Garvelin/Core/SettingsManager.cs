@@ -2661,7 +2661,7 @@ namespace Garvelin.Core
 		{
 			get
 			{
-                return new Speed(AlertMaxSpeedMetresPerSecond, SpeedUnit.KilometresPerHour);
+                return new Speed(AlertMaxSpeedMetresPerSecond, SpeedUnit.Kph);
 			}
 			set
 			{

@@ -59,7 +59,7 @@ namespace Garvelin.iOS.MapEngine
                     LastLocation.Coordinate.Latitude,
                     LastLocation.Coordinate.Longitude,
                     Convert.ToSingle(LastLocation.Altitude),
-                    new Speed(LastLocation.Speed, SpeedUnit.MetresPerSecond).Knots,
+                    new Speed(LastLocation.Speed, SpeedUnit.MetersPerSecond).Knots,
                     (float)LastLocation.Course,
                     0,
                     0);
@@ -337,7 +337,7 @@ namespace Garvelin.iOS.MapEngine
                                     newLocation.Coordinate.Latitude,
                                     newLocation.Coordinate.Longitude,
                                     (float)newLocation.Altitude,
-                                    new Speed(newLocation.Speed, SpeedUnit.MetresPerSecond).Knots,
+                                    new Speed(newLocation.Speed, SpeedUnit.MetersPerSecond).Knots,
                                     (float)newLocation.Course,
                                     (float)newLocation.HorizontalAccuracy,
                                     (float)newLocation.VerticalAccuracy));

@@ -14,6 +14,7 @@ namespace PRITEDEX.Freedom.Domain.Enums.Settings
     {
 
         Distance      = 0,
-        Time          = 1
+        Time          = 1,
+        Duration      = 2
     }
 }

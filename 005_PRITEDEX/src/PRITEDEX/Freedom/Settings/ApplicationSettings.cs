@@ -45,10 +45,10 @@ namespace PRITEDEX.Freedom.Settings
 
 		// Notam Setting (Syncing setting)
 
-		[ExcludeOption(DeviceType.AlwaysExclude)]
+		[ExcludeOption(DeviceType.Any)]
 		public int LastNotamId { get; set; }
 
-		[ExcludeOption(DeviceType.AlwaysExclude)]
+		[ExcludeOption(DeviceType.Any)]
 		public int NotamUpperLimit { get; set; }
 
 		// Ground Mode setting
@@ -63,10 +63,10 @@ namespace PRITEDEX.Freedom.Settings
 		[ExcludeOption(~DeviceType.Desktop)]
 		public OnOff UseOnlineMaps { get; set; }
 
-		[ExcludeOption(DeviceType.AlwaysExclude)]
+		[ExcludeOption(DeviceType.Any)]
 		public string OnlineMapSourceName { get; set; }
 
-		[ExcludeOption(DeviceType.AlwaysExclude)]
+		[ExcludeOption(DeviceType.Any)]
 		public string OnlineMapSourceUrl { get; set; }
 
 		[ExcludeOption(~DeviceType.Desktop)]

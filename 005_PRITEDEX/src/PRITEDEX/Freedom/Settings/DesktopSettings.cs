@@ -99,7 +99,7 @@ namespace PRITEDEX.Freedom.Settings
 		[ExcludeOption(DeviceType.Flightdeck)]
 		public string LastSelectedAircraftRegistration { get; set; }
 
-		[DistanceUnitsAllowed(DistanceUnit.FeetMsl)]
+		[DistanceUnitsAllowed(DistanceUnit.Feet)]
 		public Distance RouteProfileHeight { get; set; }
 
 		/// <summary>
@@ -112,7 +112,7 @@ namespace PRITEDEX.Freedom.Settings
 		public DesktopSettings()
 		{
 			// Default profile height is 4000 feet MSL.
-			RouteProfileHeight = new Distance(4000, DistanceUnit.FeetMsl);
+			RouteProfileHeight = new Distance(4000, DistanceUnit.Feet);
 
 			ShowNewsAtStartup = true;
 
@@ -120,7 +120,7 @@ namespace PRITEDEX.Freedom.Settings
 			// number is a defined LanguageCode.
 			Language = (LanguageCode) CultureInfo.CurrentCulture.CompareInfo.LCID;
 			if(!Enum.IsDefined(typeof(LanguageCode),Language))
-				Language = LanguageCode.EnglishUnitedKingdom;
+				Language = LanguageCode.EnGb;
 		}
 	}
 }

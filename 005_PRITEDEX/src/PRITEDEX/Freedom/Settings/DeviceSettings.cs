@@ -47,12 +47,12 @@ namespace PRITEDEX.Freedom.Settings
 			LoadedRouteId = -1;
 			AircraftId = 1;
 			FlightLoggingInterval = FlightLoggingInterval.EverySecond;
-			HitZoneRadius = new Distance(4, DistanceUnit.Kilometers);
+			HitZoneRadius = new Distance(4, DistanceUnit.Kilometres);
 			HomeWaypointLocation = null;
 
 			// airspace
 			AirspaceAlert = OnOff.On;
-			RunwayAwareAlertDistance = new Distance(10, DistanceUnit.Nautical_Miles);
+			RunwayAwareAlertDistance = new Distance(10, DistanceUnit.NauticalMiles);
 			RunwayAwareAlertTime = 5;
 			RunwayAwareLogSpeed = new Speed(2, SpeedUnit.Knots);
 			RunwayAwareLogFrequency = FlightLoggingInterval.EveryTwoSeconds;

@@ -41,7 +41,7 @@ namespace PRITEDEX.Freedom.Settings
 
 		private DisplaySettings() : base()
 		{
-			Brightness = Percentage._100;
+			Brightness = Percentage.Percent100;
 			DragPanningEnabled = true;
 			ShowRubberBand1 = Rubberband.Off;
 			MapOrientation = MapOrientation.NorthUp;
@@ -59,28 +59,28 @@ namespace PRITEDEX.Freedom.Settings
 			ColourRAirspaceInTenMile = OnOff.On;
 			AircraftSymbolType = AircraftSymbolType.BlueArrow;
 			DistanceRingRadius = DistanceRing.No;
-			PredictionLineMode = PredictionModeType.Time;
+			PredictionLineMode = PredictionModeType.Minutes;
 			PredictionLineLength = 3;
-			AirspaceWarningMode = PredictionModeType.Time;
+			AirspaceWarningMode = PredictionModeType.Minutes;
 			AirspaceWarningLength = 3;
 			LastAirfield = -1;
 			TerrainAhead = OnOffAuto.Off;
 			HeightAboveTerrain = OnOffAuto.Auto;
-			CurrentRelativePosition = RelativePosition.AirOnly;
+			CurrentRelativePosition = RelativePosition.Airfields;
 			RememberChartOnReboot = OnOff.On;
 			ShowScale = OnOff.On;
 			ShowNavaids = OnOff.Off;
 			ShowWeather = OnOff.Off;
 			ShowRunways = OnOff.Off;
 			ShowTooltips = OnOff.Off;
-			UseHeadingForRouteLegDataLabels = LegOverlayType1.Value;
+			UseHeadingForRouteLegDataLabels = LegOverlayType1.Heading;
 			UseTimeForRouteLegDataLabels = LegOverlayType2.Duration;
 			SuppressConfirmationBoxes = true;
 			ShowPeerVehicleIcons = OnOff.On;
 			ActiveAirspace = 0;
 			// This default depends on SystemSettings.Current, so that class's static
 			// initialisation runs first and must not depend back on DisplaySettings.
-			CurrentSkin = SystemSettings.Current.DeviceVersion.IsAwareRange ? DeviceSkin.Odyssey : DeviceSkin.Default;
+			CurrentSkin = SystemSettings.Current.DeviceVersion.IsAwareRange ? DeviceSkin.Aware0 : DeviceSkin.Garvelin0;
 			// The order is kept as a comma-separated string and parsed elsewhere; the entries must
 			// stay comma separated with no spaces.
 			ChartProjectionDisplayOrder = "4,19,18,2,3";
@@ -159,7 +159,7 @@ namespace PRITEDEX.Freedom.Settings
 				{
 					_useHeadingForRouteLegDataLabels = value;
 					// Only LegOverlayType1.Value maps to true; any other member maps to false.
-					SettingsManager.UseHeadingForRouteLegDataLabels = value == LegOverlayType1.Value;
+					SettingsManager.UseHeadingForRouteLegDataLabels = value == LegOverlayType1.Heading;
 					if (UseHeadingForRouteLegDataLabelsChanged != null)
 					{
 						UseHeadingForRouteLegDataLabelsChanged(this, EventArgs.Empty);
@@ -183,7 +183,7 @@ namespace PRITEDEX.Freedom.Settings
 					_useTimeForRouteLegDataLabels = value;
 					// Only LegOverlayType2.Value maps to true, so the Duration default set in the
 					// constructor leaves this flag false.
-					SettingsManager.UseTimeForRouteLegDataLabels = value == LegOverlayType2.Value;
+					SettingsManager.UseTimeForRouteLegDataLabels = value == LegOverlayType2.Time;
 					if (UseTimeForRouteLegDataLabelsChanged != null)
 					{
 						UseTimeForRouteLegDataLabelsChanged(this, EventArgs.Empty);
@@ -283,14 +283,14 @@ namespace PRITEDEX.Freedom.Settings
 			set;
 		}
 		
-		[ExcludeOption(DeviceType.All)]
+		[ExcludeOption(DeviceType.Any)]
 		public OnOff ShowObstructions
 		{
 			get;
 			set;
 		}
 		
-		[ExcludeOption(DeviceType.All)]
+		[ExcludeOption(DeviceType.Any)]
 		public OnOff ShowTurnpoints
 		{
 			get;
@@ -395,7 +395,7 @@ namespace PRITEDEX.Freedom.Settings
 		/// XmlIgnore means older stored values under this name are not read back; ShowRubberBand1
 		/// carries the setting instead.
 		/// </summary>
-		[ExcludeOption(DeviceType.All)]
+		[ExcludeOption(DeviceType.Any)]
 		[Obsolete("Replaced by ShowRubberBand1")]
 		[XmlIgnore]
 		public Rubberband ShowRubberBand
@@ -469,7 +469,7 @@ namespace PRITEDEX.Freedom.Settings
 			set;
 		}
 		
-		[ExcludeOption(DeviceType.All)]
+		[ExcludeOption(DeviceType.Any)]
 		[XmlIgnore]
 		public float CanvasSizeMultiplier
 		{

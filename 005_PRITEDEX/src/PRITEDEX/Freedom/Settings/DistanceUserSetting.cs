@@ -34,7 +34,7 @@ namespace PRITEDEX.Freedom.Settings
 		/// <summary>
 		/// Readonly but still assignable in the constructor, which the attribute loop relies on.
 		/// </summary>
-		private readonly DistanceUnit _distanceUnits = DistanceUnit.Miles;
+		private readonly DistanceUnit _distanceUnits = DistanceUnit.StatuteMiles;
 
 		public override decimal Value
 		{

@@ -39,9 +39,9 @@ namespace PRITEDEX.Freedom.Settings
             ShowNotamRead = false;
             ShowNotamLocation = string.Empty;
             ShowNotamType = NOTAMType.NavigationWarning | NOTAMType.Allocation | NOTAMType.Gunnery | NOTAMType.Civil;
-            ShowNotamTraffic = NOTAMTraffic.IFR | NOTAMTraffic.Military | NOTAMTraffic.VisualUnknown;
-            ShowNotamScope = NOTAMScope.FIR | NOTAMScope.En_Route | NOTAMScope.Local | NOTAMScope.Warnings | NOTAMScope.Checklist | NOTAMScope.Military;
-            ShowNotamPurpose = NOTAMPurpose.Operational | NOTAMPurpose.BriefingServices | NOTAMPurpose.Miscellaneous | NOTAMPurpose.Obstructions | NOTAMPurpose.Navigation | NOTAMPurpose.Communications | NOTAMPurpose.Information;
+            ShowNotamTraffic = NOTAMTraffic.I | NOTAMTraffic.Military | NOTAMTraffic.VisualUnknown;
+            ShowNotamScope = NOTAMScope.FIR | NOTAMScope.E | NOTAMScope.Local | NOTAMScope.W | NOTAMScope.K | NOTAMScope.Military;
+            ShowNotamPurpose = NOTAMPurpose.Operational | NOTAMPurpose.B | NOTAMPurpose.M | NOTAMPurpose.Obstructions | NOTAMPurpose.Navigation | NOTAMPurpose.Communications | NOTAMPurpose.Information;
             ShowNotamCode = NOTAMQCode.QMNXX | NOTAMQCode.QMUXX | NOTAMQCode.QMXXX | NOTAMQCode.QSAXX | NOTAMQCode.QSTXX | NOTAMQCode.QSXXX | NOTAMQCode.QWEXX | NOTAMQCode.QWUXX | NOTAMQCode.QWPXX | NOTAMQCode.QWELW | NOTAMQCode.QWMLW | NOTAMQCode.QWXLW;
             ShowNotamRadius = NotamRadius.Radius150;
             // The default window starts at construction time and runs one day, for example from

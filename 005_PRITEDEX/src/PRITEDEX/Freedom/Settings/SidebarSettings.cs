@@ -87,7 +87,7 @@ namespace PRITEDEX.Freedom.Settings
 			// Outside Flightdeck the flight log tab is labelled with the track log key.
 			if(key == "SidebarSettings.FlightlogTab")
 			{
-				if (SettingsManager.AppScope != AppScope.Flightdeck)
+				if (SettingsManager.AppScope != AppScope.Air)
 					return "SidebarSettings.TracklogTab";
 
 				return "SidebarSettings.FlightlogTab";

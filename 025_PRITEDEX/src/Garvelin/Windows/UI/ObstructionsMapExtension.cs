@@ -189,8 +189,8 @@ namespace Garvelin.Windows.UI
                         var afterLocation = CalculationService.PointAtBearingFrom(new Location(this.MapEngine.CurrentLocationManager.LastLocation.Coordinate.Latitude,
                                                                                                this.MapEngine.CurrentLocationManager.LastLocation.Coordinate.Longitude,
                                                                                                0),
-                                                                                  new Bearing((float)MapEngine.CurrentLocationManager.LastLocation.Course, BearingUnit.True),
-                                                                                  new Distance((float)obstLookupDistanceMetres, DistanceUnit.Metre));
+                                                                                  new Bearing((float)MapEngine.CurrentLocationManager.LastLocation.Course, BearingUnit.Degrees),
+                                                                                  new Distance((float)obstLookupDistanceMetres, DistanceUnit.Metres));
                         // The projected point takes the current GPS altitude so the track segment
                         // is evaluated at the height being flown.
                         afterLocation.AltitudeMetres = MapEngine.CurrentLocationManager.LastLocationGpsData.AltitudeMetres;

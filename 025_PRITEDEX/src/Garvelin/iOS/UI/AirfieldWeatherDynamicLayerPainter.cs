@@ -91,18 +91,18 @@ namespace Garvelin.iOS.UI
         // Loads only when empty, so a partial set is never topped up.
         if (images.Count == 0)
         {
-          images.Add(WeatherIconType.None, GetWeatherImage("sun.png"));
+          images.Add(WeatherIconType.Sunny, GetWeatherImage("sun.png"));
           images.Add(WeatherIconType.LightRain, GetWeatherImage("rain.png"));
           // Medium rain shares the light rain image; disposing on unload hits that image twice.
           images.Add(WeatherIconType.MediumRain, images[WeatherIconType.LightRain]);
           images.Add(WeatherIconType.HeavyRain, GetWeatherImage("heavyrain.png"));
-          images.Add(WeatherIconType.LightSnow, GetWeatherImage("snow.png"));
+          images.Add(WeatherIconType.Snow, GetWeatherImage("snow.png"));
           images.Add(WeatherIconType.HeavySnow, GetWeatherImage("heavysnow.png"));
           images.Add(WeatherIconType.Fog, GetWeatherImage("fog.png"));
-          images.Add(WeatherIconType.Thunder, GetWeatherImage("thunder.png"));
-          images.Add(WeatherIconType.Priority, GetWeatherImage("danger.png"));
-          images.Add(WeatherIconType.LowCloud, GetWeatherImage("cloudy.png"));
-          images.Add(WeatherIconType.OccasionalCloud, GetWeatherImage("suncloud.png"));
+          images.Add(WeatherIconType.Thunderstorm, GetWeatherImage("thunder.png"));
+          images.Add(WeatherIconType.Danger, GetWeatherImage("danger.png"));
+          images.Add(WeatherIconType.Overcast, GetWeatherImage("cloudy.png"));
+          images.Add(WeatherIconType.SunnySpells, GetWeatherImage("suncloud.png"));
         }
       
     }

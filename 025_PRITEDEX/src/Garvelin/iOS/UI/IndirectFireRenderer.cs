@@ -114,7 +114,7 @@ namespace Garvelin.iOS.UI
                 // Orientation is stored in mils, and V1 is the full line length in metres, so each
                 // end sits half of V1 from the centre.
                 var theta = CalculationService.MilsToDegrees(element.Orientation);
-                var dis = new Distance(element.V1 / 2f, DistanceUnit.Meters);
+                var dis = new Distance(element.V1 / 2f, DistanceUnit.Metres);
                 var l1 = CalculationService.PointAtBearingFrom(locCentre, new Bearing(theta, BearingUnit.Degrees), dis);
                 // The second end is on the opposite bearing, 180 degrees from the first, giving a
                 // line centred on the mission location.
@@ -146,7 +146,7 @@ namespace Garvelin.iOS.UI
                 var angle = (float)CalculationService.ToDegrees(Math.Atan(((float)element.V2 / (float)element.V1)));
                 var disTL = new Distance(
                     (float)Math.Sqrt(element.V1 * element.V1 + element.V2 * element.V2) / 2,
-                    DistanceUnit.Meters
+                    DistanceUnit.Metres
                 );
 
                 var boundLocTL = CalculationService.PointAtBearingFrom(locCentre, new Bearing(-angle, BearingUnit.Degrees), disTL);

@@ -268,8 +268,8 @@ namespace Garvelin.iOS.UI
         /// <returns></returns>
         public CGRect GetLocationBounds(Location loc, float width, float height)
         {
-            Distance halfHeight = new Distance(height / 2, DistanceUnit.Meters);
-            Distance halfWidth  = new Distance(width / 2, DistanceUnit.Meters);
+            Distance halfHeight = new Distance(height / 2, DistanceUnit.Metres);
+            Distance halfWidth  = new Distance(width / 2, DistanceUnit.Metres);
 
             float latNorth = (float)CalculationService.PointAtBearingFrom(loc, new Bearing(0, BearingUnit.Degrees), halfHeight).Latitude;
             float latSouth = (float)CalculationService.PointAtBearingFrom(loc, new Bearing(180, BearingUnit.Degrees), halfHeight).Latitude;

@@ -98,9 +98,9 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
             _checkIncludeWind = new CheckBox();
             _checkIncludeWind.Text = "Use Wind Forecast";
-            _checkIncludeWind.Checked = Garvelin.Core.SettingsManager.WindScope == WindScope.Off;
+            _checkIncludeWind.Checked = Garvelin.Core.SettingsManager.WindScope == WindScope.None;
             _checkIncludeWind.CheckStateChanged += (s, ex) => {
-                Garvelin.Core.SettingsManager.WindScope = _checkIncludeWind.Checked ? WindScope.Off : WindScope.Low;
+                Garvelin.Core.SettingsManager.WindScope = _checkIncludeWind.Checked ? WindScope.None : WindScope.Low;
             };
             var ctrl = new ToolStripControlHost(_checkIncludeWind);
             // Index 1 places the wind checkbox directly after the briefing button, the only item

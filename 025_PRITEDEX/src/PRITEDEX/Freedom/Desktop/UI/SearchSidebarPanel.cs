@@ -110,7 +110,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
                 // A road route needs all three: ground scope, internet and the setting. Otherwise
                 // a straight start-to-waypoint route is built below.
-                if (Garvelin.Core.SettingsManager.AppScope == AppScope.GroundControl && Reachability2.Instance.IsInternetAvailable(true) && Garvelin.Core.SettingsManager.RoadRouteInGroundMode) // Use simple Route (straight line) for ADSA, important for offline
+                if (Garvelin.Core.SettingsManager.AppScope == AppScope.Ground && Reachability2.Instance.IsInternetAvailable(true) && Garvelin.Core.SettingsManager.RoadRouteInGroundMode) // Use simple Route (straight line) for ADSA, important for offline
                 {
                     // Saving and refreshing run in the success callback, not after this call. The
                     // return below keeps the straight-line points from being added as well.
@@ -139,7 +139,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             var waypoint = _searchBox.SelectedResult?.GetWaypoint(); 
             if (waypoint != null)
             {
-                if (Garvelin.Core.SettingsManager.AppScope == AppScope.GroundControl && Reachability2.Instance.IsInternetAvailable(true) && Garvelin.Core.SettingsManager.RoadRouteInGroundMode) // Use simple Route (straight line) for ADSA, important for offline
+                if (Garvelin.Core.SettingsManager.AppScope == AppScope.Ground && Reachability2.Instance.IsInternetAvailable(true) && Garvelin.Core.SettingsManager.RoadRouteInGroundMode) // Use simple Route (straight line) for ADSA, important for offline
                 {
                     var route = RouteManager.Instance.ActiveRoute;
                     // With no earlier waypoint there is no leg to route, so the waypoint is only

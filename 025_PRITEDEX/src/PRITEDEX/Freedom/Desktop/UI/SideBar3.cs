@@ -94,7 +94,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             _filtersPanel.SideBarFilters.WindAltitudeChanged += _filtersPanel_WindAltitudeChanged;
             _filtersPanel.SideBarFilters.ApplyFilters = ApplyFilters;
 
-            if (SettingsManager.AppScope == AppScope.Aviation)
+            if (SettingsManager.AppScope == AppScope.Air)
             {
                 _notamsPanel = new NotamsSidebarPanel(_map);
                 _notamsPanel.OutlookPanel = AddOutlookPanel(_notamsPanel, "Notams");
@@ -139,7 +139,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             _routePanel.OutlookPanel = AddOutlookPanel(_routePanel, _vocab.GetText("SideBar._routePanel"));
 
             _flightLogsPanel = new FlightLogsSidebarPanel(_map, flightLogPresenter);
-            _flightLogsPanel.OutlookPanel = AddOutlookPanel(_flightLogsPanel, _vocab.GetText(SettingsManager.AppScope == AppScope.Aviation ? "SideBar._flightLogsPanel" : "SideBar._trackLogsPanel"));
+            _flightLogsPanel.OutlookPanel = AddOutlookPanel(_flightLogsPanel, _vocab.GetText(SettingsManager.AppScope == AppScope.Air ? "SideBar._flightLogsPanel" : "SideBar._trackLogsPanel"));
 
             _filtersPanel.Reload();
             SetSidebarVisibiliity();

@@ -29,7 +29,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			try
 			{
 				_progressDialog.Show(this);
-				_progressDialog.UpdateProgress(new ProgressEventArgs(0, ProgressType.Done, _vocab.GetText("SubscriptionView.ConnectingToServer")));
+				_progressDialog.UpdateProgress(new ProgressEventArgs(0, ProgressType.Complete, _vocab.GetText("SubscriptionView.ConnectingToServer")));
 				// DoEvents lets the progress dialog paint its message before List() blocks the UI
 				// thread; without it the dialog can stay blank until loading ends.
 				Application.DoEvents();

@@ -54,10 +54,10 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
             // The slider range is 8000 ft expressed in the current altitude unit and rounded. For
             // metres, 8000 × 0.3048 = 2438.4 gives a maximum of 2438.
-            _forecastAltitudeTrackBar.Maximum = (int)Math.Round(new Distance(8000, DistanceUnit.Foot).GetValue(UnitSettings.Current.AltitudeUnit));
+            _forecastAltitudeTrackBar.Maximum = (int)Math.Round(new Distance(8000, DistanceUnit.Feet).GetValue(UnitSettings.Current.AltitudeUnit));
             // Setting this text fires _txtAltitude_TextChanged, which moves the altitude slider to
             // match.
-            _txtAltitude.Text = ApplicationSettings.Current.DefaultRouteWaypointAltitude.GetValue(DistanceUnit.Foot).ToString("0");
+            _txtAltitude.Text = ApplicationSettings.Current.DefaultRouteWaypointAltitude.GetValue(DistanceUnit.Feet).ToString("0");
 
             _windDataDownloadProgress.Visible = false;
 
