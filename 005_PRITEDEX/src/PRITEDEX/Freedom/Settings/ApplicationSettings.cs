@@ -1,5 +1,4 @@
 using System.Configuration;
-using Garvelin.Common.Interfaces;
 using Garvelin.Core;
 using PRITEDEX.Freedom.Domain;
 using Garvelin.Components.Common;

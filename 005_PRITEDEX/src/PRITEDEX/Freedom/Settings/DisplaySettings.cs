@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Garvelin.Common;
 using Garvelin.Components.Common;
 using Garvelin.Core;
-using Garvelin.Graphics;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Domain.Enums.Settings;
 

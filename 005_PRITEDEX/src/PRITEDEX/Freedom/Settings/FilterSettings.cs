@@ -2,7 +2,6 @@ using System;
 using Garvelin.Common;
 using Garvelin.Components.Common;
 using Garvelin.Core;
-using Garvelin.Graphics;
 
 namespace PRITEDEX.Freedom.Settings
 {

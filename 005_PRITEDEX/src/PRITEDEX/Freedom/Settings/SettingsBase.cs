@@ -29,6 +29,16 @@ namespace PRITEDEX.Freedom.Settings
 			_perMachine = perMachine;
 		}
 
+		/// <summary>
+		/// A user-level settings object; when createIfNotExists is false, Save only rewrites a
+		/// file that is already there and never creates one.
+		/// </summary>
+		public SettingsBase(bool createIfNotExists, bool perMachine = false)
+			: this(perMachine)
+		{
+			_createIfNotExists = createIfNotExists;
+		}
+
 		/// <summary />
 		internal static void Save(SettingsBase settings)
 		{
@@ -112,9 +122,25 @@ namespace PRITEDEX.Freedom.Settings
 		}
 
 		/// <summary>
+		/// Loads the user-level file of T, or null when it is missing or unreadable; the result
+		/// keeps createIfNotExists for its saves (see the constructor).
+		/// </summary>
+		public static T Load<T>(bool createIfNotExists, bool perMachine = false) where T : SettingsBase
+		{
+			var result = Load<T>(perMachine);
+			if ( result != null ) result._createIfNotExists = createIfNotExists;
+			return result;
+		}
+
+		/// <summary>
 		/// Set by the constructor or by Load; read only when saving.
 		/// </summary>
 		private bool _perMachine;
+
+		/// <summary>
+		/// Whether Save may create the file; set by the constructor or by Load.
+		/// </summary>
+		private bool _createIfNotExists = true;
 
 		/// <summary />
 		public event EventHandler Loaded;
@@ -156,6 +182,10 @@ namespace PRITEDEX.Freedom.Settings
 			// it is serialised.
 			if(PreSave != null)
 				PreSave(this, EventArgs.Empty);
+
+			// A settings type that may not create its file leaves a missing one missing.
+			if(!_createIfNotExists && !File.Exists(_perMachine ? GetPerMachineFilePath(GetType()) : GetFilePath(GetType())))
+				return;
 
 			// Picks the directory from the per-machine flag captured at construction or load.
 			if(_perMachine)
