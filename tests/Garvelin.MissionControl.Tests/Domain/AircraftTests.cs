@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Garvelin.Components.Common;
+using PRITEDEX.Freedom.Domain;
+using Garvelin.MissionControl.Tests.Settings;
+using Xunit;
+
+namespace Garvelin.MissionControl.Tests.Domain
+{
+    [Collection("Settings store")]
+    public class AircraftTests
+    {
+        [Fact]
+        public void SavedAircraftWithArmsGivesTheTakeoffCentreOfGravityAndMoment()
+        {
+            var aircraft = new Aircraft
+            {
+                Registration = "G-TEST",
+                EmptyWeight = new Weight(600, WeightUnit.Kilograms),
+                EmptyCentreOfGravity = new Distance(100, DistanceUnit.Centimetres),
+                WeightBalanceArms = new List<WeightBalanceArm>
+                {
+                    new WeightBalanceArm { Description = "Front seats", Arm = new Distance(120, DistanceUnit.Centimetres), DefaultWeight = new Weight(100, WeightUnit.Kilograms) },
+                    new WeightBalanceArm { Description = "Baggage", Arm = new Distance(200, DistanceUnit.Centimetres), DefaultWeight = new Weight(20, WeightUnit.Kilograms) }
+                }
+            };
+            var path = Path.Combine(Path.GetTempPath(), "i11-" + Guid.NewGuid().ToString("N") + ".abac");
+            AircraftManager.SaveAircraft(aircraft, path);
+            var loaded = AircraftManager.AircraftFromFile(path);
+            File.Delete(path);
+
+            // Empty aircraft plus each station, summed in centimetre-kilograms as the weight and
+            // balance screen does: 60000 + 12000 + 4000 = 76000 over 720 kg.
+            var moment = new Moment(loaded.EmptyCentreOfGravity, loaded.EmptyWeight).GetMoment(DistanceUnit.Centimetres, WeightUnit.Kilograms);
+            var weight = loaded.EmptyWeight;
+            foreach (var arm in loaded.WeightBalanceArms)
+            {
+                moment += arm.GetMoment(arm.DefaultWeight).GetMoment(DistanceUnit.Centimetres, WeightUnit.Kilograms);
+                weight += arm.DefaultWeight;
+            }
+
+            Assert.Equal("G-TEST", loaded.Registration);
+            Assert.Equal(76000f, moment, 1);
+            Assert.Equal(720f, weight.Kgs, 3);
+            Assert.Equal(105.56f, new Distance(moment / weight.Kgs, DistanceUnit.Centimetres).GetValue(DistanceUnit.Centimetres), 2);
+        }
+    }
+}
