@@ -32,10 +32,10 @@ namespace Garvelin.RoutePlan
 				Id = Guid.NewGuid (),
 				Name = DEFAULT_NAME,
 				CruiseSpeed = new Speed (100.0f, SpeedUnit.Knots),
-				HourlyFuel = new Volume (30.0f, VolumeUnit.Gallons),
-				StartFuel = new Volume (100.0f, VolumeUnit.Gallons),
-				CurrentFuel = new Volume (100.0f, VolumeUnit.Gallons),
-				MinReserveFuel = new Volume (20.0f, VolumeUnit.Gallons),
+				HourlyFuel = new Volume (30.0f, VolumeUnit.USGallons),
+				StartFuel = new Volume (100.0f, VolumeUnit.USGallons),
+				CurrentFuel = new Volume (100.0f, VolumeUnit.USGallons),
+				MinReserveFuel = new Volume (20.0f, VolumeUnit.USGallons),
 				WakeCategory = WakeTurbulenceCategory.Light,
 				ComNavEquipment = ComNavEquipment.Standard,
 				SurveillanceEquipmentA = SurveillanceEquipment.ModeC,
@@ -161,10 +161,10 @@ namespace Garvelin.RoutePlan
 				Id = Guid.NewGuid (),
 				Name = "Default",
 				CruiseSpeed = new Speed (100.0f, SpeedUnit.Knots),
-				HourlyFuel = new Volume (30.0f, VolumeUnit.Gallons),
-				StartFuel = new Volume (100.0f, VolumeUnit.Gallons),
-				CurrentFuel = new Volume (100.0f, VolumeUnit.Gallons),
-				MinReserveFuel = new Volume (20.0f, VolumeUnit.Gallons)
+				HourlyFuel = new Volume (30.0f, VolumeUnit.USGallons),
+				StartFuel = new Volume (100.0f, VolumeUnit.USGallons),
+				CurrentFuel = new Volume (100.0f, VolumeUnit.USGallons),
+				MinReserveFuel = new Volume (20.0f, VolumeUnit.USGallons)
 			};
 		}
 	}
@@ -179,7 +179,7 @@ namespace Garvelin.RoutePlan
 		
 		public Vehicle ()
 		{
-			FuelUnits = VolumeUnit.Gallons;
+			FuelUnits = VolumeUnit.USGallons;
 			SpeedUnits = SpeedUnit.Knots;
 		}
 		

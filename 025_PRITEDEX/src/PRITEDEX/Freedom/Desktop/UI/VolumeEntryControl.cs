@@ -13,7 +13,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         /// Initialises a new instance of the VolumeEntryControl class.
         /// </summary>
         public VolumeEntryControl()
-            : base(Volume.Zero, VolumeUnit.Gallons)
+            : base(Volume.Zero, VolumeUnit.USGallons)
         {
         }
 
