@@ -11,11 +11,8 @@ using System.Threading;
 using System.Drawing;
 using System.Security.Cryptography;
 using Garvelin.Common;
-using Garvelin.Common.Extensions;
 using Garvelin.Components.Common;
-using Garvelin.Components.Common.Configuration;
 using Color = System.Drawing.Color;
-using PRITEDEX.Freedom.Domain.Geofences;
 using Garvelin.Components.ThunderCloud.Client;
 using Garvelin.Components.Common.Extensions;
 using PRITEDEX.Freedom.Settings;
@@ -2661,7 +2658,7 @@ namespace Garvelin.Core
 		{
 			get
 			{
-                return new Speed(AlertMaxSpeedMetresPerSecond, SpeedUnit.KilometresPerHour);
+                return new Speed(AlertMaxSpeedMetresPerSecond, SpeedUnit.Kph);
 			}
 			set
 			{

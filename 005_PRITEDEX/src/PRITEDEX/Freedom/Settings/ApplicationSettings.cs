@@ -1,5 +1,4 @@
 using System.Configuration;
-using Garvelin.Common.Interfaces;
 using Garvelin.Core;
 using PRITEDEX.Freedom.Domain;
 using Garvelin.Components.Common;
@@ -45,10 +44,10 @@ namespace PRITEDEX.Freedom.Settings
 
 		// Notam Setting (Syncing setting)
 
-		[ExcludeOption(DeviceType.AlwaysExclude)]
+		[ExcludeOption(DeviceType.Any)]
 		public int LastNotamId { get; set; }
 
-		[ExcludeOption(DeviceType.AlwaysExclude)]
+		[ExcludeOption(DeviceType.Any)]
 		public int NotamUpperLimit { get; set; }
 
 		// Ground Mode setting
@@ -63,10 +62,10 @@ namespace PRITEDEX.Freedom.Settings
 		[ExcludeOption(~DeviceType.Desktop)]
 		public OnOff UseOnlineMaps { get; set; }
 
-		[ExcludeOption(DeviceType.AlwaysExclude)]
+		[ExcludeOption(DeviceType.Any)]
 		public string OnlineMapSourceName { get; set; }
 
-		[ExcludeOption(DeviceType.AlwaysExclude)]
+		[ExcludeOption(DeviceType.Any)]
 		public string OnlineMapSourceUrl { get; set; }
 
 		[ExcludeOption(~DeviceType.Desktop)]
