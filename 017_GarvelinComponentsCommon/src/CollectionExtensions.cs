@@ -243,7 +243,7 @@ namespace Garvelin.Components.Common
         /// <param name="searchFunction">The function containing the search criteria.</param>
         /// <typeparam name="T">Element type.</typeparam>
         /// <returns>First of current look.</returns>
-        public static T Find<T>([NotNull] IList<T> collection, [NotNull] Function<T, bool> searchFunction)
+        public static T Find<T>([NotNull] this IList<T> collection, [NotNull] Function<T, bool> searchFunction)
         {
             // Chosen over the IEnumerable overload when the argument's static type is IList. Count
             // is read once, before the loop.
@@ -355,7 +355,7 @@ namespace Garvelin.Components.Common
         /// <param name="search">Search function to evaluate.</param>
         /// <typeparam name="T">Element type.</typeparam>
         /// <returns>Returns true if the search function returns true for any element in the list, false otherwise.</returns>
-        public static bool ContainsMatch<T>([NotNull] IEnumerable<T> list, [NotNull] Function<T, bool> search)
+        public static bool ContainsMatch<T>([NotNull] this IEnumerable<T> list, [NotNull] Function<T, bool> search)
         {
             // Stops at the first true, so later items are never passed to search.
             foreach (var item in list)
@@ -403,7 +403,7 @@ namespace Garvelin.Components.Common
         /// <typeparam name="T">Element type.</typeparam>
         /// <returns>Returns a new list that is a combination of the provided lists.</returns>
         [NotNull]
-        public static List<T> Combine<T>([NotNull] ICollection<T> arg0, [NotNull] ICollection<T> arg1)
+        public static List<T> Combine<T>([NotNull] this ICollection<T> arg0, [NotNull] ICollection<T> arg1)
         {
             // Items of arg0 come first, then arg1; duplicates are kept.
             var newList = new List<T>(arg0.Count + arg1.Count);
@@ -498,7 +498,7 @@ namespace Garvelin.Components.Common
         /// <typeparam name="T">Type of the item.</typeparam>
         /// <returns>A dictionary of groups for type T, keyed by K.</returns>
         [NotNull]
-        public static IDictionary<K, IList<T>> Group<K, T>([NotNull] IEnumerable<T> items, [NotNull] Function<T, K> getgroup)
+        public static IDictionary<K, IList<T>> Group<K, T>([NotNull] this IEnumerable<T> items, [NotNull] Function<T, K> getgroup)
         {
             var retVal = new Dictionary<K, IList<T>>();
 

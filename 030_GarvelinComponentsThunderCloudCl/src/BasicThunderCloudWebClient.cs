@@ -15,7 +15,7 @@ namespace Garvelin.Components.ThunderCloud.Client
         private readonly IBasicAuthController _authController;
 
 
-        public BasicThunderCloudWebClient(IBasicAuthController authController, IObbetixWebClient webClient, Talnotix.Core.ITalnotixLogManager logger)
+        public BasicThunderCloudWebClient(IBasicAuthController authController, IObbetixWebClient webClient, Garvelin.Components.Common.ITalnotixLogManager logger)
             : base(webClient, logger)
         {
             _authController = authController;

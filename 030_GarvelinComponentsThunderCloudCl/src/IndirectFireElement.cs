@@ -58,7 +58,7 @@ namespace Garvelin.Components.ThunderCloud.Client
                     float fOrient = CalculationService.MilsToDegrees(Orientation);
                     // V1 is treated as the diagonal length, so each corner lies half of it from
                     // the centre along the orientation bearing.
-                    Distance diag = new Distance(V1 / 2f, DistanceUnit.Meters);
+                    Distance diag = new Distance(V1 / 2f, DistanceUnit.Metres);
                     Location loc = new Location(Lat, Lon);
                     Location neTarg = CalculationService.PointAtBearingFrom(loc,
                         new Bearing(fOrient, BearingUnit.Degrees), diag);

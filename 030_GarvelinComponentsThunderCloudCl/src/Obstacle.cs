@@ -75,7 +75,7 @@ namespace Garvelin.Components.ThunderCloud.Client
                 case 1: // Rectangle
                     float fOrient = CalculationService.MilsToDegrees(Orientation);
                     // V1 is the diagonal length here; for lines, V1 is instead the point count.
-                    Distance diag = new Distance(V1 / 2f, DistanceUnit.Meters);
+                    Distance diag = new Distance(V1 / 2f, DistanceUnit.Metres);
                     Location loc = new Location(Lat, Lon);
                     Location neTarg = CalculationService.PointAtBearingFrom(loc,
                         new Bearing(fOrient, BearingUnit.Degrees), diag);

@@ -15,7 +15,7 @@ namespace Garvelin.Components.ThunderCloud.Client
         private readonly IOAuthController _authController;
 
 
-        public OidcThunderCloudWebClient(IOAuthController authController, IObbetixWebClient webClient, Talnotix.Core.ITalnotixLogManager logger)
+        public OidcThunderCloudWebClient(IOAuthController authController, IObbetixWebClient webClient, Garvelin.Components.Common.ITalnotixLogManager logger)
             : base(webClient, logger)
         {
             _authController = authController;

@@ -34,7 +34,7 @@ namespace Garvelin.Components.ThunderCloud.Client
             float bearingOffset =
                             (float)CalculationService.ToDegrees(Math.Atan(height / width));
             Distance dist = new Distance((float)Math.Sqrt(width*width+height*height) / 2,
-                DistanceUnit.Meters);
+                DistanceUnit.Metres);
             // The four corners are projected from the centre at orient plus or minus the offset
             // and their opposites, then boxed together.
             Location neTarg = CalculationService.PointAtBearingFrom(loc,

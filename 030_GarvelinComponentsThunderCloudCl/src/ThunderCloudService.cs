@@ -8,10 +8,7 @@ using Garvelin.Components.Authentication;
 using Garvelin.Components.Common;
 using Garvelin.Components.Common.Extensions;
 using System.Collections.Generic;
-using Garvelin.Components.ThunderCloud.Client.GroupInfo;
 using Garvelin.Components.ThunderCloud.Client.SubscriptionInfo;
-using Garvelin.Components.ThunderCloud.Client.SupergroupInfo;
-using Garvelin.Components.ThunderCloud.Client.FileCollectionInfo;
 
 namespace Garvelin.Components.ThunderCloud.Client
 {

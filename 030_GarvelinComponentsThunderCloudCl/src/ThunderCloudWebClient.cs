@@ -4,7 +4,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using OBBETIX.Standard.RESTServices.Extensions;
+using static Garvelin.Components.Common.Extensions.TalnotixLogManagerExtensions;
 using Garvelin.Components.Common;
 using Garvelin.Components.Network;
 
@@ -18,9 +18,9 @@ namespace Garvelin.Components.ThunderCloud.Client
     public abstract class ThunderCloudWebClient  : IThunderCloudWebClient
     {
         private readonly IObbetixWebClient _webClient;
-        private readonly Talnotix.Core.ITalnotixLogManager _logger;
+        private readonly Garvelin.Components.Common.ITalnotixLogManager _logger;
 
-        public ThunderCloudWebClient(IObbetixWebClient webClient, Talnotix.Core.ITalnotixLogManager logger)
+        public ThunderCloudWebClient(IObbetixWebClient webClient, Garvelin.Components.Common.ITalnotixLogManager logger)
         {
             _webClient = webClient;
             _logger = logger;

@@ -378,6 +378,9 @@ namespace Garvelin.Components.ThunderCloud.Client {
         [XmlAttribute("icon")]
 		public String Icon{ get; set; }
 
+        [XmlAttribute("userpiactive")]
+		public Boolean UserPiActive{ get; set; }
+
         #endregion
     }
 }

@@ -24,9 +24,9 @@ namespace Garvelin.Components.ThunderCloud.Client.SubscriptionInfo
 				int newStatus;
 				if (int.TryParse(value, out newStatus))
 				{
-					if (newStatus == ((int)NavigationStatus.Unknown) ||
-						newStatus == ((int)NavigationStatus.Unlicensed) ||
-						newStatus == ((int)NavigationStatus.Licensed))
+					if (newStatus == ((int)NavigationStatus.None) ||
+						newStatus == ((int)NavigationStatus.Trial) ||
+						newStatus == ((int)NavigationStatus.Full))
 					{
 						NavigationStatus = (NavigationStatus)newStatus;
 						IsNavigationStatusSet = true;

@@ -114,6 +114,18 @@ namespace Garvelin.Components.ThunderCloud.Client.SubscriptionInfo
 		public string OperationUid { get; set; }
 
 		/// <summary>
+		/// Gets or sets a value indicating whether the organisation hides its users' personal information.
+		/// </summary>
+		[XmlAttribute("orgpiactive")]
+		public bool OrgPiActive { get; set; }
+
+		/// <summary>
+		/// Gets or sets a value indicating whether the user hides their personal information.
+		/// </summary>
+		[XmlAttribute("userpiactive")]
+		public bool UserPiActive { get; set; }
+
+		/// <summary>
 		/// Gets or sets the subscriptions the user has. Use this to examine the user's permission of each feed.
 		/// </summary>
 		[XmlElement("subscriptions")]
