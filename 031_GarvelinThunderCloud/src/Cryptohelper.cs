@@ -41,6 +41,35 @@ namespace Garvelin.ThunderCloud
 		}
 
 		/// <summary>
+		/// Encrypt a string using a simple DES algorithm and the first 8 characters of the given key.
+		/// </summary>
+		/// <param name="text">String to encrypt</param>
+		/// <param name="key">Key of at least 8 characters</param>
+		/// <returns>An encrypted Base64 string</returns>
+		public static string Encrypt(string text, string key)
+		{
+			try
+			{
+				var keyBytes = Encoding.UTF8.GetBytes(key.Substring(0, 8));
+
+				var des = DES.Create();
+
+				var textBytes = Encoding.UTF8.GetBytes(text);
+
+				var ms = new MemoryStream();
+				var encStream = new CryptoStream(ms, des.CreateEncryptor(keyBytes, _IV), CryptoStreamMode.Write);
+				encStream.Write(textBytes, 0, textBytes.Length);
+				encStream.FlushFinalBlock();
+
+				return Convert.ToBase64String(ms.ToArray());
+			}
+			catch (Exception)
+			{
+			}
+			return string.Empty;
+		}
+
+		/// <summary>
 		/// Decrypt a previously encrypted string
 		/// </summary>
 		/// <param name="text">The encrypted string</param>

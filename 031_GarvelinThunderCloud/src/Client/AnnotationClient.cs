@@ -57,13 +57,13 @@ namespace Garvelin.ThunderCloud.Client
         {
             switch (command.Command)
             {
-                case Command.Clear:
+                case Command.DeleteAll:
                     DeleteAllLocalAnnotations();
                     break;
                 case Command.CompleteLiveAnnotationPlayback:
                     // Only the playback this user asked for triggers a reload; completions for
                     // other users are ignored.
-                    if (command.UserId == Core.SettingsManager.ThunderCloudUserId && ReloadAnnotations != null)
+                    if (command.UserId == ThunderCloudUserId && ReloadAnnotations != null)
                         ReloadAnnotations(this, EventArgs.Empty);
                     break;
             }

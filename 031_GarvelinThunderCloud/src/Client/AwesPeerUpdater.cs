@@ -49,7 +49,7 @@ namespace Garvelin.ThunderCloud.Client
             {
                 // Player status packets never raise PacketReceived; they only reach the receiver,
                 // and are dropped when the feed setting is off.
-                if (packetType == PacketType.AwesPlayerStatus)
+                if (packetType == PacketType.PlayerStatus)
                 {
                     // Pass the player's status on to the receiver.
                     if (SettingsManager.EnableAwesFeed)
@@ -85,7 +85,7 @@ namespace Garvelin.ThunderCloud.Client
             Console.WriteLine("ProcessOrbatPacket: {0}", command.Command);
             // Any command other than AwesOrbat is only written to the console and otherwise
             // ignored.
-            if (command.Command == Command.AwesOrbat && OrbatAvailable != null)
+            if (command.Command == Command.OrbatUpdated && OrbatAvailable != null)
             {
                 OrbatAvailable(this, EventArgs.Empty);
             }

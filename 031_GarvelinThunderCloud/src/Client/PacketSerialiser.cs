@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Garvelin.ThunderCloud.LiveComms;
+using CommsPacket = Garvelin.ThunderCloud.LiveComms.CommsPacket;
 using Garvelin.Common;
 
 namespace Garvelin.ThunderCloud.Client

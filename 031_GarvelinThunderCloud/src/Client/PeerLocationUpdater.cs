@@ -5,6 +5,7 @@ using Garvelin.Core;
 
 using Garvelin.ThunderCloud.Client.RealtimeServices;
 using Garvelin.ThunderCloud.LiveComms;
+using CommsPacket = Garvelin.ThunderCloud.LiveComms.CommsPacket;
 using Garvelin.ThunderCloud.LiveComms.CommsPacket;
 
 namespace Garvelin.ThunderCloud.Client
@@ -45,11 +46,11 @@ namespace Garvelin.ThunderCloud.Client
 
 		protected override void ProcessCommand(CommandPacket command)
 		{
-			if (command.Command == CommsPacket.Command.PEER_DISCONNECTED)
+			if (command.Command == CommsPacket.Command.UserDisconnected)
 			{
 				_peerLocationUpdateReceiver.PeerDisconnected(command.UserId);
 			}
-			else if (command.Command == CommsPacket.Command.REMOVE)
+			else if (command.Command == CommsPacket.Command.DeleteByUser)
 			{
 				// A removal naming this user is ignored so the own position stays on the map.
 				if (command.UserId != SettingsManager.ThunderCloudUserId)
@@ -57,7 +58,7 @@ namespace Garvelin.ThunderCloud.Client
 					_peerLocationUpdateReceiver.RemovePeer(command.UserId);
 				}
 			}
-			else if (command.Command == CommsPacket.Command.REJECTED) 
+			else if (command.Command == CommsPacket.Command.ConnectionRefused) 
 			{
 				if (ConnectionRefused != null)
 				{
@@ -70,7 +71,7 @@ namespace Garvelin.ThunderCloud.Client
 		{
 			switch (packetType)
 			{
-				case CommsPacket.PacketType.LOCATION:
+				case CommsPacket.PacketType.Location:
 					var peer = LocationPacket.FromBytes(data);
 
 					if (Double.IsNaN(peer.Heading))
@@ -83,7 +84,7 @@ namespace Garvelin.ThunderCloud.Client
 					var peerUpdate = new PeerUpdateData(peer.UserId, peer.Latitude, peer.Longitude, (short)peer.Altitude, peer.Heading, peer.SpeedMetresPerSecond, (int)peer.Colour);
 					_peerLocationUpdateReceiver.PeerLocationUpdated( peerUpdate);
 					break;
-				case CommsPacket.PacketType.GARVELIN_GPS:
+				case CommsPacket.PacketType.GarvelinTrackerLocation:
 					var trackerPeer = GarvelinTrackerLocationPacket.FromBytes(data);
                     // Trimmed because the id arrives padded to a fixed width.
                     var imei = trackerPeer.IMEI.Trim();
@@ -95,7 +96,7 @@ namespace Garvelin.ThunderCloud.Client
 
 					break;
 
-				case CommsPacket.PacketType.SENSOR_MANAGER_GPS:
+				case CommsPacket.PacketType.SierraModem:
 
 					var sierraPeer = SierraPacket.FromBytes(data);
 
@@ -109,7 +110,7 @@ namespace Garvelin.ThunderCloud.Client
 
 					break;
 
-				case CommsPacket.PacketType.GET_LOCATION2:
+				case CommsPacket.PacketType.Location2:
 					var peer2 = LocationPacket2.FromBytes(data);
 
                     var peerUpdate2 = new PeerUpdateData(peer2.UserId, peer2.Latitude, peer2.Longitude, (short)peer2.Altitude, peer2.Heading, peer2.SpeedMetresPerSecond, peer2.Colour);

@@ -47,7 +47,7 @@ namespace Garvelin.ThunderCloud.Client
         protected override void ProcessMessage(PacketType packetType, byte[] data)
         {
             // Any other packet type is ignored by this class.
-            if (packetType == PacketType.TorvavanPositionBroadcast)
+            if (packetType == PacketType.PlayerStatus)
             {
                 var packet = PlayerStatusPacket.FromBytes(data);
                 _playerStatusUpdateReceiver.PlayerStatusUpdated(packet.UserId, packet.Latitude, packet.Longitude, packet.Altitude, packet.Heading, packet.SpeedMetresPerSecond, packet.BattleStatus, packet.Contamination, packet.Instrumentation);

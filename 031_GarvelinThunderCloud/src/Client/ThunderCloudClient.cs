@@ -9,6 +9,7 @@ using System.Web;
 using ICSharpCode.SharpZipLib.Zip;
 using Garvelin.Common;
 using Garvelin.Components.ThunderCloud.Client;
+using SubscriptionInfo = Garvelin.Components.ThunderCloud.Client.SubscriptionInfo;
 using Garvelin.Core;
 using Garvelin.IO.Serialisation;
 using Garvelin.ThunderCloud.Client.ResponseWrapper;
@@ -485,7 +486,7 @@ namespace Garvelin.ThunderCloud.Client
                                                     string firstName, string familyName, Sex sex, string phone,
                                                     string licence, string countryCode, bool emailOptOut = true)
         {
-            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Normal, () =>
+            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Default, () =>
             {
                 // CreateUserAccount is not wrapped here, so an exception other than a WebException
                 // escapes the dispatched work and completedAction is not called.
@@ -990,7 +991,7 @@ namespace Garvelin.ThunderCloud.Client
                                      string path,
                                      string filename, Action<ThunderCloudResponse> completeCallback)
         {
-            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Normal, () =>
+            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Default, () =>
                 {
                     ThunderCloudResponse response = DeleteFile(username, password, category, path, filename);
 
@@ -1053,7 +1054,7 @@ namespace Garvelin.ThunderCloud.Client
         /// <param name="groupId"></param>
         public static void GetSharedPointsOfInterestXmlAsync3(string username, string password, int groupId, Action<String> resultCallback)
         {
-            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Normal, () =>
+            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Default, () =>
                 {
                     resultCallback(GetSharedPointsOfInterestXml3(username, password, groupId));
                 });
@@ -1130,7 +1131,7 @@ namespace Garvelin.ThunderCloud.Client
         public static void GetSharedMovingPointsOfInterestXmlAsync3(string username, string password,
                                                                     Action<String> resultCallback)
         {
-            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Normal, () =>
+            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Default, () =>
                 {
                     resultCallback(GetSharedMovingPointsOfInterestXml3(username, password));
                 });
@@ -1207,7 +1208,7 @@ namespace Garvelin.ThunderCloud.Client
         public static void GetUserPointsOfInterestXmlAsync2(string username, string password,
                                                             Action<ThunderCloudResponse> resultCallback)
         {
-            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Normal, () =>
+            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Default, () =>
                 {
                     resultCallback(GetUserPointsOfInterestXml2(username, password));
                 });
@@ -1241,7 +1242,7 @@ namespace Garvelin.ThunderCloud.Client
         public static void SharePointsOfInterestXmlAsync2(string username, string password, string poiXml,
                                                           Action<ThunderCloudResponse> completeCallback)
         {
-            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Normal, () =>
+            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Default, () =>
                 {
                     ThunderCloudResponse response = SharePointsOfInterestXml2(username, password, poiXml);
                     if (completeCallback != null)
@@ -1299,7 +1300,7 @@ namespace Garvelin.ThunderCloud.Client
         public static void SharePointsOfInterestXmlAsync3(string username, string password, int groupId, string poiXml,
                                                           Action<ThunderCloudResponse> completeCallback)
         {
-            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Normal, () =>
+            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Default, () =>
                 {
                     ThunderCloudResponse response = SharePointsOfInterestXml3(username, password, groupId, poiXml);
                     if (completeCallback != null)
@@ -1347,7 +1348,7 @@ namespace Garvelin.ThunderCloud.Client
         public static void UploadUserPointsOfInterestXmlAsync2(string username, string password, string poiXml,
                                                                Action<ThunderCloudResponse> completeCallback)
         {
-            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Normal, () =>
+            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Default, () =>
                 {
                     var response = UploadUserPointsOfInterestXmlAsync2(username, password, poiXml);
                     if (completeCallback != null)
@@ -1381,7 +1382,7 @@ namespace Garvelin.ThunderCloud.Client
 
         public static void GetGroupInfo(string username, string password, Action<ThunderCloudResponse> resultCallback, int groupTypeId = -1)
         {
-            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Normal, () =>
+            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Default, () =>
                 {
                     string gType = "";
                     // A negative type id, the default being -1, sends an empty grouptype, which
@@ -2791,7 +2792,7 @@ namespace Garvelin.ThunderCloud.Client
         #region Ground Activity Returns
         public static void UploadGAR(string username, string password, string xml, Action<ThunderCloudResponse> completeCallback)
         {
-            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Normal, () =>
+            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Default, () =>
             {
                 // Despite its name, UploadGARAsync is synchronous. Here it is run on a background
                 // thread.
@@ -2823,7 +2824,7 @@ namespace Garvelin.ThunderCloud.Client
 
         public static void CancelGAR(string username, string password, string id, string reason, Action<ThunderCloudResponse> completeCallback)
         {
-            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Normal, () =>
+            PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Default, () =>
             {
                 var response = CancelGARAsync(username, password, id, reason);
                 if (completeCallback != null)

@@ -30,7 +30,7 @@ namespace Garvelin.ThunderCloud.Client
             if (!AllowUpdates)
                 return;
 
-            if (packetType == PacketType.TorvavanPositionBroadcast)
+            if (packetType == PacketType.PlayerStatus)
             {
                 // The setting is checked again per packet, so turning the feed off stops position
                 // updates even while Enabled stays true.
@@ -54,13 +54,13 @@ namespace Garvelin.ThunderCloud.Client
         {
             Console.WriteLine("ProcessOrbatPacket: {0}", command.Command);
             // Only SendOrbat is acted on; the command is logged whatever its value.
-            if (command.Command == Command.SendOrbat && OrbatAvailable != null)
+            if (command.Command == Command.OrbatUpdated && OrbatAvailable != null)
                 OrbatAvailable(this, EventArgs.Empty);
         }
 
         public void SendInit()
         {
-            var outgoing = new TorvavanInitPacket(DateTime.Now.Ticks, 0);
+            var outgoing = new AwesInitPacket(DateTime.Now.Ticks, 0);
             SendPacket(outgoing);
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using Garvelin.ThunderCloud.Client.Whiteboard;
 using System.Net;
 using Garvelin.Core;
 

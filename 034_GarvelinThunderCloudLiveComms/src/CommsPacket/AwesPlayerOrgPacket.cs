@@ -1,4 +1,3 @@
-using Garvelin.ThunderCloud.General;
 using System;
 using System.Linq;
 

@@ -9,6 +9,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Authentication;
 
 using Garvelin.ThunderCloud.LiveComms;
+using CommsPacket = Garvelin.ThunderCloud.LiveComms.CommsPacket;
 using Garvelin.ThunderCloud.LiveComms.CommsPacket;
 
 namespace Garvelin.ThunderCloud.Client.RealtimeServices
@@ -123,7 +124,7 @@ namespace Garvelin.ThunderCloud.Client.RealtimeServices
             {
 				if ((DateTime.Now - _lastPingTime).TotalSeconds > (double)10)
                 {
-                    SendCommandPacket(global::Garvelin.ThunderCloud.LiveComms.CommsPacket.Command.PING);
+                    SendCommandPacket(global::Garvelin.ThunderCloud.LiveComms.CommsPacket.Command.Ping);
                     _lastPingTime = DateTime.Now;
                 }
             }
@@ -324,7 +325,7 @@ namespace Garvelin.ThunderCloud.Client.RealtimeServices
                     _packetsAwaitingAcknowledgment = PacketSerialiser.DeserialisePackets();
                 }
 
-                SendCommandPacket(global::Garvelin.ThunderCloud.LiveComms.CommsPacket.Command.CONNECT);
+                SendCommandPacket(global::Garvelin.ThunderCloud.LiveComms.CommsPacket.Command.Connect);
             }
         }
 
@@ -365,14 +366,14 @@ namespace Garvelin.ThunderCloud.Client.RealtimeServices
 
                 switch (commandPacket.Command)
                 {
-                    case CommsPacket.Command.PONG:
+                    case CommsPacket.Command.PingResponse:
                         //ignore
                         return;
-                    case CommsPacket.Command.DISCONNECT:
+                    case CommsPacket.Command.Disconnect:
                         Console.WriteLine("{0} Client was disconnected by server", GetType().Name);
                         Disconnect();
                         return;
-                    case CommsPacket.Command.CONNECTION_ESTABLISHED:
+                    case CommsPacket.Command.ConnectionEstablished:
                         Console.WriteLine("--- {0} Connection Established", GetType().Name);
                         // Sends are dropped until this point, since SendPacket checks _isReady.
                         _isReady = true;
@@ -400,7 +401,7 @@ namespace Garvelin.ThunderCloud.Client.RealtimeServices
                         return;
                     // A rejection stops reconnects and pings; the break falls through to the end
                     // of the method.
-                    case CommsPacket.Command.REJECTED:
+                    case CommsPacket.Command.ConnectionRefused:
                         _reconnectIfLost = false;
                         ProcessCommand(commandPacket);
                         break;
@@ -511,7 +512,7 @@ namespace Garvelin.ThunderCloud.Client.RealtimeServices
         /// </summary>
         protected void SendPacket(CommsPacket.Packet packet)
         {
-            if (packet.PacketType != CommsPacket.PacketType.LOCATION)
+            if (packet.PacketType != CommsPacket.PacketType.Location)
             {
                 lock (_packetsAwaitingAcknowledgment)
                 {

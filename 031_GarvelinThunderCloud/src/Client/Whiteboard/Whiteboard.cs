@@ -52,23 +52,23 @@ namespace Garvelin.ThunderCloud.Client.Whiteboard
 			Console.WriteLine("ProcessPacket: {0}", command.Command);
 			switch (command.Command)
 			{
-				case Command.DeleteAllAnnotations:
+				case Command.DeleteAll:
 					if (DeleteAll != null)
 						DeleteAll(this, EventArgs.Empty);
 					break;
-				case Command.DeleteAllGroupChat:
+				case Command.DeleteAllText:
 					if (DeleteAllChat != null)
 						DeleteAllChat(this, new DeleteChatEventArgs(false, true));
 					break;
-				case Command.DeleteAllPrivateChat:
+				case Command.DeletePrivateText:
 					if (DeleteAllChat != null)
 						DeleteAllChat(this, new DeleteChatEventArgs(true, false));
 					break;
-				case Command.ChangeGroup:
+				case Command.GroupChanged:
 					if (GroupChanged != null)
 						GroupChanged(this, new Common.EventArgs<int>(command.UserId));
 					break;
-				case Command.ChangeGroupInvite:
+				case Command.GroupInviteArrived:
 					if (GroupInviteReceived != null)
 						GroupInviteReceived(this, EventArgs.Empty);
 					break;
@@ -85,13 +85,13 @@ namespace Garvelin.ThunderCloud.Client.Whiteboard
 			// for dispatch.
 			switch ((PacketType)data[0])
 			{
-				case PacketType.Annotation:
+				case PacketType.Line:
 					LinePacket linePacket = LinePacket.FromBytes(data);
 					if (LineReceived != null)
 						LineReceived(this, new Common.EventArgs<LinePacket>(linePacket));
 					break;
 					
-				case PacketType.Annotation2:
+				case PacketType.Line2:
 					LinePacket2 linePacket2 = LinePacket2.FromBytes(data);
 					if (Line2Received != null)
 						Line2Received(this, new Common.EventArgs<LinePacket2>(linePacket2));
@@ -109,7 +109,7 @@ namespace Garvelin.ThunderCloud.Client.Whiteboard
 						TextReceived(this, new Common.EventArgs<TextPacket>(textPacket));
 					break;
 				
-				case PacketType.PrivateText:
+				case PacketType.Text2:
 					TextPacket2 textPacket2 = TextPacket2.FromBytes(data);
 					if (PrivateTextReceived != null)
 						PrivateTextReceived(this, new Common.EventArgs<TextPacket2>(textPacket2));
@@ -245,7 +245,7 @@ namespace Garvelin.ThunderCloud.Client.Whiteboard
 		public void DeleteAllAnnotations()
 		{
 			Console.WriteLine("Deleting all annotations");
-			CommandPacket packet = new CommandPacket(DateTime.Now.Ticks, Command.DeleteAllAnnotations, ThunderCloudUserId);
+			CommandPacket packet = new CommandPacket(DateTime.Now.Ticks, Command.DeleteAll, ThunderCloudUserId);
 			SendPacket(packet);
 		}
 
@@ -258,13 +258,13 @@ namespace Garvelin.ThunderCloud.Client.Whiteboard
 			if (deletePrivate)
 			{
 				Console.WriteLine("Deleting private text");
-				CommandPacket privateChatPacket = new CommandPacket(DateTime.Now.Ticks, Command.DeleteAllPrivateChat, ThunderCloudUserId);
+				CommandPacket privateChatPacket = new CommandPacket(DateTime.Now.Ticks, Command.DeletePrivateText, ThunderCloudUserId);
 				SendPacket(privateChatPacket);
 			}
 			if (deleteGroup)
 			{
 				Console.WriteLine("Deleting group text");
-				CommandPacket groupChatPacket = new CommandPacket(DateTime.Now.Ticks, Command.DeleteAllGroupChat, ThunderCloudUserId);
+				CommandPacket groupChatPacket = new CommandPacket(DateTime.Now.Ticks, Command.DeleteAllText, ThunderCloudUserId);
 				SendPacket(groupChatPacket);
 			}
 		}

@@ -1,6 +1,5 @@
 using Garvelin.Common;
 using Garvelin.ThunderCloud.Client;
-using Garvelin.ThunderCloud.Client.Whiteboard;
 using Garvelin.ThunderCloud.LiveComms.CommsPacket;
 
 namespace Garvelin.Core
