@@ -1,12 +1,14 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
-using Garvelin.IO;
+using ICSharpCode.SharpZipLib.Zip;
 
 namespace Garvelin.Components.ThunderCloud.Client
 {
     /// <summary>
-    /// Unpacks a downloaded feed archive into the target folder with GarvelinZipper, on a worker
-    /// thread. Progress is reported as 0 when unpacking starts and 100 when it has finished.
+    /// Unpacks a downloaded feed archive into the target folder on a worker thread, creating the
+    /// archive's folders. Progress is 0 at the start, then the share of files unpacked so far, with
+    /// the name of the file just written.
     /// </summary>
     public class ResFileHandlerWrapper : IThunderCloudResFileHandler
     {
@@ -14,11 +16,25 @@ namespace Garvelin.Components.ThunderCloud.Client
         {
             return Task.Run(() =>
             {
+                int fileCount;
+                using (var zipFile = new ZipFile(zipPath))
+                {
+                    fileCount = zipFile.Cast<ZipEntry>().Count(entry => entry.IsFile);
+                }
+
+                var filesDone = 0;
+                var events = new FastZipEvents
+                {
+                    CompletedFile = (sender, e) =>
+                    {
+                        filesDone++;
+                        progressCallback?.Invoke(e.Name, filesDone * 100 / fileCount);
+                    }
+                };
+
                 progressCallback?.Invoke(zipPath, 0);
 
-                GarvelinZipper.Inflate(zipPath, targetPath);
-
-                progressCallback?.Invoke(zipPath, 100);
+                new FastZip(events).ExtractZip(zipPath, targetPath, null);
 
                 return targetPath;
             });

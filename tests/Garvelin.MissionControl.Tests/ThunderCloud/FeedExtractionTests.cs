@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Garvelin.Components.Common;
+using Garvelin.Components.ThunderCloud.Client;
+using Garvelin.Components.ThunderCloud.Client.SubscriptionInfo;
+using ICSharpCode.SharpZipLib.Zip;
+using Moq;
+using Xunit;
+
+namespace Garvelin.MissionControl.Tests.ThunderCloud
+{
+    /// <summary>
+    /// ThunderCloudResFileManager with the program's ResFileHandlerWrapper: a completed chart feed
+    /// download is unpacked, with progress, into the charts folder.
+    /// </summary>
+    public class FeedExtractionTests
+    {
+        // A chart feed archive as the server sends it: a Charts folder with one folder per chart.
+        private static void WriteChartFeed(string zipPath)
+        {
+            using (var zip = new ZipOutputStream(File.Create(zipPath)))
+            {
+                zip.PutNextEntry(new ZipEntry("Charts/North/north.map"));
+                var data = Encoding.ASCII.GetBytes("chart tiles");
+                zip.Write(data, 0, data.Length);
+                zip.CloseEntry();
+            }
+        }
+
+        [Fact]
+        public void CompletedChartDownloadIsUnpackedIntoTheChartsFolder()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "feeds-" + Guid.NewGuid().ToString("N"));
+            var charts = Path.Combine(root, "Charts");
+            Directory.CreateDirectory(charts);
+            var zipPath = Path.Combine(root, "chartfeed-" + Guid.NewGuid().ToString("N") + ".zip");
+            WriteChartFeed(zipPath);
+            try
+            {
+                var downloads = new Mock<IThunderCloudDownloadManager>();
+                var settings = Mock.Of<ITalnotixSettingsManager>(s => s.ChartsDirectory == charts);
+                var manager = new ThunderCloudResFileManager(downloads.Object, Mock.Of<IThunderCloudDemoDataManager>(),
+                    new ResFileHandlerWrapper(), settings, Mock.Of<ITalnotixLogManager>());
+
+                var progress = new ConcurrentQueue<int>();
+                var completed = new BlockingCollection<DownloadProgressEventArgs>();
+                manager.ExtractionProgressed += (s, e) => progress.Enqueue(e.CurrentProgress);
+                manager.ExtractionCompleted += (s, e) => completed.Add(e);
+
+                var feed = new Feed { TypeId = (int)FeedType.Chart, Manifest = new FeedManifest { Files = new List<ManifestFile>() } };
+                var download = new Download("http://127.0.0.1/FeedHandler.ashx", null)
+                {
+                    FileName = Path.GetFileName(zipPath), FilePath = zipPath, Feed = feed
+                };
+                downloads.Raise(d => d.DownloadCompleted += null, new DownloadEventArgs(download));
+
+                DownloadProgressEventArgs done;
+                Assert.True(completed.TryTake(out done, 10000));
+                Assert.Same(feed, done.Feed);
+                Assert.Equal(new[] { 0, 100 }, progress.ToArray());
+                Assert.Equal("chart tiles", File.ReadAllText(Path.Combine(charts, "North", "north.map")));
+                Assert.False(File.Exists(zipPath));
+                Assert.Equal(0, manager.NumberOfFilesExtracting);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+    }
+}
