@@ -20,7 +20,7 @@ namespace Garvelin.ThunderCloud.Client
             : base(ip, port, peerLocationUpdateReceiver, thunderCloudUserId)
         {
             // Enabled follows the TORVAVAN feed setting as it stands at construction.
-            Enabled = SettingsManager.EnableTorvavanFeed;
+            Enabled = SettingsManager.EnableAwesFeed;
             AllowUpdates = false;
             _initialised = true;
         }
@@ -34,7 +34,7 @@ namespace Garvelin.ThunderCloud.Client
             {
                 // The setting is checked again per packet, so turning the feed off stops position
                 // updates even while Enabled stays true.
-                if (!SettingsManager.EnableTorvavanFeed)
+                if (!SettingsManager.EnableAwesFeed)
                     return;
 
                 var packet = PlayerStatusPacket.FromBytes(data);
