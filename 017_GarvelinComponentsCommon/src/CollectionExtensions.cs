@@ -15,7 +15,7 @@ namespace Garvelin.Components.Common
         /// <typeparam name="T1">Type to convert from.</typeparam>
         /// <typeparam name="T2">Type to convert to.</typeparam>
         /// <returns>Source items converted to type T2.</returns>
-        public static IList<T2> Convert<T1, T2>([NotNull] ICollection<T1> c, [NotNull] TypeConvert<T1, T2> typeConvertor)
+        public static IList<T2> Convert<T1, T2>([NotNull] this ICollection<T1> c, [NotNull] TypeConvert<T1, T2> typeConvertor)
         {
             // Capacity is the source count, since every item is converted.
             var l = new List<T2>(c.Count);
@@ -37,7 +37,7 @@ namespace Garvelin.Components.Common
         /// <typeparam name="T1">Type to convert from.</typeparam>
         /// <typeparam name="T2">Type to convert to.</typeparam>
         /// <returns>Source items converted to type T2, that are in the original source collection.</returns>
-        public static IList<T2> Convert<T1, T2>([NotNull] ICollection<T1> c, [NotNull] TypeConvert<T1, T2> typeConvertor, [NotNull] Function<T1, bool> filter)
+        public static IList<T2> Convert<T1, T2>([NotNull] this ICollection<T1> c, [NotNull] TypeConvert<T1, T2> typeConvertor, [NotNull] Function<T1, bool> filter)
         {
             // Half the source count is only a starting capacity; the list grows if more items
             // pass.
@@ -64,7 +64,7 @@ namespace Garvelin.Components.Common
         /// <param name="c1">Collection containg items to copy to collection c2.</param>
         /// <param name="c2">Collection to add values to.</param>
         /// <param name="typeConvertor">Function that converts one type to another.</param>
-        public static void CopyCollectionToCollection<T1, T2>([NotNull] IEnumerable<T1> c1, [NotNull] ICollection<T2> c2, [NotNull] TypeConvert<T1, T2> typeConvertor)
+        public static void CopyCollectionToCollection<T1, T2>([NotNull] this IEnumerable<T1> c1, [NotNull] ICollection<T2> c2, [NotNull] TypeConvert<T1, T2> typeConvertor)
         {
             // Appends to c2 without clearing it, so existing items stay ahead of the new ones.
             foreach (var item in c1)
@@ -219,7 +219,7 @@ namespace Garvelin.Components.Common
         /// <param name="searchFunction">The function containing the search criteria.</param>
         /// <typeparam name="T">Element type.</typeparam>
         /// <returns>First of current look.</returns>
-        public static T Find<T>([NotNull] IEnumerable<T> collection, [NotNull] Function<T, bool> searchFunction)
+        public static T Find<T>([NotNull] this IEnumerable<T> collection, [NotNull] Function<T, bool> searchFunction)
         {
             // Stops at the first match. With no match default(T) is returned, which cannot be told
             // apart from a matching default value.
@@ -268,7 +268,7 @@ namespace Garvelin.Components.Common
         /// <param name="collection">Collection to fetch matching values from.</param>
         /// <param name="searchFunction">The function containing the search criteria.</param>
         /// <typeparam name="T">Element type.</typeparam>
-        public static List<T> FindAll<T>([NotNull] IEnumerable<T> collection, [NotNull] Function<T, bool> searchFunction)
+        public static List<T> FindAll<T>([NotNull] this IEnumerable<T> collection, [NotNull] Function<T, bool> searchFunction)
         {
             // Matches keep their source order.
             var l = new List<T>();
@@ -292,7 +292,7 @@ namespace Garvelin.Components.Common
         /// <param name="collection">Collection to fetch matching values from.</param>
         /// <param name="searchFunction">The function containing the search criteria.</param>
         /// <typeparam name="T">Element type.</typeparam>
-        public static List<T> FindAll<T>([NotNull] IList<T> collection, [NotNull] Function<T, bool> searchFunction)
+        public static List<T> FindAll<T>([NotNull] this IList<T> collection, [NotNull] Function<T, bool> searchFunction)
         {
             var l = new List<T>();
 
@@ -544,7 +544,7 @@ namespace Garvelin.Components.Common
         }
 
         [NotNull]
-        public static IList<T> Distinct<T>([NotNull] ICollection<T> items, Function<T, T, bool> comparer)
+        public static IList<T> Distinct<T>([NotNull] this ICollection<T> items, Function<T, T, bool> comparer)
         {
             var l = new List<T>();
 

@@ -11,7 +11,7 @@ namespace Garvelin.Components.Common.Extensions
         /// Keeps order and count; the target list is sized to the source up front.
         /// </summary>
         public static IList<T2> Convert<T1, T2>(
-            [NotNull] this ICollection<T1> c, [NotNull] TypeConvert<T1, T2> typeConvertor)
+            [NotNull] ICollection<T1> c, [NotNull] TypeConvert<T1, T2> typeConvertor)
         {
             var c2 = new List<T2>(c.Count);
             CopyCollectionToCollection(c, c2, typeConvertor);
@@ -19,7 +19,7 @@ namespace Garvelin.Components.Common.Extensions
         }
 
         public static IList<T2> Convert<T1, T2>(
-            [NotNull] this ICollection<T1> c,
+            [NotNull] ICollection<T1> c,
             [NotNull] TypeConvert<T1, T2> typeConvertor,
             [NotNull] Function<T1, bool> filter)
         {
@@ -38,7 +38,7 @@ namespace Garvelin.Components.Common.Extensions
         }
 
         public static void CopyCollectionToCollection<T1, T2>(
-            [NotNull] this IEnumerable<T1> c1, [NotNull] ICollection<T2> c2, [NotNull] TypeConvert<T1, T2> typeConvertor)
+            [NotNull] IEnumerable<T1> c1, [NotNull] ICollection<T2> c2, [NotNull] TypeConvert<T1, T2> typeConvertor)
         {
             foreach (var item in c1)
             {
@@ -144,7 +144,7 @@ namespace Garvelin.Components.Common.Extensions
         /// item.
         /// </summary>
         public static T Find<T>(
-            [NotNull] this IEnumerable<T> collection, [NotNull] Function<T, bool> searchFunction)
+            [NotNull] IEnumerable<T> collection, [NotNull] Function<T, bool> searchFunction)
         {
             foreach (var item in collection)
             {
@@ -157,7 +157,7 @@ namespace Garvelin.Components.Common.Extensions
         }
 
         public static T Find<T>(
-            [NotNull] this IList<T> collection, [NotNull] Function<T, bool> searchFunction)
+            [NotNull] IList<T> collection, [NotNull] Function<T, bool> searchFunction)
         {
             var l = collection.Count;
             for (int i = 0; i < l; ++i)
@@ -172,7 +172,7 @@ namespace Garvelin.Components.Common.Extensions
         }
 
         public static List<T> FindAll<T>(
-            [NotNull] this IEnumerable<T> collection, [NotNull] Function<T, bool> searchFunction)
+            [NotNull] IEnumerable<T> collection, [NotNull] Function<T, bool> searchFunction)
         {
             var collect = new List<T>();
             foreach (var item in collection)
@@ -186,7 +186,7 @@ namespace Garvelin.Components.Common.Extensions
         }
 
         public static List<T> FindAll<T>(
-            [NotNull] this IList<T> collection, [NotNull] Function<T, bool> searchFunction)
+            [NotNull] IList<T> collection, [NotNull] Function<T, bool> searchFunction)
         {
             var collect = new List<T>();
             var l = collection.Count;
@@ -353,7 +353,7 @@ namespace Garvelin.Components.Common.Extensions
         /// comparer gets the new item first and the kept item second.
         /// </summary>
         [NotNull]
-        public static IList<T> Distinct<T>([NotNull] this ICollection<T> items, Function<T, T, bool> comparer)
+        public static IList<T> Distinct<T>([NotNull] ICollection<T> items, Function<T, T, bool> comparer)
         {
             var list = new List<T>();
 
