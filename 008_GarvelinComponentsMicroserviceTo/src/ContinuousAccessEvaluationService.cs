@@ -125,7 +125,7 @@ namespace Garvelin.Components.Microservice.TokenExchange
             // Pauses the timer for the length of the poll so a slow exchange, with up to three
             // one-second retries, never overlaps the next tick. The finally block is the only
             // place that resumes it.
-            _ = _timer.Change(Timeout.Infinite, Timeout.Infinite);
+            _timer.Change(Timeout.Infinite, Timeout.Infinite);
 
             using var cts = new CancellationTokenSource();
             // Nothing ever cancels this source, so the callback never runs. Cancellation is still

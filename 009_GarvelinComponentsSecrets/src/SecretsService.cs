@@ -164,7 +164,7 @@ namespace Garvelin.Components.Secrets
                     throw new SecretsServiceException("network unavailable");
                 }
 
-                if (_lifecycle.CurrentState != AppLifecycleState.Foreground)
+                if (_lifecycle.CurrentState != AppLifecycleState.Activated)
                 {
                     throw new SecretsServiceException("app not foreground");
                 }

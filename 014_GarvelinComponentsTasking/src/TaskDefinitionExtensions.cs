@@ -1,4 +1,4 @@
-using Talnotix.Core;
+using Garvelin.Components.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

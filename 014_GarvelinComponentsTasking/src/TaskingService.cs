@@ -1,4 +1,4 @@
-using OBBETIX.Standard.RESTServices.Extensions;
+using Garvelin.Components.Common.Extensions;
 using Talnotix.Core;
 using Garvelin.Components.Authentication;
 using Garvelin.Components.Common;

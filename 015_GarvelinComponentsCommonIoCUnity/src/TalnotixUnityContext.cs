@@ -1,3 +1,4 @@
+using Garvelin.Components.Common.Extensions;
 using Unity;
 
 namespace Garvelin.Components.Common.IoC.Unity
@@ -18,7 +19,22 @@ namespace Garvelin.Components.Common.IoC.Unity
         protected override TService GetService<TService>()
         {
             // Resolution failures surface as exceptions from the container.
-            return IoCProvider.Resolve<TService>();
+            try
+            {
+                return IoCProvider.Resolve<TService>();
+            }
+            catch (ResolutionFailedException e)
+            {
+                // TalnotixContext.GetService swallows this exception, so its cause (which
+                // dependency could not be built, and why) is logged here before it is lost. A
+                // failed look-up of the log manager itself is not logged, which would recurse.
+                if (typeof(TService) != typeof(ITalnotixLogManager))
+                {
+                    this.Error("cannot resolve " + typeof(TService).Name, e);
+                }
+
+                throw;
+            }
         }
     }
 }

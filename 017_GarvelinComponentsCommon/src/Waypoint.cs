@@ -83,7 +83,7 @@ namespace Garvelin.Components.Common
 
 
         public Waypoint(int id, string name, double latitude, double longitude, float altitude, int pathOrder,
-            WaypointType type) : this(id, name, string.Empty, 0, latitude, longitude, altitude, pathOrder, type)
+            WaypointType type = WaypointType.Standard) : this(id, name, string.Empty, 0, latitude, longitude, altitude, pathOrder, type)
         {
         }
 

@@ -2,7 +2,6 @@ using Garvelin.Components.Authentication;
 using Garvelin.Components.Common;
 using Garvelin.Components.Common.Extensions;
 using Garvelin.Components.Common.Services;
-using Garvelin.Components.Common.Utils;
 using Garvelin.Components.Microservice;
 using Garvelin.Components.Notification.DataTransferObjects;
 using System;
@@ -105,7 +104,7 @@ namespace Garvelin.Components.Notification
                 // Init leaves state INIT when the network is unreachable, the token is null or an
                 // exception was swallowed. It is retried every 2–4 s until state changes or the
                 // app goes Inactive.
-                while (_state == State.INIT && _appLifecycle.CurrentState != AppLifecycleState.Inactive)
+                while (_state == State.GettingReady && _appLifecycle.CurrentState != AppLifecycleState.Deactivated)
                 {
                     // Next(2, 5) yields 2, 3 or 4, so the wait is 2–4 seconds.
                     await Task.Delay(new Random().Next(2, 5) * 1000);
@@ -120,7 +119,7 @@ namespace Garvelin.Components.Notification
         public void EnsureShutdown()
         {
             // Unlocked fast path; Shutdown checks again under the lock.
-            if (_state == State.NONE)
+            if (_state == State.NotReady)
             {
                 return;
             }
@@ -152,9 +151,9 @@ namespace Garvelin.Components.Notification
 
                 // ChangeState takes _stateLock again. Monitor locks are re-entrant, so this thread
                 // does not block itself.
-                if (_state != State.INIT)
+                if (_state != State.GettingReady)
                 {
-                    ChangeState(State.INIT);
+                    ChangeState(State.GettingReady);
                 }
 
                 // When unreachable, state stays INIT so the EnsureInit loop tries again.
@@ -180,7 +179,7 @@ namespace Garvelin.Components.Notification
                                 // Order matters: the connection must exist and state must be
                                 // START, because TryConnect returns at once unless state is START.
                                 CreateConnection(url, credentials.AccessToken, userId, organisationId, operationId); //NOTE: this creates the SignalR Connection instance
-                                ChangeState(State.START);
+                                ChangeState(State.Connecting);
                                 TryConnect();                                                                        //this tries the connection and launches a task which retries
                             }
                             else
@@ -194,7 +193,7 @@ namespace Garvelin.Components.Notification
                             _actx.Error("no url available", Tag);
                             // ERROR ends the EnsureInit loop; only a new EnsureInit call after
                             // Shutdown starts over.
-                            ChangeState(State.ERROR);
+                            ChangeState(State.Failed);
                         }
 
                         // Cleared after any pass without an exception, even if no url or token was
@@ -225,7 +224,7 @@ namespace Garvelin.Components.Notification
         /// </summary>
         private bool CheckActive()
         {
-            if (_state == State.START || _state == State.RUNNING)
+            if (_state == State.Connecting || _state == State.Ready)
             {
                 return true;
             }
@@ -251,9 +250,9 @@ namespace Garvelin.Components.Notification
 
                 lock (_stateLock)
                 {
-                    if (_state == State.RUNNING)
+                    if (_state == State.Ready)
                     {
-                        ChangeState(State.START);
+                        ChangeState(State.Connecting);
                         TryConnect(); //attempt to restart again, NOTE: TaskLauncherService handles reconnect attempts
                     }
                 }
@@ -270,14 +269,14 @@ namespace Garvelin.Components.Notification
         /// </summary>
         private void TryConnect()
         {
-            if (_state != State.START)
+            if (_state != State.Connecting)
             {
                 return;
             }
 
             _taskLauncherService.LaunchTask(async () =>
             {
-                while (_state == State.START && _appLifecycle.CurrentState != AppLifecycleState.Inactive)
+                while (_state == State.Connecting && _appLifecycle.CurrentState != AppLifecycleState.Deactivated)
                 {
                     int delay = 0;
                     try
@@ -289,7 +288,7 @@ namespace Garvelin.Components.Notification
                             cts.CancelAfter(SIGNALR_MAX_CONNECTION_ATTEMPT_TIMEOUT);
                             await _connectionWrapper.StartAsync(cts.Token);
                             _actx.Info("Connect OK", Tag);
-                            ChangeState(State.RUNNING);
+                            ChangeState(State.Ready);
                             _alreadyLoggedConnectFailure = false;
                             cts.Dispose();
                         }
@@ -303,7 +302,7 @@ namespace Garvelin.Components.Notification
                     {
                         // Matched on message text and inner exception type. Host, auth and timeout
                         // failures wait 10 minutes; other errors wait 2–4 s.
-                        if (e.Message.Contains("No such host") || e.Message.Contains("Unauthorized") || e.InnerException is AuthenticationException || e.InnerException is TimeoutException)
+                        if (e.Message.Contains("No such host") || e.Message.Contains("Unauthorized") || e.InnerException is System.Security.Authentication.AuthenticationException || e.InnerException is TimeoutException)
                         {
                             delay = 10 * 60 * 1000; // back off for 10 minutes (NOTE: for logging and managing user expectation in the event of 401 or other errors outside of control)
                         }
@@ -316,7 +315,7 @@ namespace Garvelin.Components.Notification
                     }
 
                     // continue to back-off / retry
-                    if (_state == State.START)
+                    if (_state == State.Connecting)
                     {
                         if (delay == 0)
                         {
@@ -425,14 +424,14 @@ namespace Garvelin.Components.Notification
         /// </summary>
         private void Shutdown()
         {
-            if (_state == State.NONE)
+            if (_state == State.NotReady)
             {
                 return;
             }
 
             lock (_stateLock)
             {
-                if (_state == State.NONE)
+                if (_state == State.NotReady)
                 {
                     return;
                 }
@@ -440,12 +439,12 @@ namespace Garvelin.Components.Notification
                 try
                 {
                     // Init sets ERROR without building a connection, so there is nothing to stop.
-                    if (_state != State.ERROR)
+                    if (_state != State.Failed)
                     {
                         DestroyConnection();
                     }
 
-                    ChangeState(State.NONE);
+                    ChangeState(State.NotReady);
                 }
                 catch (Exception e)
                 {

@@ -74,7 +74,7 @@ namespace Garvelin.Components.Common.Extensions
         /// <summary>
         /// Always returns true after logging, so callers can use it inside exception filters.
         /// </summary>
-        public static bool HandleUnexpected(this ITalnotixContext context, string msg, Exception exc, string tag = null)
+        public static bool HandleUnexpected(this ITalnotixContext context, string msg, Exception exc = null, string tag = null)
         {
             context?.Error(msg, exc, tag);
             return true;
