@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Garvelin.Components.Authentication;
+using Garvelin.Components.Common;
+using Garvelin.Components.Common.IoC.Unity;
+using Garvelin.Components.Common.Services;
+using Garvelin.Components.Microservice;
+using Garvelin.Components.Network;
+using Garvelin.Components.Notification;
+using Moq;
+using Unity;
+using Xunit;
+
+namespace Garvelin.MissionControl.Tests.Notification
+{
+    public class NotificationManagerTests
+    {
+        /// <summary>
+        /// Stands in for the SignalR hub connection (the manager's own seam for it).
+        /// </summary>
+        private class HubConnection : IConnectionWrapper
+        {
+            public string Url { get; private set; }
+            public Func<Task<string>> TokenProvider;
+            public Action<string> PushNotification;
+            public Func<Exception, Task> Closed { get; set; }
+
+            public void BuildConnection(string url, Func<Task<string>> accessTokenProvider)
+            {
+                Url = url;
+                TokenProvider = accessTokenProvider;
+            }
+
+            public void On<T>(string actionName, Action<T> handleAction)
+            {
+                if (actionName == "PushNotification") PushNotification = (Action<string>)(object)handleAction;
+            }
+
+            public Task StartAsync() => Task.CompletedTask;
+            public Task StartAsync(CancellationToken token) => Task.CompletedTask;
+            public Task StopAsync() => Task.CompletedTask;
+        }
+
+        [Fact]
+        public async Task PushedAssetAddedMessageBecomesToastAndAssetAddedEvent()
+        {
+            var context = new TalnotixUnityContext();
+            var container = context.IoCProvider;
+            container.RegisterInstance(Mock.Of<ITalnotixLogManager>());
+            container.RegisterInstance(Mock.Of<ITalnotixNetworkManager>(n => n.IsReachable()));
+            container.RegisterInstance<ITalnotixJsonManager>(new TalnotixJsonNewton(context));
+            container.RegisterInstance<ITaskLauncherService>(new TaskLauncherService(Mock.Of<IMainThreadDispatcher>(), null));
+            container.RegisterInstance<IAppLifecycleEventsSource>(new NullAppLifecycleEventsSource());
+            container.RegisterInstance(Mock.Of<IDiscoveryService>(d =>
+                d.ResolveEndpointUrl("garvelin.notificationmanager", "inform", CancellationToken.None) == Task.FromResult("https://127.0.0.1:9/inform/inform")));
+            container.RegisterInstance(Mock.Of<IOAuthController>(c =>
+                c.GetOAuthCredentials(CancellationToken.None) == Task.FromResult(Mock.Of<IOAuthCredentials>(o => o.AccessToken == "t1"))));
+            var hub = new HubConnection();
+            var toast = new Mock<IToastProvider>();
+            var manager = new NotificationManagerV1(context, hub);
+            var states = new List<State>();
+            manager.OnStateChange = states.Add;
+            object added = null;
+            manager.OnAssetAddedToOperation += (sender, e) => added = sender;
+
+            manager.EnsureInit("user-1", "org-1", "op-1", toast.Object);
+            hub.PushNotification("{\"NotificationType\":\"AssetAddedToOperation\",\"Timestamp\":\"2026-12-13T10:00:00Z\",\"ChangedBy\":\"ops\"," +
+                "\"OperationId\":\"op-1\",\"AssetId\":\"a-7\",\"AssetName\":\"van7\",\"AssetDisplayName\":\"Van 7\"}");
+
+            Assert.Equal("https://127.0.0.1:9/inform?userId=user-1&operationId=op-1&organisationId=org-1", hub.Url);
+            Assert.Equal("t1", await hub.TokenProvider());
+            Assert.Equal(new List<State> { State.GettingReady, State.Connecting, State.Ready }, states);
+            var model = Assert.IsType<AssetAddedToOperationModel>(added);
+            Assert.Equal("a-7", model.AssetId);
+            Assert.Equal("op-1", model.OperationId);
+            Assert.Equal("ops", model.ChangedBy);
+            toast.Verify(t => t.ShowToastShort("Asset 'Van 7' has been added to your Operation"));
+        }
+    }
+}
