@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Garvelin.MissionControl.Tests.Obbetix
 {
+    [Collection(BlockingCallsCollection.Name)]
     public class OperationAssetsModelTests
     {
         private static readonly Guid Organisation = Guid.NewGuid();

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Garvelin.MissionControl.Tests.Obbetix
 {
+    [Collection(BlockingCallsCollection.Name)]
     public class TalnotixDispatchManagerTests
     {
         [Fact]
