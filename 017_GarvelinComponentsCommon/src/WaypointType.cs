@@ -15,6 +15,7 @@ namespace Garvelin.Components.Common
 		Blank = 7,
 		Towns = 8,
 		Coordinate = 9,
-		Unknown = 10
+		Unknown = 10,
+		Marker = 11
 	}
 }

@@ -71,7 +71,7 @@ namespace PRITEDEX.Freedom.Domain
             return colorValue;
         }
 
-        public static Color StringToColor(string colorName)
+        public static Color StringToColor(this string colorName)
         {
             try
             {
