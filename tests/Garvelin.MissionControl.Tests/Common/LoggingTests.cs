@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Garvelin.MissionControl.Tests.Common
 {
+    [Collection(BlockingCallsCollection.Name)]
     public class LoggingTests
     {
         [Fact]
