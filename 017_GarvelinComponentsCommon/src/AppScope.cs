@@ -15,6 +15,7 @@ namespace Garvelin.Components.Common
         Desktop = 0x10,
         Server = 0x20,
         Airport = 0x40,
-        Civil = 0x80
+        Civil = 0x80,
+        Garvelin = 0x100
     }
 }

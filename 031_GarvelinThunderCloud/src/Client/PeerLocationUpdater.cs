@@ -35,7 +35,7 @@ namespace Garvelin.ThunderCloud.Client
 			{
 				// Altitude is sent only in the garveLin app scope and is zero otherwise; a
 				// negative speed is sent as zero.
-				var pkt = new LocationPacket(DateTime.UtcNow.Ticks, ThunderCloudUserId, (float)latitude, (float)longitude, Garvelin.Core.SettingsManager.AppScope == Garvelin.Components.Common.AppScope.garveLin ? altitude : (ushort)0, heading, speedMetresPerSecond < 0 ? 0 : speedMetresPerSecond, colour);
+				var pkt = new LocationPacket(DateTime.UtcNow.Ticks, ThunderCloudUserId, (float)latitude, (float)longitude, Garvelin.Core.SettingsManager.AppScope == Garvelin.Components.Common.AppScope.Garvelin ? altitude : (ushort)0, heading, speedMetresPerSecond < 0 ? 0 : speedMetresPerSecond, colour);
 				SendPacket(pkt);
 			}
 			catch (Exception ex)

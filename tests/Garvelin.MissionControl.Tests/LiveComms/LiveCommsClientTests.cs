@@ -15,7 +15,7 @@ namespace Garvelin.MissionControl.Tests.LiveComms
     /// </summary>
     public class LiveCommsClientTests
     {
-        private static void Write(NetworkStream stream, Packet packet)
+        internal static void Write(NetworkStream stream, Packet packet)
         {
             var bytes = packet.ToBytes();
             stream.Write(BitConverter.GetBytes(bytes.Length), 0, 4);
@@ -35,7 +35,7 @@ namespace Garvelin.MissionControl.Tests.LiveComms
         }
 
         // The next packet the client sends, skipping its pings.
-        private static Packet Read(NetworkStream stream)
+        internal static Packet Read(NetworkStream stream)
         {
             while (true)
             {
