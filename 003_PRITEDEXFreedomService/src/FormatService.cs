@@ -762,10 +762,13 @@ namespace PRITEDEX.Freedom.Service
                 case CoordinateFormat.DegreesDecimalMinutes:
                 case CoordinateFormat.DegreesMinutes:
                 case CoordinateFormat.DegreesMinutesSeconds:
-                case CoordinateFormat.ICAO_FPL:
                     // The format-specific text is not checked; ParseCoordinatePart accepts any of
                     // these layouts and throws a parse exception on malformed numbers.
                     return new Location(ParseCoordinatePart(latitude), ParseCoordinatePart(longitude), 0);
+                case CoordinateFormat.ICAO_FPL:
+                    // ddmmN and dddmmE have nothing between degrees and minutes, so a space goes
+                    // in before the two minute figures.
+                    return new Location(ParseCoordinatePart(latitude.Insert(latitude.Length - 3, " ")), ParseCoordinatePart(longitude.Insert(longitude.Length - 3, " ")), 0);
                 case CoordinateFormat.OSGB:
                     var wgs84 = OrdnanceSurveyGridConvertor.Wgs84LatLonFromOsGridRef(latitude);
                     return wgs84;
