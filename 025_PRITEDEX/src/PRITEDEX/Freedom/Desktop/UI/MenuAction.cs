@@ -5,7 +5,6 @@ using System.IO;
 using Garvelin.Common;
 using System.Drawing;
 using Garvelin.Components.Common;
-using PRITEDEX.Freedom.Desktop.Service.Formatting;
 
 namespace PRITEDEX.Freedom.Desktop.UI
 {

@@ -562,7 +562,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			// 
 			// _txtTotalDistance
 			// 
-			_txtTotalDistance.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Decimal;
+			_txtTotalDistance.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.NumericDecimal;
 			_txtTotalDistance.BackColor = Color.FromArgb(234, 234, 239);
 			_txtTotalDistance.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular, GraphicsUnit.Point, 0);
 			_txtTotalDistance.ForeColor = SystemColors.WindowText;
@@ -581,7 +581,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			// 
 			// _txtAverageGroundSpeed
 			// 
-			_txtAverageGroundSpeed.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Decimal;
+			_txtAverageGroundSpeed.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.NumericDecimal;
 			_txtAverageGroundSpeed.BackColor = Color.FromArgb(234, 234, 239);
 			_txtAverageGroundSpeed.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular, GraphicsUnit.Point, 0);
 			_txtAverageGroundSpeed.ForeColor = SystemColors.WindowText;
@@ -900,7 +900,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			// 
 			// _txtGlobalMagneticVariation
 			// 
-			_txtGlobalMagneticVariation.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Integer;
+			_txtGlobalMagneticVariation.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Numeric;
 			_txtGlobalMagneticVariation.AutoNormalise = false;
 			_txtGlobalMagneticVariation.BackColor = Color.Transparent;
 			_txtGlobalMagneticVariation.FormatString = "0";
@@ -920,7 +920,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			// 
 			// _txtAirspeed
 			// 
-			_txtAirspeed.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Decimal;
+			_txtAirspeed.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.NumericDecimal;
 			_txtAirspeed.BackColor = Color.Transparent;
 			_txtAirspeed.FormatString = "0.#";
 			_txtAirspeed.HasError = false;
@@ -955,7 +955,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			// 
 			// _txtTotalFuelBurn
 			// 
-			_txtTotalFuelBurn.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Decimal;
+			_txtTotalFuelBurn.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.NumericDecimal;
 			_txtTotalFuelBurn.BackColor = Color.FromArgb(230, 230, 235);
 			_txtTotalFuelBurn.FormatString = "0.#";
 			_txtTotalFuelBurn.HasError = false;
@@ -972,7 +972,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			// 
 			// _txtReserveFuel
 			// 
-			_txtReserveFuel.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Decimal;
+			_txtReserveFuel.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.NumericDecimal;
 			_txtReserveFuel.BackColor = Color.White;
 			_txtReserveFuel.FormatString = "0.#";
 			_txtReserveFuel.HasError = false;
@@ -992,7 +992,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			// 
 			// _txtTaxiFuel
 			// 
-			_txtTaxiFuel.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Decimal;
+			_txtTaxiFuel.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.NumericDecimal;
 			_txtTaxiFuel.BackColor = Color.White;
 			_txtTaxiFuel.FormatString = "0.#";
 			_txtTaxiFuel.HasError = false;
@@ -1012,7 +1012,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			// 
 			// _txtRouteFuelBurn
 			// 
-			_txtRouteFuelBurn.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Decimal;
+			_txtRouteFuelBurn.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.NumericDecimal;
 			_txtRouteFuelBurn.BackColor = Color.FromArgb(230, 230, 235);
 			_txtRouteFuelBurn.FormatString = "0.#";
 			_txtRouteFuelBurn.HasError = false;

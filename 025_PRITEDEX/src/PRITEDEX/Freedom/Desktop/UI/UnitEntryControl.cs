@@ -365,7 +365,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             // _txtValue
             // 
             _txtValue.AllowedCharactersRegex = null;
-            _txtValue.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Decimal;
+            _txtValue.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.NumericDecimal;
             _txtValue.BackColor = Color.White;
             _txtValue.Dock = DockStyle.Fill;
             _txtValue.FontOverride = false;

@@ -49,7 +49,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             // 
             // _txtWindDirectionDegrees
             // 
-            this._txtWindDirectionDegrees.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Numbers;
+            this._txtWindDirectionDegrees.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Numeric;
             this._txtWindDirectionDegrees.FormatString = "000";
             this._txtWindDirectionDegrees.HasError = false;
             this._txtWindDirectionDegrees.IsHtmlVisible = true;
@@ -79,7 +79,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             // 
             // _txtWindSpeedKnots
             // 
-            this._txtWindSpeedKnots.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Numbers;
+            this._txtWindSpeedKnots.AllowedContent = GarvelinTextBox.GarvelinTextBoxAllowedContent.Numeric;
             this._txtWindSpeedKnots.FormatString = "00";
             this._txtWindSpeedKnots.HasError = false;
             this._txtWindSpeedKnots.IsHtmlVisible = true;

@@ -1,0 +1,24 @@
+using System.Windows.Forms;
+
+namespace Garvelin.Desktop.Controls
+{
+    /// <summary>
+    /// The grid of the program's lists; its column headers are vocabulary keys, looked up when the
+    /// grid is created.
+    /// </summary>
+    public class GarvelinDataGridView : DataGridView
+    {
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+
+            if (!DesignMode)
+            {
+                foreach (DataGridViewColumn column in Columns)
+                {
+                    column.HeaderText = PRITEDEX.Freedom.Service.VocabularyService.Instance.GetText(column.HeaderText);
+                }
+            }
+        }
+    }
+}
