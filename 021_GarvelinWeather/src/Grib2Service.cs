@@ -4,7 +4,6 @@ using System.IO;
 using System.Threading.Tasks;
 using Garvelin.Common;
 using Garvelin.Weather.Grib2;
-using Seaware.GribCS.Grib2;
 
 namespace Garvelin.Weather
 {
@@ -52,41 +51,11 @@ namespace Garvelin.Weather
             {
                 try
                 {
-                    using (var fi = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    foreach (var entry in Grib2Reader.Decode(path))
                     {
-                        Grib2Input gi = new Grib2Input(fi);
-                        gi.scan(false, false);
-                        for (var iy = 0; iy < gi.Records.Count; iy++)
+                        if (entry.DataF != null)
                         {
-                            var Record = (Grib2Record)gi.Records[iy];
-                            Grib2Data gd = new Grib2Data(fi);
-                            float[] Data = gd.getData(Record.getGdsOffset(), Record.getPdsOffset());
-                            float min = float.MaxValue;
-                            float max = float.MinValue;
-                            if (Data != null)
-                            {
-                                for (int i = 0, length = Data.Length; i < length; i++)
-                                {
-                                    // Values at or below -9998 are treated as missing and kept out
-                                    // of the minimum and maximum.
-                                    if (Data[i] > -9998f)
-                                    {
-                                        min = Math.Min(min, Data[i]);
-                                        max = Math.Max(max, Data[i]);
-                                    }
-                                }
-
-                                var res = new Grib2Entry(Grib2Type.Meteorological)
-                                {
-                                    ProductDefinitionTemplate4_0 = new ProductDefinitionTemplate4_0
-                                    {
-                                        ParameterCategory = (CodeTable4_1)Record.PDS.ParameterCategory,
-                                        ParameterNumber = (byte)Record.PDS.ParameterNumber
-                                    },
-                                    DataF = Data
-                                };
-                                results.Add(res);
-                            }
+                            results.Add(entry);
                         }
                     }
                 }

@@ -31,7 +31,7 @@ namespace Garvelin.Weather.Grib2
             // The bit reader only moves forward through this stream, and nothing rewinds it. A
             // second call to ComplexUnpackingWithSpatial continues from where the first stopped.
             raf = new MemoryStream(section.Bytes);
-            _sw = new StreamWriter($"/Users/devuser/Desktop/gribout/newgrib{DateTime.Now.Ticks}.txt");
+            _sw = StreamWriter.Null;
         }
 
         public float[] ComplexUnpackingWithSpatial()
@@ -114,7 +114,7 @@ namespace Garvelin.Weather.Grib2
             }
 
             int[] X1 = new int[(int) numberOfGroupsNG];
-            var nb = _template.NumberOfBitsUsedForGroupWidths;
+            var nb = _template.BitDepth;
             _sw.WriteLine("DS nb="+nb);
             // Resetting bitPos drops the unread bits of the current byte, so each block of group
             // data starts at the next byte boundary.
@@ -127,13 +127,13 @@ namespace Garvelin.Weather.Grib2
             }
 
             int[] NB = new int[(int) numberOfGroupsNG];
-            nb = _template.ReferenceForGroupWidths;
+            nb = _template.NumberOfBitsUsedForGroupWidths;
             _sw.WriteLine("DS nb="+nb);
             bitPos = 0;
             bitBuf = 0;
             for (var i = 0; i < numberOfGroupsNG; i++)
             {
-                NB[i] = bits2UInt(nb, raf);
+                NB[i] = _template.ReferenceForGroupWidths + bits2UInt(nb, raf);
                 _sw.WriteLine("DS NB[ i ]=" + NB[i]);
             }
 

@@ -33,7 +33,7 @@ namespace Garvelin.Weather.Grib2
         /// Reads 4 big-endian bytes at start as an IEEE float. BitConverter reads in host order, so
         /// the reversal gives the right value on little-endian hosts.
         /// </summary>
-        public static Single Ieeefloat(Byte[] bytes, Int32 start)
+        public static Single Ieeefloat(this Byte[] bytes, Int32 start)
         {
             bytes = Swap(bytes, start, 4);
             return BitConverter.ToSingle(bytes, 0);

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Garvelin.Common;
 using Garvelin.Components.Network;
 using Garvelin.Core;
-using Garvelin.iOSSupport;
 
 namespace Garvelin.Weather.Grib2
 {
