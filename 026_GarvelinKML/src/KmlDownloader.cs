@@ -56,7 +56,7 @@ namespace Garvelin.KML
                 while (!_discoveryService.IsReady)
                 {
                     await Task.Delay(1000);
-                    if (_lifecycle.CurrentState == AppLifecycleState.Disposing) return;
+                    if (_lifecycle.CurrentState == AppLifecycleState.Destroying) return;
                     await _discoveryService.ResolveEndpointUrl(MicroserviceConfig.GarvelinKmlWebfeed);
                 }
 
@@ -64,7 +64,7 @@ namespace Garvelin.KML
                 // The flag is set only after the set is filled, so readers never see a partly
                 // built whitelist as complete.
                 _urlWhiteListPopulated = true;
-            }, TaskLaunchOption.LongRunning);
+            }, TaskLaunchOption.Background);
         }
 
         public async Task DownloadKmlFileAsync(string url, KmlFile kmlFile)
@@ -184,7 +184,7 @@ namespace Garvelin.KML
                     // without it.
                     if (_urlWhiteListPopulated && _urlWhiteList.Contains(modUrl.Host.ToLowerInvariant()))
                     {
-                        var credentials = await _storage.GetCredentials();
+                        var credentials = await _storage.GetCredentials(CancellationToken.None);
                         // A whitelisted host with no usable token throws, and the outer catch
                         // turns that into a null result.
                         if (credentials == null || string.IsNullOrEmpty(credentials.AccessToken))

@@ -329,7 +329,7 @@ namespace Garvelin.KML
 			}
 			catch (Exception e)
 			{
-				Logging.Instance.LogError("Error: Failed to read KML ", DocumentManager.StripPath(Path));
+				Logging.Instance.LogError("Error: Failed to read KML ", Garvelin.IO.FileHelper.ShortPath(Path));
 				Logging.Instance.LogError("Error is", e.Message);
 			}
 		}

@@ -55,7 +55,7 @@ namespace Garvelin.KML
             _secretsService = UIContext.Actx.GetService<ISecretsService>(false);
             // Starts from the current lifecycle state. The events then keep the flag in step for
             // the refresh timer.
-            _isAppActive = _appLifecycle.CurrentState == Components.Common.Services.AppLifecycleState.Active;
+            _isAppActive = _appLifecycle.CurrentState == Components.Common.Services.AppLifecycleState.Activated;
             _appLifecycle.Deactivated += OnAppDeactivated;
             _appLifecycle.Activated += OnAppActivated;
             SettingsManager.ListAllEnabled("KML");
@@ -130,7 +130,7 @@ namespace Garvelin.KML
                 Logging.Instance.LogInformation("Loading KML..");
 
                 ReloadAllInner();
-            }, Components.Common.TaskLaunchOption.LongRunning);
+            }, Components.Common.TaskLaunchOption.Background);
         }
 
         private void ReloadAllInner()

@@ -1,0 +1,91 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Garvelin.Common;
+using Garvelin.Components.Common.IoC.Unity;
+using Garvelin.Components.Common;
+using Garvelin.Components.Common.Services;
+using Garvelin.Components.Network;
+using Garvelin.Components.Secrets;
+using Garvelin.KML;
+using Garvelin.MissionControl.Tests.Settings;
+using KMLib;
+using Moq;
+using PRITEDEX.Freedom.Settings;
+using Unity;
+using Xunit;
+
+namespace Garvelin.MissionControl.Tests.KML
+{
+    [Collection("Settings store")]
+    public class KmlLayersTests
+    {
+        const string Kml = @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<kml xmlns=""http://www.opengis.net/kml/2.2"">
+  <Document id=""sites"">
+    <Style id=""mast""><IconStyle><scale>1.5</scale><Icon><href>root://icons/mast.png</href></Icon></IconStyle></Style>
+    <StyleMap id=""mastMap""><Pair><key>normal</key><styleUrl>#mast</styleUrl></Pair></StyleMap>
+    <Placemark><name>Radio mast</name><styleUrl>#mastMap</styleUrl><Point><coordinates>-1.25,51.5,120</coordinates></Point></Placemark>
+    <Folder><name>Routes</name>
+      <Placemark><name>Power line</name><LineString><coordinates>-1.0,51.0,30 -0.5,51.25,35</coordinates></LineString></Placemark>
+      <Placemark><name>Danger area</name><Polygon><outerBoundaryIs><LinearRing><coordinates>0,50 1,50 1,51 0,50</coordinates></LinearRing></outerBoundaryIs></Polygon></Placemark>
+    </Folder>
+  </Document>
+</kml>";
+
+        readonly string _folder;
+
+        public KmlLayersTests(SettingsStoreFixture store)
+        {
+            _folder = store.Folder;
+        }
+
+        [Fact]
+        public void KmlWithAPlacemarkALineAndAPolygonIsLoadedAsALayer()
+        {
+            SystemSettings.Current.LocalUserDataDirectory = Path.Combine(_folder, "Data");
+            if (UIContext.Actx == null)
+            {
+                var lifecycle = new Mock<IAppLifecycleEventsSource>();
+                lifecycle.Setup(l => l.CurrentState).Returns(AppLifecycleState.Activated);
+                var context = new TalnotixUnityContext();
+                context.IoCProvider.RegisterInstance(lifecycle.Object);
+                context.IoCProvider.RegisterInstance(new Mock<IKmlDownloader>().Object);
+                context.IoCProvider.RegisterInstance(new Mock<ITaskLauncherService>().Object);
+                context.IoCProvider.RegisterInstance(new Mock<ISecretsService>().Object);
+                context.IoCProvider.RegisterInstance(new Mock<IObbetixWebClient>().Object);
+                UIContext.SetContext(context);
+            }
+            Directory.CreateDirectory(_folder);
+            var path = Path.Combine(_folder, "Sites.kml");
+            File.WriteAllText(path, Kml);
+            var loaded = new TaskCompletionSource<KmlFile>();
+
+            KmlManager.Instance.LoadKml(path, file => loaded.TrySetResult(file), true);
+
+            Assert.True(loaded.Task.Wait(10000));
+            var kml = loaded.Task.Result;
+            Assert.Same(kml, KmlManager.Instance.GetKmlByPath(path));
+            Assert.Contains(kml, KmlManager.Instance.GetKmlFilesForRendering());
+            Assert.Equal("sites", kml.Id);
+            Assert.Equal(new[] { GeometryType.Point, GeometryType.LineString, GeometryType.Polygon }, kml.Placemarks.Select(p => p.GeometryType).ToArray());
+
+            var mast = kml.Placemarks[0];
+            Assert.Equal(51.5, mast.Point.Latitude);
+            Assert.Equal(-1.25, mast.Point.Longitude);
+            Assert.Equal(120, mast.Point.Altitude);
+            // the style map's normal style stands under the map's id
+            Assert.Equal(1.5f, ((IconStyle)kml.GetStyle("#mastMap").Lists.Single()).scale);
+            Assert.Equal(2, kml.Placemarks[1].LineString.coordinates.Count);
+            Assert.Equal(4, kml.Placemarks[2].Polygon.OuterBoundaryIs.LinearRing.Coordinates.Count);
+            Assert.Equal("Power line", kml.SearchPlacemarks("power").Single().name);
+
+            // the box over the point and the line (polygons are not counted)
+            var box = kml.BoundingBox;
+            Assert.Equal(51.5, box.TopNorthWest.Latitude);
+            Assert.Equal(-1.25, box.TopNorthWest.Longitude);
+            Assert.Equal(51.0, box.BottomSouthEast.Latitude);
+            Assert.Equal(-0.5, box.BottomSouthEast.Longitude);
+        }
+    }
+}
