@@ -288,8 +288,8 @@ namespace Garvelin.Weather.Grib2
                 if (missingValueManagement == 0)
                 {
                     // The minimum is added from index 1 on, then index 0 is overwritten with the
-                    // first value. Each later point becomes the previous point plus the running
-                    // total of all values seen so far.
+                    // first value. Each later point becomes the previous point plus its first
+                    // difference.
                     for (var i = 1; i < data.Length; i++)
                     {
                         data[i] += ival2;
@@ -299,8 +299,7 @@ namespace Garvelin.Weather.Grib2
 
                     for (var i = 1; i < data.Length; i++)
                     {
-                        sum += data[i];
-                        data[i] = data[i - 1] + sum;
+                        data[i] = data[i - 1] + data[i];
                     }
                 }
                 else
@@ -343,8 +342,7 @@ namespace Garvelin.Weather.Grib2
                         if (data[i] != primaryMissingValueSubstitute)
                         {
                             _sw.WriteLine("DS i=" + i + " sum =" + sum);
-                            sum += data[i];
-                            data[i] = prev + sum;
+                            data[i] = prev + data[i];
                             prev = data[i];
                             _sw.WriteLine("DS data[ " + i + " ] =" + data[i]);
                         }

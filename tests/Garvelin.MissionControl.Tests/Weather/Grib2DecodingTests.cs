@@ -16,15 +16,16 @@ namespace Garvelin.MissionControl.Tests.Weather
         static int VTenths(int row, int col) => -35 + (row * 7 + col) % 50;
 
         [Fact]
-        public void UAndVMessagesPackedWithSecondOrderDifferencingGiveTheWindAtAPoint()
+        public void UAndVMessagesPackedWithSpatialDifferencingGiveTheWindAtAPoint()
         {
             var path = Path.Combine(Path.GetTempPath(), "gfs-" + Guid.NewGuid().ToString("N") + ".grib2");
             try
             {
                 using (var file = File.Create(path))
                 {
-                    var u = Message(2, 2, UTenths);
-                    var v = Message(2, 3, VTenths);
+                    // U with second-order differences (as GFS packs), V with first-order
+                    var u = Message(2, 2, UTenths, 2);
+                    var v = Message(2, 3, VTenths, 1);
                     file.Write(u, 0, u.Length);
                     file.Write(v, 0, v.Length);
                 }
@@ -54,10 +55,10 @@ namespace Garvelin.MissionControl.Tests.Weather
 
         /// <summary>
         /// One GRIB2 message on the grid: template 3.0, product 4.0, data representation 5.3
-        /// (complex packing, second-order spatial differencing, a group per row), no bitmap.
+        /// (complex packing, spatial differencing of the given order, a group per row), no bitmap.
         /// Values are tenths offset by the reference value R = -4.0 m/s (D = 1, E = 0).
         /// </summary>
-        static byte[] Message(byte category, byte number, Func<int, int, int> tenths)
+        static byte[] Message(byte category, byte number, Func<int, int, int> tenths, int order)
         {
             var f = new int[Ni * Nj];
             for (int row = 0; row < Nj; row++)
@@ -65,12 +66,11 @@ namespace Garvelin.MissionControl.Tests.Weather
                     f[row * Ni + col] = tenths(row, col) + 40;
 
             var g = new int[f.Length];
-            for (int n = 2; n < f.Length; n++)
-                g[n] = f[n] - 2 * f[n - 1] + f[n - 2];
-            int minsd = g.Skip(2).Min();
-            for (int n = 2; n < f.Length; n++)
+            for (int n = order; n < f.Length; n++)
+                g[n] = order == 2 ? f[n] - 2 * f[n - 1] + f[n - 2] : f[n] - f[n - 1];
+            int minsd = g.Skip(order).Min();
+            for (int n = order; n < f.Length; n++)
                 g[n] -= minsd;
-            g[0] = g[1] = 0;
 
             var x1 = new int[Nj];
             var widths = new int[Nj];
@@ -85,7 +85,7 @@ namespace Garvelin.MissionControl.Tests.Weather
             int widthBits = Math.Max(1, Bits(widths.Max() - refWidth));
 
             var data = new BitWriter();
-            foreach (var d in new[] { f[0], f[1], minsd })
+            foreach (var d in order == 2 ? new[] { f[0], f[1], minsd } : new[] { f[0], minsd })
                 data.Write((d < 0 ? 0x8000 : 0) | Math.Abs(d), 16);
             foreach (var x in x1) data.Write(x, x1Bits);
             data.Align();
@@ -108,7 +108,7 @@ namespace Garvelin.MissionControl.Tests.Weather
                 Bytes(3, 4), new byte[] { 100, 0 }, Bytes(85000, 4), new byte[] { 255, 0 }, Bytes(0, 4));
             Section(s, 5, Bytes(Ni * Nj, 4), Bytes(3, 2), Float(-40f), Bytes(0, 2), Bytes(1, 2),
                 new byte[] { (byte)x1Bits, 0, 1, 0 }, Float(0), Float(0), Bytes(Nj, 4),
-                new byte[] { (byte)refWidth, (byte)widthBits }, Bytes(Ni, 4), new byte[] { 1 }, Bytes(Ni, 4), new byte[] { 1, 2, 2 });
+                new byte[] { (byte)refWidth, (byte)widthBits }, Bytes(Ni, 4), new byte[] { 1 }, Bytes(Ni, 4), new byte[] { 1, (byte)order, 2 });
             Section(s, 6, new byte[] { 255 });
             Section(s, 7, data.ToArray());
             s.AddRange(new byte[] { 55, 55, 55, 55 });
