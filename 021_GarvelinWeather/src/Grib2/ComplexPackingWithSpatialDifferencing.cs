@@ -31,7 +31,7 @@ namespace Garvelin.Weather.Grib2
             // The bit reader only moves forward through this stream, and nothing rewinds it. A
             // second call to ComplexUnpackingWithSpatial continues from where the first stopped.
             raf = new MemoryStream(section.Bytes);
-            _sw = new StreamWriter($"/Users/devuser/Desktop/gribout/newgrib{DateTime.Now.Ticks}.txt");
+            _sw = StreamWriter.Null;
         }
 
         public float[] ComplexUnpackingWithSpatial()
@@ -114,7 +114,7 @@ namespace Garvelin.Weather.Grib2
             }
 
             int[] X1 = new int[(int) numberOfGroupsNG];
-            var nb = _template.NumberOfBitsUsedForGroupWidths;
+            var nb = _template.BitDepth;
             _sw.WriteLine("DS nb="+nb);
             // Resetting bitPos drops the unread bits of the current byte, so each block of group
             // data starts at the next byte boundary.
@@ -127,13 +127,13 @@ namespace Garvelin.Weather.Grib2
             }
 
             int[] NB = new int[(int) numberOfGroupsNG];
-            nb = _template.ReferenceForGroupWidths;
+            nb = _template.NumberOfBitsUsedForGroupWidths;
             _sw.WriteLine("DS nb="+nb);
             bitPos = 0;
             bitBuf = 0;
             for (var i = 0; i < numberOfGroupsNG; i++)
             {
-                NB[i] = bits2UInt(nb, raf);
+                NB[i] = _template.ReferenceForGroupWidths + bits2UInt(nb, raf);
                 _sw.WriteLine("DS NB[ i ]=" + NB[i]);
             }
 
@@ -288,8 +288,8 @@ namespace Garvelin.Weather.Grib2
                 if (missingValueManagement == 0)
                 {
                     // The minimum is added from index 1 on, then index 0 is overwritten with the
-                    // first value. Each later point becomes the previous point plus the running
-                    // total of all values seen so far.
+                    // first value. Each later point becomes the previous point plus its first
+                    // difference.
                     for (var i = 1; i < data.Length; i++)
                     {
                         data[i] += ival2;
@@ -299,8 +299,7 @@ namespace Garvelin.Weather.Grib2
 
                     for (var i = 1; i < data.Length; i++)
                     {
-                        sum += data[i];
-                        data[i] = data[i - 1] + sum;
+                        data[i] = data[i - 1] + data[i];
                     }
                 }
                 else
@@ -343,8 +342,7 @@ namespace Garvelin.Weather.Grib2
                         if (data[i] != primaryMissingValueSubstitute)
                         {
                             _sw.WriteLine("DS i=" + i + " sum =" + sum);
-                            sum += data[i];
-                            data[i] = prev + sum;
+                            data[i] = prev + data[i];
                             prev = data[i];
                             _sw.WriteLine("DS data[ " + i + " ] =" + data[i]);
                         }
