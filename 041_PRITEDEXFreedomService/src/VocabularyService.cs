@@ -340,6 +340,12 @@ namespace PRITEDEX.Freedom.Service
             var codes = new Dictionary<string, LanguageCode>();
             foreach (LanguageCode value in Enum.GetValues(typeof(LanguageCode)))
             {
+                // Only the languages whose vocabulary file ships are offered (NotSelected has none).
+                if (!File.Exists(GetLanguageFilePath(value)))
+                {
+                    continue;
+                }
+
                 var vocab = DelimitedTextReader2.ParseFromFile(GetLanguageFilePath(value), DELIMITER_CHAR);
                 var key = Enum.GetName(typeof(LanguageCode), value);
                 for ( var i = 0; i < vocab.Count; i++)
