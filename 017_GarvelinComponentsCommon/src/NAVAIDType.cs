@@ -15,6 +15,7 @@ namespace Garvelin.Components.Common
         Vrp = 16,
         TACAN = 32,
         NDB_DME = 64,
-        VOR_DME = 128
+        VOR_DME = 128,
+        DMETACAN = 256
     }
 }

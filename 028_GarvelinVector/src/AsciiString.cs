@@ -8,6 +8,19 @@ namespace Garvelin.Vector
 	{
 		Int32 _bytes0;
 
+		/// <summary>
+		/// Keeps the first four ASCII bytes of the text, in order; shorter text is zero-padded.
+		/// </summary>
+		public AsciiString4(String text)
+		{
+			_bytes0 = 0;
+			Byte[] bytes = Encoding.ASCII.GetBytes(text ?? String.Empty);
+			for (Int32 i = 0; i < bytes.Length && i < 4; i++)
+			{
+				_bytes0 |= bytes[i] << (8 * i);
+			}
+		}
+
 		public override unsafe String ToString()
 		{
 			fixed (Int32* ptr = &_bytes0)
@@ -31,6 +44,19 @@ namespace Garvelin.Vector
 	public struct AsciiString8
 	{
 		Int64 _bytes8;
+
+		/// <summary>
+		/// Keeps the first eight ASCII bytes of the text, in order; shorter text is zero-padded.
+		/// </summary>
+		public AsciiString8(String text)
+		{
+			_bytes8 = 0;
+			Byte[] bytes = Encoding.ASCII.GetBytes(text ?? String.Empty);
+			for (Int32 i = 0; i < bytes.Length && i < 8; i++)
+			{
+				_bytes8 |= (Int64)bytes[i] << (8 * i);
+			}
+		}
 
 		public override unsafe String ToString()
 		{

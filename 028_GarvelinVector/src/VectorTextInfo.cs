@@ -10,7 +10,8 @@ namespace Garvelin.Vector
     public enum VectorTextInfoFlags
     {
         ValueIsSmcWidth = 1,
-        ValueIsFontSize = 2
+        ValueIsFontSize = 2,
+        Sheared = 4
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ using PRITEDEX.Freedom.Domain;
 using Garvelin.Common;
 using Garvelin.Components.Common;
 using SystemSettings = PRITEDEX.Freedom.Settings.SystemSettings;
+using ProgressEventArgs = PRITEDEX.Freedom.Domain.ProgressEventArgs;
 
 namespace PRITEDEX.Freedom.Connection
 {

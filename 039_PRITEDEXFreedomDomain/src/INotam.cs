@@ -55,7 +55,8 @@ namespace PRITEDEX.Freedom.Domain
         NavigationWarning = 16,
         Allocation = 32,
         Gunnery = 64,
-        Civil = 128
+        Civil = 128,
+        Accumulated = 256
     }
 
     /// <summary>
@@ -73,7 +74,12 @@ namespace PRITEDEX.Freedom.Domain
         K = 32,
         FIR = 64,
         Local = 128,
-        Military = 256
+        Military = 256,
+        Airway = 512,
+        Airspace = 1024,
+        Obstacle = 2048,
+        Navigation = 4096,
+        Switch = 8192
     }
 
     [Flags]
@@ -84,7 +90,9 @@ namespace PRITEDEX.Freedom.Domain
         IV = 4,
         K = 8,
         Military = 16,
-        VisualUnknown = 32
+        VisualUnknown = 32,
+        Nav = 64,
+        Hui = 128
     }
 
     /// <summary>
@@ -105,7 +113,12 @@ namespace PRITEDEX.Freedom.Domain
         Obstructions = 0x100,
         Navigation = 0x200,
         Communications = 0x400,
-        Information = 0x800
+        Information = 0x800,
+        CoordinationRequired = 0x1000,
+        InformationAttachedInBody = 0x2000,
+        NotationApplicableInPrecedingMetLocation = 0x4000,
+        NotationApplicableInSucceedingMetLocation = 0x8000,
+        CrosstrackingReceivedFromAnotherAirport = 0x10000
     }
 
     /// <summary>

@@ -261,7 +261,7 @@ namespace PRITEDEX.Freedom.DataAccess
 			var pixelDiagonal = CalculationService.DistanceBetween(locCentre,
 				new Location(locCentre.Latitude + LatScale, locCentre.Longitude + LongScale));
 
-			if (radius < new Distance((float)(pixelDiagonal.Metres * .5)))
+			if (radius < new Distance((float)(pixelDiagonal.Metres * .5), DistanceUnit.Metres))
 			{
 				var val = GetValueAtPoint(locCentre);
 

@@ -25,8 +25,7 @@ namespace PRITEDEX.Freedom.DataAccess
 		{
 			_feedservice = new FeedService
 			{
-				AllowAutoRedirect = true,
-				Url = FEED_SERVICE_URL_LIVE
+				AllowAutoRedirect = true
 			};
 			_authCode = string.Empty;
 		}
@@ -39,7 +38,7 @@ namespace PRITEDEX.Freedom.DataAccess
 		{
 			get
 			{
-				return SystemReporter.NetworkInfo.IsConnectedToTheInternet();
+				return Garvelin.Common.SystemReporter.NetworkInfo.IsConnectedToTheInternet();
 			}
 		}
 

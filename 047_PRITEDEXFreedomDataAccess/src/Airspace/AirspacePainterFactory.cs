@@ -10,6 +10,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
     using Garvelin.Vector;
     using Garvelin.Vector.Drawing;
     using System.Drawing;
+    using RectangleF = System.Drawing.RectangleF;
 
     public class AirspacePainterFactory : IRenderContextProvider
     {

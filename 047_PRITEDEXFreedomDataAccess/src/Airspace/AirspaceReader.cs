@@ -2,6 +2,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
 {
     using PRITEDEX.Freedom.Domain;
     using PRITEDEX.Freedom.Drawing;
+    using PRITEDEX.Freedom.Projection;
     using PRITEDEX.Freedom.Service;
     using Garvelin.Common;
     using Garvelin.Components.Common;
@@ -91,7 +92,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
         [NotNull]
         public List<Location> GetPointsInterpolated(uint vectorId)
         {
-            IVectorShape<AirspaceDefinition> avs = base.GetShape(vectorId);
+            VectorWrapper<AirspaceDefinition> avs = base.GetShape(vectorId);
             return avs.GetPointsInterpolated(base.ZoomLevel);
         }
     }

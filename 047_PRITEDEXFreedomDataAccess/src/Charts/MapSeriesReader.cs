@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Garvelin.Common;
+using Garvelin.Components.Common;
 using Garvelin.Components.Common.Extensions;
 using Garvelin.IO.Serialisation;
 using PRITEDEX.Freedom.Domain;

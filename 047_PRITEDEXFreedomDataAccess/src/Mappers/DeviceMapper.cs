@@ -1,6 +1,5 @@
 using Garvelin.Common;
 using Garvelin.Components.Common;
-using Garvelin.Desktop.Common;
 using PRITEDEX.Freedom.Connection;
 using PRITEDEX.Freedom.Domain;
 using System;

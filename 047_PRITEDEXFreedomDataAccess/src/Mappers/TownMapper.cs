@@ -233,7 +233,7 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
 
             foreach (Waypoint towncandidate in topTowns)
             {
-                Distance dist = DecimalDegreesWrapper.GetDistanceBetween(location, towncandidate.Location);
+                Distance dist = CalculationService.DistanceBetween(location, towncandidate.Location);
                 if (dist < shortestDistance)
                 {
                     shortestDistance = dist;

@@ -134,7 +134,7 @@ namespace PRITEDEX.Freedom.DataAccess.Navaids
 		    {
 		        switch (entity.NavaidType)
 		        {
-		            case Garvelin.Components.Common.NAVAIDType.VOR:
+		            case Garvelin.Components.Common.NAVAIDType.VHF:
 		                // Hexagon 24 wide and 20 tall, centred on location: X runs from -12 to +12
 		                // and Y from -10 to +10.
 		                var pts = new[]
@@ -228,7 +228,7 @@ namespace PRITEDEX.Freedom.DataAccess.Navaids
             {
                 switch (entity.NavaidType)
                 {
-                    case Garvelin.Components.Common.NAVAIDType.VOR:
+                    case Garvelin.Components.Common.NAVAIDType.VHF:
                         var pts = new[]
                         {
                             new PointF(location.X - 6, location.Y),

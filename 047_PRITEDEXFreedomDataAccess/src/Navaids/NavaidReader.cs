@@ -8,6 +8,7 @@ using Garvelin.Components.Common.Extensions;
 using Garvelin.Core;
 using Garvelin.Vector;
 using Garvelin.Vector.Domain;
+using Garvelin.Vector.Internal;
 using PRITEDEX.Freedom.DataAccess.Mappers;
 
 namespace PRITEDEX.Freedom.DataAccess.Navaids
@@ -20,15 +21,23 @@ namespace PRITEDEX.Freedom.DataAccess.Navaids
         /// </summary>
         public static NavaidReader Default = new NavaidReader(SettingsManager.AppScope == AppScope.Server);
 
+        public NavaidReader(bool isRenderable)
+            : base(new StructEntityReader<NavaidDefinition>(new NavaidDefinition().GetStyleMappings()), isRenderable, 300)
+        {
+            _vectorNavaids = new List<VectorWrapper<NavaidDefinition>>();
+            Filters = NavaidFilters.Load();
+            CustomRenderSource = new NavaidPainterFactory();
+        }
+
         /// <summary>
         /// Builds the archive from the aviation database only when the output file is missing; an
         /// existing file is never rebuilt here.
         /// </summary>
         protected override void EnsureVectorDataExists()
         {
-            if (!File.Exists(NavaidVectorDataImporter.GetOutputPath(Settings.SystemSettings.Current.VectorDataDirectory)))
+            if (!File.Exists(NavaidVectorDataImporter.GetOutputPath(Freedom.Settings.SystemSettings.Current.VectorDataDirectory)))
             {
-                using (var importer = new NavaidVectorDataImporter(Settings.SystemSettings.Current.VectorDataDirectory))
+                using (var importer = new NavaidVectorDataImporter(Freedom.Settings.SystemSettings.Current.VectorDataDirectory))
                 {
                     importer.Import();
                 }

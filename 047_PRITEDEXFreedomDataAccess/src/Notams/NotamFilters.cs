@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using PRITEDEX.Freedom.Domain;
 using Garvelin.Core;
 using Garvelin.Vector;
-using NOTAMClasses;
 using SettingsBase = PRITEDEX.Freedom.Settings.SettingsBase;
 
 namespace PRITEDEX.Freedom.DataAccess.Notams
@@ -33,10 +32,12 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
 		private NOTAMQCode _code;
 		private string _location;
 		private readonly IDictionary<string, QCodeDecode> _qCodeDecodes;
-		public const NOTAMQCode StandardVfrQCodes = NOTAMQCode.CarryingOutOfAerobaticsVariousTypesOfActivities | NOTAMQCode.FlyingOfUnmannedAircraftForAerialModelsOrMissiles | NOTAMQCode.PerformingAirdropsFromMultipleAircraft | NOTAMQCode.OperationOfHangGlidersAndOtherSoaringMachines | NOTAMQCode.CarryingOutOfAerobaticsVariousTypesOfActivities;
-		public const NOTAMQCode AllQCodes = NOTAMQCode.PerformingAirdropsFromMultipleAircraft | NOTAMQCode.RestrictedAirspaceForSportingEvents | NOTAMQCode.RestrictedOrDangerousAirspaceAtLeastOneOfWhichIsTemporary | NOTAMQCode.RestrictedOrDangerousAirspaceThatMayImpedeVisualFlight | NOTAMQCode.AerobaticDisplays | NOTAMQCode.BalloonFlight | NOTAMQCode.OperationOfCaptiveAircraftOrObjectIneludingBalloonsAndKites | NOTAMQCode.DangerAreaCreatedForHazardsToCivilAircraft | NOTAMQCode.DangerousOperatingConditionsToCiviliansAndSoftSkinAircraft | NOTAMQCode.HighPoweredLasersOrSearchLights | NOTAMQCode.MassParachuting | NOTAMQCode.OrdnanceExercises | NOTAMQCode.FlyingOfUnmannedAircraftForAerialModelsOrMissiles | NOTAMQCode.HandGlidersAndOtherSoaringMachines;
-		public const NOTAMTraffic StandardVfrTraffic = NOTAMTraffic.Nav | NOTAMTraffic.Hui | NOTAMTraffic.Vfr;
-		public const NOTAMTraffic AllVfrTraffic = NOTAMTraffic.Ifr | NOTAMTraffic.Nav | NOTAMTraffic.Hui | NOTAMTraffic.Vfr;
+		// The plain-language activities these masks named are NOTAMs of the W (warnings) and R
+		// (restrictions) groups, and DoDisplay matches a NOTAM by the first letter of its Q code.
+		public const NOTAMQCode StandardVfrQCodes = NOTAMQCode.W;
+		public const NOTAMQCode AllQCodes = NOTAMQCode.W | NOTAMQCode.R;
+		public const NOTAMTraffic StandardVfrTraffic = NOTAMTraffic.Nav | NOTAMTraffic.Hui | NOTAMTraffic.V;
+		public const NOTAMTraffic AllVfrTraffic = NOTAMTraffic.I | NOTAMTraffic.Nav | NOTAMTraffic.Hui | NOTAMTraffic.V;
 		private int _radius;
 		private bool _shapedNotams;
 		private bool _decode;
@@ -369,10 +370,10 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
 				EndDate = DateTime.Now.AddDays(1),
 				Read = false,
 				Radius = 500,
-				Type = NOTAMType.Accumulated | NOTAMType.Cancelled | NOTAMType.New | NOTAMType.Replaced,
-				Traffic = NOTAMTraffic.Nav | NOTAMTraffic.Hui | NOTAMTraffic.Vfr | NOTAMTraffic.Ifr,
-				Scope = NOTAMScope.Airway | NOTAMScope.Airspace | NOTAMScope.Obstacle | NOTAMScope.Navigation | NOTAMScope.Warning | NOTAMScope.Switch,
-				Purpose = NOTAMPurpose.Operational | NOTAMPurpose.Immediate | NOTAMPurpose.CoordinationRequired | NOTAMPurpose.InformationAttachedInBody | NOTAMPurpose.NotationApplicableInPrecedingMetLocation | NOTAMPurpose.NotationApplicableInSucceedingMetLocation | NOTAMPurpose.CrosstrackingReceivedFromAnotherAirport,
+				Type = NOTAMType.Accumulated | NOTAMType.C | NOTAMType.N | NOTAMType.R,
+				Traffic = NOTAMTraffic.Nav | NOTAMTraffic.Hui | NOTAMTraffic.V | NOTAMTraffic.I,
+				Scope = NOTAMScope.Airway | NOTAMScope.Airspace | NOTAMScope.Obstacle | NOTAMScope.Navigation | NOTAMScope.W | NOTAMScope.Switch,
+				Purpose = NOTAMPurpose.Operational | NOTAMPurpose.N | NOTAMPurpose.CoordinationRequired | NOTAMPurpose.InformationAttachedInBody | NOTAMPurpose.NotationApplicableInPrecedingMetLocation | NOTAMPurpose.NotationApplicableInSucceedingMetLocation | NOTAMPurpose.CrosstrackingReceivedFromAnotherAirport,
 				Code = AllQCodes,
 				Location = string.Empty,
 				ShapedNotams = true,
@@ -397,7 +398,7 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
 			NotifyChangesOff();
 			NotamFilters filters = SettingsBase.Load<NotamFilters>(false) ?? Create();
 			// IFR traffic is always switched back on, whatever was saved.
-			filters.Traffic |= NOTAMTraffic.Ifr; //Add back in the IFR Traffic
+			filters.Traffic |= NOTAMTraffic.I; //Add back in the IFR Traffic
 			NotifyChangesOn();
 			return filters;
 		}

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using RectangleF = System.Drawing.RectangleF;
 using Garvelin.Vector;
 using PRITEDEX.Freedom.Drawing;
 using System.IO;

@@ -7,6 +7,7 @@ using Garvelin.Components.Common;
 using Garvelin.Core;
 using Garvelin.Vector;
 using Garvelin.Vector.Domain;
+using Garvelin.Vector.Internal;
 
 namespace PRITEDEX.Freedom.DataAccess.Obstructions
 {
@@ -24,6 +25,13 @@ namespace PRITEDEX.Freedom.DataAccess.Obstructions
             {
                 Default = new ObstructionReader(true);
             }
+        }
+
+        public ObstructionReader(bool isRenderable)
+            : base(new StructEntityReader<ObstructionDefinition2>(new ObstructionDefinition2().GetStyleMappings()), isRenderable, 350)
+        {
+            Filters = ObstructionFilters.Load();
+            GetLoader().GenerateVectorWrapper = ModifyObstruction;
         }
 
         enum StyleMode

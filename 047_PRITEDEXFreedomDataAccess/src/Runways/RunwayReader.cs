@@ -4,6 +4,7 @@ using Garvelin.Components.Common.Extensions;
 using Garvelin.Core;
 using Garvelin.Vector;
 using Garvelin.Vector.Domain;
+using Garvelin.Vector.Internal;
 
 namespace PRITEDEX.Freedom.DataAccess.Runways
 {
@@ -18,6 +19,13 @@ namespace PRITEDEX.Freedom.DataAccess.Runways
         /// get a separate list, so their results survive the next call.
         /// </summary>
         private readonly IList<VectorWrapper<RunwayDefinition>> _foundRunways;
+
+        public RunwayReader(bool isRenderable)
+            : base(new StructEntityReader<RunwayDefinition>(new RunwayDefinition().GetStyleMappings()), isRenderable, 450)
+        {
+            _foundRunways = new List<VectorWrapper<RunwayDefinition>>();
+            CustomRenderSource = new RunwayPainterFactory();
+        }
 
         protected override void EnsureVectorDataExists()
         {
