@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Windows.Forms;
 using Garvelin.Common;
+using PRITEDEX.Freedom.Connection;
 using PRITEDEX.Freedom.Desktop.UI;
 
 namespace Garvelin.MissionControl
@@ -19,6 +20,9 @@ namespace Garvelin.MissionControl
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
             Application.ThreadException += OnThreadException;
             AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
+
+            // The SQLite stores that are missing are created from their schema.
+            DataStoreSchema.CreateMissingStores();
 
             Application.Run(new GarvelinMainForm());
         }

@@ -26,6 +26,11 @@ namespace PRITEDEX.Freedom.Connection
 
 		private readonly string _password;
 
+		static ConnectionSettings()
+		{
+			SQLiteFunction.RegisterFunction(typeof(SqrtFunction));
+		}
+
 		public ConnectionSettings() : this(DEFAULT_PASSWORD)
 		{
 		}

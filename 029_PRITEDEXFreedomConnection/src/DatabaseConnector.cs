@@ -126,7 +126,7 @@ namespace PRITEDEX.Freedom.Connection
 				Thread.Sleep(0);
 			}
 
-			var connectionString = _connectionSettings.GetProtectedDbConnectionString(databasePath, !isProtected, true);
+			var connectionString = _connectionSettings.GetProtectedDbConnectionString(databasePath, !isProtected, false);
 			SQLiteConnection connection = new(connectionString);
 			return new(connection, attachDBName, attachDBPath);
 		}
