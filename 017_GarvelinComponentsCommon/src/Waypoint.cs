@@ -6,7 +6,7 @@ namespace Garvelin.Components.Common
     /// A Location that carries identity, route order, and fuel and timing data.
     /// </summary>
     [Serializable]
-    public class Waypoint : Location, ICloneable
+    public class Waypoint : Location, ICloneable, IWaypoint
     {
         #region static members
 

@@ -182,9 +182,9 @@ namespace Garvelin.Vector.Compilation {
             // position before those shapes are written.
             for (int i = 0; i < ShapeData.Count; i += 64) {
                 rootNodes.Add(new VectorNode(ShapeData, i, (uint)shapesOutputStream.Position));
-                // The loop always runs 64 times, so the shape count is assumed to be a multiple of
-                // 64.
-                for (int j = i; j < i + 64; j++) {
+                // The last leaf may hold fewer than 64 shapes; the reader leaves the rest of its
+                // slots at their defaults.
+                for (int j = i; j < i + 64 && j < ShapeData.Count; j++) {
                     entityReader.WriteEntity(shapesOutputStream, shapes[(int)ShapeData[j].EntityId]);
                 }
             }

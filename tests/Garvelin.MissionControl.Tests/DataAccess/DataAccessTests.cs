@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using Garvelin.Components.Common;
+using Garvelin.Vector.Domain;
+using PRITEDEX.Freedom.Connection;
+using PRITEDEX.Freedom.DataAccess.Airfields;
+using PRITEDEX.Freedom.DataAccess.Airspace;
+using PRITEDEX.Freedom.DataAccess.Charts;
+using PRITEDEX.Freedom.DataAccess.Mappers;
+using PRITEDEX.Freedom.DataAccess.Navaids;
+using PRITEDEX.Freedom.DataAccess.Notams;
+using PRITEDEX.Freedom.DataAccess.Runways;
+using PRITEDEX.Freedom.Domain;
+using PRITEDEX.Freedom.Settings;
+using Xunit;
+using RectangleF = PRITEDEX.Freedom.Drawing.RectangleF;
+
+namespace Garvelin.MissionControl.Tests.DataAccess
+{
+    [Collection(DataStoreCollection.Name)]
+    public class DataAccessTests
+    {
+        private readonly DataStoreFixture _stores;
+
+        public DataAccessTests(DataStoreFixture stores)
+        {
+            _stores = stores;
+            DataStoreSchema.CreateMissingStores();
+        }
+
+        private static string VectorDirectory => SystemSettings.Current.VectorDataDirectory;
+
+        [Fact]
+        public void StoresMissingAtFirstStartAreCreatedFromTheirSchemaAndExistingOnesAreKept()
+        {
+            Assert.True(DatabaseConnector.CanConnect());
+            Assert.True(DatabaseConnector.HasColumn(DataType.Desktop, "UserWaypoint", "latitude"));
+            Assert.Equal(1L, DatabaseConnector.ExecuteScalar(DataType.Application, "SELECT SEQ_NEXT_VALUE FROM SEQUENCE WHERE SEQ_TABLE = 'MAP'", false));
+
+            DataStoreFixture.Execute(DataType.DEVICE, "INSERT INTO SystemSettings (key, value) VALUES ('COM_PORT', 'COM2')");
+            DataStoreSchema.CreateMissingStores();
+            Assert.Equal("COM2", DatabaseConnector.ExecuteScalar(DataType.DEVICE, "SELECT value FROM SystemSettings", false));
+        }
+
+        [Fact]
+        public void AirfieldAndRunwayReadersReadWhatTheirImportersBuiltFromTheAviationDatabase()
+        {
+            DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO AIRFIELD (ARF_ID, ARF_NAME, ARF_LATITUDE, ARF_LONGITUDE, ARF_ALTITUDE, " +
+                "ARF_AIRPORT_CODE, ARF_PMI_ID, ARF_PATTERN_ALT) VALUES (7, 'Oxford', 51.837, -1.32, 82, 'EGTK', 'P', 1200)");
+            DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO FREQUENCY VALUES (7, @p0, 133.425, @p1)", (int)FrequencyType.Tower, (int)FrequencyCommUnit.HighFrequency);
+            DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO AIRFIELD_FUEL VALUES (7, @p0, 0)", (int)FuelType.Avgas100LL);
+            DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO RUNWAY VALUES ('R1', 7, 30, 1552, '1552x30', 'Asphalt', 10, '01', '19', 51.837, -1.32)");
+
+            using (var importer = new AirfieldVectorDataImporter(VectorDirectory))
+                importer.Import();
+            new RunwayImporter(VectorDirectory).Import();
+
+            var airfield = new AirfieldReader(false, AirfieldFilters.Create()).GetClosestAirfield(new Location(51.8, -1.3, 0));
+            Assert.Equal("OXFORD", airfield.Name);
+            Assert.Equal("EGTK", airfield.Icao.Trim('\0', ' '));
+            Assert.Equal(FuelType.Avgas100LL, airfield.AirfieldDefinition.FuelTypes);
+            var frequency = Assert.Single(airfield.Frequencies);
+            Assert.Equal(133.425, frequency.Value);
+            Assert.Equal(FrequencyType.Tower, frequency.Type);
+
+            var runway = Assert.Single(new RunwayReader(false).GetAirfieldRunways("7")).WrappedEntity;
+            Assert.Equal("01/19", runway.GetDescription());
+            Assert.Equal(RunwaySurface.Asphalt, runway.Surface);
+            Assert.Equal((short)1552, runway.Length);
+        }
+
+        [Fact]
+        public void AirspaceReaderReadsTheAirspaceItsImporterBuiltFromTheStore()
+        {
+            BuildAirspaceArchive();
+
+            var found = new AirspaceInfoCollection();
+            new AirspaceReader(false, AirspaceFilters.Create()).GetAirspaceInRange(51.5f, 52f, -2f, -1f, 3000f, 0f, found,
+                new EnumWrapper(typeof(AirspaceClass), false));
+
+            var airspace = Assert.Single(found);
+            Assert.Equal("BRIZE NORTON CTR", airspace.Name);
+            Assert.Equal(AirspaceClass.D, airspace.Class);
+            Assert.Equal(1066, airspace.TopAltitudeMetres, 0);
+            Assert.Equal(4, airspace.Points.Count);
+        }
+
+        /// <summary>One control zone in the General store, and the airspace archive built from it.</summary>
+        private static void BuildAirspaceArchive()
+        {
+            if (Convert.ToInt32(DatabaseConnector.ExecuteScalar(DataType.General, "SELECT COUNT(*) FROM AIRSPACE", false)) == 0)
+            {
+                DataStoreFixture.Execute(DataType.General, "INSERT INTO AIRSPACE VALUES (3, 'BRIZE NORTON CTR', 'Control zone', @p0, 0, 1066, 0, 0, " +
+                    "'EG', 'EGVN', 'H24', 'RAF', -1.75, -1.45, 51.85, 51.65)", (int)AirspaceClass.D);
+                var corners = new[] { (51.85, -1.75), (51.85, -1.45), (51.65, -1.45), (51.65, -1.75) };
+                for (int i = 0; i < corners.Length; i++)
+                    DataStoreFixture.Execute(DataType.General, "INSERT INTO AIRSPACE_POINT VALUES (3, @p0, @p1, @p2)", i, corners[i].Item1, corners[i].Item2);
+            }
+            new AirspaceVectorDataImporter(VectorDirectory).Import(ConnectionSettings.GetDataStorePath(DataType.General), true);
+        }
+
+        [Fact]
+        public void NavaidReaderReadsTheNavaidItsImporterBuiltFromTheStore()
+        {
+            DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO NAVAID VALUES (12, 'DAVENTRY', 'DTY', 116.4, 52.18, -1.11, @p0, 'EG', @p1)",
+                (int)FrequencyUnit.mHz, (int)NAVAIDType.VOR_DME);
+
+            using (var importer = new NavaidVectorDataImporter(VectorDirectory))
+                importer.Import();
+
+            var navaid = Assert.Single(new NavaidReader(false).GetNavaids(53f, 52f, -1f, -2f));
+            Assert.Equal("DAVENTRY", navaid.Name);
+            Assert.Equal("DTY", navaid.Identifier);
+            Assert.Equal(116.4m, navaid.Frequency);
+            Assert.Equal(NAVAIDType.VOR_DME, navaid.NavaidType);
+        }
+
+        [Fact]
+        public void NotamReaderShowsOnlyTheNotamsItsFiltersLetThrough()
+        {
+            var from = DateTime.Today;
+            InsertNotam(1, "WULW", "UAS FLYING", from);
+            InsertNotam(2, "OBCE", "CRANE ERECTED", from);
+            InsertNotam(3, "WPLW", "PJE", from.AddDays(10));
+
+            new NotamVectorDataImporter(VectorDirectory).Import();
+            // NotamFilters reads the airspace filters, so the airspace archive must be there.
+            BuildAirspaceArchive();
+
+            var reader = new NotamReader(false);
+            var filters = NotamFilters.Create();
+            filters.ShowOnMap = true;
+            filters.ShapedNotams = false;
+            filters.StartDate = from;
+            filters.EndDate = from.AddDays(1);
+            reader.Filters = filters;
+
+            var shown = new List<VectorWrapper<NotamDefinition>>();
+            reader.GetData(new RectangleF(-3f, 50f, 4f, 4f), reader.Filters, shown);
+
+            Assert.Equal(new[] { "A1/24" }, shown.Select(n => n.WrappedEntity.NotamId));
+        }
+
+        private static void InsertNotam(int id, string code, string text, DateTime from)
+        {
+            DataStoreFixture.Execute(DataType.General, "INSERT INTO NOTAM (NTM_ID, NTM_NOF, NTM_SERIES, NTM_NUMBER, NTM_YEAR, NTM_TYPE, NTM_FIR, " +
+                "NTM_CODE, NTM_TRAFFIC, NTM_PURPOSE, NTM_SCOPE, NTM_LOCATION, NTM_FROM, NTM_TO, NTM_BOTTOM_FT, NTM_TOP_FT, NTM_DESCRIPTION, NTM_READ, " +
+                "NTM_LATITUDE, NTM_LONGITUDE, NTM_RADIUS) VALUES (@p0, 'EGGN', 1, @p0, 24, @p1, 'EGTT', @p2, @p3, @p4, @p5, 'EGTK', @p6, @p7, 0, 2000, " +
+                "@p8, 0, 51.8, -1.3, 2)",
+                id, (int)NOTAMType.N, code, (int)NOTAMTraffic.V, (int)NOTAMPurpose.Operational, (int)NOTAMScope.W, from, from.AddDays(1),
+                text);
+        }
+
+        [Fact]
+        public void ATownAndAUserWaypointSavedAreFoundAgain()
+        {
+            DataStoreFixture.Execute(DataType.Garvelin, "INSERT INTO DISPLAY_OPTIONS VALUES ('AFC', 44)");
+            DataStoreFixture.Execute(DataType.Garvelin, "INSERT INTO TOWN VALUES (5, 'Banbury', 52.06, -1.34, 44)");
+            DataStoreFixture.Execute(DataType.Garvelin, "INSERT INTO TOWN VALUES (6, 'Bicester', 51.9, -1.15, 44)");
+
+            Assert.Equal("Banbury", new TownMapper().GetTownsNear(new Location(52.0, -1.3, 0)).Name);
+
+            int id = UserDefinedMapper.Save(new UserWaypoint(-1, "FARM STRIP", "FST", 129.825m, 51.95, -1.41, 120f, 0));
+            var saved = UserDefinedMapper.GetUserDefinedWaypoint(id);
+            Assert.Equal("FARM STRIP", saved.Name);
+            Assert.Equal(51.95, saved.Location.Latitude, 6);
+            Assert.Equal("FARM STRIP", Assert.Single(new UserDefinedMapper().Search("FARM", 5)).Name);
+        }
+
+        [Fact]
+        public void ChartProviderReturnsTheTilesOfASmallMapSeries()
+        {
+            var group = new MapGroup(5, 10, 10, 1, "Z1", "", 901);
+            var series = new MapSeries(901, new Location(52, -2, 0), new Location(51, -1, 0), false, 1, DateTime.MaxValue, "TST", "Test", "1:500k", 1)
+            {
+                ZoomLevels = new MapGroupList(901) { group },
+                ChartProvider = ChartProviderType.MapFormatV1
+            };
+            var root = Directory.CreateDirectory(Path.Combine(SystemSettings.Current.ChartsDirectory, "TST")).FullName;
+            new MapGroupInfoV1(2, 2, 256, new PrecisionPoint(0, 5120), new SizeF(10, -10), new[] { new[] { 1, 2 }, new[] { 3, 0 } })
+                .Save(Path.Combine(root, "5.bin"));
+
+            var tiles = ChartProviderFactory.GetChartProvider(series, null).GetTiles(10, new PrecisionRectangle(0, 5120, 5120, 0));
+
+            Assert.Equal(new long[] { 1, 2, 3 }, tiles.Select(t => t.Index).OrderBy(i => i));
+            Assert.All(tiles, t => Assert.Equal(Path.Combine(root, "TST.abxa"), t.Filename));
+        }
+    }
+}
