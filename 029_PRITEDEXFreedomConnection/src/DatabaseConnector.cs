@@ -8,6 +8,7 @@ using PRITEDEX.Freedom.Domain;
 using Garvelin.Common;
 using Garvelin.Components.Common;
 using SystemSettings = PRITEDEX.Freedom.Settings.SystemSettings;
+using ProgressEventArgs = PRITEDEX.Freedom.Domain.ProgressEventArgs;
 
 namespace PRITEDEX.Freedom.Connection
 {
@@ -125,7 +126,7 @@ namespace PRITEDEX.Freedom.Connection
 				Thread.Sleep(0);
 			}
 
-			var connectionString = _connectionSettings.GetProtectedDbConnectionString(databasePath, !isProtected, true);
+			var connectionString = _connectionSettings.GetProtectedDbConnectionString(databasePath, !isProtected, false);
 			SQLiteConnection connection = new(connectionString);
 			return new(connection, attachDBName, attachDBPath);
 		}
