@@ -9,6 +9,10 @@ namespace Garvelin.Core
 	public enum GeofenceAction
 	{
 		AudioAlert		= 0x01,
-		MessageAlert	= 0x02
+		MessageAlert	= 0x02,
+		/// <summary>
+		/// No value set (a file that names none); the reader puts its default in place.
+		/// </summary>
+		ExplicitValueRequired	= 0x00
 	}
 }

@@ -9,6 +9,10 @@ namespace Garvelin.Core
 	public enum GeofenceTrigger
 	{
 		Entering		= 0x01,
-		Exiting			= 0x02
+		Exiting			= 0x02,
+		/// <summary>
+		/// No value set (a file that names none); the reader puts its default in place.
+		/// </summary>
+		ExplicitValueRequired	= 0x00
 	}
 }

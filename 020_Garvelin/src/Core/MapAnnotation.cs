@@ -1,8 +1,6 @@
 using Garvelin.Common;
 using Garvelin.Components.Common;
-using Garvelin.Core.Settings;
 using Garvelin.OSX.Graphics;
-using PRITEDEX.Freedom.DataAccess;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Service;
 

@@ -188,12 +188,12 @@ namespace Garvelin.Core
         {
             switch (pkt.PacketType)
             {
-                case ThunderCloud.LiveComms.CommsPacket.PacketType.AwesDirectFirePacket:
+                case ThunderCloud.LiveComms.CommsPacket.PacketType.DirectFire:
                     Console.WriteLine("Got DirectFire update");
                     var directFirePkg = pkt as ThunderCloud.LiveComms.CommsPacket.AwesDirectFirePacket;
                     UpdateDirectFire(directFirePkg);
                     break;
-                case ThunderCloud.LiveComms.CommsPacket.PacketType.AwesControlMeasurePacket:
+                case ThunderCloud.LiveComms.CommsPacket.PacketType.ControlMeasure:
                     Console.WriteLine("Got ControlMeasure update");
                     // If the packet cannot be cast, the translator receives null; cm is
                     // dereferenced on the next line for logging.
@@ -201,38 +201,38 @@ namespace Garvelin.Core
                     Logging.Instance.LogInformation(String.Format("Got ControlMeasurePacket: Command {0}", cm.Command));
                     UpdateControlMeasure(cm);
                     break;
-                case ThunderCloud.LiveComms.CommsPacket.PacketType.AwesControlMeasureDeletePacket:
+                case ThunderCloud.LiveComms.CommsPacket.PacketType.DeleteMeasure:
                     Console.WriteLine("Got DeleteMeasure update");
                     var nkt = pkt as ThunderCloud.LiveComms.CommsPacket.AwesControlMeasureDeletePacket;
                     DeleteControlMeasures(nkt.PlanId);
                     break;
-                case ThunderCloud.LiveComms.CommsPacket.PacketType.AwesIndirectFirePacket:
+                case ThunderCloud.LiveComms.CommsPacket.PacketType.IndirectFire:
                     Console.WriteLine("Got IndirectFire update");
                     IndirectFireElement i = SituationDataPackageTranslator.FromPacket(pkt as ThunderCloud.LiveComms.CommsPacket.AwesIndirectFirePacket);
                     UpdateIndirectFire(i);
                     break;
-                case ThunderCloud.LiveComms.CommsPacket.PacketType.AwesNbcMissionPacket:
+                case ThunderCloud.LiveComms.CommsPacket.PacketType.NbcMission:
                     Console.WriteLine("Got NbcMission update");
                     NbcMission n = SituationDataPackageTranslator.FromPacket(pkt as ThunderCloud.LiveComms.CommsPacket.AwesNbcMissionPacket);
                     UpdateNbcMission(n);
                     break;
-                case ThunderCloud.LiveComms.CommsPacket.PacketType.AwesObstaclePacket:
+                case ThunderCloud.LiveComms.CommsPacket.PacketType.ObstacleOrMinefield:
                     Console.WriteLine("Got ObstacleOrMinefield update");
                     Obstacle o = SituationDataPackageTranslator.FromPacket(pkt as ThunderCloud.LiveComms.CommsPacket.AwesObstaclePacket);
                     UpdateObstacle(o);
                     break;
-                case ThunderCloud.LiveComms.CommsPacket.PacketType.AwesPlanNamePacket:
+                case ThunderCloud.LiveComms.CommsPacket.PacketType.PlanName:
                     Console.WriteLine("Got PlanName update");
                     PlanName p = SituationDataPackageTranslator.FromPacket(pkt as ThunderCloud.LiveComms.CommsPacket.AwesPlanNamePacket);
                     UpdatePlanName(p);
                     break;
                 // Reinitialise and clear-area-weapons packets are handed to OrbatManager rather
                 // than cleared here.
-                case ThunderCloud.LiveComms.CommsPacket.PacketType.ReInitialisePacket:
+                case ThunderCloud.LiveComms.CommsPacket.PacketType.Reinitialise:
                     Console.WriteLine("Got Reinitialise update");
                     OrbatManager.Instance.ResetOrbat();
                     break;
-                case ThunderCloud.LiveComms.CommsPacket.PacketType.ClearAreaWeaponsPacket:
+                case ThunderCloud.LiveComms.CommsPacket.PacketType.ClearAreaWeapons:
                     Console.WriteLine("Got ClearAreaWeapons update");
                     OrbatManager.Instance.ResetAreaWeapons();
                     break;

@@ -9,6 +9,9 @@ using Garvelin.Components.Common;
 
 namespace Garvelin.Core
 {
+	// the tracker's events carry Garvelin.Common's EventArgs<T>, as PeerTracker's do (LiveComms has one too)
+	using Garvelin.Common;
+
 	/// <summary>
 	/// Keeps one TrackedPeerInfo per player id, added only from ORBAT player changes; position
 	/// packets for ids not yet in the ORBAT are logged and dropped.
@@ -46,7 +49,7 @@ namespace Garvelin.Core
 		public void Setup(int thunderCloudUserId)
 		{
 			Console.WriteLine("TorvavanPeerTracker:Setup");
-			_torvavanPeerUpdater = new TorvavanPeerUpdater(SettingsManager.LiveServicesServerIp, SettingsManager.TorvavanPort, this, thunderCloudUserId);
+			_torvavanPeerUpdater = new TorvavanPeerUpdater(SettingsManager.LiveServicesServerIp, SettingsManager.AwesPort, this, thunderCloudUserId);
 			OrbatManager.Instance.OrbatChanged += HandleOrbatChanged;
             OrbatManager.Instance.OrbatReset += HandleOrbatReset;
 			// A server notice that a new ORBAT exists triggers a full download again.
