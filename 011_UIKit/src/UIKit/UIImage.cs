@@ -87,6 +87,18 @@ namespace UIKit
             }
         }
 
+        /// <summary>
+        /// The image encoded as PNG.
+        /// </summary>
+        public NSData AsPNG()
+        {
+            using (var stream = new MemoryStream())
+            {
+                _image.Image.Save(stream, ImageFormat.Png);
+                return new NSData(stream.ToArray());
+            }
+        }
+
         public static UIImage LoadFromData(NSData data, float scale)
         {
             return new UIImage(new CGImage(System.Drawing.Image.FromStream(new MemoryStream(data.Bytes))));

@@ -77,7 +77,7 @@ namespace Garvelin.OSX.Graphics
         /// Only alpha is multiplied by a. With a = 0.5 an opaque pixel (255) becomes about 128, and
         /// results above full opacity are clamped.
         /// </summary>
-        public static UIImage AdjustAlpha(Image sourceImage, float a, float scale = 1)
+        public static UIImage AdjustAlpha(this Image sourceImage, float a, float scale = 1)
         {
             var colourMatrix = new ColorMatrix(
                 new[]{
@@ -169,7 +169,7 @@ namespace Garvelin.OSX.Graphics
             return new UIImage(new Image(copyBitmap));
         }
 
-		public static string GetFilenameScale(nfloat scale)
+		public static string GetFilenameScale(this nfloat scale)
 		{
 			return "";
 		}
@@ -294,7 +294,7 @@ namespace Garvelin.OSX.Graphics
 		/// This resizes with the Bitmap(Image, Size) constructor and sets no interpolation or
 		/// compositing quality, unlike Resize.
 		/// </summary>
-		public static UIImage ResizeImage(UIImage image, bool opaque, float width, float height)
+		public static UIImage ResizeImage(this UIImage image, bool opaque, float width, float height)
 		{
 			return new UIImage(new Image(new Bitmap(image.CGImage.Image, new System.Drawing.Size((int)width, (int)height))));
 		}
