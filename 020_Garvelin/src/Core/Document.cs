@@ -5,7 +5,6 @@ using Garvelin.Common;
 using Garvelin.Components.Common.IO;
 using Garvelin.Components.ThunderCloud.Client;
 using Garvelin.Desktop.IO;
-using Garvelin.Desktop.Vector;
 using Garvelin.IO;
 
 namespace Garvelin.Core

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRITEDEX.Freedom.Service;
 using PRITEDEX.Freedom.Domain;
-using PRITEDEX.Freedom.DataAccess;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -14,8 +13,6 @@ using Garvelin.Common;
 using Garvelin.Components.Authentication;
 using Garvelin.Components.Storage.Queues;
 using Garvelin.Components.ThunderCloud.Client;
-using Garvelin.Components.ThunderCloud.Client.Data;
-using Garvelin.Core.Extensions;
 using Garvelin.Components.Common.Services;
 using Garvelin.Components.Common;
 using Garvelin.Components.Common.Extensions;
@@ -29,7 +26,7 @@ namespace Garvelin.Core
 {
 	public class DocumentManager
 	{
-        const TaskLaunchOption TASK_LAUNCH_OPTION = TaskLaunchOption.Concurrent;
+        const TaskLaunchOption TASK_LAUNCH_OPTION = TaskLaunchOption.Background;
 
 		public static readonly DocumentManager Instance = new DocumentManager();
 
@@ -144,10 +141,10 @@ namespace Garvelin.Core
 		// Hidden constructor for singleton
 		DocumentManager()
 		{
-			_thunderCloudService = UIContext.Actx.GetService<IThunderCloudService>(optional: false);
-			_thunderCloudWebClient = UIContext.Actx.GetService<IThunderCloudWebClient>(optional: false);
-            _taskLauncherService = UIContext.Actx.GetService<ITaskLauncherService>(optional: false);
-            _settingsManager = UIContext.Actx.GetService<ITalnotixSettingsManager>(optional: false);
+			_thunderCloudService = UIContext.Actx.GetService<IThunderCloudService>(allowReturnNull: false);
+			_thunderCloudWebClient = UIContext.Actx.GetService<IThunderCloudWebClient>(allowReturnNull: false);
+            _taskLauncherService = UIContext.Actx.GetService<ITaskLauncherService>(allowReturnNull: false);
+            _settingsManager = UIContext.Actx.GetService<ITalnotixSettingsManager>(allowReturnNull: false);
 
 			_queuedDownloads = new Queue<DocumentDownload>();
 			_activeDownloads = new List<DocumentDownload>();
@@ -1427,10 +1424,9 @@ namespace Garvelin.Core
 
             var resp = await _thunderCloudWebClient.ObbetixDownloadData(
                 url: downloadUrl,
-                variables: variables,
+                requestParams: variables,
                 userState: download,
-                ignoreRoaming: false,
-                onProgress: progress => HandleDownloadProgressChanged(null, progress.UserState, progress.Current, progress.Total)
+                progressCallback: progress => HandleDownloadProgressChanged(null, progress.UserState, progress.Current, progress.Total)
             );
 
             HandleDownloadDataCompleted(null, resp.UserState, resp.Exception, resp.Exception is TaskCanceledException, resp.Data);
@@ -1944,11 +1940,10 @@ namespace Garvelin.Core
 
                         var resp = await _thunderCloudWebClient.ObbetixUploadData(
                             url: url,
-                            variables: variables,
-                            fileData: remoteData,
+                            requestParams: variables,
+                            data: remoteData,
                             userState: upload,
-                            ignoreRoaming: false,
-                            onProgress: progress => HandleUploadProgressChanged(progress.UserState, progress.Current, progress.Total)
+                            progressCallback: progress => HandleUploadProgressChanged(progress.UserState, progress.Current, progress.Total)
                         );
 
                         // The completion handler is called once for the web result. It sets
@@ -2660,10 +2655,9 @@ namespace Garvelin.Core
 
                                 var resp = await _thunderCloudWebClient.ObbetixUploadData(
                                     url: url,
-                                    variables: variables,
-                                    fileData: remoteData,
-                                    userState: null,
-                                    ignoreRoaming: false
+                                    requestParams: variables,
+                                    data: remoteData,
+                                    userState: null
                                 );
 
                                 if (resp.Exception == null)
@@ -2745,10 +2739,9 @@ namespace Garvelin.Core
 
                             _thunderCloudWebClient.ObbetixUploadData(
                                 url: url,
-                                variables: variables,
-                                fileData: remoteData,
-                                userState: null,
-                                ignoreRoaming: false
+                                requestParams: variables,
+                                data: remoteData,
+                                userState: null
                             ).ConfigureAwait(false).GetAwaiter().GetResult();
 
                             ret = true;

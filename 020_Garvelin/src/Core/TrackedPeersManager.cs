@@ -77,7 +77,11 @@ namespace Garvelin.Core
 		Moving = 14,
 		QueuedDelete = 15,
 		Deleting = 16,
-		UnpackFailed = 17
+		UnpackFailed = 17,
+		/// <summary>
+		/// Not known yet (a local file the server list has not been matched with).
+		/// </summary>
+		Unknown = 18
 	}
 
 	public interface IRSVideoSender

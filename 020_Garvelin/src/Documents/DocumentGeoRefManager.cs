@@ -4,9 +4,7 @@ using System.IO;
 using System.Xml.Serialization;
 using Garvelin.Common;
 using Garvelin.Components.Common;
-using Garvelin.Components.Common.Events;
 
-using Garvelin.Components.Common.ThreadSafe;
 
 using Garvelin.Components.ThunderCloud.Client;
 
@@ -14,11 +12,9 @@ using Garvelin.Core;
 
 using Garvelin.ThunderCloud.Client.Whiteboard;
 
-using PRITEDEX.Freedom.DataAccess;
 
 using PRITEDEX.Freedom.Domain;
 
-using Garvelin.Components.ThunderCloud.Client.Mapping;
 using PRITEDEX.Freedom.Settings;
 
 namespace Garvelin.Documents

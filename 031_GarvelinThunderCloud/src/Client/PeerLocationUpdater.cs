@@ -29,6 +29,16 @@ namespace Garvelin.ThunderCloud.Client
 			_peerLocationUpdateReceiver = peerLocationUpdateReceiver;
 		}
 
+		/// <summary>
+		/// Forces an attempt to connect, also after the server refused the connection (which
+		/// leaves the updater disabled and not reconnecting by itself).
+		/// </summary>
+		public void RequestConnection()
+		{
+			Enabled = true;
+			Connect();
+		}
+
 		public void UpdateCurrentLocation(double latitude, double longitude, ushort altitude, float heading, float speedMetresPerSecond, byte colour)
 		{
 			try

@@ -1390,6 +1390,16 @@ namespace Garvelin.Core
             }
         }
 
+        private const string THUNDERCLOUD_USER_PI_ACTIVE = "THUNDERCLOUD_USER_PI_ACTIVE";
+        /// <summary>
+        /// Whether the user's protected identity (PI) is on, as the server last reported it.
+        /// </summary>
+        public static bool ThunderCloudUserPiActive
+        {
+            get { return GetBoolean(THUNDERCLOUD_USER_PI_ACTIVE); }
+            set { SetBoolean(THUNDERCLOUD_USER_PI_ACTIVE, value); }
+        }
+
         private const string THUNDERCLOUD_ALIAS = "THUNDERCLOUD_ALIAS";
         public static string ThunderCloudAlias
         {

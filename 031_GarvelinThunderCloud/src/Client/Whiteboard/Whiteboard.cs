@@ -193,6 +193,27 @@ namespace Garvelin.ThunderCloud.Client.Whiteboard
 		}
 
 		/// <summary>
+		/// Seconds the document refresh message waits, so that an upload started with it is on the
+		/// server before the others synchronise.
+		/// </summary>
+		private const int RefreshMessageDelaySeconds = 10;
+
+		/// <summary>
+		/// Tells the group's other clients, after <see cref="RefreshMessageDelaySeconds"/>, that the
+		/// shared documents changed (a Document message), so that they synchronise them again.
+		/// </summary>
+		public void SendDelayedRefreshMessage()
+		{
+			var refreshTimer = new System.Timers.Timer(RefreshMessageDelaySeconds * 1000) { AutoReset = false };
+			refreshTimer.Elapsed += (sender, e) =>
+			{
+				refreshTimer.Dispose();
+				SendMessage(TextMessageType.Document, SettingsManager.ThunderCloudUsername, "Refresh");
+			};
+			refreshTimer.Start();
+		}
+
+		/// <summary>
 		/// Wire format is "type,username|~|text", for example "4,anna|~|hello" for a system
 		/// message.
 		/// </summary>

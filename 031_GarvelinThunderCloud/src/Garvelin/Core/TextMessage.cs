@@ -73,6 +73,16 @@ namespace Garvelin.Core
 
 		public bool Promoted { get; set; }
 
+		/// <summary>
+		/// Gives the full display name (alias with username) of a user id; set by the peer tracker.
+		/// </summary>
+		public static Func<int, string> IdentityNameResolver { get; set; }
+
+		/// <summary>
+		/// Gives the short display name (alias, else username) of a user id; set by the peer tracker.
+		/// </summary>
+		public static Func<int, string> IdentityShortNameResolver { get; set; }
+
 	}
 
 	public class TextMessageAlarmPayloadParser
