@@ -15,7 +15,6 @@ namespace PRITEDEX.Freedom.Service
     using DataAccess.Mappers;
     using Domain;
     using Settings;
-    using Desktop.Vocabulary;
 
     /// <summary>
     /// Provides airfield lookups based on an <see cref="AirfieldReader"/>.
@@ -84,7 +83,7 @@ namespace PRITEDEX.Freedom.Service
         }
 
         [NotNull]
-        public IList<AirfieldDistance> GetClosestAirfields([NotNull] Location location, Function<AirfieldDistance, bool> filter)
+        public IList<AirfieldDistance> GetClosestAirfields([NotNull] Location location, Garvelin.Components.Common.Function<AirfieldDistance, bool> filter)
         {
             return _airfieldReader.GetClosestAirfields(location).Convert(
                 x => new AirfieldDistance { Airfield = AirfieldFromVectorWrapper(x.VectorWrapper), Distance = x.Distance }).FindAll(filter);

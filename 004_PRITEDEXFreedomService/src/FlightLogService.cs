@@ -10,7 +10,6 @@ using PRITEDEX.Freedom.DataAccess.Airfields;
 using PRITEDEX.Freedom.DataAccess.Mappers;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Settings;
-using EventArgs = Garvelin.Common.EventArgs;
 
 namespace PRITEDEX.Freedom.Service
 {

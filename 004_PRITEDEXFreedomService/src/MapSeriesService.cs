@@ -11,7 +11,6 @@ using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Settings;
 
 using Garvelin.Components.Common;
-using Garvelin.Components.Common.Units;
 public class MapSeriesService
 {
     private readonly DeviceSettings _deviceSettings;

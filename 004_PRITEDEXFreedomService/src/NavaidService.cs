@@ -69,7 +69,7 @@ namespace PRITEDEX.Freedom.Service
 	        float maximumLatitude = (float)location.Latitude + latDiff;
 	        float minimumLatitude = (float)location.Latitude - latDiff;
 
-	        float lonDiff = (float)DecimalDegreesWrapper.GetLongitudeDifferenceFromDistance(searchRadiusMeters.Metres, (float)location.Longitude);
+	        float lonDiff = (float)DecimalDegreesWrapper.GetLongitudeDifferenceFromDistance(searchRadiusMeters.Metres, (float)location.Latitude);
 	        float maximumLongitude = (float)location.Longitude + lonDiff;
 	        float minimumLongitude =(float) location.Longitude - lonDiff;
 

@@ -5,7 +5,6 @@ using PRITEDEX.Freedom.Settings;
 using Garvelin.Components.Common;
 using System.IO;
 using Garvelin.Vector.Domain;
-using PRITEDEX.Freedom.DataAccess.Vectors;
 using System;
 
 namespace PRITEDEX.Freedom.Service

@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using PRITEDEX.Freedom.DataAccess.WeatherTypes;
 using PRITEDEX.Freedom.Settings;
 using Garvelin.Common.SystemReporter;
 using Garvelin.Components.Common;
+using Garvelin.Weather;
+using Garvelin.Weather.Grib2;
 
 namespace PRITEDEX.Freedom.Service
 {
-    public class WindService
+    public class WindService : Grib2Service<IList<Grib2Entry>>
     {
         /// <summary>
         /// Read once when the type initialises, so later changes to the setting are not seen.
@@ -18,6 +21,121 @@ namespace PRITEDEX.Freedom.Service
         readonly WindPointReader _windPointReader;
         readonly IDictionary<string, WindPointCategoryReader> _cachedCategories;
         readonly int[] _altitudes;
+
+        static readonly object s_instanceLock = new object();
+        static WindService s_instance;
+
+        /// <summary>
+        /// The wind of the GFS forecasts, downloaded per pressure level on first use, which the
+        /// map and the route briefing read through <see cref="GetPoint"/>.
+        /// </summary>
+        public static WindService Instance
+        {
+            get
+            {
+                lock (s_instanceLock)
+                {
+                    return s_instance ?? (s_instance = new WindService());
+                }
+            }
+        }
+
+        WindService()
+        {
+            _cachedCategories = new Dictionary<string, WindPointCategoryReader>();
+            _altitudes = new int[0];
+        }
+
+        protected override string[] GetRequiredGribParameters()
+        {
+            return new[] { "UGRD", "VGRD" };
+        }
+
+        /// <summary>
+        /// The forecast wind at a point and altitude: bilinear on the one-degree grid of each of the
+        /// two pressure levels around the altitude's standard-atmosphere pressure, then linear in
+        /// pressure between them. Without waitForWind a level not yet downloaded is fetched in the
+        /// background and the wind is calm until it is in.
+        /// </summary>
+        public WindPoint GetPoint(float lat, float lon, Distance altitude, bool waitForWind)
+        {
+            float millibars = (float)(1013.25 * Math.Pow(1 - 2.25577e-5 * altitude.Metres, 5.25588));
+            int below = GetPressureCategoryBelow((int)millibars);
+            int above = GetPressureCategoryAbove((int)millibars);
+
+            WindPoint one, two;
+            if (!TryGetPointOnLevel(below, lat, lon, waitForWind, out one) ||
+                !TryGetPointOnLevel(above, lat, lon, waitForWind, out two))
+            {
+                return new WindPoint();
+            }
+
+            float belowMillibars = below == 9999 ? 1000 : below;
+            float frac = belowMillibars == above ? 0 : Math.Max(0, Math.Min(1, (belowMillibars - millibars) / (belowMillibars - above)));
+            return new WindPoint(
+                one.SouthToNorth * (1 - frac) + two.SouthToNorth * frac,
+                one.WestToEast * (1 - frac) + two.WestToEast * frac);
+        }
+
+        bool TryGetPointOnLevel(int millibars, float lat, float lon, bool waitForWind, out WindPoint point)
+        {
+            point = new WindPoint();
+            IList<Grib2Entry> entries;
+            lock (PressureEntries)
+            {
+                PressureEntries.TryGetValue(millibars, out entries);
+            }
+            if (entries == null)
+            {
+                if (waitForWind)
+                {
+                    entries = GetEntries(millibars, true).Result;
+                    lock (PressureEntries) PressureEntries[millibars] = entries;
+                }
+                else
+                {
+                    lock (_locker_4dispatchingPressureEntriesDownload)
+                    {
+                        if (DispatchingPressureEntriesDownload.Contains(millibars)) return false;
+                        DispatchingPressureEntriesDownload.Add(millibars);
+                    }
+                    Task.Run(async () =>
+                    {
+                        var downloaded = await GetEntries(millibars, false).ConfigureAwait(false);
+                        lock (PressureEntries) PressureEntries[millibars] = downloaded;
+                        RemoveFlag(millibars);
+                    });
+                    return false;
+                }
+            }
+
+            Grib2Entry u = null, v = null;
+            foreach (var entry in entries)
+            {
+                if (entry.ProductDefinitionTemplate4_0.ParameterCategory != CodeTable4_1.Momentum) continue;
+                if (entry.ProductDefinitionTemplate4_0.ParameterNumber == 2) u = entry;
+                if (entry.ProductDefinitionTemplate4_0.ParameterNumber == 3) v = entry;
+            }
+            if (u == null || v == null) return false;
+
+            int x = (int)Math.Floor(lat);
+            int y = (int)Math.Floor(lon);
+            float fractionX = lat - x;
+            float fractionY = lon - y;
+            int x2 = Math.Min(x + 1, 90);
+            int y2 = y + 1 > 179 ? y + 1 - 360 : y + 1;
+
+            point.WestToEast = Bilinear(u, x, y, x2, y2, fractionX, fractionY);
+            point.SouthToNorth = Bilinear(v, x, y, x2, y2, fractionX, fractionY);
+            return true;
+        }
+
+        static float Bilinear(Grib2Entry entry, int x, int y, int x2, int y2, float fractionX, float fractionY)
+        {
+            float one = entry.GetValueF(x, y) * (1 - fractionY) + entry.GetValueF(x, y2) * fractionY;
+            float two = entry.GetValueF(x2, y) * (1 - fractionY) + entry.GetValueF(x2, y2) * fractionY;
+            return one * (1 - fractionX) + two * fractionX;
+        }
 
         public static IList<WeatherDataArchive> GetAvailableWindDataAtUrl(String url)
         {

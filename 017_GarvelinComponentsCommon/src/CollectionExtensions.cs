@@ -378,7 +378,7 @@ namespace Garvelin.Components.Common
         /// <typeparam name="T">Element type.</typeparam>
         /// <returns>Reversed collection.</returns>
         [NotNull]
-        public static T[] Reverse<T>([NotNull] ICollection<T> arg)
+        public static T[] Reverse<T>([NotNull] this ICollection<T> arg)
         {
             // Fills from the end: for a, b, c the first item goes to the last slot, giving c, b,
             // a. The enumeration must yield exactly arg.Count items.
@@ -614,7 +614,7 @@ namespace Garvelin.Components.Common
             return lookup;
         }
 
-        public static TC Max<TC>(IList<TC> collection, Function<TC, TC, TC> getlargest)
+        public static TC Max<TC>(this IList<TC> collection, Function<TC, TC, TC> getlargest)
         {
             // getlargest receives the candidate first and the largest so far second. A single item
             // is returned without a call, and an empty list returns default(TC).

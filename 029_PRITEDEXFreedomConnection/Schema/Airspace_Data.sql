@@ -16,3 +16,5 @@ CREATE TABLE MAP (MAP_Map_Id INTEGER PRIMARY KEY, MAP_File_Path TEXT, MAP_MPG_Gr
     MAP_Longitude_Left_Outer DECIMAL, MAP_Longitude_Right_Outer DECIMAL, MAP_Latitude_Top_Outer DECIMAL, MAP_Latitude_Bottom_Outer DECIMAL,
     MAP_Longitude_Left_Inner DECIMAL, MAP_Longitude_Right_Inner DECIMAL, MAP_Latitude_Top_Inner DECIMAL, MAP_Latitude_Bottom_Inner DECIMAL);
 CREATE TABLE DISPLAY_OPTIONS (DSO_OPTION_TYPE TEXT, DSO_OPTION_VALUE INTEGER);
+-- The two ends of each runway: position and bearing.
+CREATE TABLE RUNWAY_DETAIL (RWD_ID TEXT, RWD_RWY_ID INTEGER, RWD_LATITUDE REAL, RWD_LONGITUDE REAL, RWD_BEARING REAL);

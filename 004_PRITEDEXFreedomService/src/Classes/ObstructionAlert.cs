@@ -254,7 +254,7 @@ namespace PRITEDEX.Freedom.Service.Classes
             EvaluateRouteLeg(list, locA, locB, endExtensionDistance, checkWidth, minObstructionHeight);
             if (list.Count > 0)
             {
-                float height = list.Max((Function<VectorWrapper<ObstructionDefinition2>, VectorWrapper<ObstructionDefinition2>, VectorWrapper<ObstructionDefinition2>>)((a, b) => a.WrappedEntity.TopMetres > b.WrappedEntity.TopMetres ? a : b)).WrappedEntity.TopMetres;
+                float height = list.Max((Garvelin.Components.Common.Function<VectorWrapper<ObstructionDefinition2>, VectorWrapper<ObstructionDefinition2>, VectorWrapper<ObstructionDefinition2>>)((a, b) => a.WrappedEntity.TopMetres > b.WrappedEntity.TopMetres ? a : b)).WrappedEntity.TopMetres;
                 if ((double)(locA.AltitudeMetres > locB.AltitudeMetres ? locB.AltitudeMetres : locA.AltitudeMetres) - verticalProximity.Metres < (double)height)
                 {
                     obstructions.AddRange((IEnumerable<VectorWrapper<ObstructionDefinition2>>)list);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using PRITEDEX.Freedom.Connection;
 using PRITEDEX.Freedom.Domain;
@@ -30,6 +31,20 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
             using (var command = DatabaseConnector.CreateCommand(DataType.Airspace_Data, SELECT_ALL, false))
             {
                 return ReadRunways(command);
+            }
+        }
+
+        /// <summary>
+        /// The ends of a runway (RUNWAY_DETAIL table): each with its position and bearing.
+        /// </summary>
+        public IList<RunwayDetail> GetRunwayDetails(string runwayId)
+        {
+            using (var command = DatabaseConnector.CreateCommand(DataType.Airspace_Data,
+                       "SELECT RWD_ID, RWD_RWY_ID, RWD_LATITUDE, RWD_LONGITUDE, RWD_BEARING FROM RUNWAY_DETAIL WHERE RWD_RWY_ID = @rwyId", false))
+            {
+                command.AddParameter("@rwyId", runwayId);
+                return command.ReadFromReader(reader => new RunwayDetail(Convert.ToString(reader[0]), Convert.ToInt32(reader[1]),
+                    new Location(Convert.ToDouble(reader[2]), Convert.ToDouble(reader[3]), 0f), Convert.ToSingle(reader[4])));
             }
         }
 

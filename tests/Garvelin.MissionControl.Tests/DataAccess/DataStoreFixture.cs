@@ -9,13 +9,13 @@ using Xunit;
 namespace Garvelin.MissionControl.Tests.DataAccess
 {
     /// <summary>
-    /// Points the data, vector and chart folders of SystemSettings.Current at a temporary folder,
-    /// where the stores are created from their schema, and puts them back afterwards.
+    /// Points the data, vector, chart, user and flight log folders of SystemSettings.Current at a
+    /// temporary folder, where the stores are created from their schema, and puts them back afterwards.
     /// </summary>
     public class DataStoreFixture : IDisposable
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "i12-data-" + Guid.NewGuid().ToString("N"));
-        private readonly string _data, _vector, _charts;
+        private readonly string _data, _vector, _charts, _user, _flightLogs, _flightLogsSummary;
 
         public DataStoreFixture()
         {
@@ -23,6 +23,12 @@ namespace Garvelin.MissionControl.Tests.DataAccess
             _data = settings.DataDirectory;
             _vector = settings.VectorDataDirectory;
             _charts = settings.ChartsDirectory;
+            _user = settings.UserDirectory;
+            _flightLogs = settings.FlightLogsDirectory;
+            _flightLogsSummary = settings.FlightLogsSummaryFile;
+            settings.UserDirectory = Path.Combine(Folder, "User");
+            settings.FlightLogsDirectory = Path.Combine(Folder, "User", "FlightLogs");
+            settings.FlightLogsSummaryFile = Path.Combine(Folder, "User", "FlightLogs", "Summary.abfls");
             settings.DataDirectory = settings.VectorDataDirectory = Path.Combine(Folder, "Data");
             settings.ChartsDirectory = Path.Combine(Folder, "Charts");
         }
@@ -46,6 +52,9 @@ namespace Garvelin.MissionControl.Tests.DataAccess
             settings.DataDirectory = _data;
             settings.VectorDataDirectory = _vector;
             settings.ChartsDirectory = _charts;
+            settings.UserDirectory = _user;
+            settings.FlightLogsDirectory = _flightLogs;
+            settings.FlightLogsSummaryFile = _flightLogsSummary;
             SQLiteConnection.ClearAllPools();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }

@@ -102,6 +102,7 @@ namespace PRITEDEX.Freedom.Settings
 			DesktopDeviceSyncAppName = "Garvelin.DeviceSync.exe";
 			DefaultLanguage = LanguageCode.EnGb;
 			DeviceVersion = new DeviceVersion(DeviceType.Desktop);
+			PageLength = 50;
 		}
 
 		#region Directories
@@ -163,6 +164,11 @@ namespace PRITEDEX.Freedom.Settings
 		#endregion
 
 		public LanguageCode DefaultLanguage { get; set; }
+
+		/// <summary>
+		/// The most results one search returns (a page of the search list).
+		/// </summary>
+		public int PageLength { get; set; }
 
 		[XmlIgnore]
 		public DeviceVersion DeviceVersion { get; set; }
