@@ -33,7 +33,8 @@ namespace PRITEDEX.Freedom.Service
         }
 
         /// <summary>
-        /// The hour (UTC, 0 to 24) of the rise or set, or null when there is none that day.
+        /// The hour (UTC, from the start of the day's UTC date) of the rise or set, or null when
+        /// there is none that day. East or west of Greenwich it can fall on the UTC day before or after.
         /// </summary>
         private static double? UniversalTimeHours(int dayOfYear, double latitude, double longitude, bool rising)
         {
@@ -66,7 +67,7 @@ namespace PRITEDEX.Freedom.Service
             hourAngle /= 15;
 
             double localMeanTime = hourAngle + rightAscension - 0.06571 * t - 6.622;
-            return Normalise(localMeanTime - longitudeHours, 24);
+            return Normalise(localMeanTime, 24) - longitudeHours;
         }
 
         private static double Normalise(double value, double range)

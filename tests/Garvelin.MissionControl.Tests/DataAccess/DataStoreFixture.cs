@@ -31,6 +31,8 @@ namespace Garvelin.MissionControl.Tests.DataAccess
             settings.FlightLogsSummaryFile = Path.Combine(Folder, "User", "FlightLogs", "Summary.abfls");
             settings.DataDirectory = settings.VectorDataDirectory = Path.Combine(Folder, "Data");
             settings.ChartsDirectory = Path.Combine(Folder, "Charts");
+            DataStoreSchema.CreateMissingStores();
+            Service.AviationServicesTests.InsertPlaces();
         }
 
         /// <summary>Runs one statement on a store, with its values as @p0, @p1, ...</summary>

@@ -19,29 +19,23 @@ namespace Garvelin.MissionControl.Tests.Service
 {
     /// <summary>
     /// The services of part 004 over the stores and vector files of the data-store tests: an
-    /// airfield, a navaid, a town and a postcode around Perth (well away from theirs).
+    /// airfield, a navaid and a postcode around Perth (well away from theirs).
     /// </summary>
     [Collection(DataStoreCollection.Name)]
     public class AviationServicesTests
     {
-        private static bool s_imported;
-
-        public AviationServicesTests(DataStoreFixture stores)
+        /// <summary>
+        /// Run by the fixture as it creates the stores, before any test builds a vector file from
+        /// them: the airfield and navaid readers that the services share (AirfieldReader.Default,
+        /// NavaidReader.Default) open their files once, whichever test comes first.
+        /// </summary>
+        internal static void InsertPlaces()
         {
-            DataStoreSchema.CreateMissingStores();
-            if (s_imported) return;
             DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO AIRFIELD (ARF_ID, ARF_NAME, ARF_LATITUDE, ARF_LONGITUDE, ARF_ALTITUDE, " +
                 "ARF_AIRPORT_CODE, ARF_PMI_ID, ARF_PATTERN_ALT) VALUES (21, 'Perth', 56.439, -3.372, 122, 'EGPT', 'P', 1000)");
             DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO NAVAID VALUES (31, 'PERTH', 'PTH', 110.4, 56.44, -3.37, @p0, 'EG', @p1)",
                 (int)FrequencyUnit.mHz, (int)NAVAIDType.VOR_DME);
-            DataStoreFixture.Execute(DataType.Garvelin, "INSERT INTO TOWN VALUES (25, 'Perth', 56.397, -3.437, 44)");
             DataStoreFixture.Execute(DataType.Garvelin, "INSERT INTO POSTCODE VALUES (1, 'PH2 6PL', 56.44, -3.37, @p0)", (int)CountryType.UnitedKingdom);
-            var directory = SystemSettings.Current.VectorDataDirectory;
-            using (var importer = new AirfieldVectorDataImporter(directory))
-                importer.Import();
-            using (var importer = new NavaidVectorDataImporter(directory))
-                importer.Import();
-            s_imported = true;
         }
 
         [Fact]
