@@ -257,6 +257,15 @@ namespace PRITEDEX.Freedom.UI.Drawing
         {
             return FromBytes(metaDataBytes.BufferToStruct<MapTileFormatMeta>(), tileBytes, tileBytes.Length);
         }
+
+        /// <summary>
+        /// Reads only the first tileByteCount bytes of tileBytes, so a reused buffer larger than the
+        /// tile can be passed.
+        /// </summary>
+        public static ImageFormat FromBytes(byte[] metaDataBytes, byte[] tileBytes, int tileByteCount)
+        {
+            return FromBytes(metaDataBytes.BufferToStruct<MapTileFormatMeta>(), tileBytes, tileByteCount);
+        }
         public static unsafe ImageFormat FromStream(Stream stream)
         {
             byte[] headerBuffer = new byte[sizeof(MapTileFormatMeta)];

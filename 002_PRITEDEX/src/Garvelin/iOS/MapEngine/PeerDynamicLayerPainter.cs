@@ -16,7 +16,6 @@ using Garvelin.Core;
 using Garvelin.iOS.Core;
 using Garvelin.iOS.UI;
 using Garvelin.OSX.Graphics;
-using Garvelin.Graphics.Vector;
 using Garvelin.Desktop.Common;
 
 namespace Garvelin.iOS.MapEngine

@@ -1,6 +1,5 @@
 using Garvelin.Components.Common;
 using Garvelin.Charts;
-using Garvelin.Charts.BasicElements;
 using Garvelin.Charts.Management;
 using PRITEDEX.Freedom.Domain;
 using Garvelin.Core;

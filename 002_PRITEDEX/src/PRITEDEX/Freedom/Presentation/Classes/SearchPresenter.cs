@@ -9,6 +9,7 @@ using Garvelin.RoutePlan.Search;
 using PRITEDEX.Freedom.Settings;
 using Garvelin.Core;
 using WaypointService = PRITEDEX.Freedom.Service.WaypointService;
+using SearchResult = Garvelin.RoutePlan.Search.SearchResult;
 
 namespace PRITEDEX.Freedom.Presentation.Classes
 {

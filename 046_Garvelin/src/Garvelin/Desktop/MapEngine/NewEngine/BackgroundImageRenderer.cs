@@ -7,6 +7,7 @@ using Garvelin.Components.Common.Services;
 using Garvelin.Desktop.MapEngine;
 using PRITEDEX.Freedom.Drawing;
 using Garvelin.Common;
+using RectangleF = System.Drawing.RectangleF;
 
 namespace Garvelin.Desktop.MapEngine.NewEngine
 {

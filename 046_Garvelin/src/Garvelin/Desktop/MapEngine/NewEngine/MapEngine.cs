@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PRITEDEX.Freedom.Drawing;
-using PRITEDEX.Freedom.Desktop.Vocabulary;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Settings;
 using Garvelin.Core;
 using Garvelin.RoutePlan;
 using Garvelin.Charts.Management;
 using Garvelin.Common;
-using PRITEDEX.Freedom.Desktop.Presentation;
 using Garvelin.Components.Common;
 using System.Windows.Forms;
 using System.Drawing;
@@ -17,6 +15,7 @@ using Garvelin.Vector.WindowsSupport;
 using Garvelin.iOS.MapEngine;
 using UIKit;
 using Garvelin.MapEngine;
+using RectangleF = System.Drawing.RectangleF;
 
 namespace Garvelin.Desktop.MapEngine.NewEngine
 {

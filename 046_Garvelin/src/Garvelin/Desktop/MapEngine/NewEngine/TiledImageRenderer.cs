@@ -6,7 +6,6 @@ using Garvelin.Charts.Management;
 using Garvelin.Common;
 using Garvelin.Components.Common;
 using PRITEDEX.Freedom.UI.Drawing;
-using Garvelin.Components.Common.Extensions;
 
 namespace Garvelin.Desktop.MapEngine.NewEngine
 {

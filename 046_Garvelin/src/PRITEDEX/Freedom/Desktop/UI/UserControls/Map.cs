@@ -590,13 +590,13 @@ namespace PRITEDEX.Freedom.Desktop.UI.UserControls
 			if( (int) airfieldDefinition.FuelTypes > 0 )
 			{
 				sb.AppendLine( "Fuels Available:" );
-				var ew = new EnumWrapper( typeof( FuelType ) );
+				var ew = new EnumWrapper( typeof( FuelType ), false );
 				for( int i = 0; i < ew.Count; ++i )
 				{
 					// Lists each FuelType flag set in the airfield's bit mask.
 					if( ((int) airfieldDefinition.FuelTypes & ew[i].Value) > 0 )
 					{
-						sb.AppendLine( string.Format( "{0} ", VocabularyService.Instance.GetEnumText( ew[i].Key ) ) );
+						sb.AppendLine( string.Format( "{0} ", VocabularyService.Instance.GetEnumText( ew[i].Key, false ) ) );
 					}
 				}
 			}
