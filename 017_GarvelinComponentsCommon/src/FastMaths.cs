@@ -8,21 +8,14 @@ namespace Garvelin.Components.Common
     public static class FastMaths
     {
         /// <summary>
-        /// Integer power by repeated squaring; a negative exponent gives 1.
+        /// The side of a map tile, in pixels of the most zoomed-in level, for a tile exponent - 1
+        /// levels out from that level: value doubled once per level (Pow(256, 1) = 256,
+        /// Pow(256, 3) = 1024; level 0 of a 20-level map, exponent 21, is 2^28 and fits an int).
+        /// An exponent below 1 gives value.
         /// </summary>
         public static int Pow(int value, int exponent)
         {
-            int result = 1;
-            while (exponent > 0)
-            {
-                if ((exponent & 1) == 1)
-                {
-                    result *= value;
-                }
-                value *= value;
-                exponent >>= 1;
-            }
-            return result;
+            return exponent > 1 ? value << (exponent - 1) : value;
         }
 
         /// <summary>

@@ -260,11 +260,17 @@ namespace PRITEDEX.Freedom.UI.Drawing
 
         /// <summary>
         /// Reads only the first tileByteCount bytes of tileBytes, so a reused buffer larger than the
-        /// tile can be passed.
+        /// tile can be passed. The header is read in its in-memory layout, as FromStream reads it
+        /// and GetHeaderBytes writes it (marshalling would take its chars as single bytes).
         /// </summary>
-        public static ImageFormat FromBytes(byte[] metaDataBytes, byte[] tileBytes, int tileByteCount)
+        public static unsafe ImageFormat FromBytes(byte[] metaDataBytes, byte[] tileBytes, int tileByteCount)
         {
-            return FromBytes(metaDataBytes.BufferToStruct<MapTileFormatMeta>(), tileBytes, tileByteCount);
+            MapTileFormatMeta metaData;
+            fixed (byte* ptr = &metaDataBytes[0])
+            {
+                metaData = *(MapTileFormatMeta*)ptr;
+            }
+            return FromBytes(metaData, tileBytes, tileByteCount);
         }
         public static unsafe ImageFormat FromStream(Stream stream)
         {
