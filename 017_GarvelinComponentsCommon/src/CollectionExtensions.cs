@@ -77,7 +77,7 @@ namespace Garvelin.Components.Common
         /// Skips a converted item when c2 already contains it by c2's own Contains. This includes
         /// items added earlier in this loop, so duplicates within c1 are dropped too.
         /// </summary>
-        public static void CopyCollectionToCollectionDistinct<T1, T2>([NotNull] IEnumerable<T1> c1, [NotNull] ICollection<T2> c2, [NotNull] TypeConvert<T1, T2> typeConvertor)
+        public static void CopyCollectionToCollectionDistinct<T1, T2>([NotNull] this IEnumerable<T1> c1, [NotNull] ICollection<T2> c2, [NotNull] TypeConvert<T1, T2> typeConvertor)
         {
             foreach (var item in c1)
             {
@@ -582,7 +582,7 @@ namespace Garvelin.Components.Common
         /// <typeparam name="TKey">Type of the key.</typeparam>
         /// <typeparam name="TVal">Type of the value.</typeparam>
         [NotNull]
-        public static IDictionary<TKey, TVal> CreateDictionary<TKey, TVal>([NotNull] IEnumerable<TVal> items, [NotNull] TypeConvert<TVal, TKey> keyGenerator)
+        public static IDictionary<TKey, TVal> CreateDictionary<TKey, TVal>([NotNull] this IEnumerable<TVal> items, [NotNull] TypeConvert<TVal, TKey> keyGenerator)
         {
             var lookup = new Dictionary<TKey, TVal>();
 

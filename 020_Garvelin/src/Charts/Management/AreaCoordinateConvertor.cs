@@ -6,6 +6,7 @@ using PRITEDEX.Freedom.Drawing;
 namespace Garvelin.Charts.Management
 {
     using Location = Garvelin.Components.Common.Location;
+    using RectangleF = System.Drawing.RectangleF;
 
     public sealed class AreaCoordinateConvertor
     {

@@ -438,7 +438,7 @@ namespace Garvelin.Charts.Management
             lock (this)
             {
                 // Create a dictionary to store the cahrts
-                var chartsLookup = _charts.Distinct(new Function<ChartInfo, ChartInfo, bool> ((a, b) => { return a.MapSeries.Code == b.MapSeries.Code; })).CreateDictionary(ci => { return ci.MapSeries.Code; });
+                var chartsLookup = _charts.Distinct(new Garvelin.Components.Common.Function<ChartInfo, ChartInfo, bool> ((a, b) => { return a.MapSeries.Code == b.MapSeries.Code; })).CreateDictionary(ci => { return ci.MapSeries.Code; });
                 // Each level's chart names are captured before its list is cleared, so ReaddChart
                 // can restore membership.
                 _charts.Clear();

@@ -4,6 +4,8 @@ namespace Garvelin.Charts.Management
     using Garvelin.Components.Common;
     using Garvelin.iOS.MapEngine;
     using System.Drawing;
+    using RectangleF = System.Drawing.RectangleF;
+    using Region = Garvelin.Components.Common.Region;
     /// <summary>
     /// Combines camera centring, zooming and layer refreshes with coordinate conversion for one map
     /// scene.

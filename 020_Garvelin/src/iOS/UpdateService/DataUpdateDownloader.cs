@@ -14,6 +14,7 @@ using Garvelin.Components.ThunderCloud.Client;
 using Garvelin.Core;
 using Garvelin.IO;
 using System.Threading.Tasks;
+using SubscriptionInfo = Garvelin.Components.ThunderCloud.Client.SubscriptionInfo;
 
 namespace Garvelin.iOS.UpdateService
 {
