@@ -1,18 +1,10 @@
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Garvelin.Common;
-using Garvelin.Components.Common.IoC.Unity;
-using Garvelin.Components.Common;
-using Garvelin.Components.Common.Services;
-using Garvelin.Components.Network;
-using Garvelin.Components.Secrets;
 using Garvelin.KML;
 using Garvelin.MissionControl.Tests.Settings;
 using KMLib;
-using Moq;
 using PRITEDEX.Freedom.Settings;
-using Unity;
 using Xunit;
 
 namespace Garvelin.MissionControl.Tests.KML
@@ -44,18 +36,7 @@ namespace Garvelin.MissionControl.Tests.KML
         public void KmlWithAPlacemarkALineAndAPolygonIsLoadedAsALayer()
         {
             SystemSettings.Current.LocalUserDataDirectory = Path.Combine(_folder, "Data");
-            if (UIContext.Actx == null)
-            {
-                var lifecycle = new Mock<IAppLifecycleEventsSource>();
-                lifecycle.Setup(l => l.CurrentState).Returns(AppLifecycleState.Activated);
-                var context = new TalnotixUnityContext();
-                context.IoCProvider.RegisterInstance(lifecycle.Object);
-                context.IoCProvider.RegisterInstance(new Mock<IKmlDownloader>().Object);
-                context.IoCProvider.RegisterInstance(new Mock<ITaskLauncherService>().Object);
-                context.IoCProvider.RegisterInstance(new Mock<ISecretsService>().Object);
-                context.IoCProvider.RegisterInstance(new Mock<IObbetixWebClient>().Object);
-                UIContext.SetContext(context);
-            }
+            ClientContext.Ensure();
             Directory.CreateDirectory(_folder);
             var path = Path.Combine(_folder, "Sites.kml");
             File.WriteAllText(path, Kml);
