@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using Garvelin.Charts.Management;
+using Garvelin.MissionControl.Tests.DataAccess;
+using Garvelin.Security.ArchiveReader;
+using PRITEDEX.Freedom.DataAccess.Charts;
+using PRITEDEX.Freedom.Settings;
+using Xunit;
+
+namespace Garvelin.MissionControl.Tests.Charts
+{
+    /// <summary>
+    /// The installed-chart catalogue, built from one small chart in the charts folder of the
+    /// data store fixture.
+    /// </summary>
+    [Collection(DataStoreCollection.Name)]
+    public class ChartCatalogueTests : IDisposable
+    {
+        private const string Code = "TST-South-Ed1";
+        private readonly string _settings = SystemSettings.Current.SettingsDirectory;
+
+        public ChartCatalogueTests(DataStoreFixture stores)
+        {
+            // the catalogue saves its display order beside the settings
+            SystemSettings.Current.SettingsDirectory = Path.Combine(stores.Folder, "Settings");
+        }
+
+        public void Dispose()
+        {
+            SystemSettings.Current.SettingsDirectory = _settings;
+        }
+
+        [Fact]
+        public void CatalogueHoldsAnInstalledChartPerZoomAndConvertsPixelsToPlacesAndBack()
+        {
+            var charts = SystemSettings.Current.ChartsDirectory;
+            if (!MapSeriesReader.ChartDirectories.Contains(charts))
+                MapSeriesReader.AddChartDirectory(charts);
+            var root = Directory.CreateDirectory(Path.Combine(charts, Code)).FullName;
+            File.WriteAllText(Path.Combine(root, "Info.xml"),
+                "<MapInfo><TopLatitude>52</TopLatitude><BottomLatitude>51</BottomLatitude><LeftLongitude>-2</LeftLongitude><RightLongitude>0</RightLongitude>" +
+                "<Projection><Code>SMC</Code><ProjectionType>SMC</ProjectionType></Projection><Code>" + Code + "</Code><StartupZoom>8</StartupZoom>" +
+                "<Groups /><ChartProvider>Osm</ChartProvider></MapInfo>");
+            // four tiles at zoom 8 around Oxford
+            var keys = new ChartArchiveKeyProvider();
+            keys.SetupZoomExtents(new List<ZoomExtent> { new ZoomExtent(8, 126, 84, 127, 85) });
+            using (var archive = SecuredArchiveFactory.CreateKeyedArchive(Path.Combine(root, Code + ".abxa"), keys))
+                for (int i = 0; i < keys.KeyCount; i++)
+                    archive.AddBytes(keys.GetKeyForIndex(i), new byte[] { 1, 2, 3 });
+
+            ChartManager.Rebuild(false);
+            var manager = ChartManager.Instance;
+
+            var chart = manager.GetChart(Code.ToLower());
+            Assert.Equal("TST-South", chart.Family);
+            Assert.Contains(chart, manager.GetZoomLevelCharts(8).Charts);
+            Assert.Empty(manager.GetZoomLevelCharts(9).Charts);
+            Assert.Equal(new[] { 1 }, new InstalledChartManager().ChartNamesAndEditions["TST-South"]);
+            // the world frame: 2^20 tiles of 256 pixels a side at the most zoomed-in level
+            Assert.Equal(new Size(1 << 28, 1 << 28), manager.WorldPixelSize);
+
+            var pixel = manager.LatitudeLongitudeToPixelF(51.5, -1.25);
+            var place = manager.PixelToLatitudeLongitude(pixel);
+            Assert.Equal(51.5, place.Latitude, 0.0001);
+            Assert.Equal(-1.25, place.Longitude, 0.0001);
+
+            // a canvas showing the world from 128 by 64 pixels up and left of the point, at scale 2
+            var convertor = new AreaCoordinateConvertor(manager, new RectangleF(pixel.X - 128, pixel.Y - 64, 200, 100), 2, 0, new SizeF(400, 200));
+            var canvas = convertor.ToCanvasCoordinate(51.5, -1.25);
+            Assert.Equal(256f, canvas.X, 16f);
+            Assert.Equal(128f, canvas.Y, 16f);
+            place = convertor.ToLocation(canvas);
+            Assert.Equal(51.5, place.Latitude, 0.0001);
+            Assert.Equal(-1.25, place.Longitude, 0.0001);
+        }
+    }
+}
