@@ -166,7 +166,10 @@ namespace Garvelin.Vector.Internal
          // byte offsets in GetPointBytes.
          _vectorPointSizeBytes = _doublePrecisionPoints ? VectorPoint.Size : VectorPointSingle.Size;
 
-         _indexArchiveRoot = VectorNode.FromStream(_indexStream);
+         // An archive built from no shapes has an empty index (the builder writes no root) and
+         // no nodes.
+         if (_indexStream.Length > 0)
+            _indexArchiveRoot = VectorNode.FromStream(_indexStream);
 
 
          _vectorTheme = XmlSerialisationSupport.DeserialiseFromFile<Skin_Theme>(_stylePath);
@@ -276,7 +279,8 @@ namespace Garvelin.Vector.Internal
 
       public void GetNodes([NotNull] List<VectorNode> nodeListToPopulate, RectangleF region)
       {
-         _indexArchiveRoot.GetLeafNodes(nodeListToPopulate, region);
+         if (_indexArchiveRoot != null)
+            _indexArchiveRoot.GetLeafNodes(nodeListToPopulate, region);
       }
 
       [NotNull]
