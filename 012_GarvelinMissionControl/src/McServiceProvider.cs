@@ -24,16 +24,17 @@ using Garvelin.Components.Tasking;
 using Garvelin.Components.ThunderCloud.Client;
 using Garvelin.Components.Video;
 using Garvelin.Core;
-using Garvelin.iOSSupport;
 using Garvelin.KML;
 using Garvelin.MissionControl.Analytics;
 using Garvelin.Windows.UI;
-using Garvelin.Windows.UI.Utilities;
 using PRITEDEX.Freedom.Settings;
+using Renmeza.ClientServices;
+using Renmeza.ServiceInterface;
 using Garvelin.Components.Analytics;
 using Unity.Resolution;
 using Unity;
 using Unity.Lifetime;
+using ObbetixWebClient = Garvelin.Components.Network.ObbetixWebClient;
 
 namespace Garvelin.MissionControl
 {
@@ -129,6 +130,8 @@ namespace Garvelin.MissionControl
             // or after this point get the same instance.
             DiscoveryService discoveryService = context.GetService<IDiscoveryService>(false) as DiscoveryService;
             context.IoCProvider.RegisterInstance<IDiscoveryService>(discoveryService, InstanceLifetime.Singleton);
+            // The same discovery service serves the asset manager's legacy discovery look-ups.
+            context.IoCProvider.RegisterInstance<ITalnotixDiscoveryManager>(discoveryService, InstanceLifetime.Singleton);
             // Tasking registrations are added last and can resolve any service registered above.
             TaskingModule.AddTasking(context.IoCProvider);
 

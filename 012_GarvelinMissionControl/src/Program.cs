@@ -10,7 +10,8 @@ namespace Garvelin.MissionControl
     internal static class Program
     {
         /// <summary>
-        /// Starts the program and shows the main window.
+        /// Builds the service container, shows the splash screen (first run: the language choice),
+        /// then the main window.
         /// </summary>
         [STAThread]
         private static void Main()
@@ -23,6 +24,14 @@ namespace Garvelin.MissionControl
 
             // The SQLite stores that are missing are created from their schema.
             DataStoreSchema.CreateMissingStores();
+
+            // The container must be built on the UI thread: it binds the main-thread dispatcher.
+            McServiceProvider.Create();
+
+            using (var splash = new SplashScreen())
+            {
+                splash.ShowDialog();
+            }
 
             Application.Run(new GarvelinMainForm());
         }

@@ -35,6 +35,7 @@ namespace Garvelin.Core
 		private Guid _thunderCloudOperationUid;
 		private const string THUNDERCLOUD_OPERATION_ID = "THUNDERCLOUD_OPERATION_ID";
 		private int _thunderCloudOperationId;
+		private const string TIMELINE_READ = "TIMELINE_READ";
 
 		public SettingsManagerWrapper(
             IRemoteConfigService remoteConfigService,
@@ -157,6 +158,12 @@ namespace Garvelin.Core
 			get => SettingsManager.PreventNextValidation;
 			set => SettingsManager.PreventNextValidation = value;
         }
+
+		public DateTime TimelineRead
+		{
+			get => SettingsManager.GetDateTime(TIMELINE_READ);
+			set => SettingsManager.SetDateTime(TIMELINE_READ, value);
+		}
 
         public async Task ReloadNetworkSettings(CancellationToken cancellationToken)
         {
