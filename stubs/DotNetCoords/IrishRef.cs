@@ -1,6 +1,7 @@
 // Stand-in for the DotNetCoords library (not served by NuGet): its Irish grid reference.
 using System;
 using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace DotNetCoords
 {
@@ -12,8 +13,7 @@ namespace DotNetCoords
     {
         private const string Letters = "ABCDEFGHJKLMNOPQRSTUVWXYZ";
         private const string ProjectedWkt =
-            "PROJCS[\"TM65 / Irish Grid\",GEOGCS[\"TM65\",DATUM[\"TM65\",SPHEROID[\"Airy Modified 1849\",6377340.189,299.3249646]," +
-            "TOWGS84[482.5,-130.6,564.6,-1.042,-0.214,-0.631,8.15]],PRIMEM[\"Greenwich\",0],UNIT[\"degree\",0.0174532925199433]]," +
+            "PROJCS[\"TM65 / Irish Grid\"," + global::DotNetCoords.Datum.Ireland1965Datum.Wkt + "," +
             "PROJECTION[\"Transverse_Mercator\"],PARAMETER[\"latitude_of_origin\",53.5],PARAMETER[\"central_meridian\",-8]," +
             "PARAMETER[\"scale_factor\",1.000035],PARAMETER[\"false_easting\",200000],PARAMETER[\"false_northing\",250000],UNIT[\"metre\",1]]";
 
@@ -23,6 +23,40 @@ namespace DotNetCoords
             double[] grid = Projection.ToGrid(latLng.Datum.GeographicWkt, ProjectedWkt, latLng.Latitude, latLng.Longitude);
             Easting = grid[0];
             Northing = grid[1];
+            IsValid = true;
+        }
+
+        /// <summary>
+        /// Reads a reference such as "O155345" or "O 15542 34567" (a letter and 0 to 10 figures,
+        /// spaces allowed); text that is not one leaves the reference not valid.
+        /// </summary>
+        public IrishRef(string reference)
+        {
+            Match match = s_pattern.Match(Regex.Replace(reference ?? string.Empty, @"\s", string.Empty).ToUpperInvariant());
+            if (!match.Success || match.Groups[2].Length % 2 != 0)
+            {
+                return;
+            }
+            int square = Letters.IndexOf(match.Groups[1].Value[0]);
+            string figures = match.Groups[2].Value;
+            int count = figures.Length / 2;
+            double unit = Math.Pow(10, 5 - count);
+            Easting = (square % 5) * 100000 + (count == 0 ? 0 : int.Parse(figures.Substring(0, count), CultureInfo.InvariantCulture) * unit);
+            Northing = (4 - square / 5) * 100000 + (count == 0 ? 0 : int.Parse(figures.Substring(count), CultureInfo.InvariantCulture) * unit);
+            IsValid = true;
+        }
+
+        private static readonly Regex s_pattern = new Regex(@"^([A-HJ-Z])(\d{0,10})$");
+
+        /// <summary>True for a point made from a position, or for text read as a reference.</summary>
+        public bool IsValid { get; }
+
+        /// <summary>The latitude and longitude of this reference on the Ireland 1965 datum.</summary>
+        public LatLng ToLatLng()
+        {
+            var datum = global::DotNetCoords.Datum.Ireland1965Datum.Instance;
+            double[] latLon = Projection.FromGrid(datum.GeographicWkt, ProjectedWkt, Easting, Northing);
+            return new LatLng(latLon[0], latLon[1], 0, datum);
         }
 
         public double Easting { get; }

@@ -23,13 +23,35 @@ namespace DotNetCoords
             Datum = datum ?? throw new ArgumentNullException(nameof(datum));
         }
 
-        public double Latitude { get; }
+        public double Latitude { get; private set; }
 
-        public double Longitude { get; }
+        public double Longitude { get; private set; }
 
         public double Height { get; }
 
-        public Datum.Datum Datum { get; }
+        public Datum.Datum Datum { get; private set; }
+
+        /// <summary>
+        /// Moves this point onto another datum (the same place, its latitude and longitude on the
+        /// other ellipsoid, through the datums' Helmert shifts to WGS84).
+        /// </summary>
+        public void ToDatum(Datum.Datum datum)
+        {
+            if (datum == Datum)
+            {
+                return;
+            }
+            double[] latLon = Projection.ToDatum(Datum.GeographicWkt, datum.GeographicWkt, Latitude, Longitude);
+            Latitude = latLon[0];
+            Longitude = latLon[1];
+            Datum = datum;
+        }
+
+        /// <summary>Moves this point onto the WGS84 datum.</summary>
+        public void ToWGS84()
+        {
+            ToDatum(global::DotNetCoords.Datum.WGS84Datum.Instance);
+        }
 
         /// <summary>
         /// True where UTM is defined: from 80°S up to (not including) 84°N.

@@ -30,6 +30,13 @@ namespace DotNetCoords
             return new[] { lonLat[1], lonLat[0] };
         }
 
+        /// <summary>Latitude/longitude from the datum of fromWkt to that of toWkt: {lat, lon}.</summary>
+        public static double[] ToDatum(string fromWkt, string toWkt, double latitude, double longitude)
+        {
+            double[] lonLat = Get(fromWkt, toWkt, false).Transform(new[] { longitude, latitude });
+            return new[] { lonLat[1], lonLat[0] };
+        }
+
         private static MathTransform Get(string geographicWkt, string projectedWkt, bool inverse)
         {
             string key = (inverse ? "-" : "+") + geographicWkt + projectedWkt;

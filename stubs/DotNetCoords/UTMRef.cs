@@ -1,6 +1,7 @@
 // Stand-in for the DotNetCoords library (not served by NuGet): its UTM reference.
 using System;
 using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace DotNetCoords
 {
@@ -32,6 +33,32 @@ namespace DotNetCoords
             LatZone = latZone;
             Easting = easting;
             Northing = northing;
+        }
+
+        private static readonly Regex s_pattern = new Regex(
+            @"^\s*(\d{1,2})\s*([C-HJ-NP-X])\s+(\d{1,6}(?:\.\d+)?)\s*E?\s*[,\s]\s*(\d{1,8}(?:\.\d+)?)\s*N?\s*$", RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// Reads a reference such as "30U 699316 5710164" (zone and band, easting, northing in
+        /// metres); false for other text, a zone outside 1-60 or figures off the grid.
+        /// </summary>
+        public static bool TryParse(string text, out UTMRef utmRef)
+        {
+            utmRef = null;
+            Match match = s_pattern.Match(text ?? string.Empty);
+            if (!match.Success)
+            {
+                return false;
+            }
+            int zone = int.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
+            double easting = double.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture);
+            double northing = double.Parse(match.Groups[4].Value, CultureInfo.InvariantCulture);
+            if (zone < 1 || zone > 60 || easting >= 1000000 || northing > 10000000)
+            {
+                return false;
+            }
+            utmRef = new UTMRef(zone, char.ToUpperInvariant(match.Groups[2].Value[0]), easting, northing);
+            return true;
         }
 
         public int LngZone { get; }

@@ -6,8 +6,6 @@ using System.Text;
 using Garvelin.Charts.Management;
 using Garvelin.Common;
 using Garvelin.Components.Common;
-using Garvelin.Components.Common.Logic;
-using Garvelin.Components.Common.Settings;
 using Garvelin.Components.ThunderCloud.Client;
 using Garvelin.Core;
 using Garvelin.IO.Serialisation;
@@ -650,7 +648,7 @@ namespace Garvelin.RoutePlan
 				Longitude = item.Longitude,
 				ModifiedDate = item.ModifiedDate,
 				Title = item.Title,
-				Type = item.PoiType,
+				Type = (PointOfInterestType)item.PoiType,
 				ColourData = item.ColourData,
 				Deleted = item.Deleted,
 				Id = item.Id
@@ -956,8 +954,8 @@ namespace Garvelin.RoutePlan
 		{
 			var geofence = new Geofence
 			{
-				ActionOnTriggering = GeofenceAction.Any,
-				Trigger = GeofenceTrigger.Triggering,
+				ActionOnTriggering = GeofenceAction.AudioAlert | GeofenceAction.MessageAlert,
+				Trigger = GeofenceTrigger.Entering | GeofenceTrigger.Exiting,
 				Title = null,
 				DisplayTitle = "'" + cordon.Name + "'",
 				DisplayText = "From POI: '" + poi.Title + "'"

@@ -13,7 +13,6 @@ using PRITEDEX.Freedom.Service;
 using PRITEDEX.Freedom.Service.Classes;
 using PRITEDEX.Freedom.Settings;
 using Garvelin.Weather;
-using Garvelin.Service;
 using System.Web;
 using Garvelin.Components.Common;
 using PRITEDEX.Freedom.DataAccess;
@@ -606,7 +605,7 @@ namespace Garvelin.RoutePlan
 					// On the final leg obstructions are checked up to 10 NM around the
 					// destination; on other legs only 1000 m.
 					Distance endProximity = wp2 == this._route.Last() ? new Distance(10, DistanceUnit.NauticalMiles) : Distance.FromMeters(1000);
-					List<VectorWrapper<ObstructionDefinition2>> resultList = ObstructionAlert.Instance.EvaluateBetweenLocations(wp1, wp2, endProximity, SettingsManager.MSAEnrouteCheckWidth, Distance.FromMeters(SettingsManager.ObstructionMinHeightMetres));
+					IList<VectorWrapper<ObstructionDefinition2>> resultList = ObstructionAlert.Instance.EvaluateBetweenLocations(wp1, wp2, endProximity, SettingsManager.MSAEnrouteCheckWidth, Distance.FromMeters(SettingsManager.ObstructionMinHeightMetres));
 					foreach (var obstruction in resultList)
 					{
 						if (Distance.FromMeters(obstruction.WrappedEntity.TopMetres).Feet > minAltitudeDatum)

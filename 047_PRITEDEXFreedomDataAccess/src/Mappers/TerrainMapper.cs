@@ -80,6 +80,32 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
             return heights;
         }
 
+        /// <summary>
+        /// The highest terrain within radius of the location; found is false where no tile covers
+        /// the location (no terrain data there), and the height is then 0.
+        /// </summary>
+        public Distance GetHighestValueInCircle(Location location, Distance radius, out bool found)
+        {
+            var tile = TileAt(location);
+            found = tile != null;
+            if (tile == null)
+                return Distance.Zero;
+            return new Distance(Math.Max((short)0, tile.GetHighestValueInCircle(location, radius)), DistanceUnit.Metres);
+        }
+
+        /// <summary>
+        /// The highest terrain at the location and the pixels next to it (0 where no tile covers it).
+        /// </summary>
+        public Distance GetHighestValueAroundPoint(Location location)
+        {
+            var tile = TileAt(location);
+            if (tile == null)
+                return Distance.Zero;
+            var topLeft = new Location(location.Latitude + tile.LatScale, location.Longitude - tile.LongScale);
+            var bottomRight = new Location(location.Latitude - tile.LatScale, location.Longitude + tile.LongScale);
+            return new Distance(Math.Max((short)0, tile.GetHighestValueInRect(topLeft, bottomRight)), DistanceUnit.Metres);
+        }
+
         public Distance HighestPointBetween(Location start, Location end)
         {
             var highest = Distance.Zero;

@@ -21,7 +21,7 @@ namespace Garvelin.RoutePlan.Search {
 
 			// #8999 ignore duplicates
 			List<AirfieldWrapper> noDups =
-						airfields.Where(x => x.Icao.ToUpper() != "EGZZ").GroupBy(x => x.Icao).Select(grp => grp.First()).ToList();
+						airfields.Where(x => x.Icao.ToUpper() != "EGZZ").GroupBy(x => x.Icao).Select(grp => Enumerable.First(grp)).ToList();
 
 			var EGZZ = airfields.Where(x => x.Icao.ToUpper() == "EGZZ");
 			noDups.AddRange(EGZZ);

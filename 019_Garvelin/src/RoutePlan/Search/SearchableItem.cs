@@ -61,6 +61,10 @@ namespace Garvelin.RoutePlan.Search
         /// </summary>
         What3Words = 1 << 12,
         /// <summary>
+        /// Searches for military airfields (left out of every search in the civil scope)
+        /// </summary>
+        MilitaryAirfields = 1 << 13,
+        /// <summary>
         /// Include all possible search items
         /// </summary>
         All = 0xFFFFFF7F

@@ -31,7 +31,7 @@ namespace Garvelin.iOS.UI {
 		/// <summary>
 		/// Read on every call, so a key set or changed at runtime takes effect on the next request.
 		/// </summary>
-		public static Func<string> GoogleApiKeyGetter;
+		public static Func<string> GoogleApiKeyGetter = () => UIContext.Actx?.GetService<Garvelin.Components.Secrets.ISecretsService>(true)?.GetSecret(Garvelin.Components.Secrets.SecretsNames.Google);
 
 		/// <summary>
 		/// Resolved from the context on each use rather than held, so every request uses whatever

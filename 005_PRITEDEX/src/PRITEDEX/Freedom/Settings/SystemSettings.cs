@@ -98,6 +98,7 @@ namespace PRITEDEX.Freedom.Settings
 			// Servers: this machine unless the settings file names another
 			WindDataUrl = "http://127.0.0.1/WindData/";
 			HttpNewsUrl = "http://127.0.0.1/News/";
+			What3WordsUrl = "http://127.0.0.1/what3words/v3/";
 
 			DesktopDeviceSyncAppName = "Garvelin.DeviceSync.exe";
 			DefaultLanguage = LanguageCode.EnGb;
@@ -160,6 +161,11 @@ namespace PRITEDEX.Freedom.Settings
 		public string WindDataUrl { get; set; }
 
 		public string HttpNewsUrl { get; set; }
+
+		/// <summary>
+		/// The what3words service; the method name (convert-to-coordinates) is appended.
+		/// </summary>
+		public string What3WordsUrl { get; set; }
 
 		#endregion
 
