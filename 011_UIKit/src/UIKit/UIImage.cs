@@ -112,7 +112,7 @@ namespace UIKit
         /// <summary>
         /// Always 1.
         /// </summary>
-        public float CurrentScale
+        public nfloat CurrentScale
         {
             get { return 1; }
         }

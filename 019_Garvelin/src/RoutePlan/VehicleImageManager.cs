@@ -7,6 +7,7 @@ using Foundation;
 using System.Text;
 using System.Drawing.Imaging;
 using Garvelin.OSX.Graphics;
+using Garvelin.Components.Common;
 using Garvelin.Components.Common.Extensions;
 using CoreGraphics;
 using UIKit;
