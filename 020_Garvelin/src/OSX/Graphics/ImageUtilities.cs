@@ -135,7 +135,7 @@ namespace Garvelin.OSX.Graphics
         /// becomes 99), so the aspect ratio is not kept. A size below 1 truncates to 0, which the
         /// Bitmap constructor rejects.
         /// </summary>
-        public static UIImage Resize(UIImage image, bool opaque, float width, float height)
+        public static UIImage Resize(this UIImage image, bool opaque, float width, float height)
         {
             var copyBitmap = new Bitmap((int)width, (int)height);
             var gfx = System.Drawing.Graphics.FromImage(copyBitmap);
@@ -149,7 +149,7 @@ namespace Garvelin.OSX.Graphics
             return new UIImage(new Image(copyBitmap));
         }
 
-        public static UIImage Resize(Image image, bool opaque, float width, float height, bool verticalFlip)
+        public static UIImage Resize(this Image image, bool opaque, float width, float height, bool verticalFlip)
         {
             var copyBitmap = new Bitmap((int)width, (int)height);
             var gfx = System.Drawing.Graphics.FromImage(copyBitmap);
