@@ -37,15 +37,15 @@ namespace PRITEDEX.Freedom.Presentation.Classes
             // searchers.
             if ((itemFilter & SearchableItem.OrbatGroup) > 0) _searchManager.AddSearcher(new OrbatGroupSearcher());
             if ((itemFilter & SearchableItem.OrbatPlayer) > 0) _searchManager.AddSearcher(new OrbatPlayerSearcher());
-            if ((itemFilter & SearchableItem.Coordinate) > 0) _searchManager.AddSearcher(new CoordinateSearcher());
-            if ((itemFilter & SearchableItem.PointOfInterest) > 0) _searchManager.AddSearcher(new PointsOfInterestSearcher(pointOfInterestManager));
-            if ((itemFilter & SearchableItem.Airfield) > 0) _searchManager.AddSearcher(new AirfieldSearcher());
-            if ((itemFilter & SearchableItem.Navaid) > 0) _searchManager.AddSearcher(new NavaidSearcher());
-            if ((itemFilter & SearchableItem.FavouriteRoute) > 0) _searchManager.AddSearcher(new FavouritesSearcher());
+            if ((itemFilter & SearchableItem.Coordinates) > 0) _searchManager.AddSearcher(new CoordinateSearcher());
+            if ((itemFilter & SearchableItem.PointsOfInterest) > 0) _searchManager.AddSearcher(new PointsOfInterestSearcher(pointOfInterestManager));
+            if ((itemFilter & SearchableItem.Airfields) > 0) _searchManager.AddSearcher(new AirfieldSearcher());
+            if ((itemFilter & SearchableItem.Navaids) > 0) _searchManager.AddSearcher(new NavaidSearcher());
+            if ((itemFilter & SearchableItem.Favourites) > 0) _searchManager.AddSearcher(new FavouritesSearcher());
             if ((itemFilter & SearchableItem.Kml) > 0) _searchManager.AddSearcher(new KmlSearcher(kmlManager));
 			// The address searcher is registered as asynchronous, unlike the others, so its
 			// results may reach the callback separately from the synchronous ones.
-			if ((itemFilter & SearchableItem.GoogleAddress) > 0) _searchManager.AddAsynchronousSearcher(new GoogleAddressSearcher());
+			if ((itemFilter & SearchableItem.Online) > 0) _searchManager.AddAsynchronousSearcher(new GoogleAddressSearcher());
             if ((itemFilter & SearchableItem.What3Words) > 0) _searchManager.AddSearcher(new What3WordsSearcher());
         }
 
