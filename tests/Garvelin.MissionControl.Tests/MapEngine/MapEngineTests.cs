@@ -9,6 +9,7 @@ using Garvelin.Charts.Management;
 using Garvelin.Components.Common;
 using Garvelin.Core;
 using Garvelin.Desktop.MapEngine.NewEngine;
+using Garvelin.iOS.MapEngine;
 using Garvelin.MapEngine;
 using Garvelin.MissionControl.Tests.DataAccess;
 using Garvelin.RoutePlan;
@@ -35,7 +36,24 @@ namespace Garvelin.MissionControl.Tests.MapEngine
     {
         private const int Zoom = 10;
         private const string Code = "TST-Map-Ed1";
-        private static readonly OsmIndex TopLeftTile = new OsmIndex(Zoom, 508, 339);
+        // four tiles at zoom 10 near Leipzig, out of the way of the other tests' charts
+        private static readonly OsmIndex TopLeftTile = new OsmIndex(Zoom, 542, 339);
+        /// <summary>Where the four tiles meet: 51.71 north, 10.9 east.</summary>
+        private static readonly Location Centre = Corner(TopLeftTile.X + 1, TopLeftTile.Y + 1);
+
+        private static Location Corner(int x, int y)
+        {
+            var corner = SphericalMercator.GetProjectedCoordinate(new OsmIndex(Zoom, x, y));
+            return SphericalMercator.ProjectionToLatLon(corner.X, corner.Y, true);
+        }
+
+        private static Location Place(double north, double east)
+        {
+            return new Location(Centre.Latitude + north, Centre.Longitude + east, 0);
+        }
+
+        /// <summary>A box from 0.11 south to 0.09 north and 0.2 west to 0.2 east of the centre.</summary>
+        private static readonly Location[] Box = { Place(0.09, -0.2), Place(0.09, 0.2), Place(-0.11, 0.2), Place(-0.11, -0.2) };
         private readonly string _settings = SystemSettings.Current.SettingsDirectory;
 
         public MapEngineTests(DataStoreFixture stores)
@@ -59,7 +77,7 @@ namespace Garvelin.MissionControl.Tests.MapEngine
                 MapSeriesReader.AddChartDirectory(charts);
             var root = Directory.CreateDirectory(Path.Combine(charts, Code)).FullName;
             File.WriteAllText(Path.Combine(root, "Info.xml"),
-                "<MapInfo><TopLatitude>52.1</TopLatitude><BottomLatitude>51.6</BottomLatitude><LeftLongitude>-1.5</LeftLongitude><RightLongitude>-0.7</RightLongitude>" +
+                "<MapInfo><TopLatitude>52</TopLatitude><BottomLatitude>51.4</BottomLatitude><LeftLongitude>10.5</LeftLongitude><RightLongitude>11.3</RightLongitude>" +
                 "<Projection><Code>SMC</Code><ProjectionType>SMC</ProjectionType></Projection><Code>" + Code + "</Code><StartupZoom>10</StartupZoom>" +
                 "<Groups /><ChartProvider>Osm</ChartProvider></MapInfo>");
             // red, green / blue, yellow in RGB555
@@ -73,21 +91,31 @@ namespace Garvelin.MissionControl.Tests.MapEngine
         }
 
         /// <summary>
-        /// A class D control zone from 51.6 to 51.8 north and 1.25 to 0.85 west, in the General
+        /// A class D control zone over the box, in the General
         /// store and in the airspace archive built from it, drawn by a renderer in the vector layer.
         /// </summary>
         private static AirspaceReader AirspaceLayer()
         {
             DataStoreFixture.Execute(DataType.General, "DELETE FROM AIRSPACE WHERE ASP_ID = 16");
             DataStoreFixture.Execute(DataType.General, "DELETE FROM AIRSPACE_POINT WHERE ASPP_ASP_ID = 16");
-            DataStoreFixture.Execute(DataType.General, "INSERT INTO AIRSPACE VALUES (16, 'BENSON CTR', 'Control zone', @p0, 0, 1066, 0, 0, " +
-                "'EG', 'EGUB', 'H24', 'RAF', -1.25, -0.85, 51.8, 51.6)", (int)AirspaceClass.D);
-            var corners = new[] { (51.8, -1.25), (51.8, -0.85), (51.6, -0.85), (51.6, -1.25) };
-            for (int i = 0; i < corners.Length; i++)
-                DataStoreFixture.Execute(DataType.General, "INSERT INTO AIRSPACE_POINT VALUES (16, @p0, @p1, @p2)", i, corners[i].Item1, corners[i].Item2);
-            new AirspaceVectorDataImporter(SystemSettings.Current.VectorDataDirectory).Import(ConnectionSettings.GetDataStorePath(DataType.General), true);
-            VectorManager.Instance.RemoveRenderer<AirspaceDefinition>();
-            return new AirspaceReader(true, AirspaceFilters.Create());
+            DataStoreFixture.Execute(DataType.General, "INSERT INTO AIRSPACE VALUES (16, 'LEIPZIG CTR', 'Control zone', @p0, 0, 1066, 0, 0, " +
+                "'ED', 'EDDP', 'H24', 'DFS', @p1, @p2, @p3, @p4)", (int)AirspaceClass.D, Box[0].Longitude, Box[1].Longitude, Box[0].Latitude, Box[2].Latitude);
+            for (int i = 0; i < Box.Length; i++)
+                DataStoreFixture.Execute(DataType.General, "INSERT INTO AIRSPACE_POINT VALUES (16, @p0, @p1, @p2)", i, Box[i].Latitude, Box[i].Longitude);
+            // in a vector folder of its own: the other tests' airspace readers keep theirs open
+            var vector = SystemSettings.Current.VectorDataDirectory;
+            SystemSettings.Current.VectorDataDirectory = Path.Combine(vector, "Map");
+            try
+            {
+                new AirspaceVectorDataImporter(Directory.CreateDirectory(SystemSettings.Current.VectorDataDirectory).FullName)
+                    .Import(ConnectionSettings.GetDataStorePath(DataType.General), true);
+                VectorManager.Instance.RemoveRenderer<AirspaceDefinition>();
+                return new AirspaceReader(true, AirspaceFilters.Create());
+            }
+            finally
+            {
+                SystemSettings.Current.VectorDataDirectory = vector;
+            }
         }
 
         private static byte[] Tile(short colour)
@@ -114,8 +142,7 @@ namespace Garvelin.MissionControl.Tests.MapEngine
                 ScreenSize = new Size(500, 500),
                 Scale = 0.75f / (1 << Zoom)
             };
-            var centre = SphericalMercator.GetProjectedCoordinate(new OsmIndex(Zoom, TopLeftTile.X + 1, TopLeftTile.Y + 1));
-            engine.CentreOnLocation(SphericalMercator.ProjectionToLatLon(centre.X, centre.Y, true));
+            engine.CentreOnLocation(Centre);
             return engine;
         }
 
@@ -161,14 +188,14 @@ namespace Garvelin.MissionControl.Tests.MapEngine
                 SettingsManager.NotamsHideAtZoomLevel = hide;
                 VectorManager.Instance.RemoveRenderer<AirspaceDefinition>();
                 // each tile is 256 * 0.75 = 192 pixels on screen; the four meet at the centre
-                AssertColour(Color.FromArgb(248, 0, 0), bitmap.GetPixel(150, 150));
-                AssertColour(Color.FromArgb(0, 248, 0), bitmap.GetPixel(350, 150));
-                AssertColour(Color.FromArgb(0, 0, 248), bitmap.GetPixel(150, 350));
-                AssertColour(Color.FromArgb(248, 248, 0), bitmap.GetPixel(350, 350));
+                AssertColour(Color.FromArgb(248, 0, 0), bitmap.GetPixel(100, 100));
+                AssertColour(Color.FromArgb(0, 248, 0), bitmap.GetPixel(400, 100));
+                AssertColour(Color.FromArgb(0, 0, 248), bitmap.GetPixel(100, 400));
+                AssertColour(Color.FromArgb(248, 248, 0), bitmap.GetPixel(400, 400));
                 AssertColour(Color.LightBlue, bitmap.GetPixel(20, 20));
                 AssertColour(Color.LightBlue, bitmap.GetPixel(480, 250));
                 // the control zone's south-east corner is drawn over the yellow tile
-                var corner = Point.Round(engine.LatitudeLongitudeToScreen(51.6, -0.85));
+                var corner = Point.Round(engine.LatitudeLongitudeToScreen(Box[2]));
                 Assert.Contains(Around(bitmap, corner, 12), c => !Near(Color.FromArgb(248, 248, 0), c));
             }
         }
@@ -207,17 +234,45 @@ namespace Garvelin.MissionControl.Tests.MapEngine
             Assert.True(setUp);
             Assert.Same(extension, engine.GetMapExtension<OutlineExtension>());
             Assert.Same(engine, extension.MapEngine);
-            // the outline of a box from 51.6 to 51.8 north and 1.25 to 0.85 west, 5 pixels wide in translucent red
-            extension.Outline.AirspacePoints = new List<Location> { new Location(51.8, -1.25, 0), new Location(51.8, -0.85, 0), new Location(51.6, -0.85, 0), new Location(51.6, -1.25, 0) };
+            // the outline of the box, 5 pixels wide in translucent red
+            extension.Outline.AirspacePoints = Box;
             using (var bitmap = Paint(engine))
             {
-                var north = Point.Round(engine.LatitudeLongitudeToScreen(51.8, -1.05));
-                var inside = Point.Round(engine.LatitudeLongitudeToScreen(51.75, -1.0));
+                var north = Point.Round(engine.LatitudeLongitudeToScreen(Place(0.09, 0)));
+                var inside = Point.Round(engine.LatitudeLongitudeToScreen(Place(0.04, 0.05)));
                 AssertColour(Color.FromArgb(204, 50, 0), bitmap.GetPixel(north.X, north.Y));
                 AssertColour(Color.FromArgb(0, 248, 0), bitmap.GetPixel(inside.X, inside.Y));
             }
         }
     
+        [Fact]
+        public void TrackedPeerIsLabelledOnTheDynamicLayerUnlessHisTrackingIsOff()
+        {
+            var engine = Engine();
+            var peer = PeerTracker.Instance.UpdatePeer(9016, Place(0.04, 0.05), 90f, 20f, "pilot16", "Red Kite", 2);
+            engine.AddDynamicLayerPainter(new PeerDynamicLayerPainter(PeerTracker.Instance, () => 0f));
+            bool labels = SettingsManager.ShowUserLabels;
+            SettingsManager.ShowUserLabels = true;
+            UserTrackingLabelFilter.Instance.Reset();
+            try
+            {
+                // the label box starts 40 pixels right of the peer, in dark grey over the green tile
+                var at = Point.Round(engine.LatitudeLongitudeToScreen(peer.Location));
+                using (var bitmap = Paint(engine))
+                    Assert.True(bitmap.GetPixel(at.X + 44, at.Y + 2).G < 100);
+
+                UserTrackingFilter.Instance.SetFilter(peer.Id, false);
+                using (var bitmap = Paint(engine))
+                    AssertColour(Color.FromArgb(0, 248, 0), bitmap.GetPixel(at.X + 44, at.Y + 2));
+            }
+            finally
+            {
+                UserTrackingFilter.Instance.Reset();
+                SettingsManager.ShowUserLabels = labels;
+                PeerTracker.Instance.RemovePeer(peer.Id);
+            }
+        }
+
         /// <summary>The Map control with its mouse events raised as Windows Forms raises them.</summary>
         private class MouseMap : Map
         {
