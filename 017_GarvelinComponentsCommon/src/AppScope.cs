@@ -16,6 +16,7 @@ namespace Garvelin.Components.Common
         Server = 0x20,
         Airport = 0x40,
         Civil = 0x80,
-        Garvelin = 0x100
+        Garvelin = 0x100,
+        YodaProfessional = 0x200
     }
 }

@@ -79,6 +79,14 @@ namespace Garvelin.Core
             return Groups.Where(g => g.ParentId == parentId).ToList();
         }
 
+        /// <summary>
+        /// The force's top groups: those whose parent is no group of the force.
+        /// </summary>
+        public IList<OrbatGroup> GetChildren()
+        {
+            return Groups.Where(g => !Groups.Any(p => p.Id == g.ParentId && p != g)).ToList();
+        }
+
         public IList<OrbatPlayer> GetPlayers(int parentId)
         {
             return Players.Where(p => p.ParentId == parentId).ToList();

@@ -83,6 +83,20 @@ namespace Garvelin.Core
 		/// </summary>
 		public static Func<int, string> IdentityShortNameResolver { get; set; }
 
+		/// <summary>
+		/// The system message that tells the group a user was added to or removed from a set of
+		/// users, e.g. "pilot (Red Kite) was added to Operation 'Alpha'".
+		/// </summary>
+		public static string MembershipChangeText(int userId, string where, bool added)
+		{
+			string name = IdentityNameResolver != null ? IdentityNameResolver(userId) : null;
+			if (string.IsNullOrEmpty(name))
+			{
+				name = userId.ToString();
+			}
+			return string.Format("{0} was {1} {2}", name, added ? "added" : "removed", where);
+		}
+
 	}
 
 	public class TextMessageAlarmPayloadParser

@@ -1,6 +1,7 @@
 using PRITEDEX.Freedom.Desktop.UI.UserControls;
 using Garvelin.Common;
-using Garvelin.Components.Video;
+using OBBETIX.Standard.RESTServices;
+using OBBETIX.Standard.RESTServices.DataTransferObjects;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

@@ -15,7 +15,7 @@ using WeifenLuo.WinFormsUI.Docking;
 
 namespace Garvelin.Windows.UI.UsersAndGroups
 {
-    public partial class MissionEditWindow : DockWindow
+    public partial class MissionEditWindow : DockContent
     {
         private readonly DockPanel _parentPanel;
         private readonly int _missionId;

@@ -7,7 +7,6 @@ namespace PRITEDEX.Freedom.Desktop.UI
     using System;
     using System.Collections.Generic;
     using System.Windows.Forms;
-    using PRITEDEX.Freedom.Common;
     using PRITEDEX.Freedom.Domain;
     using PRITEDEX.Freedom.Presentation;
     using Garvelin.Common;

@@ -107,6 +107,8 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
         public MenuAction(string name, EventHandler<EventArgs> buttonClickEvent) : this(name, buttonClickEvent, Keys.None, Flags.None, null, null) { }
 
+        public MenuAction(string name, EventHandler<EventArgs> buttonClickEvent, Keys shortcutKeys) : this(name, buttonClickEvent, shortcutKeys, Flags.None, null, null) { }
+
         public MenuAction(string name, EventHandler<EventArgs> buttonClickEvent, Keys shortcutKeys, Flags flags) : this(name, buttonClickEvent, shortcutKeys, flags, null, null) { }
 
         public MenuAction(string name, ToolStripItem customToolbarItem, Flags flags) : this(name, null, Keys.None, flags, null, customToolbarItem) { }

@@ -110,7 +110,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             ShowShapedCheckBox.Checked = notamFilters.ShapedNotams;
 
             //Set Show VFR Only or All
-            if ((int)notamFilters.Code == (int)NOTAMQCode.VFRAreaScope)
+            if ((int)notamFilters.Code == (int)NotamFilters.StandardVfrQCodes)
             {
                 _vfrOnlyRadioButton.Checked = true;
             }
@@ -260,7 +260,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         {
             if (_vfrOnlyRadioButton.Checked)
             {
-                NotamHolder.Default.Filters.Code = NOTAMQCode.VFRAreaScope;
+                NotamHolder.Default.Filters.Code = NotamFilters.StandardVfrQCodes;
                 // Saved before the delegate runs, because the delegate reads the stored Code.
                 NotamHolder.Default.Filters.Save();
                 if (SetAllOrVfrFilter != null)
@@ -275,12 +275,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             if (_allRadioButton.Checked)
             {
                 // VFRAreaScope stays in the set, so "all" includes the VFR-only notices.
-                NotamHolder.Default.Filters.Code = NOTAMQCode.AreaOfImportance |
-                                                   NOTAMQCode.AreaSecurity |
-                                                   NOTAMQCode.AreaRestricted |
-                                                   NOTAMQCode.AreaCoPrMRCAAATMA |
-                                                   NOTAMQCode.AreaRequirement |
-                                                   NOTAMQCode.VFRAreaScope;
+                NotamHolder.Default.Filters.Code = NotamFilters.AllQCodes;
                 NotamHolder.Default.Filters.Save();
                 if (SetAllOrVfrFilter != null)
                 {

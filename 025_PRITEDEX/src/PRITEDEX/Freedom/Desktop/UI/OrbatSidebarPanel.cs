@@ -10,6 +10,9 @@ using Garvelin.Core;
 using Garvelin.Charts.Management;
 using Garvelin.Windows.UI.Orbat;
 using Garvelin.Components.Common;
+using Orbat = Garvelin.Core.Orbat;
+using OrbatGroup = Garvelin.Core.OrbatGroup;
+using OrbatPlayer = Garvelin.Core.OrbatPlayer;
 
 namespace PRITEDEX.Freedom.Desktop.UI
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using PRITEDEX.Freedom.Desktop.Drawing.Overlays;
 using PRITEDEX.Freedom.Desktop.UI.Overlays;
-using PRITEDEX.Freedom.Desktop.UI.Overlays.Editors;
 using PRITEDEX.Freedom.Desktop.UI.UserControls;
 using Garvelin.Common;
 using Garvelin.Desktop.MapEngine;

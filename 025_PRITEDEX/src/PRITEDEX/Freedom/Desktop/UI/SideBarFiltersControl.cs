@@ -11,13 +11,13 @@ using Garvelin.Desktop.Controls;
 using PRITEDEX.Freedom.Service;
 using PRITEDEX.Freedom.Settings;
 using Garvelin.Desktop.MapEngine;
-using Garvelin.Desktop.RoutePlan;
 using Garvelin.Vector;
 using Garvelin.Vector.Domain;
 using Garvelin.Vector.Internal;
 using PRITEDEX.Freedom.DataAccess.Airspace;
 using PRITEDEX.Freedom.Domain;
 using Properties = Garvelin.Windows.UI.Properties;
+using Procedure = Garvelin.Components.Common.Procedure;
 
 namespace PRITEDEX.Freedom.Desktop.UI
 {

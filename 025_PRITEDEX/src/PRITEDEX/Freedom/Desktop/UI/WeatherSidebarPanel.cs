@@ -8,7 +8,6 @@ using System.Net;
 using PRITEDEX.Freedom.Desktop.UI.UserControls;
 using PRITEDEX.Freedom.DataAccess.WeatherTypes;
 using PRITEDEX.Freedom.Service;
-using PRITEDEX.Freedom.Desktop.Presentation;
 
 
 using Garvelin.Common;
@@ -229,7 +228,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             }
         }
 
-        internal Extensions.Procedure ApplyFilters
+        internal Garvelin.Components.Common.Extensions.Procedure ApplyFilters
         {
             get; set;
         }

@@ -5,13 +5,13 @@ using System.Windows.Forms;
 using PRITEDEX.Freedom.Presentation;
 using PRITEDEX.Freedom.Presentation.Classes;
 using PRITEDEX.Freedom.Service;
-using PRITEDEX.Freedom.Vocabulary;
 using Garvelin.Components.Common;
 using Garvelin.Desktop.Controls;
 using Garvelin.KML;
 using Garvelin.RoutePlan;
 using Garvelin.RoutePlan.Search;
 using Garvelin.Windows.UI.UserControls;
+using SearchResult = Garvelin.RoutePlan.Search.SearchResult;
 
 namespace PRITEDEX.Freedom.Desktop.UI.UserControls
 {
