@@ -1,0 +1,381 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using PRITEDEX.Freedom.DataAccess.Airfields;
+using PRITEDEX.Freedom.Desktop.UI.UserControls;
+using PRITEDEX.Freedom.Presentation;
+using PRITEDEX.Freedom.Service;
+using PRITEDEX.Freedom.Settings;
+using Garvelin.Common;
+using Garvelin.Components.Common;
+using Garvelin.Core;
+using Garvelin.iOS.UI;
+using Garvelin.JourneyLog;
+using Garvelin.RoutePlan;
+using Garvelin.Vector;
+using Garvelin.Windows.UI;
+
+namespace PRITEDEX.Freedom.Desktop.UI
+{
+    /// <summary>
+    /// The map screen: the map with its layers (the map extensions and the own vehicle), the
+    /// sidebar beside it, and the map's commands in the main window's menus. A click on an
+    /// airfield opens its information window; a right click lists what is under the mouse and
+    /// offers to set the current location there.
+    /// </summary>
+    public class MapTab : GarvelinTabPage
+    {
+        private const int ClickTolerancePixels = 8;
+
+        private readonly Panel _routeProfilePanel;
+        private readonly StatusStrip _dataBar;
+        private readonly ToolStripStatusLabel _mousePositionLabel;
+        private readonly ToolStrip _mapNavbar;
+        private Point _mouseDownPoint;
+        private PointOfInterest3 _followedPoi;
+        private JourneyLogManager _journeyLogManager;
+
+        public MapTab()
+        {
+            Name = "MapTab";
+            VehicleManager = new VehicleManager(Path.Combine(SystemSettings.Current.UserDataDirectory, "Vehicles" + VehicleManager.VehicleFileExtension));
+            FlightLogPresenter = new FlightLogPresenter();
+
+            Map = new Map { Dock = DockStyle.Fill, Name = "_map" };
+            Map.MapMouseDownEvent += Map_MapMouseDown;
+            Map.MapMouseUpEvent += Map_MapMouseUp;
+            Map.MousePositionChanged += Map_MousePositionChanged;
+
+            ObstructionAlertLabel = new Label
+            {
+                Dock = DockStyle.Top,
+                Height = 24,
+                Visible = false,
+                BackColor = Color.Red,
+                ForeColor = Color.White,
+                TextAlign = ContentAlignment.MiddleCenter,
+                Font = new Font(Font, FontStyle.Bold)
+            };
+
+            _routeProfilePanel = new Panel { Dock = DockStyle.Bottom, Height = 120, Visible = false, BackColor = Color.White, BorderStyle = BorderStyle.FixedSingle };
+            _routeProfilePanel.Paint += RouteProfilePanel_Paint;
+
+            _mousePositionLabel = new ToolStripStatusLabel();
+            _dataBar = new StatusStrip { Dock = DockStyle.Bottom, SizingGrip = false, Visible = ApplicationSettings.Current.MapDataBar == OnOff.On && ApplicationSettings.Current.TouchMode == OnOff.On };
+            _dataBar.Items.Add(_mousePositionLabel);
+
+            _mapNavbar = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, Visible = ApplicationSettings.Current.TouchMode == OnOff.On };
+            _mapNavbar.Items.Add("+", null, (s, e) => Map.ZoomIn(true));
+            _mapNavbar.Items.Add("-", null, (s, e) => Map.ZoomOut(true));
+            _mapNavbar.Items.Add("GPS", null, (s, e) => Map.MapEngine.CentreOnCurrentLocation());
+
+            RegisterMapExtensions();
+            AircraftDynamicLayerPainter = new AircraftDynamicLayerPainter(Map.MapEngine.CurrentLocationManager, VehicleManager);
+            Map.MapEngine.AddDynamicLayerPainter(AircraftDynamicLayerPainter);
+
+            // The sidebar waits for the engine's set-up (the points of interest for its search),
+            // so it is built before the engine is set up.
+            SideBar = new SideBar3(this, FlightLogPresenter, VehicleManager) { Dock = DockStyle.Right, Width = 300 };
+            Map.MapEngine.Setup(VehicleManager.ActiveVehicle);
+
+            Controls.Add(Map);
+            Controls.Add(ObstructionAlertLabel);
+            Controls.Add(_mapNavbar);
+            Controls.Add(_routeProfilePanel);
+            Controls.Add(_dataBar);
+            Controls.Add(new Splitter { Dock = DockStyle.Right });
+            Controls.Add(SideBar);
+
+            MenuItems = new MapTabMenuItems(this, RouteManager.Instance, FlightLogPresenter);
+            RouteManager.Instance.RouteModified += (s, e) => _routeProfilePanel.Invalidate();
+        }
+
+        public Map Map { get; private set; }
+
+        public SideBar3 SideBar { get; private set; }
+
+        public MapTabMenuItems MenuItems { get; private set; }
+
+        public VehicleManager VehicleManager { get; private set; }
+
+        public FlightLogPresenter FlightLogPresenter { get; private set; }
+
+        public AircraftDynamicLayerPainter AircraftDynamicLayerPainter { get; private set; }
+
+        /// <summary>
+        /// The mission (journey) log kept along the positions of this map.
+        /// </summary>
+        public JourneyLogManager JourneyLogManager
+        {
+            get { return _journeyLogManager ?? (_journeyLogManager = new JourneyLogManager(Map.MapEngine.CurrentLocationManager)); }
+        }
+
+        /// <summary>
+        /// Shown over the map while an obstruction warning is active.
+        /// </summary>
+        public Label ObstructionAlertLabel { get; private set; }
+
+        /// <summary>
+        /// The position moves by itself along the current heading, for demonstrations.
+        /// </summary>
+        public bool DemoModeEnabled
+        {
+            get { return Map.MapEngine.CurrentLocationManager.EnableDemoMode; }
+            set { Map.MapEngine.CurrentLocationManager.EnableDemoMode = value; }
+        }
+
+        /// <summary>
+        /// Mouse drags on the map draw annotations rather than pan.
+        /// </summary>
+        public bool EnableMapAnnotationDrawing { get; set; }
+
+        private void RegisterMapExtensions()
+        {
+        }
+
+        /// <summary>
+        /// Draws the map's layers again after the route, points of interest or settings changed.
+        /// </summary>
+        public void ReloadMap()
+        {
+            Map.MapEngine.RedrawVectorImage();
+            Map.MapEngine.RefreshDynamicLayer();
+            _routeProfilePanel.Invalidate();
+        }
+
+        public void UpdateDynamicLayers()
+        {
+            Map.MapEngine.RefreshDynamicLayer();
+            _routeProfilePanel.Invalidate();
+        }
+
+        public void ToggleSideBar()
+        {
+            SideBar.Visible = !SideBar.Visible;
+            SideBar.ParentBecameVisible(SideBar.Visible);
+        }
+
+        public void ShowRouteProfilePanel(bool visible)
+        {
+            _routeProfilePanel.Visible = visible;
+        }
+
+        public void ShowHideDatabar(bool visible)
+        {
+            _dataBar.Visible = visible;
+            ApplicationSettings.Current.MapDataBar = visible ? OnOff.On : OnOff.Off;
+            ApplicationSettings.Current.Save();
+        }
+
+        public void ShowHideMapNavbar(bool visible)
+        {
+            _mapNavbar.Visible = visible;
+        }
+
+        /// <summary>
+        /// Keeps the map centred on a moving point of interest; null stops following.
+        /// </summary>
+        public void FollowPoi(PointOfInterest3 poi)
+        {
+            if (_followedPoi != null)
+            {
+                _followedPoi.OnLocationChanged = null;
+            }
+
+            _followedPoi = poi;
+            if (poi != null)
+            {
+                poi.OnLocationChanged = () => BeginInvoke((MethodInvoker)(() => Map.PanTo(poi.Location)));
+                Map.PanTo(poi.Location);
+            }
+        }
+
+        /// <summary>
+        /// Overlays an approach chart on the map, zoomed to it.
+        /// </summary>
+        public void ShowApproachPlate(ApproachPlateInfoToFile plate)
+        {
+            Map.MapEngine.ActiveApproachPlate = plate;
+            Map.MapEngine.RefreshTileLayer();
+            Map.Invalidate();
+        }
+
+        /// <summary>
+        /// Asks the directions service for a road route between two places ("lat,lon") and
+        /// appends its points to the active route (the first is left out when the route already
+        /// ends there). The callbacks run on the UI thread.
+        /// </summary>
+        public void MakeRoadRoute(string startLocation, string endLocation, Action succeeded, Action failed, bool appendToActiveRoute)
+        {
+            Task.Run(async () => await GoogleApiAccess.GetDirections(startLocation, endLocation)).ContinueWith(task =>
+            {
+                BeginInvoke((MethodInvoker)delegate
+                {
+                    IList<Location> points = task.Status == TaskStatus.RanToCompletion ? task.Result : null;
+                    if (points == null || points.Count == 0)
+                    {
+                        failed?.Invoke();
+                        return;
+                    }
+
+                    var route = RouteManager.Instance.ActiveRoute;
+                    if (!appendToActiveRoute)
+                    {
+                        route.Clear();
+                    }
+                    foreach (var point in route.Count > 0 ? points.Skip(1) : points)
+                    {
+                        route.Add(Waypoint.FromLocation(point));
+                    }
+                    succeeded?.Invoke();
+                });
+            });
+        }
+
+        /// <summary>
+        /// Prints what the map shows, fitted to the page, under the given document name.
+        /// </summary>
+        public void PrintView(string documentName)
+        {
+            using (var bitmap = new Bitmap(Math.Max(1, Map.Width), Math.Max(1, Map.Height)))
+            using (var document = new PrintDocument { DocumentName = documentName })
+            using (var dialog = new PrintDialog { Document = document, UseEXDialog = true })
+            {
+                using (var graphics = Graphics.FromImage(bitmap))
+                {
+                    Map.MapEngine.Paint(graphics);
+                }
+
+                document.PrintPage += (s, e) =>
+                {
+                    float scale = Math.Min(e.MarginBounds.Width / (float)bitmap.Width, e.MarginBounds.Height / (float)bitmap.Height);
+                    e.Graphics.DrawImage(bitmap, e.MarginBounds.Left, e.MarginBounds.Top, bitmap.Width * scale, bitmap.Height * scale);
+                };
+
+                if (dialog.ShowDialog(FindForm()) == DialogResult.OK)
+                {
+                    document.Print();
+                }
+            }
+        }
+
+        private bool Map_MapMouseDown(MouseEventArgs e)
+        {
+            _mouseDownPoint = e.Location;
+            return false;
+        }
+
+        /// <summary>
+        /// A click (no drag) on an airfield opens its window; a right click opens the map's menu.
+        /// The map's own handling goes on either way.
+        /// </summary>
+        private bool Map_MapMouseUp(MouseEventArgs e)
+        {
+            if (Math.Abs(e.X - _mouseDownPoint.X) > 2 || Math.Abs(e.Y - _mouseDownPoint.Y) > 2)
+            {
+                return false;
+            }
+
+            if (e.Button == MouseButtons.Left)
+            {
+                var airfield = AirfieldAt(e.Location);
+                if (airfield != null)
+                {
+                    new AirfieldInfoWindow(airfield, this).Show(FindForm());
+                }
+            }
+            else if (e.Button == MouseButtons.Right)
+            {
+                ShowMapMenu(e.Location);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The airfield drawn nearest the point on the map, within a few pixels, if any.
+        /// </summary>
+        public Airfield AirfieldAt(Point point)
+        {
+            Location location = Map.LocationAt(point);
+            var near = SphericalMercator.LatLonToProjection(location.Latitude, location.Longitude, true);
+            Location edge = Map.LocationAt(new Point(point.X + ClickTolerancePixels, point.Y));
+            var far = SphericalMercator.LatLonToProjection(edge.Latitude, edge.Longitude, true);
+            float tolerance = (float)Math.Abs(far.X - near.X);
+
+            var airfields = VectorManager.Instance.GetCachedShapes<AirfieldDefinition>(location, tolerance);
+            var nearest = airfields
+                .OrderBy(a => CalculationService.DistanceBetween(location, new Location(a.WrappedEntity.Latitude, a.WrappedEntity.Longitude, 0)).GetValue(DistanceUnit.Metres))
+                .FirstOrDefault();
+            return nearest != null ? AirfieldService.AirfieldFromVectorWrapper(nearest) : null;
+        }
+
+        private void ShowMapMenu(Point point)
+        {
+            Location location = Map.LocationAt(point);
+            var menu = new ContextMenuStrip();
+            VectorManager.Instance.PopulateContextMenu(new DesktopMenuContext(menu.Items, location));
+            if (menu.Items.Count > 0)
+            {
+                menu.Items.Add(new ToolStripSeparator());
+            }
+            menu.Items.Add(VocabularyService.Instance.GetText("MapScreen.SetLocation"), null, (s, e) =>
+            {
+                Map.MapEngine.CurrentLocationManager.SetManualLocation(location);
+                SettingsManager.HasDefaultLocation = true;
+                Map.MapEngine.RefreshDynamicLayer();
+            });
+            menu.Closed += (s, e) => BeginInvoke((MethodInvoker)menu.Dispose);
+            menu.Show(Map, point);
+        }
+
+        private void Map_MousePositionChanged(object sender, EventArgs e)
+        {
+            if (_dataBar.Visible && Map.MouseLocation != null)
+            {
+                _mousePositionLabel.Text = Map.MouseLocation.ToDecimalLatitudeLongitudeString();
+            }
+        }
+
+        /// <summary>
+        /// The active route's vertical profile: each waypoint's altitude along the distance flown,
+        /// up to the profile height of the settings.
+        /// </summary>
+        private void RouteProfilePanel_Paint(object sender, PaintEventArgs e)
+        {
+            var route = RouteManager.Instance.ActiveRoute;
+            if (route == null || route.Count < 2)
+            {
+                return;
+            }
+
+            var distances = new List<double> { 0 };
+            for (int i = 1; i < route.Count; i++)
+            {
+                distances.Add(distances[i - 1] + CalculationService.DistanceBetween(route[i - 1].Location, route[i].Location).GetValue(DistanceUnit.Metres));
+            }
+
+            double top = Math.Max(1, DesktopSettings.Current.RouteProfileHeight.GetValue(DistanceUnit.Metres));
+            double total = Math.Max(1, distances[distances.Count - 1]);
+            var area = Rectangle.Inflate(_routeProfilePanel.ClientRectangle, -8, -8);
+            var points = new PointF[route.Count];
+            for (int i = 0; i < route.Count; i++)
+            {
+                double altitude = Math.Min(top, Math.Max(0, route[i].Location.AltitudeMetres));
+                points[i] = new PointF(area.Left + (float)(distances[i] / total * area.Width), area.Bottom - (float)(altitude / top * area.Height));
+            }
+
+            e.Graphics.DrawLine(Pens.Gray, area.Left, area.Bottom, area.Right, area.Bottom);
+            e.Graphics.DrawLines(Pens.Blue, points);
+            for (int i = 0; i < route.Count; i++)
+            {
+                e.Graphics.FillEllipse(Brushes.Blue, points[i].X - 3, points[i].Y - 3, 6, 6);
+                TextRenderer.DrawText(e.Graphics, route[i].Name, Font, new Point((int)points[i].X + 4, (int)points[i].Y - 16), Color.Black);
+            }
+        }
+    }
+}
