@@ -102,7 +102,11 @@ namespace Garvelin.Core
 		G4S,
 		GarvelinTracker,
 		SierraTracker,
-		RSVideo // not truly a peer; just in the list to get some display
+		RSVideo, // not truly a peer; just in the list to get some display
+		/// <summary>
+		/// The user's own position when sent from a ship.
+		/// </summary>
+		Ship
 	}
 
     public enum AnnotationBrush

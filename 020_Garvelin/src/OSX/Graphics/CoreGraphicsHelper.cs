@@ -24,7 +24,7 @@ namespace Garvelin.OSX.Graphics
 				0, 0);
 		}
 
-        public static CGRect MeasureString(CGContext context, int fontSize, string str)
+        public static CGRect MeasureString(this CGContext context, int fontSize, string str)
         {
             var fontDef = FontCache.GetDefaultFont(fontSize);
 
@@ -58,7 +58,7 @@ namespace Garvelin.OSX.Graphics
             return new CGRect(0, 0, size.Width, size.Height - CORRECTION);
 		}
 
-        public static void DrawString(CGContext context, int fontSize, CGColor colour, CGPoint point, string str)
+        public static void DrawString(this CGContext context, int fontSize, CGColor colour, CGPoint point, string str)
         {
             var fontDef = FontCache.GetDefaultFont(fontSize);
 

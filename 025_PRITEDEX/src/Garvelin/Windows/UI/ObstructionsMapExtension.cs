@@ -16,7 +16,6 @@ using Garvelin.iOS.MapEngine;
 using Garvelin.Vector.Domain;
 using Garvelin.RoutePlan;
 using Garvelin.KML;
-using Garvelin.KML.Displayable;
 
 namespace Garvelin.Windows.UI
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PRITEDEX.Freedom.DataAccess.Obstructions;
 using CoreGraphics;
 using Garvelin.Components.Analytics;
-using Garvelin.Core.Primitives;
 using Garvelin.Desktop.MapEngine.NewEngine;
 using Garvelin.KML;
 using Garvelin.Charts.Management;

@@ -8,7 +8,6 @@ using Garvelin.Components.Analytics;
 using Garvelin.Components.Authentication;
 using Garvelin.Components.Common;
 using Garvelin.Core;
-using Garvelin.Core.Primitives;
 using Garvelin.Desktop.Common;
 using Garvelin.Desktop.MapEngine.NewEngine;
 using Garvelin.Vector;

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using PRITEDEX.Freedom.DataAccess.WeatherTypes;
 using PRITEDEX.Freedom.Domain;
+using PRITEDEX.Freedom.Service;
 using PRITEDEX.Freedom.Settings;
 using Garvelin.Charts.Management;
 using Garvelin.Components.Common;

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Drawing;
+using RectangleF = System.Drawing.RectangleF;
+using Region = Garvelin.Components.Common.Region;
 using PRITEDEX.Freedom.Service;
 using PRITEDEX.Freedom.Settings;
 using Garvelin.Charts.Management;

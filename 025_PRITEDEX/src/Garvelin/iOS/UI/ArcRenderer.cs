@@ -28,7 +28,7 @@ namespace Garvelin.iOS.UI
 
         #region Drawing
 
-        public void Draw(SituationalAwarenessRenderer renderer, CGPoint ptCentre, nfloat radius, nfloat startAngle, nfloat endAngle, Core.OrbatColour lineColour, Core.OrbatColour fillColour)
+        public void Draw(SituationalAwarenessRenderer renderer, CGPoint ptCentre, nfloat radius, nfloat startAngle, nfloat endAngle, Garvelin.Core.OrbatColour lineColour, Garvelin.Core.OrbatColour fillColour)
         {
             renderer.Context.SetStrokeColor(lineColour.R, lineColour.G, lineColour.B, 1);
 

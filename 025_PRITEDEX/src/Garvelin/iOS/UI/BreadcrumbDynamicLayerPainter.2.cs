@@ -163,7 +163,7 @@ namespace Garvelin.iOS.UI
 										// crumb.
 										if (initialLine) {
 											initialLine = false;
-										} else if (peerInfo.IsTracker && prevCrumb != null) {
+										} else if (peerInfo != null && peerInfo.IsTracker && prevCrumb != null) {
 											bearing = CalculationService.GetBearing (prevCrumb.Value.Location, loc.Location).Degrees;
 										}
 

@@ -6,7 +6,6 @@ using CoreGraphics;
 using Garvelin.Components.Common;
 using UIKit;
 using Garvelin.Components.ThunderCloud.Client;
-using Garvelin.Components.Common.Extension;
 using CoreText;
 using Garvelin.ThunderCloud.LiveComms.CommsPacket;
 using Garvelin.Charts.Management;
@@ -158,7 +157,7 @@ namespace Garvelin.iOS.UI
 
                 // The corners are turned into a world rectangle in the negated-longitude
                 // convention so ScreenRectfromWorldRect can size it in screen points.
-                var boundLocRect = new CGRect((nfloat)-boundLocTL.Longitude,
+                var boundLocRect = new CGRect((nfloat)(-boundLocTL.Longitude),
                                   (nfloat)boundLocTL.Latitude,
                                   (nfloat)(boundLocBR.Longitude - boundLocTL.Longitude),
                                   (nfloat)(boundLocTL.Latitude - boundLocBR.Latitude));

@@ -4,7 +4,6 @@ using Garvelin.Common;
 using Garvelin.Components.Common;
 using Garvelin.Core;
 using Garvelin.iOS.MapEngine;
-using Garvelin.iOS.UI.Graphics;
 using Garvelin.MapEngine;
 using Garvelin.RoutePlan;
 using UIKit;

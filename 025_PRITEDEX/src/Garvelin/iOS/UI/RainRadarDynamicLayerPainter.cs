@@ -1,5 +1,6 @@
 using System.Drawing;
 using PRITEDEX.Freedom.Drawing;
+using RectangleF = System.Drawing.RectangleF;
 using Garvelin.Charts.Management;
 using Garvelin.OSX.Graphics;
 using CoreGraphics;

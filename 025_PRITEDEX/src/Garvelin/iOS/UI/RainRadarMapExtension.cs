@@ -11,6 +11,7 @@ using Garvelin.Components.Microservice;
 using Garvelin.Core;
 using Garvelin.iOS.MapEngine;
 using Garvelin.MapEngine;
+using Garvelin.OSX.Graphics;
 using CoreGraphics;
 using Newtonsoft.Json;
 using UIKit;
@@ -359,7 +360,7 @@ namespace Garvelin.iOS.UI
             if (image != null)
             {
               // Frame is stored at 60% opacity so the map shows through.
-              _rainRadarImages[index] = image.CGImage.AdjustAlpha(0.6f, image.CurrentScale);
+              _rainRadarImages[index] = image.CGImage.AdjustAlpha(0.6f, (float)image.CurrentScale);
               Console.WriteLine($"Stored index {index} as {filename}");
             }
             else

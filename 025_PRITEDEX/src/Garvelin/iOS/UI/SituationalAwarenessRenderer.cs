@@ -8,16 +8,13 @@ using System.IO;
 using Garvelin.Core;
 using UIKit;
 using Garvelin.OSX.Graphics;
-using Garvelin.ThunderCloud.LiveComms.Packets;
 using Garvelin.ThunderCloud.LiveComms;
-using Garvelin.Components.Common.Extension;
 using CoreText;
 using Garvelin.ThunderCloud.LiveComms.CommsPacket;
 using System.Collections;
 using Garvelin.Components.ThunderCloud.Client;
-using Garvelin.ThunderCloud.LiveComms.CommsPacket.ThunderCloud;
-using Garvelin.Noah.Cloud.Client;
 using Garvelin.Components.Authentication;
+using OrbatPlayer = Garvelin.Core.OrbatPlayer;
 
 
 namespace Garvelin.iOS.UI

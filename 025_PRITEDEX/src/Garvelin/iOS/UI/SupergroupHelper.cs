@@ -81,7 +81,7 @@ namespace Garvelin.iOS.UI
 
 		public static void SendMessage(string message)
 		{
-			string alias = TextMessage.LegacySenderName(SettingsManager.ThunderCloudUsername);
+			string alias = SettingsManager.ThunderCloudUsername;
 			// Builds "1,alias|~|message", for example "1,Sam|~|Hi" for alias "Sam" and message
 			// "Hi".
 			string serverString = string.Format("{0}{1}{2}{3}{4}", 1, ",", alias, "|~|", message);

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using PRITEDEX.Freedom.Vocabulary;
 using Garvelin.Components.Common;
 using Garvelin.Core;
-using TorvavanSituationalAwareness;
 using CoreGraphics;
 
 namespace Garvelin.iOS.UI

@@ -1,5 +1,3 @@
-using Garvelin.Core.Extensions;
-using TorvavanSituationalAwareness;
 using UIKit;
 using Garvelin.MapEngine;
 using Garvelin.Core;
@@ -20,7 +18,7 @@ namespace Garvelin.iOS.UI
 		/// </summary>
 		public override void Setup()
 		{
-			TorvavanSituationalAwarenessPainter _torvavanSpotRepPainter = new TorvavanSituationalAwarenessPainter();
+			AwesSituationalAwarenessPainter _torvavanSpotRepPainter = new AwesSituationalAwarenessPainter();
 
 			PostVectorScenePainters.Add(_torvavanSpotRepPainter);
 

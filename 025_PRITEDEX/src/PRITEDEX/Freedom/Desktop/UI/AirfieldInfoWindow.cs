@@ -148,7 +148,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
             if (section.SectionType != Garvelin.Weather.Taf.ForecastSectionType.Initial)
             {
-                if (section.SectionType == Garvelin.Weather.Taf.ForecastSectionType.Probability)
+                if (section.SectionType == Garvelin.Weather.Taf.ForecastSectionType.Probable)
                 {
                     sb.Append("\r\nProbability: " + "(" + section.ProbabilityPercentage.ToString() + "%) of ");
                 }

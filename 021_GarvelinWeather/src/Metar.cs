@@ -1,0 +1,18 @@
+using PRITEDEX.Freedom.Domain;
+using System;
+
+namespace Garvelin.Weather
+{
+    /// <summary>
+    /// What the map shows of one METAR: when it was observed (local time) and the weather icon it
+    /// stands for.
+    /// </summary>
+    public class Metar
+    {
+        public string Text { get; set; }
+
+        public DateTime ValidFrom { get; set; }
+
+        public WeatherIconType Icon { get; set; }
+    }
+}
