@@ -913,7 +913,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             if (e.Node.Tag is OrbatPlayer)
             {
                 OrbatPlayer orbatPlayer = e.Node.Tag as OrbatPlayer;
-                TrackedPeerInfo peerInfo = AwesPeerTracker.Instance.GetPeer(orbatPlayer.PuId);
+                TrackedPeerInfo peerInfo = TorvavanPeerTracker.Instance.GetPeer(orbatPlayer.PuId);
 
                 // *** Zoom to the player ***
 
