@@ -67,6 +67,21 @@ namespace Garvelin.RoutePlan.Search
         /// <summary>
         /// Include all possible search items
         /// </summary>
-        All = 0xFFFFFF7F
+        All = 0xFFFFFF7F,
+        /// <summary>
+        /// Result kinds the sidebar's search tells apart that no searcher of this program yields
+        /// (operation assets, sector points, airspaces, obstacles, drone zones and rules, jammers,
+        /// schemes, procedures, GPS positions)
+        /// </summary>
+        Assets = 1 << 14,
+        SectorPOI = 1 << 15,
+        Airspace = 1 << 16,
+        Obstacle = 1 << 17,
+        DroneZone = 1 << 18,
+        DroneRule = 1 << 19,
+        Jammer = 1 << 20,
+        Scheme = 1 << 21,
+        Procedures = 1 << 22,
+        GpsLocations = 1 << 23
     }
 }

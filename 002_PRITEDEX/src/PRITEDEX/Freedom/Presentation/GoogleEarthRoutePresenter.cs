@@ -6,6 +6,7 @@ using System.Security;
 using System.Text;
 using Garvelin.Common;
 using Garvelin.Components.Common;
+using Garvelin.IO;
 using Garvelin.RoutePlan;
 
 namespace PRITEDEX.Freedom.Presentation

@@ -18,6 +18,7 @@ using Garvelin.Windows.UI.MapAnnotations;
 using Garvelin.Windows.UI.PointsOfInterest;
 using Garvelin.Windows.UI.MissionLogging;
 using PRITEDEX.Freedom.Settings;
+using PRITEDEX.Freedom.Domain;
 using Garvelin.Checklists;
 using Garvelin.Windows.UI.Properties;
 using PRITEDEX.Freedom.DataAccess.Obstructions;

@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using PRITEDEX.Freedom.Desktop.UI;
 using PRITEDEX.Freedom.Desktop.UI.UserControls;
+using Garvelin.Components.Common;
 using Garvelin.RoutePlan;
 using Garvelin.Windows.UI.PointsOfInterest;
 

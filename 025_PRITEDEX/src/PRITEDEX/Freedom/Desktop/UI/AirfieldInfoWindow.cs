@@ -152,7 +152,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
                 {
                     sb.Append("\r\nProbability: " + "(" + section.ProbabilityPercentage.ToString() + "%) of ");
                 }
-                else if (section.SectionType == Garvelin.Weather.Taf.ForecastSectionType.Time)
+                else if (section.SectionType == Garvelin.Weather.Taf.ForecastSectionType.Temporary)
                 {
                     // This checks the text handed in by the caller, not this section's own
                     // builder.

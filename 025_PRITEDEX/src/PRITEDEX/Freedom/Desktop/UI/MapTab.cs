@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using PRITEDEX.Freedom.DataAccess.Airfields;
+using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Desktop.UI.UserControls;
 using PRITEDEX.Freedom.Presentation;
 using PRITEDEX.Freedom.Service;
@@ -19,6 +20,11 @@ using Garvelin.JourneyLog;
 using Garvelin.RoutePlan;
 using Garvelin.Vector;
 using Garvelin.Windows.UI;
+using Garvelin.Windows.UI.MapAnnotations;
+using Garvelin.Windows.UI.Notifications;
+using Garvelin.Windows.UI.PointsOfInterest;
+using Garvelin.Windows.UI.RangePlanning;
+using Garvelin.Windows.UI.Weather;
 
 namespace PRITEDEX.Freedom.Desktop.UI
 {
@@ -134,8 +140,23 @@ namespace PRITEDEX.Freedom.Desktop.UI
         /// </summary>
         public bool EnableMapAnnotationDrawing { get; set; }
 
+        /// <summary>
+        /// The map's layers beyond charts and aeronautical data, drawn in this order. A peer
+        /// connection the server refuses closes the program, as the peer tracking layer asks.
+        /// </summary>
         private void RegisterMapExtensions()
         {
+            var engine = Map.MapEngine;
+            engine.AddMapExtension(new PointOfInterestMapExtension());
+            engine.AddMapExtension(new MapAnnotationsMapExtension());
+            engine.AddMapExtension(new WeatherMapExtension());
+            engine.AddMapExtension(new RainRadarMapExtension());
+            engine.AddMapExtension(new RangePlanningMapExtension());
+            engine.AddMapExtension(new ObstructionsMapExtension());
+            engine.AddMapExtension(new TorvavanMapExtension());
+            engine.AddMapExtension(new BreadcrumbsMapExtension());
+            engine.AddMapExtension(new PeerTrackerMapExtension { OnConnectionShutdown = () => BeginInvoke((MethodInvoker)Application.Exit) });
+            engine.AddMapExtension(new NotificationsMapExtension());
         }
 
         /// <summary>
@@ -309,7 +330,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
             var airfields = VectorManager.Instance.GetCachedShapes<AirfieldDefinition>(location, tolerance);
             var nearest = airfields
-                .OrderBy(a => CalculationService.DistanceBetween(location, new Location(a.WrappedEntity.Latitude, a.WrappedEntity.Longitude, 0)).GetValue(DistanceUnit.Metres))
+                .OrderBy(a => CalculationService.DistanceBetween(location, new AirfieldWrapper(a).CenterLocation).Metres)
                 .FirstOrDefault();
             return nearest != null ? AirfieldService.AirfieldFromVectorWrapper(nearest) : null;
         }

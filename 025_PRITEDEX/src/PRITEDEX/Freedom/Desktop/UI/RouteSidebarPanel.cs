@@ -162,7 +162,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
                     // waypoint. When nothing is that close, the coordinate is shown in decimal
                     // minutes instead.
                     PointInformation pointInformation = PointInformationService.GetInformationAtLocation(wpt.Location, Distance.FromMeters(3000), _map.MapEngine.GetMapExtension<PointOfInterestMapExtension>().PointOfInterestManager);
-                    e.Value = pointInformation.ClosestItemName == null ? FormatService.FormatCoordinate(PRITEDEX.Freedom.Domain.CoordinateFormat.DecimalMinutes, 0, wpt.Location) : pointInformation.ClosestItemName;
+                    e.Value = pointInformation.ClosestItemName == null ? FormatService.FormatCoordinate(PRITEDEX.Freedom.Domain.CoordinateFormat.DegreesDecimalMinutes, 0, wpt.Location) : pointInformation.ClosestItemName;
                 }
                 if (e.ColumnIndex == _colWaypointBearing.Index)
                 {

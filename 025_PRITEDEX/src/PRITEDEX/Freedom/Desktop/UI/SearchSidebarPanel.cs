@@ -46,8 +46,8 @@ namespace PRITEDEX.Freedom.Desktop.UI
                 {
                     switch(item.ItemType)
                     {
-                        case SearchableItem.Waypoint:
-                        case SearchableItem.Airport:
+                        case SearchableItem.PointsOfInterest:
+                        case SearchableItem.Airfields:
                         case SearchableItem.Assets:
                         case SearchableItem.SectorPOI:
                         case SearchableItem.Airspace:

@@ -29,7 +29,6 @@ using Control = System.Windows.Forms.Control;
 
 namespace PRITEDEX.Freedom.Desktop.UI
 {
-    using DataService = PRITEDEX.Freedom.DataAccess.Service.DataService;
     using Garvelin.Windows.UI.PointsOfInterest;
 
     public class SideBar3 : UserControl
