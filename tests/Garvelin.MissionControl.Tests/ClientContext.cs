@@ -5,6 +5,7 @@ using Garvelin.Components.Authentication;
 using Garvelin.Components.Common;
 using Garvelin.Components.Common.IoC.Unity;
 using Garvelin.Components.Common.Services;
+using Garvelin.Components.Microservice;
 using Garvelin.Components.Network;
 using Garvelin.Components.Network.Factories;
 using Garvelin.Components.Secrets;
@@ -60,6 +61,8 @@ namespace Garvelin.MissionControl.Tests
                 ioc.RegisterInstance(new Mock<IKmlDownloader>().Object);
                 ioc.RegisterInstance(new Mock<ISecretsService>().Object);
                 ioc.RegisterInstance(new Mock<IObbetixWebClient>().Object);
+                // the map screen's rain radar and weather find their services through discovery: none is known here
+                ioc.RegisterInstance(Mock.Of<IDiscoveryService>());
                 UIContext.SetContext(context);
             }
         }

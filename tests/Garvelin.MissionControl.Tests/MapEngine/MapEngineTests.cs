@@ -34,12 +34,12 @@ namespace Garvelin.MissionControl.Tests.MapEngine
     [Collection(DataStoreCollection.Name)]
     public class MapEngineTests : IDisposable
     {
-        private const int Zoom = 10;
-        private const string Code = "TST-Map-Ed1";
+        internal const int Zoom = 10;
+        internal const string Code = "TST-Map-Ed1";
         // four tiles at zoom 10 near Leipzig, out of the way of the other tests' charts
         private static readonly OsmIndex TopLeftTile = new OsmIndex(Zoom, 542, 339);
         /// <summary>Where the four tiles meet: 51.71 north, 10.9 east.</summary>
-        private static readonly Location Centre = Corner(TopLeftTile.X + 1, TopLeftTile.Y + 1);
+        internal static readonly Location Centre = Corner(TopLeftTile.X + 1, TopLeftTile.Y + 1);
 
         private static Location Corner(int x, int y)
         {
@@ -70,7 +70,7 @@ namespace Garvelin.MissionControl.Tests.MapEngine
             SystemSettings.Current.SettingsDirectory = _settings;
         }
 
-        private static void InstallChart()
+        internal static void InstallChart()
         {
             var charts = SystemSettings.Current.ChartsDirectory;
             if (!MapSeriesReader.ChartDirectories.Contains(charts))
