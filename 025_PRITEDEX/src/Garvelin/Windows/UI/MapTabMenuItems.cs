@@ -449,6 +449,33 @@ namespace Garvelin.Windows.UI
             }, Keys.None, MenuAction.Flags.HideInToolBar);
             mainMenuItems.Orbat.AppendSubAction(ShowOrbatDisplayProperties);
 
+            // The AWES symbols and RGB colours of the ORBAT, as the display properties hold them.
+            OrbatAwesMode = new MenuAction("OrbatAwesMode", (s, e) =>
+            {
+                SettingsManager.OrbatAwesMode = OrbatAwesMode.State == MenuAction.States.Selected;
+                mapTab.Map.MapEngine.RedrawVectorImage();
+            }, Keys.None, MenuAction.Flags.HideInToolBar | MenuAction.Flags.IsToggleButton);
+            mainMenuItems.Orbat.AppendSubAction(OrbatAwesMode);
+            OrbatAwesMode.State = SettingsManager.OrbatAwesMode ? MenuAction.States.Selected : MenuAction.States.Normal;
+
+            OrbatRgbColours = new MenuAction("OrbatRgbColours", (s, e) =>
+            {
+                SettingsManager.OrbatRgbColour = OrbatRgbColours.State == MenuAction.States.Selected;
+                mapTab.Map.MapEngine.RedrawVectorImage();
+            }, Keys.None, MenuAction.Flags.HideInToolBar | MenuAction.Flags.IsToggleButton);
+            mainMenuItems.Orbat.AppendSubAction(OrbatRgbColours);
+            OrbatRgbColours.State = SettingsManager.OrbatRgbColour ? MenuAction.States.Selected : MenuAction.States.Normal;
+
+            // The news page.
+            ShowHttpNews = new MenuAction("ShowHttpNews", (s, e) =>
+            {
+                using (var f = new GarvelinHttpNewsForm())
+                {
+                    f.ShowDialog(mapTab.FindForm());
+                }
+            }, Keys.None, MenuAction.Flags.HideInToolBar);
+            mainMenuItems.Tools.InsertBefore(ShowHttpNews, mainMenuItems.ThunderCloudAccount);
+
             //Map Annotations move all to tools menu
             mainMenuItems.Tools.Opening += Tools_Opening;
             EnableMapAnnotationEditMode = new MenuAction("MapAnnotationEditor", (s, e) =>
