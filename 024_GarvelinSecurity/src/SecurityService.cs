@@ -96,6 +96,15 @@ namespace Garvelin.Security
 
         public static bool LicenseMismatch { get; private set; }
 
+        /// <summary>
+        /// Whether the user licence is paired with this device's stored security information, as
+        /// IsLicencePaired checks it.
+        /// </summary>
+        public static bool IsDeviceValid()
+        {
+            return IsLicencePaired(SystemSettings.Current.UserLicencePath, DeviceSecurityInfo.Load());
+        }
+
         public static byte[] GlobalEncrypt(string dataToEncrypt)
         {
             return EncryptionManager.GlobalSymmetricEncrypt(dataToEncrypt, false);

@@ -235,7 +235,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             this._txtRateOfClimb.ReadOnly = false;
             this._txtRateOfClimb.Size = new System.Drawing.Size(97, 20);
             this._txtRateOfClimb.TabIndex = 12;
-            this._txtRateOfClimb.Units = Garvelin.Components.Common.SpeedUnit.FootsPerMinute;
+            this._txtRateOfClimb.Units = Garvelin.Components.Common.SpeedUnit.FeetPerMinute;
             // 
             // _lblRateOfClimb
             // 
@@ -652,7 +652,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             this._txtEmptyCofG.ShowUnits = true;
             this._txtEmptyCofG.Size = new System.Drawing.Size(102, 20);
             this._txtEmptyCofG.TabIndex = 20;
-            this._txtEmptyCofG.Units = Garvelin.Components.Common.DistanceUnit.Inch;
+            this._txtEmptyCofG.Units = Garvelin.Components.Common.DistanceUnit.Inches;
             // 
             // _txtMaxTakeoffWeight
             // 
@@ -722,7 +722,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             this._txtCentreOfGravityMax.ShowUnits = true;
             this._txtCentreOfGravityMax.Size = new System.Drawing.Size(102, 20);
             this._txtCentreOfGravityMax.TabIndex = 40;
-            this._txtCentreOfGravityMax.Units = Garvelin.Components.Common.DistanceUnit.Inch;
+            this._txtCentreOfGravityMax.Units = Garvelin.Components.Common.DistanceUnit.Inches;
             this._txtCentreOfGravityMax.ValueChanged += new System.EventHandler(this.GraphTextField_TextChanged);
             // 
             // _txtLowestCentreOfGravityAtMaxWeight
@@ -741,7 +741,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             this._txtLowestCentreOfGravityAtMaxWeight.ShowUnits = true;
             this._txtLowestCentreOfGravityAtMaxWeight.Size = new System.Drawing.Size(102, 20);
             this._txtLowestCentreOfGravityAtMaxWeight.TabIndex = 70;
-            this._txtLowestCentreOfGravityAtMaxWeight.Units = Garvelin.Components.Common.DistanceUnit.Inch;
+            this._txtLowestCentreOfGravityAtMaxWeight.Units = Garvelin.Components.Common.DistanceUnit.Inches;
             this._txtLowestCentreOfGravityAtMaxWeight.ValueChanged += new System.EventHandler(this.GraphTextField_TextChanged);
             // 
             // _lblCentreOfGravityMax
@@ -778,7 +778,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             this._txtCentreOfGravityMin.ShowUnits = true;
             this._txtCentreOfGravityMin.Size = new System.Drawing.Size(102, 20);
             this._txtCentreOfGravityMin.TabIndex = 50;
-            this._txtCentreOfGravityMin.Units = Garvelin.Components.Common.DistanceUnit.Inch;
+            this._txtCentreOfGravityMin.Units = Garvelin.Components.Common.DistanceUnit.Inches;
             this._txtCentreOfGravityMin.ValueChanged += new System.EventHandler(this.GraphTextField_TextChanged);
             // 
             // _txtMaxWeightAtLowestCentreOfGravity
@@ -886,7 +886,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             this._txtFuelArm.ShowUnits = true;
             this._txtFuelArm.Size = new System.Drawing.Size(122, 20);
             this._txtFuelArm.TabIndex = 17;
-            this._txtFuelArm.Units = Garvelin.Components.Common.DistanceUnit.Inch;
+            this._txtFuelArm.Units = Garvelin.Components.Common.DistanceUnit.Inches;
             // 
             // _lblFuelArm
             // 

@@ -7,6 +7,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Garvelin.Components.Common;
+using Garvelin.Components.Common.Extensions;
 using Garvelin.Desktop.Controls;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Service;

@@ -62,6 +62,15 @@ namespace PRITEDEX.Freedom.Desktop.UI
         }
 
         /// <summary>
+        /// Redraws the map with what has changed (the active route, the selected aircraft); the
+        /// map page comes with the map screen.
+        /// </summary>
+        public void ReloadMap()
+        {
+            Refresh();
+        }
+
+        /// <summary>
         /// A shortcut key of an available action runs that action.
         /// </summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)

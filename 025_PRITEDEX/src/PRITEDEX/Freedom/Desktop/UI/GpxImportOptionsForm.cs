@@ -1,6 +1,5 @@
 using Garvelin.RoutePlan;
 using Garvelin.RoutePlan.Gpx;
-using Garvelin.Windows.UI.Extensions;
 using PRITEDEX.Freedom.Presentation;
 using System;
 using System.Windows.Forms;

@@ -8,8 +8,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Text;
 using System.Windows.Forms;
-using PRITEDEX.Freedom.Desktop.Presentation;
-using PRITEDEX.Freedom.Desktop.Vocabulary;
 using Garvelin.Components.Analytics;
 using Garvelin.Components.Common;
 using Garvelin.Desktop.Controls;
@@ -18,10 +16,7 @@ using PRITEDEX.Freedom.UI.Drawing;
 using PRITEDEX.Freedom.Service;
 using PRITEDEX.Freedom.Settings;
 using Garvelin.Desktop.Controls.Html;
-using Garvelin.Desktop.MapEngine;
-using Garvelin.Desktop.Vector;
 using Garvelin.ThunderCloud;
-using PRITEDEX.Freedom.Desktop.Aircraft;
 using PRITEDEX.Freedom.RoutePlanning;
 
 namespace PRITEDEX.Freedom.Desktop.UI
@@ -585,7 +580,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
                             {
                                 managedBitmap.RotateFlip(RotateFlipType.Rotate90FlipNone);
                             }
-                            managedBitmap.Save(imagePath, ImageFormat.Png);
+                            managedBitmap.Save(imagePath, System.Drawing.Imaging.ImageFormat.Png);
                         }
                     }
 
