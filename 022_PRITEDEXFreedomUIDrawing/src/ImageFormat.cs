@@ -257,6 +257,21 @@ namespace PRITEDEX.Freedom.UI.Drawing
         {
             return FromBytes(metaDataBytes.BufferToStruct<MapTileFormatMeta>(), tileBytes, tileBytes.Length);
         }
+
+        /// <summary>
+        /// Reads only the first tileByteCount bytes of tileBytes, so a reused buffer larger than the
+        /// tile can be passed. The header is read in its in-memory layout, as FromStream reads it
+        /// and GetHeaderBytes writes it (marshalling would take its chars as single bytes).
+        /// </summary>
+        public static unsafe ImageFormat FromBytes(byte[] metaDataBytes, byte[] tileBytes, int tileByteCount)
+        {
+            MapTileFormatMeta metaData;
+            fixed (byte* ptr = &metaDataBytes[0])
+            {
+                metaData = *(MapTileFormatMeta*)ptr;
+            }
+            return FromBytes(metaData, tileBytes, tileByteCount);
+        }
         public static unsafe ImageFormat FromStream(Stream stream)
         {
             byte[] headerBuffer = new byte[sizeof(MapTileFormatMeta)];
