@@ -16,6 +16,7 @@ using PRITEDEX.Freedom.UI.Drawing;
 using PRITEDEX.Freedom.Service;
 using PRITEDEX.Freedom.Settings;
 using Garvelin.Desktop.Controls.Html;
+using Garvelin.Desktop.MapEngine;
 using Garvelin.ThunderCloud;
 using PRITEDEX.Freedom.RoutePlanning;
 
