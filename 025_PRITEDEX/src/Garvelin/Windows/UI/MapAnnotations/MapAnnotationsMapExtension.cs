@@ -94,6 +94,23 @@ namespace Garvelin.Windows.UI.MapAnnotations
         }
 
         /// <summary>
+        /// Adds a drawing of this user's and shares it with the group.
+        /// </summary>
+        public void AddAnnotation(MapAnnotation annotation)
+        {
+            lock (_annotations)
+            {
+                _annotations.Add(annotation);
+            }
+
+            var points = annotation.Points.SelectMany(p => new[] { (float)p.Latitude, (float)p.Longitude }).ToArray();
+            _whiteboard?.SendAnnotation(annotation.PacketId, (byte)MapAnnotationBrush.Standard, annotation.ColourRGBA, annotation.FillColourRGBA, annotation.ZoomScale, points,
+                annotation.TopLatitude, annotation.BottomLatitude, annotation.LeftLongitude, annotation.RightLongitude, annotation.LineThickness,
+                annotation.ArrowAtStart, annotation.ArrowAtEnd, annotation.IsDashed, (byte)annotation.HatchStyle);
+            MapSceneManager?.RefreshDynamicLayer();
+        }
+
+        /// <summary>
         /// Deletes every shared drawing, for the whole group.
         /// </summary>
         public void ClearMapAnnotations()

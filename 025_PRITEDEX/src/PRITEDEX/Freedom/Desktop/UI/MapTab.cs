@@ -45,6 +45,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         private Point _mouseDownPoint;
         private PointOfInterest3 _followedPoi;
         private JourneyLogManager _journeyLogManager;
+        private MapAnnotation _drawing;
 
         public MapTab()
         {
@@ -54,6 +55,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
             Map = new Map { Dock = DockStyle.Fill, Name = "_map" };
             Map.MapMouseDownEvent += Map_MapMouseDown;
+            Map.MapMouseMoveEvent += Map_MapMouseMove;
             Map.MapMouseUpEvent += Map_MapMouseUp;
             Map.MousePositionChanged += Map_MousePositionChanged;
 
@@ -136,7 +138,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         }
 
         /// <summary>
-        /// Mouse drags on the map draw annotations rather than pan.
+        /// Mouse drags on the map draw annotations (shared with the group) rather than pan.
         /// </summary>
         public bool EnableMapAnnotationDrawing { get; set; }
 
@@ -285,10 +287,31 @@ namespace PRITEDEX.Freedom.Desktop.UI
             }
         }
 
+        /// <summary>
+        /// In annotation drawing a left drag draws a red line, shared with the group when the
+        /// button is let go; otherwise the map pans.
+        /// </summary>
         private bool Map_MapMouseDown(MouseEventArgs e)
         {
             _mouseDownPoint = e.Location;
+            if (EnableMapAnnotationDrawing && e.Button == MouseButtons.Left)
+            {
+                _drawing = new MapAnnotation(DateTime.UtcNow.Ticks, MapAnnotationBrush.Standard, Map.MapEngine.Scale, 255, 0, 0, 255);
+                _drawing.AddPoint(Map.LocationAt(e.Location));
+                return true;
+            }
             return false;
+        }
+
+        private bool Map_MapMouseMove(MouseEventArgs e)
+        {
+            if (_drawing == null)
+            {
+                return false;
+            }
+
+            _drawing.AddPoint(Map.LocationAt(e.Location));
+            return true;
         }
 
         /// <summary>
@@ -297,6 +320,17 @@ namespace PRITEDEX.Freedom.Desktop.UI
         /// </summary>
         private bool Map_MapMouseUp(MouseEventArgs e)
         {
+            if (_drawing != null)
+            {
+                _drawing.AddPoint(Map.LocationAt(e.Location));
+                if (_drawing.Points.Count > 1)
+                {
+                    Map.MapEngine.GetMapExtension<MapAnnotationsMapExtension>()?.AddAnnotation(_drawing);
+                }
+                _drawing = null;
+                return true;
+            }
+
             if (Math.Abs(e.X - _mouseDownPoint.X) > 2 || Math.Abs(e.Y - _mouseDownPoint.Y) > 2)
             {
                 return false;
