@@ -1,9 +1,18 @@
 using System;
+using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Garvelin.Common;
+using Garvelin.Components.Authentication;
+using Garvelin.Components.Common;
+using Garvelin.Components.Microservice.TokenExchange;
+using Garvelin.Components.Secrets;
+using Garvelin.Core;
+using Garvelin.ThunderCloud.Client.Whiteboard;
 using PRITEDEX.Freedom.Connection;
 using PRITEDEX.Freedom.Desktop.UI;
+using PRITEDEX.Freedom.Settings;
 
 namespace Garvelin.MissionControl
 {
@@ -11,7 +20,7 @@ namespace Garvelin.MissionControl
     {
         /// <summary>
         /// Builds the service container, shows the splash screen (first run: the language choice),
-        /// then the main window.
+        /// then the main window, beside which the background work starts.
         /// </summary>
         [STAThread]
         private static void Main()
@@ -21,6 +30,12 @@ namespace Garvelin.MissionControl
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
             Application.ThreadException += OnThreadException;
             AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
+
+            // Images, icons and sounds are read relative to the program's folder.
+            Environment.CurrentDirectory = SystemSettings.Current.ApplicationDirectory;
+
+            // The settings shipped beside the program (its servers) are the user's until changed.
+            CopyMissingSettings();
 
             // The SQLite stores that are missing are created from their schema.
             DataStoreSchema.CreateMissingStores();
@@ -33,7 +48,84 @@ namespace Garvelin.MissionControl
                 splash.ShowDialog();
             }
 
-            Application.Run(new GarvelinMainForm());
+            // With live services on, the whiteboard (group chat and shared drawing) connects
+            // before the map, which takes it from WhiteboardClient.Instance.
+            if (!SettingsManager.DisableNetworkTraffic)
+            {
+                new WhiteboardClient(SettingsManager.LiveServicesServerIp, SettingsManager.MapAnnotationsPort, SettingsManager.UseSsl, SettingsManager.ThunderCloudUserId, true);
+            }
+
+            var mainForm = new GarvelinMainForm();
+            mainForm.Shown += (sender, e) => StartBackgroundWork(mainForm);
+            Application.Run(mainForm);
+        }
+
+        /// <summary>
+        /// Copies each settings file of the program's Settings folder that the user's settings
+        /// folder does not have yet.
+        /// </summary>
+        private static void CopyMissingSettings()
+        {
+            var shipped = Path.Combine(SystemSettings.Current.ApplicationDirectory, "Settings");
+            if (!Directory.Exists(shipped))
+                return;
+
+            foreach (var file in Directory.GetFiles(shipped, "*.xml"))
+            {
+                var target = Path.Combine(SystemSettings.Current.SettingsDirectory, Path.GetFileName(file));
+                if (!File.Exists(target))
+                    File.Copy(file, target);
+            }
+        }
+
+        /// <summary>
+        /// The work beside the main window: the secrets are fetched, the news shown if the user
+        /// asked for it at start-up, and the user signed in. Once signed in, the session is kept
+        /// alive, its access evaluated and its notifications received. Where the sign-in fails (no
+        /// server, or no login window as under Mono) it is logged and the program works offline.
+        /// </summary>
+        private static async void StartBackgroundWork(GarvelinMainForm mainForm)
+        {
+            var context = UIContext.Actx;
+            context.GetService<ISecretsService>().Prepare();
+
+            if (DesktopSettings.Current.ShowNewsAtStartup)
+            {
+                new GarvelinHttpNewsForm().Show(mainForm);
+            }
+
+            var oAuthController = context.GetService<IOAuthController>();
+            IOAuthCredentials credentials;
+            try
+            {
+                credentials = await Task.Run(() => oAuthController.GetOAuthCredentials(CancellationToken.None));
+            }
+            catch (Exception ex)
+            {
+                Logging.Instance.LogException("Sign-in failed, working offline", ex);
+                return;
+            }
+
+            if (string.IsNullOrEmpty(credentials?.AccessToken))
+                return;
+
+            context.GetService<IKeepNetworkAliveService>().Start();
+
+            // A revoked session signs the user out; a failed access check asks for a new sign-in.
+            var accessEvaluation = context.GetService<IContinuousAccessEvaluationService>();
+            accessEvaluation.TokenRevoked += (sender, e) => oAuthController.ResetOAuthCredentials(CancellationToken.None);
+            accessEvaluation.LoginRequired += async (sender, e) =>
+            {
+                await oAuthController.ResetOAuthCredentials(CancellationToken.None);
+                await oAuthController.GetOAuthCredentials(CancellationToken.None);
+            };
+            accessEvaluation.StartPolling();
+
+            var settings = context.GetService<ITalnotixSettingsManager>();
+            context.GetService<ITalnotixNotificationManager>().EnsureInit(settings.OperationId.ToString(), settings.UserUid.ToString(),
+                settings.OrganisationId.ToString(), mainForm.ToastProvider);
+
+            mainForm.UpdateUserInfo();
         }
 
         private static void OnThreadException(object sender, ThreadExceptionEventArgs e)

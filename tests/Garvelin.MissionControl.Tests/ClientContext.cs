@@ -2,32 +2,37 @@ using System;
 using System.Threading;
 using Garvelin.Common;
 using Garvelin.Components.Authentication;
-using Garvelin.Components.Common;
-using Garvelin.Components.Common.IoC.Unity;
-using Garvelin.Components.Common.Services;
-using Garvelin.Components.Microservice;
-using Garvelin.Components.Network;
-using Garvelin.Components.Network.Factories;
-using Garvelin.Components.Secrets;
-using Garvelin.Components.ThunderCloud.Client;
-using Garvelin.KML;
-using Moq;
-using Unity;
+using Garvelin.Core;
+using Garvelin.iOS.Settings;
+using PRITEDEX.Freedom.Desktop.UI;
 
 namespace Garvelin.MissionControl.Tests
 {
     /// <summary>
-    /// The program's shared service context (UIContext.Actx), set once for the singletons that take
-    /// their services from it when first used (DocumentManager, PeerTracker, KmlManager). The
-    /// ThunderCloud service runs on the transport the program registers; its server is
-    /// <see cref="ServerUrl"/>, which a test points at its listener on 127.0.0.1.
+    /// The program's shared service context (UIContext.Actx), set once per process: the container
+    /// the start builds (McServiceProvider.Create), on the settings' Custom server (this machine)
+    /// whose web API is <see cref="ServerUrl"/>, which a test points at its listener on 127.0.0.1.
+    /// A signed-in user's access token is stored, so requests go out as after the user's sign-in.
     /// </summary>
     internal static class ClientContext
     {
         private static readonly object s_lock = new object();
-        private static readonly Guid s_installationId = new Guid("6f1c2a3b-0000-4000-8000-000000000015");
+        private static string s_serverUrl = "http://127.0.0.1:9/";
 
-        public static string ServerUrl { get; set; } = "http://127.0.0.1:9/";
+        public static string ServerUrl
+        {
+            get { return s_serverUrl; }
+            set
+            {
+                s_serverUrl = value;
+                var network = NetworkSettings.Current;
+                network.CustomConfig.LiveServicesServerUrl = value;
+                network.CustomConfig.LiveServicesServerIp = "127.0.0.1";
+                network.CustomConfig.OAuth2AuthorityUrl = "http://127.0.0.1:9/realms/garvelin";
+                network.SetConfiguration(NetworkSettings.CUSTOM_CONFIG_NAME);
+                SettingsManager.ReloadNetworkSettings();
+            }
+        }
 
         public static void Ensure()
         {
@@ -37,35 +42,22 @@ namespace Garvelin.MissionControl.Tests
                 {
                     return;
                 }
-                var logger = Mock.Of<ITalnotixLogManager>();
-                var lifecycle = new Mock<IAppLifecycleEventsSource>();
-                lifecycle.Setup(l => l.CurrentState).Returns(AppLifecycleState.Activated);
-                var settings = new Mock<ITalnotixSettingsManager>();
-                settings.SetupGet(s => s.BaseServerUrl).Returns(() => ServerUrl);
-                settings.SetupGet(s => s.HasInternetConnection).Returns(true);
-                settings.SetupGet(s => s.Username).Returns("pilot");
-                var auth = new Mock<IOAuthController>();
-                auth.Setup(a => a.GetOAuthCredentials(It.IsAny<CancellationToken>()))
-                    .ReturnsAsync(new OAuthCredentials { AccessToken = "token-1" });
-                var webClient = new OidcThunderCloudWebClient(auth.Object, new ObbetixHttpClient(new HttpClientFactory(logger), logger, true), logger);
-
-                var context = new TalnotixUnityContext();
-                var ioc = context.IoCProvider;
-                ioc.RegisterInstance(lifecycle.Object);
-                ioc.RegisterInstance<ISerializationService>(new TalnotixJsonNewton(context));
-                ioc.RegisterInstance(settings.Object);
-                ioc.RegisterInstance<IThunderCloudWebClient>(webClient);
-                ioc.RegisterInstance<IThunderCloudService>(new ThunderCloudService(s_installationId, webClient, new XmlSerialisationService(logger), settings.Object, logger));
-                ioc.RegisterInstance<ITaskLauncherService>(new TaskLauncherService(Mock.Of<IMainThreadDispatcher>(), null));
-                ioc.RegisterInstance(Mock.Of<INetworkStatusService>());
-                ioc.RegisterInstance(new Mock<IKmlDownloader>().Object);
-                ioc.RegisterInstance(new Mock<ISecretsService>().Object);
-                ioc.RegisterInstance(new Mock<IObbetixWebClient>().Object);
-                // the map screen's rain radar and weather find their services through discovery: none is known here
-                ioc.RegisterInstance(Mock.Of<IDiscoveryService>());
-                UIContext.SetContext(context);
+                ServerUrl = s_serverUrl;
+                McServiceProvider.Create();
+                var credentials = new OidcCredentials { AccessToken = "token-1", AccessTokenExpiration = DateTimeOffset.UtcNow.AddDays(1) };
+                UIContext.Actx.GetService<IOidcCredentialsStorage>().PutCredentials(credentials, CancellationToken.None).Wait();
             }
         }
 
+        /// <summary>
+        /// Disposes a test's main window. The program has one for its whole run; the route
+        /// planner that every RoutePlannerTab shares is taken out first, as the next test's
+        /// window takes it in again.
+        /// </summary>
+        public static void DisposeMainForm(GarvelinMainForm form)
+        {
+            RoutePlannerTab.RoutePlannerControl.Parent = null;
+            form.Dispose();
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 using System.Windows.Threading;
 using Garvelin.Components.Common;
 
@@ -11,11 +12,19 @@ namespace Garvelin.Components.Authentication.Windows.Services
     {
         private readonly Dispatcher _dispatcher;
         private readonly ITalnotixLogManager _logger;
+        private readonly Control _uiThreadControl;
 
+        /// <summary>
+        /// Built on the UI thread. Queued work goes through the Windows Forms message loop of that
+        /// thread, by a control made there: Mono's Dispatcher neither implements
+        /// BeginInvoke(Delegate) nor runs its queue inside Application.Run.
+        /// </summary>
         public WindowsMainThreadDispatcher(Dispatcher dispatcher, ITalnotixLogManager logger)
         {
             _dispatcher = dispatcher;
             _logger = logger;
+            _uiThreadControl = new Control();
+            _uiThreadControl.CreateControl();
         }
 
         public bool IsOnMainThread => _dispatcher.CheckAccess();
@@ -38,7 +47,7 @@ namespace Garvelin.Components.Authentication.Windows.Services
             }
             else
             {
-                _dispatcher.BeginInvoke(action);
+                _uiThreadControl.BeginInvoke(action);
             }
 
             return true;

@@ -43,17 +43,14 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
                 MapEngineTests.InstallChart();
 
             _mainForm = new GarvelinMainForm();
-            var tabs = new TabControl { Dock = DockStyle.Fill };
-            _mainForm.Controls.Add(tabs);
-            _mapTab = new MapTab();
-            tabs.TabPages.Add(_mapTab);
+            _mapTab = _mainForm.MapTab;
             _mainForm.Show();
             Application.DoEvents();
         }
 
         public void Dispose()
         {
-            _mainForm.Dispose();
+            ClientContext.DisposeMainForm(_mainForm);
             SystemSettings.Current.SettingsDirectory = _settings;
         }
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Garvelin.Components.Common;
-using Garvelin.MissionControl.Tests.Settings;
+using Garvelin.MissionControl.Tests.DataAccess;
 using PRITEDEX.Freedom.Desktop.UI;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.RoutePlanning;
@@ -15,17 +15,21 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
 {
     /// <summary>
     /// The route planner and the weight and balance sheet as the main window has them: the shared
-    /// planner of the route planner tab and the sheet of the weight and balance tab.
+    /// planner of the route planner tab and the sheet of the weight and balance tab. In the data
+    /// stores' collection: opening a plan reads the airfields, whose reader keeps the data folder
+    /// it first opens.
     /// </summary>
-    [Collection("Settings store")]
+    [Collection(DataStoreCollection.Name)]
     public class RoutePlannerTests : IDisposable
     {
         private readonly string _localUserData = SystemSettings.Current.LocalUserDataDirectory;
         private readonly string _userData = SystemSettings.Current.UserDataDirectory;
+        private readonly string _aircraft = SystemSettings.Current.AircraftDirectoryPath;
         private readonly GarvelinMainForm _mainForm;
 
-        public RoutePlannerTests(SettingsStoreFixture store)
+        public RoutePlannerTests(DataStoreFixture store)
         {
+            SystemSettings.Current.AircraftDirectoryPath = Path.Combine(store.Folder, "Aircraft");
             SystemSettings.Current.LocalUserDataDirectory = Path.Combine(store.Folder, "Local");
             SystemSettings.Current.UserDataDirectory = Path.Combine(store.Folder, "User");
             // the active route is kept in the document library's folders
@@ -39,9 +43,10 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
 
         public void Dispose()
         {
-            _mainForm.Dispose();
+            ClientContext.DisposeMainForm(_mainForm);
             SystemSettings.Current.LocalUserDataDirectory = _localUserData;
             SystemSettings.Current.UserDataDirectory = _userData;
+            SystemSettings.Current.AircraftDirectoryPath = _aircraft;
         }
 
         private static Aircraft SavedAircraft(string registration)

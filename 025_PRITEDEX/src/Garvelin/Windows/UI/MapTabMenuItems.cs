@@ -692,6 +692,9 @@ namespace Garvelin.Windows.UI
                                                                      {
                                                                          f.ShowDialog();
                                                                      }
+                                                                     // The catalogue is read again so the charts installed show on the map.
+                                                                     ChartManager.Rebuild(false);
+                                                                     mapTab.Map.MapEngine.RefreshTileLayer();
                                                                  });
             mainMenuItems.Tools.AppendSubAction(ImportCharts);
 

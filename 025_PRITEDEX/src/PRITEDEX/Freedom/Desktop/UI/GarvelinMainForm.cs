@@ -1,23 +1,32 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
+using Garvelin.Components.Common;
+using PRITEDEX.Freedom.Presentation;
+using PRITEDEX.Freedom.Settings;
 
 namespace PRITEDEX.Freedom.Desktop.UI
 {
     /// <summary>
-    /// The program's main window. Its Name is the vocabulary prefix of the texts it shows.
+    /// The program's main window: the menus, the toolbar and the pages (welcome, the map, the
+    /// route planner and weight and balance of the map's route). Its Name is the vocabulary prefix
+    /// of the texts it shows.
     /// </summary>
-    public class GarvelinMainForm : Form
+    public class GarvelinMainForm : Form, IMainFormView
     {
+        private const string Title = "Garvelin";
+
         private readonly MenuStrip _menuStrip;
         private readonly GarvelinToolStrip _toolStrip;
+        private readonly GarvelinTabControl _tabControl;
 
         public GarvelinMainForm()
         {
             Instance = this;
 
             Name = "GarvelinMainForm";
-            Text = "Garvelin";
+            Text = Title;
             ClientSize = new Size(1280, 800);
             StartPosition = FormStartPosition.CenterScreen;
 
@@ -36,6 +45,23 @@ namespace PRITEDEX.Freedom.Desktop.UI
             Controls.Add(_toolStrip);
             Controls.Add(_menuStrip);
             MainMenuStrip = _menuStrip;
+
+            // The pages take their captions from this form and put their buttons on its toolbar
+            // when they load, so the tab control is on the form before they are added; it fills
+            // what the menu and the toolbar leave.
+            _tabControl = new GarvelinTabControl { Name = "_tabControl", Dock = DockStyle.Fill };
+            Controls.Add(_tabControl);
+            _tabControl.BringToFront();
+
+            MapTab = new MapTab();
+            _tabControl.TabPages.Add(new WelcomeTab());
+            _tabControl.TabPages.Add(MapTab);
+            _tabControl.TabPages.Add(new RoutePlannerTab(MapTab));
+            _tabControl.TabPages.Add(new WeightAndBalanceTab());
+            _tabControl.SelectedTab = MapTab;
+
+            ToastProvider = new ToastProvider();
+            UpdateUserInfo();
         }
 
         /// <summary>
@@ -54,6 +80,17 @@ namespace PRITEDEX.Freedom.Desktop.UI
         public MenuAction FirstToolbarItem { get; private set; }
 
         /// <summary>
+        /// The map page; the route planner plans its route.
+        /// </summary>
+        public MapTab MapTab { get; private set; }
+
+        /// <summary>
+        /// Shows the notifications' short messages in the map's notification list; handed to the
+        /// notification manager when the user signs in.
+        /// </summary>
+        public IToastProvider ToastProvider { get; private set; }
+
+        /// <summary>
         /// Puts actions on the toolbar: on the left, before the fixed buttons, or at the right end.
         /// </summary>
         public void AddToolbarItems(MenuAction[] actions, bool alignRight)
@@ -62,12 +99,21 @@ namespace PRITEDEX.Freedom.Desktop.UI
         }
 
         /// <summary>
-        /// Redraws the map with what has changed (the active route, the selected aircraft); the
-        /// map page comes with the map screen.
+        /// Redraws the map with what has changed (the active route, the selected aircraft).
         /// </summary>
         public void ReloadMap()
         {
-            Refresh();
+            MapTab.ReloadMap();
+        }
+
+        /// <summary>
+        /// Shows the pilot (the name the registration keeps) in the title bar.
+        /// </summary>
+        public void UpdateUserInfo()
+        {
+            var settings = ApplicationSettings.Current;
+            var pilot = string.Join(" ", new[] { settings.FirstName, settings.LastName }.Where(n => !string.IsNullOrWhiteSpace(n)));
+            Text = pilot.Length == 0 ? Title : Title + " - " + pilot;
         }
 
         /// <summary>

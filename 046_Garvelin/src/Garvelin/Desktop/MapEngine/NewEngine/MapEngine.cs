@@ -47,6 +47,8 @@ namespace Garvelin.Desktop.MapEngine.NewEngine
             _invalidateMapAction = invalidateMapAction;
             EnableRendering = false;
             _chartManager = ChartManager.Instance;
+            // A rebuilt catalogue (charts installed) replaces the one the map draws from.
+            ChartManager.PostRebuild += (sender, e) => _chartManager = e.ChartManager;
             // The starting scale is 2^-17 screen pixels per world pixel, so the whole map starts
             // out zoomed far out.
             Scale = 0.0000076293945f;

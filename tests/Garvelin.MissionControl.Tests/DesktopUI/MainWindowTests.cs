@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Garvelin.MissionControl.Tests.DataAccess;
+using PRITEDEX.Freedom.Desktop.UI;
+using PRITEDEX.Freedom.Domain;
+using PRITEDEX.Freedom.Settings;
+using Xunit;
+
+namespace Garvelin.MissionControl.Tests.DesktopUI
+{
+    /// <summary>
+    /// The start's windows: the splash screen of a first run and the main window.
+    /// </summary>
+    [Collection(DataStoreCollection.Name)]
+    public class MainWindowTests : IDisposable
+    {
+        private readonly SystemSettings _system = SystemSettings.Current;
+        private readonly string _settings, _deviceLicence;
+
+        public MainWindowTests(DataStoreFixture stores)
+        {
+            ClientContext.Ensure();
+            _settings = _system.SettingsDirectory;
+            _deviceLicence = _system.DeviceLicencePath;
+            _system.SettingsDirectory = Path.Combine(stores.Folder, "Settings");
+            _system.DeviceLicencePath = Path.Combine(stores.Folder, "Device.lic");
+        }
+
+        public void Dispose()
+        {
+            _system.SettingsDirectory = _settings;
+            _system.DeviceLicencePath = _deviceLicence;
+        }
+
+        [Fact]
+        public void TheMainWindowHoldsItsPagesAndMenusAndAShortcutRunsItsMapCommand()
+        {
+            var form = new GarvelinMainForm();
+            try
+            {
+                form.Show();
+                Application.DoEvents();
+
+                var tabs = ModalDialogs.Find<GarvelinTabControl>(form, "_tabControl");
+                Assert.Equal(new[] { "WelcomeTab", "MapTab", "RoutePlannerTab", "WeightAndBalanceTab" }, tabs.TabPages.Cast<TabPage>().Select(p => p.Name));
+                Assert.Same(form.MapTab, tabs.SelectedTab);
+                Assert.Equal("Map", form.MapTab.Text);
+                Assert.Equal(new[] { "File", "Route", "View", "Tools", "Checklists", "Mission Log", "ORBAT" },
+                    form.MainMenuStrip.Items.Cast<ToolStripItem>().Select(i => i.Text));
+
+                // Ctrl+G: Route > Lock to GPS
+                var engine = form.MapTab.Map.MapEngine;
+                bool locked = engine.LockToGps;
+                var processCmdKey = typeof(Form).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic);
+                Assert.True((bool)processCmdKey.Invoke(form, new object[] { new Message(), Keys.Control | Keys.G }));
+                Assert.Equal(!locked, engine.LockToGps);
+            }
+            finally
+            {
+                ClientContext.DisposeMainForm(form);
+            }
+        }
+
+        [Fact]
+        public void TheFirstRunAsksForTheLanguageAndSavesTheChoice()
+        {
+            var language = DesktopSettings.Current.Language;
+            DesktopSettings.Current.Language = LanguageCode.NotSelected;
+            try
+            {
+                using (var dialogs = new ModalDialogs(form =>
+                {
+                    if (!(form is LanguageSelectionForm))
+                        return false;
+                    ModalDialogs.Find<ComboBox>(form, "_cmbLanguages").SelectedItem = "English (UK)";
+                    ModalDialogs.Find<Button>(form, "_btnSave").PerformClick();
+                    return true;
+                }))
+                using (var splash = new SplashScreen())
+                {
+                    splash.ShowDialog();
+                    Assert.True(dialogs.AllDone);
+                }
+
+                Assert.Equal(LanguageCode.EnGb, DesktopSettings.Current.Language);
+                Assert.Equal(LanguageCode.EnGb, SettingsBase.Load<DesktopSettings>().Language);
+            }
+            finally
+            {
+                foreach (var disclaimer in Application.OpenForms.OfType<DisclaimerForm>().ToList())
+                    disclaimer.Close();
+                DesktopSettings.Current.Language = language;
+            }
+        }
+    }
+}
