@@ -15,8 +15,6 @@ namespace Garvelin.Windows.UI.RoutePlanner
     public class RouteScreen : Form
     {
         private readonly MapTab _mapTab;
-        private readonly Label _from;
-        private readonly Label _to;
         private readonly Button _ok;
         private Waypoint _start;
         private Waypoint _destination;
@@ -33,8 +31,8 @@ namespace Garvelin.Windows.UI.RoutePlanner
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(340, 110);
 
-            _from = AddRow("From", 10, w => _start = w);
-            _to = AddRow("To", 40, w => _destination = w);
+            AddRow("From", 10, w => _start = w);
+            AddRow("To", 40, w => _destination = w);
             _ok = new Button { Text = "OK", Bounds = new Rectangle(170, 76, 75, 26), Enabled = false };
             _ok.Click += (s, e) =>
             {
@@ -52,7 +50,7 @@ namespace Garvelin.Windows.UI.RoutePlanner
             CancelButton = cancel;
         }
 
-        private Label AddRow(string caption, int top, System.Action<Waypoint> picked)
+        private void AddRow(string caption, int top, System.Action<Waypoint> picked)
         {
             var label = new Label { Text = caption, Bounds = new Rectangle(10, top + 4, 40, 18) };
             var place = new Label { BorderStyle = BorderStyle.Fixed3D, Bounds = new Rectangle(52, top + 2, 200, 22) };
@@ -70,7 +68,6 @@ namespace Garvelin.Windows.UI.RoutePlanner
                 }
             };
             Controls.AddRange(new Control[] { label, place, choose });
-            return place;
         }
     }
 }

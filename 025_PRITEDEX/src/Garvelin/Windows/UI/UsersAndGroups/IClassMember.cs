@@ -6,10 +6,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
     public interface IClassMember
     {
         int Id { get; }
-        string Name { get; }
-        string Alias { get; }
         string AliasOrUsername { get; }
-        string FormattedNameWithAlias { get; }
         string FormattedAliasWithName { get; }
     }
 }

@@ -11,7 +11,6 @@ namespace Garvelin.Windows.UI.UsersAndGroups
         int SupergroupId { get; }
         string Name { get; }
         string SupergroupName { get; }
-        string Description { get; }
         bool IsShared { get; }
         IEnumerable<IClassMember> Members { get; }
     }

@@ -13,8 +13,6 @@ namespace Garvelin.Windows.UI.Weather
     {
         public WindRendererDynamicLayerPainter WindRenderer { get; private set; }
 
-        public AirfieldWeatherDynamicLayerPainter AirfieldWeatherRenderer { get; private set; }
-
         public override string Identifier
         {
             get
@@ -28,8 +26,7 @@ namespace Garvelin.Windows.UI.Weather
             WindRenderer = new WindRendererDynamicLayerPainter(MapSceneManager);
             DynamicLayerPainters.Add(WindRenderer);
 
-            AirfieldWeatherRenderer = new AirfieldWeatherDynamicLayerPainter(MapSceneManager);
-            DynamicLayerPainters.Add(AirfieldWeatherRenderer);
+            DynamicLayerPainters.Add(new AirfieldWeatherDynamicLayerPainter(MapSceneManager));
 
             SettingsManager.ShowWeatherSettingChanged += (sender, e) => InvokeOnMainThread(MapSceneManager.RefreshDynamicLayer);
         }
