@@ -42,7 +42,7 @@ namespace Garvelin.Windows.UI.MapAnnotations
 
                 context.SaveState();
                 AddPath(context, annotation, coordinateConvertor);
-                if (annotation.FillColourRGBA != 0 && (byte)annotation.FillColourRGBA != 0)
+                if ((byte)annotation.FillColourRGBA != 0)
                 {
                     uint fill = annotation.FillColourRGBA;
                     context.SetFillColor((byte)(fill >> 24) / 255f, (byte)(fill >> 16) / 255f, (byte)(fill >> 8) / 255f, (byte)fill / 255f);
