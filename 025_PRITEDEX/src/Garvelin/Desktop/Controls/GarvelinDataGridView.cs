@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using PRITEDEX.Freedom.Service;
 
 namespace Garvelin.Desktop.Controls
 {
@@ -16,7 +17,7 @@ namespace Garvelin.Desktop.Controls
             {
                 foreach (DataGridViewColumn column in Columns)
                 {
-                    column.HeaderText = PRITEDEX.Freedom.Service.VocabularyService.Instance.GetText(column.HeaderText);
+                    column.HeaderText = VocabularyService.Instance.GetText(column.HeaderText);
                 }
             }
         }

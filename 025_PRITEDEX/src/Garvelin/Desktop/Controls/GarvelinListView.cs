@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using PRITEDEX.Freedom.Service;
 
 namespace Garvelin.Desktop.Controls
 {
@@ -16,7 +17,7 @@ namespace Garvelin.Desktop.Controls
             {
                 foreach (ColumnHeader column in Columns)
                 {
-                    column.Text = PRITEDEX.Freedom.Service.VocabularyService.Instance.GetText(column.Text);
+                    column.Text = VocabularyService.Instance.GetText(column.Text);
                 }
             }
         }
