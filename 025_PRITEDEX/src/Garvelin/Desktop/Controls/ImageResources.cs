@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using PRITEDEX.Freedom.Settings;
+using PRITEDEX.Freedom.Service;
 
 namespace Garvelin.Desktop.Controls
 {
@@ -29,7 +29,7 @@ namespace Garvelin.Desktop.Controls
                 if (!_images.TryGetValue(name, out image))
                 {
                     // Copied into a new bitmap so the file is not held open.
-                    using (var stream = new MemoryStream(File.ReadAllBytes(Path.Combine(SystemSettings.Current.ImageDirectory, name + ".png"))))
+                    using (var stream = new MemoryStream(File.ReadAllBytes(VocabularyService.Instance.GetImagePath(name, "png"))))
                     using (var loaded = Image.FromStream(stream))
                     {
                         image = new Bitmap(loaded);
