@@ -15,29 +15,7 @@ namespace Garvelin.ThunderCloud
 		/// <returns>An encrypted Base64 string</returns>
 		public static string Encrypt(string text)
 		{
-			try
-			{
-				_key = Encoding.UTF8.GetBytes(_stringKey.Substring(0, 8));
-				
-				// Create a new service provider
-				var des = DES.Create();
-				
-				// Convert the data to a byte array
-				var textBytes = Encoding.UTF8.GetBytes(text);
-
-				// Create an encryptor
-				var ms = new MemoryStream();
-				var encStream = new CryptoStream(ms, des.CreateEncryptor(_key, _IV), CryptoStreamMode.Write);
-				encStream.Write(textBytes, 0, textBytes.Length);
-				encStream.FlushFinalBlock();
-
-				// Convert the encrypted stream to a printable string
-				return Convert.ToBase64String(ms.ToArray());
-			}
-			catch (Exception)
-			{
-			}
-			return string.Empty;
+			return Encrypt(text, _stringKey);
 		}
 
 		/// <summary>
@@ -51,16 +29,20 @@ namespace Garvelin.ThunderCloud
 			try
 			{
 				var keyBytes = Encoding.UTF8.GetBytes(key.Substring(0, 8));
-
+				
+				// Create a new service provider
 				var des = DES.Create();
-
+				
+				// Convert the data to a byte array
 				var textBytes = Encoding.UTF8.GetBytes(text);
 
+				// Create an encryptor
 				var ms = new MemoryStream();
 				var encStream = new CryptoStream(ms, des.CreateEncryptor(keyBytes, _IV), CryptoStreamMode.Write);
 				encStream.Write(textBytes, 0, textBytes.Length);
 				encStream.FlushFinalBlock();
 
+				// Convert the encrypted stream to a printable string
 				return Convert.ToBase64String(ms.ToArray());
 			}
 			catch (Exception)
