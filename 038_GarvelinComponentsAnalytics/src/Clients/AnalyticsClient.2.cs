@@ -1,5 +1,5 @@
 using Garvelin.Components.Common.Extensions;
-using OBBETIX.Standard.RESTServices.Models;
+using MicroServiceType = Garvelin.Components.Microservice.MicroserviceConfig;
 using Garvelin.Components.Common;
 using Garvelin.Components.Analytics.Models;
 using System;

@@ -31,6 +31,5 @@ namespace OBBETIX.Standard.RESTServices.Models
         public static string garvelin_videomanager = "garvelin.videomanager";
         public static string garvelin_notificationmanager = "garvelin.notificationmanager";
         public static string garvelin_flightplanservice = "garvelin.flightplanservice";
-        public static string GarvelinProductAnalytics = "garvelin.productanalytics";
     }
 }
