@@ -63,7 +63,7 @@ namespace Garvelin.ThunderCloud.Client
                 case Command.CompleteLiveAnnotationPlayback:
                     // Only the playback this user asked for triggers a reload; completions for
                     // other users are ignored.
-                    if (command.UserId == ThunderCloudUserId && ReloadAnnotations != null)
+                    if (command.UserId == Core.SettingsManager.ThunderCloudUserId && ReloadAnnotations != null)
                         ReloadAnnotations(this, EventArgs.Empty);
                     break;
             }
