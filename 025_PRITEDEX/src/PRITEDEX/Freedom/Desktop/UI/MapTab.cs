@@ -51,7 +51,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         {
             Name = "MapTab";
             VehicleManager = new VehicleManager(Path.Combine(SystemSettings.Current.UserDataDirectory, "Vehicles" + VehicleManager.VehicleFileExtension));
-            FlightLogPresenter = new FlightLogPresenter();
+            var flightLogPresenter = new FlightLogPresenter();
 
             Map = new Map { Dock = DockStyle.Fill, Name = "_map" };
             Map.MapMouseDownEvent += Map_MapMouseDown;
@@ -88,7 +88,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
             // The sidebar waits for the engine's set-up (the points of interest for its search),
             // so it is built before the engine is set up.
-            SideBar = new SideBar3(this, FlightLogPresenter, VehicleManager) { Dock = DockStyle.Right, Width = 300 };
+            SideBar = new SideBar3(this, flightLogPresenter, VehicleManager) { Dock = DockStyle.Right, Width = 300 };
             Map.MapEngine.Setup(VehicleManager.ActiveVehicle);
 
             Controls.Add(Map);
@@ -99,7 +99,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             Controls.Add(new Splitter { Dock = DockStyle.Right });
             Controls.Add(SideBar);
 
-            MenuItems = new MapTabMenuItems(this, RouteManager.Instance, FlightLogPresenter);
+            MenuItems = new MapTabMenuItems(this, RouteManager.Instance, flightLogPresenter);
             RouteManager.Instance.RouteModified += (s, e) => _routeProfilePanel.Invalidate();
         }
 
@@ -110,8 +110,6 @@ namespace PRITEDEX.Freedom.Desktop.UI
         public MapTabMenuItems MenuItems { get; private set; }
 
         public VehicleManager VehicleManager { get; private set; }
-
-        public FlightLogPresenter FlightLogPresenter { get; private set; }
 
         public AircraftDynamicLayerPainter AircraftDynamicLayerPainter { get; private set; }
 
@@ -325,7 +323,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
                 _drawing.AddPoint(Map.LocationAt(e.Location));
                 if (_drawing.Points.Count > 1)
                 {
-                    Map.MapEngine.GetMapExtension<MapAnnotationsMapExtension>()?.AddAnnotation(_drawing);
+                    Map.MapEngine.GetMapExtension<MapAnnotationsMapExtension>().AddAnnotation(_drawing);
                 }
                 _drawing = null;
                 return true;
@@ -354,7 +352,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         /// <summary>
         /// The airfield drawn nearest the point on the map, within a few pixels, if any.
         /// </summary>
-        public Airfield AirfieldAt(Point point)
+        private Airfield AirfieldAt(Point point)
         {
             Location location = Map.LocationAt(point);
             var near = SphericalMercator.LatLonToProjection(location.Latitude, location.Longitude, true);
