@@ -71,14 +71,8 @@ namespace Garvelin.Components.Common
 
         public static bool operator==(Weight a, Weight b)                           => a._kgs == b._kgs;
         public static bool operator!=(Weight a, Weight b)                           => a._kgs != b._kgs;
-        public static bool operator>(Weight a, Weight b)                            => a._kgs > b._kgs;
-        public static bool operator<(Weight a, Weight b)                            => a._kgs < b._kgs;
-        public static bool operator<=(Weight a, Weight b)                           => a._kgs <= b._kgs;
-        public static bool operator>=(Weight a, Weight b)                           => a._kgs >= b._kgs;
 
         public static Weight operator*(Weight a, float b)                           => new Weight(a._kgs * b, WeightUnit.Kilograms);
-        public static Weight operator*(float a, Weight b)                           => new Weight(a * b._kgs, WeightUnit.Kilograms);
-        public static Weight operator/(Weight a, float b)                           => new Weight(a._kgs / b, WeightUnit.Kilograms);
         public static Weight operator+(Weight a, Weight b)                          => new Weight(a._kgs + b._kgs, WeightUnit.Kilograms);
         public static Weight operator-(Weight a, Weight b)                          => new Weight(a._kgs - b._kgs, WeightUnit.Kilograms);
 
