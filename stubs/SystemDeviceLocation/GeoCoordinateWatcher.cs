@@ -13,15 +13,12 @@ namespace System.Device.Location
     {
         public GeoCoordinateWatcher(GeoPositionAccuracy desiredAccuracy)
         {
-            DesiredAccuracy = desiredAccuracy;
             Status = GeoPositionStatus.NoData;
         }
 
         public event EventHandler<GeoPositionStatusChangedEventArgs> StatusChanged;
 
         public event EventHandler<GeoPositionChangedEventArgs<GeoCoordinate>> PositionChanged;
-
-        public GeoPositionAccuracy DesiredAccuracy { get; private set; }
 
         public GeoPositionStatus Status { get; private set; }
 
