@@ -7,14 +7,5 @@ namespace Garvelin.Components.Common.Services
     /// </summary>
     public class AppLifecycleStateChangedEventArgs : EventArgs
     {
-        public AppLifecycleStateChangedEventArgs(AppLifecycleState newState)
-        {
-            NewState = newState;
-        }
-
-        /// <summary>
-        /// Gets the state the application has just entered
-        /// </summary>
-        public AppLifecycleState NewState { get; }
     }
 }
