@@ -67,9 +67,6 @@ namespace Garvelin.MissionControl
         private static void CopyMissingSettings()
         {
             var shipped = Path.Combine(SystemSettings.Current.ApplicationDirectory, "Settings");
-            if (!Directory.Exists(shipped))
-                return;
-
             foreach (var file in Directory.GetFiles(shipped, "*.xml"))
             {
                 var target = Path.Combine(SystemSettings.Current.SettingsDirectory, Path.GetFileName(file));
