@@ -1,5 +1,3 @@
-using System;
-
 namespace Garvelin.Components.Common
 {
     /// <summary>
@@ -33,7 +31,7 @@ namespace Garvelin.Components.Common
 
         public static float ToRadians(float degrees)
         {
-            return degrees * (float)(Math.PI / 180.0);
+            return CalculationService.ToRadians(degrees);
         }
 
         public static float Largest(float a, float b)
