@@ -3,8 +3,8 @@ using Foundation;
 namespace AVFoundation
 {
 	/// <summary>
-	/// A mimic of iOS AVAudioSession. The desktop has no audio session: the category is kept and
-	/// changes nothing in how sounds play.
+	/// A mimic of iOS AVAudioSession. The desktop has no audio session: setting the category changes
+	/// nothing in how sounds play.
 	/// </summary>
 	public class AVAudioSession
 	{
@@ -15,11 +15,8 @@ namespace AVFoundation
 			return _sharedInstance;
 		}
 
-		public AVAudioSessionCategory Category { get; private set; }
-
 		public NSError SetCategory(AVAudioSessionCategory category)
 		{
-			Category = category;
 			return null;
 		}
 	}
