@@ -1,12 +1,10 @@
 // Stand-in for the DotNetCoords library (not served by NuGet): its latitude/longitude point and
 // the conversions to grid references that part 003 calls.
-using System;
-
 namespace DotNetCoords
 {
     /// <summary>
-    /// A latitude and longitude in degrees (north and east positive) with a height in metres, on a
-    /// datum (WGS84 unless given).
+    /// A latitude and longitude in degrees (north and east positive) on a datum (WGS84 unless
+    /// given). The height the constructor takes is not kept: no conversion here uses it.
     /// </summary>
     public class LatLng
     {
@@ -19,15 +17,12 @@ namespace DotNetCoords
         {
             Latitude = latitude;
             Longitude = longitude;
-            Height = height;
-            Datum = datum ?? throw new ArgumentNullException(nameof(datum));
+            Datum = datum;
         }
 
         public double Latitude { get; private set; }
 
         public double Longitude { get; private set; }
-
-        public double Height { get; }
 
         public Datum.Datum Datum { get; private set; }
 
