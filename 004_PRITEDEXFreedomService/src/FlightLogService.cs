@@ -371,7 +371,7 @@ namespace PRITEDEX.Freedom.Service
                                  GetTotalDistance(gpsDataArray), from.Name, to.Name);
         }
 
-        private static Distance GetTotalDistance([NotNull] GpsData[] gpsDataArray)
+        internal static Distance GetTotalDistance([NotNull] GpsData[] gpsDataArray)
         {
             float totalMetres = 0;
             // Adds up the straight legs between consecutive readings. With fewer than two readings

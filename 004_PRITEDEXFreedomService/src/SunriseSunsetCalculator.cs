@@ -1,4 +1,5 @@
 using System;
+using Garvelin.Components.Common;
 
 namespace PRITEDEX.Freedom.Service
 {
@@ -46,7 +47,7 @@ namespace PRITEDEX.Freedom.Service
             double trueLongitude = Normalise(meanAnomaly + 1.916 * Sin(meanAnomaly) + 0.020 * Sin(2 * meanAnomaly) + 282.634, 360);
 
             // Right ascension, in the same quadrant as the true longitude, in hours
-            double rightAscension = Normalise(Degrees(Math.Atan(0.91764 * Tan(trueLongitude))), 360);
+            double rightAscension = Normalise(CalculationService.ToDegrees(Math.Atan(0.91764 * Tan(trueLongitude))), 360);
             rightAscension += Math.Floor(trueLongitude / 90) * 90 - Math.Floor(rightAscension / 90) * 90;
             rightAscension /= 15;
 
@@ -59,7 +60,7 @@ namespace PRITEDEX.Freedom.Service
                 return null;
             }
 
-            double hourAngle = Degrees(Math.Acos(cosHourAngle));
+            double hourAngle = CalculationService.ToDegrees(Math.Acos(cosHourAngle));
             if (rising)
             {
                 hourAngle = 360 - hourAngle;
@@ -76,24 +77,19 @@ namespace PRITEDEX.Freedom.Service
             return value < 0 ? value + range : value;
         }
 
-        private static double Degrees(double radians)
-        {
-            return radians * 180 / Math.PI;
-        }
-
         private static double Sin(double degrees)
         {
-            return Math.Sin(degrees * Math.PI / 180);
+            return Math.Sin(CalculationService.ToRadians(degrees));
         }
 
         private static double Cos(double degrees)
         {
-            return Math.Cos(degrees * Math.PI / 180);
+            return Math.Cos(CalculationService.ToRadians(degrees));
         }
 
         private static double Tan(double degrees)
         {
-            return Math.Tan(degrees * Math.PI / 180);
+            return Math.Tan(CalculationService.ToRadians(degrees));
         }
     }
 }

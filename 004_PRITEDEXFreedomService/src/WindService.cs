@@ -59,7 +59,7 @@ namespace PRITEDEX.Freedom.Service
         /// </summary>
         public WindPoint GetPoint(float lat, float lon, Distance altitude, bool waitForWind)
         {
-            float millibars = (float)(1013.25 * Math.Pow(1 - 2.25577e-5 * altitude.Metres, 5.25588));
+            float millibars = (float)Pressure.FromAltitude(altitude).MilliBar;
             int below = GetPressureCategoryBelow((int)millibars);
             int above = GetPressureCategoryAbove((int)millibars);
 

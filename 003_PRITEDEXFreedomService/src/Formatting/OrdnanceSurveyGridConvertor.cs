@@ -118,8 +118,8 @@ namespace PRITEDEX.Freedom.Service.Formatting
         /// </summary>
         static void ShiftDatum(double latitude, double longitude, EllipseConstants from, HelmertTransformConstants transform, EllipseConstants to, out double newLatitude, out double newLongitude)
         {
-            double phi = ToRadians(latitude);
-            double lambda = ToRadians(longitude);
+            double phi = CalculationService.ToRadians(latitude);
+            double lambda = CalculationService.ToRadians(longitude);
 
             double e2 = 1 - (from.B * from.B) / (from.A * from.A);
             double nu = from.A / Math.Sqrt(1 - e2 * Math.Sin(phi) * Math.Sin(phi));
@@ -128,9 +128,9 @@ namespace PRITEDEX.Freedom.Service.Formatting
             double z = (1 - e2) * nu * Math.Sin(phi);
 
             // Rotations are in arc-seconds and scale in parts per million.
-            double rx = ToRadians(transform.Rx / 3600);
-            double ry = ToRadians(transform.Ry / 3600);
-            double rz = ToRadians(transform.Rz / 3600);
+            double rx = CalculationService.ToRadians(transform.Rx / 3600);
+            double ry = CalculationService.ToRadians(transform.Ry / 3600);
+            double rz = CalculationService.ToRadians(transform.Rz / 3600);
             double s1 = 1 + transform.S / 1e6;
             double x2 = transform.Tx + x * s1 - y * rz + z * ry;
             double y2 = transform.Ty + x * rz + y * s1 - z * rx;
@@ -148,8 +148,8 @@ namespace PRITEDEX.Freedom.Service.Formatting
             }
             while (Math.Abs(phi2 - previous) > 1e-12);
 
-            newLatitude = ToDegrees(phi2);
-            newLongitude = ToDegrees(Math.Atan2(y2, x2));
+            newLatitude = CalculationService.ToDegrees(phi2);
+            newLongitude = CalculationService.ToDegrees(Math.Atan2(y2, x2));
         }
         #endregion
 
@@ -162,7 +162,7 @@ namespace PRITEDEX.Freedom.Service.Formatting
             EllipseConstants airy = EllipseConstants.Airy1830;
             double n = (airy.A - airy.B) / (airy.A + airy.B);
             double n2 = n * n, n3 = n * n * n;
-            double phi0 = ToRadians(LAT0);
+            double phi0 = CalculationService.ToRadians(LAT0);
             double dPhi = phi - phi0, sPhi = phi + phi0;
 
             return airy.B * F0 * ((1 + n + 1.25 * n2 + 1.25 * n3) * dPhi
@@ -177,7 +177,7 @@ namespace PRITEDEX.Freedom.Service.Formatting
         static void ToEastingNorthing(double latitude, double longitude, out double easting, out double northing)
         {
             EllipseConstants airy = EllipseConstants.Airy1830;
-            double phi = ToRadians(latitude);
+            double phi = CalculationService.ToRadians(latitude);
             double e2 = 1 - (airy.B * airy.B) / (airy.A * airy.A);
             double sinPhi = Math.Sin(phi), cosPhi = Math.Cos(phi), tanPhi = Math.Tan(phi);
             double tan2 = tanPhi * tanPhi, tan4 = tan2 * tan2;
@@ -196,7 +196,7 @@ namespace PRITEDEX.Freedom.Service.Formatting
             double v = nu / 6 * cos3 * (nu / rho - tan2);
             double vi = nu / 120 * cos5 * (5 - 18 * tan2 + tan4 + 14 * eta2 - 58 * tan2 * eta2);
 
-            double dL = ToRadians(longitude - LON0);
+            double dL = CalculationService.ToRadians(longitude - LON0);
             double dL2 = dL * dL;
             northing = i + ii * dL2 + iii * dL2 * dL2 + iiiA * dL2 * dL2 * dL2;
             easting = E0 + iv * dL + v * dL2 * dL + vi * dL2 * dL2 * dL;
@@ -211,7 +211,7 @@ namespace PRITEDEX.Freedom.Service.Formatting
             double e2 = 1 - (airy.B * airy.B) / (airy.A * airy.A);
 
             // Latitude whose meridional arc matches the northing, to 0.01 mm.
-            double phi = ToRadians(LAT0);
+            double phi = CalculationService.ToRadians(LAT0);
             double m = 0;
             do
             {
@@ -239,20 +239,8 @@ namespace PRITEDEX.Freedom.Service.Formatting
 
             double dE = easting - E0;
             double dE2 = dE * dE;
-            latitude = ToDegrees(phi - vii * dE2 + viii * dE2 * dE2 - ix * dE2 * dE2 * dE2);
-            longitude = LON0 + ToDegrees(x * dE - xi * dE2 * dE + xii * dE2 * dE2 * dE - xiiA * dE2 * dE2 * dE2 * dE);
-        }
-        #endregion
-
-        #region Helpers
-        static double ToRadians(double degrees)
-        {
-            return degrees * Math.PI / 180;
-        }
-
-        static double ToDegrees(double radians)
-        {
-            return radians * 180 / Math.PI;
+            latitude = CalculationService.ToDegrees(phi - vii * dE2 + viii * dE2 * dE2 - ix * dE2 * dE2 * dE2);
+            longitude = LON0 + CalculationService.ToDegrees(x * dE - xi * dE2 * dE + xii * dE2 * dE2 * dE - xiiA * dE2 * dE2 * dE2 * dE);
         }
         #endregion
     }

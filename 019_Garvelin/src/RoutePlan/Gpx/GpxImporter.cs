@@ -115,12 +115,8 @@ namespace Garvelin.RoutePlan.Gpx
 			var from = AirfieldService.Instance.GetClosestAirfield(first.Location);
 			var to = AirfieldService.Instance.GetClosestAirfield(last.Location);
 
-			float metres = 0;
-			for (int i = 1; i < fixes.Length; i++)
-				metres += CalculationService.DistanceBetween(fixes[i - 1], fixes[i]).Metres;
-
-			return new FlightLog(first.Date.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture), first.Date, last.Date,
-				new Distance(metres, DistanceUnit.Metres), from == null ? "Unknown" : from.Name, to == null ? "Unknown" : to.Name);
+			return new FlightLog(first.Date.ToString(FlightLogService.FILENAME_DATE_FORMAT, CultureInfo.InvariantCulture), first.Date, last.Date,
+				FlightLogService.GetTotalDistance(fixes), from == null ? "Unknown" : from.Name, to == null ? "Unknown" : to.Name);
 		}
 
 		static double Coordinate(XElement point, string name)
