@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Garvelin.Weather
 {
     /// <summary>
@@ -15,11 +13,5 @@ namespace Garvelin.Weather
         void SaveMetar(string icaoCode, string contentText);
 
         void SaveTaf(string icaoCode, string contentText);
-
-        IDictionary<string, string> GetCachedMetars(IList<string> icaoCodes);
-
-        IDictionary<string, string> GetCachedTafs(IList<string> icaoCodes);
-
-        void DeleteCache();
     }
 }

@@ -9,8 +9,6 @@ namespace Garvelin.Weather
     /// </summary>
     public class Metar
     {
-        public string Text { get; set; }
-
         public DateTime ValidFrom { get; set; }
 
         public WeatherIconType Icon { get; set; }

@@ -35,7 +35,6 @@ namespace Garvelin.Weather
 
             return new Metar
             {
-                Text = report,
                 ValidFrom = ObservationTime(int.Parse(time.Groups[1].Value), int.Parse(time.Groups[2].Value), int.Parse(time.Groups[3].Value)),
                 Icon = Icon(report.Split(' ').Skip(2))
             };

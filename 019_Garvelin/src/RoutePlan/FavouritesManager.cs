@@ -18,7 +18,7 @@ namespace Garvelin.RoutePlan
             _store = PointsOfInterestStore.FromFile(StorePath);
         }
 
-        public static string StorePath
+        private static string StorePath
         {
             get { return Path.Combine(SystemSettings.Current.UserDataDirectory, "Favourites.xml"); }
         }

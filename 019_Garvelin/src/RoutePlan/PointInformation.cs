@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Garvelin.Components.Common;
 
 namespace Garvelin.RoutePlan
 {
@@ -9,13 +8,10 @@ namespace Garvelin.RoutePlan
     /// </summary>
     public class PointInformation
     {
-        public PointInformation(Location location, IList<PointInformationItem> items)
+        public PointInformation(IList<PointInformationItem> items)
         {
-            Location = location;
             Items = items;
         }
-
-        public Location Location { get; private set; }
 
         public IList<PointInformationItem> Items { get; private set; }
 

@@ -49,7 +49,7 @@ namespace Garvelin.RoutePlan
             }
 
             items.Sort((a, b) => a.Distance.Metres.CompareTo(b.Distance.Metres));
-            return new PointInformation(location, items);
+            return new PointInformation(items);
         }
     }
 }

@@ -67,15 +67,10 @@ namespace Garvelin.RoutePlan
             }
             set
             {
-                _activeRoute = value ?? new Route();
+                _activeRoute = value;
                 SaveCurrentRoute();
             }
         }
-
-        /// <summary>
-        /// The route waypoint being navigated to; null when none is.
-        /// </summary>
-        public Waypoint ActiveWaypoint { get; set; }
 
         /// <summary>
         /// Writes the active route to CurrentRoute.gpx and tells the listeners.
@@ -107,9 +102,11 @@ namespace Garvelin.RoutePlan
             OnRouteModified();
         }
 
+        /// <summary>
+        /// Nothing in this program navigates to a route waypoint, so there is none to clear.
+        /// </summary>
         public void ClearActiveWaypoint()
         {
-            ActiveWaypoint = null;
         }
 
         /// <summary>
@@ -139,7 +136,7 @@ namespace Garvelin.RoutePlan
         /// </summary>
         public bool TrySaveRoute(Route route, string name)
         {
-            if (route == null || string.IsNullOrWhiteSpace(name))
+            if (string.IsNullOrWhiteSpace(name))
             {
                 return false;
             }
@@ -216,7 +213,7 @@ namespace Garvelin.RoutePlan
             var handler = RouteModified;
             if (handler != null)
             {
-                handler(this, new RouteModifiedEventArgs(ActiveRoute));
+                handler(this, new RouteModifiedEventArgs());
             }
         }
 

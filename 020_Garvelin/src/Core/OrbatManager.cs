@@ -92,11 +92,6 @@ namespace Garvelin.Core
 		/// </summary>
 		public void ProcessPacket(Packet packet)
 		{
-			if (packet == null)
-			{
-				return;
-			}
-
 			switch (packet.PacketType)
 			{
 				case PacketType.AwesGroupOrg:

@@ -13,7 +13,7 @@ namespace Garvelin.RoutePlan.Gpx
 	/// </summary>
 	public class GpxExporter
 	{
-		internal static readonly XNamespace Gpx = "http://www.topografix.com/GPX/1/1";
+		static readonly XNamespace Gpx = "http://www.topografix.com/GPX/1/1";
 
 		readonly XElement _root;
 

@@ -19,9 +19,6 @@ namespace Garvelin.iOS.UI {
 			public string name { get; set; }
 
 			[System.Runtime.Serialization.DataMember]
-			public string formatted_address { get; set; }
-
-			[System.Runtime.Serialization.DataMember]
 			public placeGeometry geometry { get; set; }
 		}
 

@@ -57,9 +57,6 @@ namespace Garvelin.iOS.UI {
 		public class What3WordsResponse
 		{
 			[System.Runtime.Serialization.DataMember]
-			public string words { get; set; }
-
-			[System.Runtime.Serialization.DataMember]
 			public What3WordsCoordinates coordinates { get; set; }
 		}
 
