@@ -11,6 +11,7 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
     using PRITEDEX.Freedom.Settings;
     using Garvelin.Common;
     using Garvelin.Components.Common;
+    using MapTileMetaData = PRITEDEX.Freedom.DataAccess.Charts.ChartUpgradeHelper.MapTileData;
 
     public class TileMapper : MapperBase
     {
