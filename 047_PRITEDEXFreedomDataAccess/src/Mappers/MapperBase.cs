@@ -31,11 +31,6 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
 			return value == null ? string.Empty : value.Replace("'", "''");
 		}
 
-		public static string EscapeSql(string value)
-		{
-			return EscapeString(value);
-		}
-
 		/// <summary>
 		/// The MD5 hash of the UTF-8 text as lower-case hex.
 		/// </summary>
