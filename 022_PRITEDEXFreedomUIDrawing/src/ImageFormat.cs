@@ -255,7 +255,7 @@ namespace PRITEDEX.Freedom.UI.Drawing
 
         public static ImageFormat FromBytes(byte[] metaDataBytes, byte[] tileBytes)
         {
-            return FromBytes(metaDataBytes.BufferToStruct<MapTileFormatMeta>(), tileBytes, tileBytes.Length);
+            return FromBytes(metaDataBytes, tileBytes, tileBytes.Length);
         }
 
         /// <summary>
