@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Garvelin.Common;
 using Garvelin.Components.Authentication;
 using Garvelin.Core;
@@ -52,12 +54,29 @@ namespace Garvelin.MissionControl.Tests
         /// <summary>
         /// Disposes a test's main window. The program has one for its whole run; the route
         /// planner that every RoutePlannerTab shares is taken out first, as the next test's
-        /// window takes it in again.
+        /// window takes it in again, and the window's ORBAT panel stops listening to the ORBAT
+        /// singleton, so later tests' packets do not reach a disposed window.
         /// </summary>
         public static void DisposeMainForm(GarvelinMainForm form)
         {
             RoutePlannerTab.RoutePlannerControl.Parent = null;
+            RemoveHandlersOf(form, OrbatManager.Instance);
+            RemoveHandlersOf(form, OrbatManager.Instance.SituationalData);
             form.Dispose();
+        }
+
+        private static void RemoveHandlersOf(Form form, object source)
+        {
+            foreach (var sourceEvent in source.GetType().GetEvents())
+            {
+                var field = source.GetType().GetField(sourceEvent.Name, BindingFlags.Instance | BindingFlags.NonPublic);
+                var handlers = field?.GetValue(source) as Delegate;
+                foreach (var handler in handlers?.GetInvocationList() ?? new Delegate[0])
+                {
+                    if (handler.Target is Control control && control.FindForm() == form)
+                        sourceEvent.RemoveEventHandler(source, handler);
+                }
+            }
         }
     }
 }
