@@ -57,13 +57,15 @@ namespace ThunderCloudServiceHost
 
         /// <summary>
         /// Creates the SQLite database of the Garvelin2Entities connection string from the schema
-        /// file beside the program when the database file does not exist yet.
+        /// file beside the program when the database file does not exist yet. |DataDirectory| is the
+        /// application domain's DataDirectory where one is set, else the program's folder.
         /// </summary>
-        private static void CreateDatabaseOnFirstStart()
+        public static void CreateDatabaseOnFirstStart()
         {
             var connectionString = ConfigurationManager.ConnectionStrings["Garvelin2Entities"].ConnectionString;
             var dataSource = new SQLiteConnectionStringBuilder(connectionString).DataSource;
-            var databaseFile = dataSource.Replace("|DataDirectory|", AppDomain.CurrentDomain.BaseDirectory);
+            var dataDirectory = AppDomain.CurrentDomain.GetData("DataDirectory") as string ?? AppDomain.CurrentDomain.BaseDirectory;
+            var databaseFile = dataSource.Replace("|DataDirectory|", dataDirectory);
 
             if (File.Exists(databaseFile))
             {
