@@ -23,6 +23,11 @@ namespace Garvelin.MissionControl.Tests.LiveComms
         private readonly string _folder;
         private readonly Process _process;
 
+        /// <summary>
+        /// The host's folder, which holds its database Garvelin2.db.
+        /// </summary>
+        public string Folder => _folder;
+
         public int LocationPort { get; }
         public int WhiteboardPort { get; }
         public int AnnotationPort { get; }
@@ -32,7 +37,8 @@ namespace Garvelin.MissionControl.Tests.LiveComms
         {
             _folder = Path.Combine(Path.GetTempPath(), "livecomms-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_folder);
-            foreach (var file in Directory.GetFiles(HostBuildFolder()))
+            // not the database a run of the program from its build folder left there: the host creates its own
+            foreach (var file in Directory.GetFiles(HostBuildFolder()).Where(f => Path.GetExtension(f) != ".db"))
             {
                 File.Copy(file, Path.Combine(_folder, Path.GetFileName(file)));
             }
@@ -61,7 +67,7 @@ namespace Garvelin.MissionControl.Tests.LiveComms
             _process.OutputDataReceived += (s, e) => { };
             _process.BeginOutputReadLine();
 
-            WaitForListener(AwesPort);
+            WaitForListener(_process, AwesPort);
         }
 
         public void Execute(string sql, params object[] values)
@@ -124,12 +130,12 @@ namespace Garvelin.MissionControl.Tests.LiveComms
             return Path.Combine(root, "034_GarvelinThunderCloudLiveComms", "bin", configuration, testBin.Name);
         }
 
-        private static string SetAppSetting(string config, string key, string value)
+        internal static string SetAppSetting(string config, string key, string value)
         {
             return Regex.Replace(config, "<add key=\"" + key + "\" value=\"[^\"]*\" />", "<add key=\"" + key + "\" value=\"" + value + "\" />");
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -138,7 +144,7 @@ namespace Garvelin.MissionControl.Tests.LiveComms
             return port;
         }
 
-        private void WaitForListener(int port)
+        internal static void WaitForListener(Process process, int port)
         {
             var until = DateTime.UtcNow.AddSeconds(30);
             while (true)
@@ -151,7 +157,7 @@ namespace Garvelin.MissionControl.Tests.LiveComms
                         return;
                     }
                 }
-                catch (SocketException) when (DateTime.UtcNow < until && !_process.HasExited)
+                catch (SocketException) when (DateTime.UtcNow < until && !process.HasExited)
                 {
                     Thread.Sleep(200);
                 }
