@@ -9,6 +9,7 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using System.Web;
+using ICSharpCode.SharpZipLib.Zip;
 
 namespace ThunderCloudWebService
 {
@@ -111,6 +112,22 @@ namespace ThunderCloudWebService
             response.ContentType = contentType;
             response.ContentLength64 = body.Length;
             response.OutputStream.Write(body, 0, body.Length);
+        }
+
+        /// <summary>
+        /// The XML as the web service's handlers send it: a zip archive whose one entry is the text in UTF-8.
+        /// </summary>
+        public static void ReplyZipped(HttpListenerResponse response, string xml)
+        {
+            var output = new MemoryStream();
+            using (var zip = new ZipOutputStream(output))
+            {
+                var data = Encoding.UTF8.GetBytes(xml);
+                zip.PutNextEntry(new ZipEntry("data.xml") { Size = data.Length });
+                zip.Write(data, 0, data.Length);
+                zip.CloseEntry();
+            }
+            Reply(response, 200, output.ToArray(), "application/zip");
         }
 
         public static void Redirect(HttpListenerResponse response, string location)
