@@ -24,6 +24,13 @@ namespace ThunderCloudWebService
 
             var server = new WebServer(ConfigHelper.GetAppSettingInt("Port", 60080));
             new IdentityProvider(server);
+            new Secrets(server);
+            new AssetManager(server);
+            new Weather(server);
+            new RainRadar(server);
+            new GfsForecasts(server);
+            new What3Words(server);
+            new DataFiles(server);
             server.Start();
             Console.WriteLine("ThunderCloud web service stand-in on {0}, database in {1}", server.BaseUrl, dataDirectory);
 

@@ -34,6 +34,15 @@ namespace ThunderCloudWebService
         /// </summary>
         public string BaseUrl { get; }
 
+        /// <summary>
+        /// Serves the same handlers over https on 127.0.0.1 and this port too; under Mono the
+        /// listener reads its certificate from ~/.config/.mono/httplistener/{port}.cer and .pvk.
+        /// </summary>
+        public void ListenHttps(int port)
+        {
+            _listener.Prefixes.Add($"https://127.0.0.1:{port}/");
+        }
+
         public void Map(string pathPrefix, Action<HttpListenerContext> handler)
         {
             _handlers.Add(new KeyValuePair<string, Action<HttpListenerContext>>(pathPrefix, handler));
