@@ -79,9 +79,9 @@ namespace Garvelin.MissionControl
         /// <summary>
         /// The work beside the main window: the secrets are fetched, the news shown if the user
         /// asked for it at start-up, and the user signed in. Once signed in, the session is kept
-        /// alive, its access evaluated, the KML hosts listed and its notifications received. Where
-        /// the sign-in fails (no server, or no login window as under Mono) it is logged and the
-        /// program works offline.
+        /// alive, its access evaluated, the KML hosts listed, the overlays loaded and its
+        /// notifications received. Where the sign-in fails (no server, or no login window as under
+        /// Mono) it is logged and the program works offline.
         /// </summary>
         private static async void StartBackgroundWork(GarvelinMainForm mainForm)
         {
@@ -109,8 +109,10 @@ namespace Garvelin.MissionControl
                 return;
 
             context.GetService<IKeepNetworkAliveService>().Start();
-            // The KML downloads' host list comes from discovery, which answers once signed in.
+            // The KML downloads' host list comes from discovery, which answers once signed in; the
+            // overlays load once the secrets are in.
             context.GetService<IKmlDownloader>().Prepare();
+            KmlManager.Instance.ReloadAll();
 
             // A revoked session signs the user out; a failed access check asks for a new sign-in.
             var accessEvaluation = context.GetService<IContinuousAccessEvaluationService>();

@@ -202,6 +202,8 @@ namespace Garvelin.KML
                 // Feeds start only after the first full load. Calling ReloadAll again starts
                 // another timer and replaces the field.
                 StartRefreshingFeeds();
+
+                FireKmlUpdatedEvent(DocumentManager.Instance.OverlaysDirectoryPath);
             });
         }
 

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Garvelin.Common;
 using Garvelin.Components.Network;
 using Garvelin.Core;
+using PRITEDEX.Freedom.Settings;
 
 namespace Garvelin.Weather.Grib2
 {
@@ -17,10 +18,11 @@ namespace Garvelin.Weather.Grib2
     {
         /// <summary>
         /// {0} is the UTC date as yyyyMMdd, {1} the forecast hour padded to three digits (9 becomes
-        /// f009), {2} the level filters and {3} the variable filters. Both filter strings start
-        /// with '&amp;'. Both the file and dir parts always name the 00z run.
+        /// f009), {2} the level filters, {3} the variable filters and {4} the filter service's
+        /// address (SystemSettings.GfsForecastsUrl). Both filter strings start with '&amp;'. Both
+        /// the file and dir parts always name the 00z run.
         /// </summary>
-        private const string BASE_URL = "https://nomads.ncep.noaa.gov/cgi-bin/filter_gfs_1p00.pl?file=gfs.t00z.pgrb2.1p00.f{1:000}&leftlon=0&rightlon=360&toplat=90&bottomlat=-90&dir=%2Fgfs.{0}/00%2Fatmos{2}{3}";
+        private const string BASE_URL = "{4}?file=gfs.t00z.pgrb2.1p00.f{1:000}&leftlon=0&rightlon=360&toplat=90&bottomlat=-90&dir=%2Fgfs.{0}/00%2Fatmos{2}{3}";
 
         /// <summary>
         /// Kept in ascending order, because GetHour returns the first entry above the requested
@@ -217,7 +219,7 @@ namespace Garvelin.Weather.Grib2
 
         private String BuildUrl()
         {
-            return String.Format(BASE_URL, DateTime.UtcNow.ToString("yyyyMMdd"), GetHour(), BuildLevels(), BuildGribParams());
+            return String.Format(BASE_URL, DateTime.UtcNow.ToString("yyyyMMdd"), GetHour(), BuildLevels(), BuildGribParams(), SystemSettings.Current.GfsForecastsUrl);
         }
 
         /// <summary>

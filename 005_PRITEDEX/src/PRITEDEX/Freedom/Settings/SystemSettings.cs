@@ -95,10 +95,11 @@ namespace PRITEDEX.Freedom.Settings
 			_mapViewFilePath = Path.Combine(_localUserDataDirectory, "MapView.txt");
 			_userLicencePath = Path.Combine(_localUserDataDirectory, "User.lic");
 
-			// Servers: this machine unless the settings file names another
+			// Servers: this machine (the web service stand-in's port) unless the settings file names another
 			WindDataUrl = "http://127.0.0.1/WindData/";
-			HttpNewsUrl = "http://127.0.0.1/News/";
-			What3WordsUrl = "http://127.0.0.1/what3words/v3/";
+			HttpNewsUrl = "http://127.0.0.1:60080/News/";
+			What3WordsUrl = "http://127.0.0.1:60080/what3words/v3/";
+			GfsForecastsUrl = "http://127.0.0.1:60080/cgi-bin/filter_gfs_1p00.pl";
 
 			DesktopDeviceSyncAppName = "Garvelin.DeviceSync.exe";
 			DefaultLanguage = LanguageCode.EnGb;
@@ -166,6 +167,12 @@ namespace PRITEDEX.Freedom.Settings
 		/// The what3words service; the method name (convert-to-coordinates) is appended.
 		/// </summary>
 		public string What3WordsUrl { get; set; }
+
+		/// <summary>
+		/// The filter service of the GFS wind forecasts (filter_gfs_1p00.pl); the query naming the
+		/// forecast hour's file, its levels and variables is appended.
+		/// </summary>
+		public string GfsForecastsUrl { get; set; }
 
 		#endregion
 

@@ -12,6 +12,7 @@ using Garvelin.Common;
 using Garvelin.Components.Common;
 using OBBETIX.Standard.RESTServices;
 using Garvelin.Core;
+using Garvelin.KML;
 using Garvelin.RoutePlan;
 using Garvelin.Vector;
 using Garvelin.Windows.UI;
@@ -120,6 +121,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
             _overlaysSidebarPanel2 = new OverlaysSidebarPanel2(_map.MapEngine);
             _overlaysSidebarPanel2.OutlookPanel = AddOutlookPanel(_overlaysSidebarPanel2, "Custom Overlays");
+            KmlManager.KmlWasRefreshed += KmlManager_KmlWasRefreshed;
 
             _orbatSidebarPanel = new OrbatSidebarPanel(_map.MapEngine, OrbatManager.Instance.Orbat);
             if (OrbatManager.Instance.Enabled)
@@ -318,8 +320,17 @@ namespace PRITEDEX.Freedom.Desktop.UI
             _overlaysSidebarPanel2.Populate();
         }
 
+        /// <summary>
+        /// The overlays were loaded (again, on a worker thread): the overlays tree lists them.
+        /// </summary>
+        private void KmlManager_KmlWasRefreshed(object sender, EventArgs<string> e)
+        {
+            BeginInvoke(new Action(UpdateSubscriptions));
+        }
+
         protected override void Dispose(bool disposing)
         {
+            KmlManager.KmlWasRefreshed -= KmlManager_KmlWasRefreshed;
             if (disposing && (components != null))
             {
                 components.Dispose();
