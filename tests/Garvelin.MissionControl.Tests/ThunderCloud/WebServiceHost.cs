@@ -9,14 +9,16 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
     /// The web service stand-in (stubs/ThunderCloudWebService) copied from its build folder into a
     /// folder of its own, on a free loopback port and on the database of a live-comms server run
     /// beside it, under Mono. Url is its address (ending in a slash); the identity provider's realm
-    /// is Url + "realms/garvelin".
+    /// is Url + "realms/garvelin". With https, it also serves HttpsUrl, with a certificate for
+    /// 127.0.0.1 made for it that this process trusts (Mono's user store) until disposed.
     /// </summary>
     public sealed class WebServiceHost : IDisposable
     {
         private readonly string _folder;
         private readonly Process _process;
+        private string _trustedCertificate;
 
-        public WebServiceHost(string users = "pilot1,pilot2", string signInUser = "pilot1")
+        public WebServiceHost(string users = "pilot1,pilot2", string signInUser = "pilot1", bool https = false)
         {
             LiveComms = new LiveCommsHost();
             _folder = Path.Combine(Path.GetTempPath(), "webservice-" + Guid.NewGuid().ToString("N"));
@@ -34,15 +36,35 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             config = LiveCommsHost.SetAppSetting(config, "LiveCommsDataDirectory", LiveComms.Folder);
             config = LiveCommsHost.SetAppSetting(config, "Users", users);
             config = LiveCommsHost.SetAppSetting(config, "SignInUser", signInUser);
-            File.WriteAllText(configFile, config);
-
-            _process = Process.Start(new ProcessStartInfo("mono", "ThunderCloudWebService.exe")
+            var start = new ProcessStartInfo("mono", "ThunderCloudWebService.exe")
             {
                 WorkingDirectory = _folder,
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 RedirectStandardInput = true,
-            });
+            };
+            if (https)
+            {
+                var httpsPort = LiveCommsHost.FreePort();
+                HttpsUrl = $"https://127.0.0.1:{httpsPort}/";
+                config = LiveCommsHost.SetAppSetting(config, "KmlHttpsPort", httpsPort.ToString());
+                // Mono's listener reads the certificate from its user's .mono/httplistener folder
+                var listenerFolder = Directory.CreateDirectory(Path.Combine(_folder, ".mono", "httplistener")).FullName;
+                start.EnvironmentVariables["XDG_CONFIG_HOME"] = _folder;
+                var pem = Path.Combine(_folder, "certificate.pem");
+                OpenSsl($"req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=127.0.0.1 -addext subjectAltName=IP:127.0.0.1 -keyout {_folder}/key.pem -out {pem}");
+                OpenSsl($"x509 -in {pem} -outform DER -out {listenerFolder}/{httpsPort}.cer");
+                OpenSsl($"rsa -in {_folder}/key.pem -outform PVK -pvk-none -out {listenerFolder}/{httpsPort}.pvk");
+                // as cert-sync --user adds it: the PEM named by its subject hash and the first free number
+                var trust = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust")).FullName;
+                var hash = OpenSsl($"x509 -in {pem} -noout -subject_hash").Trim();
+                for (var n = 0; _trustedCertificate == null || File.Exists(_trustedCertificate); n++)
+                    _trustedCertificate = Path.Combine(trust, hash + "." + n);
+                File.Copy(pem, _trustedCertificate);
+            }
+            File.WriteAllText(configFile, config);
+
+            _process = Process.Start(start);
             _process.OutputDataReceived += (s, e) => { };
             _process.BeginOutputReadLine();
 
@@ -55,6 +77,8 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         public LiveCommsHost LiveComms { get; }
 
         public string Url { get; }
+
+        public string HttpsUrl { get; }
 
         public string Folder => _folder;
 
@@ -72,7 +96,19 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             {
                 _process.Dispose();
                 LiveComms.Dispose();
+                if (_trustedCertificate != null)
+                    File.Delete(_trustedCertificate);
                 try { Directory.Delete(_folder, true); } catch (IOException) { }
+            }
+        }
+
+        private static string OpenSsl(string arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo("openssl", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+            {
+                var output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
             }
         }
 

@@ -12,8 +12,8 @@ namespace Garvelin.MissionControl.Tests.Weather
         // a GFS 1-degree grid: 360 columns east from 0, 181 rows south from 90
         const int Ni = 360, Nj = 181;
 
-        static int UTenths(int row, int col) => 60 + row % 30 * 3 + col % 24 * 2;
-        static int VTenths(int row, int col) => -35 + (row * 7 + col) % 50;
+        internal static int UTenths(int row, int col) => 60 + row % 30 * 3 + col % 24 * 2;
+        internal static int VTenths(int row, int col) => -35 + (row * 7 + col) % 50;
 
         [Fact]
         public void UAndVMessagesPackedWithSpatialDifferencingGiveTheWindAtAPoint()
@@ -55,10 +55,11 @@ namespace Garvelin.MissionControl.Tests.Weather
 
         /// <summary>
         /// One GRIB2 message on the grid: template 3.0, product 4.0, data representation 5.3
-        /// (complex packing, spatial differencing of the given order, a group per row), no bitmap.
-        /// Values are tenths offset by the reference value R = -4.0 m/s (D = 1, E = 0).
+        /// (complex packing, spatial differencing of the given order, a group per row), no bitmap,
+        /// on the isobaric level of these pascals. Values are tenths offset by the reference value
+        /// R = -4.0 m/s (D = 1, E = 0).
         /// </summary>
-        static byte[] Message(byte category, byte number, Func<int, int, int> tenths, int order)
+        internal static byte[] Message(byte category, byte number, Func<int, int, int> tenths, int order, int pascals = 85000)
         {
             var f = new int[Ni * Nj];
             for (int row = 0; row < Nj; row++)
@@ -105,7 +106,7 @@ namespace Garvelin.MissionControl.Tests.Weather
                 Bytes(Ni, 4), Bytes(Nj, 4), Bytes(0, 4), Bytes(0, 4), Bytes(90000000, 4), Bytes(0, 4), new byte[] { 48 },
                 Bytes(0x80000000L | 90000000, 4), Bytes(359000000, 4), Bytes(1000000, 4), Bytes(1000000, 4), new byte[] { 0 });
             Section(s, 4, Bytes(0, 2), Bytes(0, 2), new byte[] { category, number, 2, 0, 96 }, Bytes(0, 2), new byte[] { 0, 1 },
-                Bytes(3, 4), new byte[] { 100, 0 }, Bytes(85000, 4), new byte[] { 255, 0 }, Bytes(0, 4));
+                Bytes(3, 4), new byte[] { 100, 0 }, Bytes(pascals, 4), new byte[] { 255, 0 }, Bytes(0, 4));
             Section(s, 5, Bytes(Ni * Nj, 4), Bytes(3, 2), Float(-40f), Bytes(0, 2), Bytes(1, 2),
                 new byte[] { (byte)x1Bits, 0, 1, 0 }, Float(0), Float(0), Bytes(Nj, 4),
                 new byte[] { (byte)refWidth, (byte)widthBits }, Bytes(Ni, 4), new byte[] { 1 }, Bytes(Ni, 4), new byte[] { 1, (byte)order, 2 });
