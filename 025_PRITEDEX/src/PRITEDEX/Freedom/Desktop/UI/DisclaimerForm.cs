@@ -3,12 +3,13 @@ using System.Drawing;
 using System.Windows.Forms;
 using Garvelin.Desktop.Controls;
 using PRITEDEX.Freedom.Service;
+using PRITEDEX.Freedom.Settings;
 
 namespace PRITEDEX.Freedom.Desktop.UI
 {
     /// <summary>
     /// Shows the program's disclaimer (vocabulary key "DisclaimerForm.Disclaimer") until the user
-    /// closes it with OK.
+    /// closes it; OK records that it was accepted.
     /// </summary>
     public class DisclaimerForm : GarvelinBasicForm
     {
@@ -24,6 +25,8 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
         private void _btnOK_Click(object sender, EventArgs e)
         {
+            DesktopSettings.Current.DisclaimerAccepted = DateTime.UtcNow.ToString("u");
+            DesktopSettings.Current.Save();
             Close();
         }
 

@@ -83,7 +83,9 @@ namespace PRITEDEX.Freedom.Desktop.UI
             Logging.Instance.LogVerbose("User Data Location is " + SystemSettings.Current.UserDirectory);
 
 
-            new DisclaimerForm().Show(this);
+            // Modal, so it stays until the user closes it; once accepted it is not shown again.
+            if (string.IsNullOrEmpty(DesktopSettings.Current.DisclaimerAccepted))
+                new DisclaimerForm().ShowDialog(this);
         }
 
       
