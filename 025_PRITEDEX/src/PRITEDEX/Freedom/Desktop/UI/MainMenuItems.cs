@@ -16,6 +16,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         public readonly MenuAction Checklists;
         public readonly MenuAction MissionLog;
         public readonly MenuAction Orbat;
+        public readonly MenuAction Settings;
         public readonly MenuAction ThunderCloudAccount;
         public readonly MenuAction Exit;
 
@@ -29,6 +30,14 @@ namespace PRITEDEX.Freedom.Desktop.UI
             Checklists = new MenuAction("Checklists", null, Keys.None, MenuAction.Flags.HideInToolBar);
             MissionLog = new MenuAction("MissionLog", null, Keys.None, MenuAction.Flags.HideInToolBar);
             Orbat = new MenuAction("Orbat", null, Keys.None, MenuAction.Flags.HideInToolBar);
+
+            // The program's settings dialog (desktop, display, units, sidebar), saved as it closes.
+            Settings = new MenuAction("Settings", (sender, e) =>
+            {
+                using (var form = new SettingsForm())
+                    form.ShowDialog();
+            }, Keys.None, MenuAction.Flags.HideInToolBar);
+            Tools.AppendSubAction(Settings);
 
             ThunderCloudAccount = new MenuAction("ThunderCloudAccount", null, Keys.None, MenuAction.Flags.HideInToolBar);
             Tools.AppendSubAction(ThunderCloudAccount);
