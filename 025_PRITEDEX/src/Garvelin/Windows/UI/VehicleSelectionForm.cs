@@ -6,8 +6,8 @@ using Garvelin.RoutePlan;
 namespace Garvelin.Windows.UI
 {
     /// <summary>
-    /// Chooses the active vehicle among the user's vehicles; OK makes it active and redraws the
-    /// map with it.
+    /// Chooses the active vehicle among the user's vehicles, or adds one; OK makes it active and
+    /// redraws the map with it.
     /// </summary>
     public class VehicleSelectionForm : Form
     {
@@ -34,12 +34,28 @@ namespace Garvelin.Windows.UI
                 _vehicles.Items.Add(vehicle);
             }
             _vehicles.SelectedItem = vehicleManager.ActiveVehicle;
+            var add = new Button { Name = "_btnAdd", Text = "Add...", Bounds = new Rectangle(10, 226, 75, 26) };
+            add.Click += (s, e) => AddVehicle();
             var ok = new Button { Text = "OK", Bounds = new Rectangle(132, 226, 75, 26) };
             ok.Click += (s, e) => Select();
             var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Bounds = new Rectangle(215, 226, 75, 26) };
-            Controls.AddRange(new Control[] { _vehicles, ok, cancel });
+            Controls.AddRange(new Control[] { _vehicles, add, ok, cancel });
             AcceptButton = ok;
             CancelButton = cancel;
+        }
+
+        /// <summary>
+        /// A new vehicle of the active one's type, set up from that type's defaults, is added and
+        /// selected.
+        /// </summary>
+        private void AddVehicle()
+        {
+            var vehicle = _vehicleManager.ActiveVehicle is Aircraft ? (Vehicle)Aircraft.CreateDefaultVehicle() : GroundVehicle.CreateDefaultVehicle();
+            using (var form = new VehicleSetupForm(_vehicleManager, vehicle))
+            {
+                if (form.ShowDialog(this) == DialogResult.OK)
+                    _vehicles.SelectedIndex = _vehicles.Items.Add(vehicle);
+            }
         }
 
         private new void Select()
