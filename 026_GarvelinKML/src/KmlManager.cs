@@ -755,11 +755,6 @@ namespace Garvelin.KML
             return matchingPlacemarks;
         }
 
-        ~KmlManager()
-        {
-            Console.WriteLine("KML Destructor!!");
-        }
-
         public static string KmlImageCachePath { get { return System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), "KMLImages"); } }
 
         public void ClearCachedImages()
