@@ -155,7 +155,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             engine.AddMapExtension(new ObstructionsMapExtension());
             engine.AddMapExtension(new TorvavanMapExtension());
             engine.AddMapExtension(new BreadcrumbsMapExtension());
-            engine.AddMapExtension(new PeerTrackerMapExtension { OnConnectionShutdown = () => BeginInvoke((MethodInvoker)Application.Exit) });
+            engine.AddMapExtension(new PeerTrackerMapExtension { OnConnectionShutdown = () => UIContext.Actx.GetService<IMainThreadDispatcher>().ExecuteOnMainThread(Application.Exit) });
             engine.AddMapExtension(new NotificationsMapExtension());
         }
 
