@@ -264,7 +264,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             Name = "RoutePlannerLegControl";
             Size = new Size(850, 52);
             _panel.ResumeLayout(false);
-            ResumeLayout(false);
+            ResumeLayout();
         }
 
         private static GarvelinLabel NewLabel(string name, int x, int y, int width, int height)
