@@ -46,20 +46,24 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			_bindingList = new BindingList<ChecklistItem>(checklist.Sections[0].Items);
 
 			_dataGridView.DataSource = _bindingList;
+
+			// Mono's grid throws as its new row is committed, so items are added by a button.
+			_dataGridView.AllowUserToAddRows = false;
+			var addItem = new Button { Name = "_btnAddItem", Text = "Add item", Dock = DockStyle.Bottom };
+			addItem.Click += (s, e) => _bindingList.AddNew();
+			Controls.Add(addItem);
 		}
 
 		/// <summary>
-		/// This runs on Shown because displayed cells can only be measured once visible. Widths get
-		/// 10 px of padding and then stay fixed.
+		/// The columns share the grid's width, so their text shows (Mono measures their cells as
+		/// 5 px wide).
 		/// </summary>
 		void ResizeGridColumns()
 		{
 			foreach (DataGridViewColumn column in _dataGridView.Columns)
 			{
-				column.Width = column.GetPreferredWidth(DataGridViewAutoSizeColumnMode.DisplayedCells, true) + 10;
+				column.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
 			}
-
-			_dataGridView.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.None;
 		}
 
 		void _dataGridView_CellValueChanged(object sender, DataGridViewCellEventArgs e)
