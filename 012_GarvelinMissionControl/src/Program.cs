@@ -65,7 +65,7 @@ namespace Garvelin.MissionControl
         /// Copies each settings file of the program's Settings folder that the user's settings
         /// folder does not have yet.
         /// </summary>
-        private static void CopyMissingSettings()
+        internal static void CopyMissingSettings()
         {
             var shipped = Path.Combine(SystemSettings.Current.ApplicationDirectory, "Settings");
             foreach (var file in Directory.GetFiles(shipped, "*.xml"))

@@ -49,11 +49,8 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
                     {
                         if (!(form is ChecklistEditorForm)) return false;
                         var grid = form.Controls.OfType<DataGridView>().Single();
-                        // A row typed into the grid's new row: the list adds an item, then its cells are
-                        // set. (Mono's grid adds a second item when its own new row takes the current
-                        // cell, so the new row is switched off first.)
-                        grid.AllowUserToAddRows = false;
-                        ((System.ComponentModel.IBindingList)grid.DataSource).AddNew();
+                        // An item added by the editor's button, then its cells typed.
+                        ModalDialogs.Find<Button>(form, "_btnAddItem").PerformClick();
                         grid.Rows[0].Cells["Name"].Value = "Mags";
                         grid.Rows[0].Cells["Task"].Value = "Checked";
                         form.Close();

@@ -16,25 +16,34 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
         }
 
         [Fact]
-        public void SettingsDialogSavesAChangedUnitWhenClosed()
+        public void TheSettingsDialogOpensFromToolsWithReadableLabelsAndSavesAChangedUnitWhenClosed()
         {
             UnitSettings.Current.DistanceUnit = DistanceUnit.NauticalMiles;
+            var menus = new MainMenuItems((s, e) => { });
+            string title = null, unit = null;
 
-            using (var form = new SettingsForm())
+            using (var dialogs = new ModalDialogs(form =>
             {
-                form.Show();
-                Application.DoEvents();
-
+                if (!(form is SettingsForm))
+                    return false;
+                title = form.Text;
                 // The distance unit field: its name label and the drop-down of the allowed units.
                 var field = AllControls(form).OfType<UserControl>()
-                    .First(c => c.Controls.OfType<Label>().Any(l => l.Text == Vocab("UnitSettings.DistanceUnit")));
-                var units = field.Controls.OfType<ComboBox>().Single();
-                Assert.Equal(Vocab("DistanceUnit.NauticalMiles"), units.Text);
-
-                units.SelectedIndex = units.Items.IndexOf(Vocab("DistanceUnit.StatuteMiles"));
+                    .FirstOrDefault(c => c.Controls.OfType<Label>().Any(l => l.Text == "Distance"));
+                var units = field?.Controls.OfType<ComboBox>().Single();
+                unit = units?.Text;
+                if (units != null)
+                    units.SelectedItem = "Statute miles";
                 form.Close();
+                return true;
+            }))
+            {
+                menus.Tools.MenuItem.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Settings").PerformClick();
+                Assert.True(dialogs.AllDone);
             }
 
+            Assert.Equal("Settings", title);
+            Assert.Equal("Nautical miles", unit);
             Assert.Equal(DistanceUnit.StatuteMiles, SettingsBase.Load<UnitSettings>().DistanceUnit);
         }
 
@@ -72,11 +81,6 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
 
             openRoute.Available = false;
             Assert.False(MenuAction.HandleKeyPress(Keys.Control | Keys.F11));
-        }
-
-        private static string Vocab(string key)
-        {
-            return PRITEDEX.Freedom.Service.VocabularyService.Instance.GetText(key);
         }
 
         private static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)

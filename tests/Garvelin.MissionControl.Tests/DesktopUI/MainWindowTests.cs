@@ -3,7 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Garvelin.Components.Common;
 using Garvelin.MissionControl.Tests.DataAccess;
+using Garvelin.RoutePlan;
+using Garvelin.Windows.UI;
 using PRITEDEX.Freedom.Desktop.UI;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Settings;
@@ -65,35 +68,102 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
         }
 
         [Fact]
-        public void TheFirstRunAsksForTheLanguageAndSavesTheChoice()
+        public void AFirstRunFromTheShippedSettingsAsksForTheLanguageThenShowsTheDisclaimerUntilItIsClosed()
         {
-            var language = DesktopSettings.Current.Language;
-            DesktopSettings.Current.Language = LanguageCode.NotSelected;
+            var current = DesktopSettings.Current;
+            var language = current.Language;
+            var accepted = current.DisclaimerAccepted;
+            // A new install: the start copies the shipped settings into an empty settings folder.
+            _system.SettingsDirectory = Path.Combine(_system.SettingsDirectory, "..", "FirstRun");
+            Program.CopyMissingSettings();
+            var shipped = SettingsBase.Load<DesktopSettings>();
+            current.Language = shipped.Language;
+            current.DisclaimerAccepted = shipped.DisclaimerAccepted;
             try
             {
-                using (var dialogs = new ModalDialogs(form =>
-                {
-                    if (!(form is LanguageSelectionForm))
-                        return false;
-                    ModalDialogs.Find<ComboBox>(form, "_cmbLanguages").SelectedItem = "English (UK)";
-                    ModalDialogs.Find<Button>(form, "_btnSave").PerformClick();
-                    return true;
-                }))
+                using (var dialogs = new ModalDialogs(
+                    form =>
+                    {
+                        if (!(form is LanguageSelectionForm))
+                            return false;
+                        ModalDialogs.Find<ComboBox>(form, "_cmbLanguages").SelectedItem = "English (UK)";
+                        ModalDialogs.Find<Button>(form, "_btnSave").PerformClick();
+                        return true;
+                    },
+                    form =>
+                    {
+                        if (!(form is DisclaimerForm))
+                            return false;
+                        form.AcceptButton.PerformClick();
+                        return true;
+                    }))
                 using (var splash = new SplashScreen())
                 {
                     splash.ShowDialog();
                     Assert.True(dialogs.AllDone);
                 }
 
-                Assert.Equal(LanguageCode.EnGb, DesktopSettings.Current.Language);
-                Assert.Equal(LanguageCode.EnGb, SettingsBase.Load<DesktopSettings>().Language);
+                // The next start finds the language chosen and the disclaimer accepted.
+                var saved = SettingsBase.Load<DesktopSettings>();
+                Assert.Equal(LanguageCode.EnGb, saved.Language);
+                Assert.NotEmpty(saved.DisclaimerAccepted);
             }
             finally
             {
-                foreach (var disclaimer in Application.OpenForms.OfType<DisclaimerForm>().ToList())
-                    disclaimer.Close();
-                DesktopSettings.Current.Language = language;
+                current.Language = language;
+                current.DisclaimerAccepted = accepted;
             }
+        }
+
+        [Fact]
+        public void VehicleSetUpFromToolsAddsAVehicleThatTheNextStartLists()
+        {
+            var userData = _system.UserDataDirectory;
+            _system.UserDataDirectory = Path.Combine(_system.UserDirectory, "VehicleSetUp");
+            var form = new GarvelinMainForm();
+            try
+            {
+                form.Show();
+                Application.DoEvents();
+                using (var dialogs = new ModalDialogs(
+                    f =>
+                    {
+                        if (!(f is VehicleSelectionForm))
+                            return false;
+                        // Add opens the set-up form, a dialog of its own, once this step is done.
+                        f.BeginInvoke((Action)ModalDialogs.Find<Button>(f, "_btnAdd").PerformClick);
+                        return true;
+                    },
+                    f =>
+                    {
+                        if (!(f is VehicleSetupForm))
+                            return false;
+                        ModalDialogs.Find<TextBox>(f, "_txtName").Text = "Van 2";
+                        ModalDialogs.Find<SpeedEntryControl>(f, "_txtCruiseSpeed").Value = new Speed(60, SpeedUnit.Knots);
+                        f.AcceptButton.PerformClick();
+                        return true;
+                    },
+                    f =>
+                    {
+                        if (!(f is VehicleSelectionForm))
+                            return false;
+                        f.CancelButton.PerformClick();
+                        return true;
+                    }))
+                {
+                    form.MenuItems.Tools.MenuItem.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Show vehicle setup").PerformClick();
+                    Assert.True(dialogs.AllDone);
+                }
+            }
+            finally
+            {
+                ClientContext.DisposeMainForm(form);
+                _system.UserDataDirectory = userData;
+            }
+
+            var vehicles = new VehicleManager(Path.Combine(_system.UserDirectory, "VehicleSetUp", "Vehicles" + VehicleManager.VehicleFileExtension)).Vehicles;
+            Assert.Equal(new[] { "Default", "Van 2" }, vehicles.Select(v => v.Name));
+            Assert.Equal(60f, vehicles[1].CruiseSpeed.GetValue(SpeedUnit.Knots), 3);
         }
     }
 }
