@@ -751,7 +751,7 @@ namespace Garvelin.KML
 							try
 							{
 
-								await _kmlDownloader.DownloadKmlFileAsync(networkLink.Url.Href, this);
+								await _kmlDownloader.DownloadKmlFileAsync(networkLink.Link.href, this);
 
 								Console.WriteLine("2Finished download of network link content for {0}", networkLink.Link.href);
 								// Here the event fires only after the awaited download completes.

@@ -201,7 +201,8 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             engine.AddMapExtension(radar);
             engine.Setup(new Garvelin.RoutePlan.Aircraft());
 
-            WaitFor(() => radar.Active);
+            // the frame shown is the next second's
+            WaitFor(() => radar.Active && radar.CurrentImage != null);
 
             Assert.Equal(54.0, radar.TopLeftBounds.Latitude);
             Assert.Equal(-4.0, radar.BottomRightBounds.Longitude);
