@@ -168,7 +168,8 @@ namespace Garvelin.KML
         {
             // The payload is decoded as UTF-8 whatever encoding the file declares.
             var content = System.Text.Encoding.UTF8.GetString(bytes);
-            kmlFile.kmlManager.AddKmlFile(content, kmlFile, url);
+            // Read as the KMZ's file is, so its placemarks are there for the search and the map.
+            kmlFile.kmlManager.AddKmlFile(content, kmlFile, url)?.Read(false);
             return null;
         }
 
