@@ -2,7 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using Garvelin.Charts.Management;
+using Garvelin.MissionControl.Tests.DesktopUI;
+using Garvelin.Windows.UI;
 using Garvelin.MissionControl.Tests.DataAccess;
 using Garvelin.Security.ArchiveReader;
 using PRITEDEX.Freedom.DataAccess.Charts;
@@ -74,6 +80,51 @@ namespace Garvelin.MissionControl.Tests.Charts
             place = convertor.ToLocation(canvas);
             Assert.Equal(51.5, place.Latitude, 0.0001);
             Assert.Equal(-1.25, place.Longitude, 0.0001);
+        }
+
+        /// <summary>The folder browser's OK, on the folder it was opened on.</summary>
+        private static bool PressOk(Form dialog)
+        {
+            if (dialog is ChartInstallerForm || !(dialog.AcceptButton is IButtonControl ok))
+                return false;
+            ok.PerformClick();
+            return true;
+        }
+
+        [Fact]
+        public void ImportChartsCopiesEachChartFolderOfTheChosenFolderIntoTheChartsFolder()
+        {
+            var chosen = Path.Combine(Path.GetTempPath(), "i28-import-" + Guid.NewGuid().ToString("N"));
+            var source = Directory.CreateDirectory(Path.Combine(chosen, "Charts", "TST-Import-Ed1")).FullName;
+            File.WriteAllBytes(Path.Combine(source, "TST-Import-Ed1.abxa"), new byte[] { 1, 2, 3 });
+            var installed = Path.Combine(SystemSettings.Current.ChartsDirectory, "TST-Import-Ed1");
+            try
+            {
+                using (var form = new ChartInstallerForm())
+                using (var dialogs = new ModalDialogs(f => PressOk(f)))
+                {
+                    form.Show();
+                    var browser = (FolderBrowserDialog)typeof(ChartInstallerForm).GetField("folderBrowser", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                    browser.SelectedPath = chosen;
+                    ModalDialogs.Find<Button>(form, "btnBrowse").PerformClick();
+                    Assert.True(dialogs.AllDone);
+                    ModalDialogs.Find<Button>(form, "btnImport").PerformClick();
+                    var list = ModalDialogs.Find<ListView>(form, "listView1");
+                    for (int i = 0; i < 200 && (list.Items.Count == 0 || list.Items[0].SubItems[1].Text.StartsWith("Copying")); i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                    }
+                    Assert.Equal("Copied", list.Items.Cast<ListViewItem>().Single().SubItems[1].Text);
+                }
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(installed, "TST-Import-Ed1.abxa")));
+            }
+            finally
+            {
+                Directory.Delete(chosen, true);
+                if (Directory.Exists(installed))
+                    Directory.Delete(installed, true);
+            }
         }
     }
 }

@@ -338,7 +338,7 @@ namespace Garvelin.Windows.UI
 		bool ScanChartFolder(String feedType, String path)
 		{
 			Console.WriteLine("ScanChartFolder: {0}", path);
-			String name = path.Substring(path.LastIndexOf("\\")+1);
+			String name = Path.GetFileName(path);
 			
 			var files = new List<String>(Directory.GetFiles(path, "*.abxa"));
 			// Only subfolders holding at least one .abxa file are queued.
