@@ -284,6 +284,7 @@ namespace Garvelin.MissionControl.Tests.MapEngine
                     case "down": OnMouseDown(e); break;
                     case "move": OnMouseMove(e); break;
                     case "up": OnMouseUp(e); break;
+                    case "wheel": OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, x, y, 120)); break;
                     default: OnMouseDoubleClick(e); break;
                 }
             }
@@ -317,7 +318,7 @@ namespace Garvelin.MissionControl.Tests.MapEngine
 
                 // the wheel zooms in by the mouse zoom multiplier (a quarter) about the mouse
                 var underMouse = map.LocationAt(new Point(100, 80));
-                map.ZoomPanOnLocation(new Point(100, 80), true);
+                map.Mouse("wheel", 100, 80);
                 Assert.Equal(1.25f / (1 << 11), engine.Scale, 9);
                 AssertSamePlace(underMouse, map.LocationAt(new Point(100, 80)));
 

@@ -87,6 +87,7 @@ namespace PRITEDEX.Freedom.Desktop.UI.UserControls
 			this.Loaded = true;
 
 			this.MouseDoubleClick += this.Map_MouseDoubleClick;
+			this.MouseWheel += this.Map_MouseWheel;
 
 			// Started before the engine exists, so notice data loading begins as soon as the
 			// control is built.
@@ -115,6 +116,11 @@ namespace PRITEDEX.Freedom.Desktop.UI.UserControls
 		private void Map_MouseDoubleClick( object sender, MouseEventArgs e )
 		{
 			_mapEngine.ZoomCentreOnScreen( e.Location );
+		}
+
+		private void Map_MouseWheel( object sender, MouseEventArgs e )
+		{
+			ZoomPanOnLocation( e.Location, e.Delta > 0 );
 		}
 
 		/// <summary>
