@@ -120,6 +120,18 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
         }
 
         [Fact]
+        public void TheMapSeriesSelectorIsOnTheMainToolbarWhileTheMapIsShown()
+        {
+            var selector = _mapTab.MenuItems.ChangeMapSeries.ToolbarItem;
+            Assert.Same(ModalDialogs.Find<ToolStrip>(_mainForm, "_toolStrip"), selector.Owner);
+            Assert.True(selector.Visible);
+
+            // and leaves it with the map
+            ModalDialogs.Find<GarvelinTabControl>(_mainForm, "_tabControl").SelectedIndex = 2;
+            Assert.False(((ToolStripControlHost)selector).Control.Visible);
+        }
+
+        [Fact]
         public void ClickOnAnAirfieldOpensItsWindowWithItsRunways()
         {
             // an airfield with one runway north-east of where the chart's tiles meet, in a vector folder of its own

@@ -44,6 +44,9 @@ namespace PRITEDEX.Freedom.Desktop.UI
             base.OnCreateControl();
             // Replaces the constructor's 200x20 once the handle exists.
             ItemSize = new Size(180, 26);
+            // The page selected before the handle existed gets no index change under Mono, so it is
+            // activated (its toolbar actions shown) here.
+            OnSelectedIndexChanged(EventArgs.Empty);
         }
 
         protected override void OnPaintBackground(PaintEventArgs pevent)

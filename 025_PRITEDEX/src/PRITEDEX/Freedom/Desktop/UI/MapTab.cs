@@ -105,6 +105,11 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
         public Map Map { get; private set; }
 
+        protected override MenuAction[] ToolStripActions
+        {
+            get { return new[] { MenuItems.ChangeMapSeries }; }
+        }
+
         public SideBar3 SideBar { get; private set; }
 
         public MapTabMenuItems MenuItems { get; private set; }

@@ -199,7 +199,9 @@ namespace PRITEDEX.Freedom.Desktop.UI
                 // if visiblity is valid and flag is set for menu then sets menu item visible property
                 MenuItem.Available = value && VisibleInMenu;
                 // if visiblity is valid and flag is set for toolbar then sets toolstrip item visible property
-                ToolbarItem.Available = value && VisibleInToolBar;
+                // (Visible, which is Available on Windows: Mono lays the toolbar out again, and hides a
+                // hosted control such as a combo box, only for Visible)
+                ToolbarItem.Visible = value && VisibleInToolBar;
 
                 if (ShortcutKeys != Keys.None)
                 {
