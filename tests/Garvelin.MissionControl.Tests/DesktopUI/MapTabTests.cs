@@ -12,14 +12,13 @@ using Garvelin.MissionControl.Tests.MapEngine;
 using Garvelin.RoutePlan;
 using Garvelin.Windows.UI.MapAnnotations;
 using Garvelin.Windows.UI.PointsOfInterest;
-using Garvelin.Vector;
 using Garvelin.Windows.UI.RoutePlanner;
 using PRITEDEX.Freedom.Connection;
-using PRITEDEX.Freedom.DataAccess.Airfields;
 using PRITEDEX.Freedom.DataAccess.Runways;
 using PRITEDEX.Freedom.Desktop.UI;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Desktop.UI.UserControls;
+using PRITEDEX.Freedom.Service;
 using PRITEDEX.Freedom.Settings;
 using Xunit;
 
@@ -134,43 +133,27 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
         [Fact]
         public void ClickOnAnAirfieldOpensItsWindowWithItsRunways()
         {
-            // an airfield with one runway north-east of where the chart's tiles meet, in a vector folder of its own
-            var place = new Location(MapEngineTests.Centre.Latitude + 0.03, MapEngineTests.Centre.Longitude + 0.05, 0);
-            DataStoreFixture.Execute(DataType.Airspace_Data, "DELETE FROM AIRFIELD WHERE ARF_ID = 18");
-            DataStoreFixture.Execute(DataType.Airspace_Data, "DELETE FROM RUNWAY WHERE RWY_ARF_ID = 18");
-            DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO AIRFIELD (ARF_ID, ARF_NAME, ARF_LATITUDE, ARF_LONGITUDE, ARF_ALTITUDE, " +
-                "ARF_AIRPORT_CODE, ARF_PMI_ID, ARF_PATTERN_ALT) VALUES (18, 'Eilenburg', @p0, @p1, 160, 'EDTE', 'P', 1000)", place.Latitude, place.Longitude);
-            DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO RUNWAY VALUES ('R18', 18, 30, 1200, '1200x30', 'Asphalt', 80, '08', '26', @p0, @p1)", place.Latitude, place.Longitude);
+            // Perth, an airfield of the stores, is found through the airfield service whether or not
+            // its layer is drawn (asked once here, so that the service has opened the stores' file);
+            // its one runway goes in a vector folder of its own
+            var perth = new Location(56.439, -3.372, 0);
+            Assert.NotNull(AirfieldService.Instance.GetClosestAirfield(perth));
+            DataStoreFixture.Execute(DataType.Airspace_Data, "DELETE FROM RUNWAY WHERE RWY_ARF_ID = 21");
+            DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO RUNWAY VALUES ('R21', 21, 30, 1200, '1200x30', 'Asphalt', 80, '08', '26', @p0, @p1)", perth.Latitude, perth.Longitude);
             var vector = SystemSettings.Current.VectorDataDirectory;
             var runways = RunwayReader.Default;
-            int show = SettingsManager.NotamsShowAtZoomLevel, hide = SettingsManager.NotamsHideAtZoomLevel;
             SystemSettings.Current.VectorDataDirectory = Directory.CreateDirectory(Path.Combine(vector, "MapTab")).FullName;
-            SettingsManager.NotamsShowAtZoomLevel = 0;
-            SettingsManager.NotamsHideAtZoomLevel = 20;
             try
             {
-                using (var importer = new AirfieldVectorDataImporter(SystemSettings.Current.VectorDataDirectory))
-                    importer.Import();
                 new RunwayImporter(SystemSettings.Current.VectorDataDirectory).Import();
                 // the window reads the runways of the shared reader, which may have opened another folder's file
                 RunwayReader.Default = new RunwayReader(false);
-                VectorManager.Instance.RemoveRenderer<AirfieldDefinition>();
-                new AirfieldReader(true, AirfieldFilters.Create());
 
-                // the vector layer keeps the airfields of the view it drew last
                 var engine = _mapTab.Map.MapEngine;
                 engine.Scale = 1f / (1 << 11);
-                engine.CentreOnLocation(place);
-                using (var bitmap = new Bitmap(engine.ScreenSize.Width, engine.ScreenSize.Height))
-                using (var graphics = Graphics.FromImage(bitmap))
-                {
-                    engine.Paint(graphics);
-                    engine.RedrawVectorImage();
-                    engine.Paint(graphics);
-                }
-
-                var at = Point.Round(engine.LatitudeLongitudeToScreen(place));
-                var click = new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0);
+                engine.CentreOnLocation(perth);
+                var at = Point.Round(engine.LatitudeLongitudeToScreen(perth));
+                var click = new MouseEventArgs(MouseButtons.Left, 1, at.X + 3, at.Y + 3, 0);
                 Raise(_mapTab.Map, "OnMouseDown", click);
                 Raise(_mapTab.Map, "OnMouseUp", click);
                 Application.DoEvents();
@@ -187,9 +170,6 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
             }
             finally
             {
-                VectorManager.Instance.RemoveRenderer<AirfieldDefinition>();
-                SettingsManager.NotamsShowAtZoomLevel = show;
-                SettingsManager.NotamsHideAtZoomLevel = hide;
                 SystemSettings.Current.VectorDataDirectory = vector;
                 RunwayReader.Default = runways;
             }

@@ -355,21 +355,20 @@ namespace PRITEDEX.Freedom.Desktop.UI
         }
 
         /// <summary>
-        /// The airfield drawn nearest the point on the map, within a few pixels, if any.
+        /// The airfield of the airfield service nearest the point on the map, within a few pixels,
+        /// if any.
         /// </summary>
         private Airfield AirfieldAt(Point point)
         {
             Location location = Map.LocationAt(point);
-            var near = SphericalMercator.LatLonToProjection(location.Latitude, location.Longitude, true);
-            Location edge = Map.LocationAt(new Point(point.X + ClickTolerancePixels, point.Y));
-            var far = SphericalMercator.LatLonToProjection(edge.Latitude, edge.Longitude, true);
-            float tolerance = (float)Math.Abs(far.X - near.X);
+            Location corner = Map.LocationAt(new Point(point.X + ClickTolerancePixels, point.Y + ClickTolerancePixels));
+            double latitude = Math.Abs(corner.Latitude - location.Latitude), longitude = Math.Abs(corner.Longitude - location.Longitude);
+            var region = new Garvelin.Components.Common.Region(location.Longitude - longitude, location.Latitude + latitude, location.Longitude + longitude, location.Latitude - latitude);
 
-            var airfields = VectorManager.Instance.GetCachedShapes<AirfieldDefinition>(location, tolerance);
-            var nearest = airfields
-                .OrderBy(a => CalculationService.DistanceBetween(location, new AirfieldWrapper(a).CenterLocation).Metres)
+            var nearest = AirfieldService.Instance.GetAirfieldsInRegion(region)
+                .OrderBy(a => CalculationService.DistanceBetween(location, a.CenterLocation).Metres)
                 .FirstOrDefault();
-            return nearest != null ? AirfieldService.AirfieldFromVectorWrapper(nearest) : null;
+            return nearest != null ? nearest.ToAirfield() : null;
         }
 
         private void ShowMapMenu(Point point)
