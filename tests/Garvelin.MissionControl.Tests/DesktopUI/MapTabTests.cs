@@ -13,6 +13,8 @@ using Garvelin.RoutePlan;
 using Garvelin.Windows.UI.MapAnnotations;
 using Garvelin.Windows.UI.PointsOfInterest;
 using Garvelin.Windows.UI.RoutePlanner;
+using Garvelin.Windows.UI.RangePlanning;
+using Garvelin.Windows.UI.Sidebar;
 using PRITEDEX.Freedom.Connection;
 using PRITEDEX.Freedom.DataAccess.Runways;
 using PRITEDEX.Freedom.Desktop.UI;
@@ -173,6 +175,36 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
                 SystemSettings.Current.VectorDataDirectory = vector;
                 RunwayReader.Default = runways;
             }
+        }
+
+        [Fact]
+        public void RangeRingsAppearAroundTheBaseAsSoonAsTheRangeIsSet()
+        {
+            // over the Irish Sea, away from the chart
+            var place = new Location(53.5, -5.0, 0);
+            var engine = _mapTab.Map.MapEngine;
+            engine.Scale = 0.75f / (1 << 10);
+            engine.CentreOnLocation(place);
+            Paint(engine).Dispose();
+            engine.GetMapExtension<RangePlanningMapExtension>().SetBaseLocation(new PointInformationItem(PointInformationItemType.PointOfInterest, null, "Base", place, Distance.Zero));
+
+            var panel = ModalDialogs.AllControls(_mapTab.SideBar).OfType<RadiusOfActionSidebarPanel>().Single();
+            panel.Controls.OfType<NumericUpDown>().First().Value = 10;
+
+            var ring = Point.Round(engine.LatitudeLongitudeToScreen(CalculationService.PointAtBearingFrom(place, new Bearing(90), new Distance(10, DistanceUnit.NauticalMiles))));
+            using (var bitmap = Paint(engine))
+            {
+                var colour = bitmap.GetPixel(ring.X, ring.Y);
+                Assert.True(colour.B > 180 && colour.R < 100, $"range ring: {colour}");
+            }
+        }
+
+        private static Bitmap Paint(Garvelin.Desktop.MapEngine.NewEngine.MapEngine engine)
+        {
+            var bitmap = new Bitmap(engine.ScreenSize.Width, engine.ScreenSize.Height);
+            using (var graphics = Graphics.FromImage(bitmap))
+                engine.Paint(graphics);
+            return bitmap;
         }
 
         private static void Raise(Control control, string method, MouseEventArgs e)

@@ -45,7 +45,7 @@ namespace Garvelin.Windows.UI.Sidebar
             setDestination.Click += (s, e) =>
             {
                 Extension?.SetDestination(_map.CenterLocation);
-                _map.MapEngine.RefreshDynamicLayer();
+                _map.MapEngine.RedrawVectorImage();
             };
             Controls.AddRange(new Control[] { _base, setBase, _range, _hoverTime, _radiusOfAction, setDestination });
 
@@ -102,7 +102,7 @@ namespace Garvelin.Windows.UI.Sidebar
             var vehicle = _vehicleManager.ActiveVehicle;
             float radius = RangePlanningPainter.RadiusOfAction(extension.Range, extension.HoverTime, vehicle != null ? vehicle.CruiseSpeed : Speed.Zero);
             _radiusOfAction.Text = string.Format("Radius of action: {0:0.0} NM", radius);
-            _map.MapEngine.RefreshDynamicLayer();
+            _map.MapEngine.RedrawVectorImage();
         }
     }
 }
