@@ -4,6 +4,9 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Garvelin.MissionControl.Tests.DataAccess;
+using Garvelin.ThunderCloud.Client.Whiteboard;
+using Garvelin.ThunderCloud.LiveComms.CommsPacket;
+using Garvelin.Windows.UI.Timeline;
 using PRITEDEX.Freedom.Desktop.UI;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Settings;
@@ -60,6 +63,38 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
             }
             finally
             {
+                ClientContext.DisposeMainForm(form);
+            }
+        }
+
+        /// <summary>The whiteboard client handling a packet as it does one the server sends.</summary>
+        private class ReceivingWhiteboard : WhiteboardClient
+        {
+            public ReceivingWhiteboard() : base("127.0.0.1", 9, false, 1, false) { }
+
+            public void Receive(Packet packet)
+            {
+                ProcessMessage(packet.PacketType, packet.ToBytes());
+            }
+        }
+
+        [Fact]
+        public void AChatTextFromTheGroupShowsInTheTimeline()
+        {
+            // the start connects the whiteboard before it makes the main window
+            var whiteboard = new ReceivingWhiteboard();
+            var form = new GarvelinMainForm();
+            try
+            {
+                whiteboard.Receive(new TextPacket(DateTime.UtcNow.Ticks, 2, "1,bob|~|hello"));
+
+                var row = ModalDialogs.AllControls(form).OfType<TimelineControl>().Single().Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Single();
+                Assert.Equal(new[] { "bob", "hello" }, new[] { row.SubItems[1].Text, row.SubItems[2].Text });
+            }
+            finally
+            {
+                WhiteboardClient.Instance = null;
+                whiteboard.Dispose();
                 ClientContext.DisposeMainForm(form);
             }
         }

@@ -17,6 +17,7 @@ using Garvelin.Vector;
 using Garvelin.Windows.UI;
 using Garvelin.Windows.UI.Sidebar;
 using Garvelin.Windows.UI.Timeline;
+using Garvelin.ThunderCloud.Client.Whiteboard;
 using Garvelin.Windows.UI.Weather;
 using System.Collections.Generic;
 using System.Drawing;
@@ -117,6 +118,11 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
             _timelineControl = new TimelineControl();
             _timelineOutlookPanel = AddOutlookPanel(_timelineControl, "Timeline");
+            if (WhiteboardClient.Instance != null)
+            {
+                WhiteboardClient.Instance.TextReceived += (s, e) => AddTimelineMessage(TimelineMessage(e.Value.PacketId, e.Value.UserId, e.Value.Text, false));
+                WhiteboardClient.Instance.PrivateTextReceived += (s, e) => AddTimelineMessage(TimelineMessage(e.Value.PacketId, e.Value.UserId, e.Value.Text, true));
+            }
 
             _overlaysSidebarPanel2 = new OverlaysSidebarPanel2(_map.MapEngine);
             _overlaysSidebarPanel2.OutlookPanel = AddOutlookPanel(_overlaysSidebarPanel2, "Custom Overlays");
@@ -253,6 +259,17 @@ namespace PRITEDEX.Freedom.Desktop.UI
             {
                 _timelineControl.AddMessage(message, false);
             }
+        }
+
+        /// <summary>
+        /// A received chat text ("type,username|~|text") as the timeline shows it, at the time of
+        /// its packet id (UTC ticks).
+        /// </summary>
+        private static Garvelin.Core.TextMessage TimelineMessage(long packetId, int userId, string text, bool isPrivate)
+        {
+            var message = new Garvelin.Core.TextMessage(packetId, userId, text.Substring(text.IndexOf(',') + 1), new DateTime(packetId, DateTimeKind.Utc)) { Private = isPrivate };
+            message.TextMessageType = message.GetMessageType(text);
+            return message;
         }
 
         private static IList<string> GetCheckedItems(GarvelinCheckboxDropDown dropDown)
