@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Garvelin.Components.Common;
@@ -54,6 +55,35 @@ namespace Garvelin.MissionControl.Tests.RoutePlan
 
             Assert.Equal(56.439, place.Latitude, 3);
             Assert.Equal(-3.372, place.Longitude, 3);
+        }
+
+        /// <summary>Finds the place named by the text, slowly for Zzyzx.</summary>
+        private class PlaceSearcher : ISearcher
+        {
+            public SearchableItem SearchableItemType => SearchableItem.Airfields;
+
+            public IList<SearchResult> Search(string searchStr, Location currentLocation, Distance maximumSearchRadius)
+            {
+                if (searchStr == "Zzyzx")
+                    Thread.Sleep(1000);
+                return new List<SearchResult> { new SearchResult(searchStr, currentLocation) };
+            }
+        }
+
+        [Fact]
+        public void TwoQuickSearchesEndWithTheResultsOfTheLast()
+        {
+            var manager = new SearchManager();
+            manager.AddSearcher(new PlaceSearcher());
+            var shown = new List<string>();
+            using (var done = new CountdownEvent(2))
+            {
+                Action<SearchResults> show = r => { lock (shown) shown.Add(r[SearchableItem.Airfields].Single().Name); done.Signal(); };
+                manager.Search("Zzyzx", SearchableItem.Airfields, new Location(51.75, -1.25, 0f), show);
+                manager.Search("Oxford", SearchableItem.Airfields, new Location(51.75, -1.25, 0f), show);
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
+            }
+            Assert.Equal("Oxford", shown.Last());
         }
     }
 }

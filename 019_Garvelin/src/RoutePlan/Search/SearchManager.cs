@@ -71,6 +71,7 @@ namespace Garvelin.RoutePlan.Search {
 				}), null, TimeSpan.FromSeconds(1.0), TimeSpan.FromMilliseconds(-1.0));
 			}
 
+			_isSearching = true;
 			Task.Factory.StartNew(() => {
 				Parallel.ForEach((SearchableItem[]) Enum.GetValues(typeof (SearchableItem)), searchableItem => {
 					// A type is searched only when it is both registered and set in the flags.
