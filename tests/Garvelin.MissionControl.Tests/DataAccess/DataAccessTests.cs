@@ -4,11 +4,14 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using Garvelin.Components.Common;
+using Garvelin.Vector.Compilation;
 using Garvelin.Vector.Domain;
+using Garvelin.Vector.Internal;
 using PRITEDEX.Freedom.Connection;
 using PRITEDEX.Freedom.DataAccess.Airfields;
 using PRITEDEX.Freedom.DataAccess.Airspace;
 using PRITEDEX.Freedom.DataAccess.Charts;
+using PRITEDEX.Freedom.DataAccess.DetailedAirfields;
 using PRITEDEX.Freedom.DataAccess.Mappers;
 using PRITEDEX.Freedom.DataAccess.Navaids;
 using PRITEDEX.Freedom.DataAccess.Notams;
@@ -116,6 +119,21 @@ namespace Garvelin.MissionControl.Tests.DataAccess
             Assert.Equal("DTY", navaid.Identifier);
             Assert.Equal(116.4m, navaid.Frequency);
             Assert.Equal(NAVAIDType.VOR_DME, navaid.NavaidType);
+        }
+
+        [Fact]
+        public void DetailedAirfieldLayerIsReadFromItsFileOnceInstalled()
+        {
+            // no layer while no file is installed
+            Assert.Null(DetailedAirfieldReader.Default);
+
+            // an apron at Oxford, as the layer's file holds it
+            var io = new StructEntityReader<DetailedAirfieldObjectDefinition>(new DetailedAirfieldObjectDefinition().GetStyleMappings());
+            using (var builder = new VectorArchiveBuilder<DetailedAirfieldObjectDefinition>(VectorDirectory, io))
+                builder.AddShape(new DetailedAirfieldObjectDefinition(), new List<Location> { new Location(51.836, -1.321, 0), new Location(51.838, -1.319, 0) });
+
+            var apron = Assert.Single(new DetailedAirfieldReader(false).GetData(new RectangleF(-1.33f, 51.83f, 0.02f, 0.02f), null));
+            Assert.Equal(51.838, apron.GetAllPoints()[1].Latitude, 5);
         }
 
         [Fact]
