@@ -117,7 +117,8 @@ namespace PRITEDEX.Freedom.Settings
 			DefaultRouteWaypointAltitude = new Distance(2000, DistanceUnit.Feet);
 			// Read at construction, so SystemSettings.Current must already be loadable.
 			Language = SystemSettings.Current.DefaultLanguage;
-			// Online map tiles: a tile server on this machine (the web service stand-in's port) unless the settings file names another
+			// Online map tiles: a tile server on this machine (the web service stand-in's port) unless
+			// the settings file names another
 			OnlineMapSourceName = "Here Map Aerial Hybrid";
 			OnlineMapSourceUrl = "http://127.0.0.1:60080/Tiles/{1}/{2}/{3}.png";
 		}
