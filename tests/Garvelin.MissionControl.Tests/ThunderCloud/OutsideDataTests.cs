@@ -52,10 +52,12 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         public sealed class SignedIn : IDisposable
         {
             public readonly WebServiceHost Host = new WebServiceHost(https: true);
+            private readonly string _serverUrl;
 
             public SignedIn()
             {
                 ClientContext.Ensure();
+                _serverUrl = ClientContext.ServerUrl;
                 ClientContext.ServerUrl = Host.Url;
                 var token = Task.Run(() => SignIn(Host.Url + "realms/garvelin/protocol/openid-connect/")).Result;
                 UIContext.Actx.GetService<IOidcCredentialsStorage>().PutCredentials(
@@ -64,6 +66,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
 
             public void Dispose()
             {
+                ClientContext.ServerUrl = _serverUrl;
                 UIContext.Actx.GetService<IOidcCredentialsStorage>().PutCredentials(
                     new OidcCredentials { AccessToken = "token-1", AccessTokenExpiration = DateTimeOffset.UtcNow.AddDays(1) }, CancellationToken.None).Wait();
                 Host.Dispose();
@@ -194,25 +197,33 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             Put("RainRadar/boundingbox.json", "{\"topLeft\":{\"Latitude\":54.0,\"Longitude\":-6.0},\"bottomRight\":{\"Latitude\":53.0,\"Longitude\":-4.0}}");
             for (int hour = -2; hour <= 2; hour++)
                 Put("RainRadar/" + DateTime.UtcNow.AddHours(hour).ToString("yyyyMMddHH", CultureInfo.InvariantCulture) + ".png", Png(Color.Red));
+            var (weather, rainRadar) = (SettingsManager.ShowWeatherOnMap, SettingsManager.ShowRainradarOnMap);
             SettingsManager.ShowWeatherOnMap = SettingsManager.ShowRainradarOnMap = true;
-            var radar = new RainRadarMapExtension();
-            var engine = new Engine(a => a(), () => { }) { EnableRendering = true, ScreenSize = new Size(500, 500), Scale = 1f / (1 << 8) };
-            engine.CentreOnLocation(new Location(53.5, -5.0, 0));
-            engine.AddMapExtension(radar);
-            engine.Setup(new Garvelin.RoutePlan.Aircraft());
-
-            // the frame shown is the next second's
-            WaitFor(() => radar.Active && radar.CurrentImage != null);
-
-            Assert.Equal(54.0, radar.TopLeftBounds.Latitude);
-            Assert.Equal(-4.0, radar.BottomRightBounds.Longitude);
-            using (var bitmap = new Bitmap(500, 500))
+            try
             {
-                using (var graphics = Graphics.FromImage(bitmap))
-                    engine.Paint(graphics);
-                // red at 60% over the light blue map
-                var centre = bitmap.GetPixel(250, 250);
-                Assert.True(centre.R > 150 && centre.G < 150 && centre.B < 200, centre.ToString());
+                var radar = new RainRadarMapExtension();
+                var engine = new Engine(a => a(), () => { }) { EnableRendering = true, ScreenSize = new Size(500, 500), Scale = 1f / (1 << 8) };
+                engine.CentreOnLocation(new Location(53.5, -5.0, 0));
+                engine.AddMapExtension(radar);
+                engine.Setup(new Garvelin.RoutePlan.Aircraft());
+
+                // the frame shown is the next second's
+                WaitFor(() => radar.Active && radar.CurrentImage != null);
+
+                Assert.Equal(54.0, radar.TopLeftBounds.Latitude);
+                Assert.Equal(-4.0, radar.BottomRightBounds.Longitude);
+                using (var bitmap = new Bitmap(500, 500))
+                {
+                    using (var graphics = Graphics.FromImage(bitmap))
+                        engine.Paint(graphics);
+                    // red at 60% over the light blue map
+                    var centre = bitmap.GetPixel(250, 250);
+                    Assert.True(centre.R > 150 && centre.G < 150 && centre.B < 200, centre.ToString());
+                }
+            }
+            finally
+            {
+                (SettingsManager.ShowWeatherOnMap, SettingsManager.ShowRainradarOnMap) = (weather, rainRadar);
             }
         }
 
