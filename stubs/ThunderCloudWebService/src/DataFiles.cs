@@ -46,7 +46,7 @@ namespace ThunderCloudWebService
         /// </summary>
         private static void Serve(HttpListenerContext context, string folder)
         {
-            var rest = context.Request.Url.AbsolutePath.Substring(folder.Length + 2);
+            var rest = context.Request.Url.AbsolutePath.Substring(folder.Length + 2).TrimStart('/');
             var path = Find(folder, Uri.UnescapeDataString(rest.Length == 0 ? "index.html" : rest));
             if (path == null)
             {
