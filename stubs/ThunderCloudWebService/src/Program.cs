@@ -24,6 +24,7 @@ namespace ThunderCloudWebService
 
             var server = new WebServer(ConfigHelper.GetAppSettingInt("Port", 60080));
             new IdentityProvider(server);
+            new UserValidation(server);
             server.Start();
             Console.WriteLine("ThunderCloud web service stand-in on {0}, database in {1}", server.BaseUrl, dataDirectory);
 
