@@ -8,6 +8,8 @@ using Garvelin.Components.Authentication;
 using Garvelin.Components.Common;
 using Garvelin.Components.Microservice.TokenExchange;
 using Garvelin.Components.Secrets;
+using Garvelin.Components.ThunderCloud.Client;
+using Garvelin.Components.ThunderCloud.Client.SubscriptionInfo;
 using Garvelin.Core;
 using Garvelin.KML;
 using Garvelin.ThunderCloud.Client.Whiteboard;
@@ -26,6 +28,8 @@ namespace Garvelin.MissionControl
         [STAThread]
         private static void Main()
         {
+            // Read when NetworkSettings is first touched: the server configurations of this product.
+            ApplicationMode.Product = Product.MissionControl;
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
@@ -80,8 +84,8 @@ namespace Garvelin.MissionControl
         /// The work beside the main window: the secrets are fetched, the news shown if the user
         /// asked for it at start-up, and the user signed in. Once signed in, the session is kept
         /// alive, its access evaluated, the KML hosts listed and its notifications received. Where
-        /// the sign-in fails (no server, or no login window as under Mono) it is logged and the
-        /// program works offline.
+        /// the sign-in fails (no server) it is logged and the program works offline. Once signed
+        /// in, the user is validated and the documents may sync.
         /// </summary>
         private static async void StartBackgroundWork(GarvelinMainForm mainForm)
         {
@@ -108,6 +112,11 @@ namespace Garvelin.MissionControl
             if (string.IsNullOrEmpty(credentials?.AccessToken))
                 return;
 
+            var settings = context.GetService<ITalnotixSettingsManager>();
+            var validation = await Task.Run(() => context.GetService<IThunderCloudService>().GetUserSubscriptions());
+            StoreValidatedUser(validation, settings);
+            DocumentManager.Instance.UserLoggedIn = true;
+
             context.GetService<IKeepNetworkAliveService>().Start();
             // The KML downloads' host list comes from discovery, which answers once signed in.
             context.GetService<IKmlDownloader>().Prepare();
@@ -122,11 +131,34 @@ namespace Garvelin.MissionControl
             };
             accessEvaluation.StartPolling();
 
-            var settings = context.GetService<ITalnotixSettingsManager>();
             context.GetService<ITalnotixNotificationManager>().EnsureInit(settings.OperationId.ToString(), settings.UserUid.ToString(),
                 settings.OrganisationId.ToString(), mainForm.ToastProvider);
 
             mainForm.UpdateUserInfo();
+        }
+
+        /// <summary>
+        /// Stores the user's ids that the validation answered where the program reads them (the
+        /// live-comms clients take the user id when they are created: from the next start where
+        /// they were created before). Its subscriptions are not taken. An answer with an error
+        /// leaves the stored ids as they were.
+        /// </summary>
+        internal static void StoreValidatedUser(UserSubscriptions validation, ITalnotixSettingsManager settings)
+        {
+            if (!string.IsNullOrEmpty(validation.Error))
+                return;
+
+            // The user id first: a new user id resets the group id.
+            SettingsManager.ThunderCloudUserId = validation.UserId;
+            SettingsManager.ThunderCloudUserUid = validation.UserUid;
+            SettingsManager.ThunderCloudOrganisationId = validation.OrganisationId;
+            SettingsManager.ThunderCloudGroupId = validation.GroupId;
+            SettingsManager.ThunderCloudGroupUid = validation.GroupUid;
+            SettingsManager.ThunderCloudGroupName = validation.GroupName;
+            SettingsManager.ThunderCloudSupergroupId = validation.SupergroupId;
+            settings.OperationId = int.TryParse(validation.OperationId, out var operationId) ? operationId : 0;
+            settings.OperationUid = Guid.TryParse(validation.OperationUid, out var operationUid) ? operationUid : Guid.Empty;
+            SettingsManager.ThunderCloudUserValidated = true;
         }
 
         private static void OnThreadException(object sender, ThreadExceptionEventArgs e)
