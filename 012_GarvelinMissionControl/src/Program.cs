@@ -112,6 +112,7 @@ namespace Garvelin.MissionControl
             if (string.IsNullOrEmpty(credentials?.AccessToken))
                 return;
 
+            Logging.Instance.LogInformation("Signed in as " + credentials.Username + ", token obtained");
             var settings = context.GetService<ITalnotixSettingsManager>();
             var validation = await Task.Run(() => context.GetService<IThunderCloudService>().GetUserSubscriptions());
             StoreValidatedUser(validation, settings);
