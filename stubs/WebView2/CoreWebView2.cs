@@ -7,9 +7,10 @@ using System.Threading.Tasks;
 namespace Microsoft.Web.WebView2.Core
 {
     /// <summary>
-    /// Navigate raises NavigationStarting for the address, fetches it where it is http(s) and goes
-    /// on to each redirect's Location the same way; it stops at a page that is no redirect and at
-    /// an address of another scheme (such as the client's redirect address), which it does not fetch.
+    /// Navigate, in the background, raises NavigationStarting for the address, fetches it where it
+    /// is http(s) and goes on to each redirect's Location the same way; it stops at a page that is
+    /// no redirect and at an address of another scheme (such as the client's redirect address),
+    /// which it does not fetch.
     /// </summary>
     public class CoreWebView2
     {
@@ -22,7 +23,7 @@ namespace Microsoft.Web.WebView2.Core
 
         public void Navigate(string uri)
         {
-            _ = NavigateAsync(uri);
+            Task.Run(() => NavigateAsync(uri));
         }
 
         private async Task NavigateAsync(string uri)

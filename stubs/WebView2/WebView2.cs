@@ -27,9 +27,14 @@ namespace Microsoft.Web.WebView2.WinForms
 
         public event EventHandler<CoreWebView2NavigationStartingEventArgs> NavigationStarting;
 
+        /// <summary>
+        /// Gives the control its window now, as the browser needs one: the navigations raise
+        /// NavigationStarting through it, on the thread that made the control.
+        /// </summary>
         public Task EnsureCoreWebView2Async(CoreWebView2Environment environment)
         {
-            CoreWebView2 = new CoreWebView2(uri => NavigationStarting?.Invoke(this, new CoreWebView2NavigationStartingEventArgs(uri)));
+            CreateHandle();
+            CoreWebView2 = new CoreWebView2(uri => BeginInvoke((Action)(() => NavigationStarting?.Invoke(this, new CoreWebView2NavigationStartingEventArgs(uri)))));
             return Task.CompletedTask;
         }
 
