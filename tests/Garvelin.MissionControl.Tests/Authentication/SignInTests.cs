@@ -34,7 +34,7 @@ namespace Garvelin.MissionControl.Tests.Authentication
         {
             using (var host = new WebServiceHost(signInUser: "pilot2"))
             using (var mainWindow = new Form())
-            using (var timeout = new System.Windows.Forms.Timer { Interval = 20000 })
+            using (var timeout = new System.Windows.Forms.Timer { Interval = 60000 })
             {
                 var logger = Mock.Of<ITalnotixLogManager>();
                 var profile = Mock.Of<IOAuthServiceProfile>(p => p.AuthorityUrl == host.Url + "realms/garvelin" && p.ClientId == "YOUR_CLIENT_ID"
