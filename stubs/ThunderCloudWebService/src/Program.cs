@@ -24,6 +24,7 @@ namespace ThunderCloudWebService
 
             var server = new WebServer(ConfigHelper.GetAppSettingInt("Port", 60080));
             new IdentityProvider(server);
+            new UserValidation(server);
             new Secrets(server);
             new AssetManager(server);
             new Weather(server);
