@@ -91,8 +91,8 @@ namespace ThunderCloudWebService
                 return;
             }
 
-            ConfigurationManager.RefreshSection("appSettings");
-            var user = KnownUsers.Find(ConfigHelper.GetAppSetting("SignInUser"));
+            // the settings file read again (Mono's RefreshSection reads nothing new)
+            var user = KnownUsers.Find(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings["SignInUser"]?.Value);
             if (user == null)
             {
                 WebServer.Redirect(context.Response, AddQuery(AddQuery(redirectUri, "error", "access_denied"), "state", query["state"]));
