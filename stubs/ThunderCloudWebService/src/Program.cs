@@ -16,6 +16,7 @@ namespace ThunderCloudWebService
     {
         public static void Main(string[] args)
         {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             var dataDirectory = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigHelper.GetAppSetting("LiveCommsDataDirectory") ?? "."));
             Directory.CreateDirectory(dataDirectory);
             AppDomain.CurrentDomain.SetData("DataDirectory", dataDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
@@ -24,6 +25,10 @@ namespace ThunderCloudWebService
 
             var server = new WebServer(ConfigHelper.GetAppSettingInt("Port", 60080));
             new IdentityProvider(server);
+            new ServiceDiscovery(server);
+            new UserFiles(server);
+            new UsersAndGroups(server);
+            new ExerciseData(server);
             server.Start();
             Console.WriteLine("ThunderCloud web service stand-in on {0}, database in {1}", server.BaseUrl, dataDirectory);
 

@@ -119,11 +119,18 @@ namespace ThunderCloudWebService
         /// </summary>
         public static void ReplyZipped(HttpListenerResponse response, string xml)
         {
+            ReplyZipped(response, "data.xml", Encoding.UTF8.GetBytes(xml), DateTime.Now);
+        }
+
+        /// <summary>
+        /// A zip archive whose one entry holds the data, with its name and time.
+        /// </summary>
+        public static void ReplyZipped(HttpListenerResponse response, string name, byte[] data, DateTime time)
+        {
             var output = new MemoryStream();
             using (var zip = new ZipOutputStream(output))
             {
-                var data = Encoding.UTF8.GetBytes(xml);
-                zip.PutNextEntry(new ZipEntry("data.xml") { Size = data.Length });
+                zip.PutNextEntry(new ZipEntry(name) { Size = data.Length, DateTime = time });
                 zip.Write(data, 0, data.Length);
                 zip.CloseEntry();
             }

@@ -27,3 +27,7 @@ CREATE TABLE SharedUserFiles (Uid TEXT PRIMARY KEY, RefUid TEXT NOT NULL, GroupI
 
 -- Group types named by the code: 2 location, 3 drawing (whiteboard), 4 annotation
 INSERT INTO GroupTypes (Id) VALUES (2), (3), (4);
+
+-- User file categories the client's document sync keeps (DocumentManager): its name, the folder of
+-- the client's data folder it goes to, and whether the user's group shares it
+INSERT INTO UserFileCategories (Id, Name, ServerLocation, Shared) VALUES (1, 'Documents', 'UserDocuments', 0), (2, 'SharedDocuments', 'UserDocuments/Shared', 1), (3, 'LocalRoutes', 'LocalRoutes', 0), (4, 'FlightLogs', 'FlightLogs', 0);
