@@ -104,6 +104,10 @@ namespace Garvelin.Core
             // Ids queued before this timer fires go to the server together in one
             // GetUserDetailsAsync call.
             _userDetailsTimer = new OneShotTimer(2000, UserDetailsTimerElapsed, "GetUserDetails");
+
+            // The group's members and their details, asked for once here; a lookup that fails is
+            // retried on the timer.
+            RefreshPeerDetails();
         }
 
         private void UpdateCurrentLocation(object sender, LocationChangedEventArgs args)
