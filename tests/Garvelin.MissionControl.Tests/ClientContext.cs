@@ -46,9 +46,17 @@ namespace Garvelin.MissionControl.Tests
                 }
                 ServerUrl = s_serverUrl;
                 McServiceProvider.Create();
-                var credentials = new OidcCredentials { AccessToken = "token-1", AccessTokenExpiration = DateTimeOffset.UtcNow.AddDays(1) };
-                UIContext.Actx.GetService<IOidcCredentialsStorage>().PutCredentials(credentials, CancellationToken.None).Wait();
+                StoreAccessToken("token-1");
             }
+        }
+
+        /// <summary>
+        /// Stores an access token as the sign-in stores the user's.
+        /// </summary>
+        public static void StoreAccessToken(string token)
+        {
+            var credentials = new OidcCredentials { AccessToken = token, AccessTokenExpiration = DateTimeOffset.UtcNow.AddDays(1) };
+            UIContext.Actx.GetService<IOidcCredentialsStorage>().PutCredentials(credentials, CancellationToken.None).Wait();
         }
 
         /// <summary>

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using Garvelin.MissionControl.Tests.LiveComms;
 
 namespace Garvelin.MissionControl.Tests.ThunderCloud
@@ -57,6 +60,28 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         public string Url { get; }
 
         public string Folder => _folder;
+
+        /// <summary>
+        /// An access token of the user, got from the identity provider as the login window gets it:
+        /// the authorization code for the sign-in user of the settings, then the token.
+        /// </summary>
+        public string AccessToken(string user)
+        {
+            var configFile = Path.Combine(_folder, "ThunderCloudWebService.exe.config");
+            File.WriteAllText(configFile, LiveCommsHost.SetAppSetting(File.ReadAllText(configFile), "SignInUser", user));
+            var endpoints = Url + "realms/garvelin/protocol/openid-connect/";
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            {
+                var callback = http.GetAsync(endpoints + "auth?response_type=code&client_id=tests&redirect_uri=panda:/authenticated").Result.Headers.Location;
+                var token = http.PostAsync(endpoints + "token", new FormUrlEncodedContent(new Dictionary<string, string>
+                {
+                    { "grant_type", "authorization_code" },
+                    { "code", Regex.Match(callback.Query, "code=([^&]+)").Groups[1].Value },
+                    { "redirect_uri", "panda:/authenticated" },
+                })).Result.Content.ReadAsStringAsync().Result;
+                return Regex.Match(token, "\"access_token\":\"([^\"]+)\"").Groups[1].Value;
+            }
+        }
 
         public void Dispose()
         {
