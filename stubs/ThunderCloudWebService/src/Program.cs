@@ -16,6 +16,7 @@ namespace ThunderCloudWebService
     {
         public static void Main(string[] args)
         {
+            // the relative folders of its settings (userfilepath) are this program's folder's
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             var dataDirectory = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigHelper.GetAppSetting("LiveCommsDataDirectory") ?? "."));
             Directory.CreateDirectory(dataDirectory);
