@@ -26,6 +26,7 @@ namespace ThunderCloudWebService
 
             var server = new WebServer(ConfigHelper.GetAppSettingInt("Port", 60080));
             new IdentityProvider(server);
+            new UserValidation(server);
             new ServiceDiscovery(server);
             new UserFiles(server);
             new UsersAndGroups(server);
