@@ -66,7 +66,7 @@ namespace Garvelin.MissionControl.Tests.Authentication
         public void ValidatedUsersIdsAreStoredWhereTheProgramReadsThem()
         {
             ClientContext.Ensure();
-            using (var host = new WebServiceHost(users: "pilot1"))
+            using (var host = new WebServiceHost(users: "pilot1", mission: ""))
             {
                 // pilot1 (user 1) in the mission 7 of supergroup 5, with its drawing group 30
                 var mission = Guid.NewGuid();

@@ -12,14 +12,14 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
     /// The web service stand-in (stubs/ThunderCloudWebService) copied from its build folder into a
     /// folder of its own, on a free loopback port and on the database of a live-comms server run
     /// beside it, under Mono. Url is its address (ending in a slash); the identity provider's realm
-    /// is Url + "realms/garvelin".
+    /// is Url + "realms/garvelin". Its users share the mission named (none for "").
     /// </summary>
     public sealed class WebServiceHost : IDisposable
     {
         private readonly string _folder;
         private readonly Process _process;
 
-        public WebServiceHost(string users = "pilot1,pilot2", string signInUser = "pilot1")
+        public WebServiceHost(string users = "pilot1,pilot2", string signInUser = "pilot1", string mission = "Exercise")
         {
             LiveComms = new LiveCommsHost();
             _folder = Path.Combine(Path.GetTempPath(), "webservice-" + Guid.NewGuid().ToString("N"));
@@ -37,6 +37,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             config = LiveCommsHost.SetAppSetting(config, "LiveCommsDataDirectory", LiveComms.Folder);
             config = LiveCommsHost.SetAppSetting(config, "Users", users);
             config = LiveCommsHost.SetAppSetting(config, "SignInUser", signInUser);
+            config = LiveCommsHost.SetAppSetting(config, "Mission", mission);
             File.WriteAllText(configFile, config);
 
             _process = Process.Start(new ProcessStartInfo("mono", "ThunderCloudWebService.exe")
