@@ -38,10 +38,19 @@ namespace Garvelin.Windows.UI.Sidebar
             PeerTracker.Instance.PeerWasAdded += PeerTracker_Changed;
             PeerTracker.Instance.PeerWasRemoved += PeerTracker_Changed;
             PeerTracker.Instance.PeerAliasChanged += PeerTracker_Changed;
-            Populate();
         }
 
         public OutlookPanel OutlookPanel { get; set; }
+
+        /// <summary>
+        /// The list is filled once the control has its window, so that the peers the tracker got
+        /// before then (whose changes could not be invoked here) are in it.
+        /// </summary>
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            Populate();
+        }
 
         /// <summary>
         /// Lists the connected users by name, ticked unless the user tracking filter hides them.
