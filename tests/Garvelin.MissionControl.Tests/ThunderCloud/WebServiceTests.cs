@@ -205,6 +205,8 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 using (var board = new WhiteboardClient("127.0.0.1", host.LiveComms.WhiteboardPort, false, 1, true))
                 using (var pilot2 = new CodecClient(host.LiveComms.WhiteboardPort, 2))
                 {
+                    var playedBack = new ManualResetEventSlim();
+                    board.DeleteAll += (s, e) => playedBack.Set();
                     Assert.NotNull(pilot2.ReceiveCommand(ServerPackets.Command.ConnectionEstablished));
                     var until = DateTime.UtcNow.AddSeconds(20);
                     while (!board.ConnectionActive() && DateTime.UtcNow < until)
@@ -217,6 +219,13 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
 
                     var text = pilot2.Receive<ServerPackets.TextPacket>(t => t.Text.Contains("Invite"));
                     Assert.EndsWith("Invite from 'pilot1' to join 'Exercise' was accepted by 'pilot2'", text.Text);
+
+                    // the board asks for its playback a second after connecting; once the server has
+                    // acknowledged it, the cache of unacknowledged packets (which the next client sends) is gone
+                    Assert.True(playedBack.Wait(10000));
+                    var cache = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), Garvelin.ThunderCloud.Client.PacketSerialiser._file);
+                    for (var i = 0; i < 50 && File.Exists(cache); i++) Thread.Sleep(100);
+                    Assert.False(File.Exists(cache));
                 }
             }
         }
