@@ -16,6 +16,8 @@ namespace ThunderCloudWebService
     {
         public static void Main(string[] args)
         {
+            // the relative folders of its settings (userfilepath) are this program's folder's
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             var dataDirectory = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigHelper.GetAppSetting("LiveCommsDataDirectory") ?? "."));
             Directory.CreateDirectory(dataDirectory);
             AppDomain.CurrentDomain.SetData("DataDirectory", dataDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
@@ -25,6 +27,10 @@ namespace ThunderCloudWebService
             var server = new WebServer(ConfigHelper.GetAppSettingInt("Port", 60080));
             new IdentityProvider(server);
             new UserValidation(server);
+            new ServiceDiscovery(server);
+            new UserFiles(server);
+            new UsersAndGroups(server);
+            new ExerciseData(server);
             server.Start();
             Console.WriteLine("ThunderCloud web service stand-in on {0}, database in {1}", server.BaseUrl, dataDirectory);
 
