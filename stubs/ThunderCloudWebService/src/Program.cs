@@ -16,6 +16,8 @@ namespace ThunderCloudWebService
     {
         public static void Main(string[] args)
         {
+            // the relative folders of its settings (userfilepath) are this program's folder's
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             var dataDirectory = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigHelper.GetAppSetting("LiveCommsDataDirectory") ?? "."));
             Directory.CreateDirectory(dataDirectory);
             AppDomain.CurrentDomain.SetData("DataDirectory", dataDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
@@ -32,6 +34,10 @@ namespace ThunderCloudWebService
             new GfsForecasts(server);
             new What3Words(server);
             new DataFiles(server);
+            new ServiceDiscovery(server);
+            new UserFiles(server);
+            new UsersAndGroups(server);
+            new ExerciseData(server);
             server.Start();
             Console.WriteLine("ThunderCloud web service stand-in on {0}, database in {1}", server.BaseUrl, dataDirectory);
 

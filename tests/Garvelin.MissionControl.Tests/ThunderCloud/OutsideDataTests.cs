@@ -5,14 +5,12 @@ using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Garvelin.Common;
-using Garvelin.Components.Authentication;
 using Garvelin.Components.Common;
 using Garvelin.Components.Secrets;
+using Garvelin.Components.ThunderCloud.Client;
 using Garvelin.Core;
 using Garvelin.iOS.UI;
 using Garvelin.KML;
@@ -59,34 +57,14 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 ClientContext.Ensure();
                 _serverUrl = ClientContext.ServerUrl;
                 ClientContext.ServerUrl = Host.Url;
-                var token = Task.Run(() => SignIn(Host.Url + "realms/garvelin/protocol/openid-connect/")).Result;
-                UIContext.Actx.GetService<IOidcCredentialsStorage>().PutCredentials(
-                    new OidcCredentials { AccessToken = token, AccessTokenExpiration = DateTimeOffset.UtcNow.AddMinutes(5) }, CancellationToken.None).Wait();
+                ClientContext.StoreAccessToken(Host.AccessToken("pilot1"));
             }
 
             public void Dispose()
             {
                 ClientContext.ServerUrl = _serverUrl;
-                UIContext.Actx.GetService<IOidcCredentialsStorage>().PutCredentials(
-                    new OidcCredentials { AccessToken = "token-1", AccessTokenExpiration = DateTimeOffset.UtcNow.AddDays(1) }, CancellationToken.None).Wait();
+                ClientContext.StoreAccessToken("token-1");
                 Host.Dispose();
-            }
-
-            private static async Task<string> SignIn(string realm)
-            {
-                using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-                {
-                    var redirect = await client.GetAsync(realm + "auth?response_type=code&client_id=c&redirect_uri=panda:/authenticated");
-                    var code = redirect.Headers.Location.OriginalString.Split('=', '&')[1];
-                    var reply = await client.PostAsync(realm + "token", new FormUrlEncodedContent(new[]
-                    {
-                        new System.Collections.Generic.KeyValuePair<string, string>("grant_type", "authorization_code"),
-                        new System.Collections.Generic.KeyValuePair<string, string>("code", code),
-                        new System.Collections.Generic.KeyValuePair<string, string>("redirect_uri", "panda:/authenticated"),
-                    }));
-                    var json = await reply.Content.ReadAsStringAsync();
-                    return json.Split(new[] { "\"access_token\":\"" }, StringSplitOptions.None)[1].Split('"')[0];
-                }
             }
         }
 
@@ -145,11 +123,11 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         [Fact]
         public void AssetsOfTheOrganisationsOperationAreListedAndARenameIsThereOnTheNextLoad()
         {
-            Put("Assets.json", "[{\"id\":\"6f1c1a7e-0000-4000-8000-000000000001\",\"organisationId\":\"0a000000-0000-4000-8000-000000000001\",\"name\":\"heli-1\",\"displayName\":\"Helicopter 1\",\"operations\":[\"aa000005-0000-0000-0000-000000000007\"]}," +
-                "{\"id\":\"6f1c1a7e-0000-4000-8000-000000000002\",\"organisationId\":\"0a000000-0000-4000-8000-000000000001\",\"name\":\"van-2\",\"displayName\":\"Van 2\",\"operations\":[]}]");
+            // the organisation and operation of the user validation, stored as the start stores them
             var settings = UIContext.Actx.GetService<ITalnotixSettingsManager>();
-            SettingsManager.ThunderCloudOrganisationId = "0a000000-0000-4000-8000-000000000001";
-            settings.OperationUid = GuidHelper.BuildOperationGuid(7);
+            Program.StoreValidatedUser(Task.Run(() => UIContext.Actx.GetService<IThunderCloudService>().GetUserSubscriptions()).Result, settings);
+            Put("Assets.json", $"[{{\"id\":\"6f1c1a7e-0000-4000-8000-000000000001\",\"organisationId\":\"{settings.OrganisationId}\",\"name\":\"heli-1\",\"displayName\":\"Helicopter 1\",\"operations\":[\"{settings.OperationUid}\"]}}," +
+                $"{{\"id\":\"6f1c1a7e-0000-4000-8000-000000000002\",\"organisationId\":\"{settings.OrganisationId}\",\"name\":\"van-2\",\"displayName\":\"Van 2\",\"operations\":[]}}]");
             Func<OperationAssetsModel> loaded = () =>
             {
                 var model = new OperationAssetsModel(settings, UIContext.Actx.GetService<ITalnotixAssetManager>(), Logging.Instance);

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using Garvelin.MissionControl.Tests.LiveComms;
 
 namespace Garvelin.MissionControl.Tests.ThunderCloud
@@ -9,8 +12,9 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
     /// The web service stand-in (stubs/ThunderCloudWebService) copied from its build folder into a
     /// folder of its own, on a free loopback port and on the database of a live-comms server run
     /// beside it, under Mono. Url is its address (ending in a slash); the identity provider's realm
-    /// is Url + "realms/garvelin". With https, it also serves HttpsUrl, with a certificate for
-    /// 127.0.0.1 made for it that this process trusts (Mono's user store) until disposed.
+    /// is Url + "realms/garvelin". Its users share the mission named (none for ""). With https, it
+    /// also serves HttpsUrl, with a certificate for 127.0.0.1 made for it that this process trusts
+    /// (Mono's user store) until disposed.
     /// </summary>
     public sealed class WebServiceHost : IDisposable
     {
@@ -18,7 +22,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         private readonly Process _process;
         private string _trustedCertificate;
 
-        public WebServiceHost(string users = "pilot1,pilot2", string signInUser = "pilot1", bool https = false)
+        public WebServiceHost(string users = "pilot1,pilot2", string signInUser = "pilot1", string mission = "Exercise", bool https = false)
         {
             LiveComms = new LiveCommsHost();
             _folder = Path.Combine(Path.GetTempPath(), "webservice-" + Guid.NewGuid().ToString("N"));
@@ -36,6 +40,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             config = LiveCommsHost.SetAppSetting(config, "LiveCommsDataDirectory", LiveComms.Folder);
             config = LiveCommsHost.SetAppSetting(config, "Users", users);
             config = LiveCommsHost.SetAppSetting(config, "SignInUser", signInUser);
+            config = LiveCommsHost.SetAppSetting(config, "Mission", mission);
             var start = new ProcessStartInfo("mono", "ThunderCloudWebService.exe")
             {
                 WorkingDirectory = _folder,
@@ -81,6 +86,28 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         public string HttpsUrl { get; }
 
         public string Folder => _folder;
+
+        /// <summary>
+        /// An access token of the user, got from the identity provider as the login window gets it:
+        /// the authorization code for the sign-in user of the settings, then the token.
+        /// </summary>
+        public string AccessToken(string user)
+        {
+            var configFile = Path.Combine(_folder, "ThunderCloudWebService.exe.config");
+            File.WriteAllText(configFile, LiveCommsHost.SetAppSetting(File.ReadAllText(configFile), "SignInUser", user));
+            var endpoints = Url + "realms/garvelin/protocol/openid-connect/";
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            {
+                var callback = http.GetAsync(endpoints + "auth?response_type=code&client_id=tests&redirect_uri=panda:/authenticated").Result.Headers.Location;
+                var token = http.PostAsync(endpoints + "token", new FormUrlEncodedContent(new Dictionary<string, string>
+                {
+                    { "grant_type", "authorization_code" },
+                    { "code", Regex.Match(callback.Query, "code=([^&]+)").Groups[1].Value },
+                    { "redirect_uri", "panda:/authenticated" },
+                })).Result.Content.ReadAsStringAsync().Result;
+                return Regex.Match(token, "\"access_token\":\"([^\"]+)\"").Groups[1].Value;
+            }
+        }
 
         public void Dispose()
         {
