@@ -27,6 +27,13 @@ namespace ThunderCloudWebService
             var server = new WebServer(ConfigHelper.GetAppSettingInt("Port", 60080));
             new IdentityProvider(server);
             new UserValidation(server);
+            new Secrets(server);
+            new AssetManager(server);
+            new Weather(server);
+            new RainRadar(server);
+            new GfsForecasts(server);
+            new What3Words(server);
+            new DataFiles(server);
             new ServiceDiscovery(server);
             new UserFiles(server);
             new UsersAndGroups(server);

@@ -10,7 +10,8 @@ namespace ThunderCloudWebService
 {
     /// <summary>
     /// UserValidationHandler.ashx: the ids of the user of the bearer token as Garvelin2.db has them,
-    /// zipped in the shape of the client's UserSubscriptions: the user, the drawing (whiteboard) group
+    /// zipped in the shape of the client's UserSubscriptions: the user, its organisation (the setting
+    /// Organisation, as Garvelin2.db has no organisations), the drawing (whiteboard) group
     /// whose name the client shows as the operation's, the supergroup, and the mission (supergroup set)
     /// as the operation. It sells nothing, so it names no subscription.
     /// </summary>
@@ -33,7 +34,7 @@ namespace ThunderCloudWebService
                     return;
                 }
 
-                var root = new XElement("root", new XAttribute("userid", user.Id));
+                var root = new XElement("root", new XAttribute("userid", user.Id), new XAttribute("organisationid", ConfigHelper.GetAppSetting("Organisation")));
                 var group = ae.GroupUsers.Where(gu => gu.UserId == user.Id && gu.Group.TypeId == 3).Select(gu => gu.Group).FirstOrDefault();
                 if (group != null)
                 {
