@@ -1,7 +1,6 @@
 // Stand-in for the ThunderCloud web service, which is not in the commit (stubs/ThunderCloudWebService):
 // its user validation.
 using System.Linq;
-using System.Net;
 using System.Xml.Linq;
 using Garvelin.ThunderCloud.DataAccess;
 using Garvelin.ThunderCloud.General;
@@ -19,40 +18,31 @@ namespace ThunderCloudWebService
     {
         public UserValidation(WebServer server)
         {
-            server.Map("/UserValidationHandler.ashx", Handle);
+            ApiRequest.Map(server, "/UserValidationHandler.ashx", Handle);
         }
 
-        private static void Handle(HttpListenerContext context)
+        private static void Handle(ApiRequest request)
         {
-            var claims = Jwt.FromBearer(context.Request);
-            using (var ae = new Garvelin2Entities())
+            var ae = request.Db;
+            var user = request.User;
+            var root = new XElement("root", new XAttribute("userid", user.Id), new XAttribute("organisationid", ConfigHelper.GetAppSetting("Organisation")));
+            var group = ae.GroupUsers.Where(gu => gu.UserId == user.Id && gu.Group.TypeId == 3).Select(gu => gu.Group).FirstOrDefault();
+            if (group != null)
             {
-                var user = claims == null || claims["typ"].GetString() != "Bearer" ? null : ae.Users.Find(int.Parse(claims["sub"].GetString()));
-                if (user == null)
-                {
-                    WebServer.Reply(context.Response, 401, "Not signed in", "text/plain");
-                    return;
-                }
-
-                var root = new XElement("root", new XAttribute("userid", user.Id), new XAttribute("organisationid", ConfigHelper.GetAppSetting("Organisation")));
-                var group = ae.GroupUsers.Where(gu => gu.UserId == user.Id && gu.Group.TypeId == 3).Select(gu => gu.Group).FirstOrDefault();
-                if (group != null)
-                {
-                    root.Add(new XAttribute("groupid", group.Id), new XAttribute("groupuid", group.Uid), new XAttribute("groupname", group.Name));
-                }
-                var supergroupId = SupergroupHelper.GetSupergroupForUser(ae, user.Id);
-                if (supergroupId > 0)
-                {
-                    root.Add(new XAttribute("supergroupid", supergroupId));
-                }
-                var mission = ae.SupergroupSetUsers.Where(su => su.UserId == user.Id).Select(su => su.SupergroupSet).FirstOrDefault();
-                if (mission != null)
-                {
-                    root.Add(new XAttribute("operationid", mission.Id), new XAttribute("operationuid", mission.Uid));
-                }
-                root.Add(new XElement("subscriptions"));
-                WebServer.ReplyZipped(context.Response, root.ToString());
+                root.Add(new XAttribute("groupid", group.Id), new XAttribute("groupuid", group.Uid), new XAttribute("groupname", group.Name));
             }
+            var supergroupId = SupergroupHelper.GetSupergroupForUser(ae, user.Id);
+            if (supergroupId > 0)
+            {
+                root.Add(new XAttribute("supergroupid", supergroupId));
+            }
+            var mission = ae.SupergroupSetUsers.Where(su => su.UserId == user.Id).Select(su => su.SupergroupSet).FirstOrDefault();
+            if (mission != null)
+            {
+                root.Add(new XAttribute("operationid", mission.Id), new XAttribute("operationuid", mission.Uid));
+            }
+            root.Add(new XElement("subscriptions"));
+            request.ReplyZipped(root);
         }
     }
 }
