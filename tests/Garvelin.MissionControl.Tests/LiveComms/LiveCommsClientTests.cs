@@ -52,6 +52,8 @@ namespace Garvelin.MissionControl.Tests.LiveComms
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             var cacheFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), PacketSerialiser._file);
+            // the cache is one file for every client: packets another test's client left unacknowledged would be sent first
+            File.Delete(cacheFile);
             var client = new AnnotationClient("127.0.0.1", port, false, 42, "UserDocuments/plan.pdf", false);
             try
             {
