@@ -248,7 +248,9 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             SystemSettings.Current.StreamedTilesDirectory = Path.Combine(_host.Folder, "StreamedTiles");
             try
             {
-                var engine = new Engine(a => a(), () => { }) { EnableRendering = true, ScreenSize = new Size(500, 500), Scale = 1f / (1 << 8) };
+                // a small view: the paint downloads its missing tiles in parallel and waits 60 s at most,
+                // which a few cores under Mono need for the 36 tiles of a 500-pixel view
+                var engine = new Engine(a => a(), () => { }) { EnableRendering = true, ScreenSize = new Size(100, 100), Scale = 1f / (1 << 8) };
                 engine.CentreOnLocation(new Location(53.5, -5.0, 0));
                 // the slippy-map tile under the centre
                 int zoom = engine.OsmZoomLevel, x = (int)((-5.0 + 180) / 360 * (1 << zoom));
@@ -256,11 +258,11 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 var y = (int)((1 - Math.Log(Math.Tan(latitude) + 1 / Math.Cos(latitude)) / Math.PI) / 2 * (1 << zoom));
                 Put($"Tiles/{zoom}/{x}/{y}.png", Png(Color.Lime));
 
-                using (var bitmap = new Bitmap(500, 500))
+                using (var bitmap = new Bitmap(100, 100))
                 {
                     using (var graphics = Graphics.FromImage(bitmap))
                         engine.Paint(graphics);
-                    var centre = bitmap.GetPixel(250, 250);
+                    var centre = bitmap.GetPixel(50, 50);
                     Assert.True(centre.G > 180 && centre.R < 60 && centre.B < 60, centre.ToString());
                 }
             }

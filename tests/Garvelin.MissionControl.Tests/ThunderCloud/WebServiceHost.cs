@@ -57,7 +57,9 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 var listenerFolder = Directory.CreateDirectory(Path.Combine(_folder, ".mono", "httplistener")).FullName;
                 start.EnvironmentVariables["XDG_CONFIG_HOME"] = _folder;
                 var pem = Path.Combine(_folder, "certificate.pem");
-                OpenSsl($"req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=127.0.0.1 -addext subjectAltName=IP:127.0.0.1 -keyout {_folder}/key.pem -out {pem}");
+                // a subject of its own: the chain check takes the first trusted certificate of the
+                // subject's hash, which could be another run's of the same subject
+                OpenSsl($"req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=127.0.0.1/O={Guid.NewGuid():N} -addext subjectAltName=IP:127.0.0.1 -keyout {_folder}/key.pem -out {pem}");
                 OpenSsl($"x509 -in {pem} -outform DER -out {listenerFolder}/{httpsPort}.cer");
                 OpenSsl($"rsa -in {_folder}/key.pem -outform PVK -pvk-none -out {listenerFolder}/{httpsPort}.pvk");
                 // as cert-sync --user adds it: the PEM named by its subject hash and the first free number
