@@ -1,18 +1,15 @@
 // Stand-in for the ThunderCloud web service, which is not in the commit (stubs/ThunderCloudWebService):
 // the exercise's ORBAT and situational data, and the users' breadcrumb trails.
-using System;
-using System.IO;
 using System.Xml.Linq;
-using Garvelin.ThunderCloud.General;
 
 namespace ThunderCloudWebService
 {
     /// <summary>
     /// The ORBAT and the situational data come from the exercise system, which is not here: they are
     /// the files Orbat.xml (an &lt;orbat&gt; element) and Situation.xml (a &lt;situation&gt; element) of the
-    /// data folder (setting DataFolder, relative to this program's folder), as the user provides them,
-    /// or empty lists. Breadcrumbs: the live-comms server keeps no positions (its settings
-    /// SaveBreadcrumbs and BreadcrumbLife are read by nothing), so there are no trails.
+    /// data folder (DataFiles), as the user provides them, or empty lists. Breadcrumbs: the live-comms
+    /// server keeps no positions (its settings SaveBreadcrumbs and BreadcrumbLife are read by
+    /// nothing), so there are no trails.
     /// </summary>
     public sealed class ExerciseData
     {
@@ -44,8 +41,8 @@ namespace ThunderCloudWebService
         /// </summary>
         private static XElement Load(string name)
         {
-            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigHelper.GetAppSetting("DataFolder") ?? "Data", name);
-            return File.Exists(path) ? XElement.Load(path) : null;
+            var path = DataFiles.Find(name);
+            return path == null ? null : XElement.Load(path);
         }
     }
 }

@@ -174,7 +174,7 @@ namespace ThunderCloudWebService
         private void UserInfo(HttpListenerContext context)
         {
             var claims = Jwt.FromBearer(context.Request);
-            var user = claims == null || claims["typ"].GetString() != "Bearer" ? null : FindUser(int.Parse(claims["sub"].GetString()));
+            var user = claims == null ? null : FindUser(int.Parse(claims["sub"].GetString()));
             if (user == null)
             {
                 WebServer.Reply(context.Response, 401, "{\"error\":\"invalid_token\"}");

@@ -43,12 +43,14 @@ namespace ThunderCloudWebService
         }
 
         /// <summary>
-        /// The claims of the request's bearer token, or null where it has none that is valid.
+        /// The claims of the request's bearer token, or null where it has none that is a valid access
+        /// token.
         /// </summary>
         public static Dictionary<string, JsonElement> FromBearer(HttpListenerRequest request)
         {
             var authorization = request.Headers["Authorization"] ?? string.Empty;
-            return authorization.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? Read(authorization.Substring(7).Trim()) : null;
+            var claims = authorization.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? Read(authorization.Substring(7).Trim()) : null;
+            return claims != null && claims.TryGetValue("typ", out var type) && type.GetString() == "Bearer" ? claims : null;
         }
 
         public static string Base64Url(byte[] bytes)

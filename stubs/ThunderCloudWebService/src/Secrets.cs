@@ -31,8 +31,7 @@ namespace ThunderCloudWebService
 
         private static void Handle(HttpListenerContext context)
         {
-            var claims = Jwt.FromBearer(context.Request);
-            if (claims == null || claims["typ"].GetString() != "Bearer")
+            if (Jwt.FromBearer(context.Request) == null)
             {
                 WebServer.Reply(context.Response, 401, "{\"error\":\"invalid_token\"}");
                 return;

@@ -48,7 +48,7 @@ namespace ThunderCloudWebService
 
         private void List(ApiRequest r)
         {
-            var group = SharingGroup(r);
+            var group = r.SharingGroup();
             var category = r.Form["category"];
             var sharedRefUids = r.Db.SharedUserFiles.Where(f => !f.Deleted).Select(f => f.RefUid).ToList();
             var filesets = new List<Client.UserFileset>();
@@ -113,7 +113,7 @@ namespace ThunderCloudWebService
             var category = Category(r, r.Form["category"]);
             var sharedCategory = Category(r, "Shared" + category?.Name);
             var file = Find(r, r.User.Id, category, r.Form["path"], r.Form["filename"]) as UserFile;
-            if (file == null || file.Deleted || sharedCategory == null || SharingGroup(r) == null)
+            if (file == null || file.Deleted || sharedCategory == null || r.SharingGroup() == null)
             {
                 WebServer.Reply(r.Context.Response, 404, "File not found", "text/plain");
                 return;
@@ -184,7 +184,7 @@ namespace ThunderCloudWebService
             if (row == null)
             {
                 row = category.Shared
-                    ? (dynamic)r.Db.SharedUserFiles.Add(new SharedUserFile { GroupId = SharingGroup(r).Id })
+                    ? (dynamic)r.Db.SharedUserFiles.Add(new SharedUserFile { GroupId = r.SharingGroup().Id })
                     : r.Db.UserFiles.Add(new UserFile { UserId = ownerId, Path = Normalise(path) });
                 row.Uid = Guid.NewGuid();
                 row.RefUid = Guid.NewGuid();
@@ -217,7 +217,7 @@ namespace ThunderCloudWebService
             }
             if (category.Shared)
             {
-                var groupId = SharingGroup(r)?.Id;
+                var groupId = r.SharingGroup()?.Id;
                 return r.Db.SharedUserFiles.OrderBy(f => f.Deleted).FirstOrDefault(f => f.GroupId == groupId && f.CategoryId == category.Id && f.Name == name);
             }
             path = Normalise(path);
@@ -236,21 +236,12 @@ namespace ThunderCloudWebService
 
         private string Key(ApiRequest r, int ownerId, UserFileCategory category, string path, string name)
         {
-            return _keys.BuildFileKey(ownerId, SharingGroup(r)?.Id, category, path ?? string.Empty, name);
+            return _keys.BuildFileKey(ownerId, r.SharingGroup()?.Id, category, path ?? string.Empty, name);
         }
 
         private static UserFileCategory Category(ApiRequest r, string name)
         {
             return r.Db.UserFileCategories.FirstOrDefault(c => c.Name == name);
-        }
-
-        /// <summary>
-        /// The signed-in user's group as the client knows it (the drawing group, whose id the user
-        /// validation gives), whose members share files, or null.
-        /// </summary>
-        private static Group SharingGroup(ApiRequest r)
-        {
-            return r.Db.GroupUsers.Where(gu => gu.UserId == r.User.Id && gu.Group.TypeId == 3).Select(gu => gu.Group).FirstOrDefault();
         }
 
         /// <summary>

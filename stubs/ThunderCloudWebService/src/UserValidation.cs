@@ -26,7 +26,7 @@ namespace ThunderCloudWebService
             var ae = request.Db;
             var user = request.User;
             var root = new XElement("root", new XAttribute("userid", user.Id), new XAttribute("organisationid", ConfigHelper.GetAppSetting("Organisation")));
-            var group = ae.GroupUsers.Where(gu => gu.UserId == user.Id && gu.Group.TypeId == 3).Select(gu => gu.Group).FirstOrDefault();
+            var group = request.SharingGroup();
             if (group != null)
             {
                 root.Add(new XAttribute("groupid", group.Id), new XAttribute("groupuid", group.Uid), new XAttribute("groupname", group.Name));

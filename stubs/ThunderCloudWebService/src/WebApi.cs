@@ -4,6 +4,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -41,7 +42,7 @@ namespace ThunderCloudWebService
                 var claims = Jwt.FromBearer(context.Request);
                 using (var ae = new Garvelin2Entities())
                 {
-                    var user = claims == null || claims["typ"].GetString() != "Bearer" ? null : ae.Users.Find(int.Parse(claims["sub"].GetString()));
+                    var user = claims == null ? null : ae.Users.Find(int.Parse(claims["sub"].GetString()));
                     if (user == null)
                     {
                         WebServer.Reply(context.Response, 401, "Not signed in", "text/plain");
@@ -73,6 +74,15 @@ namespace ThunderCloudWebService
                     handler(request);
                 }
             });
+        }
+
+        /// <summary>
+        /// The signed-in user's group as the client knows it (the drawing group, whose id the user
+        /// validation gives), whose members share files, or null.
+        /// </summary>
+        public Group SharingGroup()
+        {
+            return Db.GroupUsers.Where(gu => gu.UserId == User.Id && gu.Group.TypeId == 3).Select(gu => gu.Group).FirstOrDefault();
         }
 
         /// <summary>
