@@ -169,7 +169,8 @@ namespace Garvelin.KML
 
                         var kmlFile = KmlFile.FromPath(kmlPath, this);
 
-                        AddKmlFile(kmlFile);
+                        if (kmlFile != null)
+                            AddKmlFile(kmlFile);
                     }
                 }
 
@@ -183,7 +184,8 @@ namespace Garvelin.KML
                 {
                     var kmlFile = KmlFile.FromPath(kmlPath, this);
 
-                    AddHlsKmlFile(kmlFile, true);
+                    if (kmlFile != null)
+                        AddHlsKmlFile(kmlFile, true);
                 }
 
 
@@ -191,7 +193,8 @@ namespace Garvelin.KML
                 {
                     var kmlFile = KmlFile.FromPath(kmlPath, this);
 
-                    AddHlsKmlFile(kmlFile, false);
+                    if (kmlFile != null)
+                        AddHlsKmlFile(kmlFile, false);
                 }
 
                 ExpandKmzFiles(kmzPathsHospitals);

@@ -340,9 +340,9 @@ namespace Garvelin.RoutePlan
       AverageAltitude = new Distance((fromWaypoint.Location.AltitudeMetres + toWaypoint.Location.AltitudeMetres)/2,
         DistanceUnit.Metres);
 
-      // In Normal scope a missing wind service falls back to the given wind, or to calm. A failing
+      // In Forecasted scope a missing wind service falls back to the given wind, or to calm. A failing
       // service also falls back to calm. Any other scope uses the fixed offline wind settings.
-      if(SettingsManager.WindScope == WindScope.Normal)
+      if(SettingsManager.WindScope == WindScope.Forecasted)
       {
         if(windService == null)
           WindVelocity = windVelocity ?? WindVelocity.Calm;

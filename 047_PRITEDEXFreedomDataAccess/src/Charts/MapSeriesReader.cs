@@ -36,7 +36,7 @@ namespace PRITEDEX.Freedom.DataAccess.Charts
 						{
 							// A series whose Info.xml fails to parse is logged and skipped, so the
 							// list may hold fewer entries than the installed paths.
-							var series = XmlSerialisationSupport.DeserialiseFromFile<MapInfo>(chartInfoPath);
+							var series = XmlSerialisationSupport.DeserialiseFromFile<MapInfo>(chartInfoPath, true);
 							allCharts.Add(series);
 						}
 						catch (Exception e)

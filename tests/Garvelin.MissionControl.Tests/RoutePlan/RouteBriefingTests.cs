@@ -12,7 +12,7 @@ namespace Garvelin.MissionControl.Tests.RoutePlan
     /// <summary>
     /// A route from the Perth airfield of the data stores 17.9 km north, then 22.8 km east, flown
     /// at 100 kt burning 30 l/h with 5 l to start, taxi and take off; the wind is given (no
-    /// forecast), as in the normal wind scope.
+    /// forecast), as in the forecasted wind scope.
     /// </summary>
     [Collection(DataStoreCollection.Name)]
     public class RouteBriefingTests : IDisposable
@@ -21,7 +21,7 @@ namespace Garvelin.MissionControl.Tests.RoutePlan
 
         public RouteBriefingTests()
         {
-            SettingsManager.w_scope = WindScope.Normal;
+            SettingsManager.w_scope = WindScope.Forecasted;
         }
 
         public void Dispose()

@@ -17,9 +17,7 @@ namespace Garvelin.Core
     {
         Forecasted,
         Manual,
-        None,
-        Low,
-        Normal
+        None
     }
 
     public enum DatabarShowMode

@@ -30,7 +30,7 @@ namespace Garvelin.Windows.UI.Airfields
         }
 
         /// <summary>
-        /// The raw METAR (time line, then report); none shows "No METAR available".
+        /// The raw METAR (time line, then report); none, or a time line alone, shows "No METAR available".
         /// </summary>
         public string Metar
         {
@@ -38,7 +38,10 @@ namespace Garvelin.Windows.UI.Airfields
             set
             {
                 _metar = value;
-                string report = value?.Replace("\r\n", "\n").Split('\n').Skip(1).FirstOrDefault(line => line.Trim().Length > 0) ?? value;
+                string[] lines = value?.Replace("\r\n", "\n").Split('\n');
+                // a value of one line is the report itself; a time line with no report (the weather
+                // cache's stub for a station without one) is none
+                string report = lines?.Length == 1 ? value : lines?.Skip(1).FirstOrDefault(line => line.Trim().Length > 0);
                 _report.Text = string.IsNullOrWhiteSpace(report) ? "No METAR available" : report.Trim();
             }
         }

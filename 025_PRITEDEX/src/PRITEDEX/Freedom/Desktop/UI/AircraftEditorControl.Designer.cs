@@ -910,6 +910,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             this._txtClimbFuelConsumption.Name = "_txtClimbFuelConsumption";
             this._txtClimbFuelConsumption.Size = new System.Drawing.Size(89, 20);
             this._txtClimbFuelConsumption.TabIndex = 15;
+            this._txtClimbFuelConsumption.Units = Garvelin.Components.Common.VolumeUnit.Litres;
             // 
             // _lblClimbFuelConsumption
             // 
@@ -933,6 +934,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             this._txtCruiseFuelConsumption.Name = "_txtCruiseFuelConsumption";
             this._txtCruiseFuelConsumption.Size = new System.Drawing.Size(89, 20);
             this._txtCruiseFuelConsumption.TabIndex = 13;
+            this._txtCruiseFuelConsumption.Units = Garvelin.Components.Common.VolumeUnit.Litres;
             // 
             // _lblCruiseFuelConsumption
             // 
@@ -977,6 +979,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             this._txtMaximumFuel.Name = "_txtMaximumFuel";
             this._txtMaximumFuel.Size = new System.Drawing.Size(89, 20);
             this._txtMaximumFuel.TabIndex = 9;
+            this._txtMaximumFuel.Units = Garvelin.Components.Common.VolumeUnit.Litres;
             // 
             // _lblMaximumFuel
             // 

@@ -98,9 +98,9 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
             _checkIncludeWind = new CheckBox();
             _checkIncludeWind.Text = "Use Wind Forecast";
-            _checkIncludeWind.Checked = Garvelin.Core.SettingsManager.WindScope == WindScope.None;
+            _checkIncludeWind.Checked = Garvelin.Core.SettingsManager.WindScope == WindScope.Forecasted;
             _checkIncludeWind.CheckStateChanged += (s, ex) => {
-                Garvelin.Core.SettingsManager.WindScope = _checkIncludeWind.Checked ? WindScope.None : WindScope.Low;
+                Garvelin.Core.SettingsManager.WindScope = _checkIncludeWind.Checked ? WindScope.Forecasted : WindScope.Manual;
             };
             var ctrl = new ToolStripControlHost(_checkIncludeWind);
             // Index 1 places the wind checkbox directly after the briefing button, the only item
@@ -331,7 +331,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             Task.Factory.StartNew(() =>
             {
                 // Generate html
-                var briefingGenerator = new RouteBriefingGenerator(PointOfInterestManager.Instance, RouteManager.Instance.ActiveRoute, _map.MapEngine.CurrentVehicle, true, "", Garvelin.Core.SettingsManager.WindScope == WindScope.Low, null, false);
+                var briefingGenerator = new RouteBriefingGenerator(PointOfInterestManager.Instance, RouteManager.Instance.ActiveRoute, _map.MapEngine.CurrentVehicle, true, "", Garvelin.Core.SettingsManager.WindScope == WindScope.Forecasted, null, false);
                 string html = briefingGenerator.GenerateHtml(DateTime.Now);
 
                 // The HTML is built on a worker thread, but the form and the button belong to the
