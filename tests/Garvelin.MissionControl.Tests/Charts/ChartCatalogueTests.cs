@@ -39,7 +39,7 @@ namespace Garvelin.MissionControl.Tests.Charts
         }
 
         [Fact]
-        public void CatalogueHoldsAnInstalledChartPerZoomAndConvertsPixelsToPlacesAndBack()
+        public void CatalogueHoldsAnInstalledChartPerZoomLeavesOutOneWithAnUnreadableInfoAndConvertsPixelsToPlacesAndBack()
         {
             var charts = SystemSettings.Current.ChartsDirectory;
             if (!MapSeriesReader.ChartDirectories.Contains(charts))
@@ -56,7 +56,18 @@ namespace Garvelin.MissionControl.Tests.Charts
                 for (int i = 0; i < keys.KeyCount; i++)
                     archive.AddBytes(keys.GetKeyForIndex(i), new byte[] { 1, 2, 3 });
 
-            ChartManager.Rebuild(false);
+            // a series whose Info.xml is not XML is logged and left out
+            var broken = Directory.CreateDirectory(Path.Combine(charts, "TST-Broken-Ed1")).FullName;
+            File.WriteAllText(Path.Combine(broken, "Info.xml"), "not xml");
+            File.WriteAllBytes(Path.Combine(broken, "TST-Broken-Ed1.abxa"), new byte[] { 1, 2, 3 });
+            try
+            {
+                ChartManager.Rebuild(false);
+            }
+            finally
+            {
+                Directory.Delete(broken, true);
+            }
             var manager = ChartManager.Instance;
 
             var chart = manager.GetChart(Code.ToLower());

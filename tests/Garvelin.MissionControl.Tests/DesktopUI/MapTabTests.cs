@@ -178,6 +178,33 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
         }
 
         [Fact]
+        public void RadiusOfActionFollowsTheActiveVehicle()
+        {
+            var vehicles = _mapTab.VehicleManager;
+            var active = vehicles.ActiveVehicle;
+            var other = active.Copy();
+            other.Id = Guid.NewGuid();
+            other.CruiseSpeed = new Speed(60, SpeedUnit.Knots);
+            vehicles.AddVehicle(other);
+            var panel = ModalDialogs.AllControls(_mapTab.SideBar).OfType<RadiusOfActionSidebarPanel>().Single();
+            var boxes = panel.Controls.OfType<NumericUpDown>().ToArray();
+            boxes[0].Value = 100;
+            boxes[1].Value = 30;
+            try
+            {
+                vehicles.ActiveVehicle = other;
+
+                // 30 minutes' hover at 60 kt leaves 70 of the 100 NM, half of it out
+                Assert.Contains(panel.Controls.OfType<Label>(), l => l.Text == string.Format("Radius of action: {0:0.0} NM", 35f));
+            }
+            finally
+            {
+                vehicles.ActiveVehicle = active;
+                vehicles.DeleteVehicle(other);
+            }
+        }
+
+        [Fact]
         public void RangeRingsAppearAroundTheBaseAsSoonAsTheRangeIsSet()
         {
             // over the Irish Sea, away from the chart

@@ -118,6 +118,22 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
         }
 
         [Fact]
+        public void TheAircraftEditorsFuelBoxesAreInLitresAsLabelled()
+        {
+            var aircraft = SavedAircraft("G-FUEL");
+            using (var editor = new AircraftEditorControl { Aircraft = aircraft })
+            {
+                var cruise = (VolumeEntryControl)AllControls(editor).First(c => c.Name == "_txtCruiseFuelConsumption");
+                Assert.Equal(30, float.Parse(cruise.Text), 3);
+
+                cruise.Text = "45";
+                editor.Save();
+            }
+
+            Assert.Equal(45, AircraftManager.AircraftFromRegistration("G-FUEL").CruiseHourlyFuelBurn.Litres, 3);
+        }
+
+        [Fact]
         public void TheWeightAndBalanceSheetGivesTakeOffAndLandingWeightAndCentreOfGravityForTheRouteTime()
         {
             var aircraft = SavedAircraft("G-WAND");

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using Garvelin.Common;
 using Garvelin.Components.Common;
 using Garvelin.Components.Secrets;
@@ -15,13 +16,17 @@ using Garvelin.Core;
 using Garvelin.iOS.UI;
 using Garvelin.KML;
 using Garvelin.MissionControl.Tests.DataAccess;
+using Garvelin.MissionControl.Tests.DesktopUI;
 using Garvelin.MissionControl.Tests.Weather;
 using Garvelin.RoutePlan;
 using Garvelin.RoutePlan.Search;
+using Garvelin.Windows.UI.Airfields;
 using Garvelin.Weather;
 using Garvelin.Weather.Grib2;
 using OBBETIX.Standard.RESTServices;
+using PRITEDEX.Freedom.Desktop.UI;
 using PRITEDEX.Freedom.Domain;
+using PRITEDEX.Freedom.Service;
 using PRITEDEX.Freedom.Settings;
 using Renmeza.ServiceInterface;
 using Xunit;
@@ -145,7 +150,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         }
 
         [Fact]
-        public void AirfieldsMetarAndTafAreTheReportsOfTheDataFolder()
+        public void AirfieldsMetarAndTafAreTheReportsOfTheDataFolderAndNoneIsShownWithoutAReport()
         {
             var weatherCache = SystemSettings.Current.AirfieldWeatherDirectory;
             SystemSettings.Current.AirfieldWeatherDirectory = Path.Combine(_host.Folder, "WeatherCache");
@@ -159,6 +164,17 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 WeatherDataManager.GetMetarAsync("EGKB", m => metar.SetResult(m));
 
                 Assert.Equal(time + "\nEGKB 131150Z 24010KT 9999 FEW030 12/06 Q1016\n", metar.Task.Result);
+                // the airfield window's weather box: the report, and none for a station without one
+                var box = new AirfieldWeatherControl { Metar = metar.Task.Result };
+                Assert.Equal("EGKB 131150Z 24010KT 9999 FEW030 12/06 Q1016", box.Controls["_lblMetar"].Text);
+                // asked again, from the cache's entry of the first answer
+                foreach (var ask in new[] { 1, 2 })
+                {
+                    var none = new TaskCompletionSource<string>();
+                    WeatherDataManager.GetMetarAsync("EGVN", m => none.SetResult(m));
+                    box.Metar = none.Task.Result;
+                    Assert.Equal("No METAR available", box.Controls["_lblMetar"].Text);
+                }
                 Assert.Equal(time + "\nTAF EGKB 131100Z 1312/1412 24010KT 9999 SCT030\n", WeatherDataManager.GetTaf("EGKB"));
                 // an airfield with no report: no current report, kept as such
                 Assert.Equal("", WeatherDataManager.GetTaf("EGLL"));
@@ -239,6 +255,59 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         }
 
         [Fact]
+        public void BriefingLegsTakeTheForecastWindWithUseWindForecastTickedAndTheOfflineWindUnticked()
+        {
+            var (url, scope, direction, speed) = (SystemSettings.Current.GfsForecastsUrl, SettingsManager.WindScope, SettingsManager.WindDirectionOffline, SettingsManager.WindSpeedOffline);
+            SystemSettings.Current.GfsForecastsUrl = _host.Url + "cgi-bin/filter_gfs_1p00.pl";
+            SettingsManager.WindScope = WindScope.Manual;
+            SettingsManager.WindDirectionOffline = new Bearing(90);
+            SettingsManager.WindSpeedOffline = new Speed(5, SpeedUnit.Knots);
+            try
+            {
+                // 10 m/s from the west on 1000 mb, the level of a route on the ground
+                var grib = Grib2DecodingTests.Message(2, 2, (row, col) => 100 + col % 2, 1, 100000).Concat(Grib2DecodingTests.Message(2, 3, (row, col) => col % 2, 1, 100000)).ToArray();
+                var hour = (DateTime.UtcNow.Hour / 3 + 1) * 3;
+                Put($"Gfs/gfs.t00z.pgrb2.1p00.f{hour:000}", grib);
+                Put($"Gfs/gfs.t00z.pgrb2.1p00.f{hour + 3:000}", grib);
+                var route = new Route();
+                route.Add(new Waypoint(51.5, -1.5, Distance.Zero));
+                route.Add(new Waypoint(51.5, -1.0, Distance.Zero));
+                var aircraft = new Garvelin.RoutePlan.Aircraft { CruiseSpeed = new Speed(100, SpeedUnit.Knots), HourlyFuel = Volume.FromLitres(30), StartupTaxiTakeoffFuel = Volume.Zero };
+                // off the thread of the forms, as the briefing button does, so that the download's await can go on
+                WindVelocity LegWind() => Task.Run(() => RouteBriefingData.Generate(route, aircraft, WindService.Instance, null, Distance.FromMeters(3000), null, null, true)).Result.LegData.Single().WindVelocity;
+
+                var form = new GarvelinMainForm();
+                try
+                {
+                    form.Show();
+                    Application.DoEvents();
+                    var panel = ModalDialogs.AllControls(form.MapTab.SideBar).OfType<RouteSidebarPanel>().Single();
+                    var box = ModalDialogs.AllControls(panel).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripControlHost>()).Select(h => h.Control).OfType<CheckBox>().Single();
+                    var click = typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+                    click.Invoke(box, new object[] { EventArgs.Empty });
+                    var forecast = LegWind();
+                    Assert.Equal(270, forecast.Direction.Degrees, 0);
+                    Assert.Equal(10, forecast.Speed.MetresPerSecond, 0);
+
+                    click.Invoke(box, new object[] { EventArgs.Empty });
+                    var offline = LegWind();
+                    Assert.Equal(90, offline.Direction.Degrees, 1);
+                    Assert.Equal(5, offline.Speed.Knots, 1);
+                }
+                finally
+                {
+                    ClientContext.DisposeMainForm(form);
+                }
+            }
+            finally
+            {
+                SystemSettings.Current.GfsForecastsUrl = url;
+                (SettingsManager.WindScope, SettingsManager.WindDirectionOffline, SettingsManager.WindSpeedOffline) = (scope, direction, speed);
+            }
+        }
+
+        [Fact]
         public void OnlineMapIsTheTileServersTilesOfTheDataFolder()
         {
             var application = ApplicationSettings.Current;
@@ -296,13 +365,16 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         }
 
         [Fact]
-        public void OverlayIsLoadedOnceTheSecretsAreInAndItsNetworkLinkIsFetchedOverHttpsAndSearched()
+        public void OverlayIsLoadedOnceTheSecretsAreInAndItsNetworkLinkIsFetchedOverHttpsAndSearchedPastAnUnreadableOne()
         {
             Put("Kml/landing.kml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><kml xmlns=\"http://www.opengis.net/kml/2.2\"><Document><name>Pads</name>" +
                 "<Placemark><name>Landing pad Alpha</name><Point><coordinates>-1.25,51.5,0</coordinates></Point></Placemark></Document></kml>");
             var overlay = Path.Combine(Directory.CreateDirectory(DocumentManager.Instance.OverlaysDirectoryPath).FullName, "ALS Pads.kml");
             File.WriteAllText(overlay, "<?xml version=\"1.0\" encoding=\"UTF-8\"?><kml xmlns=\"http://www.opengis.net/kml/2.2\"><Document>" +
                 $"<NetworkLink><name>Pads</name><Link><href>{_host.HttpsUrl}kml/landing.kml</href></Link></NetworkLink></Document></kml>");
+            // logged and left out, without stopping the others
+            var broken = Path.Combine(DocumentManager.Instance.OverlaysDirectoryPath, "ALS-broken.kml");
+            File.WriteAllText(broken, "<kml><Document>");
             var refreshed = new ManualResetEventSlim();
             EventHandler<EventArgs<string>> onRefreshed = (s, e) => refreshed.Set();
             KmlManager.KmlWasRefreshed += onRefreshed;
@@ -314,6 +386,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
 
                 Assert.True(refreshed.Wait(20000));
                 Assert.Contains(KmlManager.Instance.RootKmlFiles, k => k.Path == overlay);
+                Assert.DoesNotContain(KmlManager.Instance.RootKmlFiles, k => k.Path == broken);
                 var searcher = new KmlSearcher(KmlManager.Instance);
                 WaitFor(() => searcher.Search("pad alpha", new Location(51.5, -1.2, 0), Distance.FromMeters(10000)) != null);
                 Assert.Equal("Landing pad Alpha", searcher.Search("pad alpha", new Location(51.5, -1.2, 0), Distance.FromMeters(10000)).Single().Name);
@@ -322,6 +395,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             {
                 KmlManager.KmlWasRefreshed -= onRefreshed;
                 File.Delete(overlay);
+                File.Delete(broken);
             }
         }
     }
