@@ -118,6 +118,19 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
         }
 
         [Fact]
+        public void TheAircraftListShowsTheAircraftOfTheOpenedPlan()
+        {
+            var aircraft = SavedAircraft("G-LIST");
+            var planner = RoutePlannerTab.RoutePlannerControl;
+
+            planner.OpenRoutePlan(new PRITEDEX.Freedom.RoutePlanning.RoutePlan { Title = "List", Aircraft = aircraft });
+
+            var list = AllControls(planner).OfType<AircraftSelectionComboBox>().Single();
+            Assert.Equal("G-LIST", list.SelectedAircraft.Registration);
+            Assert.Equal("G-LIST", list.GetItemText(list.SelectedItem));
+        }
+
+        [Fact]
         public void TheAircraftEditorsFuelBoxesAreInLitresAsLabelled()
         {
             var aircraft = SavedAircraft("G-FUEL");

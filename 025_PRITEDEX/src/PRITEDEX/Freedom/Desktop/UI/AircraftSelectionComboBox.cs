@@ -27,6 +27,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
                     e.Value = aircraft.Registration;
                 }
             };
+            AircraftManager.ActiveAircraftChanged += AircraftManager_ActiveAircraftChanged;
             PopulateAircraft();
         }
 
@@ -51,6 +52,44 @@ namespace PRITEDEX.Freedom.Desktop.UI
                 _selectedAircraft = value;
                 ShowSelectedAircraft();
             }
+        }
+
+        /// <summary>
+        /// The aircraft selected elsewhere (a route plan opened with its own) is the one shown.
+        /// </summary>
+        private void AircraftManager_ActiveAircraftChanged(object sender, ActiveAircraftChangedEventArgs e)
+        {
+            SelectedAircraft = e.To;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                AircraftManager.ActiveAircraftChanged -= AircraftManager_ActiveAircraftChanged;
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// The forms that hold the list draw it themselves (owner draw): each entry's text, as
+        /// formatted, on rows of the list's item height.
+        /// </summary>
+        protected override void OnMeasureItem(MeasureItemEventArgs e)
+        {
+            base.OnMeasureItem(e);
+            e.ItemHeight = ItemHeight;
+        }
+
+        protected override void OnDrawItem(DrawItemEventArgs e)
+        {
+            base.OnDrawItem(e);
+            e.DrawBackground();
+            if (e.Index >= 0)
+            {
+                TextRenderer.DrawText(e.Graphics, GetItemText(Items[e.Index]), e.Font, e.Bounds, e.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+            }
+            e.DrawFocusRectangle();
         }
 
         private void PopulateAircraft()
