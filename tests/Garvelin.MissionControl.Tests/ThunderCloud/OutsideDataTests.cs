@@ -25,6 +25,7 @@ using Garvelin.Weather;
 using Garvelin.Weather.Grib2;
 using OBBETIX.Standard.RESTServices;
 using PRITEDEX.Freedom.Desktop.UI;
+using PRITEDEX.Freedom.Desktop.UI.UserControls;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Service;
 using PRITEDEX.Freedom.Settings;
@@ -276,12 +277,12 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 // off the thread of the forms, as the briefing button does, so that the download's await can go on
                 WindVelocity LegWind() => Task.Run(() => RouteBriefingData.Generate(route, aircraft, WindService.Instance, null, Distance.FromMeters(3000), null, null, true)).Result.LegData.Single().WindVelocity;
 
-                var form = new GarvelinMainForm();
-                try
+                using (var form = new Form())
                 {
+                    // the route panel as the map's sidebar has it
+                    var panel = new RouteSidebarPanel(new Map()) { OutlookPanel = new OutlookPanel() };
+                    form.Controls.Add(panel);
                     form.Show();
-                    Application.DoEvents();
-                    var panel = ModalDialogs.AllControls(form.MapTab.SideBar).OfType<RouteSidebarPanel>().Single();
                     var box = ModalDialogs.AllControls(panel).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripControlHost>()).Select(h => h.Control).OfType<CheckBox>().Single();
                     var click = typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
@@ -294,10 +295,6 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                     var offline = LegWind();
                     Assert.Equal(90, offline.Direction.Degrees, 1);
                     Assert.Equal(5, offline.Speed.Knots, 1);
-                }
-                finally
-                {
-                    ClientContext.DisposeMainForm(form);
                 }
             }
             finally
