@@ -24,8 +24,16 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
 
         protected override string EntityTypeName { get { return "EntityType.Airspace"; } }
 
+        /// <summary>
+        /// Builds the archive from the aviation database only when the output file is missing, as
+        /// the airfield and navaid readers do; an existing file is never rebuilt here.
+        /// </summary>
         protected override void EnsureVectorDataExists()
         {
+            if (!System.IO.File.Exists(AirspaceVectorDataImporter.GetOutputPath(Freedom.Settings.SystemSettings.Current.VectorDataDirectory)))
+            {
+                new AirspaceVectorDataImporter(Freedom.Settings.SystemSettings.Current.VectorDataDirectory).Import();
+            }
         }
 
         /// <summary>

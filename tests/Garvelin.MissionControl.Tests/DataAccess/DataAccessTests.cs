@@ -76,9 +76,11 @@ namespace Garvelin.MissionControl.Tests.DataAccess
         }
 
         [Fact]
-        public void AirspaceReaderReadsTheAirspaceItsImporterBuiltFromTheStore()
+        public void AirspaceReaderReadsTheAirspaceItsImporterBuiltFromTheStoreWhereTheArchiveWasMissing()
         {
             BuildAirspaceArchive();
+            // a machine with no airspace data installed: the reader builds its archive from the store
+            File.Delete(AirspaceVectorDataImporter.GetOutputPath(VectorDirectory));
 
             var found = new AirspaceInfoCollection();
             new AirspaceReader(false, AirspaceFilters.Create()).GetAirspaceInRange(51.5f, 52f, -2f, -1f, 3000f, 0f, found,
