@@ -11,6 +11,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
     using Garvelin.Vector.Domain;
     using System;
     using System.Collections.Generic;
+    using System.IO;
 
     public partial class AirspaceReader : VectorService<AirspaceDefinition>
     {
@@ -30,7 +31,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
         /// </summary>
         protected override void EnsureVectorDataExists()
         {
-            if (!System.IO.File.Exists(AirspaceVectorDataImporter.GetOutputPath(Freedom.Settings.SystemSettings.Current.VectorDataDirectory)))
+            if (!File.Exists(AirspaceVectorDataImporter.GetOutputPath(Freedom.Settings.SystemSettings.Current.VectorDataDirectory)))
             {
                 new AirspaceVectorDataImporter(Freedom.Settings.SystemSettings.Current.VectorDataDirectory).Import();
             }

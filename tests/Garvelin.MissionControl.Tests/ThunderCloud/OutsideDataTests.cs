@@ -169,7 +169,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 var box = new AirfieldWeatherControl { Metar = metar.Task.Result };
                 Assert.Equal("EGKB 131150Z 24010KT 9999 FEW030 12/06 Q1016", box.Controls["_lblMetar"].Text);
                 // asked again, from the cache's entry of the first answer
-                foreach (var ask in new[] { 1, 2 })
+                for (int ask = 0; ask < 2; ask++)
                 {
                     var none = new TaskCompletionSource<string>();
                     WeatherDataManager.GetMetarAsync("EGVN", m => none.SetResult(m));

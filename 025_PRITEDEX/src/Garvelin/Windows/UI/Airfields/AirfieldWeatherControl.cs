@@ -39,8 +39,8 @@ namespace Garvelin.Windows.UI.Airfields
             {
                 _metar = value;
                 string[] lines = value?.Replace("\r\n", "\n").Split('\n');
-                // a value of one line is the report itself; a time line with no report (the weather
-                // cache's stub for a station without one) is none
+                // A value of one line is the report itself. A time line with no report (the weather
+                // cache's stub for a station without one) is no report.
                 string report = lines?.Length == 1 ? value : lines?.Skip(1).FirstOrDefault(line => line.Trim().Length > 0);
                 _report.Text = string.IsNullOrWhiteSpace(report) ? "No METAR available" : report.Trim();
             }

@@ -59,7 +59,7 @@ namespace Garvelin.Windows.UI.Sidebar
             };
             _range.ValueChanged += (s, e) => Apply();
             _hoverTime.ValueChanged += (s, e) => Apply();
-            // a change of the active vehicle (its cruise speed) changes the radius at once
+            // A change of the active vehicle (its cruise speed) changes the radius at once.
             _vehicleManager.VehiclesChanged += (s, e) => Apply();
         }
 

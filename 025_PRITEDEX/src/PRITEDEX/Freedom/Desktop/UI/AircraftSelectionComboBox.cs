@@ -72,15 +72,9 @@ namespace PRITEDEX.Freedom.Desktop.UI
         }
 
         /// <summary>
-        /// The forms that hold the list draw it themselves (owner draw): each entry's text, as
-        /// formatted, on rows of the list's item height.
+        /// The route planner's designer makes the list owner-drawn: each entry is drawn as its
+        /// formatted text.
         /// </summary>
-        protected override void OnMeasureItem(MeasureItemEventArgs e)
-        {
-            base.OnMeasureItem(e);
-            e.ItemHeight = ItemHeight;
-        }
-
         protected override void OnDrawItem(DrawItemEventArgs e)
         {
             base.OnDrawItem(e);
