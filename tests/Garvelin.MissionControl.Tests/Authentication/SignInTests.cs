@@ -85,8 +85,10 @@ namespace Garvelin.MissionControl.Tests.Authentication
                     Mock.Of<ITalnotixSettingsManager>(s => s.BaseServerUrl == host.Url && s.HasInternetConnection), logger);
                 var settings = UIContext.Actx.GetService<ITalnotixSettingsManager>();
 
-                // off the UI thread, as the start calls it
-                Program.StoreValidatedUser(Task.Run(() => service.GetUserSubscriptions()).Result, settings);
+                // off the UI thread, as the start calls it: a wait with a timeout never runs the task on this thread
+                var validation = Task.Run(() => service.GetUserSubscriptions());
+                Assert.True(validation.Wait(60000));
+                Program.StoreValidatedUser(validation.Result, settings);
 
                 Assert.Equal(1, SettingsManager.ThunderCloudUserId);
                 Assert.Equal(30, SettingsManager.ThunderCloudGroupId);

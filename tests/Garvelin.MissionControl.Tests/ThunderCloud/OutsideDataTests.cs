@@ -131,7 +131,10 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         {
             // the organisation and operation of the user validation, stored as the start stores them
             var settings = UIContext.Actx.GetService<ITalnotixSettingsManager>();
-            Program.StoreValidatedUser(Task.Run(() => UIContext.Actx.GetService<IThunderCloudService>().GetUserSubscriptions()).Result, settings);
+            // off this thread, as the start calls it: a wait with a timeout never runs the task on this thread
+            var validation = Task.Run(() => UIContext.Actx.GetService<IThunderCloudService>().GetUserSubscriptions());
+            Assert.True(validation.Wait(60000));
+            Program.StoreValidatedUser(validation.Result, settings);
             Put("Assets.json", $"[{{\"id\":\"6f1c1a7e-0000-4000-8000-000000000001\",\"organisationId\":\"{settings.OrganisationId}\",\"name\":\"heli-1\",\"displayName\":\"Helicopter 1\",\"operations\":[\"{settings.OperationUid}\"]}}," +
                 $"{{\"id\":\"6f1c1a7e-0000-4000-8000-000000000002\",\"organisationId\":\"{settings.OrganisationId}\",\"name\":\"van-2\",\"displayName\":\"Van 2\",\"operations\":[]}}]");
             Func<OperationAssetsModel> loaded = () =>
@@ -275,7 +278,13 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 route.Add(new Waypoint(51.5, -1.0, Distance.Zero));
                 var aircraft = new Garvelin.RoutePlan.Aircraft { CruiseSpeed = new Speed(100, SpeedUnit.Knots), HourlyFuel = Volume.FromLitres(30), StartupTaxiTakeoffFuel = Volume.Zero };
                 // off the thread of the forms, as the briefing button does, so that the download's await can go on
-                WindVelocity LegWind() => Task.Run(() => RouteBriefingData.Generate(route, aircraft, WindService.Instance, null, Distance.FromMeters(3000), null, null, true)).Result.LegData.Single().WindVelocity;
+                // (a wait with a timeout never runs the task on this thread)
+                WindVelocity LegWind()
+                {
+                    var briefing = Task.Run(() => RouteBriefingData.Generate(route, aircraft, WindService.Instance, null, Distance.FromMeters(3000), null, null, true));
+                    Assert.True(briefing.Wait(60000));
+                    return briefing.Result.LegData.Single().WindVelocity;
+                }
 
                 using (var form = new Form())
                 {
