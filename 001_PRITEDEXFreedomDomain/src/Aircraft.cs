@@ -120,10 +120,8 @@ namespace PRITEDEX.Freedom.Domain
 			// result; null bytes make the MemoryStream constructor throw.
 			get
 			{
-				using (MemoryStream bytes = new MemoryStream(ImageBytes))
-				{
-					return (Bitmap)Bitmap.FromStream(bytes);
-				}
+				MemoryStream bytes = new MemoryStream(ImageBytes);
+				return (Bitmap)Bitmap.FromStream(bytes);
 			}
 		}
 
