@@ -542,7 +542,7 @@ namespace Garvelin.iOS.MapEngine
         return null;
       var indexString = keyName.Substring(keyName.Length - 2);
       var baseImageName = keyName.Substring(0, keyName.Length - 2) + ".png";
-      var baseImageTintName = keyName.Substring(0, keyName.Length - 6) + ".notint";   // take last six => -04.png => trim to the left
+      var baseImageTintName = keyName.Substring(0, keyName.Length - 2) + ".notint";   // same base name as the .png, with the .notint extension
       if (!int.TryParse(indexString, out int index))
         return null;
 
