@@ -80,7 +80,8 @@ namespace PRITEDEX.Freedom.Presentation.Classes
                                                                                                             
                                                                                                         results.AddRange(res);
                                                                                                     }
-                                                                                                    _view.SearchResults(results);
+                                                                                                    IWaypointSearchView view = _view;
+                                                                                                    if (view != null) view.SearchResults(results);
                                                                                                 });
         }
 
