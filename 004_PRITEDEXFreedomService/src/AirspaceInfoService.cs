@@ -685,8 +685,8 @@ namespace PRITEDEX.Freedom.Service
 				airspaceBulbPoints.Add( CalculationService.PointAtBearingFrom( forwardPoint, new Bearing( headingBearing + 54 ), bulbWidth ) );
 				airspaceBulbPoints.Add( CalculationService.PointAtBearingFrom( forwardPoint, new Bearing( headingBearing + 18 ), bulbWidth ) );
 				airspaceBulbPoints.Add( forwardPoint );
-				airspaceBulbPoints.Add( CalculationService.PointAtBearingFrom( gpsData.Location, new Bearing( headingBearing - 18 ), bulbWidth ) );
-				airspaceBulbPoints.Add( CalculationService.PointAtBearingFrom( gpsData.Location, new Bearing( headingBearing - 54 ), bulbWidth ) );
+				airspaceBulbPoints.Add( CalculationService.PointAtBearingFrom( forwardPoint, new Bearing( headingBearing - 18 ), bulbWidth ) );
+				airspaceBulbPoints.Add( CalculationService.PointAtBearingFrom( forwardPoint, new Bearing( headingBearing - 54 ), bulbWidth ) );
 				airspaceBulbPoints.Add( CalculationService.PointAtBearingFrom( gpsData.Location, new Bearing( headingBearing - 91 ), bulbWidth ) );
 			}
 
