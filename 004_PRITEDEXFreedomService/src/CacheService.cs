@@ -66,11 +66,17 @@ namespace PRITEDEX.Freedom.Service
                 {
                     if (item.Reload())
                     {
-                        // A successful reload lowers the capacity to one below the current count,
-                        // which evicts invalid and then oldest items. The lower capacity stays in
-                        // place. A count of 0 or 1 gives a value that is not positive, so the
-                        // capacity is left unchanged.
-                        _threadSafeCache.MaxCache = _threadSafeCache.Count - 1;
+                        // A successful reload stamps a valid item as just used and lowers the
+                        // capacity to one below the current count, which evicts invalid and then
+                        // oldest items. The original capacity is then restored. With two or fewer
+                        // items nothing is evicted.
+                        var maxCache = _threadSafeCache.MaxCache;
+                        if (item.Valid) item.LastUsed = Environment.TickCount;
+                        if (_threadSafeCache.Count > 2)
+                        {
+                            _threadSafeCache.MaxCache = _threadSafeCache.Count - 1;
+                            _threadSafeCache.MaxCache = maxCache;
+                        }
                         if(!item.Valid)Logging.Instance.LogVerbose(String.Format("Invalid item in cache of {0} items...", _threadSafeCache.Count), item);
                     }
                     // An item that is still invalid keeps its old last-used time, so eviction
@@ -105,8 +111,7 @@ namespace PRITEDEX.Freedom.Service
                             Logging.Instance.LogInformation("Invalid item in cache.");
                             var maxCache = _threadSafeCache.MaxCache;
                             // Lowers the capacity one item at a time and reloads until the item is
-                            // valid. The original capacity is restored when the loop stops at one
-                            // item or when the reload fails.
+                            // valid. The original capacity is restored once the loop ends.
                             do
                             {
                                 if (_threadSafeCache.MaxCache == 1 || _threadSafeCache.Count <= 1)
@@ -124,6 +129,7 @@ namespace PRITEDEX.Freedom.Service
                                 }
 
                             } while (!item.Valid);
+                            _threadSafeCache.MaxCache = maxCache;
                         }
                     }else
                     {
@@ -230,20 +236,16 @@ namespace PRITEDEX.Freedom.Service
 
             public void RemoveOldest()
             {
-                // Picks the item with the smallest last-used value below the current tick count.
-                // Items stamped at or after this tick are never chosen.
-                var now = Environment.TickCount;
-                J key = default(J);
+                // Picks the item with the smallest last-used value.
+                ICachedItem<J, S> oldest = null;
                 foreach (var item in _cache.Values)
                 {
-                    if (item.LastUsed < now)
+                    if (oldest == null || item.LastUsed < oldest.LastUsed)
                     {
-                        now = item.LastUsed;
-                        key = item.Key;
+                        oldest = item;
                     }
                 }
-                // A key equal to default(J) is never removed.
-                if(key != null && !key.Equals(default(J)))RemoveFromCache(key);
+                if (oldest != null) RemoveFromCache(oldest.Key);
             }
 
             public int RemoveInvalid()
@@ -260,7 +262,7 @@ namespace PRITEDEX.Freedom.Service
                 }
                 for (var j = 0; j < i; j++)
                 {
-                    RetrieveFromCache(invalidKeys[j]);
+                    RemoveFromCache(invalidKeys[j]);
                 }
                 return i;
             }
