@@ -280,6 +280,9 @@ namespace PRITEDEX.Freedom.Service
 
             if (s_flightLogWriter == null) {
                 StartFlightLog(gpsData);
+                if (s_flightLogWriter == null) {
+                    return;
+                }
             }
 
             // check if we are allowed to log the current gpsData
@@ -686,11 +689,13 @@ namespace PRITEDEX.Freedom.Service
                 GpsData[] data = GetFlightLogDataForFlightLog(log);
                 if (data != null) {
                     gpsDataArr.Add(data);
+                } else {
+                    gpsDataArr.Add(new GpsData[] {});
                 }
             }
 
-            // Empty logs are removed from both lists in step so indices stay matched. This assumes
-            // no log was dropped for null data earlier, which could otherwise shift the pairing.
+            // Empty logs are removed from both lists in step so indices stay matched. Logs whose
+            // data came back null were added as empty, so they are removed here as well.
             for (int i = 0; i < gpsDataArr.Count; ++i) {
                 if (gpsDataArr[i].Length == 0) {
                     flightLogs.RemoveAt(i);
