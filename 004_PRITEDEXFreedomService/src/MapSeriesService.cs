@@ -88,7 +88,7 @@ public class MapSeriesService
             foreach (var zoomLevel in series.ZoomLevels)
             {
                 zoomIds.Add(zoomLevel.Id);
-                zoomLevel.RelatedGroups = [];
+                zoomLevel.RelatedGroups ??= [];
             }
             // Any series sharing the current user default's projection replaces it, so the last
             // such series in list order wins.
@@ -125,10 +125,10 @@ public class MapSeriesService
     public void SetDefaultMapSeries(MapSeries series)
     {
         _mapSeriesList.UpdateUserDefault(series);
-        _deviceSettings.Save();
         // The id 0 entry is never written to the settings as the current code.
         if (series.Id != 0)
             _deviceSettings.CurrentMapSeriesCode = series.Code;
+        _deviceSettings.Save();
     }
 
     /// <summary>
