@@ -23,6 +23,10 @@ namespace PRITEDEX.Freedom.Service
         [DllImport("version.dll")]
         private static extern bool VerQueryValue(byte[] pBlock,
                                 string pSubBlock, out string pValue, out uint len);
+
+        [DllImport("version.dll")]
+        private static extern bool VerQueryValue(byte[] pBlock,
+                                string pSubBlock, out IntPtr pValue, out uint len);
  
         [DllImport("version.dll")]
         private static unsafe extern bool VerQueryValue(byte[] pBlock,
@@ -41,6 +45,7 @@ namespace PRITEDEX.Freedom.Service
             if (length == 0 ) return "";
  
             byte[] buf = new byte[length];
+            fixed (byte* pinned = buf)
             if (GetFileVersionInfo(path, handle, length, buf))
             {
                 uint l;
@@ -53,10 +58,10 @@ namespace PRITEDEX.Freedom.Service
                         string fname = @"\StringFileInfo\" +
                             translation[0].ToString("X4") + translation[1].ToString("X4") +
                             @"\OriginalFilename";
-                        string value;
+                        IntPtr value;
  
                         if (VerQueryValue(buf, fname, out value, out l))
-                            str = value;
+                            str = Marshal.PtrToStringAnsi(value);
                     }
             }
             if (str == null) str = "";
