@@ -228,8 +228,8 @@ namespace PRITEDEX.Freedom.Service
 
             //Get indexes of four surrounding wind data points                        
 
-            int x = (int)lat;
-            int y = (int)lon;
+            int x = (int)Math.Floor(lat);
+            int y = (int)Math.Floor(lon);
 
             float fractionX = Math.Abs(lat - x);
             float fractionY = Math.Abs(lon - y);
@@ -264,17 +264,19 @@ namespace PRITEDEX.Freedom.Service
         /// </summary>
         public WindPoint GetPointAt(float lat, float lon, Distance altitude)
         {
-            float feet = altitude.GetValue(DistanceUnit.Feet);
+            float feet = Math.Max(_altitudes[0], Math.Min(_altitudes[_altitudes.Length - 1], altitude.GetValue(DistanceUnit.Feet)));
 
             //Altitudes available in the category files
-            int below = GetAltitudeCategoryBelow(feet);
+            int index = 0;
+            while (index < _altitudes.Length - 2 && _altitudes[index + 1] <= feet) index++;
+            int below = _altitudes[index];
             WindPoint one = GetPointAt(lat, lon, below.ToString());
 
-            int above = GetAltitudeCategoryAbove(feet);
+            int above = _altitudes[Math.Min(index + 1, _altitudes.Length - 1)];
             WindPoint two = GetPointAt(lat, lon, above.ToString());
 
             float alt = (float)(above - below);
-            float frac = (feet - below) / alt;
+            float frac = alt > 0 ? (feet - below) / alt : 0f;
 
             WindPoint summary = new WindPoint(
                 one.SouthToNorth * (1 - frac) + two.SouthToNorth * frac,
@@ -295,11 +297,11 @@ namespace PRITEDEX.Freedom.Service
         }
 
         /// <summary>
-        /// Smallest level strictly above feet, or 0 when none is.
+        /// Smallest level strictly above feet, or the highest level when none is.
         /// </summary>
         int GetAltitudeCategoryAbove(float feet)
         {
-            int above = 0;
+            int above = _altitudes[_altitudes.Length - 1];
             for (int index = _altitudes.Length - 1; index >= 0; index--)
             {
                 int altitude = _altitudes[index];
@@ -310,11 +312,11 @@ namespace PRITEDEX.Freedom.Service
         }
 
         /// <summary>
-        /// Largest level strictly below feet, or 0 when none is.
+        /// Largest level strictly below feet, or the lowest level when none is.
         /// </summary>
         int GetAltitudeCategoryBelow(float feet)
         {
-            int below = 0;
+            int below = _altitudes[0];
             for (int index = 0; index < _altitudes.Length; index++)
             {
                 int altitude = _altitudes[index];
