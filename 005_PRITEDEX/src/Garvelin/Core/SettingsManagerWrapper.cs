@@ -226,7 +226,11 @@ namespace Garvelin.Core
             }
 
             // use a fallback auth token until we get one from the server
-            currentServerConfig.OAuth2AuthorityUrl = GetFallbackAuthTokenUrlFor(currentServerConfig);
+            var fallbackAuthTokenUrl = GetFallbackAuthTokenUrlFor(currentServerConfig);
+            if (fallbackAuthTokenUrl != null)
+            {
+                currentServerConfig.OAuth2AuthorityUrl = fallbackAuthTokenUrl;
+            }
 
             try
             {
@@ -256,11 +260,11 @@ namespace Garvelin.Core
 
         private IOAuthServiceProfile GetOAuthServiceProfile()
         {
-			// Blocks on the async reload when no authority is known; calling this from a thread
-			// that the awaited work needs can deadlock.
+			// Blocks on the async reload when no authority is known; the reload runs on the
+			// thread pool so its continuations do not need the calling thread.
 			if (string.IsNullOrEmpty(NetworkSettings.Current.OAuth2AuthorityUrl))
 			{
-				ReloadRemoteSettings(CancellationToken.None).Wait();
+				Task.Run(() => ReloadRemoteSettings(CancellationToken.None)).Wait();
 			}
 
 			// AuthorityUrl can still be null or empty if no fallback exists and the remote lookup
@@ -326,7 +330,7 @@ namespace Garvelin.Core
             }
             else
             {
-                // Null means no fallback; the caller then writes null into OAuth2AuthorityUrl.
+                // Null means no fallback; the caller then keeps the existing OAuth2AuthorityUrl.
                 return null;
             }
         }
