@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Globalization;
 using Garvelin.Common;
 using Garvelin.Core;
 using System.Xml.Linq;
@@ -123,6 +124,12 @@ namespace Garvelin.iOS.Settings
 
 						case "JourneyLogExportFormatFeature":
                             var journeylogFeature = element.FromXElement<JourneyLogExportFormatFeature>();
+                            if (journeylogFeature != null && journeylogFeature.ExportColumns != null && element.Element("ExportColumns") != null)
+                            {
+                                // the serializer keeps the constructor's default columns ahead of the configured ones
+                                var defaultColumnCount = new JourneyLogExportFormatFeature().ExportColumns.Count;
+                                journeylogFeature.ExportColumns.RemoveRange(0, Math.Min(defaultColumnCount, journeylogFeature.ExportColumns.Count));
+                            }
                             if (journeylogFeature != null)
                             {
                                 if (!fSettings.SpecialFeatures.Contains(journeylogFeature))
@@ -224,13 +231,13 @@ namespace Garvelin.iOS.Settings
                 // result is then discarded.
                 var waypointArrivalTime = getWaypointArrivalTime (i);
               
-                // Numbers use the current culture's ToString, so a comma decimal separator can
-                // appear in the URL. Only the name is URL-encoded.
+                // Numbers are formatted with the invariant culture, so the decimal separator is
+                // always a dot. Only the name is URL-encoded.
                 var urlTemplate = this.WaypointFormat
-                                      .Replace(LatitudeKey, waypoint.Location.Latitude.ToString())
-                                      .Replace(LongitudeKey, waypoint.Location.Longitude.ToString())
-                                      .Replace(AltitudeMetresKey, waypoint.Location.AltitudeMetres.ToString())
-                                      .Replace(AltitudeFeetKey, waypoint.Location.AltitudeDistance.Feet.ToString())
+                                      .Replace(LatitudeKey, waypoint.Location.Latitude.ToString(CultureInfo.InvariantCulture))
+                                      .Replace(LongitudeKey, waypoint.Location.Longitude.ToString(CultureInfo.InvariantCulture))
+                                      .Replace(AltitudeMetresKey, waypoint.Location.AltitudeMetres.ToString(CultureInfo.InvariantCulture))
+                                      .Replace(AltitudeFeetKey, waypoint.Location.AltitudeDistance.Feet.ToString(CultureInfo.InvariantCulture))
                                       .Replace(WaypointNameKey, waypoint!=null && waypoint.Name!=null? System.Web.HttpUtility.UrlEncode(waypoint.Name) : "")
                                       .Replace(ArrivalTimeKey, targetArrivalTime == null? "": waypointArrivalTime.ToString("yyyyMMddHHmmss"));
 
