@@ -286,8 +286,8 @@ namespace PRITEDEX.Freedom.Settings
 				result.Add(setting);
 			}
 
-			// The comparison uses y minus x, so higher Order values come first.
-			result.Sort((x, y) => y.Order - x.Order);
+			// The comparison is ascending, so lower Order values come first.
+			result.Sort((x, y) => x.Order.CompareTo(y.Order));
 
 			return result;
 		}
