@@ -71,7 +71,15 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
         /// </summary>
         private async Task ProcessQueue()
         {
-            await LoadQueueFromStorage();
+            try
+            {
+                await LoadQueueFromStorage();
+            }
+            catch
+            {
+                _cancellationComplete.Release();
+                throw;
+            }
             try
             {
                 await _auditQueueProcessor.ProcessQueueAsync(_cancellationTokenSource.Token);
