@@ -20,11 +20,12 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
         private readonly ConcurrentBag<CreateAuditEntryRequest> _unprocessableEntries = new();
         private readonly SemaphoreSlim _itemLimiter = new(MaxItems, MaxItems);
         private const int MaxItems = 10000;
+        private int _itemsOverLimit;
 
         /// <summary>
         /// Pending count is derived from the free permits, e.g. 9990 free gives 10 pending.
         /// </summary>
-        public int Count => MaxItems - _itemLimiter.CurrentCount;
+        public int Count => MaxItems - _itemLimiter.CurrentCount + Volatile.Read(ref _itemsOverLimit);
         
         public void EnqueueAddAuditEntry(CreateAuditEntryRequest request)
         {
@@ -45,7 +46,7 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
                 return false;
             // A permit is released only after a successful dequeue, so failed attempts never
             // inflate the limit.
-            _itemLimiter.Release();
+            ReleaseSlot();
             return true;
         }
 
@@ -53,8 +54,21 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
         {
             if (!_auditEventQueue.TryDequeue(out request))
                 return false;
-            _itemLimiter.Release();
+            ReleaseSlot();
             return true;
+        }
+
+        /// <summary>
+        /// A held permit is given back first, so the processor's re-enqueue after a failed send
+        /// finds one even when more than the limit was loaded; items loaded over the limit are
+        /// counted off once no permit is held.
+        /// </summary>
+        private void ReleaseSlot()
+        {
+            if (_itemLimiter.CurrentCount < MaxItems)
+                _itemLimiter.Release();
+            else
+                Interlocked.Decrement(ref _itemsOverLimit);
         }
 
         public void AddUnprocessableEntry(CreateAuditEntryRequest unprocessableEntries) =>
@@ -64,21 +78,23 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
             _unprocessableEvents.Add(unprocessableEvents);
 
         /// <summary>
-        /// A null state, or null lists, load as empty. Loading more than the limit blocks here.
+        /// A null state, or null lists, load as empty. Items beyond the limit load without blocking.
         /// </summary>
         public void LoadFromState(AuditQueueState? state)
         {
             var entryRequests = state?.Entries ?? new List<CreateAuditEntryRequest>();
             foreach (var entry in entryRequests)
             {
-                _itemLimiter.Wait();
+                if (!_itemLimiter.Wait(0))
+                    Interlocked.Increment(ref _itemsOverLimit);
                 _auditEntryQueue.Enqueue(entry);
             }
             
             var eventRequests = state?.Events ?? new List<CreateAuditEventRequest>();
             foreach (var auditEvent in eventRequests)
             {
-                _itemLimiter.Wait();
+                if (!_itemLimiter.Wait(0))
+                    Interlocked.Increment(ref _itemsOverLimit);
                 _auditEventQueue.Enqueue(auditEvent); 
             }
         }
