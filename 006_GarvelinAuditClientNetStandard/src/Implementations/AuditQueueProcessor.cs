@@ -94,9 +94,9 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
             // Null means that queue was empty; an empty pass pauses for 250 ms.
             if (entrySendResult == null && eventSendResult == null) return QueueProcessResult.NoData;
 
-            // With only one queue non-empty the other result is null, so this branch needs both
-            // sends to succeed.
-            if (entrySendResult == RequestSendResult.Ok && eventSendResult == RequestSendResult.Ok)
+            // With only one queue non-empty the other result is null, which counts as success here.
+            if ((entrySendResult ?? RequestSendResult.Ok) == RequestSendResult.Ok
+                && (eventSendResult ?? RequestSendResult.Ok) == RequestSendResult.Ok)
             {
                 _sequentialRetryCount = 0;
                 return QueueProcessResult.Ok;
