@@ -16,10 +16,11 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
     public class HttpClientManager : IHttpClientManager, IDisposable
     {
         /// <summary>
-        /// Swapped by the timer under _lock; Post reads it without the lock, so a request may use a
-        /// client that is being disposed.
+        /// Swapped by the timer under _lock; Post reads it under the lock and counts itself in
+        /// _inFlight, and the timer skips a refresh while any request is running.
         /// </summary>
         private HttpClient? _httpClient;
+        private int _inFlight;
         private readonly Timer _timer;
         private readonly AuditClientOptions _auditClientOptions;
         private readonly object _lock = new();
@@ -48,16 +49,33 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
             // token sends "Bearer " with nothing after it.
             message.Headers.Add("Authorization", $"Bearer {_auditClientOptions.AccessToken}");
             HttpResponseMessage responseMessage;
-            if (request is not null)
+            HttpClient client;
+            lock (_lock)
             {
-                var requestJson = JsonSerializer.Serialize(request);
-                using var httpContent = new StringContent(requestJson, Encoding.UTF8, "application/json");
-                message.Content = httpContent;
-                responseMessage = await _httpClient!.SendAsync(message);
+                _inFlight++;
+                client = _httpClient!;
             }
-            else
+
+            try
             {
-                responseMessage = await _httpClient!.SendAsync(message);
+                if (request is not null)
+                {
+                    var requestJson = JsonSerializer.Serialize(request);
+                    using var httpContent = new StringContent(requestJson, Encoding.UTF8, "application/json");
+                    message.Content = httpContent;
+                    responseMessage = await client.SendAsync(message);
+                }
+                else
+                {
+                    responseMessage = await client.SendAsync(message);
+                }
+            }
+            finally
+            {
+                lock (_lock)
+                {
+                    _inFlight--;
+                }
             }
 
             if (!responseMessage.IsSuccessStatusCode)
@@ -77,6 +95,7 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
             HttpClient? oldClient;
             lock (_lock)
             {
+                if (_inFlight > 0) return;
                 oldClient = _httpClient;
                 _httpClient = BuildHttpClient();
             }
