@@ -322,12 +322,12 @@ namespace Garvelin.Components.Microservice.TokenExchange
                 if (!revoked && !loginRequired)
                 {
                     SentryBreadcrumb("CAE - restarting timer");
-                    // This restarts with a 300 s due time and a 1 s period. Because the next tick
+                    // This restarts with a 300 s due time and a 300 s period. Because the next tick
                     // pauses the timer again right away, the period only matters if that tick
                     // returns early (offline, no credentials, not SSO), and then it re-fires every
-                    // second.
+                    // 300 seconds.
                     _timer.Change(TimeSpan.FromSeconds(IDP_TOKEN_EXCHANGE_INTERVAL_SECONDS),
-                        TimeSpan.FromSeconds(1));
+                        TimeSpan.FromSeconds(IDP_TOKEN_EXCHANGE_INTERVAL_SECONDS));
                 }
 
             }

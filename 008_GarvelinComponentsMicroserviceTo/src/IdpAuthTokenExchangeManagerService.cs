@@ -190,12 +190,12 @@ namespace Garvelin.Components.Microservice.TokenExchange
                 // so polling stops for good until it is started again.
                 if (!sessionRevoked)
                 {
-                    // The next check runs one interval from now. The 1-second period only applies
-                    // while offline, because each online tick pauses the timer and then sets the
-                    // due time again here.
+                    // The next check runs one interval from now. The period only applies while
+                    // offline, because each online tick pauses the timer and then sets the due time
+                    // again here.
                     _timer.Change(
                             TimeSpan.FromSeconds(_settingsManager.IdpTokenExchangeIntervalSeconds),
-                            TimeSpan.FromSeconds(1));
+                            TimeSpan.FromSeconds(_settingsManager.IdpTokenExchangeIntervalSeconds));
                 }
             }
         }
