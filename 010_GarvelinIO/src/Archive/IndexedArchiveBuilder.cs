@@ -23,7 +23,7 @@ namespace Garvelin.IO.Archive
             if (!_outputStream.CanWrite)
                 throw new InvalidOperationException("Cannot write to a stream");
 
-            _contentHeadersStream = File.Create(FileHelper.GetTempFileName());
+            _contentHeadersStream = File.Create(FileHelper.GetTempFileName(), 4096, FileOptions.DeleteOnClose);
 
             // Reserves the header slot so chunk offsets are final as they are written; the first
             // chunk starts at ArchiveHeader.Size.
@@ -107,7 +107,15 @@ namespace Garvelin.IO.Archive
 
         public void Dispose()
         {
-            FinaliseArchive();
+            try
+            {
+                FinaliseArchive();
+            }
+            finally
+            {
+                _outputStream.Close();
+                _contentHeadersStream.Close();
+            }
         }
 
         /// <summary>
