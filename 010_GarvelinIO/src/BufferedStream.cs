@@ -40,8 +40,7 @@ namespace Garvelin.IO
 
         public override bool CanWrite
         {
-            // Reports no write support even though Write still forwards to the wrapped stream.
-            get { return false; }
+            get { return _stream.CanWrite; }
         }
 
         public override long Length
