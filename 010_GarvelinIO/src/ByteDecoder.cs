@@ -30,26 +30,30 @@ namespace Garvelin.IO
 
             int i = 4;
             int j = 0;
-            for (; i < _bytes.Length; ++i)
+            for (; i <= _bytes.Length; ++i)
             {
-                bytes.Add(_bytes[i]);
-                ++j;
-
                 if (j == arrayLength)
                 {
                     data.Add(bytes.ToArray());
 
                     // A new prefix is read only when bytes remain after a finished array; e.g.
                     // [2][a b][1][c] gives {a b} and {c}.
-                    if (i < _bytes.Length - 1)
+                    if (i < _bytes.Length)
                     {
                         j = 0;
                         bytes.Clear();
-                        arrayLength = BitConverter.ToInt32(_bytes, i + 1);
+                        arrayLength = BitConverter.ToInt32(_bytes, i);
                         // Skips the 4 prefix bytes; the loop's ++i then lands on the first data
                         // byte.
-                        i += 4;
+                        i += 3;
                     }
+                    continue;
+                }
+
+                if (i < _bytes.Length)
+                {
+                    bytes.Add(_bytes[i]);
+                    ++j;
                 }
             }
             return data;
