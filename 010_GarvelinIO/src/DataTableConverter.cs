@@ -56,10 +56,10 @@ namespace Garvelin.IO {
                 else
                     field.Add(c);
             }
-            // The last field is added only when it has characters, so a line ending in a delimiter
-            // has one field fewer than its delimiters imply. This field is not trimmed.
-            if (field.Count > 0)
-                row.Add(new string(field.ToArray()));
+            // The last field is added when it has characters or follows a delimiter, so a line
+            // ending in a delimiter keeps its empty last field. This field is trimmed like the others.
+            if (field.Count > 0 || row.Count > 0)
+                row.Add(new string(field.ToArray()).Trim());
             return rows;
         }
 
@@ -128,9 +128,10 @@ public class DelimitedTextWriter {
             using (var stream = new System.IO.MemoryStream())
             {
                 new DelimitedTextWriter(data, delimiter).Write(stream);
-                // The writer emits a UTF-8 byte order mark, so the returned string may start with
-                // that mark.
-                return System.Text.Encoding.UTF8.GetString(stream.ToArray());
+                // The writer emits a UTF-8 byte order mark, which is removed from the returned
+                // string.
+                string text = System.Text.Encoding.UTF8.GetString(stream.ToArray());
+                return text.Length > 0 && text[0] == '\uFEFF' ? text.Substring(1) : text;
             }
         }
 
