@@ -107,8 +107,8 @@ namespace Garvelin.IO {
 
         public static void WriteAllBytes(string path, byte[] bytes)
         {
-            // OpenWrite does not truncate, so a longer existing file keeps its trailing bytes.
-            using (var stream = File.OpenWrite(path))
+            // FileMode.Create truncates an existing file before the new bytes are written.
+            using (var stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
                 stream.Write(bytes, 0, bytes.Length);
         }
 
