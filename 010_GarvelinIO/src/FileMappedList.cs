@@ -166,7 +166,10 @@ namespace Garvelin.IO
 
         public void Dispose()
         {
-            _stream.Close();
+            if (_stream != null)
+            {
+                _stream.Close();
+            }
             GC.SuppressFinalize(this);
         }
 
