@@ -45,7 +45,7 @@ namespace Garvelin.IO
                 zipOutputStream.SetLevel(COMPRESSION_LEVEL);
                 foreach (string inputFilename in inputFilenames)
                 {
-                    using (var input = new FileStream(inputFilename, FileMode.Open))
+                    using (var input = new FileStream(inputFilename, FileMode.Open, FileAccess.Read))
                     {
                         zipOutputStream.PutNextEntry(new ZipEntry(Path.GetFileName(inputFilename)));
                         // Each file is freshly opened, so this only rewinds an already-zero
@@ -66,7 +66,7 @@ namespace Garvelin.IO
 
         public static void Inflate(string zippedFilename, string outputFoldername, string password)
         {
-            using (var input = new FileStream(zippedFilename, FileMode.Open))
+            using (var input = new FileStream(zippedFilename, FileMode.Open, FileAccess.Read))
             {
                 var zipFile = new ZipFile(input);
                 if (!string.IsNullOrEmpty(password))
@@ -91,6 +91,11 @@ namespace Garvelin.IO
                     }
                     else
                     {
+                        string targetFolder = Path.GetDirectoryName(targetFilename);
+                        if (!string.IsNullOrEmpty(targetFolder))
+                        {
+                            Directory.CreateDirectory(targetFolder);
+                        }
                         using (var output = new FileStream(targetFilename, FileMode.Create))
                         {
                             Copy(zipFile.GetInputStream(outputEntry), output);
@@ -143,6 +148,8 @@ namespace Garvelin.IO
             }
             catch (Exception)
             {
+                output.Dispose();
+                throw;
             }
             return output;
         }
