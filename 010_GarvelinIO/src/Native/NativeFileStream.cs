@@ -12,6 +12,7 @@ namespace Garvelin.IO.Native
     {
         private readonly FileAccess _access;
         private readonly IntPtr _handle;
+        private bool _disposed;
 
         [NotNull]
         public static NativeFileStream OpenRead(string path)
@@ -56,8 +57,9 @@ namespace Garvelin.IO.Native
             {
                 // The handle is closed only on an explicit dispose. Errors from closing are logged
                 // and swallowed so that base disposal still runs.
-                if (disposing)
+                if (disposing && !_disposed)
                 {
+                    _disposed = true;
                     var success = NativeFile.CloseHandle(_handle);
                 }
             }
@@ -113,11 +115,11 @@ namespace Garvelin.IO.Native
             fixed (byte* pBuffer = buffer)
             {
                 int n;
-                // A failed ReadFile returns 0, the same as end of file, so callers cannot tell the
-                // two apart.
+                // A failed ReadFile throws, so callers can tell it apart from end of file, which
+                // returns 0.
                 if (NativeFile.ReadFile(_handle, pBuffer + offset, count, &n, 0))
                     return n;
-                return 0;
+                throw new IOException("Could not read from file. Win32 error code: " + NativeFile.GetLastError());
             }
         }
 
@@ -135,7 +137,12 @@ namespace Garvelin.IO.Native
 
         public override void SetLength(long value)
         {
-            if (!NativeFile.SetEndOfFile(_handle))
+            var position = Position;
+            Seek(value, SeekOrigin.Begin);
+            var ok = NativeFile.SetEndOfFile(_handle);
+            if (position < value)
+                Seek(position, SeekOrigin.Begin);
+            if (!ok)
                 throw new IOException("Could not set end of file. Win32 error code: " + NativeFile.GetLastError());
         }
 
