@@ -75,9 +75,16 @@ namespace Garvelin.IO {
         public static byte[] ReadBytes([NotNull] this Stream stream, int length)
         {
             byte[] bytes = new byte[length];
-            // The result of Read is ignored, so a short read leaves trailing zero bytes in the
-            // returned array.
-            stream.Read(bytes, 0, length);
+            // Read is repeated until length bytes have arrived; if the stream ends first, the
+            // rest of the array stays zero (readers of whole tiles rely on that).
+            int offset = 0;
+            while (offset < length)
+            {
+                int read = stream.Read(bytes, offset, length - offset);
+                if (read <= 0)
+                    break;
+                offset += read;
+            }
             return bytes;
         }
 
@@ -95,23 +102,25 @@ namespace Garvelin.IO {
         public static void Copy([NotNull] Stream source, uint sourceStart, long length, [NotNull] Stream destination)
         {
             source.Seek(sourceStart, SeekOrigin.Begin);
-            // Below 4 MB the length is copied exactly. At or above 4 MB, copying continues to the
-            // source end and ignores length.
+            // Below 4 MB the length is copied in one piece. At or above 4 MB, it is copied in
+            // 4 MB chunks up to length.
             if (length < 4 * 1024 * 1024)
             {
-                // A short read here is padded with zeros, because of how the length-only ReadBytes
-                // works.
+                // A source that ends early is padded with zeros here, because of how the
+                // length-only ReadBytes works.
                 byte[] buffer = ReadBytes(source, (int)length);
                 destination.Write(buffer, 0, buffer.Length);
             }
             else
             {
                 var buffer = new byte[4 * 1024 * 1024];
-                int read = source.Read(buffer, 0, buffer.Length);
+                long remaining = length;
+                int read = source.Read(buffer, 0, (int)System.Math.Min(buffer.Length, remaining));
                 while (read > 0)
                 {
                     destination.Write(buffer, 0, read);
-                    read = source.Read(buffer, 0, buffer.Length);
+                    remaining -= read;
+                    read = remaining > 0 ? source.Read(buffer, 0, (int)System.Math.Min(buffer.Length, remaining)) : 0;
                 }
             }
         }
