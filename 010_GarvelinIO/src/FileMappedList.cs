@@ -182,9 +182,9 @@ namespace Garvelin.IO
         /// </summary>
         public void Sort(Comparison<T> comparer)
         {
-            using (var bufferHigh = File.Create(FileHelper.GetTempFileName()))
-            using (var bufferLow = File.Create(FileHelper.GetTempFileName()))
-            using (var bufferEqual = File.Create(FileHelper.GetTempFileName()))
+            using (var bufferHigh = File.Create(FileHelper.GetTempFileName(), 4096, FileOptions.DeleteOnClose))
+            using (var bufferLow = File.Create(FileHelper.GetTempFileName(), 4096, FileOptions.DeleteOnClose))
+            using (var bufferEqual = File.Create(FileHelper.GetTempFileName(), 4096, FileOptions.DeleteOnClose))
             {
                 // Despite the names, bufferHigh receives items comparing below the pivot and comes
                 // first, so the result is ascending by comparer.

@@ -44,10 +44,11 @@ namespace Garvelin.IO
                 T pivot =
                     ValueTypeHelper.BufferToStruct<T>(StreamHelper.ReadBytes(fileToSort, entrySize), 0);
 
-                using (var higherItems = File.Create(FileHelper.GetTempFileName()))
-                using (var lowerItems = File.Create(FileHelper.GetTempFileName()))
+                using (var higherItems = File.Create(FileHelper.GetTempFileName(), 4096, FileOptions.DeleteOnClose))
+                using (var lowerItems = File.Create(FileHelper.GetTempFileName(), 4096, FileOptions.DeleteOnClose))
                 {
                     fileToSort.Seek(0, SeekOrigin.Begin);
+                    bool equalToLower = false;
 
                     // Compare all items (but take pivot bounds).
                     while (fileToSort.Position != dataLength)
@@ -60,8 +61,14 @@ namespace Garvelin.IO
                         // Exclude pivot item.
                         if (fileToSort.Position != pivotPosition + entrySize)
                         {
-                            // If value is below pivot - push into lowerItems otherwise higherItems.
-                            StreamHelper.WriteBytes(comparer(currentValue, pivot) < 0 ? lowerItems : higherItems,
+                            // If value is below pivot - push into lowerItems, above - into higherItems;
+                            // values equal to the pivot alternate between both.
+                            int comparison = comparer(currentValue, pivot);
+                            if (comparison == 0)
+                            {
+                                equalToLower = !equalToLower;
+                            }
+                            StreamHelper.WriteBytes(comparison < 0 || (comparison == 0 && equalToLower) ? lowerItems : higherItems,
                                 ValueTypeHelper.StructToBuffer(currentValue));
                         }
                     }
@@ -74,8 +81,8 @@ namespace Garvelin.IO
                     // Push sorted items into original fileToSort.
                     fileToSort.Seek(0, SeekOrigin.Begin);
 
-                    // Result order: lower items, pivot, then higher items, which include those
-                    // equal to the pivot.
+                    // Result order: lower items, pivot, then higher items; items equal to the pivot
+                    // may be in either part.
                     StreamHelper.Copy(lowerItems, 0, lowerItems.Length, fileToSort);
                     StreamHelper.WriteBytes(fileToSort, ValueTypeHelper.StructToBuffer(pivot));
                     StreamHelper.Copy(higherItems, 0, higherItems.Length, fileToSort);
