@@ -12,7 +12,7 @@ namespace Garvelin.IO.Validation
         /// </summary>
         public static string Md5(string path)
         {
-            using (var file = new FileStream(path, FileMode.Open))
+            using (var file = new FileStream(path, FileMode.Open, FileAccess.Read))
             using (var md5 = new MD5CryptoServiceProvider())
             {
                 byte[] retVal = md5.ComputeHash(file);
