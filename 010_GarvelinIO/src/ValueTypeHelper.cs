@@ -129,7 +129,7 @@ namespace Garvelin.IO
         public static T[] BufferToStructArray<T>([NotNull] byte[] buffer, int startIndex) where T : struct
         {
             var structSize = GetSize<T>();
-            return BufferToStructArray<T>(buffer, startIndex, (buffer.Length - startIndex)/structSize, structSize);
+            return BufferToStructArray<T>(buffer, startIndex, (buffer.Length - startIndex*structSize)/structSize, structSize);
         }
 
         /// <summary>
