@@ -189,9 +189,14 @@ namespace CoreGraphics
 
         public void DrawPath(CGPathDrawingMode mode)
         {
-            // FillPath replaces _path, so the same path is put back for the stroke below. Every
-            // mode strokes, and only FillStroke fills first.
-            if (mode == CGPathDrawingMode.FillStroke)
+            // FillPath replaces _path, so the same path is put back for the stroke below. Fill
+            // only fills, the other modes stroke, and FillStroke and EOFillStroke fill first.
+            if (mode == CGPathDrawingMode.Fill)
+            {
+                FillPath();
+                return;
+            }
+            if (mode == CGPathDrawingMode.FillStroke || mode == CGPathDrawingMode.EOFillStroke)
             {
                 var tempPath = _path;
                 FillPath();
