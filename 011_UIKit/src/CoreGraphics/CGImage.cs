@@ -12,10 +12,9 @@ namespace CoreGraphics
 
         internal static CGImage FromBytes(byte[] bytes)
         {
-            using (var m = new MemoryStream(bytes))
-            {
-                return new CGImage(Image.FromStream(m));                
-            }
+            // GDI+ reads from the stream for the lifetime of the image, so it stays open.
+            var m = new MemoryStream(bytes);
+            return new CGImage(Image.FromStream(m));
         }
 
         public CGImage(Image image)
