@@ -148,6 +148,7 @@ namespace CoreGraphics
                                 (float)cpx, (float)cpy,
                 (float)cpx, (float)cpy,
                                 (float)x, (float)y);
+            _previousPoint = new CGPoint(x, y);
         }
 
         public void AddCurveToPoint(nfloat cpx1, nfloat cpy1, nfloat cpx2, nfloat cpy2, nfloat x, nfloat y)
@@ -157,6 +158,7 @@ namespace CoreGraphics
                             (float)cpx1, (float)cpy1,
                             (float)cpx2, (float)cpy2,
                            (float)x, (float)y);
+            _previousPoint = new CGPoint(x, y);
         }
 
 	    public void AddElipseInRect(CGRect rect)
