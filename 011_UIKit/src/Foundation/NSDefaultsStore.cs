@@ -123,11 +123,11 @@ namespace Foundation
 
             lock (Items)
             {
+                // Values builds the dictionary from Items if it was never read, so it is read
+                // before Items is cleared.
+                var keys = Values.Keys;
                 Items.Clear();
 
-                // _values is used directly. If Values was never read it is null and this line
-                // throws.
-                var keys = _values.Keys;
                 foreach (var key in keys)
                 {
                     var setting = new KeyValuePair(key, _values[key]);
