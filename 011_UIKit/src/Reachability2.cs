@@ -8,7 +8,7 @@ public class Reachability2
 
     public event EventHandler<ReachabilityEventArgs> ReachabilityUpdated;
 
-    private bool _networkIsAvailable = true;
+    private bool _networkIsAvailable = false;
     private Timer _initialTimer = new Timer();
 
     public bool IsReachable
