@@ -67,7 +67,7 @@ namespace UIKit
             {
                 var button = new Button()
                 {
-                    Text = ViewControllers[_viewControllers.Count - 1].Title,
+                    Text = ViewControllers[1].Title,
                     Height = _navigationControllerNavigationBar.LeftPanel.Height
                 };
 
