@@ -107,9 +107,9 @@ namespace Garvelin.ThunderCloud.Storage.Historical
             string relativeKey;
             try
             {
-                // If filePath is rooted, Path.Combine returns filePath alone and parentDir is
-                // dropped.
-                relativeKey = Path.Combine(parentDir, filePath);
+                // Leading slashes are trimmed first, since for a rooted filePath Path.Combine
+                // would return filePath alone and drop parentDir.
+                relativeKey = Path.Combine(parentDir, filePath.TrimStart('/', '\\'));
             }
             catch (ArgumentException e)
             {
