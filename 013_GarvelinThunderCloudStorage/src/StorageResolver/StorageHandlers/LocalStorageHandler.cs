@@ -240,6 +240,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
             }
             var seekableStream = new MemoryStream();
             await contentStream.CopyToAsync(seekableStream);
+            seekableStream.Position = 0;
             return seekableStream;
         }
 
@@ -289,9 +290,12 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
             {
                 Directory.CreateDirectory(directory);
             }
-            // An existing destination is deleted before the source's existence is checked. With
-            // overwriting allowed and a missing source, the destination is lost and the call still
-            // throws.
+            // The source's existence is checked before an existing destination is deleted, so a
+            // missing source leaves the destination untouched.
+            if (!File.Exists(sourceFilePath))
+            {
+                throw new FileNotFoundException($"Couldn't find file at location \"{currentKey}\"");
+            }
             if (File.Exists(destinationFilePath))
             {
                 if (allowOverwriting)
@@ -327,13 +331,13 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
                 throw new ValidationException($"Filename does not pass validation checks: \"{destKey}\".");
             }
             // Validate paths
-            if (!await UserFileExists(srcFilePath))
+            if (!File.Exists(srcFilePath))
             {
                 throw new ValidationException($"File does not exist: \"{srcFilePath}\"");
             }
             // Copying never overwrites. An existing destination is rejected here, and File.Copy
             // without overwrite would also throw if one appeared in between.
-            if (await UserFileExists(destFilePath))
+            if (File.Exists(destFilePath))
             {
                 throw new ValidationException($"A file at the destination path already exists: \"{destKey}\"");
             }
@@ -362,11 +366,11 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
                 return false;
             }
             // Validate paths
-            if (!await UserFileExists(srcFilePath))
+            if (!File.Exists(srcFilePath))
             {
                 return false;
             }
-            if (await UserFileExists(destFilePath))
+            if (File.Exists(destFilePath))
             {
                 return false;
             }
