@@ -106,7 +106,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
                 var result = await WriteFileNormalised(key, seekableStream, closeStream: false);
                 // LastWriteTime is the UTC time taken after the upload. GenerateArchiveManifest
                 // compares it with the manifest's LastModified.
-                await ProcessFeedFileResult(result, seekableStream, result.LastWriteTime);
+                await ProcessFeedFileResult(result, key, seekableStream, result.LastWriteTime);
                 return result;
             }
         }
@@ -371,13 +371,16 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
             ValidateKey(key, validateExtension: false);
             await DeleteFileNormalised(key);
             // The archive check runs after the main delete. If the manifest does not exist,
-            // DeleteFileNormalised throws even though the archive is already gone.
+            // there is nothing more to delete.
             var isArchive = _archiveFileExtensionValidator.ValidateFile(key);
             if (isArchive)
             {
                 var manifestKey = ComputeFeedManifestKey(key);
                 manifestKey = NormaliseKey(manifestKey);
-                await DeleteFileNormalised(manifestKey); // Remove the manifest
+                if (await FileExistsNormalised(manifestKey))
+                {
+                    await DeleteFileNormalised(manifestKey); // Remove the manifest
+                }
             }
         }
 
@@ -434,24 +437,23 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
                 var manifest = ComputeManifest(seekableStream);
                 
                 var result = new WriteFileResult(Path.GetDirectoryName(fullPath), Path.GetFileName(fullPath), manifest.SizeBytes, manifest.Md5Hash, objectResponse.LastModified);
-                await ProcessFeedFileResult(result, seekableStream, objectResponse.LastModified);
+                await ProcessFeedFileResult(result, fullPath, seekableStream, objectResponse.LastModified);
                 return result;
             }
         }
 
-        private async Task ProcessFeedFileResult(WriteFileResult result, Stream seekableStream, DateTime lastModified)
+        private async Task ProcessFeedFileResult(WriteFileResult result, string key, Stream seekableStream, DateTime lastModified)
         {
             if (_archiveFileExtensionValidator.ValidateFile(result.FileName))
             {
-                result.ManifestResult = await GenerateArchiveManifest(result.FileName, seekableStream, lastModified);
+                result.ManifestResult = await GenerateArchiveManifest(key, seekableStream, lastModified);
             }
         }
 
         private async Task<ArchiveManifestResult> GenerateArchiveManifest(string fileName, Stream seekableStream, DateTime fileLastWriteTime)
         {
-            // The manifest is always placed directly under FeedFilesPath, using only the file
-            // name. An archive in a subfolder therefore gets its manifest at the root.
-            var manifestKey = ComputeFeedManifestKey(_s3StorageConfig.FeedFilesPath, Path.GetFileNameWithoutExtension(fileName));
+            // The manifest is placed beside the archive, in the same folder as its full key.
+            var manifestKey = ComputeFeedManifestKey(fileName);
             manifestKey = NormaliseKey(manifestKey);
             if (await FileExistsNormalised(manifestKey))
             {
@@ -459,7 +461,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
                 {
                     // The stored manifest is reused only when it is newer than the archive and
                     // parses without error. Otherwise a new one is generated and overwrites it.
-                    if (fileLastWriteTime < manifestResponse.LastModified)
+                    if (fileLastWriteTime.ToUniversalTime() < manifestResponse.LastModified.ToUniversalTime())
                     {
                         // The manifest file currently exists and the file hasn't changed since it was created
                         // so assume that the file hasn't changed and parse the current manifest
@@ -481,8 +483,8 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
                 {
                     CreateArchiveManifestStream(result.CreatedManifest, ms);
                     // The manifest bytes are written with the MemoryStream position at the end.
-                    // WriteFileNormalised does not rewind before uploading, so what gets uploaded
-                    // depends on how the transfer utility reads the stream.
+                    // WriteFileNormalised does not rewind before uploading, so rewind here.
+                    ms.Seek(0, SeekOrigin.Begin);
                     await WriteFileNormalised(manifestKey, ms);
                 }
             }
@@ -523,7 +525,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver.StorageHandlers
         public async Task<Stream> ReadFeedFileArchiveManifestStream(string key)
         {
             // The manifest key is computed from the relative key, so it keeps the archive's
-            // subfolder. GenerateArchiveManifest writes manifests at the root.
+            // subfolder, where GenerateArchiveManifest writes it.
             var manifestKey = ComputeFeedManifestKey(key);
             var fullPath = Path.Combine(_s3StorageConfig.FeedFilesPath, manifestKey);
             fullPath = NormaliseKey(fullPath);
