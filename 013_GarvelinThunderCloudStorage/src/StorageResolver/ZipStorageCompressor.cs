@@ -52,6 +52,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver
 			// MemoryStream must stay open after this, or the caller would get a closed stream.
 			using (var zipOutput = new ZipOutputStream(memOutput))
 			{
+				zipOutput.IsStreamOwner = false;
 				zipOutput.SetLevel(9);
 
 				string destPath = Path.GetFileName(fileKey);
