@@ -84,7 +84,7 @@ namespace Garvelin.ThunderCloud.General
                                     {
                                         // Shared files are grouped by group id, not user id, for
                                         // example basePath/Shared/12/<ServerLocation>.
-                                        userPath = Path.Combine(basePath, "Shared", g.Id.ToString(), userFileCategory.ServerLocation);
+                                        userPath = Path.Combine(basePath, "Shared", g.Id.ToString(), userFileCategory.ServerLocation.Trim('/'));
                                     }
                                     else
                                     {
@@ -93,7 +93,7 @@ namespace Garvelin.ThunderCloud.General
                                 }
                                 else
                                 {
-                                    userPath = Path.Combine(basePath, userId.ToString(), userFileCategory.ServerLocation);
+                                    userPath = Path.Combine(basePath, userId.ToString(), userFileCategory.ServerLocation.Trim('/'));
                                 }
                             }
                         }
@@ -154,7 +154,7 @@ namespace Garvelin.ThunderCloud.General
                     Group g = SharedFileGroupFromUserId(ae, userId);
                     if (g != null)
                     {
-                        userPath = Path.Combine("Shared", g.Id.ToString(), fileCat.ServerLocation);
+                        userPath = Path.Combine("Shared", g.Id.ToString(), fileCat.ServerLocation.Trim('/'));
                     }
                     else
                     {
@@ -164,9 +164,9 @@ namespace Garvelin.ThunderCloud.General
                 else
                 {
                     if(string.IsNullOrEmpty(categoryPath))
-                        userPath = Path.Combine(userId.ToString(), fileCat.ServerLocation);
+                        userPath = Path.Combine(userId.ToString(), fileCat.ServerLocation.Trim('/'));
                     else
-                        userPath = Path.Combine(userId.ToString(), fileCat.ServerLocation, categoryPath);
+                        userPath = Path.Combine(userId.ToString(), fileCat.ServerLocation.Trim('/'), categoryPath);
                 }
             }
 
@@ -250,7 +250,7 @@ namespace Garvelin.ThunderCloud.General
             shareGroupId = supergroup.DrawingGroupId;
 
             // Without a file category, files go to the "UserDocuments" directory.
-            var categoryDir = fileCat == null ? "UserDocuments" : fileCat.ServerLocation;
+            var categoryDir = fileCat == null ? "UserDocuments" : fileCat.ServerLocation.Trim('/');
             userPath = Path.Combine(basePath, "Shared", supergroup.DrawingGroupId.ToString(), categoryDir);
 
             if (!string.IsNullOrWhiteSpace(categoryPath))

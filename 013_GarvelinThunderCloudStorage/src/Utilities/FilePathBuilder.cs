@@ -44,9 +44,9 @@ public class FilePathBuilder : IFilePathBuilder
 
     public string BuildUserFileKey(int userId, UserFileCategory category, string filePath, string? filename = null)
     {
-        // ServerLocation is not trimmed here, so a leading '/' makes Path.Combine drop the user id
-        // prefix.
-        return Path.Combine(userId.ToString(), category.ServerLocation, filePath.Trim('/'), filename ?? "")
+        // ServerLocation is trimmed like filePath, so a leading '/' cannot make Path.Combine drop the
+        // user id prefix.
+        return Path.Combine(userId.ToString(), category.ServerLocation.Trim('/'), filePath.Trim('/'), filename ?? "")
             .Replace('/', '\\');
     }
 
