@@ -29,11 +29,12 @@ namespace Garvelin.Components.Tasking
                     return new ErrorHttpWebResponse(statusCode, default);
                 }
 
-                // ContentLength is -1 when unknown, so the array allocation throws and the catch
-                // takes over.
-                var buffer = new byte[response.ContentLength];
+                byte[] buffer;
                 using (responseStream)
                 {
+                    // ContentLength is -1 when unknown, so the array allocation throws and the catch
+                    // takes over.
+                    buffer = new byte[response.ContentLength];
                     int offset = 0;
                     while (offset < response.ContentLength)
                     {
