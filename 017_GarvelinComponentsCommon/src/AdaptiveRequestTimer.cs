@@ -41,6 +41,7 @@ namespace Garvelin.Components.Common
 
         private readonly object _timerLock = new object(); // Used to lock access to the Timer when changing its interval
         private readonly Queue<int> _durations = new Queue<int>();
+        private readonly object _calculationLock = new object(); // Serialises interval calculations from overlapping ticks
 
         /// <summary>
         /// The starting value skips the Interval setter, so it is not clamped.
@@ -209,6 +210,8 @@ namespace Garvelin.Components.Common
         /// <param name="timeout">Whether the previous request timed out</param>
         internal void CalculateIntervalAndTimeout(int duration, bool timeout)
         {
+            lock (_calculationLock)
+            {
             /* We have to skip the first request because it is often very long. If we included it we
              * could end up with skewed results */
             if (timeout || _ticked)
@@ -260,6 +263,7 @@ namespace Garvelin.Components.Common
             
             // Need this to stop the interval being updated after the first request.
             _ticked = true;
+            }
         }
 
         /// <summary>
