@@ -321,12 +321,12 @@ namespace Garvelin.Components.Common
         }
 
         /// <summary>
-        /// Works on raw values and returns 0..180 only when the two lie within one turn of each
-        /// other. Example: 350 and 10 give 20.
+        /// Works on normalised values and returns 0..180 for any inputs. Example: 350 and 10
+        /// give 20.
         /// </summary>
         public Bearing SmallestBetween(Bearing b)
         {
-            float difference = b._degrees - _degrees;
+            float difference = b.Degrees - Degrees;
             if (difference < 0)
                 difference = difference*-1;
 

@@ -310,9 +310,9 @@ namespace Garvelin.Components.Common
         }
         public Bearing SmallestBetween(Bearing b)
         {
-            // Folds the absolute difference into 0..180, e.g. 350 and 10 give 20. It uses raw
-            // values, so that range holds only for inputs within one turn of each other.
-            var smallest = b._degrees - this._degrees;
+            // Folds the absolute difference into 0..180, e.g. 350 and 10 give 20. It uses
+            // normalised values, so that range holds for any inputs.
+            var smallest = b.Degrees - this.Degrees;
             if (smallest < 0)
                 smallest *= -1;
             if (smallest > 180)
