@@ -84,9 +84,9 @@ namespace Garvelin.Components.Common
 
                 str.Add(text[i]);
             }
-            if (str.Count > 0)
+            if (str.Count > 0 || curRow.Count > 0 || text.EndsWith("\"", StringComparison.Ordinal))
             {
-                curRow.Add(new string(str.ToArray()));
+                curRow.Add(new string(str.ToArray()).Trim());
             }
 
             return retVal;
@@ -175,9 +175,9 @@ namespace Garvelin.Components.Common
                 str.Add(text[i]);
             }
 
-            if (str.Count > 0)
+            if (str.Count > 0 || curRow.Count > 0 || text.EndsWith("\"", StringComparison.Ordinal))
             {
-                curRow.Add(new string(str.ToArray()));
+                curRow.Add(new string(str.ToArray()).Trim());
             }
 
             var array = new string[retVal.Count][];
