@@ -37,6 +37,12 @@ namespace Garvelin.Components.Common.Extensions
                 return false;
             }
 
+            // Two empty routes have no waypoints to differ in.
+            if (route.Count == 0)
+            {
+                return true;
+            }
+
             var isDuplicateRoute = true;
             // Check if the route start and end locations are the same before looping through all
             //  the waypoints to avoid unnecessary looping.
