@@ -58,7 +58,12 @@ namespace Garvelin.Components.Common
 
         public int CompareTo(Frequency other)
         {
-            return (int)(_type - other._type + (_value - other._value));
+            int typeCompare = _type.CompareTo(other._type);
+            if (typeCompare != 0)
+            {
+                return typeCompare;
+            }
+            return _value.CompareTo(other._value);
         }
 
         public string ValueAsShortString()
