@@ -402,7 +402,7 @@ namespace Garvelin.Components.Common
 
 			// The sign comes from a leading minus in the degrees; minutes and seconds are always
 			// added as positive.
-			if( degrees < 0 )
+			if( degrees < 0 || degreesMinsSecsMatch.Groups[eastWest?7:2].Value.StartsWith("-", StringComparison.Ordinal) )
 			{
 				degrees = Math.Abs(degrees);
 				multiplier = -1;

@@ -421,7 +421,7 @@ namespace Garvelin.Components.Common
             double value = GetDirectionMultiplier(direction.Value);
             // Signed degrees are made positive so minutes and seconds add to the magnitude. "-051
             // 30 00" gives -51.5, not -50.5.
-            if(degrees<0)
+            if(degrees<0 || degreesMinsSecsMatch.Groups[captureOffset + 1].Value.StartsWith("-", StringComparison.Ordinal))
             {
                 value *= -1;
                 degrees = Math.Abs(degrees);
