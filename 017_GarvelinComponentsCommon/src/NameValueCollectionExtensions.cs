@@ -16,6 +16,11 @@ namespace Garvelin.Components.Common
             var retVal = new Dictionary<string, string>();
             foreach (var key in collection.AllKeys)
             {
+                if (key == null)
+                {
+                    continue;
+                }
+
                 if (retVal.ContainsKey(key))
                 {
                     // The NameValueCollection indexer joins all values of a key with commas, so
