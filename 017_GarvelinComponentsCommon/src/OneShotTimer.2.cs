@@ -6,6 +6,7 @@ namespace Garvelin.Components.Common
     public class OneShotTimer : IOneShotTimer
     {
         private Timer _timer;
+        private readonly object _lock = new object();
         public float Interval { get; private set; }
         public Action Callback { get; set; }
 
@@ -27,18 +28,24 @@ namespace Garvelin.Components.Common
 
             // Does nothing while a shot is pending; Reset restarts the countdown. The -1 ms period
             // means the timer does not repeat.
-            if (_timer == null)
-                _timer = new Timer(OnTimerElapsed, null, TimeSpan.FromMilliseconds(Interval),
-                    TimeSpan.FromMilliseconds(-1));
+            lock (_lock)
+            {
+                if (_timer == null)
+                    _timer = new Timer(OnTimerElapsed, null, TimeSpan.FromMilliseconds(Interval),
+                        TimeSpan.FromMilliseconds(-1));
+            }
         }
 
         public void Stop()
         {
-            if (_timer != null)
+            lock (_lock)
             {
-                Console.WriteLine("Stopping OneShotTimer " + Name);
-                _timer.Dispose();
-                _timer = null;
+                if (_timer != null)
+                {
+                    Console.WriteLine("Stopping OneShotTimer " + Name);
+                    _timer.Dispose();
+                    _timer = null;
+                }
             }
         }
 
@@ -52,8 +59,13 @@ namespace Garvelin.Components.Common
         {
             // Cleared before the callback so that Start can arm the timer again, even from inside
             // the callback. The callback runs on a thread-pool thread.
-            _timer.Dispose();
-            _timer = null;
+            lock (_lock)
+            {
+                if (_timer == null)
+                    return;
+                _timer.Dispose();
+                _timer = null;
+            }
             Console.WriteLine("OneShotTimer Elapsed " + Name);
             Callback();
         }
