@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
@@ -62,7 +63,7 @@ namespace Garvelin.Components.Common
             if (m1.Success)
             {
                 int lat_deg = int.Parse(m1.Groups["latdeg"].Value);
-                int lat_min = int.Parse(m1.Groups["latmin"].Value);
+                int lat_min = m1.Groups["latmin"].Success ? int.Parse(m1.Groups["latmin"].Value) : 0;
                 int lat_sec = 0;
                 if (m1.Groups["latsec"].Success && m1.Groups["latsec"].Value.Length > 0)
                 {
@@ -71,7 +72,7 @@ namespace Garvelin.Components.Common
                 string lat_dir = m1.Groups["latcompass"].Value;
 
                 int long_deg = int.Parse(m1.Groups["longdeg"].Value);
-                int long_min = int.Parse(m1.Groups["longmin"].Value);
+                int long_min = m1.Groups["longmin"].Success ? int.Parse(m1.Groups["longmin"].Value) : 0;
                 int long_sec = 0;
                 if (m1.Groups["longsec"].Success && m1.Groups["longsec"].Value.Length > 0)
                 {
@@ -92,15 +93,15 @@ namespace Garvelin.Components.Common
                 Match m2 = Regex.Match(stringInLatLongFormat, @"(?<LatitudeDirection>[\+\-NS])?(?<Latitude>\d+\.\d+)\s+(?<LongitudeDirection>[\+\-EW])?(?<Longitude>\d+\.\d+)", RegexOptions.IgnoreCase);
                 if (m2.Success)
                 {
-                    double lat = double.Parse(m2.Groups["Latitude"].Value);
-                    double lng = double.Parse(m2.Groups["Longitude"].Value);
+                    double lat = double.Parse(m2.Groups["Latitude"].Value, CultureInfo.InvariantCulture);
+                    double lng = double.Parse(m2.Groups["Longitude"].Value, CultureInfo.InvariantCulture);
                     // The sign is applied only from the captured prefix. A missing prefix leaves
                     // the value positive.
-                    if (m2.Groups["LatitudeDirection"].Value == "S" || m2.Groups["LatitudeDirection"].Value == "-")
+                    if (m2.Groups["LatitudeDirection"].Value.ToUpperInvariant() == "S" || m2.Groups["LatitudeDirection"].Value == "-")
                     {
                         lat = lat * -1;
                     }
-                    if (m2.Groups["LongitudeDirection"].Value == "W" || m2.Groups["LongitudeDirection"].Value == "-")
+                    if (m2.Groups["LongitudeDirection"].Value.ToUpperInvariant() == "W" || m2.Groups["LongitudeDirection"].Value == "-")
                     {
                         lng = lng * -1;
                     }

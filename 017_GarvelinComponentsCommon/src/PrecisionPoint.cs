@@ -92,8 +92,8 @@ namespace Garvelin.Components.Common
             Match latLongPix = Regex.Match(stringInLatLongFormat, @"(?<LatitudeDirection>[\+\-NS])?(?<Latitude>\d+\.\d+)\s+(?<LongitudeDirection>[\+\-EW])?(?<Longitude>\d+\.\d+)", RegexOptions.IgnoreCase);
             if (latLongPix.Success)
             {
-                var latitude = double.Parse(latLongPix.Groups["Latitude"].Value);
-                var longitude = double.Parse(latLongPix.Groups["Longitude"].Value);
+                var latitude = double.Parse(latLongPix.Groups["Latitude"].Value, System.Globalization.CultureInfo.InvariantCulture);
+                var longitude = double.Parse(latLongPix.Groups["Longitude"].Value, System.Globalization.CultureInfo.InvariantCulture);
                 // Only S or a minus sign makes the latitude negative. N, a plus sign or no prefix
                 // leave it positive.
                 if (latLongPix.Groups["LatitudeDirection"].Value == "S" || latLongPix.Groups["LatitudeDirection"].Value == "-")
