@@ -64,7 +64,7 @@ namespace Garvelin.Components.Common
             if (dmsFormatMatch.Success)
             {
                 var latDeg = int.Parse(dmsFormatMatch.Groups["latdeg"].Value);
-                var latMin = int.Parse(dmsFormatMatch.Groups["latmin"].Value);
+                var latMin = dmsFormatMatch.Groups["latmin"].Success ? int.Parse(dmsFormatMatch.Groups["latmin"].Value) : 0;
                 // Seconds may be absent from the text. An empty group leaves them at zero.
                 int latSec = 0;
                 if (dmsFormatMatch.Groups["latsec"].Success && dmsFormatMatch.Groups["latsec"].Value.Length > 0)
@@ -75,7 +75,7 @@ namespace Garvelin.Components.Common
 
 
                 var longDeg = int.Parse(dmsFormatMatch.Groups["longdeg"].Value);
-                var longMin = int.Parse(dmsFormatMatch.Groups["longmin"].Value);
+                var longMin = dmsFormatMatch.Groups["longmin"].Success ? int.Parse(dmsFormatMatch.Groups["longmin"].Value) : 0;
                 int longSec = 0;
                 if (dmsFormatMatch.Groups["longsec"].Success && dmsFormatMatch.Groups["longsec"].Value.Length > 0)
                 {
@@ -96,11 +96,11 @@ namespace Garvelin.Components.Common
                 var longitude = double.Parse(latLongPix.Groups["Longitude"].Value, System.Globalization.CultureInfo.InvariantCulture);
                 // Only S or a minus sign makes the latitude negative. N, a plus sign or no prefix
                 // leave it positive.
-                if (latLongPix.Groups["LatitudeDirection"].Value == "S" || latLongPix.Groups["LatitudeDirection"].Value == "-")
+                if (latLongPix.Groups["LatitudeDirection"].Value.ToUpperInvariant() == "S" || latLongPix.Groups["LatitudeDirection"].Value == "-")
                 {
                     latitude = latitude * -1;
                 }
-                if (latLongPix.Groups["LongitudeDirection"].Value == "W" || latLongPix.Groups["LongitudeDirection"].Value == "-")
+                if (latLongPix.Groups["LongitudeDirection"].Value.ToUpperInvariant() == "W" || latLongPix.Groups["LongitudeDirection"].Value == "-")
                 {
                     longitude = longitude * -1;
                 }
