@@ -287,6 +287,10 @@ namespace Garvelin.Components.Common
                 {
                     double segment = (360 + originalRightX) - originalLeftX;
                     centreX = originalLeftX + (segment / 2d);
+                    if (centreX > 180)
+                    {
+                        centreX -= 360;
+                    }
                 }
                 if (originalLeftX < 0 && originalRightX < 0)
                 {
