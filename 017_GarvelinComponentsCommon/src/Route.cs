@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using System.Xml.Schema;
@@ -90,7 +91,7 @@ namespace Garvelin.Components.Common
 		{
 			get 
 			{
-				if (BoundingBox != null)
+				if (Count > 0)
 					return BoundingBox.Center;
 
 				return null;
@@ -113,8 +114,8 @@ namespace Garvelin.Components.Common
 		{
 			get
 			{
-				// An empty route has no bounding box, so this throws; Center reads this property
-				// and therefore throws on an empty route too rather than returning null.
+				// An empty route has no bounding box, so this throws; Center checks the count
+				// first and returns null on an empty route.
 				if (Count <= 0)
 					throw new InvalidOperationException("Route has no waypoints so bounding box cannot be created.");
 
@@ -461,7 +462,7 @@ namespace Garvelin.Components.Common
 				// The dates use the current culture.
 				Id = int.Parse(reader["Id"]);
 				Name = reader["Name"];
-				RouteDate = DateTime.Parse(reader["RouteDate"]);
+				RouteDate = DateTime.Parse(reader["RouteDate"], CultureInfo.CurrentCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal).ToLocalTime();
 				UpdateDate = DateTime.Parse(reader["UpdateDate"]);
 
 				if (reader.ReadToDescendant("RouteWaypoint"))
@@ -528,7 +529,7 @@ namespace Garvelin.Components.Common
 			writer.WriteAttributeString("Id", Id.ToString());
 			writer.WriteAttributeString("Name", Name);
 			// RouteDate is written in universal time but UpdateDate in local time, both as
-			// current-culture strings; ReadXml parses them without converting back.
+			// current-culture strings; ReadXml converts RouteDate back to local time.
 			writer.WriteAttributeString("RouteDate", RouteDate.ToUniversalTime().ToString());
 			writer.WriteAttributeString("UpdateDate", UpdateDate.ToString());
 
