@@ -101,13 +101,13 @@ namespace Garvelin.Components.Common.Routes
         private static bool CanSeeLongitude(Region screenRegion, Region region)
         {
             var screenLeft = screenRegion.TopLeft.X;
-            if (screenLeft > 0.0)
+            if (screenLeft > 0.0 && screenLeft > screenRegion.BottomRight.X)
             {
                 screenLeft -= 360.0;
             }
 
             var screenRight = screenRegion.BottomRight.X;
-            if (screenRight < 0.0)
+            if (screenRight < 0.0 && screenRight < screenRegion.TopLeft.X)
             {
                 screenRight += 360.0;
             }
