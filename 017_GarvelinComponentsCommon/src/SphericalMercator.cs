@@ -176,18 +176,18 @@ namespace Garvelin.Components.Common
         }
 
         /// <summary>
-        /// Expects a zoomLevel of 1 or more. Dividing by 131072 and multiplying by 2^(z-1) scales
-        /// by 2^(z-18), so at zoom 18 the index equals the projected value.
+        /// Dividing by 131072 and multiplying by 2^(z-1) scales by 2^(z-18), so at zoom 18 the
+        /// index equals the projected value. Zoom 0 scales by 2^-1, a half.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static OsmIndex GetTileIndex(int zoomLevel, PrecisionPoint projectedpoint)
         {
             // This uses source from http://bazaar.launchpad.net/~mapnik/osmproject/trunk/annotate/head:/bundles/org.openstreetmap.josm.plugins/tiles/src/org/openstreetmap/josm/plugins/tiles/services/osm/ProjectionClient.java
             int zoomSquared = zoomLevel - 1;
-            double xZoomed = projectedpoint.X * (1 << zoomSquared) / 131072;
+            double xZoomed = projectedpoint.X * System.Math.Pow(2, zoomSquared) / 131072;
             // Rows count from the north, so y is flipped: at zoom 1, Y 262144 gives row 0. The int
             // casts truncate toward zero.
-            double yZoomed = (1 << zoomLevel) - projectedpoint.Y * (1 << zoomSquared) / 131072;
+            double yZoomed = (1 << zoomLevel) - projectedpoint.Y * System.Math.Pow(2, zoomSquared) / 131072;
             return new OsmIndex(zoomLevel, (int) xZoomed, (int) yZoomed);
         }
 
@@ -200,9 +200,9 @@ namespace Garvelin.Components.Common
         {
             // This uses source from http://bazaar.launchpad.net/~mapnik/osmproject/trunk/annotate/head:/bundles/org.openstreetmap.josm.plugins/tiles/src/org/openstreetmap/josm/plugins/tiles/services/osm/ProjectionClient.java
             var zoomSquared = osmIndex.ZoomLevel - 1;
-            double x = 1d * osmIndex.X * 131072 / (1 << zoomSquared);
+            double x = 1d * osmIndex.X * 131072 / System.Math.Pow(2, zoomSquared);
             double y = (1 << osmIndex.ZoomLevel) - osmIndex.Y;
-            y = y * 131072 / (1 << zoomSquared);
+            y = y * 131072 / System.Math.Pow(2, zoomSquared);
             return new PrecisionPoint(x, y);
         }
 
