@@ -587,10 +587,14 @@ namespace Garvelin.Components.Common
 
                             switch (response.StatusCode)
                             {
-                                // Only 200 ends the loop as success; other 2xx codes are retried
-                                // but keep IsSuccessStatusCode true.
+                                // Any success status ends the loop.
                                 case HttpStatusCode.OK:
                                     count = 0;
+                                    break;
+
+                                default:
+                                    if (response.IsSuccessStatusCode)
+                                        count = 0;
                                     break;
 
                                 case HttpStatusCode.Unauthorized:
@@ -767,7 +771,7 @@ namespace Garvelin.Components.Common
                     if (s.ToLowerInvariant().Equals("content-type"))
                     {
                         if (request.Content != null)
-                            request.Content.Headers.ContentType = new MediaTypeHeaderValue(requestHeaders[s]);
+                            request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(requestHeaders[s]);
                     }
                     else
                         request.Headers.TryAddWithoutValidation(s, requestHeaders[s]);

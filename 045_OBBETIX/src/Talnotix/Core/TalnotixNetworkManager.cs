@@ -611,8 +611,7 @@ namespace Talnotix.Core
 
                             switch (response.StatusCode)
                             {
-                                // Only 200 ends the loop as success; 201 or 204 set
-                                // IsSuccessStatusCode but are still retried up to MAX_RETRY.
+                                // Any success status ends the loop.
                                 case HttpStatusCode.OK:
                                     tryCount = 0;               // out of here!
                                     continue;
@@ -638,6 +637,11 @@ namespace Talnotix.Core
                                     break;
 
                                 default:
+                                    if (response.IsSuccessStatusCode)
+                                    {
+                                        tryCount = 0;           // out of here!
+                                        continue;
+                                    }
                                     _actx.Warn($"api bad response, try: {tryCount}, status: {response.StatusCode}, url: {url}", Tag);
                                     break;
                             }
@@ -707,7 +711,7 @@ namespace Talnotix.Core
                 {
                     if (key.ToLowerInvariant().Equals("content-type"))
                     {
-                        request.Content.Headers.ContentType = new MediaTypeHeaderValue(requestHeaders[key]);
+                        request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(requestHeaders[key]);
                     }
                     else
                     {
