@@ -31,7 +31,7 @@ namespace Garvelin.Components.Common
 		/// Base values are copied by CopyValues; the three fields of this class are copied after
 		/// it.
 		/// </summary>
-		public object Clone()
+		public override object Clone()
 		{
 			NAVAID n = new NAVAID();
 

@@ -29,7 +29,7 @@ namespace Garvelin.Components.Common
             _frequency = frequency;
         }
 
-        public object Clone()
+        public override object Clone()
         {
             var clone = new NAVAID();
 

@@ -27,7 +27,7 @@ namespace Garvelin.Components.Common
 		/// <summary>
 		/// Copies base values, then the country.
 		/// </summary>
-		public object Clone()
+		public override object Clone()
 		{
 			var p = new Postcode();
 

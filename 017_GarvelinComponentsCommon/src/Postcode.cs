@@ -52,7 +52,7 @@ namespace Garvelin.Components.Common
         /// Clones this instance.
         /// </summary>
         /// <returns></returns>
-        public object Clone()
+        public override object Clone()
         {
             var clone = new Postcode();
             // Base-class state is copied first, then the country, which CopyValues cannot reach.

@@ -47,7 +47,7 @@ namespace Garvelin.Components.Common
         /// CopyValues copies the stored bare name, so the clone does not double the identity
         /// suffix.
         /// </summary>
-        public object Clone()
+        public override object Clone()
         {
             var waypoint = new VisualReferencePoint();
             CopyValues(waypoint);
