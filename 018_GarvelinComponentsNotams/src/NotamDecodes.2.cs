@@ -513,9 +513,8 @@ XNG,Crossing";
 		/// <summary>
 		/// Rows are "CODE,Description,Flag". A flag of exactly "Y" marks the code as relevant to
 		/// visual-flight pilots. The flag may be blank, and some rows (MY, IN, RM, GA, GW) drop the
-		/// trailing comma and have only two fields. A description with an unquoted comma, such as
-		/// IX or AC, splits into more fields: only the second field is kept as the description, and
-		/// the third field is then tested as the flag. Each two-letter code must appear once.
+		/// trailing comma and have only two fields. A description that contains a comma, such as
+		/// IX, is wrapped in quotes so it stays one field. Each two-letter code must appear once.
 		/// </summary>
 		private const string Q_CODE_DECODES_CSV =
 @"LA,Approach lighting system,
@@ -602,8 +601,8 @@ IS,ILS Category I,
 IT,ILS Category II,
 IU,ILS Category III,
 IW,Microwave landing system (MLS),
-IX,Locator, outer (ILS),
-IY,Locator, middle (ILS),
+IX,""Locator, outer (ILS)"",
+IY,""Locator, middle (ILS)"",
 NA,All radio navigation facilities,
 NB,Nondirectional radio beacon,
 NC,DECCA,
@@ -617,7 +616,7 @@ NT,VORTAC,
 NV,VOR,
 NX,Direction finding station,
 AA,Minimum altitude,
-AC,Class B, C, D, or E Surface Area,
+AC,""Class B, C, D, or E Surface Area"",
 AD,Air defense identification zone,
 AE,Control area,
 AF,Flight information region,
@@ -713,8 +712,7 @@ OR,Other,";
 				// Every row needs at least two fields, or this index throws.
 				var decode = line[1];
 				// The flag field is optional. With two fields the code counts as not relevant.
-				// With three or more, only an exact "Y" gives true, so " Y", "y" or description
-				// text left over from a split comma all give false.
+				// With three or more, only an exact "Y" gives true, so " Y" or "y" give false.
 				var vfr = line.Count >= 3 ? line[2] == "Y" : false;
 				var qcodeDecode = new QCodeDecode(decode, vfr);
 				// Add throws ArgumentException on a repeated code, so a duplicate row makes the
