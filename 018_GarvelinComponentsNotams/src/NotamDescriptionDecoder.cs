@@ -570,9 +570,9 @@ KHz".Split('\n');
 
             Match m;
 
-            // Splitting on '.' drops every full stop, so the output carries no periods. Each token
-            // is a single word, so lookups only match single-word keys.
-            string[] words = text.Split(new[] { ' ', '.' }, StringSplitOptions.RemoveEmptyEntries);
+            // Splitting on '.' drops every full stop except one between two digits, so decimal
+            // numbers stay whole. Each token is a single word, so lookups only match single-word keys.
+            string[] words = Array.FindAll(Regex.Split(text, "(?:[ ]|(?<!\\d)\\.|\\.(?!\\d))+"), w => w.Length > 0);
             var builder = new StringBuilder(words.Length);
 
             for (int i = 0; i < words.Length; i++)
