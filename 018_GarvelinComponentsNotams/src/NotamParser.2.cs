@@ -51,7 +51,7 @@ namespace Garvelin.Components.Notams
             _routingWaypointsRegex = new Regex(@"(\d{2})(\d{2})([NS])\s+(\d{3})(\d{2})([EW])\s+.+(\d{4})\s+HR", RegexOptions.Compiled);
             // Group 1 is the full area name including any bracketed suffix; it becomes the lookup
             // key.
-            _dangerAreaRegex = new Regex(@"(?:\A|\s)(((\w{2}(\s+|-+)\w\d{2,3})|(AREA\s+\w\d{3}))\(?\w?\)?)(?:\Z|\s)"); //The regex group is for e.g. EG D030(B)
+            _dangerAreaRegex = new Regex(@"(?:\A|\s)(((\w{2}(\s+|-+)\w\d{2,3})|(AREA\s+\w\d{3}))\(?\w?\)?)(?=\Z|\s)"); //The regex group is for e.g. EG D030(B)
         }
 
         /// <summary>
@@ -99,13 +99,14 @@ namespace Garvelin.Components.Notams
                                 Location arcEnd = DegMinSecMatchToLocation(_locationMatchRegex.Match(match.Groups[8].Value));
 
                                 Bearing bearingStart = CalculationService.GetBearing(centre, arcStart);
-                                Bearing bearingDifference = CalculationService.GetBearing(centre, arcEnd) - bearingStart;
+                                double bearingEndDegrees = CalculationService.GetBearing(centre, arcEnd).Degrees;
+                                double bearingDifference = ((anticlockwise ? bearingStart.Degrees - bearingEndDegrees : bearingEndDegrees - bearingStart.Degrees) % 360 + 360) % 360;
 
                                 shapeResult.Add(arcStart);
                                 // Adds a point every 5° strictly between the ends, which are added
                                 // separately; a 30° sweep adds 5, 10, 15, 20 and 25. A sweep of 5°
                                 // or less adds none.
-                                for (float bearingDegrees = 5f; bearingDegrees < bearingDifference.Degrees; bearingDegrees += 5f)
+                                for (float bearingDegrees = 5f; bearingDegrees < bearingDifference; bearingDegrees += 5f)
                                 {
                                     Location arcPoint = CalculationService.PointAtBearingFrom(centre, Bearing.FromDegrees(bearingStart.Degrees + (anticlockwise ? -bearingDegrees : bearingDegrees)), r);
                                     shapeResult.Add(arcPoint);

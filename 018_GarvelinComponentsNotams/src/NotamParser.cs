@@ -53,7 +53,7 @@ namespace Garvelin.Components.Notams
 				RegexOptions.Compiled
 			);
 			_dangerAreaRegex = new Regex(
-				@"(?:\A|\s)(((\w{2}(\s+|-+)\w\d{2,3})|(AREA\s+\w\d{3}))\(?\w?\)?)(?:\Z|\s)"
+				@"(?:\A|\s)(((\w{2}(\s+|-+)\w\d{2,3})|(AREA\s+\w\d{3}))\(?\w?\)?)(?=\Z|\s)"
 			);
 		}
 
