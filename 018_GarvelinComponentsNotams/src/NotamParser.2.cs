@@ -242,7 +242,7 @@ namespace Garvelin.Components.Notams
                         }
                     }
                     // Stops at the first shape sharing any vertex with the first shape. If none
-                    // shares one, the last shape tried is removed and the first is kept unchanged.
+                    // shares one, the last shape tried is appended after the first.
                     if (intersectFirstMatches.Count > 0) break;
                     if (++nextShapeCounter >= shapes.Count) break;
                 }
@@ -274,6 +274,10 @@ namespace Garvelin.Components.Notams
                     for (var index = 0; index < firstShape.Count; index++)
                     {
                         combinedShape.Add(firstShape[index]);
+                    }
+                    for (var index = 0; index < secondShape.Count; index++)
+                    {
+                        combinedShape.Add(secondShape[index]);
                     }
                 }
                 shapes.Remove(secondShape);

@@ -102,13 +102,14 @@ namespace Garvelin.Components.Notams
 
 								var startBearing = CalculationService.GetBearing(centre, arcStart);
 								var arcBearingSpan = CalculationService.GetBearing(centre, arcEnd) - startBearing;
+								var arcSpanDegrees = ((anticlockwise ? -arcBearingSpan.Degrees : arcBearingSpan.Degrees) % 360 + 360) % 360;
 
 								matchLocations.Add(arcStart);
 
 								// Example: a start bearing of 30 and an end of 60 give a span of
 								// 30, so points at 35, 40, 45, 50 and 55 sit between the explicit
 								// start and end.
-								for (float extraBearing = 5; extraBearing < arcBearingSpan.Degrees; extraBearing += 5)
+								for (float extraBearing = 5; extraBearing < arcSpanDegrees; extraBearing += 5)
 								{
 									var extraPoint = CalculationService.PointAtBearingFrom(centre,
 										Bearing.FromDegrees(startBearing.Degrees + (anticlockwise ? -extraBearing : extraBearing)),
@@ -299,15 +300,19 @@ namespace Garvelin.Components.Notams
 				}
 				else
 				{
-					// No shared point, so only the current shape is kept
+					// No shared point, so the compare shape is appended after the current shape
 					for (var i = 0; i < currentPoints.Count; i++)
 					{
 						newPoints.Add(currentPoints[i]);
 					}
+					for (var i = 0; i < comparePoints.Count; i++)
+					{
+						newPoints.Add(comparePoints[i]);
+					}
 				}
 
-				// When nothing matched, comparePoints is left as the last shape, which is dropped
-				// here.
+				// When nothing matched, comparePoints is left as the last shape, whose points were
+				// appended above.
 				shapes.Remove(comparePoints);
 				shapes.Remove(currentPoints);
 
