@@ -123,6 +123,7 @@ namespace Garvelin.Components.Notams.NotamParserV2
                 var totalParts = parts.Count;
                 var isMultiLocationMatch = false;
                 var handledRemnants = false;
+                var segmentStart = primitives.Count;
                 if (parts.Count > 0) // regex split succeeded hopefully
                 {
                     // first test if bounding shape is split on lines alone
@@ -200,6 +201,7 @@ namespace Garvelin.Components.Notams.NotamParserV2
                     }
 
                 }
+                primitives.RemoveRange(segmentStart, primitives.Count - segmentStart);
                 // All this does is guess where the lines should be - not reliable at all
                 var matchVariables = NotamShapePrimative.MultiLocationMatchRegex.Matches(bShape).Cast<Match>().Select(x => x);
                 if (matchVariables.Count() > 0)
