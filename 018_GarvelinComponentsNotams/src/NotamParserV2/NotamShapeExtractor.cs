@@ -47,15 +47,15 @@ namespace Garvelin.Components.Notams.NotamParserV2
 
         /// <summary>
         /// Five groups: direction, radius in NM, then three coordinates passed on as centre, from
-        /// and to, with any trailing text last. "[^1-9]" skips the filler words between numbers
-        /// without consuming digits.
+        /// and to, with any trailing text last. "[^1-9]" skips the filler words between numbers;
+        /// it also accepts zeros, so the one before the radius is lazy to keep a leading zero.
         /// </summary>
         static Regex _arcFromPointToPointRegex = new Regex(
-                @"((?:ANTI|COUNTER)?-?\s*(?:CLOCKWISE)).+CIRCLE[^1-9]+(\d+(?:\.\d+)?)\s*NM[^1-9]+(\d{6}.?\d*[NS]\s+\d{6,7}.?\d*[EW])[^1-9]+(\d{6}.?\d*[NS]\s+\d{6,7}.?\d*[EW])[^1-9]+(\d{6}.?\d*[NS]\s+\d{6,7}.?\d*[EW])[^A-Z0-9]*(.*)",
+                @"((?:ANTI|COUNTER)?-?\s*(?:CLOCKWISE)).+CIRCLE[^1-9]+?(\d+(?:\.\d+)?)\s*NM[^1-9]+(\d{6}.?\d*[NS]\s+\d{6,7}.?\d*[EW])[^1-9]+(\d{6}.?\d*[NS]\s+\d{6,7}.?\d*[EW])[^1-9]+(\d{6}.?\d*[NS]\s+\d{6,7}.?\d*[EW])[^A-Z0-9]*(.*)",
             RegexOptions.Compiled | RegexOptions.Singleline);
 
         static Regex _arcFromCurrentToPointRegex = new Regex(
-                @"((?:ANTI|COUNTER)?-?\s*(?:CLOCKWISE)).+ARC\s+OF\s+A\s+CIRCLE[^1-9]*(\d+(?:\.\d+)?)\s*NM\s+CENT(?:RE|ERE)D\s+ON\s+(\d{6}.?\d*[NS]\s+\d{6,7}.?\d*[EW])\s+TO\s+(\d{6}.?\d*[NS]\s+\d{6,7}.?\d*[EW])(.*)",
+                @"((?:ANTI|COUNTER)?-?\s*(?:CLOCKWISE)).+ARC\s+OF\s+A\s+CIRCLE[^1-9]*?(\d+(?:\.\d+)?)\s*NM\s+CENT(?:RE|ERE)D\s+ON\s+(\d{6}.?\d*[NS]\s+\d{6,7}.?\d*[EW])\s+TO\s+(\d{6}.?\d*[NS]\s+\d{6,7}.?\d*[EW])(.*)",
             RegexOptions.Compiled | RegexOptions.Singleline);
 
         /// <summary>
@@ -63,11 +63,11 @@ namespace Garvelin.Components.Notams.NotamParserV2
         /// below would otherwise need a coordinate where "THE POINT OF ORIGIN" stands.
         /// </summary>
         static Regex _arcFromCurrentToFirstRegex = new Regex(
-                @"((?:ANTI|COUNTER)?-?\s*(?:CLOCKWISE))[^1-9]*(\d+(?:\.\d+)?).+ARC\s+CENT(?:RE|ERE)D\s+(?:ON|AT)\s+(\d{6}.?\d*[NS]\s*\d{6,7}.?\d*[EW])\s+\(\S*\)\s+TO\s+THE\s+POINT\s+OF\s+ORIGIN(.*)",
+                @"((?:ANTI|COUNTER)?-?\s*(?:CLOCKWISE))[^1-9]*?(\d+(?:\.\d+)?).+ARC\s+CENT(?:RE|ERE)D\s+(?:ON|AT)\s+(\d{6}.?\d*[NS]\s*\d{6,7}.?\d*[EW])\s+\(\S*\)\s+TO\s+THE\s+POINT\s+OF\s+ORIGIN(.*)",
             RegexOptions.Compiled | RegexOptions.Singleline);
 
         static Regex _arcFromCurrentToPointRegex2 = new Regex(
-@"((?:ANTI|COUNTER)?-?\s*(?:CLOCKWISE))[^1-9]*(\d+(?:\.\d+)?).+ARC\s+CENT(?:RE|ERE)D\s+(?:ON|AT)\s+(\d{6}.?\d*[NS]\s*\d{6,7}.?\d*[EW])\s+\(\S*\)\s+TO\s+(\d{6}.?\d*[NS]\s*\d{6,7}.?\d*[EW])(.*)",
+@"((?:ANTI|COUNTER)?-?\s*(?:CLOCKWISE))[^1-9]*?(\d+(?:\.\d+)?).+ARC\s+CENT(?:RE|ERE)D\s+(?:ON|AT)\s+(\d{6}.?\d*[NS]\s*\d{6,7}.?\d*[EW])\s+\(\S*\)\s+TO\s+(\d{6}.?\d*[NS]\s*\d{6,7}.?\d*[EW])(.*)",
 System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.Singleline);
 
         public CircleAtLocation ExtractCircle(string notamText)
