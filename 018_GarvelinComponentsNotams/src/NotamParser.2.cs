@@ -490,7 +490,7 @@ namespace Garvelin.Components.Notams
             }
             if (match.Groups[4].Value.Length > 0)
             {
-                lat += double.Parse(match.Groups[4].Value) / 3600;
+                lat += double.Parse(match.Groups[4].Value, System.Globalization.CultureInfo.InvariantCulture) / 3600;
             }
 
             if (match.Groups[5].Value == "S")
@@ -505,7 +505,7 @@ namespace Garvelin.Components.Notams
             }
             if (match.Groups[9].Value.Length > 0)
             {
-                lon += double.Parse(match.Groups[9].Value) / 3600;
+                lon += double.Parse(match.Groups[9].Value, System.Globalization.CultureInfo.InvariantCulture) / 3600;
             }
 
             if (match.Groups[10].Value == "W")

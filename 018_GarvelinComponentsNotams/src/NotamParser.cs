@@ -570,7 +570,7 @@ namespace Garvelin.Components.Notams
 			// 45.5 seconds.
 			if (match.Groups[4].Value.Length > 0)
 			{
-				latitude += double.Parse(match.Groups[4].Value) / 3600;
+				latitude += double.Parse(match.Groups[4].Value, System.Globalization.CultureInfo.InvariantCulture) / 3600;
 			}
 			if (match.Groups[5].Value == "S")
 			{
@@ -584,7 +584,7 @@ namespace Garvelin.Components.Notams
 			}
 			if (match.Groups[9].Value.Length > 0)
 			{
-				longitude += double.Parse(match.Groups[9].Value) / 3600;
+				longitude += double.Parse(match.Groups[9].Value, System.Globalization.CultureInfo.InvariantCulture) / 3600;
 			}
 			if (match.Groups[10].Value == "W")
 			{

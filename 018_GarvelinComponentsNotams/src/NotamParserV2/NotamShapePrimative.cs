@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using Garvelin.Components.Common;
 
 namespace Garvelin.Components.Notams.NotamParserV2
@@ -53,23 +54,23 @@ namespace Garvelin.Components.Notams.NotamParserV2
 
         public static Location ParseLocation(string locationString)
         {
-            // Decimal commas are turned into points before parsing. Double.Parse still follows the
-            // current culture.
+            // Decimal commas are turned into points before parsing. Double.Parse uses the
+            // invariant culture.
             locationString = locationString.Replace(",", ".");
             var lat = _locationRegex.Match(locationString);
             if (lat.Success)
             {
                 try
                 {
-                    double latNum = Double.Parse(lat.Groups[1].Value) + (Double.Parse(lat.Groups[2].Value) / 60);
+                    double latNum = Double.Parse(lat.Groups[1].Value, CultureInfo.InvariantCulture) + (Double.Parse(lat.Groups[2].Value, CultureInfo.InvariantCulture) / 60);
                     if (lat.Groups[3].Value.Length > 0)
-                        latNum += Double.Parse(lat.Groups[3].Value) / 3600;
+                        latNum += Double.Parse(lat.Groups[3].Value, CultureInfo.InvariantCulture) / 3600;
                     if (lat.Groups[4].Value == "S")
                         latNum *= -1;
 
-                    double lonNum = Double.Parse(lat.Groups[5].Value) + (Double.Parse(lat.Groups[6].Value) / 60);
+                    double lonNum = Double.Parse(lat.Groups[5].Value, CultureInfo.InvariantCulture) + (Double.Parse(lat.Groups[6].Value, CultureInfo.InvariantCulture) / 60);
                     if(lat.Groups[7].Value.Length>0)
-                        lonNum+=Double.Parse(lat.Groups[7].Value) / 3600;
+                        lonNum+=Double.Parse(lat.Groups[7].Value, CultureInfo.InvariantCulture) / 3600;
                     if (lat.Groups[8].Value == "W")
                         lonNum *= -1;
                     // Out-of-range values return null instead of throwing, and callers use null to
