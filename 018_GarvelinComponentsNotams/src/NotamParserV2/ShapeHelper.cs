@@ -85,11 +85,15 @@ namespace Garvelin.Components.Notams.NotamParserV2
 				}
 				else
 				{
-					// With no shared point, shape2 is still the last shape checked and is dropped
-					// from the result.
+					// With no shared point, shape2 is still the last shape checked and is appended
+					// after shape1.
 					for (int index = 0; index < shape1.Count; index++)
 					{
 						combinedPath.Add(shape1[index]);
+					}
+					for (int index = 0; index < shape2.Count; index++)
+					{
+						combinedPath.Add(shape2[index]);
 					}
 				}
 
