@@ -125,7 +125,7 @@ namespace Garvelin.Components.Notams.NotamParserV2
 		{
 			var sb = new StringBuilder();
 			
-			foreach (Location loc in Locations)
+			foreach (Location loc in Locations ?? new List<Location>())
 			{
 				sb.Append($"Route: ({loc.Latitude}, {loc.Longitude}) ");
 			}
@@ -269,7 +269,7 @@ namespace Garvelin.Components.Notams.NotamParserV2
 
 		private static Regex _routingRegex = new Regex(@"ROUTING:\s((\d{4}[NS]\s+\d{5}[EW])\s+[\w\s\(\)\.]+\s*(\d{4})\s+HR[\s\n]+)", RegexOptions.Compiled);
 		private static Regex _routingWaypointsRegex = new Regex(@"(\d{2})(\d{2})([NS])\s+(\d{3})(\d{2})([EW])\s+.+(\d{4})\s+HR", RegexOptions.Compiled);
-		private static Regex _corridorRegex = new Regex(@"(?:WI|WITHIN|CORRIDOR|AREA|BOUNDED BY)\s*.*(\d+(?:\.\d+)?)\s?([A-Z]+)\s?EITHER SIDE OF A LINE", RegexOptions.Compiled);
+		private static Regex _corridorRegex = new Regex(@"(?:WI|WITHIN|CORRIDOR|AREA|BOUNDED BY)\s*.*?(\d+(?:\.\d+)?)\s?([A-Z]+)\s?EITHER SIDE OF A LINE", RegexOptions.Compiled);
 		private static Regex _routeRegex = new Regex(@"(?:ROUTE:?)\s*(?:\d{6}.?\d*\s?[NS]\s*\d{5,7}.?\d*\s?[EW]\s?)+\s?(?:WITHIN AREA )?(\d+\.?\d?\s?)?([M|KM|NM|FT]+)?\s?EITHER SIDE OF A LINE\s?(\d+\.?\d?\s?)?([M|KM|NM|FT]+)?", RegexOptions.Compiled);
 		private static Regex _eitherSideRegex = new Regex(@"EITHER SIDE OF A LINE", RegexOptions.Compiled);
 	}
