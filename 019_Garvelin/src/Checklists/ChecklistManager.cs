@@ -83,9 +83,8 @@ namespace Garvelin.Checklists
         /// <returns>The path of the checklist group</returns>
         private string GetChecklistGroupPath([NotNull] string groupName)
         {
-            // Group names are passed through SafeFilename here but not in
-            // GetChecklistPaths(groupName), so both agree only for group names that SafeFilename
-            // leaves unchanged.
+            // Group names are passed through SafeFilename here, and GetChecklistPaths(groupName)
+            // uses this method, so both agree for every group name.
             groupName = FileHelper.SafeFilename(groupName);
 
             return Path.Combine(_checklistDirectoryPath, groupName);
@@ -284,12 +283,13 @@ namespace Garvelin.Checklists
         [NotNull]
         public string[] GetChecklistPaths([NotNull] string groupName)
         {
-            // Unlike GetChecklistGroupPath, groupName is combined here as given, without
-            // SafeFilename.
-            if (!Directory.Exists((Path.Combine(_checklistDirectoryPath, groupName))))
+            // The group folder comes from GetChecklistGroupPath, so groupName passes through
+            // SafeFilename as it does when saving.
+            string groupPath = GetChecklistGroupPath(groupName);
+            if (!Directory.Exists(groupPath))
                 return new string[] { };
 
-            return Directory.GetFiles(Path.Combine(_checklistDirectoryPath, groupName), "*" + CHECKLIST_EXTENSION);
+            return Directory.GetFiles(groupPath, "*" + CHECKLIST_EXTENSION);
         }
 
         /// <summary>
