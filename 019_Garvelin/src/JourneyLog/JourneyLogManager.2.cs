@@ -59,14 +59,23 @@ namespace Garvelin.JourneyLog
 
 		private void HandleFlightLogStarted(object sender, EventArgs e)
 		{
-			// Assumes the location manager already has a GPS fix; a null LastLocationGpsData
-			// throws here.
-			_log.AddItem(_currentLocationManager.LastLocationGpsData.Location, "Position log started", "");
+			// Nothing is logged until the location manager has a GPS fix.
+			var gpsData = _currentLocationManager.LastLocationGpsData;
+			if (gpsData == null)
+			{
+				return;
+			}
+			_log.AddItem(gpsData.Location, "Position log started", "");
 		}
 
 		private void HandleFlightLogWasClosed(object sender, EventArgs<FlightLog> e)
 		{
-			_log.AddItem(_currentLocationManager.LastLocationGpsData.Location, "Position log ended", "");
+			var gpsData = _currentLocationManager.LastLocationGpsData;
+			if (gpsData == null)
+			{
+				return;
+			}
+			_log.AddItem(gpsData.Location, "Position log ended", "");
 		}
 
 		public Log CurrentLog 

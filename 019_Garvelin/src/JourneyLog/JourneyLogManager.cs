@@ -41,13 +41,18 @@ namespace Garvelin.JourneyLog
 
 		void HandleFlightLogStarted(object sender, System.EventArgs e)
 		{
-			// Uses the last known fix, which may be older than the event.
+			// Uses the last known fix, which may be older than the event; nothing is logged
+			// without one.
+			if (_currentLocationManager.LastLocationGpsData == null)
+				return;
 			_log.AddItem(_currentLocationManager.LastLocationGpsData.Location,
 				"Position log started", "");
 		}
 
 		void HandleFlightLogWasClosed(object sender, EventArgs<PRITEDEX.Freedom.Domain.FlightLog> e)
 		{
+			if (_currentLocationManager.LastLocationGpsData == null)
+				return;
 			_log.AddItem(_currentLocationManager.LastLocationGpsData.Location,
 				"Position log ended", "");
 		}
