@@ -315,6 +315,7 @@ namespace Garvelin.RoutePlan
 
                 AirfieldWrapper depAirfield = null;
                 string depName = "";
+                Field18.DepartureAerodrome = "";
                 // A departure with no name is given as coordinates in DEP/, and field 13 gets ZZZZ
                 // in FlightPlanDataToFPline.
                 if (string.IsNullOrEmpty(_route.First.Identification))
@@ -340,6 +341,7 @@ namespace Garvelin.RoutePlan
 
                 AirfieldWrapper destinationAirfield = null;
                 string destinationName = "";
+                Field18.DestinationAerodrome = "";
                 if (string.IsNullOrEmpty(_route.Last.Identification))
                 {
                     var locationText = FormatService.FormatCoordinate(CoordinateFormat.DegreesMinutesSeconds_2, 11, _route.Last.Location);
