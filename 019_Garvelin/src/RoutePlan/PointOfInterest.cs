@@ -223,7 +223,7 @@ namespace Garvelin.RoutePlan
 		{
 			var poi = obj as PointOfInterest;
 			if (poi != null)
-				return poi.ToString().CompareTo(ToString());
+				return string.Compare(ToString(), poi.ToString());
 			return int.MinValue;
 		}
 
@@ -433,18 +433,8 @@ namespace Garvelin.RoutePlan
 
 		public override int GetHashCode()
 		{
-			// The hash is built from image fields, but equality is decided by Id. Two points equal
-			// by Id but with different images hash differently, and changing an image field
-			// changes the hash of a point already stored in a set.
-			return new
-			{
-				TypeId,
-				ForegroundColour,
-				BackgroundColour,
-				ImageId,
-				InvertImage,
-				InfoText
-			}.GetHashCode();
+			// The hash is built from the Id, which is what decides equality.
+			return Id?.GetHashCode() ?? 0;
 		}
 
 		[XmlIgnore]
