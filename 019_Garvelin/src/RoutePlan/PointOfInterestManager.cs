@@ -785,7 +785,7 @@ namespace Garvelin.RoutePlan
 			{
 				_store.SaveAs(fullV2Path);
 			}
-			if (_store3.PointsOfInterest.Count > 0)
+			if (_store3 != null && _store3.PointsOfInterest.Count > 0)
 			{
 				_store3.SaveAs(fullV3Path);
 			}
@@ -801,7 +801,7 @@ namespace Garvelin.RoutePlan
 			{
 				_store.Load(path);
 			}
-			else
+			else if (_store3 != null)
 			{
 				_store3.Load(path);
 				_localChangesExist = true;
