@@ -86,8 +86,8 @@ namespace Garvelin.RoutePlan
     {
       Route = route;
       // One leg per consecutive pair of waypoints. A route of fewer than two waypoints leaves the
-      // array empty, and the RouteTime line below then fails.
-      _legDataItems = new LegData[route.Count - 1];
+      // array empty.
+      _legDataItems = new LegData[Math.Max(route.Count - 1, 0)];
 
       var currentArrivalRelativeTimeSpan = TimeSpan.Zero;
 
@@ -181,7 +181,7 @@ namespace Garvelin.RoutePlan
 
       // Total route time is the last leg's departure offset from its to-waypoint, including any
       // hold at the final waypoint.
-      RouteTime = _legDataItems[_legDataItems.Length - 1].ToWaypointDepartTimeSpan;
+      RouteTime = _legDataItems.Length > 0 ? _legDataItems[_legDataItems.Length - 1].ToWaypointDepartTimeSpan : TimeSpan.Zero;
 
       // What occurs at the target waypoint?
       var calculationDataTargetWaypointIndex = route.TargetWaypointIndex;
@@ -201,9 +201,10 @@ namespace Garvelin.RoutePlan
       // Subsequent legs
       var forwardsLegToCalculateIndex = calculationDataTargetWaypointIndex;
 
-      // Absolute times are only worked out when a target arrival was given. The target waypoint's
-      // arrival is pinned to it; legs before it are worked backwards and legs after it forwards.
-      if (targetArrivalTime != DateTime.MinValue)
+      // Absolute times are only worked out when a target arrival was given and the route has legs.
+      // The target waypoint's arrival is pinned to it; legs before it are worked backwards and
+      // legs after it forwards.
+      if (targetArrivalTime != DateTime.MinValue && _legDataItems.Length > 0)
       {
         reverseArriveTime = targetArrivalTime;
         for (var i = legToCalculateIndex; i >= 0; i--)
