@@ -904,6 +904,10 @@ namespace Garvelin.RoutePlan
 
 				foreach (RouteBriefingLegColumnType legColumn in legColumns)
 				{
+					if (legColumn == RouteBriefingLegColumnType.FuelBurningRate)
+					{
+						continue;
+					}
 					string cellText;
 					switch (legColumn)
 					{
