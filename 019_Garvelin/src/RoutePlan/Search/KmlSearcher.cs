@@ -28,7 +28,7 @@ namespace Garvelin.RoutePlan.Search {
 				var path = File.Path;
 				if(path != null && name != null) {
 					IList<Placemark> placemarks = KmlManager.Instance.GetKmlByPath(path).SearchPlacemarks(name);
-					if (placemarks.Count > 0) {
+					if (placemarks.Count > 0 && placemarks[0].Point != null) {
 						Placemark placemark = placemarks[0];
 						location = new Location(placemark.Point.Latitude, placemark.Point.Longitude, 0f);
 					}
