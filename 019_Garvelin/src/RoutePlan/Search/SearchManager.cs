@@ -60,13 +60,13 @@ namespace Garvelin.RoutePlan.Search {
 					_asyncSearchTimer = null;
 				}
 				// Fires once after one second. A period of -1 ms stops it repeating.
-				_asyncSearchTimer = new Timer((o => {
+				Timer ownTimer = null;
+				_asyncSearchTimer = ownTimer = new Timer((o => {
 					PerformAsyncSearch(searchStr, currentResults, itemsToSearch, currentLocation, searchCompletedAction);
 
-					Timer timer = _asyncSearchTimer;
-					if(timer != null) {
-						timer.Dispose();
-						_asyncSearchTimer = null;
+					Interlocked.CompareExchange(ref _asyncSearchTimer, null, ownTimer);
+					if(ownTimer != null) {
+						ownTimer.Dispose();
 					}
 				}), null, TimeSpan.FromSeconds(1.0), TimeSpan.FromMilliseconds(-1.0));
 			}
@@ -108,13 +108,15 @@ namespace Garvelin.RoutePlan.Search {
 			Console.WriteLine(@"Async for search: " + searchStr);
 			foreach(var searchableItem in (SearchableItem[]) Enum.GetValues(typeof (SearchableItem))) {
 				if(_asyncSearchers.ContainsKey(searchableItem) && ((itemsToSearch & searchableItem) == searchableItem)) {
-					IList<SearchResult> results = _asyncSearchers[searchableItem].Search(searchStr, currentLocation, MaximumSearchRadius) as IList<SearchResult>;
-					if(results != null && results.Count > 0) {
-						lock(this) {
-							currentResults.Add(searchableItem, results);
+					try {
+						IList<SearchResult> results = _asyncSearchers[searchableItem].Search(searchStr, currentLocation, MaximumSearchRadius) as IList<SearchResult>;
+						if(results != null && results.Count > 0) {
+							lock(this) {
+								currentResults.Add(searchableItem, results);
+							}
+							searchCompletedAction(currentResults);
 						}
-						searchCompletedAction(currentResults);
-					}
+					} catch(Exception e) { Logging.Instance.LogError("Searcher failed", e); }
 				}
 			}
 		}
