@@ -55,7 +55,7 @@ namespace Garvelin.iOS.UI {
 			if (string.IsNullOrEmpty(apiKey))
 				return null;
 			try {
-				var uri = string.Format("https://maps.googleapis.com/maps/api/geocode/json?latlng={0},{1}&sensor=false&key={2}", latitude, longitude, apiKey);
+				var uri = string.Format(CultureInfo.InvariantCulture, "https://maps.googleapis.com/maps/api/geocode/json?latlng={0},{1}&sensor=false&key={2}", latitude, longitude, apiKey);
 				
 				var request = s_webClient.CreateRequest(uri);
 				
