@@ -81,13 +81,18 @@ namespace Garvelin.Core
         }
 
         /// <summary>
-        /// Dequeues until empty and runs the action on each item; this loop takes no lock.
+        /// Dequeues until empty and runs the action on each item; the action runs outside the queue lock.
         /// </summary>
         public void ProcessQueue()
         {
-            while (_queue.Count > 0)
+            while (true)
             {
-                var t = _queue.Dequeue();
+                T t;
+                lock (_queue)
+                {
+                    if (_queue.Count == 0) break;
+                    t = _queue.Dequeue();
+                }
                 _processAction(t);
             }
         }
