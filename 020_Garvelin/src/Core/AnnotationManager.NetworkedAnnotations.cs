@@ -86,7 +86,11 @@ namespace Garvelin.Core
             // Packets for other documents are ignored. The update event still fires for them.
             if (e.Value.FilenameHash == _filenameHash)
 		    {
-                _annotations.Add(AnnotationFromLinePacket(e.Value));
+                var annotation = AnnotationFromLinePacket(e.Value);
+                lock (_annotations)
+                {
+                    _annotations.Add(annotation);
+                }
             }
 
             AnnotationsUpdated?.Invoke(this, EventArgs.Empty);
