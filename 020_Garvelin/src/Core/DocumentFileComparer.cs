@@ -11,9 +11,9 @@ namespace Garvelin.Core
     {
         public bool Equals(Document x, Document y)
         {
-            // Unlike GetHashCode, null paths are not replaced by "" here.
-            var xFile = Path.Combine(x.CategoryLocation, x.RelativeFile).ToLowerInvariant();
-            var yFile = Path.Combine(y.CategoryLocation, y.RelativeFile).ToLowerInvariant();
+            // As in GetHashCode, null paths are replaced by "" here.
+            var xFile = Path.Combine(x.CategoryLocation ?? "", x.RelativeFile ?? "").ToLowerInvariant();
+            var yFile = Path.Combine(y.CategoryLocation ?? "", y.RelativeFile ?? "").ToLowerInvariant();
             return xFile == yFile;
         }
 
