@@ -104,9 +104,8 @@ namespace Garvelin.Core
 			_packetId = DateTime.Now.Ticks;
 			_zoomScale = 0.0005f;
 			_points = new List<Location>(16);
-			// ToArgb packs alpha in the top byte, so this default is in ARGB order, not the RGBA
-			// order the channel properties read.
-			_colourRgba = (uint) Color.Black.ToArgb();
+			// The default is packed in the RGBA order the channel properties read.
+			_colourRgba = (uint) ((Color.Black.R << 24) | (Color.Black.G << 16) | (Color.Black.B << 8) | Color.Black.A);
 			FillColourRGBA = 0;
 			// Default thickness depends on the product: 4 for Lanyard, 6 otherwise.
 			LineThickness = (SettingsManager.Product == Product.Lanyard ? (ushort)4 : (ushort)6);
