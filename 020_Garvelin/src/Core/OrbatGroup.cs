@@ -260,7 +260,7 @@ namespace Garvelin.Core
 
         /// <summary>
         /// True or False when all players and all children agree, else Indeterminate. With no
-        /// players, the result is False only if every child is False.
+        /// players, the children alone decide; with neither, the result is False.
         /// </summary>
         public void UpdateFilterState()
         {
@@ -285,6 +285,10 @@ namespace Garvelin.Core
                 }
             }
             TriState filtered = (filterState == true) ? TriState.True : TriState.False;
+            if (first && ChildGroups.Count > 0)
+            {
+                filtered = ChildGroups[0].FilterState;
+            }
             if (state != TriState.Indeterminate)
             {
                 foreach (var ch in ChildGroups)
