@@ -165,11 +165,11 @@ namespace Garvelin.Core
 
             return ImageRenderer.CreateImage((_) => 
             {
-                // Sources smaller than the target on both sides are drawn with an offset from the
-                // difference between the scaled size and the requested size.
+                // Sources smaller than the target on both sides are drawn scaled to fill the
+                // canvas, which already has the scaled size.
                 if (source.Size.Width < size.Width && source.Size.Height < size.Width)
                 {
-                    source.Draw(new CGRect((newSize.Width - size.Width) / 2, (newSize.Height - size.Height) / 2,newSize.Width, newSize.Height));
+                    source.Draw(new CGRect(0, 0, newSize.Width, newSize.Height));
                 }
                 else
                 {
@@ -188,7 +188,10 @@ namespace Garvelin.Core
             var info = new FileInfo(path);
             if (info.Length <= 0)
                 return null;
-            var thumbnail = ResizeImage(UIImage.FromFile(path), size);
+            var image = UIImage.FromFile(path);
+            if (image == null)
+                return null;
+            var thumbnail = ResizeImage(image, size);
             // Ignore error on saving
             SaveThumbnailFile(thumbnail, thumbfile);
             return thumbnail;
