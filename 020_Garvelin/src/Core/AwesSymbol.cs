@@ -45,7 +45,8 @@ namespace Garvelin.Core
             {
                 // This writes into the stored symbol, so later lookups of the same id see the
                 // default file too.
-                symbol.File = GetDefaultSymbol().File;
+                var defaultSymbol = GetDefaultSymbol();
+                symbol.File = (defaultSymbol != null) ? defaultSymbol.File : null;
                 Garvelin.Common.Logging.Instance.LogError($"*** Symbol Lookup: No image defined for symbol {id} - using default {DefaultSymbol}");
             }
             return symbol;

@@ -66,7 +66,8 @@ namespace Garvelin.Core
 			{
 				// This writes the default file into the shared symbol object, so later lookups see
 				// it as already set.
-				symbol.File = GetDefaultSymbol().File;
+				var defaultSymbol = GetDefaultSymbol();
+				symbol.File = (defaultSymbol != null) ? defaultSymbol.File : null;
 				Logging.Instance.LogError(string.Format("*** Symbol Lookup: No image defined for symbol {0} - using default {1}", id, DefaultSymbol));
 			}
 
