@@ -159,14 +159,15 @@ namespace Garvelin.iOS.MapEngine
                 }
                 else
                 {
-                    if (previousLocation != null && previousLocation.Timestamp != null)
+                    if (previousLocation != null && previousLocation.Timestamp != null &&
+                        _lastLocationUpdateTime != default(DateTime))
                     {
                         TimeSpan time = DateTime.UtcNow - previousLocation.Timestamp.DateTime.ToUniversalTime();
                         Distance distance = CalculationService.DistanceBetween(new Location(loc.Latitude, loc.Longitude, 0), new Location(previousLocation.Coordinate.Latitude, previousLocation.Coordinate.Longitude, 0));
                         // When the receiver reports no speed, it is derived from distance over
-                        // elapsed time, e.g. 500 m in 10 s gives 50 m/s. Two fixes very close in
-                        // time can give a very large or infinite value.
-                        newLocation.Speed = distance.Metres / time.TotalSeconds;
+                        // elapsed time, e.g. 500 m in 10 s gives 50 m/s. Before the first real
+                        // fix, or with no time elapsed, the speed is 0.
+                        newLocation.Speed = time.TotalSeconds > 0 ? distance.Metres / time.TotalSeconds : 0;
                     }
                     else
                     {
@@ -295,7 +296,7 @@ namespace Garvelin.iOS.MapEngine
                     LastLocation.Coordinate.Latitude,
                     LastLocation.Coordinate.Longitude,
                     (float)LastLocation.Altitude,
-                    (float)LastLocation.Speed,
+                    new Speed(LastLocation.Speed, SpeedUnit.MetersPerSecond).Knots,
                     (float)LastLocation.Course,
                     0,
                     0);
