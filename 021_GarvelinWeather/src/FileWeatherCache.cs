@@ -137,9 +137,9 @@ namespace Garvelin.Weather
                     return;
                 }
 
-                // DateTime.Parse uses the current culture, and a trailing Z turns the value into
-                // local time, so the file name follows the machine's clock zone.
-                DateTime dateTime = DateTime.Parse(splitArr[0]); 
+                // DateTime.Parse uses the current culture; the value is kept in UTC, and a date with
+                // no zone is taken as UTC, so the file name matches the UtcNow expiry check.
+                DateTime dateTime = DateTime.Parse(splitArr[0], CultureInfo.CurrentCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal); 
 
                 File.WriteAllText(Path.Combine(directoryPath, dateTime.ToString(FILENAME_DATE_FORMAT, CultureInfo.InvariantCulture) + fileExtension), contentText);
             }
