@@ -26,7 +26,7 @@ namespace Garvelin.Weather.Grib2
             _gridDefinitionSection3 = gridDefinitionSection3;
             _table = ((GridDefinitionTable3_0) _gridDefinitionSection3.Template);
             raf = new MemoryStream(section.Bytes);
-            _sw = new StreamWriter($"/Users/devuser/Desktop/gribout/newgrib{DateTime.Now.Ticks}.txt");
+            _sw = StreamWriter.Null;
         }
 
       
@@ -109,13 +109,13 @@ namespace Garvelin.Weather.Grib2
             }
            
             int[] NB = new int[NG];
-            nb = _template.ReferenceForGroupWidths;
+            nb = _template.NumberOfBitsUsedForGroupWidths;
             _sw.WriteLine("DS nb=" + nb);
             bitPos = 0;
             bitBuf = 0;
             for (int i = 0; i < NG; i++)
             {
-                NB[i] = bits2UInt(nb, raf);
+                NB[i] = bits2UInt(nb, raf) + _template.ReferenceForGroupWidths;
                 _sw.WriteLine("DS NB[ i ]=" + NB[i]);
             }
 
@@ -144,7 +144,7 @@ namespace Garvelin.Weather.Grib2
             /////////////////////////////////////////////////////
 
             _sw.WriteLine("DS countL="+count);
-            float[] data = new float[65160];
+            float[] data = new float[count - L[NG - 1] + (int)_template.TrueLengthOfLastGroup];
             _sw.WriteLine("DS countL=" + count + " dataPoints=");
             int[] bitsmv1 = new int[31];
             for (int i = 0; i <31; i++) 
@@ -265,7 +265,7 @@ namespace Garvelin.Weather.Grib2
                     {
                        
                         sum += data[i];
-                        data[i] = data[i - 1] + sum;
+                        data[i] = data[0] + sum;
                     }
                 }
                 else
@@ -304,7 +304,7 @@ namespace Garvelin.Weather.Grib2
                         {
                             _sw.WriteLine("DS i=" + j + " sum =" + sum);
                             sum = sum + data[j];
-                            data[j] = min + sum;
+                            data[j] = min + data[j];
                             min = data[j];
                             _sw.WriteLine("DS data[ " + j + " ] =" + data[j]);
                         }
