@@ -29,10 +29,10 @@ namespace Garvelin.Weather.Grib2
   }
 
   /// <summary>
-  /// Explicit offsets with Size 23 make the struct mirror the packed template bytes exactly, so it
+  /// Explicit offsets with Size 25 make the struct mirror the packed template bytes exactly, so it
   /// can be overlaid on raw section data; multi-byte fields sit at odd offsets, leaving no padding.
   /// </summary>
-  [StructLayout(LayoutKind.Explicit, Size = 23)]
+  [StructLayout(LayoutKind.Explicit, Size = 25)]
   public struct ProductDefinitionTemplate4_0
   {
     [FieldOffset(0)] public CodeTable4_1 ParameterCategory;
@@ -43,17 +43,18 @@ namespace Garvelin.Weather.Grib2
     [FieldOffset(5)] public UInt16 HoursOfObservationDataCutOffAfterRefTime;
     [FieldOffset(7)] public byte MinsOfObservationalDataCutOffAfterRefTime;
     [FieldOffset(8)] public UnitOfTime IndicatorOfUnitOfTimeRange;
-    [FieldOffset(9)] public UInt16 ForecastTime;
-    [FieldOffset(11)] public CodeTable4_5 FirstFixedSurfaceType;
-    [FieldOffset(12)] public byte FirstFixedSurfaceScaleFactor;
+    /// <summary>Low-order two octets of the four-octet big-endian forecast time.</summary>
+    [FieldOffset(11)] public UInt16 ForecastTime;
+    [FieldOffset(13)] public CodeTable4_5 FirstFixedSurfaceType;
+    [FieldOffset(14)] public byte FirstFixedSurfaceScaleFactor;
     /// <summary>
     /// Actual level is this value divided by ten to the scale factor, e.g. 85000 with factor 2
     /// gives 850.
     /// </summary>
-    [FieldOffset(13)] public UInt32 FirstFixedSurfaceScaledValue;
-    [FieldOffset(17)] public CodeTable4_5 SecondFixedSurfaceType;
-    [FieldOffset(18)] public byte SecondFixedSurfaceScaleFactor;
-    [FieldOffset(19)] public UInt32 SecondFixedSurfaceScaledValue;
+    [FieldOffset(15)] public UInt32 FirstFixedSurfaceScaledValue;
+    [FieldOffset(19)] public CodeTable4_5 SecondFixedSurfaceType;
+    [FieldOffset(20)] public byte SecondFixedSurfaceScaleFactor;
+    [FieldOffset(21)] public UInt32 SecondFixedSurfaceScaledValue;
 
     /// <summary>
     /// Multi-byte fields arrive big-endian and need swapping once after overlay; calling this twice

@@ -27,8 +27,8 @@ namespace Garvelin.Weather.Grib2
         }
     }
 
-    [StructLayout(LayoutKind.Explicit, Size = 23)]
-    public struct ProductDefinitionTemplate4_0 //total: 23
+    [StructLayout(LayoutKind.Explicit, Size = 25)]
+    public struct ProductDefinitionTemplate4_0 //total: 25
     {
         [FieldOffset(0)] public CodeTable4_1 ParameterCategory;
 
@@ -46,19 +46,20 @@ namespace Garvelin.Weather.Grib2
 
         [FieldOffset(8)] public UnitOfTime IndicatorOfUnitOfTimeRange;
 
-        [FieldOffset(9)] public ushort ForecastTime;
+        // Low-order two octets of the four-octet big-endian forecast time.
+        [FieldOffset(11)] public ushort ForecastTime;
 
-        [FieldOffset(11)] public CodeTable4_5 FirstFixedSurfaceType;
+        [FieldOffset(13)] public CodeTable4_5 FirstFixedSurfaceType;
 
-        [FieldOffset(12)] public byte FirstFixedSurfaceScaleFactor;
+        [FieldOffset(14)] public byte FirstFixedSurfaceScaleFactor;
 
-        [FieldOffset(13)] public uint FirstFixedSurfaceScaledValue;
+        [FieldOffset(15)] public uint FirstFixedSurfaceScaledValue;
 
-        [FieldOffset(17)] public CodeTable4_5 SecondFixedSurfaceType;
+        [FieldOffset(19)] public CodeTable4_5 SecondFixedSurfaceType;
 
-        [FieldOffset(18)] public byte SecondFixedSurfaceScaleFactor;
+        [FieldOffset(20)] public byte SecondFixedSurfaceScaleFactor;
 
-        [FieldOffset(19)] public uint SecondFixedSurfaceScaledValue;
+        [FieldOffset(21)] public uint SecondFixedSurfaceScaledValue;
 
         public void EndianSwap()
         {
