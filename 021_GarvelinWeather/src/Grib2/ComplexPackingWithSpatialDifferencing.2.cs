@@ -394,14 +394,14 @@ namespace Garvelin.Weather.Grib2
             //         pixel = (base + (2^E)*(file.Value))/(10^D) 
             //
             //////////////////////////////////////////////////////////
-            int d = _template.DecimalScaleFactorD;
+            int d = (_template.DecimalScaleFactorD & 0x8000) != 0 ? -(_template.DecimalScaleFactorD & 0x7FFF) : _template.DecimalScaleFactorD;
             _sw.WriteLine("DS D=" + d);
 
             float DD = (float)Math.Pow(10, d);
             _sw.WriteLine("DS DD=" + DD);
             float R = _template.ReferenceValueR;
             _sw.WriteLine("DS R=" + R);
-            ushort E = _template.BinaryScaleFactorE;
+            int E = (_template.BinaryScaleFactorE & 0x8000) != 0 ? -(_template.BinaryScaleFactorE & 0x7FFF) : _template.BinaryScaleFactorE;
             _sw.WriteLine("DS E=" + E);
             float EE = (float)Math.Pow(2, E);
             _sw.WriteLine("DS EE=" + EE);

@@ -88,6 +88,16 @@ namespace Garvelin.Weather.Grib2
             }
         }
 
+        private static int SignMagnitude16(int value)
+        {
+            return (value & 0x8000) != 0 ? -(value & 0x7FFF) : value;
+        }
+
+        private static int SignMagnitude32(uint value)
+        {
+            return (value & 0x80000000u) != 0 ? -(int)(value & 0x7FFFFFFFu) : (int)value;
+        }
+
         private unsafe void ReadIdentificationSection1(Grib2Section section)
         {
             EnsureLength(section.Bytes, 7 + Marshal.SizeOf(typeof(Grib2Date)));
@@ -126,34 +136,34 @@ namespace Garvelin.Weather.Grib2
                     GridDefinitionTable3_0 gdr = new GridDefinitionTable3_0();
                     gdr.ShapeOfEarth = *(current++);
                     gdr.ScaleFactorOfRadiusOfSphericalEarth = *(current++);
-                    gdr.ScaleValueOfRadiusOfSphericalEarth = Endian.Ieeefloat(bytes, ((int)(current - ptr)));
+                    gdr.ScaleValueOfRadiusOfSphericalEarth = Endian.Swap(*((uint*) current));
                     current += 4;
                     gdr.ScaleFactorOfMajorAxisOfOblateSpheroidEarth = *(current++);
-                    gdr.ScaledValueOfMajorAxisOfOblateSpheroidEarth = Endian.Ieeefloat(bytes, ((int)(current - ptr)));
+                    gdr.ScaledValueOfMajorAxisOfOblateSpheroidEarth = Endian.Swap(*((uint*) current));
                     current += 4;
                     gdr.ScaleFactorOfMinorAxisOfOblateSpheroidEarth = *(current++);
-                    gdr.ScaledValueOfMinorAxisOfOblateSpheroidEarth = Endian.Ieeefloat(bytes, ((int)(current - ptr)));
+                    gdr.ScaledValueOfMinorAxisOfOblateSpheroidEarth = Endian.Swap(*((uint*) current));
                     current += 4;
                     gdr.Ni = Endian.Swap(*((uint*) current));
                     current += 4;
                     gdr.Nj = Endian.Swap(*((uint*) current));
                     current += 4;
-                    gdr.BasicAngleOfInitialProductionDomain = Endian.Ieeefloat(bytes, ((int)(current - ptr)));
+                    gdr.BasicAngleOfInitialProductionDomain = Endian.Swap(*((uint*) current));
                     current += 4;
-                    gdr.SubdivisionOfBasicAngle = Endian.Ieeefloat(bytes, ((int)(current - ptr)));
+                    gdr.SubdivisionOfBasicAngle = Endian.Swap(*((uint*) current));
                     current += 4;
-                    gdr.La1 = Endian.Ieeefloat(bytes, ((int)(current - ptr)));
+                    gdr.La1 = SignMagnitude32(Endian.Swap(*((uint*) current)));
                     current += 4;
-                    gdr.Lo1 = Endian.Ieeefloat(bytes, ((int)(current - ptr)));
+                    gdr.Lo1 = SignMagnitude32(Endian.Swap(*((uint*) current)));
                     current += 4;
                     gdr.ResolutionAndComponentFlags = *(current++);
-                    gdr.La2 = Endian.Ieeefloat(bytes, ((int)(current - ptr)));
+                    gdr.La2 = SignMagnitude32(Endian.Swap(*((uint*) current)));
                     current += 4;
-                    gdr.Lo2 = Endian.Ieeefloat(bytes, ((int)(current - ptr)));
+                    gdr.Lo2 = SignMagnitude32(Endian.Swap(*((uint*) current)));
                     current += 4;
-                    gdr.Di = Endian.Ieeefloat(bytes, ((int)(current - ptr)));
+                    gdr.Di = Endian.Swap(*((uint*) current));
                     current += 4;
-                    gdr.Dj = Endian.Ieeefloat(bytes, ((int)(current - ptr)));
+                    gdr.Dj = Endian.Swap(*((uint*) current));
                     current += 4;
                     gdr.ScanningMode = *(current++);
                     _gridDefinitionSection3.Template = gdr;
@@ -318,9 +328,9 @@ namespace Garvelin.Weather.Grib2
             float[] data = new float[numberOfDataPoints];
             float m_fMissingValue = 0;
             int bitDepth = template5_40.BitDepth;
-            float scaleFactor = (float)(Math.Pow(10, template5_40.DecimalScaleFactorD));
+            float scaleFactor = (float)(Math.Pow(10, SignMagnitude16((int)template5_40.DecimalScaleFactorD)));
             float referenceValue = template5_40.ReferenceValueR;
-            float scaleValue = (float)Math.Pow(2, template5_40.BinaryScaleFactorE);
+            float scaleValue = (float)Math.Pow(2, SignMagnitude16((int)template5_40.BinaryScaleFactorE));
             
             bool[] table630 = null;
 
