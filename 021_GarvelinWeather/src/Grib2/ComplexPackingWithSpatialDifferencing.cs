@@ -426,13 +426,14 @@ namespace Garvelin.Weather.Grib2
                 }
             }
 
-            var D = _template.DecimalScaleFactorD;
+            // D and E are sign-magnitude: the top bit of the 16 marks a negative factor.
+            var D = (_template.DecimalScaleFactorD & 0x8000) != 0 ? -(_template.DecimalScaleFactorD & 0x7FFF) : _template.DecimalScaleFactorD;
             _sw.WriteLine("DS D=" +D);
             var DD = (float) Math.Pow(10d, D);
             _sw.WriteLine("DS DD="+DD);
             var R = _template.ReferenceValueR;
             _sw.WriteLine("DS R="+R);
-            var E = _template.BinaryScaleFactorE;
+            var E = (_template.BinaryScaleFactorE & 0x8000) != 0 ? -(_template.BinaryScaleFactorE & 0x7FFF) : _template.BinaryScaleFactorE;
             _sw.WriteLine("DS E="+E);
             var EE = (float) Math.Pow(2d, E);
             _sw.WriteLine("DS EE="+EE);

@@ -96,6 +96,12 @@ namespace Garvelin.Weather.Grib2
             }
         }
 
+        private static int FromSignMagnitude(uint value, int signBit)
+        {
+            int magnitude = (int) (value & ~(1u << signBit));
+            return (value & (1u << signBit)) != 0 ? -magnitude : magnitude;
+        }
+
         private static void RequireLength(byte[] bytes, int length, int sectionId)
         {
             if (bytes == null || bytes.Length < length)
@@ -133,15 +139,15 @@ namespace Garvelin.Weather.Grib2
                     var template = new GridDefinitionTable3_0();
                     template.ShapeOfEarth = *current++;
                     template.ScaleFactorOfRadiusOfSphericalEarth = *current++;
-                    template.ScaleValueOfRadiusOfSphericalEarth = bytes.Ieeefloat((int) (current - source));
+                    template.ScaleValueOfRadiusOfSphericalEarth = Endian.Swap(*(uint*) current);
                     current += 4;
                     template.ScaleFactorOfMajorAxisOfOblateSpheroidEarth = *current++;
                     template.ScaledValueOfMajorAxisOfOblateSpheroidEarth =
-                        bytes.Ieeefloat((int) (current - source));
+                        Endian.Swap(*(uint*) current);
                     current += 4;
                     template.ScaleFactorOfMinorAxisOfOblateSpheroidEarth = *current++;
                     template.ScaledValueOfMinorAxisOfOblateSpheroidEarth =
-                        bytes.Ieeefloat((int) (current - source));
+                        Endian.Swap(*(uint*) current);
                     current += 4;
 
                     template.Ni = Endian.Swap(*(uint*) current);
@@ -151,30 +157,30 @@ namespace Garvelin.Weather.Grib2
                     current += 4;
 
                     template.BasicAngleOfInitialProductionDomain =
-                        bytes.Ieeefloat((int) (current - source));
+                        Endian.Swap(*(uint*) current);
                     current += 4;
 
-                    template.SubdivisionOfBasicAngle = bytes.Ieeefloat((int) (current - source));
+                    template.SubdivisionOfBasicAngle = Endian.Swap(*(uint*) current);
                     current += 4;
 
-                    template.La1 = bytes.Ieeefloat((int) (current - source));
+                    template.La1 = FromSignMagnitude(Endian.Swap(*(uint*) current), 31);
                     current += 4;
 
-                    template.Lo1 = bytes.Ieeefloat((int) (current - source));
+                    template.Lo1 = FromSignMagnitude(Endian.Swap(*(uint*) current), 31);
                     current += 4;
 
                     template.ResolutionAndComponentFlags = *current++;
 
-                    template.La2 = bytes.Ieeefloat((int) (current - source));
+                    template.La2 = FromSignMagnitude(Endian.Swap(*(uint*) current), 31);
                     current += 4;
 
-                    template.Lo2 = bytes.Ieeefloat((int) (current - source));
+                    template.Lo2 = FromSignMagnitude(Endian.Swap(*(uint*) current), 31);
                     current += 4;
 
-                    template.Di = bytes.Ieeefloat((int) (current - source));
+                    template.Di = Endian.Swap(*(uint*) current);
                     current += 4;
 
-                    template.Dj = bytes.Ieeefloat((int) (current - source));
+                    template.Dj = Endian.Swap(*(uint*) current);
                     current += 4;
 
                     template.ScanningMode = *current++;
@@ -351,9 +357,9 @@ namespace Garvelin.Weather.Grib2
             float[] pvals = new float[numberOfPoints];
             float miss = 0.0f;
             int nBits = template5_40.BitDepth;
-            float divf = (float) Math.Pow(10.0, template5_40.DecimalScaleFactorD);
+            float divf = (float) Math.Pow(10.0, FromSignMagnitude(template5_40.DecimalScaleFactorD, 15));
             float r = template5_40.ReferenceValueR;
-            float bscale = (float) Math.Pow(2.0, template5_40.BinaryScaleFactorE);
+            float bscale = (float) Math.Pow(2.0, FromSignMagnitude(template5_40.BinaryScaleFactorE, 15));
             bool[] bitmap = null;
 
             if (bitmap == null)
