@@ -10,7 +10,7 @@ namespace Garvelin.Weather.Grib2
 
         public Grib2ReaderBase(string path)
         {
-            _fileStream = new FileStream(path, FileMode.Open);
+            _fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
         }
 
         public void Dispose()
@@ -78,7 +78,16 @@ namespace Garvelin.Weather.Grib2
             byte sectionId = sectionLength[0];
             
             byte[] data = new byte[length - 5];
-            _fileStream.Read(data, 0, data.Length); 
+            int totalRead = 0;
+            while (totalRead < data.Length)
+            {
+                int bytesRead = _fileStream.Read(data, totalRead, data.Length - totalRead);
+                if (bytesRead == 0)
+                {
+                    throw new EndOfStreamException("Truncated GRIB2 section");
+                }
+                totalRead += bytesRead;
+            }
             /* data in the first 5 bytes are data id and section length 
              * which were in _fileStream position before
              * 

@@ -10,7 +10,7 @@ namespace Garvelin.Weather.Grib2
 
         public Grib2ReaderBase(string path)
         {
-            _fileStream = new FileStream(path, FileMode.Open);
+            _fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
         }
 
         public void Dispose()
