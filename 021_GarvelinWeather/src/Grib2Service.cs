@@ -41,8 +41,8 @@ namespace Garvelin.Weather
         }
 
         /// <summary>
-        /// Returns an empty list when the file is missing or cannot be read; records that yield no
-        /// data are skipped.
+        /// Returns an empty list when the file is missing or cannot be read; a FormatException is
+        /// passed to the caller. Records that yield no data are skipped.
         /// </summary>
         private IList<Grib2Entry> GetData(string path)
         {
@@ -59,7 +59,7 @@ namespace Garvelin.Weather
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!(ex is FormatException))
                 {
                     Logging.Instance.LogError("Grib2Service<TInternalData>", ex, ex.Message);
                 }
