@@ -65,7 +65,7 @@ namespace Garvelin.Weather.Taf {
         /// <returns>A parsed <see cref="Forecast"/> object if parsing was successful, otherwise <c>null</c>.</returns>
         public Forecast Parse(string taf) {
             // Any exception from bad input, such as an index past a short line or a day invalid
-            // for the current month, is caught and turned into a null result.
+            // in every nearby month, is caught and turned into a null result.
             try {
                 taf = taf.Trim();
                 // Splitting on '\n' alone leaves '\r' on Windows line endings; the per-line Trim
@@ -177,17 +177,42 @@ namespace Garvelin.Weather.Taf {
             int date;
             int hour;
             int minute;
-            // Only the day comes from the text; year and month are taken from the local clock, so
-            // a day past the current month's length throws.
+            // Only the day comes from the text; year and month are those of the matching date
+            // nearest the local clock.
             DateTime time = DateTime.Now;
 
             if (int.TryParse(str.Substring(0, 2), out date) &&
                 int.TryParse(str.Substring(2, 2), out hour) &&
                 int.TryParse(str.Substring(4, 2), out minute)) {
-                return new DateTime(time.Year, time.Month, date, hour, minute, 0);
+                return NearestDayOfMonth(time, date, hour, minute);
             }
 
             return DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// Returns the date with the given day and time nearest to <paramref name="reference"/>, looking in its month and the months either side.
+        /// </summary>
+        private static DateTime NearestDayOfMonth(DateTime reference, int day, int hour, int minute) {
+            DateTime nearest = DateTime.MinValue;
+            DateTime firstOfMonth = new DateTime(reference.Year, reference.Month, 1);
+
+            for (int offset = -1; offset <= 1; offset++) {
+                DateTime month = firstOfMonth.AddMonths(offset);
+
+                if (day > DateTime.DaysInMonth(month.Year, month.Month))
+                    continue;
+
+                DateTime candidate = new DateTime(month.Year, month.Month, day, hour, minute, 0);
+
+                if (nearest == DateTime.MinValue || (candidate - reference).Duration() < (nearest - reference).Duration())
+                    nearest = candidate;
+            }
+
+            if (nearest == DateTime.MinValue)
+                throw new ArgumentOutOfRangeException(nameof(day));
+
+            return nearest;
         }
 
         /// <summary>
@@ -308,18 +333,23 @@ namespace Garvelin.Weather.Taf {
 
             // Reads two characters at a time; an odd trailing character is ignored, so "+RAX"
             // still gives Rain.
+            List<PresentWeatherType> parsedWeather = new List<PresentWeatherType>();
             while (idx + 1 < str.Length) {
                 string presentWeatherType = str.Substring(idx, 2);
 
                 if (_weatherTypeLookup.ContainsKey(presentWeatherType)) {
-                    section.PresentWeather.Add(_weatherTypeLookup[presentWeatherType]);
+                    parsedWeather.Add(_weatherTypeLookup[presentWeatherType]);
                 } else {
-                    // An unknown pair rejects the token, but pairs already added to PresentWeather
-                    // stay in the list.
+                    // An unknown pair rejects the token, and none of its pairs are added to
+                    // PresentWeather.
                     return false;
                 }
 
                 idx += 2;
+            }
+
+            foreach (PresentWeatherType weatherType in parsedWeather) {
+                section.PresentWeather.Add(weatherType);
             }
 
             // A lone "+" or "-" sets severity but returns false because no weather was added.
@@ -359,6 +389,10 @@ namespace Garvelin.Weather.Taf {
                     // ParseLine can pick it up.
                     case "PROB":
                         return false;
+                    // Any other letters-and-digits group, such as "FM131200", is passed over
+                    // without adding a layer, so the rest of its line is still read.
+                    default:
+                        return true;
                 }
 
                 // Cloud heights are coded in hundreds of feet: "025" becomes 2500.
@@ -444,19 +478,13 @@ namespace Garvelin.Weather.Taf {
                 int validToDate = int.Parse(m.Groups[3].Value);
                 int validToHour = int.Parse(m.Groups[4].Value);
 
-                // Year and month come from the local clock; validity periods that cross a month
-                // end, such as "3118/0106", throw.
-                validFrom = new DateTime(now.Year, now.Month, validFromDate, validFromHour, 0, 0);
-
-                // Moving now forward a day only matters when that step crosses a month; the day of
-                // validTo itself always comes from the text.
-                if (validToDate > validFromDate) {
-                    now = now.AddDays(1);
-                }
+                // Year and month are those of the date nearest the local clock; the end is the
+                // date nearest the start, so "3118/0106" ends in the following month.
+                validFrom = NearestDayOfMonth(now, validFromDate, validFromHour, 0);
 
                 // Hour 24 is turned into 00 on the same day and then moved forward a day, so
                 // "0112/0124" ends at midnight going into the 2nd.
-                validTo = new DateTime(now.Year, now.Month, validToDate, (validToHour == 24) ? 0 : validToHour, 0, 0);
+                validTo = NearestDayOfMonth(validFrom, validToDate, (validToHour == 24) ? 0 : validToHour, 0);
 
                 if (validToHour == 24) {
                     validTo = validTo.AddDays(1);
