@@ -75,17 +75,14 @@ namespace PRITEDEX.Freedom.UI.Drawing
 		{
 			get
 			{
-				if(!_colourMappings.ContainsKey(rawColour))
+				lock(this)
 				{
-					lock(this)
+					if(!_colourMappings.ContainsKey(rawColour))
 					{
-						if(!_colourMappings.ContainsKey(rawColour))
-						{
-							_colourMappings.Add(rawColour, ColorSupport.To8BitRgb(_tree.GetColour(ColorSupport.From8BitRgb(rawColour))));
-						}
+						_colourMappings.Add(rawColour, ColorSupport.To8BitRgb(_tree.GetColour(ColorSupport.From8BitRgb(rawColour))));
 					}
+					return _colourMappings[rawColour];
 				}
-				return _colourMappings[rawColour];
 			}
 		}
 
