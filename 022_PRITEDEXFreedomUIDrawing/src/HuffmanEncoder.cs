@@ -162,7 +162,7 @@ namespace PRITEDEX.Freedom.UI.Drawing
 			}
 			if(final == null && count == 1)
 			{
-				final = nodes[0];
+				final = new HuffmanNode(nodes[0].Frequency, nodes[0], new HuffmanNode((short)(nodes[0].Symbol + 1)));
 			}
 
 			return final;
