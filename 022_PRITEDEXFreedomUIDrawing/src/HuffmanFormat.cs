@@ -14,6 +14,7 @@ namespace PRITEDEX.Freedom.UI.Drawing
 			var h = new HuffmanEncoder(bytes);
 
 			_data = h.Encode();
+			_dataLength = _data.Length;
 		}
 
 		readonly byte[] _data;
