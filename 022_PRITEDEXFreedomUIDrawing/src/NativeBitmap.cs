@@ -199,6 +199,7 @@ namespace PRITEDEX.Freedom.UI.Drawing
 			IntPtr pointer = PointerToBytes;
 			if (pointer == IntPtr.Zero)
 			{
+				UnlockBits();
 				throw (new InvalidOperationException("No bytes available"));
 			}
 
@@ -208,6 +209,7 @@ namespace PRITEDEX.Freedom.UI.Drawing
 			// A zero-width or zero-height image has no pixel to compare, so it reports Black.
 			if (size == 0)
 			{
+				UnlockBits();
 				return Color.Black;
 			}
 			// The first pixel is the reference; the loop stops at the first pixel that differs,
@@ -218,6 +220,7 @@ namespace PRITEDEX.Freedom.UI.Drawing
 				eq = eq && (bytes[pixel] == comparison);
 			}
 
+			UnlockBits();
 			return (eq == false) ? Color.Empty : ColorSupport.From8BitRgb(comparison);
 
 		}
