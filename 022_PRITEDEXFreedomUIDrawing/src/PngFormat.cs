@@ -30,6 +30,12 @@ namespace PRITEDEX.Freedom.UI.Drawing
 
 		protected override byte[] GetRawBytes()
 		{
+			if(_bitmap == null)
+			{
+				var bytes = new byte[_dataLength];
+				System.Array.Copy(_data, bytes, _dataLength);
+				return bytes;
+			}
 			try
 			{
 				using(var strm = new MemoryStream(256 * 1024))
