@@ -81,7 +81,7 @@ namespace PRITEDEX.Freedom.UI.Drawing
                 copyWidth *= this.BytesPerPixel;
                 x *= this.BytesPerPixel;
 
-                rowOffset += lineOffset;
+                rowOffset += lineOffset * this.BytesPerPixel;
                 y += x;
 
                 byte* pDest = (byte*)bmp.PointerToBytes.ToPointer();
