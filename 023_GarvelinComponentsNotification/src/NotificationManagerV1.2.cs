@@ -235,9 +235,15 @@ namespace Garvelin.Components.Notification
                         if (_actx.GetNetManager().IsReachable())
                         {
                             await _connectionWrapper.StartAsync();
-                            _actx.Info("Connect OK", Tag);
-                            ChangeState(State.CONNECTED);
-                            _alreadyLoggedConnectFailure = false;
+                            lock (_stateLock)
+                            {
+                                if (_state == State.ACTIVE)
+                                {
+                                    _actx.Info("Connect OK", Tag);
+                                    ChangeState(State.CONNECTED);
+                                    _alreadyLoggedConnectFailure = false;
+                                }
+                            }
                         }
                     }
                     catch (Exception e)

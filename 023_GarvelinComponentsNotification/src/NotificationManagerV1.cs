@@ -287,9 +287,15 @@ namespace Garvelin.Components.Notification
                             CancellationTokenSource cts = new CancellationTokenSource();
                             cts.CancelAfter(SIGNALR_MAX_CONNECTION_ATTEMPT_TIMEOUT);
                             await _connectionWrapper.StartAsync(cts.Token);
-                            _actx.Info("Connect OK", Tag);
-                            ChangeState(State.Ready);
-                            _alreadyLoggedConnectFailure = false;
+                            lock (_stateLock)
+                            {
+                                if (_state == State.Connecting)
+                                {
+                                    _actx.Info("Connect OK", Tag);
+                                    ChangeState(State.Ready);
+                                    _alreadyLoggedConnectFailure = false;
+                                }
+                            }
                             cts.Dispose();
                         }
                     }
