@@ -45,6 +45,8 @@ namespace Garvelin.Security.ArchiveReader
                 StreamHelper.WriteBytes(_wrappedStream, encryptedPassword);
             }
 
+            File.Delete(_innerArchivePath);
+
             _wrappedStream.Dispose();
         }
 
