@@ -58,19 +58,22 @@ namespace Garvelin.Security.ArchiveReader
                                 EncryptionManager.LocalSymmetricDecrypt(encryptedPassword);
 
             // Encrypt it using our new algorithm, and immediately save it
-            encryptedPassword = EncryptionManager.GlobalSymmetricEncrypt(decryptedPassword, false);
+            if (_wrappedStream.CanWrite)
+            {
+                encryptedPassword = EncryptionManager.GlobalSymmetricEncrypt(decryptedPassword, false);
 
-            _wrappedStream.Seek(_header.PasswordStart, SeekOrigin.Begin);
-            _wrappedStream.Write(encryptedPassword, 0, encryptedPassword.Length);
-            
-            var identifyingBytes = Encoding.UTF8.GetBytes(
-                $"{ApplicationSettings.Current.FirstName} {ApplicationSettings.Current.LastName} {ApplicationSettings.Current.EmailAddress}");
-            _wrappedStream.Write(identifyingBytes, 0, identifyingBytes.Length);
-            
-            // Save the modified Header
-            _header.PasswordLength = (uint)encryptedPassword.Length;
-            _wrappedStream.Seek(0, SeekOrigin.Begin);
-            StreamHelper.WriteBytes(_wrappedStream, _header.StructToBuffer());
+                _wrappedStream.Seek(_header.PasswordStart, SeekOrigin.Begin);
+                _wrappedStream.Write(encryptedPassword, 0, encryptedPassword.Length);
+
+                var identifyingBytes = Encoding.UTF8.GetBytes(
+                    $"{ApplicationSettings.Current.FirstName} {ApplicationSettings.Current.LastName} {ApplicationSettings.Current.EmailAddress}");
+                _wrappedStream.Write(identifyingBytes, 0, identifyingBytes.Length);
+
+                // Save the modified Header
+                _header.PasswordLength = (uint)encryptedPassword.Length;
+                _wrappedStream.Seek(0, SeekOrigin.Begin);
+                StreamHelper.WriteBytes(_wrappedStream, _header.StructToBuffer());
+            }
 
             return decryptedPassword.GetString(Encoding.UTF8);
         }
