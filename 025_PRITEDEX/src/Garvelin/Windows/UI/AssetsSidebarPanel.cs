@@ -239,7 +239,7 @@ namespace Garvelin.Windows.UI
 
             // Lowercases both sides for a case-insensitive match, and empty text matches every
             // asset.
-            _assetsModel.AssetFilter = asset => asset.DisplayName.ToLower().Contains(txtSearch.Text.ToLower());
+            _assetsModel.AssetFilter = asset => asset.DisplayName.ToLower().Contains(searchQuery.ToLower());
         }
 
         private void TxtSearch_Enter(object sender, EventArgs e)
@@ -271,6 +271,7 @@ namespace Garvelin.Windows.UI
         private void BtnCancelSearch_Click(object sender, EventArgs e)
         {
             _assetsModel.AssetFilter = null;
+            _previousSearchQuery = null;
 
             // Focus leaves the text box before the placeholder returns, so the next Enter clears
             // it.
