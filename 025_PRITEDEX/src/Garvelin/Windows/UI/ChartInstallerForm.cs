@@ -210,6 +210,7 @@ namespace Garvelin.Windows.UI
 				
 				foreach (string f in Directory.GetFiles(src))
 				{
+					if (_cancelled) break;
 					String outfile = Path.Combine(dest, Path.GetFileName(f));
 					FileInfo srcFi = new FileInfo(f);
 					FileInfo dstFi = new FileInfo(outfile);
