@@ -114,13 +114,19 @@ namespace Garvelin.Windows.UI
                     lock (ObstructionAlert.Instance)
                     {
                         this._isLoadingObstructions = true;
-                        this._obstructions = new List<VectorWrapper<ObstructionDefinition2>>(ObstructionAlert.Instance.Evaluate(
-                            this.MapEngine.CurrentLocationManager.LastLocationGpsData, SettingsManager.ObstructionWarningSecondsAhead,
-                            Distance.FromMeters(SettingsManager.ObstructionVerticalWarningThresholdMetres),
-                            Distance.FromMeters(SettingsManager.ObstructionMinHeightMetres),
-                            SettingsManager.ObstructionAlertConeAngleDegrees,
-                            Distance.FromMeters(SettingsManager.ObstructionAlertConeMinWidthMetres)));
-                        this._isLoadingObstructions = false;
+                        try
+                        {
+                            this._obstructions = new List<VectorWrapper<ObstructionDefinition2>>(ObstructionAlert.Instance.Evaluate(
+                                this.MapEngine.CurrentLocationManager.LastLocationGpsData, SettingsManager.ObstructionWarningSecondsAhead,
+                                Distance.FromMeters(SettingsManager.ObstructionVerticalWarningThresholdMetres),
+                                Distance.FromMeters(SettingsManager.ObstructionMinHeightMetres),
+                                SettingsManager.ObstructionAlertConeAngleDegrees,
+                                Distance.FromMeters(SettingsManager.ObstructionAlertConeMinWidthMetres)));
+                        }
+                        finally
+                        {
+                            this._isLoadingObstructions = false;
+                        }
 
                         // Runs while _isLoadingObstructions is already false again, so the route
                         // refresh is not skipped by its own guard.
@@ -195,9 +201,11 @@ namespace Garvelin.Windows.UI
                         afterLocation.AltitudeMetres = MapEngine.CurrentLocationManager.LastLocationGpsData.AltitudeMetres;
 
                         // The flag makes LoadObstructionsForRoute return early while any
-                        // evaluation is running. It is cleared only on the normal path, so an
-                        // exception in EvaluateRoute leaves it set and later loads return early.
+                        // evaluation is running. It is cleared in a finally block, so an
+                        // exception in EvaluateRoute does not leave it set.
                         this._isLoadingObstructions = true;
+                        try
+                        {
                         var targetRoute = new Route();
                         targetRoute.Add(Waypoint.FromLocation(MapEngine.CurrentLocationManager.LastLocationGpsData.Location));
                         targetRoute.Add(Waypoint.FromLocation(afterLocation));
@@ -225,7 +233,11 @@ namespace Garvelin.Windows.UI
                                 Distance.FromMeters(SettingsManager.ObstructionMinHeightMetres));
                         }
 
-                        this._isLoadingObstructions = false;
+                        }
+                        finally
+                        {
+                            this._isLoadingObstructions = false;
+                        }
                     }
                 });
         }
