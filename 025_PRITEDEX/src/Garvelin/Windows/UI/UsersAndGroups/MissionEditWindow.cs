@@ -214,9 +214,13 @@ namespace Garvelin.Windows.UI.UsersAndGroups
             btnMove.Enabled = false;
             btnAddRemoveAssets.Enabled = false;
 
-            // This assumes the mission id is still present in the supergroup; if it is gone,
-            // _mission is null and the lines after this throw.
+            // If the mission id is no longer present in the supergroup, _mission is null and the
+            // buttons stay disabled.
             _mission = _supergroup.Missions.Where(x => x.Id == _missionId).FirstOrDefault();
+            if (_mission == null)
+            {
+                return;
+            }
             TabText = "Operation [" + _groupClass.Name + "]";
             MissionFolderMission missionFolderMission = _supergroup.FolderMissions.Where(x => x.MissionId == _mission.Id).FirstOrDefault();
             // flag is true when the mission sits in no folder; flag2 is true when any folder on
@@ -247,7 +251,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
             if (!flag)
             {
                 MissionFolder missionFolder3 = _supergroup.Folders.Where(f => f.Id == missionFolderMission.MissionFolderId).FirstOrDefault();
-                string folderPath = _supergroup.GetFolderPath(missionFolder3.Id);
+                string folderPath = missionFolder3 != null ? _supergroup.GetFolderPath(missionFolder3.Id) : string.Empty;
                 txtFolderName.Text = folderPath;
                 Text = "Operation '" + _mission.Name + "'";
             }
