@@ -11,6 +11,7 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 // ReSharper disable InconsistentNaming
@@ -575,6 +576,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
                 else
                 {
                     _membersToInvite.Add(classMember.Id);
+                    _membersToRemove.Remove(classMember.Id);
                 }
             }
             else
@@ -791,13 +793,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
             // The single quote is doubled so the value stays inside the quoted literal. %, * and _
             // are wrapped in brackets so they match literally. For example, O'Neil_2 becomes
             // O''Neil[_]2.
-            return value
-                .Replace("'", "''")
-                .Replace("[", "[[]")
-                .Replace("]", "[]]")
-                .Replace("%", "[%]")
-                .Replace("*", "[*]")
-                .Replace("_", "[_]");
+            return Regex.Replace(value.Replace("'", "''"), @"[\[\]%*_]", "[$0]");
         }
 
         private void SelectAllUsersOnCheckedChanged(object sender, EventArgs e)
