@@ -72,14 +72,19 @@ namespace Garvelin.iOS.MapEngine
 				return;
 			}
 			_loadingWarnings = true;
+			try
+			{
 			// The out argument replaces the field directly, so Draw may see the new list as soon
 			// as this returns.
 			KmlManager.Instance.GetObstaclesInPath(currentLocationManger.LastLocationGpsData.Location, 
 			                                       ((Location)currentLocationManger.LastLocationGpsData).AltitudeDistance, 
 			                                       currentLocationManger.LastLocationGpsData.TrackingBearing, 
 			                                       currentLocationManger.LastLocationGpsData.Speed, out _warningShapes);
-			
-			_loadingWarnings = false;
+			}
+			finally
+			{
+				_loadingWarnings = false;
+			}
 			// The warning banner follows the loaded result: shown when any shape was found, hidden
 			// otherwise.
 			if (_warningShapes.Count > 0)
