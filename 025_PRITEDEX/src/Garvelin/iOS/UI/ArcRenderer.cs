@@ -55,9 +55,15 @@ namespace Garvelin.iOS.UI
             {
                 // Work out echelons
                 float circ = (float)Math.PI * (float)radius * 2.0f;
-                // Uses angle magnitudes, so the fraction assumes both angles share a sign. For
-                // example, 0 to π/2 gives 0.25 of the circumference.
-                float arcPercentage = (float)(Math.Abs((double)endAngle) - Math.Abs((double)startAngle)) / ((float)(Math.PI * 2.0f));
+                // The arc is drawn clockwise from startAngle down to endAngle, a full turn added
+                // when the end lies above the start; the echelon points follow the same span. For
+                // example, 0 to -π/2 gives 0.25 of the circumference, and -7π/4 to -π/4 too.
+                float sweep = (float)((double)startAngle - (double)endAngle);
+                if (sweep < 0)
+                {
+                    sweep += (float)(Math.PI * 2.0f);
+                }
+                float arcPercentage = sweep / ((float)(Math.PI * 2.0f));
 
                 float arcLength = circ * arcPercentage;
 
@@ -73,7 +79,7 @@ namespace Garvelin.iOS.UI
                 if (count > 2)
                 {
                     // Generate points
-                    List<CGPoint> points = CalculatePointsAlongArc(ptCentre, radius, startAngle, endAngle, count);
+                    List<CGPoint> points = CalculatePointsAlongArc(ptCentre, radius, startAngle, startAngle - sweep, count);
 
                     if (_lineType == 22 || _lineType == 27)
                     {
