@@ -102,7 +102,7 @@ namespace Garvelin.iOS.UI
 				for (nfloat cy = 0; cy < rect.Height; cy += rect.Height / 4) 
 				{
 					// The coordinates are cast through float before being passed on.
-					AddMeshPart (ctx, (nfloat)(float)cx, (nfloat)(float)cy, sz);
+					AddMeshPart (ctx, (nfloat)(float)(rect.X + cx), (nfloat)(float)(rect.Y + cy), sz);
 				}
 			}
 			// All the squares from every cell are added first and then filled with a single
@@ -169,8 +169,8 @@ namespace Garvelin.iOS.UI
 			// width or half the height. Together the three lines give evenly spaced hatching.
 			ctx.MoveTo (rect.Left - 1 + rect.Width / 2, rect.Bottom + 1);
 			ctx.AddLineToPoint (rect.Right + 1, rect.Top - 1 + rect.Height / 2);
-			ctx.MoveTo (rect.Left - 1, rect.Bottom + 1 + rect.Height / 2);
-			ctx.AddLineToPoint (rect.Right + 1 + rect.Width / 2, rect.Top - 1);
+			ctx.MoveTo (rect.Left - 1, rect.Bottom + 1 - rect.Height / 2);
+			ctx.AddLineToPoint (rect.Right + 1 - rect.Width / 2, rect.Top - 1);
 			ctx.StrokePath ();
 		}
 
@@ -186,10 +186,10 @@ namespace Garvelin.iOS.UI
 			// Splits the area into four quadrants, with one circle marker drawn in each.
 			CGSize sz = new CGSize (rect.Width / 2, rect.Height / 2);
 
-			CGRect ul = new CGRect (new CGPoint(0,0), sz);
-			CGRect ur = new CGRect (new CGPoint(sz.Width, 0), sz);
-			CGRect ll = new CGRect (new CGPoint(0, sz.Height), sz);
-			CGRect lr = new CGRect (new CGPoint(sz.Width, sz.Height), sz);
+			CGRect ul = new CGRect (new CGPoint(rect.X, rect.Y), sz);
+			CGRect ur = new CGRect (new CGPoint(rect.X + sz.Width, rect.Y), sz);
+			CGRect ll = new CGRect (new CGPoint(rect.X, rect.Y + sz.Height), sz);
+			CGRect lr = new CGRect (new CGPoint(rect.X + sz.Width, rect.Y + sz.Height), sz);
 
 			CircleInRect (ctx, ul, true, true);
 			CircleInRect (ctx, ur, true, true);
@@ -210,10 +210,10 @@ namespace Garvelin.iOS.UI
 
 			CGSize sz = new CGSize (rect.Width / 2, rect.Height / 2);
 
-			CGRect ul = new CGRect (new CGPoint(0,0), sz);
-			CGRect ur = new CGRect (new CGPoint(sz.Width, 0), sz);
-			CGRect ll = new CGRect (new CGPoint(0, sz.Height), sz);
-			CGRect lr = new CGRect (new CGPoint(sz.Width, sz.Height), sz);
+			CGRect ul = new CGRect (new CGPoint(rect.X, rect.Y), sz);
+			CGRect ur = new CGRect (new CGPoint(rect.X + sz.Width, rect.Y), sz);
+			CGRect ll = new CGRect (new CGPoint(rect.X, rect.Y + sz.Height), sz);
+			CGRect lr = new CGRect (new CGPoint(rect.X + sz.Width, rect.Y + sz.Height), sz);
 
 			CircleInRect (ctx, ul, false, false);
 			CircleInRect (ctx, ur, true, true);
@@ -232,10 +232,10 @@ namespace Garvelin.iOS.UI
 
 			CGSize sz = new CGSize (rect.Width / 2, rect.Height / 2);
 
-			CGRect ul = new CGRect (new CGPoint(0,0), sz);
-			CGRect ur = new CGRect (new CGPoint(sz.Width, 0), sz);
-			CGRect ll = new CGRect (new CGPoint(0, sz.Height), sz);
-			CGRect lr = new CGRect (new CGPoint(sz.Width, sz.Height), sz);
+			CGRect ul = new CGRect (new CGPoint(rect.X, rect.Y), sz);
+			CGRect ur = new CGRect (new CGPoint(rect.X + sz.Width, rect.Y), sz);
+			CGRect ll = new CGRect (new CGPoint(rect.X, rect.Y + sz.Height), sz);
+			CGRect lr = new CGRect (new CGPoint(rect.X + sz.Width, rect.Y + sz.Height), sz);
 
 			CircleInRect (ctx, ul, true, false);
 			CircleInRect (ctx, ur, true, false);
@@ -255,10 +255,10 @@ namespace Garvelin.iOS.UI
 
 			CGSize sz = new CGSize (rect.Width / 2, rect.Height / 2);
 
-			CGRect ul = new CGRect (new CGPoint(0,0), sz);
-			CGRect ur = new CGRect (new CGPoint(sz.Width, 0), sz);
-			CGRect ll = new CGRect (new CGPoint(0, sz.Height), sz);
-			CGRect lr = new CGRect (new CGPoint(sz.Width, sz.Height), sz);
+			CGRect ul = new CGRect (new CGPoint(rect.X, rect.Y), sz);
+			CGRect ur = new CGRect (new CGPoint(rect.X + sz.Width, rect.Y), sz);
+			CGRect ll = new CGRect (new CGPoint(rect.X, rect.Y + sz.Height), sz);
+			CGRect lr = new CGRect (new CGPoint(rect.X + sz.Width, rect.Y + sz.Height), sz);
 
 			CircleInRect (ctx, ul, false, false);
 			CircleInRect (ctx, ur, true, false);
@@ -277,10 +277,10 @@ namespace Garvelin.iOS.UI
 
 			CGSize sz = new CGSize (rect.Width / 2, rect.Height / 2);
 
-			CGRect ul = new CGRect (new CGPoint(0,0), sz);
-			CGRect ur = new CGRect (new CGPoint(sz.Width, 0), sz);
-			CGRect ll = new CGRect (new CGPoint(0, sz.Height), sz);
-			CGRect lr = new CGRect (new CGPoint(sz.Width, sz.Height), sz);
+			CGRect ul = new CGRect (new CGPoint(rect.X, rect.Y), sz);
+			CGRect ur = new CGRect (new CGPoint(rect.X + sz.Width, rect.Y), sz);
+			CGRect ll = new CGRect (new CGPoint(rect.X, rect.Y + sz.Height), sz);
+			CGRect lr = new CGRect (new CGPoint(rect.X + sz.Width, rect.Y + sz.Height), sz);
 
 			CircleInRect (ctx, ul, false, false);
 			CircleInRect (ctx, ur, false, false);
@@ -300,7 +300,7 @@ namespace Garvelin.iOS.UI
 			ctx.SetLineWidth (2.0f);
 
 			CGSize s = new CGSize (rect.Width / 10, rect.Height / 10);
-			CGRect r = new CGRect (s.Width, s.Height, s.Width * 8, s.Height * 8);
+			CGRect r = new CGRect (rect.X + s.Width, rect.Y + s.Height, s.Width * 8, s.Height * 8);
 			// From here s is a quarter of the inner square, so the centre lies at r.Left + 2s and
 			// r.Top + 2s. The spokes start on an ellipse with radii s/2 around that centre.
 			s = new CGSize (r.Width / 4, r.Height / 4);
