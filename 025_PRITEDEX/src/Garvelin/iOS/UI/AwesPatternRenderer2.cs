@@ -146,7 +146,7 @@ namespace Garvelin.iOS.UI {
 
 		/// <summary>
 		/// Splits the size into four quarter cells and draws a mine in each. The cells are placed
-		/// from (0,0) and use only the rect's width and height.
+		/// from the rect's origin.
 		/// </summary>
 		private void RenderMines(CGContext ctx, CGRect rect, OrbatColour c, bool fill, bool ears, bool legs) {
 			ctx.SetStrokeColor((nfloat)c.R, (nfloat)c.G, (nfloat)c.B, 0.9f);
@@ -154,10 +154,10 @@ namespace Garvelin.iOS.UI {
 			ctx.SetLineWidth(2);
 
 			CGSize size = new CGSize(rect.Width / 2, rect.Height / 2);
-			CGRect topLeft = new CGRect(new CGPoint(0, 0), size);
-			CGRect topRight = new CGRect(new CGPoint(size.Width, 0), size);
-			CGRect bottomLeft = new CGRect(new CGPoint(0, size.Height), size);
-			CGRect bottomRight = new CGRect(new CGPoint(size.Width, size.Height), size);
+			CGRect topLeft = new CGRect(new CGPoint(rect.Left, rect.Top), size);
+			CGRect topRight = new CGRect(new CGPoint(rect.Left + size.Width, rect.Top), size);
+			CGRect bottomLeft = new CGRect(new CGPoint(rect.Left, rect.Top + size.Height), size);
+			CGRect bottomRight = new CGRect(new CGPoint(rect.Left + size.Width, rect.Top + size.Height), size);
 
 			CircleInRect(ctx, topLeft, fill, ears, legs);
 			CircleInRect(ctx, topRight, fill, ears, legs);
