@@ -312,7 +312,7 @@ namespace Garvelin.iOS.UI
 
                 if (renderer.ShowLabels)
                 {
-                    CoreGraphicsHelper.DrawString(renderer.Context, renderer.Font, new CGColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B), points[0], measure.PlanId.ToString());
+                    CoreGraphicsHelper.DrawString(renderer.Context, renderer.Font, new CGColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B), new CGPoint(0, 0), measure.PlanId.ToString());
                 }
             }
             finally
@@ -363,8 +363,9 @@ namespace Garvelin.iOS.UI
                 renderer.Context.TranslateCTM(rect.Left + (rect.Width / 2), rect.Bottom - (rect.Height / 2));
                 rect.Offset(-rect.Left - (rect.Width / 2), -rect.Bottom + (rect.Height / 2));
 
-                // Rotation is in degrees here: 90 gives about 1.5708 radians.
-                float rader = (float)(measure.Rotation * (Math.PI / 180.0));
+                // Rotation is in degrees here and is negated like the other shapes: 90 gives about
+                // -1.5708 radians.
+                float rader = (float)(-measure.Rotation * (Math.PI / 180.0));
                 OrbatColour orbatColour = OrbatManager.Instance.GetColour(measure.FillColour);
                 renderer.Context.SetStrokeColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, (nfloat)0.9f);
                 renderer.Context.SetLineWidth((nfloat)measure.LineWidth);
@@ -399,7 +400,7 @@ namespace Garvelin.iOS.UI
 
                 if (renderer.ShowLabels)
                 {
-                    CoreGraphicsHelper.DrawString(renderer.Context, renderer.Font, new CGColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B), points[0], measure.PlanId.ToString());
+                    CoreGraphicsHelper.DrawString(renderer.Context, renderer.Font, new CGColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B), new CGPoint(0, 0), measure.PlanId.ToString());
                 }
             }
             finally
@@ -466,7 +467,7 @@ namespace Garvelin.iOS.UI
 
                 if (renderer.ShowLabels)
                 {
-                    CoreGraphicsHelper.DrawString(renderer.Context, renderer.Font, new CGColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B), points[0], measure.PlanId.ToString());
+                    CoreGraphicsHelper.DrawString(renderer.Context, renderer.Font, new CGColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B), new CGPoint(0, 0), measure.PlanId.ToString());
                 }
             }
             finally
