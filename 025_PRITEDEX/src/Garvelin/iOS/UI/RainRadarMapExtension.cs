@@ -147,6 +147,7 @@ namespace Garvelin.iOS.UI
           catch (Exception e)
           {
             Logging.Instance.LogException("Rain Radar Network Initialisation failed", e);
+            _inProgress = false;
           }
           finally
           {
@@ -248,8 +249,8 @@ namespace Garvelin.iOS.UI
         return;
       }
 
-      // New hour, or forced. The 23-to-0 case is needed because 0 is below the stored 23.
-      if (((_lastHour < DateTime.Now.Hour) || (_lastHour == 23 && DateTime.Now.Hour == 0)) || downloadNow)
+      // New hour (any change from the stored hour, including 23 to 0), or forced.
+      if (((_lastHour != DateTime.Now.Hour) || (_lastHour == 23 && DateTime.Now.Hour == 0)) || downloadNow)
       {
         _lastHour = DateTime.Now.Hour;
         DownloadRainRadarImages();
