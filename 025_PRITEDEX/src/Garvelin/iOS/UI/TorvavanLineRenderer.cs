@@ -677,7 +677,7 @@ namespace Garvelin.iOS.UI
 			float l = GetLength(ptStart, ptEnd);
 			int numTriangles = (int)(l / Width);
 
-			if (l < Width)
+			if (l < Width || Width <= 0)
 			{
 				ctx.MoveTo(ptStart.X, ptStart.Y);
 				ctx.AddLineToPoint(ptEnd.X, ptEnd.Y);
