@@ -71,6 +71,7 @@ namespace PRITEDEX.Freedom.Desktop.UI.AircraftSelection
             this._btnClose.TabIndex = 0;
             this._btnClose.Text = "Close";
             this._btnClose.UseVisualStyleBackColor = false;
+            this._btnClose.Click += new System.EventHandler(this._btnClose_Click);
             // 
             // AircraftTemplateChooserForm
             // 
@@ -88,6 +89,11 @@ namespace PRITEDEX.Freedom.Desktop.UI.AircraftSelection
             this.Text = "AircraftTemplateChooserTitledForm";
             this.panel1.ResumeLayout(false);
             this.ResumeLayout(false);
+        }
+
+        private void _btnClose_Click(object sender, System.EventArgs e)
+        {
+            this.Close();
         }
     }
 }
