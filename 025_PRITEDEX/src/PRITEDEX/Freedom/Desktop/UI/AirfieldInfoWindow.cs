@@ -77,11 +77,20 @@ namespace PRITEDEX.Freedom.Desktop.UI
             // The callback may run off the UI thread, so the control updates go through Invoke.
             WeatherDataManager.GetMetarAsync(_airfield.Code, metar =>
             {
-                this.Invoke(new Action(() =>
+                if (IsDisposed || !IsHandleCreated) return;
+                try
                 {
-                    _airfieldWeatherControl.AirfieldName = ((Waypoint)_airfield).Name;
-                    _airfieldWeatherControl.Metar = metar;
-                }));
+                    this.Invoke(new Action(() =>
+                    {
+                        _airfieldWeatherControl.AirfieldName = ((Waypoint)_airfield).Name;
+                        _airfieldWeatherControl.Metar = metar;
+                    }));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The window may have closed while the reply was pending.
+                    if (!IsDisposed && IsHandleCreated) throw;
+                }
             });
 
             // The TAF is fetched and decoded on a pool thread; only the text box update runs on
