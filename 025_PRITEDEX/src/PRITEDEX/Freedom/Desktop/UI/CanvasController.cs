@@ -323,10 +323,12 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			if (!File.Exists(imagePath))
 				return;
 
-			Image image = Image.FromFile(imagePath);
-			if (_graphics != null)
+			using (Image image = Image.FromFile(imagePath))
 			{
-				_graphics.DrawImage(image, destination);
+				if (_graphics != null)
+				{
+					_graphics.DrawImage(image, destination);
+				}
 			}
 		}
 
