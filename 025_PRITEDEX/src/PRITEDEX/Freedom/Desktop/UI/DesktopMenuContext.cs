@@ -47,6 +47,9 @@ namespace PRITEDEX.Freedom.Desktop.UI
 		{
 			var subitem = new ToolStripMenuItem(PRITEDEX.Freedom.Service.VocabularyService.Instance.GetText(text));
 			
+			subitem.CheckOnClick = true;
+			subitem.Checked = initialState;
+
 			if (onClicked != null)
 			{
 				// The callback gets the new checked state on each change.
