@@ -62,7 +62,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             base.OnPaint(e);
             int x = 2;
             int y = Padding.Y;
-           // Draws each tab by hand; x steps by the stored width, not by base.ItemSize after
+           // Draws each tab by hand; x steps by base.ItemSize, the width after
            // fitting.
            for (int i = 0; i < TabPages.Count; i++)
             {
@@ -84,7 +84,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
                 {
                     this.OnDrawItem(new DrawItemEventArgs(e.Graphics, GarvelinTheme.TabFont, r, i, DrawItemState.Default));
                 }
-                x = ItemSize.Width * (i + 1);
+                x = base.ItemSize.Width * (i + 1);
             }
         }
         
