@@ -13,6 +13,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
     public class GarvelinTabPage : TabPage
     {
         private MenuAction[] _menuActions;
+        private GarvelinTabControl _hiddenFrom;
         public GarvelinTabControl Owner { get; set; }
         public bool Loaded { get; private set; }
         public int TabOrder { get; set; }
@@ -46,7 +47,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         {
             get
             {
-                return Owner != null;
+                return Owner != null && _hiddenFrom == null;
             }
             set
             {
@@ -54,13 +55,17 @@ namespace PRITEDEX.Freedom.Desktop.UI
                 {
                     if (Visible)
                     {
-                        // Removal clears Owner through OnControlRemoved, so re-showing needs Owner
-                        // set again.
+                        // Removal clears Owner through OnControlRemoved, so the owner is kept
+                        // to re-insert into.
+                        _hiddenFrom = Owner;
                         Owner.TabPages.Remove(this);
                     }
                     else
                     {
-                        Owner.TabPages.Insert(TabOrder, this);
+                        var owner = Owner ?? _hiddenFrom;
+                        _hiddenFrom = null;
+                        owner.TabPages.Insert(TabOrder, this);
+                        Owner = owner;
                     }
                 }
             }
