@@ -876,6 +876,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
                     TreeNode forceNode = new TreeNode(forceName);
                     root.Nodes.Add(forceNode);
                     forceNode.Checked = true;
+                    forceNode.Tag = forceNode.Text;
 
                     foreach (var ifElem in filteredList)
                     {
