@@ -370,7 +370,14 @@ namespace PRITEDEX.Freedom.Desktop.UI
 		public void AddLeg(int index)
 		{
 			RoutePlanLeg newLeg = new RoutePlanLeg();
-			_routePlan.Legs.Add(newLeg);
+			if(index >= 0)
+			{
+				_routePlan.Legs.Insert(index, newLeg);
+			}
+			else
+			{
+				_routePlan.Legs.Add(newLeg);
+			}
 
 			AddLegEditor(index, newLeg);
 		}
@@ -525,7 +532,10 @@ namespace PRITEDEX.Freedom.Desktop.UI
 		public void Print()
 		{
 			// The weight and balance is refreshed before its HTML is added further down.
-			WeightAndBalanceTab.WeightAndBalance.Populate(_routePlan);
+			if(WeightAndBalanceTab.WeightAndBalance != null)
+			{
+				WeightAndBalanceTab.WeightAndBalance.Populate(_routePlan);
+			}
 
 			string htmlTemplate;
 			using(StreamReader reader = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("PRITEDEX.Freedom.Desktop.UI.RoutePlanner.RoutePlannerHtmlTemplate.html")))
