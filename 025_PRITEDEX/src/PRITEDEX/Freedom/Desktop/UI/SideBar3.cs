@@ -325,8 +325,9 @@ namespace PRITEDEX.Freedom.Desktop.UI
             //update the filters that depend on current time
             if (DateTime.Now.Day != Garvelin.Windows.UI.Properties.Settings.Default.Sidebar_dtStartDate.Day)
             {
+                DateTime previousStartDate = Garvelin.Windows.UI.Properties.Settings.Default.Sidebar_dtStartDate;
                 Garvelin.Windows.UI.Properties.Settings.Default.Sidebar_dtStartDate = DateTime.Now;
-                Garvelin.Windows.UI.Properties.Settings.Default.Sidebar_dtEndDate = Garvelin.Windows.UI.Properties.Settings.Default.Sidebar_dtEndDate.AddDays(1);
+                Garvelin.Windows.UI.Properties.Settings.Default.Sidebar_dtEndDate = Garvelin.Windows.UI.Properties.Settings.Default.Sidebar_dtEndDate.AddDays((DateTime.Now.Date - previousStartDate.Date).Days);
 
                 _filtersPanel.SetFilterDates();
             }
