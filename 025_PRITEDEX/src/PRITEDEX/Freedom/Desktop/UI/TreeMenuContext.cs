@@ -46,12 +46,13 @@ namespace PRITEDEX.Freedom.Desktop.UI
             if (icon != null)
             {
                 ImageList.ImageCollection imgs = _treeView.ImageList.Images;
-                if (!imgs.Contains(icon))
+                var iconHash = icon.GetHashCode().ToString();
+                if (!imgs.ContainsKey(iconHash))
                 {
-                    imgs.Add(icon);
+                    imgs.Add(iconHash, icon);
                 }
                 // get the index of the image we just added.
-                item.ImageIndex = imgs.IndexOf(icon);
+                item.ImageIndex = imgs.IndexOfKey(iconHash);
             }
             // the parent node is my parent's node child collection.
             _parentNode.Add(item);
