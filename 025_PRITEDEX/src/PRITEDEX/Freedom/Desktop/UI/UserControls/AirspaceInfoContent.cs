@@ -24,7 +24,7 @@ namespace PRITEDEX.Freedom.Desktop.UI.UserControls
 
         public string AirspaceICAO
         {
-            set { _lblICAO.Text = ""; }
+            set { _lblICAO.Text = value; }
         }
 
         public string AirspaceDescription
