@@ -50,10 +50,12 @@ namespace PRITEDEX.Freedom.Desktop.UI.UserControls
             get 
             {
                 // MultiSelect is off, so at most one row is selected; rows are bound to
-                // SearchResult items.
+                // SearchResult items or, after Results, to waypoints.
                 if (_dgvResults.SelectedRows.Count > 0)
                 {
-                    return (_dgvResults.SelectedRows[0].DataBoundItem as SearchResult).GetWaypoint();
+                    object item = _dgvResults.SelectedRows[0].DataBoundItem;
+                    SearchResult searchResult = item as SearchResult;
+                    return searchResult != null ? searchResult.GetWaypoint() : item as Waypoint;
                 }
 
                 return null;
