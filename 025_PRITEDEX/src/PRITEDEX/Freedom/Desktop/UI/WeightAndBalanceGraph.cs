@@ -159,7 +159,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
                 
                 var labelSize = g.MeasureString(yAxisWeight, _labelFont);
                 g.DrawString(yAxisWeight, _labelFont, _labelBrush, new PointF(contentRect.X - labelSize.Width - 2, contentRect.Height - yAxisY - labelSize.Height / 2));
-                g.DrawLine(_dashedPen, contentRect.X, yAxisY, (float) this.Width, yAxisY);
+                g.DrawLine(_dashedPen, contentRect.X, contentRect.Height - yAxisY, (float) this.Width, contentRect.Height - yAxisY);
 
                 weight += _yAxisInterval;
                 yAxisY += _yAxisPixelInterval;
