@@ -89,7 +89,7 @@ namespace Garvelin.KML
                                     int y2 = (int)Math.Round((topLeftM.Y - lat2M) / heightM * height);
                                     // The last source row is forced onto the last destination row,
                                     // so rounding cannot leave the bottom rows unfilled.
-                                    if (y == height - 1)
+                                    if (y == height - 1 || y2 > height - 1)
                                         y2 = height - 1;
                                     // Every destination row from lasty up to y2 gets a copy of the
                                     // same source row. This fills the gaps that the vertical
