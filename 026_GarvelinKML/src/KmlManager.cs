@@ -149,9 +149,12 @@ namespace Garvelin.KML
 
             // The lists are cleared here, but refilled later on the dispatched call. Readers in
             // between see empty lists.
-            _kmlFiles.Clear();
-            _kmlFilesLandingSites.Clear();
-            _kmlFilesHospitals.Clear();
+            lock (_kmlFiles)
+                _kmlFiles.Clear();
+            lock (_kmlFilesLandingSites)
+                _kmlFilesLandingSites.Clear();
+            lock (_kmlFilesHospitals)
+                _kmlFilesHospitals.Clear();
 
             PlatformDispatch.DispatchAsync(PlatformDispatchPriority.Low, () =>
             {
@@ -332,12 +335,8 @@ namespace Garvelin.KML
 
             lock (_kmlFiles)
             {
-                // Walks up through the parents and removes each ancestor too. Unloading a child
-                // therefore also drops its parent chain from _kmlFiles.
-                for (var kml = kmlFile; kml != null; kml = kml.ParentKmlFile)
-                {
-                    _kmlFiles.Remove(kml);
-                }
+                // Removes only this file. Unloading a child leaves its parent chain in _kmlFiles.
+                _kmlFiles.Remove(kmlFile);
             }
 
             lock (_refreshLock)
@@ -568,10 +567,19 @@ namespace Garvelin.KML
         void StartRefreshingFeeds()
         {
             // The timer fires every second from the start and blocks its pool thread until all due
-            // feeds finish. Ticks can overlap when a refresh runs longer than a second.
+            // feeds finish. A tick that finds the previous one still running returns at once.
             _refreshTimer = new System.Threading.Timer(_ =>
             {
-                RefreshFeedsAsync(null).Wait();
+                if (!System.Threading.Monitor.TryEnter(_refreshTickLock))
+                    return;
+                try
+                {
+                    RefreshFeedsAsync(null).Wait();
+                }
+                finally
+                {
+                    System.Threading.Monitor.Exit(_refreshTickLock);
+                }
             }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
@@ -910,6 +918,7 @@ namespace Garvelin.KML
         readonly Garvelin.Components.Common.Services.IAppLifecycleEventsSource _appLifecycle;
 
         System.Threading.Timer _refreshTimer;
+        readonly object _refreshTickLock = new object();
         bool _isAppActive;
 
         readonly IKmlDownloader _kmlDownloader;
