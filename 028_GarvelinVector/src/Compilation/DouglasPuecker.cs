@@ -97,7 +97,7 @@ namespace Garvelin.Vector.Compilation {
                         distance = DistanceBetween(pPointTest.Y, p.X, pPointTest.Y, pPointTest.X);
                     } else {
                         //dM1 -> y = mx + c
-                        double m1 = -m;
+                        double m1 = -1 / m;
                         double c1 = pPointTest.Y - m1 * pPointTest.X;
                         //(c1-a)/(m-m1) is x from the previous two edges
 
