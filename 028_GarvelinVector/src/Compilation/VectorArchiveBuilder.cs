@@ -192,10 +192,6 @@ namespace Garvelin.Vector.Compilation {
             do {
                 try {
                     using(IndexedArchiveBuilder builder = IndexedArchiveBuilder.CreateArchive(outputPath)) {
-                        // Success is set as soon as the archive is created, so an exception while
-                        // adding files still triggers a retry.
-                        success = true;
-
                         if(!_classicVectorFormat) {
                             // The header records format version 2 and whether points are stored in
                             // double precision.
@@ -207,6 +203,9 @@ namespace Garvelin.Vector.Compilation {
                         builder.AddFile(_indexOutputPath);
                         builder.AddFile(_searchOutputPath);
                     }
+                    // Success is set only after every file is added and the archive is closed, so an
+                    // exception while adding files still triggers a retry.
+                    success = true;
                 }
                 catch(Exception ex) {
                     Console.WriteLine(ex);
@@ -228,6 +227,10 @@ namespace Garvelin.Vector.Compilation {
             // The style sheet is created only when none exists, so an edited style sheet is never
             // overwritten.
             CreateBlankStyleSheet();
+
+            if(!success) {
+                throw new IOException("The vector archive could not be written: " + outputPath);
+            }
 
             //clean up temp files
             File.Delete(_shapeOutputPath);
