@@ -44,7 +44,7 @@ namespace Garvelin.Vector.Compilation {
 
             // Final points are not written here; the dump only stages points in insertion order
             // until ReOrderPoints copies them out in shape order.
-            _pointDump = new MemoryMappedList<VectorPoint>(_pointsOutputStream);
+            _pointDump = new MemoryMappedList<VectorPoint>(new GarvelinMemoryStream());
             _shapeDump = new MemoryMappedVectorList<T>(ioProvider);
         }
 
