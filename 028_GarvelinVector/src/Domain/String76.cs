@@ -51,8 +51,8 @@ namespace Garvelin.Vector.Domain
             fixed (byte* b = bytes)
                 *(String76*) b = this;
             int end;
-            // Only trailing zero bytes are dropped before decoding.
-            for (end = bytes.Length; end > 0 && bytes[end - 1] == 0; end--) ;
+            // Trailing zero bytes and space padding are dropped before decoding.
+            for (end = bytes.Length; end > 0 && (bytes[end - 1] == 0 || bytes[end - 1] == 32); end--) ;
             return Encoding.UTF8.GetString(bytes, 0, end);
         }
     }
