@@ -81,6 +81,13 @@ namespace Garvelin.Vector.Domain
             if (toBeWritten.Length > ushort.MaxValue) toBeWritten = toBeWritten.Substring(0, ushort.MaxValue);
 
             var stringBytes = _encoding.GetBytes(toBeWritten);
+            while (stringBytes.Length > ushort.MaxValue)
+            {
+                var cut = toBeWritten.Length - (stringBytes.Length - ushort.MaxValue + 2) / 3;
+                if (cut > 0 && char.IsHighSurrogate(toBeWritten[cut - 1])) cut--;
+                toBeWritten = toBeWritten.Substring(0, cut);
+                stringBytes = _encoding.GetBytes(toBeWritten);
+            }
             var length      = (ushort)stringBytes.Length;
             // The length prefix is two bytes, low byte first. For example, 300 bytes is written as
             // 0x2C, 0x01.
