@@ -112,7 +112,8 @@ namespace Garvelin.Vector.Internal
 									// The delegate receives the point loader lazily; a null result
 									// falls back to the default wrapper, which loads the points
 									// immediately.
-									vect = GenerateVectorWrapper.Invoke((uint)(node.TileId * VectorNode.SHAPES_PER_TILE + i), shape, () => _dataSource.Value.GetPointsFromBuffer(allPoints, startIndex, shape.PointsIndex.Length));
+									int shapeStart = startIndex;
+									vect = GenerateVectorWrapper.Invoke((uint)(node.TileId * VectorNode.SHAPES_PER_TILE + i), shape, () => _dataSource.Value.GetPointsFromBuffer(allPoints, shapeStart, shape.PointsIndex.Length));
 									if (vect == null)
 										vect = new VectorWrapper<T>((uint)(node.TileId * VectorNode.SHAPES_PER_TILE + i), shape, _dataSource.Value.GetPointsFromBuffer(allPoints, startIndex, shape.PointsIndex.Length));
 								}
