@@ -64,8 +64,7 @@ namespace Garvelin.Vector.Internal
         {
             var found = new List<VectorWrapper<T>>();
 
-            // Here the loop index i is passed as the style key, while the other queries pass
-            // _entityStyleMappings[j].Value.
+            // As in the other queries, the style's value, not the loop index, is the style key.
             for (var i = 0; i < _entityStyleMappings.Count; i++)
             {
                 // Every cached tile is scanned with no spatial prefilter, so the cost grows with
@@ -73,7 +72,7 @@ namespace Garvelin.Vector.Internal
                 foreach (var pair in _cache)
                 {
                     var cache = pair.Value;
-                    var shapesContained = cache.GetShapesForStyle(i);
+                    var shapesContained = cache.GetShapesForStyle(_entityStyleMappings[i].Value);
                     for (var j = 0; j < shapesContained.Count; j++)
                     {
                         CachedShape<T> shape = shapesContained[j];
@@ -268,10 +267,9 @@ namespace Garvelin.Vector.Internal
 
                     if (!_cache.ContainsKey(vectorNode.TileId))
                     {
-                        // On a miss the tile is loaded and cached with this query's filter, so
-                        // later renders and queries that reuse the cached tile see only what this
-                        // filter kept.
-                        LoadVectorTile(vectorNode, filter);
+                        // On a miss the tile is loaded and cached with the renderer's filter;
+                        // this query's filter is applied to the matches below.
+                        LoadVectorTile(vectorNode);
                     }
                     var tileCache = _cache[vectorNode.TileId];
                     var shapesForStyle = tileCache.GetShapesForStyle(_entityStyleMappings[j].Value);
@@ -280,7 +278,8 @@ namespace Garvelin.Vector.Internal
                         var shape = shapesForStyle[k];
                         var shapePoints = TranslateVectorPointToPointF(shape);
 
-                        if (shape.CachedEntity.WrappedEntity.ShapeExtent.IntersectsWith(pointRegion) &&
+                        if ((filter == null || filter.DoDisplay(shape.CachedEntity.WrappedEntity)) &&
+                            shape.CachedEntity.WrappedEntity.ShapeExtent.IntersectsWith(pointRegion) &&
                             PointNearPolygon(projectedPoint, shapePoints, tolerance))
                         {
                             foundShapes.Add(shape.CachedEntity);
@@ -586,6 +585,7 @@ namespace Garvelin.Vector.Internal
                             if ((firstPoint.X < 0 || firstPoint.X > cWidth || firstPoint.Y < 0 || firstPoint.Y > cHeight)
                                 && (point.X < 0 || point.X > cWidth || point.Y < 0 || point.Y > cHeight))
                             {
+                                firstPoint = point;
                                 continue;
                             }
                             var deltaX = firstPoint.X - point.X;
