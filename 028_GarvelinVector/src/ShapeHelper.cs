@@ -178,7 +178,8 @@ namespace Garvelin.Vector
                     var point1A = PointSubtract(polygon2[p2], polygon1[p1]);
                     var point1B = PointSubtract(polygon1[i], polygon1[p1]);
 
-                    if (LinesIntersect(point1A, point1B))
+                    if (LinesIntersect(point1A, point1B) ||
+                        LinesIntersect(polygon1[p1].X, polygon1[p1].Y, polygon1[i].X, polygon1[i].Y, polygon2[p2].X, polygon2[p2].Y, polygon2[j].X, polygon2[j].Y))
                     {
                         return true;
                     }
@@ -377,9 +378,13 @@ namespace Garvelin.Vector
 
             if (polygonAIsConvex && !polygonBIsConvex)
             {
-                // TriangulatePolygon returns null for unearable shapes, which would throw here on
-                // triangles.Count.
-                var triangles = TriangulatePolygon(polygonB);
+                // TriangulatePolygon returns null for unearable shapes; the opposite winding is tried,
+                // then the whole outlines are tested directly.
+                var triangles = TriangulatePolygon(polygonB) ?? TriangulatePolygon(polygonB.Reverse().ToList());
+                if (triangles == null)
+                {
+                    return DoPolygonsIntersect(polygonA, polygonB);
+                }
                 for (int i = 0; i < triangles.Count; i++)
                 {
                     // The convex polygon is converted to float once per triangle; hoisting the
@@ -393,7 +398,11 @@ namespace Garvelin.Vector
 
             if (!polygonAIsConvex && polygonBIsConvex)
             {
-                var triangles = TriangulatePolygon(polygonA);
+                var triangles = TriangulatePolygon(polygonA) ?? TriangulatePolygon(polygonA.Reverse().ToList());
+                if (triangles == null)
+                {
+                    return DoPolygonsIntersect(polygonA, polygonB);
+                }
                 for (int i = 0; i < triangles.Count; i++)
                 {
                     if (DoPolygonsIntersect(triangles[i].Points, polygonB.Convert(p => new PointF((float)p.X, (float)p.Y))))
@@ -405,8 +414,12 @@ namespace Garvelin.Vector
 
             if (!polygonAIsConvex && !polygonBIsConvex)
             {
-                var trianglesA = TriangulatePolygon(polygonA);
-                var trianglesB = TriangulatePolygon(polygonB);
+                var trianglesA = TriangulatePolygon(polygonA) ?? TriangulatePolygon(polygonA.Reverse().ToList());
+                var trianglesB = TriangulatePolygon(polygonB) ?? TriangulatePolygon(polygonB.Reverse().ToList());
+                if (trianglesA == null || trianglesB == null)
+                {
+                    return DoPolygonsIntersect(polygonA, polygonB);
+                }
 
                 for (int i = 0; i < trianglesA.Count; i++)
                 {
@@ -436,7 +449,11 @@ namespace Garvelin.Vector
 
             if (polygonAIsConvex && !polygonBIsConvex)
             {
-                var triangles = TriangulatePolygon(polygonB);
+                var triangles = TriangulatePolygon(polygonB) ?? TriangulatePolygon(polygonB.Reverse().ToList());
+                if (triangles == null)
+                {
+                    return DoPolygonsIntersect(polygonA, polygonB);
+                }
                 for (int i = 0; i < triangles.Count; i++)
                 {
                     if (DoPolygonsIntersect(polygonA, triangles[i].Points))
@@ -448,7 +465,11 @@ namespace Garvelin.Vector
 
             if (!polygonAIsConvex && polygonBIsConvex)
             {
-                var triangles = TriangulatePolygon(polygonA);
+                var triangles = TriangulatePolygon(polygonA) ?? TriangulatePolygon(polygonA.Reverse().ToList());
+                if (triangles == null)
+                {
+                    return DoPolygonsIntersect(polygonA, polygonB);
+                }
                 for (int i = 0; i < triangles.Count; i++)
                 {
                     if (DoPolygonsIntersect(triangles[i].Points, polygonB))
@@ -460,8 +481,12 @@ namespace Garvelin.Vector
 
             if (!polygonAIsConvex && !polygonBIsConvex)
             {
-                var trianglesA = TriangulatePolygon(polygonA);
-                var trianglesB = TriangulatePolygon(polygonB);
+                var trianglesA = TriangulatePolygon(polygonA) ?? TriangulatePolygon(polygonA.Reverse().ToList());
+                var trianglesB = TriangulatePolygon(polygonB) ?? TriangulatePolygon(polygonB.Reverse().ToList());
+                if (trianglesA == null || trianglesB == null)
+                {
+                    return DoPolygonsIntersect(polygonA, polygonB);
+                }
 
                 for (int i = 0; i < trianglesA.Count; i++)
                 {
