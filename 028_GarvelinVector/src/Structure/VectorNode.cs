@@ -195,9 +195,10 @@ namespace Garvelin.Vector.Structure
 			}
 			else
 			{
-				// Stops at the first null slot, so any child after a null is not visited.
-				for (int i = 0; i < _subNodes.Length && _subNodes[i] != null; i++)
-					_subNodes[i].GetLeafNodes(nodeList, region);
+				// Null slots are skipped, so every non-null child is visited.
+				for (int i = 0; i < _subNodes.Length; i++)
+					if (_subNodes[i] != null)
+						_subNodes[i].GetLeafNodes(nodeList, region);
 			}
 		}
 
