@@ -292,11 +292,13 @@ namespace Garvelin.Vector
         /// </summary>
         static Tuple<Distance, VectorWrapper<T>>[] OrderDataAlongRouteSegment(ICollection<VectorWrapper<T>> data, PrecisionPoint locA, PrecisionPoint locB, Func<VectorWrapper<T>, PrecisionPoint> getCentrePoint)
         {
-            // A vertical segment would give an infinite gradient, so B is nudged sideways by
-            // 0.0001 projected units first. locB is a copy of the struct, so the caller keeps its
-            // own value.
+            // A vertical segment would give an infinite gradient, and a horizontal one an infinite
+            // perpendicular gradient, so B is nudged by 0.0001 projected units first. The caller
+            // passes freshly projected points, so the nudge is not seen outside.
             if (locA.X == locB.X)
                 locB.X += 0.0001;
+            if (locA.Y == locB.Y)
+                locB.Y += 0.0001;
 
             var dataWTL = new Tuple<Distance, VectorWrapper<T>>[data.Count];
             var gradient = CalculationService.Gradient(locA, locB);
