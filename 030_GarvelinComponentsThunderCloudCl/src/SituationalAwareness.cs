@@ -32,7 +32,7 @@ namespace Garvelin.Components.ThunderCloud.Client
             // Half the angle between the diagonals, e.g. width = height gives 45 degrees and a
             // corner distance of sqrt(2)*width/2.
             float bearingOffset =
-                            (float)CalculationService.ToDegrees(Math.Atan(height / width));
+                            (float)CalculationService.ToDegrees(Math.Atan(width / height));
             Distance dist = new Distance((float)Math.Sqrt(width*width+height*height) / 2,
                 DistanceUnit.Metres);
             // The four corners are projected from the centre at orient plus or minus the offset
