@@ -20,7 +20,7 @@ namespace Garvelin.Components.ThunderCloud.Client.SubscriptionInfo
 			bool isImageRelativeUrl = !Regex.IsMatch(image?.ToLowerInvariant(), @"^(http|https)://");
 			if (isImageRelativeUrl &&
 				Uri.TryCreate(baseUrl, UriKind.Absolute, out var absoluteBaseUrl)) {
-				image = absoluteBaseUrl.Scheme + "://" + image;
+				image = absoluteBaseUrl.Scheme + "://" + absoluteBaseUrl.Authority + "/" + image.TrimStart('/');
 			}
 			// When the base URL is not absolute, a relative image is returned unchanged.
 			return image;
