@@ -96,12 +96,12 @@ namespace Garvelin.Components.ThunderCloud.Client
 
         public IList<Download> Download(int userId, SubscriptionInfo.Subscription subscription)
         {
-            // Each feed is queued, but the returned list is never filled and is always empty.
+            // Each feed is queued and its download is added to the returned list.
             var result = new List<Download>(subscription.Feeds.Count);
 
             foreach (var feed in subscription.Feeds)
             {
-                Download(userId, feed);
+                result.Add(Download(userId, feed));
             }
 
             return result;
@@ -114,11 +114,14 @@ namespace Garvelin.Components.ThunderCloud.Client
             // An existing active download for the same URL and feed is returned instead of
             // starting another. Queued downloads are not checked, so the same feed can be queued
             // twice.
-            foreach (var activeDownload in _activeDownloads)
+            lock (_activeDownloads)
             {
-                if (activeDownload.Url == url && activeDownload.Feed.Id == feed.Id)
+                foreach (var activeDownload in _activeDownloads)
                 {
-                    return activeDownload;
+                    if (activeDownload.Url == url && activeDownload.Feed.Id == feed.Id)
+                    {
+                        return activeDownload;
+                    }
                 }
             }
 
@@ -276,12 +279,15 @@ namespace Garvelin.Components.ThunderCloud.Client
             {
                 lock (_queuedDownloads)
                 {
-                    // Moving an item to active happens under the queue lock only, not under the
-                    // active-list lock.
+                    // Moving an item to active happens under the queue lock, and the active list
+                    // is changed under its own lock.
                     if(_queuedDownloads.Count > 0)
                     { 
                         download = _queuedDownloads.Dequeue();
-                        _activeDownloads.Add(download);
+                        lock (_activeDownloads)
+                        {
+                            _activeDownloads.Add(download);
+                        }
                     }
                     else
                     {

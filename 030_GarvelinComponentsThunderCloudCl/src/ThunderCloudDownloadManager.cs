@@ -91,9 +91,10 @@ namespace Garvelin.Components.ThunderCloud.Client
 
             // An active download for the same URL and feed is returned instead of starting
             // another. Queued downloads are not checked.
-            foreach (var d in _activeDownloads)
-                if (d.Url == url && d.Feed.Id == feed.Id)
-                    return d;
+            lock (_activeDownloads)
+                foreach (var d in _activeDownloads)
+                    if (d.Url == url && d.Feed.Id == feed.Id)
+                        return d;
 
             return EnqueueFeedDownload(url, requestParams, feed);
         }
@@ -271,7 +272,8 @@ namespace Garvelin.Components.ThunderCloud.Client
                     if (_queuedDownloads.Count > 0)
                     {
                         item = _queuedDownloads.Dequeue();
-                        _activeDownloads.Add(item);
+                        lock (_activeDownloads)
+                            _activeDownloads.Add(item);
                     }
                     else
                     {
