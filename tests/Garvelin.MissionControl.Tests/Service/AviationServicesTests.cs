@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Garvelin.Components.Common;
 using Garvelin.Vector.Internal;
 using Garvelin.Vector.Compilation;
 using Garvelin.MissionControl.Tests.DataAccess;
+using Moq;
 using PRITEDEX.Freedom.Connection;
 using PRITEDEX.Freedom.DataAccess.Airfields;
 using PRITEDEX.Freedom.DataAccess.Navaids;
@@ -108,6 +110,32 @@ namespace Garvelin.MissionControl.Tests.Service
 
             Assert.Equal(new[] { 1 }, found.Select(o => o.WrappedEntity.Id));
             Assert.Equal(5, alert.LastConeOfInfluenceShape.Length);
+        }
+
+        /// <summary>A tile of the airspace cache: map id 0, 1, 2 ...</summary>
+        private class Tile : ICachedItem<int, string>
+        {
+            public Tile(int key) { Key = key; }
+            public int Key { get; }
+            public string Value => "tile " + Key;
+            public bool Valid => true;
+            public int LastUsed { get; set; }
+            public bool Reload() => false;
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void AFullCacheMakesRoomForANewTileByDroppingTheOldest()
+        {
+            var generator = new Mock<ICacheMemberService<int, string>>();
+            generator.Setup(g => g.GenerateItem(It.IsAny<int>())).Returns((int key) => new Tile(key));
+            var cache = new CacheService<int, string>(generator.Object, 2);
+
+            var load = Task.Run(() => { cache.LoadItem(0); cache.LoadItem(1); return cache.LoadItem(2); });
+
+            Assert.True(load.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Null(cache.Contains(0));
+            Assert.Equal("tile 2", cache.Contains(2).Value);
         }
 
         private static ObstructionDefinition2 Obstruction(int id)

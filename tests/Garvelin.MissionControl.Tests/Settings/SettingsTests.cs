@@ -1,8 +1,12 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using Garvelin.Common;
 using Garvelin.Components.Common;
 using Garvelin.Core;
+using Garvelin.iOS.Settings;
 using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Settings;
 using Xunit;
@@ -83,6 +87,46 @@ namespace Garvelin.MissionControl.Tests.Settings
             var desktop = DesktopSettings.Current.GetUserSettings();
             Assert.Contains(desktop, o => o.Name == "DesktopSettings.GroundMode");
             Assert.DoesNotContain(desktop, o => o.Name == "DesktopSettings.FirstName");
+        }
+
+        [Fact]
+        public void SettingsScreenListsTheSidebarTabsInTheirOrder()
+        {
+            var options = SidebarSettings.Current.GetUserSettings();
+
+            Assert.Equal(new[] { "SidebarSettings.SearchTab", "SidebarSettings.FiltersTab", "SidebarSettings.NotamsTab" }, options.Take(3).Select(o => o.Name));
+        }
+
+        [Fact]
+        public void TheJourneyLogExportTakesTheColumnsOfTheFeatureFileInTheirOrder()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "features-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, "<Features><SpecialFeatures><JourneyLogExportFormatFeature>" +
+                "<ExportColumns><int>2</int><int>0</int></ExportColumns></JourneyLogExportFormatFeature></SpecialFeatures></Features>");
+
+            var feature = Assert.IsType<JourneyLogExportFormatFeature>(Assert.Single(FeatureSettings.ParseFeaturesXMLfile(path).SpecialFeatures));
+            File.Delete(path);
+
+            Assert.Equal(new[] { 2, 0 }, feature.ExportColumns);
+        }
+
+        [Fact]
+        public void TheLaunchUrlWritesTheRoutesCoordinatesWithADotInAnyLanguage()
+        {
+            var route = new Route();
+            route.Add(new Waypoint(56.5, -3.25, Distance.Zero) { Name = "Perth" });
+            var feature = new LaunchUrlWithRouteFeature { Url = "app://route?", WaypointFormat = "LATITUDE,LONGITUDE,NAME" };
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("app://route?56.5,-3.25,Perth", feature.BuildLaunchUrl(route, null, new Speed(100, SpeedUnit.Knots),
+                    Volume.FromLitres(30), TimeSpan.Zero, i => DateTime.MinValue));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
