@@ -51,6 +51,9 @@ namespace Garvelin.MissionControl.Tests.Common
             var packed = Location.Parse("0513000N0000730W");
             Assert.Equal(51.5, packed.Latitude, 6);
             Assert.Equal(-0.125, packed.Longitude, 6);
+
+            var signed = Location.Parse("0513000N-0000730");
+            Assert.Equal(-0.125, signed.Longitude, 6);
         }
 
         [Fact]

@@ -66,5 +66,24 @@ namespace Garvelin.MissionControl.Tests.Microservice
                 Assert.Equal(TalnotixAuthKind.Bearer, legacy.GetAuth().Kind);
             }
         }
+
+        [Fact]
+        public void APostTheServerAnswersWithCreatedIsSentOnce()
+        {
+            var posts = 0;
+            using (var server = new LocalHttpServer(context =>
+            {
+                Interlocked.Increment(ref posts);
+                LocalHttpServer.Reply(context.Response, 201, "{\"id\":\"42\"}");
+            }))
+            {
+                var context = new TalnotixCoreContext();
+                context.UseService<ITalnotixJsonManager>(new TalnotixJsonNewton(context));
+                var response = new TalnotixNetworkManager(context).PostApi(server.Url + "assets", new { name = "Alpha" }, null, null, null, 5000);
+
+                Assert.True(response.IsSuccess);
+                Assert.Equal(1, posts);
+            }
+        }
     }
 }

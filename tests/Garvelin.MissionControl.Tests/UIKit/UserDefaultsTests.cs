@@ -59,6 +59,22 @@ namespace Garvelin.MissionControl.Tests.UIKit
             Assert.Equal("kept", reloaded.Values["Plain"]);
         }
 
+        [Fact]
+        public void SettingsLoadedFromTheFileAreSavedAgainUnread()
+        {
+            var store = new NSUserDefaultsStore(new RejectingProvider(_folder));
+            store.Values["Plain"] = "kept";
+            store.Save();
+
+            var reloaded = new NSUserDefaultsStore(new RejectingProvider(_folder));
+            reloaded.Load<NSUserDefaultsStore>();
+            reloaded.Save();
+
+            var again = new NSUserDefaultsStore(new RejectingProvider(_folder));
+            again.Load<NSUserDefaultsStore>();
+            Assert.Equal("kept", again.Values["Plain"]);
+        }
+
         private class RejectingProvider : IStoreProvider
         {
             private readonly string _root;
