@@ -23,6 +23,14 @@ namespace Garvelin.MissionControl.Tests.Notams
         }
 
         [Fact]
+        public void AFrequencyKeepsItsDecimalPoint()
+        {
+            var decoded = new NotamDescriptionDecoder().Decode("TWR FREQ CHANGED TO 118.505 MHZ.").DecodedDescription;
+
+            Assert.Contains("118.505 MHz", decoded);
+        }
+
+        [Fact]
         public void QCodeTableGivesTheSubjectAndItsVfrFlag()
         {
             var decodes = NotamDecodes.GetQCodeDecodes();

@@ -53,6 +53,36 @@ namespace Garvelin.MissionControl.Tests.Notams
         }
 
         [Fact]
+        public void AnAnticlockwiseArcOfTheLimitsBlockRunsRoundTheOtherSide()
+        {
+            // from north of the centre anticlockwise to a point at 97.5 degrees: 262.5 degrees round
+            var shape = NotamParserFactory.GetOriginalParser(NoDangerAreas).GetNotamShape(
+                "AIRSPACE RESERVATION. VERTICAL AND LATERAL LIMITS AS FOLLOWS: 513000N 0010000W THENCE ANTICLOCKWISE BY THE ARC OF A CIRCLE RADIUS 5.0NM CENTRED ON 512500N 0010000W TO 512421N 0005203W");
+
+            var centre = new Location(51 + 25.0 / 60, -1.0);
+            Assert.Equal(54, shape.Length);
+            Assert.All(shape, point => Assert.Equal(5.0, CalculationService.DistanceBetween(centre, point).GetValue(DistanceUnit.NauticalMiles), 1));
+            // west, then south of the centre
+            Assert.True(shape[18].Longitude < -1.05);
+            Assert.True(shape[36].Latitude < 51.35);
+        }
+
+        [Fact]
+        public void AnArcOfLessThanOneMileKeepsItsRadius()
+        {
+            var centre = new Location(51 + 25.0 / 60, -1.0);
+            var fromTo = NotamParserFactory.GetLatestParser(NoDangerAreas).GetNotamShape(
+                "AREA BOUNDED BY CLOCKWISE ARC OF A CIRCLE RADIUS 0.5NM CENTRED ON 512500N 0010000W FROM 512530N 0010000W TO 512430N 0010000W");
+            var thence = NotamParserFactory.GetLatestParser(NoDangerAreas).GetNotamShape(
+                "AREA BOUNDED BY 512530N 0010000W THENCE CLOCKWISE BY THE ARC OF A CIRCLE RADIUS 0.5NM CENTRED ON 512500N 0010000W TO 512430N 0010000W");
+
+            Assert.True(fromTo.Length > 30);
+            Assert.All(fromTo, point => Assert.Equal(0.5, CalculationService.DistanceBetween(centre, point).GetValue(DistanceUnit.NauticalMiles), 1));
+            Assert.True(thence.Length > 30);
+            Assert.All(thence, point => Assert.Equal(0.5, CalculationService.DistanceBetween(centre, point).GetValue(DistanceUnit.NauticalMiles), 1));
+        }
+
+        [Fact]
         public void DangerAreaNamesResolveThroughTheShapeGetter()
         {
             var outline = new List<Location> { new Location(51, -1), new Location(51, 0), new Location(50, 0) };

@@ -78,6 +78,19 @@ namespace Garvelin.MissionControl.Tests.RoutePlan
         }
 
         [Fact]
+        public void ARouteOfOneWaypointHasNoLegsAndNoTime()
+        {
+            var route = new Route();
+            route.Add(new Waypoint(56.439, -3.372, Distance.Zero));
+
+            var briefing = RouteBriefingData.Generate(route, new Garvelin.RoutePlan.Aircraft(), null, null, Distance.FromMeters(3000),
+                new DateTime(2024, 6, 1, 12, 0, 0));
+
+            Assert.Empty(briefing.LegData);
+            Assert.Equal(TimeSpan.Zero, briefing.RouteTime);
+        }
+
+        [Fact]
         public void AWesterlyWindTurnsTheHeadingIntoItAndChangesTimesAndFuel()
         {
             var calm = Brief(null);
