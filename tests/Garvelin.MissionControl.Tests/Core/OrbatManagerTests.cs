@@ -67,5 +67,18 @@ namespace Garvelin.MissionControl.Tests.Core
             Assert.Same(orbatPlayer, orbatGroup.Players.Single());
             Assert.Contains(orbatPlayer, OrbatManager.Instance.Orbat.GetForce((byte)ForceType.FRIENDLY).Players);
         }
+
+        [Fact]
+        public void AGroupWithoutPlayersIsFilteredWhenItsOnlySubgroupIs()
+        {
+            ushort companyId = 910, platoonId = 911;
+            var company = new AwesGroupOrgData(companyId, Field("A Company", AwesGroupOrgData.GroupNameLength), (byte)ForceType.FRIENDLY, 0x0000FF, 0);
+            var platoon = new AwesGroupOrgData(platoonId, Field("2 Platoon", AwesGroupOrgData.GroupNameLength), (byte)ForceType.FRIENDLY, 0x0000FF, companyId);
+            OrbatManager.Instance.ProcessPacket(Received(new AwesGroupOrgPacket(1, new[] { company, platoon })));
+
+            OrbatManager.Instance.GetGroup(platoonId).FilterState = TriState.True;
+
+            Assert.Equal(TriState.True, OrbatManager.Instance.GetGroup(companyId).FilterState);
+        }
     }
 }

@@ -53,18 +53,37 @@ namespace Garvelin.MissionControl.Tests.Weather
             }
         }
 
+        [Fact]
+        public void ANegativeBinaryScaleFactorHalvesThePackedValues()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "gfs-" + Guid.NewGuid().ToString("N") + ".grib2");
+            try
+            {
+                File.WriteAllBytes(path, Message(2, 2, UTenths, 2, binaryScale: -1));
+
+                var u = Grib2Reader.Decode(path).Single();
+
+                Assert.Equal(UTenths(39, 359) / 10f, u.GetValueF(51, -1), 3);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         /// <summary>
         /// One GRIB2 message on the grid: template 3.0, product 4.0, data representation 5.3
         /// (complex packing, spatial differencing of the given order, a group per row), no bitmap,
         /// on the isobaric level of these pascals. Values are tenths offset by the reference value
-        /// R = -4.0 m/s (D = 1, E = 0).
+        /// R = -4.0 m/s (D = 1, E = 0, or E = binaryScale, zero or less, with the packed values
+        /// scaled up to match).
         /// </summary>
-        internal static byte[] Message(byte category, byte number, Func<int, int, int> tenths, int order, int pascals = 85000)
+        internal static byte[] Message(byte category, byte number, Func<int, int, int> tenths, int order, int pascals = 85000, int binaryScale = 0)
         {
             var f = new int[Ni * Nj];
             for (int row = 0; row < Nj; row++)
                 for (int col = 0; col < Ni; col++)
-                    f[row * Ni + col] = tenths(row, col) + 40;
+                    f[row * Ni + col] = (tenths(row, col) + 40) << -binaryScale;
 
             var g = new int[f.Length];
             for (int n = order; n < f.Length; n++)
@@ -107,7 +126,7 @@ namespace Garvelin.MissionControl.Tests.Weather
                 Bytes(0x80000000L | 90000000, 4), Bytes(359000000, 4), Bytes(1000000, 4), Bytes(1000000, 4), new byte[] { 0 });
             Section(s, 4, Bytes(0, 2), Bytes(0, 2), new byte[] { category, number, 2, 0, 96 }, Bytes(0, 2), new byte[] { 0, 1 },
                 Bytes(3, 4), new byte[] { 100, 0 }, Bytes(pascals, 4), new byte[] { 255, 0 }, Bytes(0, 4));
-            Section(s, 5, Bytes(Ni * Nj, 4), Bytes(3, 2), Float(-40f), Bytes(0, 2), Bytes(1, 2),
+            Section(s, 5, Bytes(Ni * Nj, 4), Bytes(3, 2), Float(-40f), Bytes(binaryScale < 0 ? 0x8000 | -binaryScale : 0, 2), Bytes(1, 2),
                 new byte[] { (byte)x1Bits, 0, 1, 0 }, Float(0), Float(0), Bytes(Nj, 4),
                 new byte[] { (byte)refWidth, (byte)widthBits }, Bytes(Ni, 4), new byte[] { 1 }, Bytes(Ni, 4), new byte[] { 1, (byte)order, 2 });
             Section(s, 6, new byte[] { 255 });

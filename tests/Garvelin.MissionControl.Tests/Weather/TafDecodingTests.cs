@@ -55,5 +55,20 @@ namespace Garvelin.MissionControl.Tests.Weather
             // a text without a station and issue time gives no forecast
             Assert.Null(TafDecoder.Decode("EGLL"));
         }
+
+        [Fact]
+        public void AFromGroupIsNoCloudLayerAndTheRestOfItsLineIsStillRead()
+        {
+            var dd = DateTime.Now.ToString("dd");
+            var taf = $"TAF EGLL {dd}0500Z {dd}06/{dd}18 24015KT 9999 SCT030\n" +
+                      $"FM{dd}1200 27010KT 6000 BKN020";
+
+            var from = TafDecoder.Decode(taf).Sections[1];
+
+            Assert.Empty(from.CloudCoverageLevels);
+            Assert.Equal(270, from.ProbabilitySection.WindInformation.Direction);
+            Assert.Equal(6000, from.ProbabilitySection.VisibilityMetres);
+            Assert.Equal(CloudCoverageType.Broken, from.ProbabilitySection.CloudCoverageLevels.Single().Type);
+        }
     }
 }
