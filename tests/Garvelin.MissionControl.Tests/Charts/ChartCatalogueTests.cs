@@ -137,5 +137,35 @@ namespace Garvelin.MissionControl.Tests.Charts
                     Directory.Delete(installed, true);
             }
         }
+
+        [Fact]
+        public void ACancelledImportLeavesTheInstalledCopiesOfTheFilesItHasNotCopied()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "i28-cancel-" + Guid.NewGuid().ToString("N"));
+            var source = Directory.CreateDirectory(Path.Combine(root, "Charts", "TST-Cancel-Ed2")).FullName;
+            var installed = Directory.CreateDirectory(Path.Combine(root, "Installed", "TST-Cancel-Ed2")).FullName;
+            try
+            {
+                // the installed edition is older than the one offered, so each file would be copied
+                foreach (var name in new[] { "TST-Cancel-Ed2.abxa", "Info.xml" })
+                {
+                    File.WriteAllBytes(Path.Combine(installed, name), new byte[] { 1, 2, 3 });
+                    File.SetLastWriteTime(Path.Combine(installed, name), DateTime.Now.AddDays(-1));
+                    File.WriteAllBytes(Path.Combine(source, name), new byte[] { 4, 5, 6, 7 });
+                }
+                using (var form = new ChartInstallerForm())
+                {
+                    // Cancel pressed before this folder's files are copied
+                    typeof(ChartInstallerForm).GetField("_cancelled", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, true);
+                    form.CopyFolder(source, installed);
+                }
+                foreach (var name in new[] { "TST-Cancel-Ed2.abxa", "Info.xml" })
+                    Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(installed, name)));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
     }
 }

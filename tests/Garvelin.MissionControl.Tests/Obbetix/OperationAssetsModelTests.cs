@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Garvelin.Components.Common;
+using Garvelin.MissionControl.Tests.DesktopUI;
+using Garvelin.Windows.UI;
 using Moq;
 using OBBETIX.Standard.RESTServices;
 using OBBETIX.Standard.RESTServices.DataTransferObjects;
@@ -63,6 +67,45 @@ namespace Garvelin.MissionControl.Tests.Obbetix
 
             model.AssetFilter = a => a.DisplayName.StartsWith("Z");
             Assert.Equal(new[] { zulu }, model.Assets.Select(a => a.Id));
+        }
+
+        [Fact]
+        public void TheSidebarSearchBoxEmptiedAndLeftStillShowsEveryAsset()
+        {
+            var model = new Mock<IOperationAssetsModel>();
+            model.SetupProperty(m => m.AssetFilter);
+            var van = new Asset { DisplayName = "Van 7" };
+            var previousContext = SynchronizationContext.Current;
+            try
+            {
+                using (var panel = new AssetsSidebarPanel(model.Object))
+                {
+                    // Mono's forms context posts to the thread that first made one, not to this test's
+                    // thread, and xunit's own context runs posts on the thread this test holds: with none,
+                    // the box's pause resumes on the thread pool
+                    SynchronizationContext.SetSynchronizationContext(null);
+                    var search = ModalDialogs.Find<TextBox>(panel, "txtSearch");
+                    void Raise(string focusEvent) => typeof(Control).GetMethod(focusEvent, BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(search, new object[] { EventArgs.Empty });
+                    // entering the box clears the placeholder; the empty query is applied after the pause
+                    Raise("OnEnter");
+                    for (int i = 0; i < 100 && model.Object.AssetFilter == null; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                    }
+                    Assert.NotNull(model.Object.AssetFilter);
+
+                    // leaving it empty brings the placeholder back
+                    Raise("OnLeave");
+                    Assert.Equal("Search Assets", search.Text);
+                    Assert.True(model.Object.AssetFilter(van));
+                }
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previousContext);
+            }
         }
 
         [Fact]
