@@ -118,6 +118,25 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
         }
 
         [Fact]
+        public void ALegAddedBelowTheFirstIsSecondInThePlanAsInTheEditor()
+        {
+            var plan = new PRITEDEX.Freedom.RoutePlanning.RoutePlan { Title = "Legs", Aircraft = SavedAircraft("G-LEGS") };
+            plan.AirfieldInformation.Add(new RoutePlanAirfieldInformation());
+            plan.Legs.Add(new RoutePlanLeg { From = "A", To = "B", Distance = new Distance(20, DistanceUnit.NauticalMiles) });
+            plan.Legs.Add(new RoutePlanLeg { From = "B", To = "C", Distance = new Distance(30, DistanceUnit.NauticalMiles) });
+            var planner = RoutePlannerTab.RoutePlannerControl;
+            planner.OpenRoutePlan(plan);
+
+            // what the first leg's "+" (add below) button does
+            planner.AddLeg(planner.LegEditors[0].LegIndex);
+
+            Assert.Equal(3, plan.Legs.Count);
+            Assert.Equal(planner.LegEditors.Select(e => e.Leg), plan.Legs);
+            Assert.Equal("A", plan.Legs[0].From);
+            Assert.Equal("B", plan.Legs[2].From);
+        }
+
+        [Fact]
         public void TheAircraftListShowsTheAircraftOfTheOpenedPlan()
         {
             var aircraft = SavedAircraft("G-LIST");
