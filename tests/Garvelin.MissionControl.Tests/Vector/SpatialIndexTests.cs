@@ -40,6 +40,19 @@ namespace Garvelin.MissionControl.Tests.Vector
             Assert.False(leafA.Extent.Contains(root.Extent));
         }
 
+        [Fact]
+        public void ALeafAfterAnEmptyTileIsStillFoundOnceLoaded()
+        {
+            // a tile without points is read back as an empty slot before the second tile
+            var empty = new VectorNode(new RectangleF(0, 0, 10, 10), 0, 0, 0);
+            var leaf = new VectorNode(new RectangleF(100, 100, 10, 10), 1, 4, 64);
+            var stream = new MemoryStream();
+            new VectorNode(new[] { empty, leaf }).WriteToStream(stream);
+            stream.Position = 0;
+
+            Assert.Equal(new[] { leaf.Extent }, Leaves(VectorNode.FromStream(stream), new RectangleF(105, 105, 0, 0)));
+        }
+
         private static List<RectangleF> Leaves(VectorNode root, RectangleF region)
         {
             var nodes = new List<VectorNode>();
