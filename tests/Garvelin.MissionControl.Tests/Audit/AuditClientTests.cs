@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Garvelin.Audit.Client.NetStandard;
 using Garvelin.Audit.Contracts.Models;
 using Xunit;
@@ -61,6 +63,34 @@ namespace Garvelin.MissionControl.Tests.Audit
                 Assert.Contains(fileId.ToString(), received);
                 Assert.Equal("Bearer a1", auth);
                 Assert.DoesNotContain(fileId.ToString(), File.ReadAllText(queueFile));
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void QueueSavedOverTheLimitLoadsAndStopsWhileTheServerRefusesIt()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "audit-" + Guid.NewGuid().ToString("N"));
+            using (var server = new LocalHttpServer(context => LocalHttpServer.Reply(context.Response, 503, "")))
+            {
+                var options = new AuditClientOptions
+                {
+                    AuditServerBaseAddress = server.Url + "api/audit",
+                    BaseAuditDirectory = dir,
+                    LogInformation = message => { },
+                    LogError = (ex, message) => { }
+                };
+                Directory.CreateDirectory(Path.Combine(dir, "audit"));
+                File.WriteAllText(Path.Combine(dir, "audit", "audit_queue.json"),
+                    "{\"Entries\":[" + string.Join(",", Enumerable.Repeat("{\"Value\":\"plans/route.pdf\"}", 10001)) + "],\"Events\":[]}");
+
+                var client = AuditClientFactory.CreateAuditClient(options);
+                client.StartQueueProcessing();
+                Thread.Sleep(1000);
+                var stop = Task.Run(() => client.StopQueueProcessing());
+
+                Assert.True(stop.Wait(TimeSpan.FromSeconds(10)));
+                Assert.Equal(10001, stop.Result.Entries.Count);
                 Directory.Delete(dir, true);
             }
         }
