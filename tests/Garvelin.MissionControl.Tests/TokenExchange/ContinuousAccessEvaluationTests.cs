@@ -63,7 +63,7 @@ namespace Garvelin.MissionControl.Tests.TokenExchange
                 await Task.Run(() => tick(null));
 
                 // Every poll, whatever it decided, ends by setting the timer going again.
-                timer.Verify(t => t.Change(TimeSpan.FromSeconds(300), TimeSpan.FromSeconds(1)));
+                timer.Verify(t => t.Change(TimeSpan.FromSeconds(300), TimeSpan.FromSeconds(300)));
                 return requests;
             }
         }
