@@ -427,13 +427,13 @@ namespace Garvelin.Weather.Grib2
             }
 
             // D and E are sign-magnitude: the top bit of the 16 marks a negative factor.
-            var D = (_template.DecimalScaleFactorD & 0x8000) != 0 ? -(_template.DecimalScaleFactorD & 0x7FFF) : _template.DecimalScaleFactorD;
+            var D = Grib2Reader.FromSignMagnitude(_template.DecimalScaleFactorD, 15);
             _sw.WriteLine("DS D=" +D);
             var DD = (float) Math.Pow(10d, D);
             _sw.WriteLine("DS DD="+DD);
             var R = _template.ReferenceValueR;
             _sw.WriteLine("DS R="+R);
-            var E = (_template.BinaryScaleFactorE & 0x8000) != 0 ? -(_template.BinaryScaleFactorE & 0x7FFF) : _template.BinaryScaleFactorE;
+            var E = Grib2Reader.FromSignMagnitude(_template.BinaryScaleFactorE, 15);
             _sw.WriteLine("DS E="+E);
             var EE = (float) Math.Pow(2d, E);
             _sw.WriteLine("DS EE="+EE);

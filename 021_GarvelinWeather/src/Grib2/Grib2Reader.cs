@@ -96,7 +96,7 @@ namespace Garvelin.Weather.Grib2
             }
         }
 
-        private static int FromSignMagnitude(uint value, int signBit)
+        internal static int FromSignMagnitude(uint value, int signBit)
         {
             int magnitude = (int) (value & ~(1u << signBit));
             return (value & (1u << signBit)) != 0 ? -magnitude : magnitude;
