@@ -246,7 +246,7 @@ namespace Garvelin.Components.ThunderCloud.Client
             Action<PeerUserInfoList> completedAction)
         {
             // Map into the adapater
-            GetUserDetailsAsync(userIds, (result) => completedAction?.Invoke(result.Data));
+            GetUserDetailsAsync(userIds, (result) => completedAction?.Invoke(result?.Data));
         }
 
         public void GetTrackerDetailsAsync(
