@@ -211,7 +211,7 @@ namespace Garvelin.Components.ThunderCloud.Client
         {
             // This adapts the result-returning overload by passing on only Data. Error text and
             // exception are dropped for this caller.
-            GetUserDetailsAsync(userIds, result => { completedAction?.Invoke(result.Data); });
+            GetUserDetailsAsync(userIds, result => { completedAction?.Invoke(result?.Data); });
         }
 
         public void GetTrackerDetailsAsync(IEnumerable<string> trackerIds, Action<TrackerInfoList> completedAction)
