@@ -278,15 +278,19 @@ namespace Garvelin.Components.ThunderCloud.Client
 
 
         /// <summary>
-        /// With paramsOnUrl, every parameter goes into the query string and the data argument is
-        /// not used. Otherwise the parameters are passed as a dictionary, along with the data when
-        /// it is non-null.
+        /// With paramsOnUrl, every parameter goes into the query string and the data, when non-null,
+        /// is sent as the body. Otherwise the parameters are passed as a dictionary, along with the
+        /// data when it is non-null.
         /// </summary>
         private IObbetixHttpWebRequest CreateRequest(string url, byte[] data, NameValueCollection requestParams, bool paramsOnUrl)
         {
             if (paramsOnUrl)
             {
                 url = url + "?" + requestParams.ToQueryString();
+                if (data != null)
+                {
+                    return _webClient.CreateRequest(url, data, new Dictionary<string, string>());
+                }
                 return _webClient.CreateRequest(url, (IDictionary<string, string>)null);
             }
 
