@@ -12,10 +12,9 @@ namespace Garvelin.Components.ThunderCloud.Client
         public string Name { get; set; }
 
         /// <summary>
-        /// XmlAttribute on a complex type cannot map to an attribute, so creating an XmlSerializer
-        /// for this type may fail when it is first built.
+        /// The parent group, mapped as a child element since a complex type cannot be an attribute.
         /// </summary>
-        [XmlAttribute("parent")]
+        [XmlElement("parent")]
         public ParentGroup Parent { get; set; }
     }
 
@@ -70,7 +69,7 @@ namespace Garvelin.Components.ThunderCloud.Client
         [XmlAttribute("colour")]
         public string ColourData { get; set; }
 
-        [XmlAttribute("parent")]
+        [XmlElement("parent")]
         public ParentGroup Parent { get; set; }
     }
 
