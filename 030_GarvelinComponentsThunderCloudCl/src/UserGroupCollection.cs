@@ -9,7 +9,7 @@ namespace Garvelin.Components.ThunderCloud.Client {
 		[XmlAttribute ("name")]
 		public string Name { get; set; }
 
-		[XmlAttribute ("parent")]
+		[XmlElement ("parent")]
 		public ParentGroup Parent { get; set; }
 	}
 
@@ -58,7 +58,7 @@ namespace Garvelin.Components.ThunderCloud.Client {
 		[XmlAttribute ("colour")]
 		public string ColourData { get; set; }
 
-		[XmlAttribute ("parent")]
+		[XmlElement ("parent")]
 		public ParentGroup Parent { get; set; }
 	}
 
