@@ -122,7 +122,7 @@ namespace Garvelin.Components.ThunderCloud.Client
 			{
 				// Make sure that the directory in which to store the file exists
 				var dirName = Path.GetDirectoryName(path);
-				if (!Directory.Exists(dirName))
+				if (!string.IsNullOrEmpty(dirName) && !Directory.Exists(dirName))
 					Directory.CreateDirectory(dirName);
 
 				// First create the file

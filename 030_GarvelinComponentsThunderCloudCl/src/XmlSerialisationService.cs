@@ -134,7 +134,7 @@ namespace Garvelin.Components.ThunderCloud.Client
                 // Missing parent directories are created first, so FileMode.Create below only has
                 // to make the file itself.
                 var directoryPath = Path.GetDirectoryName(path);
-                if (!Directory.Exists(directoryPath))
+                if (!string.IsNullOrEmpty(directoryPath) && !Directory.Exists(directoryPath))
                 {
                     Directory.CreateDirectory(directoryPath);
                 }
