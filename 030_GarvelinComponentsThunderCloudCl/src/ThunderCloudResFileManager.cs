@@ -121,10 +121,10 @@ namespace Garvelin.Components.ThunderCloud.Client
                 }
                 catch
                 {
-                    // A failed extraction raises ExtractionFailed and processing carries on, so
-                    // the archive is still deleted and the move still runs on whatever was
-                    // extracted.
+                    // A failed extraction raises ExtractionFailed and ends processing, so the
+                    // archive is kept and nothing extracted is moved.
                     ExtractionFailed?.Invoke(this, new DownloadProgressEventArgs(0, 0, Path.GetFileNameWithoutExtension(zipPath)) { Path = download.FilePath, Feed = download.Feed });
+                    return;
                 }
 
                 // The archive is removed before its contents are moved, so if a later step throws,
@@ -175,14 +175,8 @@ namespace Garvelin.Components.ThunderCloud.Client
                         DirectoryHelper.MoveDirectoriesAndFilesInDirectory(extractToPath, _settingsManager.SubscriptionDocumentsDirectory);
                         break;
                     default:
-                        // Reached before the decrement below, so an unknown type leaves the
-                        // extracting count raised.
                         throw new NotSupportedException("Unsupported feed type: " + download.Feed.Type);
                 }
-
-                // Only decremented on full success; any exception above leaves the count one
-                // higher.
-                _numberOfFilesExtracting--;
 
                 Directory.Delete(extractToPath, true);
 
@@ -193,6 +187,10 @@ namespace Garvelin.Components.ThunderCloud.Client
             catch (Exception ex)
             {
                 _logger.LogError<ThunderCloudResFileManager>("Failed", ex);
+            }
+            finally
+            {
+                _numberOfFilesExtracting--;
             }
         }
 

@@ -382,16 +382,17 @@ namespace Garvelin.Components.ThunderCloud.Client
                 }
                 catch (Exception)
                 {
-                    // A failed extraction raises ExtractionFailed, and processing still goes on to
-                    // delete the archive and move whatever was extracted.
+                    // A failed extraction raises ExtractionFailed and ends processing, so the
+                    // archive is kept and nothing extracted is moved.
                     ExtractionFailed?.Invoke(this, new DownloadProgressEventArgs(0, 0, Path.GetFileNameWithoutExtension(zipPath))
                     {
                         Path = download.FilePath,
                         Feed = download.Feed
                     });
+                    return;
                 }
 
-                // The downloaded archive is deleted whether or not extraction succeeded.
+                // The downloaded archive is deleted once extraction has succeeded.
                 File.Delete(download.FilePath);
 
                 switch (download.Feed.Type)
@@ -448,8 +449,6 @@ namespace Garvelin.Components.ThunderCloud.Client
                         }
                 }
 
-                _numberOfFilesExtracting -= 1;
-
                 Directory.Delete(extractToPath, true);
 
                 ExtractionCompleted?.Invoke(this, new DownloadProgressEventArgs(100, 100, Path.GetFileNameWithoutExtension(download.FilePath))
@@ -463,6 +462,10 @@ namespace Garvelin.Components.ThunderCloud.Client
                 // Every failure in processing ends here. No event reports it to listeners beyond
                 // ExtractionFailed for extraction errors.
                 _logger.LogError<ThunderCloudResFileManager>("Failed", ex);
+            }
+            finally
+            {
+                _numberOfFilesExtracting -= 1;
             }
         }
 
