@@ -277,7 +277,7 @@ namespace Garvelin.ThunderCloud.Client.RealtimeServices
                 Console.WriteLine("{0} Establishing TCP tunnel..", GetType().Name);
 
                 // connect to the proxy server, and the CONNECT request
-                byte[] connectBytes = System.Text.Encoding.UTF8.GetBytes(String.Format("CONNECT {0}:{1}  HTTP/1.1\r\nHost: {0}\r\n\r\n", _ipAddress, _port));
+                byte[] connectBytes = System.Text.Encoding.UTF8.GetBytes(String.Format("CONNECT {0}:{1} HTTP/1.1\r\nHost: {0}\r\n\r\n", _ipAddress, _port));
                 networkStream.Write(connectBytes, 0, connectBytes.Length);
                 networkStream.Flush();
 
