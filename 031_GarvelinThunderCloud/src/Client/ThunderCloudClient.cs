@@ -1032,12 +1032,13 @@ namespace Garvelin.ThunderCloud.Client
             if (response != null)
             {
                 Stream responseStream = response.GetResponseStream();
-                // This relies on the response stream reporting its Length, and it does one Read
-                // call for the whole body.
-                var data = new Byte[responseStream.Length];
-                responseStream.Read(data, 0, (int)responseStream.Length);
-                // The error body is decoded with the system code page.
-                return Encoding.Default.GetString(data);
+                // The whole body is read until the end of the stream, without relying on its
+                // Length.
+                using (var reader = new StreamReader(responseStream, Encoding.Default, false))
+                {
+                    // The error body is decoded with the system code page.
+                    return reader.ReadToEnd();
+                }
             }
             return "";
         }
