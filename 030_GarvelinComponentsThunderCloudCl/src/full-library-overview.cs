@@ -234,8 +234,10 @@ namespace Garvelin.Components.ThunderCloud.Client
                                 // A file created before the manifest timestamp makes the whole
                                 // feed OutOfDate. This stops the search over the remaining roots
                                 // and, through the check below, over the remaining manifest
-                                // entries.
-                                if (fileInfo.CreationTimeUtc < manifestFile.Timestamp)
+                                // entries. A manifest time with a zone marker is parsed as
+                                // local time, so it is taken back to UTC before the compare.
+                                var timestamp = manifestFile.Timestamp.Kind == DateTimeKind.Local ? manifestFile.Timestamp.ToUniversalTime() : manifestFile.Timestamp;
+                                if (fileInfo.CreationTimeUtc < timestamp)
                                 {
                                     Console.WriteLine("    - {0} is out of date", fileName);
                                     status = FeedInstallStatus.OutOfDate;

@@ -93,9 +93,10 @@ namespace Garvelin.ThunderCloud
                         if (!string.IsNullOrEmpty(fileInfo.TimestampString))
                         {
                             var fi = new FileInfo(installFilepath);
-                            var timestamp = System.DateTime.MinValue;
-                            var parsed = System.DateTime.TryParse(fileInfo.TimestampString, out timestamp);
-                            if (parsed && timestamp > fi.CreationTimeUtc)
+                            // A manifest time with a zone marker is parsed as local time, so it is
+                            // taken back to UTC before the compare.
+                            var timestamp = fileInfo.Timestamp.Kind == System.DateTimeKind.Local ? fileInfo.Timestamp.ToUniversalTime() : fileInfo.Timestamp;
+                            if (timestamp > fi.CreationTimeUtc)
                             {
                                 installed = false;
                                 break;
