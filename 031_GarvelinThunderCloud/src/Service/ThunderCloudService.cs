@@ -82,7 +82,21 @@ namespace Garvelin.ThunderCloud.Service
 
         public void ValidateUserAsync()
         {
-            Task.Run(() => ValidateUser());
+            ValidateUserAndNotify();
+        }
+
+        private async Task ValidateUserAndNotify()
+        {
+            Exception error = null;
+            try
+            {
+                UserSubscriptions = await Task.Run(() => ValidateUser());
+            }
+            catch (Exception ex)
+            {
+                error = ex;
+            }
+            UserValidated?.Invoke(this, new ThunderCloudValidationCompletedEventArgs(error, false, null, null));
         }
 
         public void RegisterLogon(string username, string password, string appname, string appversion)
@@ -116,7 +130,7 @@ namespace Garvelin.ThunderCloud.Service
         {
             Subscription result = null;
 
-            if (SettingsManager.ThunderCloudUserValidated && UserSubscriptions.Subscriptions != null)
+            if (SettingsManager.ThunderCloudUserValidated && UserSubscriptions != null && UserSubscriptions.Subscriptions != null)
             {
                 foreach (Subscription item in UserSubscriptions.Subscriptions.Items)
                 {
