@@ -158,10 +158,13 @@ namespace Garvelin.ThunderCloud.UI
 			switch( buttonState )
 			{
 				case ButtonState.Default:
-                    // The Depressed state and any unlisted state fall through to frame 0.
-                    // Depressed shows frame 1 only while the state is Default and the flag is set.
+                    // Any unlisted state falls through to frame 0.
+                    // Depressed also shows frame 1 while the state is Default and the flag is set.
                     if (_bDepressed) iButtonIndex = 1;
                     else iButtonIndex = 0;
+					break;
+				case ButtonState.Depressed:
+					iButtonIndex = 1;
 					break;
 				case ButtonState.Pressed:
 					iButtonIndex = 1;
@@ -288,14 +291,14 @@ namespace Garvelin.ThunderCloud.UI
 				if( _bitmapButton == null ) return true;  //Always return true if the button image is not set. So user can interact with Button.
 
 				bool bFound = false;
-				// The locked area is one frame less one pixel on each side. It is always taken
+				// The locked area is one whole frame. It is always taken
 				// from frame 0, so the shape is assumed to be the same in every frame.
-				Rectangle rect = Rectangle.FromLTRB( 0, 0, ButtonWidth-1, ButtonHeight-1 );
+				Rectangle rect = Rectangle.FromLTRB( 0, 0, ButtonWidth, ButtonHeight );
 			
 				BitmapData bitmapData = _bitmapButton.LockBits( rect, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb );
 
 				// Assumes 32bpp ARGB, with 4 bytes per pixel and rows Stride bytes apart. Points
-				// on the last row or column fall outside the locked area.
+				// on the last row or column lie inside the locked area.
 				int myInt = Marshal.ReadInt32( bitmapData.Scan0, bitmapData.Stride * iY + 4 * iX );
 				Color color = Color.FromArgb( myInt );
 
