@@ -149,9 +149,9 @@ namespace Garvelin.Components.Network
                     }                    
                 }
 
-                // Any status other than 200, including other 2xx codes such as 206, throws after
+                // Any status other than 200 or 206, including other 2xx codes, throws after
                 // the body has been read; the in-memory body text goes into the message.
-                if (responseMessage.StatusCode != HttpStatusCode.OK)
+                if (responseMessage.StatusCode != HttpStatusCode.OK && responseMessage.StatusCode != HttpStatusCode.PartialContent)
                 {
                     var responseString = response?.Content?.Length > 0 ? Encoding.UTF8.GetString(response.Content) : "";
                     throw new HttpRequestException(string.Format("{0} {1}", responseMessage.StatusCode, responseString));
@@ -312,11 +312,15 @@ namespace Garvelin.Components.Network
                 var buffer = new byte[responseSize];
                 var sum = 0;
 
-                // If the stream ends early, ReadAsync keeps returning 0 and sum never reaches
-                // responseSize, so this loop does not end by itself.
+                // If the stream ends early, ReadAsync returns 0 before sum reaches
+                // responseSize, and the download fails.
                 while (sum < responseSize)
                 {
                     var r = await responseStream.ReadAsync(buffer, sum, buffer.Length - sum, cancellationToken);
+                    if (r == 0)
+                    {
+                        throw new ArgumentException("Downloaded size does not match content length");
+                    }
                     sum += r;
                     progressCallback?.Invoke(responseSize, sum);
                 }
@@ -376,11 +380,13 @@ namespace Garvelin.Components.Network
 
                 byte[] buffer = new byte[STREAM_BUFFER_SIZE];
 
-                // File.Create truncates the file, so seeking to the end lands at 0, and a ranged
-                // chunk is written from the start of the file, not at its offset.
-                using (var fileStream = File.Create(filePath))
+                // A ranged chunk is written at its start offset in the existing file; a reply
+                // starting at 0 replaces the file.
+                using (var fileStream = bytesTransferred > 0
+                    ? new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write)
+                    : File.Create(filePath))
                 {
-                    fileStream.Seek(0, SeekOrigin.End);
+                    fileStream.Seek(bytesTransferred, SeekOrigin.Begin);
                     int count;
                     do
                     {
