@@ -298,6 +298,10 @@ namespace Garvelin.Components.Network
                 while (bytesDownloaded < bytesToDownload)
                 {
                     int getBytes = await responseStream.ReadAsync(result, bytesDownloaded, result.Length - bytesDownloaded, cancellationToken);
+                    if (getBytes == 0)
+                    {
+                        throw new ArgumentException("Downloaded size does not match content length");
+                    }
                     bytesDownloaded += getBytes;
                     progressCallback?.Invoke(bytesToDownload, bytesDownloaded);
                 }
