@@ -79,6 +79,7 @@ namespace Garvelin.Components.Network
         /// </summary>
         private async void UdpReceiveResult_Handler(UdpReceiveResult result, TimeSpan timeout)
         {
+            var client = _client;
             try
             {
                 //client was closed                
@@ -98,12 +99,21 @@ namespace Garvelin.Components.Network
                 OnReceived(result.RemoteEndPoint, result.Buffer);
 
                 var timeoutToken = CreateTimeoutToken(timeout);
-                result = await _client.ReceiveAsync(timeoutToken);
+                result = await client.ReceiveAsync(timeoutToken);
+
+                if (!ReferenceEquals(client, _client))
+                {
+                    return;
+                }
+
                 UdpReceiveResult_Handler(result, timeout);
             }
             catch(Exception exception)
             {
-                OnReceiveError(exception);
+                if (ReferenceEquals(client, _client))
+                {
+                    OnReceiveError(exception);
+                }
             }
             
         }

@@ -133,6 +133,7 @@ namespace Garvelin.Components.Network
         /// </summary>
         private async void UdpReceiveResult_Handler(UdpReceiveResult result, TimeSpan timeout)
         {
+            IUdpClientHandler client = _client;
             try
             {
                 if (_client == null)
@@ -151,13 +152,21 @@ namespace Garvelin.Components.Network
                 // Silence longer than the timeout cancels the receive and ends in OnReceiveError
                 // and Disconnect.
                 CancellationToken cancellationToken = CreateTimeoutToken(timeout);
-                result = await _client.ReceiveAsync(cancellationToken);
+                result = await client.ReceiveAsync(cancellationToken);
+
+                if (!ReferenceEquals(client, _client))
+                {
+                    return;
+                }
 
                 UdpReceiveResult_Handler(result, timeout);
             }
             catch (Exception exception)
             {
-                OnReceiveError(exception);
+                if (ReferenceEquals(client, _client))
+                {
+                    OnReceiveError(exception);
+                }
             }
         }
 
