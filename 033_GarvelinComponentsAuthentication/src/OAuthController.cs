@@ -405,10 +405,10 @@ namespace Garvelin.Components.Authentication
                 // Return credentials
                 return credentials;
             }
-            catch (TaskCanceledException)
+            catch (TaskCanceledException tce) when (!cancellationToken.IsCancellationRequested && !tce.CancellationToken.IsCancellationRequested)
             {
-                // TaskCanceledException is taken as the user closing the login UI, and is caught
-                // before the InvalidOperationException cases.
+                // TaskCanceledException not caused by the caller's token or a timeout is taken as
+                // the user closing the login UI, and is caught before the InvalidOperationException cases.
                 _logger.LogInformation(this, "OAuthController.GetOidcCredentials user cancelled authentication UI.",
                     null, nameof(GetOidcCredentials));
                 // Signal handler as well as we do not want to reopen the browser 
