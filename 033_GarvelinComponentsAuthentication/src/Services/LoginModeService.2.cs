@@ -84,7 +84,8 @@ namespace Garvelin.Components.Authentication.Services
                         loginMode = await _loginModeStorage.GetLoginMode(cancellationToken);
 
                         // Reuse the stored login mode if it's the same user
-                        if (loginMode.HasValue && !string.IsNullOrWhiteSpace(loginMode.TenantId) && !string.IsNullOrWhiteSpace(loginMode.AppId))
+                        if (loginMode.HasValue && !string.IsNullOrWhiteSpace(loginMode.TenantId) && !string.IsNullOrWhiteSpace(loginMode.AppId)
+                            && string.Equals(loginMode.Username, LoginUsername, StringComparison.OrdinalIgnoreCase))
                         {
                             loginMode.Username = LoginUsername;
                         }

@@ -61,7 +61,8 @@ namespace Garvelin.Components.Authentication.Services
         }
 
         /// <summary>
-        /// Entra uses the stored mode only if it has both ids, otherwise it looks the user up.
+        /// Entra uses the stored mode only if it has both ids and was looked up for the same
+        /// username, otherwise it looks the user up.
         /// Keycloak returns a mode that is not direct. None returns the stored mode, or HasValue
         /// false. Never returns null.
         /// </summary>
@@ -77,10 +78,9 @@ namespace Garvelin.Components.Authentication.Services
                 if (LoginModeChoice == LoginModeChoice.Entra)
                 {
                     loginMode = await _loginModeStorage.GetLoginMode(cancellationToken);
-                    if(loginMode != null && loginMode.HasValue && !string.IsNullOrWhiteSpace(loginMode.TenantId) && !string.IsNullOrWhiteSpace(loginMode.AppId))
+                    if(loginMode != null && loginMode.HasValue && !string.IsNullOrWhiteSpace(loginMode.TenantId) && !string.IsNullOrWhiteSpace(loginMode.AppId)
+                        && string.Equals(loginMode.Username, LoginUsername, StringComparison.OrdinalIgnoreCase))
                     {
-                        // A stored mode is stamped with the current username, not the one it was
-                        // looked up for.
                         loginMode.Username = LoginUsername;
                     }
                     else
