@@ -79,6 +79,14 @@ public class WebAuthenticatorBrowser : IBrowser
                         Response = responseData
                     });
                 }
+                else
+                {
+                    tcs.SetResult(new BrowserResult
+                    {
+                        ResultType = BrowserResultType.Timeout,
+                        Error = "Another login page is already open."
+                    });
+                }
             }
             catch (Exception ex)
             {
