@@ -202,7 +202,10 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
             measureElement.SetAttribute("echelon", Echelon.ToString());
             measureElement.SetAttribute("linebuffer", LineBuffer.ToString());
 
-            Extension.ToXml(dom, measureElement);
+            if (Extension != null)
+            {
+                Extension.ToXml(dom, measureElement);
+            }
 
             XmlElement vertices = dom.CreateChild(measureElement, "verticies");
 
