@@ -194,6 +194,10 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
 			{
 				offset = PackTextureBytes(this.Texture, bytes, AwesPacket.TexturePalette, offset);
 			}
+			else
+			{
+				offset += AwesPacket.TexturePalette * 2;
+			}
 
 			BitConverter.GetBytes(this.LinkId).CopyTo(bytes, offset);
 
