@@ -244,11 +244,11 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
             var el = XmlUtil.CreateChild(dom, parentNode, "obstacle");
 
             el.SetAttribute("missionid", MissionId.ToString());
-            // Trim removes surrounding whitespace only, so any zero padding in the fixed-width
-            // field stays in the attribute.
-            el.SetAttribute("forcename", Encoding.UTF8.GetString(ForceName).Trim());
+            // The trailing zero padding of the fixed-width fields is removed first, then Trim
+            // removes surrounding whitespace.
+            el.SetAttribute("forcename", Encoding.UTF8.GetString(ForceName).TrimEnd('\0').Trim());
             el.SetAttribute("forcecolour", ForceColour.ToString());
-            el.SetAttribute("displayid", Encoding.UTF8.GetString(DisplayId).Trim());
+            el.SetAttribute("displayid", Encoding.UTF8.GetString(DisplayId).TrimEnd('\0').Trim());
             el.SetAttribute("obstacletype", ObstacleType.ToString());
             el.SetAttribute("status", Status.ToString());
             el.SetAttribute("areatype", AreaType.ToString());

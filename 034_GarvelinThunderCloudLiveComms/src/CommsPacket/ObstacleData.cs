@@ -242,16 +242,16 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         }
 
         /// <summary>
-        /// Names are trimmed after UTF-8 decoding; every lat/lon pair is divided by 10^7 for
-        /// display, while V1 and V2 are written raw.
+        /// Names are trimmed of zero padding and whitespace after UTF-8 decoding; every lat/lon
+        /// pair is divided by 10^7 for display, while V1 and V2 are written raw.
         /// </summary>
         public void ToXml(XmlDocument dom, XmlElement parentNode)
         {
             var domNode = XmlUtil.CreateChild(dom, parentNode, "obstacle");
             domNode.SetAttribute("missionid", this.MissionId.ToString());
-            domNode.SetAttribute("forcename", Encoding.UTF8.GetString(this.ForceName).Trim());
+            domNode.SetAttribute("forcename", Encoding.UTF8.GetString(this.ForceName).TrimEnd('\0').Trim());
             domNode.SetAttribute("forcecolour", this.ForceColour.ToString());
-            domNode.SetAttribute("displayid", Encoding.UTF8.GetString(this.DisplayId).Trim());
+            domNode.SetAttribute("displayid", Encoding.UTF8.GetString(this.DisplayId).TrimEnd('\0').Trim());
             domNode.SetAttribute("obstacletype", this.ObstacleType.ToString());
             domNode.SetAttribute("status", this.Status.ToString());
             domNode.SetAttribute("areatype", this.AreaType.ToString());
