@@ -41,9 +41,10 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         public void CopyTo(byte[] buffer, int offset)
         {
             Packet.CopyToBuffer(buffer, ref offset, Id);
-            // Only GroupName.Length bytes go in here, so a name shorter than 25 bytes moves the
-            // later fields earlier than where FromBytes reads them.
-            Packet.CopyToBuffer(buffer, ref offset, GroupName);
+            // The name always fills GroupNameLength bytes, zero-padded, to match FromBytes.
+            Buffer.BlockCopy(GroupName, 0, buffer, offset, GroupName.Length);
+            Array.Clear(buffer, offset + GroupName.Length, GroupNameLength - GroupName.Length);
+            offset += GroupNameLength;
             Packet.CopyToBuffer(buffer, ref offset, ForceType);
             Packet.CopyToBuffer(buffer, ref offset, Colour);
             Packet.CopyToBuffer(buffer, ref offset, ParentId);
