@@ -96,9 +96,9 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         {
             XmlElement groupNode = XmlUtil.CreateChild(dom, parentNode, "group");
             groupNode.SetAttribute("id", Id.ToString());
-            // The whole byte array is decoded, so any padding bytes in the name also end up in the
+            // The whole byte array is decoded, and trailing zero padding is trimmed from the
             // attribute text.
-            groupNode.SetAttribute("groupname", Encoding.UTF8.GetString(GroupName));
+            groupNode.SetAttribute("groupname", Encoding.UTF8.GetString(GroupName).TrimEnd('\0'));
             groupNode.SetAttribute("forcetype", ForceType.ToString());
             groupNode.SetAttribute("colour", Colour.ToString());
             groupNode.SetAttribute("parentid", ParentId.ToString());

@@ -45,6 +45,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         {
             Packet.CopyToBuffer(buffer, ref offset, Id);
             Packet.CopyToBuffer(buffer, ref offset, GroupName);
+            offset += GroupNameLength - GroupName.Length;
             Packet.CopyToBuffer(buffer, ref offset, ForceType);
             Packet.CopyToBuffer(buffer, ref offset, Colour);
             Packet.CopyToBuffer(buffer, ref offset, ParentId);
@@ -124,8 +125,8 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         {
             var element = XmlUtil.CreateChild(dom, parentNode, "group");
             element.SetAttribute("id", this.Id.ToString());
-            // All 25 bytes are decoded, so trailing zero padding ends up in the attribute text.
-            element.SetAttribute("groupname", System.Text.Encoding.UTF8.GetString(this.GroupName));
+            // All 25 bytes are decoded, and trailing zero padding is trimmed from the attribute text.
+            element.SetAttribute("groupname", System.Text.Encoding.UTF8.GetString(this.GroupName).TrimEnd('\0'));
             element.SetAttribute("forcetype", this.ForceType.ToString());
             element.SetAttribute("colour", this.Colour.ToString());
             element.SetAttribute("parentid", this.ParentId.ToString());
