@@ -90,8 +90,10 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         {
             Packet.CopyToBuffer(buffer, ref offset, MissionId);
             Packet.CopyToBuffer(buffer, ref offset, ForceName);
+            offset += ForceNameLength - ForceName.Length;
             Packet.CopyToBuffer(buffer, ref offset, ForceColour);
             Packet.CopyToBuffer(buffer, ref offset, DisplayId);
+            offset += DisplayIdLength - DisplayId.Length;
             Packet.CopyToBuffer(buffer, ref offset, ObstacleType);
             Packet.CopyToBuffer(buffer, ref offset, Status);
             Packet.CopyToBuffer(buffer, ref offset, AreaType);

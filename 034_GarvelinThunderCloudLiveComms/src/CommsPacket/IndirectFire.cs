@@ -76,8 +76,10 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         {
             Packet.CopyToBuffer(buffer, ref offset, MissionId);
             Packet.CopyToBuffer(buffer, ref offset, ForceName);
+            offset += ForceNameLength - ForceName.Length;
             Packet.CopyToBuffer(buffer, ref offset, Colour);
             Packet.CopyToBuffer(buffer, ref offset, DisplayId);
+            offset += DisplayIdLength - DisplayId.Length;
             Packet.CopyToBuffer(buffer, ref offset, Status);
             Packet.CopyToBuffer(buffer, ref offset, OrdnanceKind);
             Packet.CopyToBuffer(buffer, ref offset, AreaType);
@@ -212,10 +214,10 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         {
             var element = XmlUtil.CreateChild(dom, parentNode, "indirectfireelement");
             element.SetAttribute("missionid", this.MissionId.ToString());
-            // Trim removes whitespace only, so zero padding bytes can stay in the text.
-            element.SetAttribute("forcename", System.Text.Encoding.UTF8.GetString(this.ForceName).Trim());
+            // Zero padding bytes are removed first, then surrounding whitespace.
+            element.SetAttribute("forcename", System.Text.Encoding.UTF8.GetString(this.ForceName).Trim('\0').Trim());
             element.SetAttribute("forcecolour", this.Colour.ToString());
-            element.SetAttribute("displayid", System.Text.Encoding.UTF8.GetString(this.DisplayId).Trim());
+            element.SetAttribute("displayid", System.Text.Encoding.UTF8.GetString(this.DisplayId).Trim('\0').Trim());
             element.SetAttribute("status", this.Status.ToString());
             element.SetAttribute("ordnance", this.OrdnanceKind.ToString());
             element.SetAttribute("areatype", this.AreaType.ToString());

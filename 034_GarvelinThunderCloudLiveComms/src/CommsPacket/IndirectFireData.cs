@@ -57,14 +57,16 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
 
         /// <summary>
         /// Writes the fields in the same order FromBytes reads them; the caller must size the
-        /// buffer with GetSize, which assumes full-width name and display-id arrays.
+        /// buffer with GetSize; shorter name and display-id arrays still take their full width.
         /// </summary>
         public void CopyTo(byte[] buffer, int offset)
         {
             Packet.CopyToBuffer(buffer, ref offset, MissionId);
             Packet.CopyToBuffer(buffer, ref offset, ForceName);
+            offset += ForceNameLength - ForceName.Length;
             Packet.CopyToBuffer(buffer, ref offset, Colour);
             Packet.CopyToBuffer(buffer, ref offset, DisplayId);
+            offset += DisplayIdLength - DisplayId.Length;
             Packet.CopyToBuffer(buffer, ref offset, Status);
             Packet.CopyToBuffer(buffer, ref offset, OrdnanceKind);
             Packet.CopyToBuffer(buffer, ref offset, AreaType);
@@ -165,16 +167,16 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         }
 
         /// <summary>
-        /// Names are decoded as UTF-8 and trimmed of whitespace; coordinates are stored as integers
-        /// scaled by 10^7, so 515000000 is shown as 51.5.
+        /// Names are decoded as UTF-8 and trimmed of zero padding and whitespace; coordinates are
+        /// stored as integers scaled by 10^7, so 515000000 is shown as 51.5.
         /// </summary>
         public void ToXml(XmlDocument dom, XmlElement parentNode)
         {
             var domNode = XmlUtil.CreateChild(dom, parentNode, "indirectfireelement");
             domNode.SetAttribute("missionid", this.MissionId.ToString());
-            domNode.SetAttribute("forcename", Encoding.UTF8.GetString(this.ForceName).Trim());
+            domNode.SetAttribute("forcename", Encoding.UTF8.GetString(this.ForceName).Trim('\0').Trim());
             domNode.SetAttribute("forcecolour", this.Colour.ToString());
-            domNode.SetAttribute("displayid", Encoding.UTF8.GetString(this.DisplayId).Trim());
+            domNode.SetAttribute("displayid", Encoding.UTF8.GetString(this.DisplayId).Trim('\0').Trim());
             domNode.SetAttribute("status", this.Status.ToString());
             domNode.SetAttribute("ordnance", this.OrdnanceKind.ToString());
             domNode.SetAttribute("areatype", this.AreaType.ToString());

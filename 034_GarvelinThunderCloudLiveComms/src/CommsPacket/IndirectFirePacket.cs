@@ -24,8 +24,8 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
 
         public override byte[] ToBytes()
         {
-            // Buffer is sized from the header plus the fixed record size, so the data arrays must
-            // be full width to fill it exactly.
+            // Buffer is sized from the header plus the fixed record size, which CopyTo fills
+            // exactly.
             byte[] buffer = new byte[GetSize()];
             int offset = 0;
             offset = base.BaseToBytes(buffer, offset);

@@ -47,8 +47,8 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         public ObstacleData() { }
 
         /// <summary>
-        /// Only over-long arrays are rejected; shorter ones are stored as given, but then fewer
-        /// bytes are written than GetSize reserves.
+        /// Only over-long arrays are rejected; shorter ones are stored as given and written
+        /// zero-padded to the width GetSize reserves.
         /// </summary>
         public ObstacleData(int id, byte[] forceName, int colour, byte[] displayId, byte type, byte status, byte areaType, int lat, int lon, UInt16 orientation, int v1, int v2, int v3Lat, int v3Lon, int v4Lat, int v4Lon, int v5Lat, int v5Lon, int v6Lat, int v6Lon, int v7Lat, int v7Lon)
         {
@@ -81,15 +81,17 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         }
 
         /// <summary>
-        /// The caller must size the buffer with GetSize and keep the arrays at full width so that
-        /// every following field lands at its fixed offset.
+        /// The caller must size the buffer with GetSize; shorter arrays still take their full width
+        /// so that every following field lands at its fixed offset.
         /// </summary>
         public void CopyTo(byte[] buffer, int offset)
         {
             Packet.CopyToBuffer(buffer, ref offset, MissionId);
             Packet.CopyToBuffer(buffer, ref offset, ForceName);
+            offset += ForceNameLength - ForceName.Length;
             Packet.CopyToBuffer(buffer, ref offset, ForceColour);
             Packet.CopyToBuffer(buffer, ref offset, DisplayId);
+            offset += DisplayIdLength - DisplayId.Length;
             Packet.CopyToBuffer(buffer, ref offset, ObstacleType);
             Packet.CopyToBuffer(buffer, ref offset, Status);
             Packet.CopyToBuffer(buffer, ref offset, AreaType);
