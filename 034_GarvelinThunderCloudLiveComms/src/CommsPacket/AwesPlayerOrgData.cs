@@ -158,15 +158,14 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
             var el = XmlUtil.CreateChild(dom, parentNode, "player");
 
             el.SetAttribute("id", Id.ToString());
-            // Decodes all fixed-width bytes without trimming, so any padding stays in the
-            // attribute.
-            el.SetAttribute("forcename", Encoding.UTF8.GetString(ForceName));
+            // Trailing zero pad bytes are trimmed from the force name and callsign.
+            el.SetAttribute("forcename", Encoding.UTF8.GetString(ForceName).TrimEnd('\0'));
             el.SetAttribute("forcetype", ForceType.ToString());
             el.SetAttribute("colour", Colour.ToString());
             el.SetAttribute("parentid", ParentId.ToString());
             el.SetAttribute("platformtype", PlatformType.ToString());
             el.SetAttribute("platformname", PlatformName.ToString());
-            el.SetAttribute("callsign", Encoding.UTF8.GetString(Callsign));
+            el.SetAttribute("callsign", Encoding.UTF8.GetString(Callsign).TrimEnd('\0'));
             el.SetAttribute("instrumentation", Instrumentation.ToString());
         }
     }

@@ -56,20 +56,27 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         }
 
         /// <summary>
-        /// Shorter name or callsign arrays write fewer bytes than GetSize counts, which shifts
-        /// every later field.
+        /// Shorter name or callsign arrays are zero-padded to their fixed widths, so the bytes
+        /// written match GetSize.
         /// </summary>
         public void CopyTo(byte[] buffer, int offset)
         {
             Packet.CopyToBuffer(buffer, ref offset, Id);
-            Packet.CopyToBuffer(buffer, ref offset, ForceName);
+            Packet.CopyToBuffer(buffer, ref offset, PadTo(ForceName, ForceNameLength));
             Packet.CopyToBuffer(buffer, ref offset, ForceType);
             Packet.CopyToBuffer(buffer, ref offset, Colour);
             Packet.CopyToBuffer(buffer, ref offset, ParentId);
             Packet.CopyToBuffer(buffer, ref offset, PlatformType);
             Packet.CopyToBuffer(buffer, ref offset, PlatformName);
-            Packet.CopyToBuffer(buffer, ref offset, Callsign);
+            Packet.CopyToBuffer(buffer, ref offset, PadTo(Callsign, CallsignLength));
             Packet.CopyToBuffer(buffer, ref offset, Instrumentation);
+        }
+
+        private static byte[] PadTo(byte[] source, int length)
+        {
+            var result = new byte[length];
+            Buffer.BlockCopy(source, 0, result, 0, Math.Min(source.Length, length));
+            return result;
         }
 
         public static PlayerOrgData FromBytes(byte[] buffer, ref int offset)
@@ -139,15 +146,14 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         {
             var domNode = XmlUtil.CreateChild(dom, parentNode, "player");
             domNode.SetAttribute("id", this.Id.ToString());
-            // Unlike the other records, padding is not trimmed here, so trailing pad bytes show up
-            // in the force name and callsign.
-            domNode.SetAttribute("forcename", Encoding.UTF8.GetString(this.ForceName));
+            // Trailing zero pad bytes are trimmed from the force name and callsign.
+            domNode.SetAttribute("forcename", Encoding.UTF8.GetString(this.ForceName).TrimEnd('\0'));
             domNode.SetAttribute("forcetype", this.ForceType.ToString());
             domNode.SetAttribute("colour", this.Colour.ToString());
             domNode.SetAttribute("parentid", this.ParentId.ToString());
             domNode.SetAttribute("platformtype", this.PlatformType.ToString());
             domNode.SetAttribute("platformname", this.PlatformName.ToString());
-            domNode.SetAttribute("callsign", Encoding.UTF8.GetString(this.Callsign));
+            domNode.SetAttribute("callsign", Encoding.UTF8.GetString(this.Callsign).TrimEnd('\0'));
             domNode.SetAttribute("instrumentation", this.Instrumentation.ToString());
         }
     }
