@@ -335,8 +335,15 @@ namespace Garvelin.ThunderCloud.LiveComms
 
         private void OnSendCompleted(IAsyncResult ar)
         {
-            var sent = _socket.EndSend(ar);
-            Console.WriteLine("Sent {0} bytes", sent);
+            try
+            {
+                var sent = _socket.EndSend(ar);
+                Console.WriteLine("Sent {0} bytes", sent);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("OnSendCompleted threw {0}", e.Message);
+            }
         }
 
         /// <summary>
@@ -344,7 +351,20 @@ namespace Garvelin.ThunderCloud.LiveComms
         /// </summary>
         public override void SendData(byte[] data)
         {
-            _socket.Send(data);
+            var offset = 0;
+            while (offset < data.Length)
+            {
+                SocketError error;
+                offset += _socket.Send(data, offset, data.Length - offset, SocketFlags.None, out error);
+                if (error == SocketError.WouldBlock)
+                {
+                    _socket.Poll(-1, SelectMode.SelectWrite);
+                }
+                else if (error != SocketError.Success)
+                {
+                    throw new SocketException((int)error);
+                }
+            }
             OnMessageSent(new MessageSentEventArgs(data.Length));
         }
     }
