@@ -53,7 +53,7 @@ namespace Garvelin.ThunderCloud.LiveComms
 
         public override bool IsConnected
         {
-            get { return _client != null && _client.Client.Connected; }
+            get { return _client != null && _client.Client != null && _client.Client.Connected; }
         }
 
         public override EndPoint RemoteEndPoint { get; protected set; }
@@ -77,10 +77,10 @@ namespace Garvelin.ThunderCloud.LiveComms
         /// </summary>
         private void OnClientConnected(IAsyncResult ar)
         {
-            _client.EndConnect(ar);
             var error = "";
             try
             {
+                _client.EndConnect(ar);
                 if (_client.Client.Connected)
                 {
                     Log($"Client {RemoteEndPoint} connected");
@@ -350,9 +350,16 @@ namespace Garvelin.ThunderCloud.LiveComms
                 }
                 else
                 {
+                    var more = false;
                     lock (_writePendingData)
                     {
-                        _sendingData = false;
+                        more = !_writePendingData.IsEmpty;
+                        _sendingData = more;
+                    }
+
+                    if (more)
+                    {
+                        Write(sslStream);
                     }
                 }
             }

@@ -35,7 +35,7 @@ namespace Garvelin.ThunderCloud.LiveComms
 
 		public override bool IsConnected
 		{
-			get { return _client != null && _client.Client.Connected; }
+			get { return _client != null && _client.Client != null && _client.Client.Connected; }
 		}
 
 		public override EndPoint RemoteEndPoint { get; protected set; }
