@@ -135,8 +135,8 @@ namespace Garvelin.ThunderCloud.LiveComms
 
         /// <summary>
         /// Data is read only while the socket is connected. Receiving is re-armed after non-empty
-        /// reads, and zero bytes take DataReceived's close path. Any exception here closes the
-        /// client without raising Disconnected.
+        /// reads, and zero bytes take DataReceived's close path. A read that ends after the socket
+        /// dropped, or any exception here, disconnects the client and raises Disconnected.
         /// </summary>
         private void OnReceivedData(IAsyncResult ar)
         {
@@ -162,6 +162,11 @@ namespace Garvelin.ThunderCloud.LiveComms
                         BeginReceive();
                     }
                 }
+                else
+                {
+                    _sslStream.EndRead(ar);
+                    Disconnect(true);
+                }
 
                 if (_client.Client == null)
                 {
@@ -173,7 +178,7 @@ namespace Garvelin.ThunderCloud.LiveComms
                 Log($"Client {RemoteEndPoint} disconnected: ");
                 Log($"Exception type: {ex.GetType()}");
                 Log($"Exception message: {ex.Message}");
-                _client.Close();
+                Disconnect(true);
             }
         }
 

@@ -166,13 +166,18 @@ namespace Garvelin.ThunderCloud.LiveComms
 					if (newReceivedBuffer.Length > 0)
 						BeginReceive();
 				}
+				else
+				{
+					state.stream.EndRead(ar);
+					Disconnect(true);
+				}
 			}
 			catch (Exception e)
 			{
 				Console.WriteLine("Client {0} has disconnected", RemoteEndPoint);
 				Console.WriteLine(e.Message);
 				Console.WriteLine(e.GetType());
-				_client.Close();
+				Disconnect(true);
 			}
 		}
 
