@@ -144,6 +144,7 @@ namespace Garvelin.ThunderCloud.LiveComms
         public void SendGroupChange()
         {
             _packet = new CommandPacket(GeneratePacketId(), Command.GroupChanged, _userId);
+            _packets = null;
             _client.Connect(GetEndpoint());
         }
 
@@ -173,6 +174,7 @@ namespace Garvelin.ThunderCloud.LiveComms
         public void SendPacket(Packet pkt)
         {
             _packet = pkt;
+            _packets = null;
             _client.Connect(GetEndpoint());
         }
 
@@ -193,14 +195,25 @@ namespace Garvelin.ThunderCloud.LiveComms
 
         #region Utility
 
+        private static long _lastPacketId;
+
         /// <summary>
-        /// Ids are UTC ticks, so two ids generated within one tick are equal.
+        /// Ids are UTC ticks, raised by one where needed so each id is greater than the last.
         /// </summary>
         public static long GeneratePacketId()
         {
             var dt = DateTime.Now;
             dt = dt.ToUniversalTime();
-            return dt.Ticks;
+            long ticks = dt.Ticks;
+            while (true)
+            {
+                long last = System.Threading.Interlocked.Read(ref _lastPacketId);
+                long next = ticks > last ? ticks : last + 1;
+                if (System.Threading.Interlocked.CompareExchange(ref _lastPacketId, next, last) == last)
+                {
+                    return next;
+                }
+            }
         }
 
         #endregion
