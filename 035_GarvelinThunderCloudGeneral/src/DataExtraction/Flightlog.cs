@@ -28,11 +28,11 @@ namespace Garvelin.ThunderCloud.General.DataExtraction
                 Flightlog log = new Flightlog()
                 {
                     Date = DateTime.ParseExact(words[0], "yyyyMMddHHmmss", CultureInfo.InvariantCulture),
-                    Latitude = double.Parse(words[1]),
-                    Longitude = double.Parse(words[2]),
-                    Altitude = double.Parse(words[3]),
-                    Speed = double.Parse(words[4]),
-                    Bearing = double.Parse(words[5])
+                    Latitude = double.Parse(words[1], CultureInfo.InvariantCulture),
+                    Longitude = double.Parse(words[2], CultureInfo.InvariantCulture),
+                    Altitude = double.Parse(words[3], CultureInfo.InvariantCulture),
+                    Speed = double.Parse(words[4], CultureInfo.InvariantCulture),
+                    Bearing = double.Parse(words[5], CultureInfo.InvariantCulture)
                 };
                 return log;
             }
@@ -57,9 +57,9 @@ namespace Garvelin.ThunderCloud.General.DataExtraction
                 return ReadFileLegacy(filename);
             }
 
-            // Blocks on .Result, which can deadlock under a request synchronization context.
-            // Failures arrive wrapped in an AggregateException.
-            return ReadFileFromStorageHandler(filename, storageHandler).Result;
+            // Runs the read on the thread pool so no request synchronization context is captured.
+            // Failures are rethrown as their original exception.
+            return Task.Run(() => ReadFileFromStorageHandler(filename, storageHandler)).GetAwaiter().GetResult();
         }
 
         private static Flightlog[] ReadFileLegacy(string filename)
