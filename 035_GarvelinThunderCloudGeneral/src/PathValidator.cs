@@ -156,9 +156,8 @@ namespace Garvelin.ThunderCloud.General
                 // of the base starting dir
                 foreach (var dirPart in pathParts)
                 {
-                    // Empty segments from "//" or a leading slash are dropped, and "." is kept as
-                    // an ordinary name.
-                    if (!(string.IsNullOrEmpty(dirPart) || dirPart.Equals("..")))
+                    // Empty segments from "//" or a leading slash are dropped, and so is ".".
+                    if (!(string.IsNullOrEmpty(dirPart) || dirPart.Equals("..") || dirPart.Equals(".")))
                     {
                         newPath.Add(dirPart);
                     }
