@@ -39,7 +39,7 @@ namespace Garvelin.ThunderCloud.General
                 string contentType = request.ContentType ?? string.Empty;
 
                 if (string.Compare(contentType.Substring(0, Math.Min(contentType.Length, MULTIPART.Length)), MULTIPART, true) == 0 ||
-					string.Compare(contentType, FORMENCODED, true) == 0)
+					string.Compare(contentType.Split(';')[0].Trim(), FORMENCODED, true) == 0)
                 {
                     value = request.Form[name];
                 }
@@ -84,7 +84,7 @@ namespace Garvelin.ThunderCloud.General
                 string contentType = request.ContentType ?? string.Empty;
 
                 if (string.Compare(contentType.Substring(0, Math.Min(contentType.Length, MULTIPART.Length)), MULTIPART, true) == 0 ||
-					string.Compare(contentType, FORMENCODED, true) == 0)
+					string.Compare(contentType.Split(';')[0].Trim(), FORMENCODED, true) == 0)
                 {
                     values = request.Form;
                 }
@@ -118,7 +118,7 @@ namespace Garvelin.ThunderCloud.General
                     if(request.Files.Count==1)
                         data = ReadFromStream(request.Files[0].InputStream);
                 }
-                else if(request.ContentType!=FORMENCODED)
+                else if(request.ContentType.Split(';')[0].Trim()!=FORMENCODED)
                 {
                     data = ReadFromStream(request.InputStream);
                 }
