@@ -475,10 +475,9 @@ namespace Garvelin.ThunderCloud.General
             {
                 try
                 {
-                    // Looks up the row by the nullable categoryId, but a new row stores categoryId
-                    // ?? 0. A null category therefore never matches a row saved earlier and adds a
-                    // new one each time.
-                    UserFile uf = FindUserFile(ae, fileName, absoluteFilePath, user.Id, categoryId);
+                    // Looks up the row by categoryId ?? 0, the same value a new row stores, so a
+                    // null category matches a row saved earlier.
+                    UserFile uf = FindUserFile(ae, fileName, absoluteFilePath, user.Id, categoryId ?? 0);
                     if (uf == null)
                     {
                         uf = new UserFile
