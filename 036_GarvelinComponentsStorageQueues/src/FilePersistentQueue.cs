@@ -66,7 +66,7 @@ namespace Garvelin.Components.Storage.Queues
             // still read and write it independently.
             lock (_syncRoot)
             {
-                var queuedItems = this.RestoreQueueData();
+                var queuedItems = this.RestoreQueueData(true);
                 queuedItems.Add(item);
                 this.SaveQueueData(queuedItems);
             }
@@ -80,7 +80,7 @@ namespace Garvelin.Components.Storage.Queues
                 // An empty queue returns default(TItem) rather than throwing, so callers cannot
                 // tell an empty queue from a stored default value.
                 TItem result = default(TItem);
-                var queuedItems = this.RestoreQueueData();
+                var queuedItems = this.RestoreQueueData(true);
 
                 if (queuedItems.Count > 0)
                 {
@@ -149,8 +149,7 @@ namespace Garvelin.Components.Storage.Queues
         }
 
         /// <summary>
-        /// Rewrites the entire file with the full list; a failed write is swallowed, so the change
-        /// made by the caller is lost without notice.
+        /// Rewrites the entire file with the full list; a failed write is passed on to the caller.
         /// </summary>
         private void SaveQueueData(List<TItem> queueData)
         {
@@ -167,16 +166,18 @@ namespace Garvelin.Components.Storage.Queues
             }
             catch (Exception)
             {
-                // Intentionally ignore exceptions while saving
+                // Failures while saving are passed on to the caller
+                throw;
             }
         }
 
         /// <summary>
         /// Reads the whole queue from the file on every call; the file is the only store, so
-        /// nothing is cached in memory between operations. Any read or deserialization failure
-        /// yields an empty list, so a corrupt file looks like an empty queue.
+        /// nothing is cached in memory between operations. A read or deserialization failure
+        /// before a save is passed on to the caller, so an unreadable file is never overwritten
+        /// with an empty queue; otherwise it yields an empty list.
         /// </summary>
-        private List<TItem> RestoreQueueData()
+        private List<TItem> RestoreQueueData(bool beforeSave = false)
         {
             List<TItem> result = null;
             try
@@ -189,7 +190,11 @@ namespace Garvelin.Components.Storage.Queues
             }
             catch (Exception)
             {
-                // Intentionally ignore exceptions while restoring
+                // Failures while restoring for a save are passed on to the caller
+                if (beforeSave)
+                {
+                    throw;
+                }
             }
 
             return result ?? new List<TItem>();
