@@ -227,7 +227,7 @@ namespace Garvelin.Components.Microservice
             // Call service-discovery to query list of resolved endpoints. We want it always
             // to throw exception on errors to avoid hiding of network issues or service failures.
             var response = _networkManager.SendRequest(discoveryServiceUrl, null, HttpMethod.Get, 
-                (flag) => { return GetLegacyAuthHolder(cancellationToken).ConfigureAwait(false).GetAwaiter().GetResult(); });
+                (flag) => { return Task.Run(() => GetLegacyAuthHolder(cancellationToken)).ConfigureAwait(false).GetAwaiter().GetResult(); });
             if (string.IsNullOrEmpty(response))
             {
                 _logger.LogError<DiscoveryService>("Failed to get microservice configs due to unexpected response from discovery service", null, nameof(GetMicroserviceConfigs));
