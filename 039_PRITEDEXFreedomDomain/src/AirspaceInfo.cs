@@ -19,6 +19,8 @@ namespace PRITEDEX.Freedom.Domain
         {
             Description = description;
             Class = airspaceClass;
+            _points = new List<Location>();
+            Region = new Region(new Location(0, 0, 0), new Location(0, 0, 0));
         }
 
         /// <summary>
