@@ -27,9 +27,9 @@ namespace PRITEDEX.Freedom.Domain
         /// </summary>
         public int IndexOf(int id)
         {
-            if (_maxSortedIndex == -1) return -1;
+            if (_maxSortedIndex == -1 || Count == 0) return -1;
             int indexLo = 0;
-            int indexHi = _maxSortedIndex;
+            int indexHi = _maxSortedIndex < Count ? _maxSortedIndex : Count - 1;
             int indexSearch = -1;
 
             // The previous hit narrows the range first, which makes repeated lookups of nearby IDs
