@@ -57,10 +57,17 @@ namespace PRITEDEX.Freedom.Domain
                         myRijndael.CreateDecryptor(UTF8Encoding.ASCII.GetBytes(regCode), iv),
                         CryptoStreamMode.Read))
                 {
-                    // The buffer is sized to the encrypted length, so the bytes past the decrypted
-                    // data stay zero, and one Read call may return fewer bytes than asked.
-                    result = new byte[fs.Length];
-                    cs.Read(result, 0, result.Length);
+                    // Read until the stream ends, since one Read call may return fewer bytes than asked.
+                    byte[] buffer = new byte[4096];
+                    int read;
+                    using (MemoryStream ms = new MemoryStream())
+                    {
+                        while ((read = cs.Read(buffer, 0, buffer.Length)) > 0)
+                        {
+                            ms.Write(buffer, 0, read);
+                        }
+                        result = ms.ToArray();
+                    }
                     return result;
                 }
             }
