@@ -64,9 +64,9 @@ namespace PRITEDEX.Freedom.Domain
             string colorValue;
             if (!mColorNames.TryGetValue(color, out colorValue))
             {
-                // Unnamed colours become "#" plus the signed decimal ARGB, which StringToColor
-                // does not parse back as hex.
-                colorValue = "#" + color.ToArgb().ToString();
+                // Unnamed colours become "#" plus the ARGB as eight hex digits, which StringToColor
+                // parses back.
+                colorValue = "#" + color.ToArgb().ToString("x8");
             }
             return colorValue;
         }
@@ -75,11 +75,15 @@ namespace PRITEDEX.Freedom.Domain
         {
             try
             {
-                // Only "#rrggbb" is parsed as hex, with full opacity added as "ff"; anything else
-                // falls through to Color.FromName.
+                // "#rrggbb" is parsed as hex with full opacity added as "ff", and "#aarrggbb" as
+                // hex; anything else falls through to Color.FromName.
                 if (colorName.Length == 7 && colorName[0] == '#')
                 {
                     return Color.FromArgb(ParseHex("ff" + colorName.Trim(new char[] { '#' })));
+                }
+                if (colorName.Length == 9 && colorName[0] == '#')
+                {
+                    return Color.FromArgb(ParseHex(colorName.Substring(1)));
                 }
             }
             catch
