@@ -20,9 +20,9 @@ namespace PRITEDEX.Freedom.Domain
 
         Half          = 926,
         One           = 1852,
-        OneAndAHalf   = 1982,
+        OneAndAHalf   = 2778,
         Two           = 3704,
-        TwoAndAHalf   = 4094
+        TwoAndAHalf   = 4630
     }
 
 
