@@ -10,7 +10,7 @@ namespace PRITEDEX.Freedom.Domain
 	/// Chart series with fixed identity, extent, projection and expiry. Only the default flag, zoom
 	/// levels, expired state and display texts can change.
 	/// </summary>
-	public class MapSeries
+	public class MapSeries : IListableItem
 	{
 	    private readonly int _id;
 	    private Region _extent;
@@ -48,7 +48,7 @@ namespace PRITEDEX.Freedom.Domain
 		}
 
 		/// <summary>
-		/// Series built this way have a null Projection, and FindByProjection reads Projection.Id.
+		/// Series built this way have a null Projection; FindByProjection matches on ProjectionId.
 		/// </summary>
 		public MapSeries(Int32 id, Location extentTopLeft, Location extentBottomRight, bool isDefault, Int32 projectionId, DateTime expiryDate, String code, String description, String scale, Int32 startupZoom) :
 			this (id, new Region(extentTopLeft, extentBottomRight), isDefault, projectionId, expiryDate, code, description, scale, startupZoom, null)
@@ -136,9 +136,13 @@ namespace PRITEDEX.Freedom.Domain
             set { _description = value; }
         }
 
+        /// <summary>
+        /// The setter is ignored, so a list's state never changes HasExpired.
+        /// </summary>
         public bool State
         {
             get { return HasExpired;  }
+            set {}
         }
 
         public string AdditionalText
@@ -286,7 +290,7 @@ namespace PRITEDEX.Freedom.Domain
 
         public List<MapSeries> FindByProjection(Int32 projectionId)
         {
-            return FindAll(m => m.Projection.Id == projectionId);
+            return FindAll(m => m.ProjectionId == projectionId);
         }
     }
 }
