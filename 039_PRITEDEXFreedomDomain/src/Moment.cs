@@ -42,7 +42,7 @@ namespace PRITEDEX.Freedom.Domain
 
         public override int GetHashCode()
         {
-            return (int) _distance.Metres ^ (int) _weight.Kgs;
+            return (_distance.ValueInSi * _weight.ValueInSi).GetHashCode();
         }
     }
 }
