@@ -78,6 +78,18 @@ namespace Garvelin.Common
 
         public void Add(T key, TV value)
         {
+            if (_cachedItems.TryGetValue(key, out var oldValue))
+            {
+                int slot = Array.IndexOf(_keys, key, 0, _nextFreeLocation);
+                Array.Copy(_keys, slot + 1, _keys, slot, _nextFreeLocation - slot - 1);
+                _nextFreeLocation--;
+                _cachedItems.Remove(key);
+                if (!ReferenceEquals(oldValue, value) && oldValue is IDisposable oldDisposable)
+                {
+                    oldDisposable.Dispose();
+                }
+            }
+
             // Eviction comes first so Count is below MaxItems, leaving room for the shift to write
             // into index Count.
             FreeSpace();
