@@ -113,6 +113,7 @@ namespace Garvelin.Common
                 // with progress instead of being buffered whole first.
                 using (HttpResponseMessage response = await _httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, ct.Token))
                 {
+                    response.EnsureSuccessStatusCode();
                     long? contentLen = response.Content.Headers.ContentLength;
                     // A Content-Length is required because ReadResponse sizes its reads and its
                     // progress from it. A response without one fails here.
@@ -218,7 +219,6 @@ namespace Garvelin.Common
                     {
                         Logging.Instance.LogInformation("ObbetixDownloadFile: Download has finished already: " + filename);
                         callback_progress?.Invoke(userState, (int) position, (int) position);
-                        callback_complete?.Invoke(userState, null, false, null);
                         runDownload = false;
                     }
                     else
@@ -269,7 +269,7 @@ namespace Garvelin.Common
 
                             using (Stream contentStream = await response.Content.ReadAsStreamAsync())
                             {
-                                using (FileStream fileStream = File.Open(filename, FileMode.OpenOrCreate))
+                                using (FileStream fileStream = File.Open(filename, rangeStart > 0 ? FileMode.OpenOrCreate : FileMode.Create))
                                 {
                                     byte[] buffer = new byte[BUFFER_SIZE];
 
@@ -397,6 +397,7 @@ namespace Garvelin.Common
                 // No cancellation token is passed here, so this request has no timeout of its own.
                 using (HttpResponseMessage response = await _httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
                 {
+                    response.EnsureSuccessStatusCode();
                     long? contentLen = response.Content.Headers.ContentLength;
                     if (contentLen == null) { throw new ArgumentException("content length null 4"); }
                     long fullSize = contentLen.GetValueOrDefault();
