@@ -126,7 +126,6 @@ namespace Garvelin.Common
         {
             try
             {
-                var w = SetupRequest(url, requestParams, paramsOnUrl);
                 int bytesDownloaded = 0;
                 bool do_download = true;
                 if (resumable && System.IO.File.Exists(filename))
@@ -157,7 +156,6 @@ namespace Garvelin.Common
                         else
                         {
                             Logging.Instance.LogInformation("ObbetixDownloadFile: Continuing download {0} at {1}", filename, bytesDownloaded);
-                            w.AddRange(bytesDownloaded);
                         }
                     }
                     else
@@ -172,6 +170,7 @@ namespace Garvelin.Common
                 if (do_download)
                 {
                     Logging.Instance.LogInformation("ObbetixDownloadFile: DownloadFile: start: " + bytesDownloaded.ToString() + " URL: " + url + " filename: " + filename);
+                    var w = SetupRequest(url, requestParams, paramsOnUrl, bytesDownloaded);
                     using (var response = w.GetResponse())
                     {
                         using (var resStream = response.GetResponseStream())
@@ -179,7 +178,7 @@ namespace Garvelin.Common
                             // The total counts bytes already on disk plus the remainder the server
                             // now sends. Example: 1000 on disk and a ranged response of 4000 gives
                             // 5000.
-                            int contentLength = (int)response.ContentLength + bytesDownloaded;
+                            int contentLength = response.ContentLength < 0 ? -1 : (int)response.ContentLength + bytesDownloaded;
                             byte[] dataRead = new byte[8192];
                             using (var fs = new System.IO.FileStream(filename, bytesDownloaded > 0 ? System.IO.FileMode.Append : System.IO.FileMode.Create, System.IO.FileAccess.Write))
                             {
@@ -203,6 +202,8 @@ namespace Garvelin.Common
                                             break;
                                     }
                                 } while (bytesRead > 0);
+                                if (contentLength < 0 && bytesRead <= 0)
+                                    contentLength = bytesDownloaded;
                             }
 
                             // Anything short of the expected total, whether from cancelling or an
@@ -323,10 +324,17 @@ namespace Garvelin.Common
 
         private static HttpWebRequest SetupRequest(string url, System.Collections.Specialized.NameValueCollection requestParams, bool? paramsOnUrl)
         {
+            return SetupRequest(url, requestParams, paramsOnUrl, 0);
+        }
+
+        private static HttpWebRequest SetupRequest(string url, System.Collections.Specialized.NameValueCollection requestParams, bool? paramsOnUrl, int rangeFrom)
+        {
             HttpWebRequest w;
             if (paramsOnUrl == false || (paramsOnUrl == null && UsePOSTAlways))
             {
                 w = CreateRequest(url);
+                if (rangeFrom > 0)
+                    w.AddRange(rangeFrom);
                 w.Method = "POST";
                 //params in body format
                 String paramsStr = GetParamsStr(requestParams);
@@ -336,7 +344,7 @@ namespace Garvelin.Common
                 w.ContentLength = (long)bytesToSend.Length;
 
                 // For POST the form body is written here, before the caller adds anything. Callers
-                // can still add headers such as Range, but not change the body.
+                // cannot add headers or change the body afterwards, so a Range is applied above.
                 using (System.IO.Stream requestStream = w.GetRequestStream())
                 {
                     WriteToStream(requestStream, bytesToSend);
@@ -348,6 +356,8 @@ namespace Garvelin.Common
                 w = CreateRequest(url + "?" + paramsStr);
                 // In GET mode the parameters travel only in the URL, and no body is sent.
                 w.Method = "GET";
+                if (rangeFrom > 0)
+                    w.AddRange(rangeFrom);
             }
             return w;
         }
@@ -412,8 +422,7 @@ namespace Garvelin.Common
                 fullsize = (int)response.ContentLength;
             }
             //Get size of the range starting at byte 8 => if server accepts ranges it will be shorter than the full size
-            var w = SetupRequest(url, requestParams, paramsOnUrl);
-            w.AddRange(8);
+            var w = SetupRequest(url, requestParams, paramsOnUrl, 8);
             using (var response = w.GetResponse())
             {
                 partsize = (int)response.ContentLength;
