@@ -57,8 +57,15 @@ namespace Garvelin.Common.SystemReporter
                             case 6:
                                 if (version.Minor == 0)
                                     os = "Vista";
-                                else
+                                else if (version.Minor == 1)
                                     os = "7";
+                                else if (version.Minor == 2)
+                                    os = "8";
+                                else
+                                    os = "8.1";
+                                break;
+                            case 10:
+                                os = "10";
                                 break;
                         }
 
