@@ -60,9 +60,9 @@ namespace Garvelin.Shapes
                 PointF line1StartPoint = linePoints[je - 1];
                 PointF line1EndPoint = linePoints[je];
 
-                for (int ri = 1; ri < _points.Count; ri++) {
+                for (int ri = 1; ri <= _points.Count; ri++) {
                     PointF line2StartPoint = _points[ri - 1];
-                    PointF line2EndPoint = _points[ri];
+                    PointF line2EndPoint = _points[ri % _points.Count];
 
                     if (LinesIntersect(line2StartPoint.X, line2StartPoint.Y, line2EndPoint.X, line2EndPoint.Y, 
                         line1StartPoint.X, line1StartPoint.Y, line1EndPoint.X, line1EndPoint.Y)) {
