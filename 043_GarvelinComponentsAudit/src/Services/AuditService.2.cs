@@ -24,6 +24,7 @@ namespace Garvelin.Components.Audit.Services
         private IAuditClient _client;
         private IAuditClientFactory _clientFactory;
         private bool _queueProcessingStarted;
+        private readonly SemaphoreSlim _clientLock = new SemaphoreSlim(1, 1);
 
         public AuditService(IOAuthController authController, ITalnotixLogManager logger, IDiscoveryService discoveryService, IAuditClientFactory clientFactory)
         {
@@ -62,28 +63,36 @@ namespace Garvelin.Components.Audit.Services
 
         private async Task SendAuditEntry(CreateAuditEntryRequest request)
         {
-            // The endpoint is resolved only once; after the first success the same client and
-            // address are reused. If resolution throws, _client stays null and the next call
-            // retries.
-            if (_client == null)
+            await _clientLock.WaitAsync();
+            try
             {
-                var endpointUrl = await _discoveryService.ResolveEndpointUrl(AUDIT_MICROSERVICE_NAME, POST_AUDIT_EVENT_ENDPOINT, CancellationToken.None);
-                _client = _clientFactory.CreateAuditClient(endpointUrl);
+                // The endpoint is resolved only once; after the first success the same client and
+                // address are reused. If resolution throws, _client stays null and the next call
+                // retries.
+                if (_client == null)
+                {
+                    var endpointUrl = await _discoveryService.ResolveEndpointUrl(AUDIT_MICROSERVICE_NAME, POST_AUDIT_EVENT_ENDPOINT, CancellationToken.None);
+                    _client = _clientFactory.CreateAuditClient(endpointUrl);
+                }
+
+                // The token is fetched on every send so the client carries the current one; a null
+                // token is still passed on when credentials fail.
+                var token = await GetAuthenticationToken();
+                _client.UpdateAccessToken(token);
+
+                _client.EnqueueAuditEntryRequest(request);
+
+                // Queue processing is started once per service instance, only after the first entry is
+                // enqueued.
+                if (!_queueProcessingStarted)
+                {
+                    _client.StartQueueProcessing();
+                    _queueProcessingStarted = true;
+                }
             }
-
-            // The token is fetched on every send so the client carries the current one; a null
-            // token is still passed on when credentials fail.
-            var token = await GetAuthenticationToken();
-            _client.UpdateAccessToken(token);
-
-            _client.EnqueueAuditEntryRequest(request);
-
-            // Queue processing is started once per service instance, only after the first entry is
-            // enqueued.
-            if (!_queueProcessingStarted)
+            finally
             {
-                _client.StartQueueProcessing();
-                _queueProcessingStarted = true;
+                _clientLock.Release();
             }
         }
 
