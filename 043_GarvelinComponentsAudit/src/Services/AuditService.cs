@@ -26,6 +26,7 @@ namespace Garvelin.Components.Audit.Services
         private const string POST_AUDIT_EVENT_ENDPOINT = "post add document view audit event";
 
         private bool _queueProcessingStarted = false;
+        private readonly System.Threading.SemaphoreSlim _clientLock = new System.Threading.SemaphoreSlim(1, 1);
 
         public AuditService(IOAuthController authController, ITalnotixLogManager logger, IDiscoveryService discoveryService, IAuditClientFactory clientFactory)
         {
@@ -63,26 +64,34 @@ namespace Garvelin.Components.Audit.Services
 
         private async Task SendAuditEntry(CreateDocumentEventRequest request)
         {
-            // The endpoint is resolved only once. If resolving or creating the client throws,
-            // _client stays null and the next event tries again.
-            if (_client == null)
+            await _clientLock.WaitAsync();
+            try
             {
-                var auditServerUrl = await _discoveryService.ResolveEndpointUrl(AUDIT_MICROSERVICE_NAME, POST_AUDIT_EVENT_ENDPOINT);
-                _client = _clientFactory.CreateAuditClient(auditServerUrl);
+                // The endpoint is resolved only once. If resolving or creating the client throws,
+                // _client stays null and the next event tries again.
+                if (_client == null)
+                {
+                    var auditServerUrl = await _discoveryService.ResolveEndpointUrl(AUDIT_MICROSERVICE_NAME, POST_AUDIT_EVENT_ENDPOINT);
+                    _client = _clientFactory.CreateAuditClient(auditServerUrl);
+                }
+
+                // The token is read before every event so queued sends carry the current sign-in. A
+                // null token is still passed on.
+                var accessToken = await GetAuthenticationToken();
+                _client.UpdateAccessToken(accessToken);
+
+                // Queue processing starts once, before the first enqueue, and is never restarted.
+                if (!_queueProcessingStarted)
+                {
+                    _client.StartQueueProcessing();
+                    _queueProcessingStarted = true;
+                }
+                _client.EnqueueViewDocumentAuditEventRequest(request);
             }
-
-            // The token is read before every event so queued sends carry the current sign-in. A
-            // null token is still passed on.
-            var accessToken = await GetAuthenticationToken();
-            _client.UpdateAccessToken(accessToken);
-
-            // Queue processing starts once, before the first enqueue, and is never restarted.
-            if (!_queueProcessingStarted)
+            finally
             {
-                _client.StartQueueProcessing();
-                _queueProcessingStarted = true;
+                _clientLock.Release();
             }
-            _client.EnqueueViewDocumentAuditEventRequest(request);
         }
         
         
