@@ -54,11 +54,13 @@ namespace OBBETIX.Standard.RESTServices
         catch (JsonReaderException jrEx)
         {
           LogService.LogError("RESTServiceBase: RESTServiceCall(JsonReaderException):" + jrEx.ToString());
+          returnModel.Error = new ABXRESTError() { Code = ABXRESTErrorCode.DeserializeError, Message = jrEx.Message };
         }
         catch (Exception conEx)
         {
           //error no json content...
           LogService.LogError("RESTServiceBase: RESTServiceCall(Decode error):" + conEx.ToString());
+          returnModel.Error = new ABXRESTError() { Code = ABXRESTErrorCode.DeserializeError, Message = conEx.Message };
         }
         return returnModel;
       }
@@ -95,11 +97,13 @@ namespace OBBETIX.Standard.RESTServices
         catch (JsonReaderException jrEx)
         {
           LogService.LogError("RESTServiceBase: RESTServiceCall(JsonReaderException):" + jrEx.ToString());
+          returnModel.Error = new ABXRESTError() { Code = ABXRESTErrorCode.DeserializeError, Message = jrEx.Message };
         }
         catch (Exception conEx)
         {
           //error no json content...
           LogService.LogError("RESTServiceBase: RESTServiceCall(Decode error):" + conEx.ToString());
+          returnModel.Error = new ABXRESTError() { Code = ABXRESTErrorCode.DeserializeError, Message = conEx.Message };
         }
         return returnModel;
       }
