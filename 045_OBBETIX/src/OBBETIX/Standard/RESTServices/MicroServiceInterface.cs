@@ -54,7 +54,12 @@ namespace OBBETIX.Standard.RESTServices
       }
       // A name missing from the cache triggers a per-service lookup, whose entries are merged into
       // the cache.
-      if (!_servers.Exists(s => s.Name == serviceName))
+      bool exists;
+      lock (_serversLock)
+      {
+        exists = _servers?.Exists(s => s.Name == serviceName) == true;
+      }
+      if (!exists)
       {
         GetConnectionDetailsResponse detailsResponse = await _discoveryService.GetConnectionDetails(new GetConnectionDetailsRequest() { MicroServiceType = serviceName });
         if (detailsResponse != null && detailsResponse.Error != null && detailsResponse.Error.Code == Models.Enums.ABXRESTErrorCode.Success)
@@ -72,7 +77,10 @@ namespace OBBETIX.Standard.RESTServices
           }
         }
       }
-      return _servers.Where(s => s.Name == serviceName).FirstOrDefault();
+      lock (_serversLock)
+      {
+        return _servers?.Where(s => s.Name == serviceName).FirstOrDefault();
+      }
     }
 
     private static async Task LoadTopLevelAddresses()
@@ -170,12 +178,16 @@ namespace OBBETIX.Standard.RESTServices
       if (!HasLoaded) Task.Run(async () => { await LoadTopLevelAddresses(); return; }).Wait();
       string url = string.Empty;
 
-      ServiceAddress serviceAddress = _servers?.Where(s => s.Name == serviceName).FirstOrDefault();
+      ServiceAddress serviceAddress;
+      lock (_serversLock)
+      {
+        serviceAddress = _servers?.Where(s => s.Name == serviceName).FirstOrDefault();
+      }
       if (serviceAddress != null)
       {
         // An unknown service yields an empty string. A known service without this endpoint yields
         // null.
-        url = serviceAddress.EndPoints.Where(m => m.Name == endPointName).Select(p => p.Path).FirstOrDefault();
+        url = serviceAddress.EndPoints == null ? string.Empty : serviceAddress.EndPoints.Where(m => m.Name == endPointName).Select(p => p.Path).FirstOrDefault();
         if (!string.IsNullOrWhiteSpace(url) && url == "/")
         {
           // A root path "/" is returned as an empty string.
