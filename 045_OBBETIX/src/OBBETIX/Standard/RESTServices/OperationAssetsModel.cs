@@ -118,8 +118,11 @@ namespace OBBETIX.Standard.RESTServices
             {
                 if (task.IsCompleted && !task.IsFaulted)
                 {
-                    _operationAssets.Clear();
-                    _operationAssets.AddRange(task.Result);
+                    lock (_operationAssets)
+                    {
+                        _operationAssets.Clear();
+                        _operationAssets.AddRange(task.Result);
+                    }
                     if (!_operationAssets.Any())
                     {
                         Notification?.Invoke(this, "Nothing to load");
@@ -161,7 +164,11 @@ namespace OBBETIX.Standard.RESTServices
             }
             else
             {
-                var refAsset = _operationAssets.Where(x => x.Id == capability.ReferenceAssetId).FirstOrDefault();
+                Asset refAsset;
+                lock (_operationAssets)
+                {
+                    refAsset = _operationAssets.Where(x => x.Id == capability.ReferenceAssetId).FirstOrDefault();
+                }
                 if (refAsset != null && refAsset.AssetCapabilities != null)
                 {
                     var refCapability = refAsset.AssetCapabilities.Find(x => x.AssetCapability.Name == AssetCapabilityItem.ASSET_CAP_VIDEO_KEY);
@@ -218,7 +225,11 @@ namespace OBBETIX.Standard.RESTServices
 
         private void UpdateAssets()
         {
-            var assets = _operationAssets.OrderBy(asset => asset.DisplayName).ToList();
+            List<Asset> assets;
+            lock (_operationAssets)
+            {
+                assets = _operationAssets.OrderBy(asset => asset.DisplayName).ToList();
+            }
             if (AssetFilter == null)
             {
                 Assets = assets;
