@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using OBBETIX.Standard.RESTServices.Interfaces;
 using OBBETIX.Standard.RESTServices.Logging;
@@ -60,13 +61,19 @@ namespace OBBETIX.Standard.RESTServices.Security
                 var response = await client.PostAsync(_endPoint + "/Token", new FormUrlEncodedContent(postParameters));
 
                 var jsonResultString = await response.Content.ReadAsStringAsync();
-                Token = string.IsNullOrEmpty(jsonResultString) ? string.Empty : jsonResultString;
+                Token = string.IsNullOrEmpty(jsonResultString) ? string.Empty : ExtractAccessToken(jsonResultString);
             }
             catch (Exception ex)
             {
                 LogService.LogError("OAuth2TokenRESTSecurity: Validate:" + ex.ToString());
             }
             return Token;
+        }
+
+        private static string ExtractAccessToken(string json)
+        {
+            var match = Regex.Match(json, "\"access_token\"\\s*:\\s*\"((?:[^\"\\\\]|\\\\.)*)\"");
+            return match.Success ? Regex.Unescape(match.Groups[1].Value) : string.Empty;
         }
     }
 }
