@@ -261,6 +261,16 @@ namespace Talnotix.Core
 					int delayMs = holder.RemainingMs;
 					holder.RemainingMs = 0;
 					Task.Delay(delayMs).Wait();
+					// Once the wait is over the entry is released under the lock, so a later call
+					// with the same key starts a new holder and worker.
+					if (holder.RemainingMs == 0 && !_actx.IsTerminating)
+						{
+						lock (_jobsLock)
+							{
+							if (holder.RemainingMs == 0)
+								_jobs.Remove(holder.Key);
+							}
+						}
 					}
 
 				try
@@ -276,14 +286,14 @@ namespace Talnotix.Core
 						throw;
 					}
 
-				// The entry is removed only after the job has run, so a RunLast call with the same
-				// key in the meantime updates a holder whose wait is already over, and that
-				// request is dropped.
+				// If the wait ended early the entry may still be here; it is removed only while it
+				// still belongs to this holder, so a newer holder for the same key is kept.
 				if (!_actx.IsTerminating)
 					{
 					lock (_jobsLock)
 						{
-						_jobs.Remove(holder.Key);
+						if (_jobs.TryGetValue(holder.Key, out JobHolder current) && current == holder)
+							_jobs.Remove(holder.Key);
 						}
 					}
 				}
