@@ -80,9 +80,17 @@ namespace Garvelin.Desktop.MapEngine.NewEngine
                                    destImageLocation.ImageHeight != _canvasHeight)
                                         ? new Bitmap(_canvasWidth, _canvasHeight)
                                         : destImageLocation.ManagedImage;
-            using (var drawGraphics = Graphics.FromImage(newManagedImage))
+            try
             {
-                Paint(drawGraphics, srcCoordinateConvertor);
+                using (var drawGraphics = Graphics.FromImage(newManagedImage))
+                {
+                    Paint(drawGraphics, srcCoordinateConvertor);
+                }
+            }
+            catch
+            {
+                Interlocked.Exchange(ref _isPainting, 0);
+                throw;
             }
             // The brush is built only after painting finishes, so it samples the complete image.
             var newBitmapBrush = new TextureBrush(newManagedImage);
@@ -152,12 +160,11 @@ namespace Garvelin.Desktop.MapEngine.NewEngine
         }
 
         /// <summary>
-        /// Returns the rounded projected point, without passing it through the canvas converter.
+        /// Returns the rounded canvas point, the same as the lat/lon overload.
         /// </summary>
         public Point ToCanvasCoordinate(Location location)
         {
-            var projection = ToProjectedCoordinate((float)location.Latitude, (float)location.Longitude);
-            return PointFToPoint(projection);
+            return ToCanvasCoordinate(location.Latitude, location.Longitude);
         }
 
         /// <summary>
