@@ -61,9 +61,9 @@ namespace PRITEDEX.Freedom.DataAccess
             bool result = false;
             try
             {
-                // Inserts run only when the delete removed at least one row, so an airfield with
-                // no stored fuel rows gets nothing inserted and the call returns false.
-                if (DeleteAirfieldFuel(airfield.Id, transaction))
+                // The old rows are deleted first, and the inserts run whether or not any rows
+                // were removed.
+                DeleteAirfieldFuel(airfield.Id, transaction);
                 {
                     foreach (Fuel fuel in airfield.Fuel)
                     {
