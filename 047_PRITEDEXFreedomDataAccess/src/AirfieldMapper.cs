@@ -767,7 +767,10 @@ public class AirfieldMapper : MapperBase
                 fuelMapper.DeleteAirfieldFuel(airfieldId, t);
                 frequencyMapper.DeleteAirfieldFrequencies(airfieldId, t);
                 runwayMapper.DeleteAirfieldRunways(airfieldId);
-                DeleteAirfield(airfieldId);
+                if (!DeleteAirfield(airfieldId))
+                {
+                    throw new InvalidOperationException($"Airfield {airfieldId} could not be deleted.");
+                }
 
                 t.Commit();
             }
@@ -908,7 +911,7 @@ public class AirfieldMapper : MapperBase
     /// MAP.
     /// </summary>
     public bool DeleteAirfieldMap() =>
-        DatabaseConnector.ExecuteNonQuery(DataType.Airspace_Data, Queries.QRY_DELETE_AIRFIELD_MAP_REL, true) == 0;
+        DatabaseConnector.ExecuteNonQuery(DataType.Airspace_Data, Queries.QRY_DELETE_AIRFIELD_MAP_REL, true) >= 0;
 
     /// <summary>
     /// True only if at least one airfield-to-tile link was inserted.
