@@ -67,7 +67,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
                                                     client.DownloadStringCompleted += (c, d) =>
                                                         {
                                                             timer.Stop();
-                                                            if (!d.Cancelled)
+                                                            if (!d.Cancelled && d.Error == null)
                                                             {
                                                                 ServerDate = d.Result;
                                                                 Logging.Instance.LogInformation(string.Format("Airspace date is {0}", d.Result));
@@ -195,6 +195,15 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
         {
             if (Completed) return;
 
+            if (e.Cancelled || e.Error != null)
+            {
+                if (e.Error != null)
+                    Logging.Instance.LogError("Failed downloading airspace update", e.Error);
+                Completed = true;
+                DownloadComplete.Invoke(sender, e);
+                return;
+            }
+
             // Fill the download folder with the new definition set, overwriting old files if required
             GarvelinZipper.Inflate(Filename.Zipped, Filename.DownloadFolder);
 
@@ -206,6 +215,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
 
             // Copy to vector folder, backing up original set
             var releaseFiles = Directory.GetFiles(Filename.DownloadFolder);
+            bool allReplaced = true;
 
             if (releaseFiles.Length > 0)
             {
@@ -226,7 +236,10 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
                     {
                         try
                         {
-                            File.Replace(sourcePath, destinationPath, backupPath, true);
+                            if (File.Exists(destinationPath))
+                                File.Replace(sourcePath, destinationPath, backupPath, true);
+                            else
+                                File.Move(sourcePath, destinationPath);
                             done = true;
                         }
                         catch (Exception ex)
@@ -237,10 +250,14 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
                         }
                     }
                     while (attempts > 0 && !done);
+
+                    if (!done)
+                        allReplaced = false;
                 }
             }
 
-            File.WriteAllText(Filename.Control, ServerDate);
+            if (allReplaced)
+                File.WriteAllText(Filename.Control, ServerDate);
             Completed = true;
 
             // Bubble up the event
