@@ -36,8 +36,8 @@ namespace PRITEDEX.Freedom.DataAccess.BasicBinaryFile
         /// <param name="count">The length of the collection to retrieve.</param>
         public T[] GetData(int index, int count)
         {
-            // Reads from the current stream position; index is not used to seek, so calls read
-            // records one after another.
+            // Seeks to the record at {index} before reading.
+            this._fileStream.Seek((long)index * this._tSize, SeekOrigin.Begin);
             byte[] data = new byte[this._tSize * count];
             // The byte count returned is not checked, so any records past the end of the file stay
             // zero-filled.
