@@ -211,6 +211,12 @@ namespace PRITEDEX.Freedom.DataAccess.Charts
                     return int.MaxValue;
                 }
 
+                if (chart1.Id != chart2.Id &&
+                    chart2.Id == _series.Id)
+                {
+                    return -1;
+                }
+
                 if (chart1.Extent.TopLeft.Y < chart2.Extent.TopLeft.Y)
                 {
                     return 1;
