@@ -54,8 +54,13 @@ namespace PRITEDEX.Freedom.DataAccess.Charts
             {
                 return Providers[mapSeriesId];
             }
-            // When no series matches the id, Find yields null.
-            return GetChartProvider(allMapSeries.Find(chart => chart.Id == mapSeriesId), AllMapSeries);
+            // When no series matches the id, Find yields null and no provider is returned.
+            var series = allMapSeries.Find(chart => chart.Id == mapSeriesId);
+            if (series == null)
+            {
+                return null;
+            }
+            return GetChartProvider(series, AllMapSeries);
         }
 
         /// <summary>
