@@ -464,7 +464,7 @@ namespace PRITEDEX.Freedom.DataAccess.Charts
                 topLeft,
                 mapTilesData);
 
-            var mapGroupPath = Path.Combine(_rootDir, group.Id + ".bin");
+            var mapGroupPath = GenerateMapGroupPath(_rootDir, group);
 
             mapGroupInfo.Save(mapGroupPath);
 
