@@ -266,7 +266,8 @@ namespace PRITEDEX.Freedom.DataAccess.Charts
 				{
 					if (chart1.ProjectionId == _series.ProjectionId)
 						return int.MinValue;
-					return int.MaxValue;
+					if (chart2.ProjectionId == _series.ProjectionId)
+						return int.MaxValue;
 				}
 				if (chart1.Extent.TopLeft.Y < chart2.Extent.TopLeft.Y)
 					return -1;
