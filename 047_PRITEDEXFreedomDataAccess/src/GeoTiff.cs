@@ -329,7 +329,7 @@ namespace PRITEDEX.Freedom.DataAccess
 				ystep = -1;
 			}
 
-			for (int x = start.X; x < end.X; x++)
+			for (int x = start.X; x <= end.X; x++)
 			{
 				// point(currentY, currentX)
 				if (steep)
@@ -373,7 +373,7 @@ namespace PRITEDEX.Freedom.DataAccess
 					{
 						currentPoint = p;
 
-						if (p.Y >= _stripOffsets.Length)
+						if (p.Y >= _stripOffsets.Length || p.X >= _longPixelCount)
 						{
 							vals.Add(0);
 							continue;
