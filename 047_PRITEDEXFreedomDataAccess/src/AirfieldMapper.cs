@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Text;
 using System.Threading;
 
@@ -188,13 +189,13 @@ public class AirfieldMapper : MapperBase
             builder.Append($"{SELECT_EXTENDED}");
 
             builder.Append(", SQRT(( ARF_LATITUDE - ");
-            builder.Append(latitude);
+            builder.Append(latitude.ToString(CultureInfo.InvariantCulture));
             builder.Append(") * (ARF_LATITUDE - ");
-            builder.Append(latitude);
+            builder.Append(latitude.ToString(CultureInfo.InvariantCulture));
             builder.Append(") + (ARF_LONGITUDE - ");
-            builder.Append(longitude);
+            builder.Append(longitude.ToString(CultureInfo.InvariantCulture));
             builder.Append(") * (ARF_LONGITUDE - ");
-            builder.Append(longitude);
+            builder.Append(longitude.ToString(CultureInfo.InvariantCulture));
 
             builder.Append(")) AS Expr1 FROM AIRFIELD ORDER BY Expr1 LIMIT 10 ");
         }
@@ -208,13 +209,13 @@ public class AirfieldMapper : MapperBase
             builder.Length = 0;
             builder.Append(SELECT_EXTENDED);
             builder.Append(" FROM AIRFIELD WHERE ARF_LATITUDE <=");
-            builder.Append(latitude + 0.25);
+            builder.Append((latitude + 0.25).ToString(CultureInfo.InvariantCulture));
             builder.Append(" AND ARF_LATITUDE >= ");
-            builder.Append(latitude - 0.25);
+            builder.Append((latitude - 0.25).ToString(CultureInfo.InvariantCulture));
             builder.Append(" AND ARF_LONGITUDE >= ");
-            builder.Append(longitude - 0.5);
+            builder.Append((longitude - 0.5).ToString(CultureInfo.InvariantCulture));
             builder.Append(" AND ARF_LONGITUDE <= ");
-            builder.Append(longitude + 0.5);
+            builder.Append((longitude + 0.5).ToString(CultureInfo.InvariantCulture));
         }
 
         public static void GetAirfieldDataQuery(StringBuilder builder, int airfieldId)
@@ -235,13 +236,13 @@ public class AirfieldMapper : MapperBase
             builder.Append(" FROM AIRFIELD ");
 
             builder.Append("WHERE ARF_LATITUDE <=");
-            builder.Append(maxLatitude);
+            builder.Append(maxLatitude.ToString(CultureInfo.InvariantCulture));
             builder.Append(" AND ARF_LATITUDE >= ");
-            builder.Append(minLatitude);
+            builder.Append(minLatitude.ToString(CultureInfo.InvariantCulture));
             builder.Append(" AND ARF_LONGITUDE >= ");
-            builder.Append(minLongitude);
+            builder.Append(minLongitude.ToString(CultureInfo.InvariantCulture));
             builder.Append(" AND ARF_LONGITUDE <= ");
-            builder.Append(maxLongitude);
+            builder.Append(maxLongitude.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -264,11 +265,11 @@ public class AirfieldMapper : MapperBase
             builder.Append("', '");
             builder.Append(EscapeString(airfield.NearCity));
             builder.Append("', ");
-            builder.Append(airfield.Location.Latitude);
+            builder.Append(airfield.Location.Latitude.ToString(CultureInfo.InvariantCulture));
             builder.Append(", ");
-            builder.Append(airfield.Location.Longitude);
+            builder.Append(airfield.Location.Longitude.ToString(CultureInfo.InvariantCulture));
             builder.Append(", ");
-            builder.Append(airfield.Location.AltitudeMetres);
+            builder.Append(airfield.Location.AltitudeMetres.ToString(CultureInfo.InvariantCulture));
             builder.Append(", '");
             builder.Append(EscapeString(airfield.LocationICAO));
             builder.Append("', '");
@@ -276,9 +277,9 @@ public class AirfieldMapper : MapperBase
             // Convert.ToChar.
             builder.Append(EscapeString(airfield.PMI.ToString()));
             builder.Append("', ");
-            builder.Append(airfield.MagneticVariation);
+            builder.Append(airfield.MagneticVariation.ToString(CultureInfo.InvariantCulture));
             builder.Append(", ");
-            builder.Append(airfield.TrafficPatternHeight.Feet);
+            builder.Append(airfield.TrafficPatternHeight.Feet.ToString(CultureInfo.InvariantCulture));
             builder.Append(", ");
             builder.Append(Convert.ToInt32(airfield.IsSmall));
             builder.Append(")");
@@ -301,13 +302,13 @@ public class AirfieldMapper : MapperBase
             builder.Append(EscapeString(airfield.NearCity));
             builder.Append("', ");
             builder.Append("ARF_LATITUDE = ");
-            builder.Append(airfield.Location.Latitude);
+            builder.Append(airfield.Location.Latitude.ToString(CultureInfo.InvariantCulture));
             builder.Append(", ");
             builder.Append("ARF_LONGITUDE = ");
-            builder.Append(airfield.Location.Longitude);
+            builder.Append(airfield.Location.Longitude.ToString(CultureInfo.InvariantCulture));
             builder.Append(", ");
             builder.Append("ARF_ALTITUDE = ");
-            builder.Append(airfield.Location.AltitudeMetres);
+            builder.Append(airfield.Location.AltitudeMetres.ToString(CultureInfo.InvariantCulture));
             builder.Append(", ");
             builder.Append("ARF_ICAO_CODE = '");
             builder.Append(EscapeString(airfield.LocationICAO));
@@ -316,10 +317,10 @@ public class AirfieldMapper : MapperBase
             builder.Append(EscapeString(airfield.PMI.ToString()));
             builder.Append("', ");
             builder.Append("ARF_MAGNETIC_VAR = ");
-            builder.Append(airfield.MagneticVariation);
+            builder.Append(airfield.MagneticVariation.ToString(CultureInfo.InvariantCulture));
             builder.Append(", ");
             builder.Append("ARF_PATTERN_ALT =  ");
-            builder.Append(airfield.TrafficPatternHeight.Feet);
+            builder.Append(airfield.TrafficPatternHeight.Feet.ToString(CultureInfo.InvariantCulture));
             builder.Append(", ");
             builder.Append("ARF_SMALL = ");
             builder.Append(Convert.ToInt32(airfield.IsSmall));

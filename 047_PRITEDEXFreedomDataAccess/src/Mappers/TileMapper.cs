@@ -4,6 +4,7 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
     using System.Collections.Generic;
     using System.Collections.Specialized;
     using System.Data;
+    using System.Globalization;
     using System.IO;
     using System.Text;
     using PRITEDEX.Freedom.Connection;
@@ -23,7 +24,7 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
             /// </summary>
             public const string DELETE_UNUSED_TILES = @"DELETE FROM MAP WHERE MAP_MAP_ID IN ( SELECT MAP_MAP_ID FROM MAP left join MAP_GROUP_MAP on MGM_MAP_ID = MAP_MAP_ID where MGM_MPG_GROUP_ID is null) ";
 
-            public const string QRY_DELETE_MAP_TILES = "DELETE FROM MAP WHERE MAP_MPG_Group_Id = {0}";
+            public const string QRY_DELETE_MAP_TILES = "DELETE FROM MAP WHERE MAP_MAP_ID IN (SELECT MGM_MAP_ID FROM MAP_GROUP_MAP WHERE MGM_MPG_GROUP_ID = @groupId) AND MAP_MAP_ID NOT IN (SELECT MGM_MAP_ID FROM MAP_GROUP_MAP WHERE MGM_MPG_GROUP_ID <> @groupId); DELETE FROM MAP_GROUP_MAP WHERE MGM_MPG_GROUP_ID = @groupId";
 
             public const string QRY_SELECT_MAP_TILES = "SELECT MAP_Map_Id, MAP_File_Path, MAP_Latitude_Top, MAP_Longitude_Left FROM MAP WHERE MAP_MPG_Group_Id  = {0} AND (((({1} <= MAP_Latitude_Top_Outer AND {1} >= MAP_Latitude_Bottom_Outer) OR ({2} <= MAP_Latitude_Top_Outer AND {2} >= MAP_Latitude_Bottom_Outer)) AND (({3} <= MAP_Longitude_Right_Outer AND {3} >= MAP_Longitude_Left_Outer) OR ({4} <= MAP_Longitude_Right_Outer AND {4} >= MAP_Longitude_Left_Outer))) OR (((MAP_Latitude_Top_Outer <= {1} AND MAP_Latitude_Top_Outer >= {2}) OR (MAP_Latitude_Bottom_Outer <= {1} AND MAP_Latitude_Bottom_Outer >= {2})) AND ((MAP_Longitude_Right_Outer <= {4} AND MAP_Longitude_Right_Outer >= {3}) OR (MAP_Longitude_Left_Outer <= {4} AND MAP_Longitude_Left_Outer >= {3}))))";
 
@@ -36,8 +37,8 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
             internal static void LoadGetMapId(StringBuilder builder, MapTile mapTile)
             {
                 builder.Length = 0;
-                builder.Append("SELECT MAP_MAP_ID FROM MAP WHERE MAP_FILE_PATH like '%");
-                builder.Append(EscapeSql(Path.GetFileName(mapTile.ImagePath)));
+                builder.Append("SELECT MAP_MAP_ID FROM MAP WHERE MAP_FILE_PATH = '");
+                builder.Append(EscapeSql(mapTile.ImagePath));
                 builder.Append("'");
             }
 
@@ -49,34 +50,33 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
                 builder.Append("VALUES (");
                 builder.Append(id);
                 builder.Append(",");
-                // The numbers are appended using the current culture's formatting. In a culture
-                // with a comma decimal separator, a value such as 1.5 is written as "1,5", which
-                // the SQL reads as two separate values.
-                builder.Append(mapTile.Location.Longitude);
+                // The numbers are appended using the invariant culture, so the decimal separator
+                // is always a period.
+                builder.Append(mapTile.Location.Longitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(",");
-                builder.Append(mapTile.BottomRightLocation.Longitude);
+                builder.Append(mapTile.BottomRightLocation.Longitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(",");
-                builder.Append(mapTile.Location.Latitude);
+                builder.Append(mapTile.Location.Latitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(",");
-                builder.Append(mapTile.BottomRightLocation.Latitude);
+                builder.Append(mapTile.BottomRightLocation.Latitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(",'");
                 builder.Append(EscapeSql(mapTile.ImagePath));
                 builder.Append("',");
-                builder.Append(mapTile.OuterTopLeftLocation.Longitude);
+                builder.Append(mapTile.OuterTopLeftLocation.Longitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(",");
-                builder.Append(mapTile.OuterBottomRightLocation.Longitude);
+                builder.Append(mapTile.OuterBottomRightLocation.Longitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(",");
-                builder.Append(mapTile.OuterTopLeftLocation.Latitude);
+                builder.Append(mapTile.OuterTopLeftLocation.Latitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(",");
-                builder.Append(mapTile.OuterBottomRightLocation.Latitude);
+                builder.Append(mapTile.OuterBottomRightLocation.Latitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(",");
-                builder.Append(mapTile.InnerTopLeftLocation.Longitude);
+                builder.Append(mapTile.InnerTopLeftLocation.Longitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(",");
-                builder.Append(mapTile.InnerBottomRightLocation.Longitude);
+                builder.Append(mapTile.InnerBottomRightLocation.Longitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(",");
-                builder.Append(mapTile.InnerTopLeftLocation.Latitude);
+                builder.Append(mapTile.InnerTopLeftLocation.Latitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(",");
-                builder.Append(mapTile.InnerBottomRightLocation.Latitude);
+                builder.Append(mapTile.InnerBottomRightLocation.Latitude.ToString(CultureInfo.InvariantCulture));
                 builder.Append(")");
             }
 
@@ -267,8 +267,7 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
             {
                 //first check if this tile exists in the Map table
                 Queries.LoadGetMapId(_queryBuilder, mapTile);
-                // The lookup matches any path that ends in the same file name, so a file with the
-                // same name in another folder counts as existing. When no row is found,
+                // The lookup matches the full path. When no row is found,
                 // ExecuteScalar's null converts to 0.
                 int id = Convert.ToInt32(DatabaseConnector.ExecuteScalar(DataType.System, _queryBuilder.ToString(), false));
 
@@ -294,6 +293,7 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
                 Queries.LoadInsertMapGroupMap(_queryBuilder, mapTile.GroupId, id);
 
                 DatabaseConnector.ExecuteNonQuery(DataType.System, _queryBuilder.ToString(), true);
+                ClearTileCache();
             }
             finally
             {
@@ -333,6 +333,12 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
         private static int CURR_GROUP_ID = -1;
         private static int CURR_GROUP_MIN = -1;
         private static int CURR_GROUP_MAX = -1;
+
+        private static void ClearTileCache()
+        {
+            _cachedMapTileMetaData.Clear();
+            CURR_GROUP_ID = -1;
+        }
 
         /// <summary>
         /// Returns false only when the group has more than MAX_TILES_TO_CACHE tiles. In that case
@@ -460,11 +466,11 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
             var queryString = "SELECT MAP_Map_Id, MAP_File_Path, MAP_Latitude_Top, MAP_Longitude_Left, MAP_Latitude_Bottom, MAP_Longitude_Right FROM MAP WHERE MAP_Map_Id BETWEEN " +
                                                CURR_GROUP_MIN
                                                + " AND " +
-                                               CURR_GROUP_MAX
-                                               + " AND MAP_Latitude_Top_Outer >= " + currentExtent.BottomSouthEast.Latitude +
-                                               " AND MAP_Latitude_Bottom_Outer <= " + currentExtent.TopNorthWest.Latitude +
-                                               " AND MAP_Longitude_Left_Outer <= " + currentExtent.BottomSouthEast.Longitude +
-                                               " AND MAP_Longitude_Right_Outer >= " + currentExtent.TopNorthWest.Longitude;
+                                               CURR_GROUP_MAX + " AND MAP_Map_Id IN (SELECT MGM_MAP_ID FROM MAP_GROUP_MAP WHERE MGM_MPG_GROUP_ID = @groupId)"
+                                               + " AND MAP_Latitude_Top_Outer >= " + currentExtent.BottomSouthEast.Latitude.ToString(CultureInfo.InvariantCulture) +
+                                               " AND MAP_Latitude_Bottom_Outer <= " + currentExtent.TopNorthWest.Latitude.ToString(CultureInfo.InvariantCulture) +
+                                               " AND MAP_Longitude_Left_Outer <= " + currentExtent.BottomSouthEast.Longitude.ToString(CultureInfo.InvariantCulture) +
+                                               " AND MAP_Longitude_Right_Outer >= " + currentExtent.TopNorthWest.Longitude.ToString(CultureInfo.InvariantCulture);
             var mapTiles = new MapTileList();
             // These four locals carry names that do not match their contents. Read them by what is
             // assigned, not by name, and keep them in step with the comparison in the cached loop
@@ -480,8 +486,9 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
             {
                 try
                 {
-                    using (IDbCommand command = DatabaseConnector.CreateCommand(DataType.System, queryString, false))
+                    using (var command = DatabaseConnector.CreateCommand(DataType.System, queryString, false))
                     {
+                        command.AddParameter("@groupId", mapGroupId);
                         using (var reader = command.ExecuteReader())
                         {
                             while (reader.Read())
@@ -550,8 +557,8 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
                 // the next call also starts empty.
                 _queryBuilder.Append("SELECT * FROM ");
                 _queryBuilder.Append(TABLE_NAME);
-                _queryBuilder.Append(" WHERE ");
-                _queryBuilder.Append(Columns.GROUP_ID);
+                _queryBuilder.Append(" JOIN MAP_GROUP_MAP ON MGM_MAP_ID = MAP_MAP_ID WHERE ");
+                _queryBuilder.Append(MGM_GROUP_ID);
                 _queryBuilder.Append(" = ");
                 _queryBuilder.Append(mapGroupId.ToString());
                 _queryBuilder.Append(" AND ");
@@ -589,8 +596,12 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
 
         public void DeleteMapTiles(IMapGroup mapGroup)
         {
-            var query = string.Format(Queries.QRY_DELETE_MAP_TILES, mapGroup.Id);
-            DatabaseConnector.ExecuteNonQuery(DataType.System, query, true);
+            using (var command = DatabaseConnector.CreateCommand(DataType.System, Queries.QRY_DELETE_MAP_TILES, true))
+            {
+                command.AddParameter("@groupId", mapGroup.Id);
+                command.ExecuteNonQuery();
+            }
+            ClearTileCache();
         }
 
         /// <summary>
@@ -653,6 +664,7 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
                 this._queryBuilder.Append(tileId.ToString());
 
                 affectedRecords = DatabaseConnector.ExecuteNonQuery(DataType.System, this._queryBuilder.ToString(), true);
+                ClearTileCache();
             }
             catch (System.Threading.ThreadAbortException)
             {
@@ -702,6 +714,7 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
             {
                 DatabaseConnector.ExecuteNonQuery(generalDatabasePath, query, true, false);
             }
+            ClearTileCache();
         }
     }
 }
