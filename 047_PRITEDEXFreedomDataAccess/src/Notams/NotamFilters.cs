@@ -299,7 +299,10 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
 		{
 
 			if (entity.Code is null)
+			{
 				Logging.Instance.LogError("NotamFilters:DoDisplay - entity Code is null");
+				return false;
+			}
 
 			// Only the first character of the notice code is matched against the NOTAMQCode names.
 			// An empty code or an unknown name gives 0, and 0 fails every Code mask.
