@@ -359,6 +359,20 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
                     Console.WriteLine("Failed to update NOTAMS");
                     Console.WriteLine(ex);
                     Logging.Instance.LogError(String.Format("Failed to update NOTAMS {0}, reason: {1}", Filename.Current, ex.Message), ex);
+
+                    // Put the previous data back if the new file did not arrive, then restart the display.
+                    if (!File.Exists(Filename.Current))
+                    {
+                        RenameFile(Filename.Backup, Filename.Current);
+                    }
+                    try
+                    {
+                        NotamHolder.Start();
+                    }
+                    catch (Exception startEx)
+                    {
+                        Logging.Instance.LogError("Failed to restart NOTAM subsystem", startEx);
+                    }
                 }
 
                 Logging.Instance.LogInformation("NOTAM subsystem is back");
