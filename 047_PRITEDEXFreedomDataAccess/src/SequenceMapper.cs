@@ -115,8 +115,8 @@ namespace PRITEDEX.Freedom.DataAccess
             
             _cache[tableName] = nextValue;
             
-            // The cache is updated before the database. A failed write is only logged, so the
-            // cache and the table can then differ until the next load.
+            // The cache is updated before the database. A failed write is logged and rethrown, so
+            // the cache and the table can then differ until the next load.
             UpdateDatabase(tableName, nextValue);
         }
 
@@ -191,6 +191,7 @@ namespace PRITEDEX.Freedom.DataAccess
             catch(Exception ex)
             {
                 Logging.Instance.LogError("Exception", ex);
+                throw;
             }
 
             _queryBuilder.Length = 0;
