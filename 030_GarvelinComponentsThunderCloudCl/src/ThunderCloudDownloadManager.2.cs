@@ -246,24 +246,33 @@ namespace Garvelin.Components.ThunderCloud.Client
                 }
             }
 
-            // The count is read outside the lock, so two calls at the same time can both start
-            // work and go over MaxSimultaneousDownloads.
-            if (_activeDownloads.Count < MaxSimultaneousDownloads)
+            // The count is read and the download queued under the queue lock, under which a
+            // worker finds the queue empty and ends, so a queued download always has a worker.
+            var startWorker = false;
+            lock (_queuedDownloads)
             {
-                lock (_activeDownloads)
+                if (_activeDownloads.Count < MaxSimultaneousDownloads)
                 {
-                    _activeDownloads.Add(queuedDownload);
+                    lock (_activeDownloads)
+                    {
+                        _activeDownloads.Add(queuedDownload);
+                    }
+                    startWorker = true;
                 }
+                else
+                {
+                    _queuedDownloads.Enqueue(queuedDownload);
+                }
+            }
+
+            if (startWorker)
+            {
                 // Each worker started here handles its own download and then keeps taking from the
                 // queue until the queue is empty.
                 Task.Run(() => { ProcessDownloadQueue(queuedDownload); });
             }
             else
             {
-                lock (_queuedDownloads)
-                {
-                    _queuedDownloads.Enqueue(queuedDownload);
-                }
                 DownloadQueued?.Invoke(this, new DownloadEventArgs(queuedDownload));
             }
 

@@ -237,21 +237,30 @@ namespace Garvelin.Components.ThunderCloud.Client
             }
 
             // Under the limit, a new worker starts with this download. Otherwise the download
-            // waits until a running worker dequeues it.
-            if (_activeDownloads.Count < MaxSimultaneousDownloads)
+            // waits until a running worker dequeues it. The check and the enqueue hold the queue
+            // lock, under which a worker finds the queue empty and ends, so a queued download
+            // always has a worker left to take it.
+            var startWorker = false;
+            lock (_queuedDownloads)
             {
-                lock (_activeDownloads)
-                    _activeDownloads.Add(download);
+                if (_activeDownloads.Count < MaxSimultaneousDownloads)
+                {
+                    lock (_activeDownloads)
+                        _activeDownloads.Add(download);
+                    startWorker = true;
+                }
+                else
+                    _queuedDownloads.Enqueue(download);
+            }
 
+            if (startWorker)
+            {
                 // Added to the active list before the task starts, so the count already includes
                 // it for the next enqueue.
                 Task.Run(() => ProcessDownloadQueue(download));
             }
             else
             {
-                lock (_queuedDownloads)
-                    _queuedDownloads.Enqueue(download);
-
                 DownloadQueued?.Invoke(this, new DownloadEventArgs(download));
             }
             
