@@ -70,5 +70,53 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 Directory.Delete(root, true);
             }
         }
+
+        [Fact]
+        public void CorruptArchiveIsKeptAndNotReportedInstalled()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "feeds-" + Guid.NewGuid().ToString("N"));
+            var vectors = Path.Combine(root, "Vectors");
+            Directory.CreateDirectory(vectors);
+            var zipPath = Path.Combine(root, "vectorfeed-" + Guid.NewGuid().ToString("N") + ".zip");
+            WriteChartFeed(zipPath);
+            // a download cut short: the archive loses its end
+            using (var file = File.OpenWrite(zipPath))
+                file.SetLength(file.Length / 2);
+            try
+            {
+                var downloads = new Mock<IThunderCloudDownloadManager>();
+                var settings = Mock.Of<ITalnotixSettingsManager>(s => s.VectorDataDirectory == vectors);
+                var manager = new ThunderCloudResFileManager(downloads.Object, Mock.Of<IThunderCloudDemoDataManager>(),
+                    new ResFileHandlerWrapper(), settings, Mock.Of<ITalnotixLogManager>());
+
+                var failed = new BlockingCollection<DownloadProgressEventArgs>();
+                var completed = new BlockingCollection<DownloadProgressEventArgs>();
+                manager.ExtractionFailed += (s, e) => failed.Add(e);
+                manager.ExtractionCompleted += (s, e) => completed.Add(e);
+
+                var feed = new Feed { TypeId = (int)FeedType.VectorFiles };
+                var download = new Download("http://127.0.0.1/FeedHandler.ashx", null)
+                {
+                    FileName = Path.GetFileName(zipPath), FilePath = zipPath, Feed = feed
+                };
+                downloads.Raise(d => d.DownloadCompleted += null, new DownloadEventArgs(download));
+
+                DownloadProgressEventArgs failure;
+                Assert.True(failed.TryTake(out failure, 10000));
+                for (var i = 0; i < 100 && manager.NumberOfFilesExtracting != 0; i++)
+                    System.Threading.Thread.Sleep(100);
+
+                Assert.Equal(0, manager.NumberOfFilesExtracting);
+                Assert.True(File.Exists(zipPath));
+                Assert.False(completed.TryTake(out failure, 500));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+                var extractTo = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(zipPath)) + "_tmp";
+                if (Directory.Exists(extractTo))
+                    Directory.Delete(extractTo, true);
+            }
+        }
     }
 }
