@@ -90,5 +90,29 @@ namespace Garvelin.MissionControl.Tests.Authentication
             Assert.Equal(expected, Assert.IsType<AuthenticationException>(error).Error);
             Assert.Equal(tokensKept, stored != null);
         }
+
+        /// <summary>
+        /// The caller gives up while the login is under way; its next request starts a login again.
+        /// </summary>
+        [Fact]
+        public async Task LoginGivenUpByTheCallerCanStartAgain()
+        {
+            var logger = Mock.Of<ITalnotixLogManager>();
+            var profile = Mock.Of<IOAuthServiceProfile>();
+            var profiles = Mock.Of<IOAuthServiceProfileManager>(m => m.GetProfile() == profile);
+            var service = new Mock<IOpenIDConnectIdentityService>();
+            service.Setup(s => s.Authenticate(It.IsAny<CancellationToken>()))
+                .Returns(async (CancellationToken ct) => { await Task.Delay(-1, ct); return (IOidcCredentials)null; });
+            var factory = Mock.Of<IOidcServiceFactory>(f => f.CreateService(profile, It.IsAny<LoginMode>()) == service.Object);
+            var loginModes = Mock.Of<ILoginModeStorage>(s => s.GetLoginMode(It.IsAny<CancellationToken>()) == Task.FromResult(new LoginMode()));
+            var controller = new OAuthController(factory, profiles, new MemoryCredentialsStorage(), logger, Mock.Of<ITaskLauncherService>(), loginModes,
+                new LoginModeService(loginModes, Mock.Of<IObbetixWebClient>(), profiles, logger)) { OnUserCancelled = () => Task.CompletedTask };
+
+            for (var attempt = 0; attempt < 2; attempt++)
+            {
+                await Assert.ThrowsAsync<AuthenticationException>(() => controller.GetOAuthCredentials(new CancellationTokenSource(200).Token));
+            }
+            service.Verify(s => s.Authenticate(It.IsAny<CancellationToken>()), Times.Exactly(2));
+        }
     }
 }
