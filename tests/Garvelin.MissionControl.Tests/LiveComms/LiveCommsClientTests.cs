@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Garvelin.ThunderCloud.Client;
+using Garvelin.ThunderCloud.LiveComms;
 using Garvelin.ThunderCloud.LiveComms.CommsPacket;
 using Xunit;
 
@@ -90,6 +91,34 @@ namespace Garvelin.MissionControl.Tests.LiveComms
             finally
             {
                 client.Dispose();
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void ConnectionResetByTheServerRaisesDisconnected()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var client = new SocketClient(new TcpClient(AddressFamily.InterNetwork), 8 * 1024);
+            var connected = new ManualResetEventSlim();
+            var disconnected = new ManualResetEventSlim();
+            client.Connected += (s, e) => connected.Set();
+            client.Disconnected += (s, e) => disconnected.Set();
+            try
+            {
+                client.Connect((IPEndPoint)listener.LocalEndpoint);
+                var server = listener.AcceptSocket();
+                Assert.True(connected.Wait(10000));
+                // a zero linger time makes the close reset the connection
+                server.LingerState = new LingerOption(true, 0);
+                server.Close();
+
+                Assert.True(disconnected.Wait(10000));
+            }
+            finally
+            {
+                client.Close();
                 listener.Stop();
             }
         }

@@ -79,5 +79,25 @@ namespace Garvelin.MissionControl.Tests.LiveComms
             Assert.Equal(Id, decoded.PacketId);
             Assert.Equal(bytes, decoded.ToBytes());
         }
+
+        [Fact]
+        public void NamesShorterThanTheirFieldLeaveTheFollowingFieldsInPlace()
+        {
+            T Decoded<T>(Packet packet) where T : Packet => (T)Packet.PacketFromBytes(packet.ToBytes());
+
+            var player = Decoded<AwesPlayerOrgPacket>(new AwesPlayerOrgPacket(Id, new[] { new AwesPlayerOrgData(5, Ascii("BLUE"), 1, 0x0000FF, 2, 3, 77, Ascii("A1"), 9) })).PlayerOrgData[0];
+            Assert.Equal(0x0000FF, player.Colour);
+            Assert.Equal((byte)9, player.Instrumentation);
+            var group = Decoded<AwesGroupOrgPacket>(new AwesGroupOrgPacket(Id, new[] { new AwesGroupOrgData(2, Ascii("1 PLATOON"), 1, 0x0000FF, 1) })).GroupOrgData[0];
+            Assert.Equal(0x0000FF, group.Colour);
+            Assert.Equal((ushort)1, group.ParentId);
+            var fire = Decoded<AwesIndirectFirePacket>(new AwesIndirectFirePacket(Id, new AwesIndirectFireData(3, Ascii("RED"), 0xFF0000, Ascii("IF3"), 1, 2, 1, 515000, -1000, 1600, 200, 100))).IndirectFireData;
+            Assert.Equal(0xFF0000, fire.Colour);
+            Assert.Equal(100, fire.V2);
+            var obstacle = Decoded<AwesObstaclePacket>(new AwesObstaclePacket(Id, new AwesObstacleData(4, Ascii("RED"), 0xFF0000, Ascii("OB4"), 1, 1, 2, 515000, -1000, 800, 50, 60,
+                515100, -1100, 515200, -1200, 515300, -1300, 515400, -1400, 515500, -1500))).ObstacleData;
+            Assert.Equal(0xFF0000, obstacle.ForceColour);
+            Assert.Equal(-1500, obstacle.V7Lon);
+        }
     }
 }
