@@ -467,8 +467,14 @@ namespace Garvelin.Components.Common
                 foreach (var s in headers.AllKeys)
                 {
                     // Each header is added with its comma-joined value from the collection,
-                    // unvalidated.
-                    request.Headers.TryAddWithoutValidation(s, headers[s]);
+                    // unvalidated. A content-type header goes on the body's headers.
+                    if (request.Content != null && string.Equals(s, "content-type", StringComparison.OrdinalIgnoreCase))
+                    {
+                        request.Content.Headers.Remove(s);
+                        request.Content.Headers.TryAddWithoutValidation(s, headers[s]);
+                    }
+                    else
+                        request.Headers.TryAddWithoutValidation(s, headers[s]);
                 }
             }
             

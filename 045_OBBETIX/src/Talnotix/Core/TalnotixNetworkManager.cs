@@ -508,7 +508,15 @@ namespace Talnotix.Core
             {
                 foreach (var key in headers.AllKeys)
                 {
-                    request.Headers.TryAddWithoutValidation(key, headers[key]);
+                    if (request.Content != null && string.Equals(key, "content-type", StringComparison.OrdinalIgnoreCase))
+                    {
+                        request.Content.Headers.Remove(key);
+                        request.Content.Headers.TryAddWithoutValidation(key, headers[key]);
+                    }
+                    else
+                    {
+                        request.Headers.TryAddWithoutValidation(key, headers[key]);
+                    }
                 }
             }
 
@@ -681,8 +689,8 @@ namespace Talnotix.Core
         }
 
         /// <summary>
-        /// The JSON body gets application/json; a caller content-type header overrides it. Such a
-        /// header needs a body, because request.Content is null without one.
+        /// The JSON body gets application/json; a caller content-type header overrides it. Without
+        /// a body such a header is dropped.
         /// </summary>
         private HttpRequestMessage CreateApiRequest(HttpMethod httpMethod, string url, NameValueCollection requestParams, NameValueCollection requestHeaders, object requestBody)
         {
@@ -709,7 +717,7 @@ namespace Talnotix.Core
             {
                 foreach (string key in requestHeaders.Keys)
                 {
-                    if (key.ToLowerInvariant().Equals("content-type"))
+                    if (key.ToLowerInvariant().Equals("content-type") && request.Content != null)
                     {
                         request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(requestHeaders[key]);
                     }
