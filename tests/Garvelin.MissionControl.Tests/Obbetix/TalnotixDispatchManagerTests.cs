@@ -29,6 +29,20 @@ namespace Garvelin.MissionControl.Tests.Obbetix
         }
 
         [Fact]
+        public void RunLastCalledWhileTheJobForItsKeyRunsRunsTheNewJobToo()
+        {
+            var dispatch = new TalnotixDispatchManager(new TalnotixCoreContext());
+            var ran = new ConcurrentQueue<int>();
+
+            dispatch.RunLast("map refresh", abort => { ran.Enqueue(1); Thread.Sleep(600); }, 100);
+            Thread.Sleep(300);
+            dispatch.RunLast("map refresh", abort => ran.Enqueue(2), 100);
+            Thread.Sleep(1500);
+
+            Assert.Equal(new[] { 1, 2 }, ran.ToArray());
+        }
+
+        [Fact]
         public void AbortedJobDoesNotRun()
         {
             var dispatch = new TalnotixDispatchManager(new TalnotixCoreContext());
