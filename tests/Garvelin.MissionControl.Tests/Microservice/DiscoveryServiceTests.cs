@@ -1,5 +1,6 @@
 using System.Collections.Specialized;
 using System.IO;
+using System.Net.Http;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -83,6 +84,24 @@ namespace Garvelin.MissionControl.Tests.Microservice
 
                 Assert.True(response.IsSuccess);
                 Assert.Equal(1, posts);
+            }
+        }
+
+        [Fact]
+        public void ARequestBodyGoesOutWithTheContentTypeTheCallerGives()
+        {
+            string contentType = null;
+            using (var server = new LocalHttpServer(context =>
+            {
+                contentType = context.Request.ContentType;
+                LocalHttpServer.Reply(context.Response, 200, "{}");
+            }))
+            {
+                var body = new TalnotixNetworkManager(new TalnotixCoreContext()).SendRequest(server.Url + "assets", null, HttpMethod.Post,
+                    headers: new NameValueCollection { { "Content-Type", "application/json" } }, bodyText: "{\"name\":\"Alpha\"}");
+
+                Assert.Equal("{}", body);
+                Assert.Equal("application/json", contentType);
             }
         }
     }
