@@ -220,6 +220,33 @@ namespace Garvelin.MissionControl.Tests.MapEngine
             }
         }
 
+        /// <summary>A background renderer whose first paint fails.</summary>
+        private class FailingOnceRenderer : BackgroundImageRenderer
+        {
+            public int Paints;
+
+            protected override void Paint(Graphics graphics, AreaCoordinateConvertor coordinateConvertor)
+            {
+                if (Paints++ == 0)
+                    throw new InvalidOperationException("first paint fails");
+            }
+        }
+
+        [Fact]
+        public void BackgroundRendererPaintsAgainAfterAPaintThatFailed()
+        {
+            var renderer = new FailingOnceRenderer();
+            var view = new AreaCoordinateConvertor(ChartManager.Instance, new RectangleF(0, 0, 20, 20), 1f, 0f, new SizeF(20, 20));
+            var completed = 0;
+            renderer.RenderComplete += (sender, e) => completed++;
+
+            try { renderer.PaintImage(view); } catch (InvalidOperationException) { }
+            renderer.PaintImage(view);
+
+            Assert.Equal(2, renderer.Paints);
+            Assert.Equal(1, completed);
+        }
+
         [Fact]
         public void MapExtensionAddedIsSetUpWithTheEngineAndItsPainterDrawnOverTheChart()
         {
