@@ -1,13 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Reflection;
 using Garvelin.Components.Common;
+using Garvelin.IO;
 using Garvelin.Vector.Compilation;
 using Garvelin.Vector.Domain;
 using Garvelin.Vector.Internal;
 using PRITEDEX.Freedom.Connection;
+using PRITEDEX.Freedom.DataAccess;
 using PRITEDEX.Freedom.DataAccess.Airfields;
 using PRITEDEX.Freedom.DataAccess.Airspace;
 using PRITEDEX.Freedom.DataAccess.Charts;
@@ -207,6 +212,58 @@ namespace Garvelin.MissionControl.Tests.DataAccess
 
             Assert.Equal(new long[] { 1, 2, 3 }, tiles.Select(t => t.Index).OrderBy(i => i));
             Assert.All(tiles, t => Assert.Equal(Path.Combine(root, "TST.abxa"), t.Filename));
+        }
+
+        [Fact]
+        public void TerrainProfileHoldsItsEndPointAlsoOnTheTilesEastEdge()
+        {
+            // a 2 x 2 elevation tile from 52N 2W, a degree a pixel: rows 100 200 and 300 900
+            var path = Path.Combine(_stores.Folder, "terrain.tif");
+            using (var w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write((short)0x4949); w.Write((short)42); w.Write(8u); w.Write((short)6);
+                foreach (var tag in new[] { new uint[] { 256, 4, 1, 2 }, new uint[] { 257, 4, 1, 2 }, new uint[] { 273, 4, 2, 86 },
+                    new uint[] { 34735, 3, 4, 94 }, new uint[] { 33922, 12, 6, 102 }, new uint[] { 33550, 12, 3, 150 } })
+                {
+                    w.Write((ushort)tag[0]); w.Write((ushort)tag[1]); w.Write(tag[2]); w.Write(tag[3]);
+                }
+                w.Write(0u); w.Write(174u); w.Write(178u);
+                foreach (var key in new ushort[] { 1, 1, 0, 0 }) w.Write(key);
+                foreach (var value in new double[] { 0, 0, 0, -2, 52, 0, 1, 1, 0 }) w.Write(value);
+                foreach (var height in new short[] { 100, 200, 300, 900 }) w.Write(height);
+            }
+            var tile = new GeoTiff(path);
+
+            Assert.Equal(new short[] { 300, 900 }, tile.Profile(new Location(51, -2), new Location(51, -1)));
+            Assert.Equal(900, tile.Profile(new Location(51, -2), new Location(51, 0)).Max());
+        }
+
+        [Fact]
+        public void NotamDisplayRunsAgainAfterAnUpdateThatFailedWhileSwappingItsFiles()
+        {
+            new NotamVectorDataImporter(VectorDirectory).Import();
+            BuildAirspaceArchive();
+            NotamHolder.Start();
+            // a finished download: the new data, notices with long texts, and its control file, zipped
+            var download = Directory.CreateDirectory(Path.Combine(_stores.Folder, "download")).FullName;
+            var random = new Random(1);
+            using (var builder = new NotamArchiveBuilder(download))
+                for (int i = 0; i < 40; i++)
+                    builder.AddShape(new NotamDefinition { NOF = "EGGN", NotamId = "A" + (i + 4) + "/24", FIR = "EGTT", Code = "WULW", Location = "EGTK",
+                        Description = new string(Enumerable.Range(0, 65535).Select(c => (char)('A' + random.Next(26))).ToArray()) },
+                        new List<Location> { new Location(51.8, -1.3), new Location(51.9, -1.2) });
+            File.WriteAllText(Path.Combine(download, "NotamDefinition.control"), "00000002");
+            GarvelinZipper.Deflate(new[] { NotamVectorDataImporter.GetOutputPath(download), Path.Combine(download, "NotamDefinition.control") },
+                Path.Combine(VectorDirectory, "NotamDefinition.zip"));
+
+            // the swap's last step, setting the files' access rules, fails where the platform has none
+            const BindingFlags privateStatic = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(NotamUpdater).GetMethod("SetFilename", privateStatic).Invoke(null, new object[] { VectorDirectory });
+            typeof(NotamUpdater).GetMethod("UpdatePostDownload", privateStatic).Invoke(null, new object[] { new WebClient(), new AsyncCompletedEventArgs(null, false, null) });
+
+            Assert.Equal(new FileInfo(NotamVectorDataImporter.GetOutputPath(download)).Length, new FileInfo(NotamVectorDataImporter.GetOutputPath(VectorDirectory)).Length);
+            Assert.True(NotamHolder.IsRunning);
+            NotamHolder.Stop();
         }
     }
 }
