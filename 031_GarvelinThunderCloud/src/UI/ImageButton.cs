@@ -164,8 +164,6 @@ namespace Garvelin.ThunderCloud.UI
                     else iButtonIndex = 0;
 					break;
 				case ButtonState.Depressed:
-					iButtonIndex = 1;
-					break;
 				case ButtonState.Pressed:
 					iButtonIndex = 1;
 					break;

@@ -60,21 +60,16 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         public void CopyToBuffer(byte[] buffer, int offset)
         {
             Packet.CopyToBuffer(buffer, ref offset, Id);
-            Packet.CopyToBuffer(buffer, ref offset, ToFixedLength(ForceName, ForceNameLength));
+            Packet.CopyToBuffer(buffer, ref offset, ForceName);
+            offset += ForceNameLength - ForceName.Length;
             Packet.CopyToBuffer(buffer, ref offset, ForceType);
             Packet.CopyToBuffer(buffer, ref offset, Colour);
             Packet.CopyToBuffer(buffer, ref offset, ParentId);
             Packet.CopyToBuffer(buffer, ref offset, PlatformType);
             Packet.CopyToBuffer(buffer, ref offset, PlatformName);
-            Packet.CopyToBuffer(buffer, ref offset, ToFixedLength(Callsign, CallsignLength));
+            Packet.CopyToBuffer(buffer, ref offset, Callsign);
+            offset += CallsignLength - Callsign.Length;
             Packet.CopyToBuffer(buffer, ref offset, Instrumentation);
-        }
-
-        private static byte[] ToFixedLength(byte[] value, int length)
-        {
-            var result = new byte[length];
-            Buffer.BlockCopy(value, 0, result, 0, Math.Min(value.Length, length));
-            return result;
         }
 
         /// <summary>

@@ -41,10 +41,9 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         public void CopyTo(byte[] buffer, int offset)
         {
             Packet.CopyToBuffer(buffer, ref offset, Id);
-            // The name always fills GroupNameLength bytes, zero-padded, to match FromBytes.
-            Buffer.BlockCopy(GroupName, 0, buffer, offset, GroupName.Length);
-            Array.Clear(buffer, offset + GroupName.Length, GroupNameLength - GroupName.Length);
-            offset += GroupNameLength;
+            // The name always takes GroupNameLength bytes, the rest left zero, to match FromBytes.
+            Packet.CopyToBuffer(buffer, ref offset, GroupName);
+            offset += GroupNameLength - GroupName.Length;
             Packet.CopyToBuffer(buffer, ref offset, ForceType);
             Packet.CopyToBuffer(buffer, ref offset, Colour);
             Packet.CopyToBuffer(buffer, ref offset, ParentId);

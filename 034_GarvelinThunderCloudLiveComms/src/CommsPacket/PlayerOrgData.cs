@@ -56,27 +56,22 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         }
 
         /// <summary>
-        /// Shorter name or callsign arrays are zero-padded to their fixed widths, so the bytes
+        /// Shorter name or callsign arrays still take their fixed widths, so the bytes
         /// written match GetSize.
         /// </summary>
         public void CopyTo(byte[] buffer, int offset)
         {
             Packet.CopyToBuffer(buffer, ref offset, Id);
-            Packet.CopyToBuffer(buffer, ref offset, PadTo(ForceName, ForceNameLength));
+            Packet.CopyToBuffer(buffer, ref offset, ForceName);
+            offset += ForceNameLength - ForceName.Length;
             Packet.CopyToBuffer(buffer, ref offset, ForceType);
             Packet.CopyToBuffer(buffer, ref offset, Colour);
             Packet.CopyToBuffer(buffer, ref offset, ParentId);
             Packet.CopyToBuffer(buffer, ref offset, PlatformType);
             Packet.CopyToBuffer(buffer, ref offset, PlatformName);
-            Packet.CopyToBuffer(buffer, ref offset, PadTo(Callsign, CallsignLength));
+            Packet.CopyToBuffer(buffer, ref offset, Callsign);
+            offset += CallsignLength - Callsign.Length;
             Packet.CopyToBuffer(buffer, ref offset, Instrumentation);
-        }
-
-        private static byte[] PadTo(byte[] source, int length)
-        {
-            var result = new byte[length];
-            Buffer.BlockCopy(source, 0, result, 0, Math.Min(source.Length, length));
-            return result;
         }
 
         public static PlayerOrgData FromBytes(byte[] buffer, ref int offset)

@@ -322,12 +322,7 @@ namespace Garvelin.Common
             return paramsStr;
         }
 
-        private static HttpWebRequest SetupRequest(string url, System.Collections.Specialized.NameValueCollection requestParams, bool? paramsOnUrl)
-        {
-            return SetupRequest(url, requestParams, paramsOnUrl, 0);
-        }
-
-        private static HttpWebRequest SetupRequest(string url, System.Collections.Specialized.NameValueCollection requestParams, bool? paramsOnUrl, int rangeFrom)
+        private static HttpWebRequest SetupRequest(string url, System.Collections.Specialized.NameValueCollection requestParams, bool? paramsOnUrl, int rangeFrom = 0)
         {
             HttpWebRequest w;
             if (paramsOnUrl == false || (paramsOnUrl == null && UsePOSTAlways))
