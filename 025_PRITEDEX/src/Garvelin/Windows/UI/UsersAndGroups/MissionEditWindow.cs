@@ -223,35 +223,35 @@ namespace Garvelin.Windows.UI.UsersAndGroups
             }
             TabText = "Operation [" + _groupClass.Name + "]";
             MissionFolderMission missionFolderMission = _supergroup.FolderMissions.Where(x => x.MissionId == _mission.Id).FirstOrDefault();
-            // flag is true when the mission sits in no folder; flag2 is true when any folder on
-            // its ancestor chain is archived.
-            bool flag = missionFolderMission == null;
-            bool flag2 = false;
-            if (!flag)
+            // isUnfiled is true when the mission sits in no folder; isInArchivedFolder is true when
+            // any folder on its ancestor chain is archived.
+            bool isUnfiled = missionFolderMission == null;
+            bool isInArchivedFolder = false;
+            if (!isUnfiled)
             {
-                int num = missionFolderMission.MissionFolderId;
+                int folderId = missionFolderMission.MissionFolderId;
                 // Climbs parent links until ParentId is -1 or a folder id cannot be found. A
                 // parent cycle would never end this loop.
-                while (num != -1)
+                while (folderId != -1)
                 {
-                    MissionFolder missionFolder2 = _supergroup.Folders.Where(x => x.Id == num).FirstOrDefault();
-                    if (missionFolder2 == null)
+                    MissionFolder ancestorFolder = _supergroup.Folders.Where(x => x.Id == folderId).FirstOrDefault();
+                    if (ancestorFolder == null)
                     {
                         break;
                     }
 
-                    num = missionFolder2.ParentId;
-                    if (missionFolder2.IsArchive)
+                    folderId = ancestorFolder.ParentId;
+                    if (ancestorFolder.IsArchive)
                     {
-                        flag2 = true;
+                        isInArchivedFolder = true;
                     }
                 }
             }
 
-            if (!flag)
+            if (!isUnfiled)
             {
-                MissionFolder missionFolder3 = _supergroup.Folders.Where(f => f.Id == missionFolderMission.MissionFolderId).FirstOrDefault();
-                string folderPath = missionFolder3 != null ? _supergroup.GetFolderPath(missionFolder3.Id) : string.Empty;
+                MissionFolder missionFolder = _supergroup.Folders.Where(f => f.Id == missionFolderMission.MissionFolderId).FirstOrDefault();
+                string folderPath = missionFolder != null ? _supergroup.GetFolderPath(missionFolder.Id) : string.Empty;
                 txtFolderName.Text = folderPath;
                 Text = "Operation '" + _mission.Name + "'";
             }
@@ -272,14 +272,14 @@ namespace Garvelin.Windows.UI.UsersAndGroups
             Dictionary<int, SupergroupMission> missionByUserId = (_supergroup.Missions ?? new List<SupergroupMission>()).SelectMany(mission =>
                 (mission.GroupMembers ?? new List<GroupMember>()).Select(member => new { Id = member.Id, Mission = mission })
             ).GroupBy(x => x.Id).ToDictionary(g => g.Key, g => g.First().Mission);
-            GroupMember[] array = _mission.GroupMembers.OrderBy(m => m.GetAliasOrUsername()).ToArray();
-            for (int i = 0; i < array.Length; i++)
+            GroupMember[] sortedMembers = _mission.GroupMembers.OrderBy(m => m.GetAliasOrUsername()).ToArray();
+            for (int i = 0; i < sortedMembers.Length; i++)
             {
-                GroupMember item = array[i];
+                GroupMember member = sortedMembers[i];
                 ISupergroupClass originClass = null;
-                _classes.TryGetValue(item.ClassId, out originClass);
-                string classMissionName = GetClassMissionName(item, originClass, missionByUserId);
-                UserPropertiesControl userPropertiesControl = new UserPropertiesControl(item.GetAliasOrUsername(), item.Name, classMissionName, item.Superuser);
+                _classes.TryGetValue(member.ClassId, out originClass);
+                string classMissionName = GetClassMissionName(member, originClass, missionByUserId);
+                UserPropertiesControl userPropertiesControl = new UserPropertiesControl(member.GetAliasOrUsername(), member.Name, classMissionName, member.Superuser);
                 // The handler casts to MouseEventArgs, so it relies on the click being raised by a
                 // mouse action.
                 userPropertiesControl.Click += delegate (object s, EventArgs ea)
@@ -288,7 +288,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
                     {
                         MessageBox.Show("Shared users cannot be edited!", "Shared user warning");
                     }
-                    else if (((MouseEventArgs)ea).Button == MouseButtons.Left && new EditUserForm(_supergroup, item).ShowDialog() == DialogResult.OK)
+                    else if (((MouseEventArgs)ea).Button == MouseButtons.Left && new EditUserForm(_supergroup, member).ShowDialog() == DialogResult.OK)
                     {
                         _callback_refresh(_mission);
                     }
@@ -298,9 +298,9 @@ namespace Garvelin.Windows.UI.UsersAndGroups
 
             listControlMembers.FlowLayout.ResumeLayout();
             // An archived operation offers only Restore, and only when it is filed in a folder.
-            if (flag2)
+            if (isInArchivedFolder)
             {
-                if (!flag)
+                if (!isUnfiled)
                 {
                     btnRestore.Enabled = true;
                 }
@@ -311,7 +311,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
             btnMove.Enabled = true;
             // Archive is offered only for a filed operation with no members, for example 0 members
             // in a folder that is not archived.
-            if (!flag && _mission.GroupMembers.Count == 0)
+            if (!isUnfiled && _mission.GroupMembers.Count == 0)
             {
                 btnArchive.Enabled = true;
             }
