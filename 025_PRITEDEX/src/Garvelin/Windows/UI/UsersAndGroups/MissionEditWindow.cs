@@ -66,7 +66,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
             _parentPanel = parentPanel;
             _missionId = missionId;
             _callback_refresh = callback_refresh;
-            _busyDialog = new BusyDialog((Form)this);
+            _busyDialog = new BusyDialog(this);
             _busyDialog.CancelClicked += delegate
             {
                 _busyDialog.Hide();

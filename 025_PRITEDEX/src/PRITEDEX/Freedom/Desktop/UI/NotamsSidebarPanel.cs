@@ -110,7 +110,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             ShowShapedCheckBox.Checked = notamFilters.ShapedNotams;
 
             //Set Show VFR Only or All
-            if ((int)notamFilters.Code == (int)NotamFilters.StandardVfrQCodes)
+            if (notamFilters.Code == NotamFilters.StandardVfrQCodes)
             {
                 _vfrOnlyRadioButton.Checked = true;
             }

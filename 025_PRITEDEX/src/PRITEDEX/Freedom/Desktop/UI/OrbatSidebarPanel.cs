@@ -1043,8 +1043,8 @@ namespace PRITEDEX.Freedom.Desktop.UI
             // *** Convert the supplied Lat Lons to smc coordinates, then zoom out ***
             // *** a little more from the actual area requested.                   ***
 
-            PrecisionPoint topleft = SphericalMercator.LatLonToProjection((double)bnd.Top, (double)-bnd.Left, true);
-            PrecisionPoint bottomright = SphericalMercator.LatLonToProjection((double)bnd.Bottom, (double)-bnd.Right, true);
+            PrecisionPoint topleft = SphericalMercator.LatLonToProjection(bnd.Top, -bnd.Left, true);
+            PrecisionPoint bottomright = SphericalMercator.LatLonToProjection(bnd.Bottom, -bnd.Right, true);
 
             // Negated because, with the reversed longitude sign, topleft projects east of
             // bottomright and the raw difference is negative.

@@ -16,7 +16,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         /// </summary>
         public static void LaunchSyncProcessAndExit()
         {
-            ((Form)GarvelinMainForm.Instance).Close();
+            GarvelinMainForm.Instance.Close();
 
             // The main form is closed before the sync tool starts, so the desktop window is gone
             // by the time the other process appears.
