@@ -33,12 +33,12 @@ namespace Garvelin.iOS.UI
                             // must agree on this sign.
                             points.Add((CGPoint)renderer.CoordinateConvertor.ToCanvasCoordinate(new Location(vertex.Lat, - vertex.Lon)));
                         }
-                        CGRect rect1 =(CGRect)measure.GetBoundingRect();
-                        CGRect rect2 = renderer.ScreenRectfromWorldRect(rect1);
+                        CGRect worldRect =(CGRect)measure.GetBoundingRect();
+                        CGRect screenRect = renderer.ScreenRectfromWorldRect(worldRect);
 
                         // Measures whose screen bounds miss the draw rect are skipped before any
                         // drawing state is pushed.
-                        if (renderer.DrawRect.IntersectsWith(rect2))
+                        if (renderer.DrawRect.IntersectsWith(screenRect))
                         {
                             renderer.Context.SaveState();
                             try
@@ -49,7 +49,7 @@ namespace Garvelin.iOS.UI
                                 AwesLineRenderer2.SetLineDashForSimpleType(renderer.Context, measure.LineType, measure.Status == 0);
                                 if (measure.Command == 1 | measure.Command == 2)
                                 {
-                                    ControlMeasureRenderer.RenderArrow(renderer, measure, colour, points, rect2, measure.Command == 2);
+                                    ControlMeasureRenderer.RenderArrow(renderer, measure, colour, points, screenRect, measure.Command == 2);
                                     // Each branch returns through continue from inside the try, so
                                     // the finally still restores the graphics state pushed for
                                     // this measure. A Command value matched by no branch draws
@@ -73,7 +73,7 @@ namespace Garvelin.iOS.UI
                                 }
                                 if (measure.Command == 6 | measure.Command == 14 | measure.Command == 15 | measure.Command == 7 | measure.Command == 16)
                                 {
-                                    ControlMeasureRenderer.RenderLine(renderer, measure, colour, points, rect2);
+                                    ControlMeasureRenderer.RenderLine(renderer, measure, colour, points, screenRect);
                                     continue;
                                 }
                                 if (measure.Command == 8 | measure.Command == 17)
@@ -110,8 +110,8 @@ namespace Garvelin.iOS.UI
             // Command 2 draws with line type 1001. Command 1 draws with 1000.
             int line_type = bigArrow == true ? 1001 : 1000;
 
-            AwesLineRenderer2 renderer2 = new AwesLineRenderer2(renderer.CoordinateConvertor, line_type, 0, measure.LineBuffer);
-            renderer2.Draw(renderer.Context, points, colour, false, false);
+            AwesLineRenderer2 lineRenderer = new AwesLineRenderer2(renderer.CoordinateConvertor, line_type, 0, measure.LineBuffer);
+            lineRenderer.Draw(renderer.Context, points, colour, false, false);
             renderer.Context.StrokePath();
         }
 
@@ -121,9 +121,9 @@ namespace Garvelin.iOS.UI
             renderer.Context.SetLineWidth(measure.LineWidth);
             renderer.Context.SetStrokeColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, (nfloat)0.9f);
 
-            bool flag = false;
+            bool requiresEchelon = false;
             // points must hold at least one point or this indexing throws.
-            CGPoint point1 = points[0];
+            CGPoint echelonPoint = points[0];
             if (measure.Command == 7 | measure.Command == 16)
             {
                 // Commands 7 and 16 are closed areas, so the first point is appended to close the
@@ -134,25 +134,25 @@ namespace Garvelin.iOS.UI
                 foreach (CGPoint p in points)
                 {
                     renderer.Context.AddLineToPoint(p.X, p.Y);
-                    // point1 ends as the vertex with the largest Y. The echelon mark is centred
+                    // echelonPoint ends as the vertex with the largest Y. The echelon mark is centred
                     // there.
-                    if (p.Y > point1.Y)
+                    if (p.Y > echelonPoint.Y)
                     {
-                        point1 = p;
+                        echelonPoint = p;
                     }
                 }
                 // FixupLineType rewrites FillType and LineType on the measure itself, and the
                 // change lasts beyond this frame. For example, FillType 107 becomes 1 after the
                 // first draw, so later frames take a different branch in FixupLineType. The fill
                 // just above used FillType as it stood before this call.
-                flag = FixupLineType(measure);
+                requiresEchelon = FixupLineType(measure);
                 renderer.Context.SaveState();
                 try
                 {
                     OrbatColour ourFillColor = OrbatManager.Instance.GetColour(measure.FillColour);
                     renderer.SetFillPattern2(renderer.Context, measure.FillType, ourFillColor, bounds);
                     // FillPath consumes the current path. The outline is therefore rebuilt by
-                    // renderer2.Draw before the stroke.
+                    // lineRenderer.Draw before the stroke.
                     renderer.Context.FillPath();
                 }
                 finally
@@ -161,12 +161,12 @@ namespace Garvelin.iOS.UI
                 }
             }
 
-            AwesLineRenderer2 renderer2 = new AwesLineRenderer2(renderer.CoordinateConvertor, measure.LineType, measure.Echelon, measure.LineBuffer);
-            renderer2.Draw(renderer.Context, points, colour, false, false);
-            if (flag)
+            AwesLineRenderer2 lineRenderer = new AwesLineRenderer2(renderer.CoordinateConvertor, measure.LineType, measure.Echelon, measure.LineBuffer);
+            lineRenderer.Draw(renderer.Context, points, colour, false, false);
+            if (requiresEchelon)
             {
                 EchelonRenderer echelonRendererForType = EchelonRenderer.GetEchelonRendererForType(measure.Echelon);
-                echelonRendererForType.DrawCentered(renderer.Context, point1, colour);
+                echelonRendererForType.DrawCentered(renderer.Context, echelonPoint, colour);
             }
 
             renderer.Context.StrokePath();
@@ -186,28 +186,28 @@ namespace Garvelin.iOS.UI
         {
             float x = 0f;
             float y = 0f;
-            float num3 = 0f;
-            float num;
-            global::System.Drawing.PointF point2;
-            global::System.Drawing.PointF point = nodes[count - 1];
+            float crossSum = 0f;
+            float cross;
+            global::System.Drawing.PointF node;
+            global::System.Drawing.PointF previousNode = nodes[count - 1];
             for (int i = 0; i < count; i++)
             {
-                point2 = nodes[i];
-                num = (point2.Y * point.X) - (point2.X * point.Y);
-                num3 += num;
-                x += (point2.X + point.X) * num;
-                y += (point2.Y + point.Y) * num;
-                point = point2;
+                node = nodes[i];
+                cross = (node.Y * previousNode.X) - (node.X * previousNode.Y);
+                crossSum += cross;
+                x += (node.X + previousNode.X) * cross;
+                y += (node.Y + previousNode.Y) * cross;
+                previousNode = node;
             }
-            // The summed cross products equal twice the signed area, so num3 becomes 6A. For the
-            // unit square (0,0),(1,0),(1,1),(0,1), num3 is 6 and the sums give x = 3 and y = 3, so
+            // The summed cross products equal twice the signed area, so crossSum becomes 6A. For the
+            // unit square (0,0),(1,0),(1,1),(0,1), crossSum is 6 and the sums give x = 3 and y = 3, so
             // the result is (0.5, 0.5).
-            num3 *= 3.0f;
+            crossSum *= 3.0f;
             // Collinear or zero-area input gives 6A = 0. That case returns PointF.Empty (0,0)
             // instead of dividing by zero.
-            if (num3 != 0f)
+            if (crossSum != 0f)
             {
-                return new global::System.Drawing.PointF(x /= num3, y /= num3);
+                return new global::System.Drawing.PointF(x /= crossSum, y /= crossSum);
             }
             return global::System.Drawing.PointF.Empty;
         }
@@ -280,12 +280,12 @@ namespace Garvelin.iOS.UI
         /// </summary>
         static int NormaliseAngle(int angleInMills)
         {
-            int num = angleInMills % 6400;
-            if (num < 0)
+            int normalised = angleInMills % 6400;
+            if (normalised < 0)
             {
-                num += 6400;
+                normalised += 6400;
             }
-            return num;
+            return normalised;
         }
 
         static void RenderCircle(SituationalAwarenessRenderer renderer, ControlMeasure measure, OrbatColour colour, List<CGPoint> points)
@@ -365,17 +365,17 @@ namespace Garvelin.iOS.UI
 
                 // Rotation is in degrees here and is negated like the other shapes: 90 gives about
                 // -1.5708 radians.
-                float rader = (float)(-measure.Rotation * (Math.PI / 180.0));
+                float radians = (float)(-measure.Rotation * (Math.PI / 180.0));
                 OrbatColour orbatColour = OrbatManager.Instance.GetColour(measure.FillColour);
                 renderer.Context.SetStrokeColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, (nfloat)0.9f);
                 renderer.Context.SetLineWidth((nfloat)measure.LineWidth);
 
                 renderer.SetFillPattern2(renderer.Context, measure.FillType, orbatColour, rect);
 
-                List<CGPoint> points2 = GetRotatedPath(rect, rader);
+                List<CGPoint> rotatedPath = GetRotatedPath(rect, radians);
 
-                renderer.Context.MoveTo(points2[0].X, points2[0].Y);
-                foreach (CGPoint point in points2)
+                renderer.Context.MoveTo(rotatedPath[0].X, rotatedPath[0].Y);
+                foreach (CGPoint point in rotatedPath)
                     renderer.Context.AddLineToPoint(point.X, point.Y);
 
                 renderer.SetFillPattern2(renderer.Context, measure.FillType, orbatColour, rect);
@@ -386,8 +386,8 @@ namespace Garvelin.iOS.UI
                 // rewrite. The stroke below uses the rewritten LineType.
                 bool isEchelonRequired = FixupLineType(measure);
 
-                AwesLineRenderer2 renderer2 = new AwesLineRenderer2(renderer.CoordinateConvertor, measure.LineType, measure.Echelon, 0);
-                renderer2.Draw(renderer.Context, points2, colour, false, false);
+                AwesLineRenderer2 lineRenderer = new AwesLineRenderer2(renderer.CoordinateConvertor, measure.LineType, measure.Echelon, 0);
+                lineRenderer.Draw(renderer.Context, rotatedPath, colour, false, false);
                 renderer.Context.StrokePath();
 
                 // The embellishment uses the unrotated, origin-centred rect.
@@ -395,7 +395,7 @@ namespace Garvelin.iOS.UI
 
                 if (isEchelonRequired)
                 {
-                    AddEchelon(renderer.Context, rect, measure.Echelon, colour, rader);
+                    AddEchelon(renderer.Context, rect, measure.Echelon, colour, radians);
                 }
 
                 if (renderer.ShowLabels)
@@ -412,23 +412,23 @@ namespace Garvelin.iOS.UI
         /// <summary>
         /// Returns the four corners rotated about (0,0), with the first corner repeated to close
         /// the ring (five points). rect must already be centred on the origin to rotate in place.
-        /// rect2 has the same corners as rect.
+        /// cornerRect has the same corners as rect.
         /// </summary>
         static List<CGPoint> GetRotatedPath(CGRect rect, nfloat rad)
         {
 
-            List<CGPoint> array = new List<CGPoint>();
-            nfloat num = rect.Width / 2f;
-            nfloat num2 = rect.Height / 2f;
-            CGPoint point = new CGPoint(rect.Left + num, rect.Top + num2);
-            CGRect rect2 = new CGRect(point.X - num, point.Y - num2, num * 2f, num2 * 2f);
-            array.Add(RotatePoint(rect2.Left, rect2.Top, rad));
-            array.Add(RotatePoint(rect2.Right, rect2.Top, rad));
-            array.Add(RotatePoint(rect2.Right, rect2.Bottom, rad));
-            array.Add(RotatePoint(rect2.Left, rect2.Bottom, rad));
-            array.Add(array[0]);
+            List<CGPoint> path = new List<CGPoint>();
+            nfloat halfWidth = rect.Width / 2f;
+            nfloat halfHeight = rect.Height / 2f;
+            CGPoint point = new CGPoint(rect.Left + halfWidth, rect.Top + halfHeight);
+            CGRect cornerRect = new CGRect(point.X - halfWidth, point.Y - halfHeight, halfWidth * 2f, halfHeight * 2f);
+            path.Add(RotatePoint(cornerRect.Left, cornerRect.Top, rad));
+            path.Add(RotatePoint(cornerRect.Right, cornerRect.Top, rad));
+            path.Add(RotatePoint(cornerRect.Right, cornerRect.Bottom, rad));
+            path.Add(RotatePoint(cornerRect.Left, cornerRect.Bottom, rad));
+            path.Add(path[0]);
 
-            return array;
+            return path;
         }
 
         /// <summary>
