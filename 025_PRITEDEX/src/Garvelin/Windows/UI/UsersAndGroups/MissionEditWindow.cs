@@ -97,7 +97,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
                 {
                     var supergroupClassResults = supergroup.Classes.Select(supergroupClass => new SupergroupClassAdapter(supergroup, supergroupClass));
                     var sharedClasses = await GetSupergroupSharedClassesAsync();
-                    var sharClasses = sharedClasses.Select(sharedClass => new SharedClassAdapter(sharedClass));
+                    var sharedClassAdapters = sharedClasses.Select(sharedClass => new SharedClassAdapter(sharedClass));
 
                     // Init may be called again to refresh, so stale classes from an earlier call
                     // are dropped before refilling.
@@ -116,7 +116,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
                         }
                     }
 
-                    foreach (var sharedClass in sharClasses)
+                    foreach (var sharedClass in sharedClassAdapters)
                     {
                         if (!_classes.ContainsKey(sharedClass.Id))
                         {
@@ -130,8 +130,8 @@ namespace Garvelin.Windows.UI.UsersAndGroups
                     // catch runs on a thread-pool thread.
                     Invoke((MethodInvoker)delegate
                     {
-                        Notification notificaiton = new Notification("Mission", "Failed to get mission details: " + e.Message, DateTime.Now);
-                        NotificationManager.Instance.AddNotification(notificaiton);
+                        Notification notification = new Notification("Mission", "Failed to get mission details: " + e.Message, DateTime.Now);
+                        NotificationManager.Instance.AddNotification(notification);
                     });
                 }
 
