@@ -540,7 +540,7 @@ namespace Garvelin.Windows.UI
             
             // Tracks each colour's position in TrackerColourManager's list. That position is the
             // index stored on the vehicle and sent to peers.
-            int enumerator = 0;
+            int colourIndex = 0;
             foreach (TrackerColour colour in TrackerColourManager.Instance.Colours)
             {
                 var menuAction = new MenuAction("TrackingColour."+colour.Name, 
@@ -563,9 +563,9 @@ namespace Garvelin.Windows.UI
                     });
    
                 // The post-increment stores this colour's index (0 for the first), then leaves
-                // enumerator one ahead. So the check below, enumerator == 1, is true only for the
+                // colourIndex one ahead. So the check below, colourIndex == 1, is true only for the
                 // first swatch.
-                menuAction.MenuItem.Tag = enumerator++;
+                menuAction.MenuItem.Tag = colourIndex++;
                 SetTrackingColour.AppendSubAction(menuAction);
                 menuAction.MenuItem.Image = new Bitmap(24, 24);
                 using (var graphics = System.Drawing.Graphics.FromImage(menuAction.MenuItem.Image))
@@ -577,7 +577,7 @@ namespace Garvelin.Windows.UI
                         // Only the first swatch gets a white outline. Width and height 23 keep the
                         // outline inside the 24-pixel bitmap, because DrawRectangle draws one
                         // pixel wider and taller than the size given.
-                        if (enumerator == 1)
+                        if (colourIndex == 1)
                             graphics.DrawRectangle(Pens.White, 0, 0, 23, 23);
                     }
                 }
