@@ -11,11 +11,11 @@ namespace Garvelin.iOS.UI
 		{
 			// The live trail is drawn on the dynamic layer, and the static trail after the vector
 			// scene.
-			var breadcrumbLayerPainter = new BreadcrumbDynamicLayerPainter(false);
-			DynamicLayerPainters.Add(breadcrumbLayerPainter);
+			var liveBreadcrumbPainter = new BreadcrumbDynamicLayerPainter(false);
+			DynamicLayerPainters.Add(liveBreadcrumbPainter);
 
-			var breadcrumbLayerPainter2 = new BreadcrumbDynamicLayerPainter(true);
-			PostVectorScenePainters.Add(breadcrumbLayerPainter2);
+			var staticBreadcrumbPainter = new BreadcrumbDynamicLayerPainter(true);
+			PostVectorScenePainters.Add(staticBreadcrumbPainter);
 
 			BreadcrumbManager.Instance.BreadcrumbsSynchronised += (sender, e) =>
 			{

@@ -176,8 +176,8 @@ namespace Garvelin.iOS.UI
                     renderer.Context.TranslateCTM(centre.X, centre.Y);
 
                     // Convert from mils to radians then rotate by the set amount.
-                    var angle2 = (float)(element.Orientation * (Math.PI / 3200.0));
-                    renderer.Context.RotateCTM((nfloat)angle2);
+                    var orientationRadians = (float)(element.Orientation * (Math.PI / 3200.0));
+                    renderer.Context.RotateCTM((nfloat)orientationRadians);
 
                     renderer.Context.SetFillColor((nfloat)c.R, (nfloat)c.G, (nfloat)c.B, (nfloat)0.4f);
                     renderer.Context.SetStrokeColor((nfloat)c.R, (nfloat)c.G, (nfloat)c.B, (nfloat)0.9f);
