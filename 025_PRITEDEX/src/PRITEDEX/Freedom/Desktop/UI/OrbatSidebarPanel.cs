@@ -637,9 +637,9 @@ namespace PRITEDEX.Freedom.Desktop.UI
             parentNode.Nodes.Add(nd);
 
             // Child groups are added before the group's own players.
-            foreach (OrbatGroup grp2 in grp.ChildGroups.OrderBy(g => g.Name))
+            foreach (OrbatGroup childGroup in grp.ChildGroups.OrderBy(g => g.Name))
             {
-                AddGroupsAndPlayers(nd, grp2);
+                AddGroupsAndPlayers(nd, childGroup);
             }
 
             foreach (OrbatPlayer plyr in grp.Players.OrderBy(p => p.PuId))
