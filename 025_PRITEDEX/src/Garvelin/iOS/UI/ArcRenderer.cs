@@ -67,11 +67,11 @@ namespace Garvelin.iOS.UI
 
                 float arcLength = circ * arcPercentage;
 
-                AwesLineRenderer2 awesLineRenderer2 = new AwesLineRenderer2(renderer.CoordinateConvertor, _lineType, _echelon, 0);
+                AwesLineRenderer2 lineRenderer = new AwesLineRenderer2(renderer.CoordinateConvertor, _lineType, _echelon, 0);
 
                 // The number of whole pattern repeats that fit the arc. For example, an arc length
                 // of 157 and a width of 20 gives 7 segments.
-                int count = (int)(arcLength / awesLineRenderer2.Width);
+                int count = (int)(arcLength / lineRenderer.Width);
 
 
                 // With two or fewer repeats the patterned line is not drawn and only a plain arc
@@ -83,7 +83,7 @@ namespace Garvelin.iOS.UI
 
                     if (_lineType == 22 || _lineType == 27)
                     {
-                        awesLineRenderer2.ShowWireLine = false;
+                        lineRenderer.ShowWireLine = false;
 
                         // Draw the arc itself
                         renderer.Context.AddArc(ptCentre.X, ptCentre.Y, radius, startAngle, endAngle, true);
@@ -92,7 +92,7 @@ namespace Garvelin.iOS.UI
                         renderer.Context.StrokePath();
                     }
 
-                    awesLineRenderer2.Draw(renderer.Context, points, lineColour, true, false);
+                    lineRenderer.Draw(renderer.Context, points, lineColour, true, false);
                 }
                 else
                 {
