@@ -22,7 +22,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         /// <summary>
         /// The connected users view controller. 
         /// </summary>
-        private readonly ConnectedUsersTreeControl _connnectedUsersViewController;
+        private readonly ConnectedUsersTreeControl _connectedUsersTreeControl;
 
         /// <summary>
         /// Instance of applicable outlook panel.
@@ -50,17 +50,17 @@ namespace PRITEDEX.Freedom.Desktop.UI
             this._mapEngine = mapEngine;
             // The height subscription is made before InitializeComponent, so no HeightChanged from
             // the tree control can be raised before it is attached.
-            this._connnectedUsersViewController = new ConnectedUsersTreeControl(mapEngine);
-            this._connnectedUsersViewController.HeightChanged += _connnectedUsersViewController_HeightChanged;
+            this._connectedUsersTreeControl = new ConnectedUsersTreeControl(mapEngine);
+            this._connectedUsersTreeControl.HeightChanged += _connectedUsersTreeControl_HeightChanged;
             this.InitializeComponent();
 
             // The tree control is added and docked only after InitializeComponent, so it fills the
             // panel's final client area.
-            this.Controls.Add(this._connnectedUsersViewController);
-            this._connnectedUsersViewController.Dock = DockStyle.Fill;
+            this.Controls.Add(this._connectedUsersTreeControl);
+            this._connectedUsersTreeControl.Dock = DockStyle.Fill;
         }
 
-        private void _connnectedUsersViewController_HeightChanged(object sender, EventArgs<int> e)
+        private void _connectedUsersTreeControl_HeightChanged(object sender, EventArgs<int> e)
         {
             // The reported height is raised to at least 60 pixels, so a tree reporting 20 still
             // reserves 60 plus the outlook panel header.
@@ -78,7 +78,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             {
                 // The tree control's visibility follows the panel's collapsed state at assignment
                 // time; after that it follows the Expanded event.
-                this._connnectedUsersViewController.Visible = !outlookPanel.IsCollapsed;
+                this._connectedUsersTreeControl.Visible = !outlookPanel.IsCollapsed;
                 this._outlookPanel.Expanded += this._outlookPanel_Expanded;
             }
         }
@@ -90,7 +90,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         /// <param name="e">The event arguments</param>
         private void _outlookPanel_Expanded(object sender, Garvelin.Common.EventArgs<bool> e)
         {
-            this._connnectedUsersViewController.Visible = e.Value;
+            this._connectedUsersTreeControl.Visible = e.Value;
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
         /// </summary>
         /// <param name="sender">The object raising the event</param>
         /// <param name="e">The event arguments</param>
-        private void _connnectedUsersViewController_UserCountChanged(object sender, Garvelin.Common.EventArgs<int> e)
+        private void _connectedUsersTreeControl_UserCountChanged(object sender, Garvelin.Common.EventArgs<int> e)
         {
             // Each user is given 26 pixels, with a floor of 150. For example, 4 users gives 104,
             // which becomes 150, and 10 users gives 260.
@@ -116,7 +116,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             // The tree control's current height is passed as is here, without the 60 pixel floor
             // used for height changes.
-            this.RecalcuateOutlookPanelHeight(this._connnectedUsersViewController.Height);
+            this.RecalcuateOutlookPanelHeight(this._connectedUsersTreeControl.Height);
         }
 
         /// <summary>
