@@ -142,20 +142,20 @@ namespace Garvelin.Windows.UI
 		
 		public string FormatBytes(long bytes, bool showBytes = false)
 		{
-		    string[] Suffix = { "GB", "MB", "KB", "Bytes" };
-		    long Divisor = (long)Math.Pow(1024, Suffix.Length - 1);
-		    foreach (string i in Suffix)
+		    string[] suffixes = { "GB", "MB", "KB", "Bytes" };
+		    long divisor = (long)Math.Pow(1024, suffixes.Length - 1);
+		    foreach (string suffix in suffixes)
 		    {
 		        
 		        // The comparison is strict, so exactly 1024 bytes shows as "1024 Bytes". For
 		        // example, 1572864 bytes is "1.5 MB". Zero or negative input gives "0 Bytes".
-		        if (bytes > Divisor)
+		        if (bytes > divisor)
 		        {
-		        	string s = String.Format("{0:##.##} {1}", decimal.Divide(bytes, Divisor), i);
+		        	string s = String.Format("{0:##.##} {1}", decimal.Divide(bytes, divisor), suffix);
 		        	if (showBytes) {s = String.Format("{0} ({1} bytes)", s, bytes.ToString("n0"));}
 		            return s;
 		        }
-		        Divisor = Divisor / 1024;
+		        divisor = divisor / 1024;
 		    }
 		    return "0 Bytes";
 		}
