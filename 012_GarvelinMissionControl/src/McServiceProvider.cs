@@ -144,7 +144,7 @@ namespace Garvelin.MissionControl
 			// different ITalnotixNetworkManager implementation. Because the factory is a singleton,
 			// this setting holds for every consumer.
 			var networkManager = (TalnotixNetworkManager)context.GetService<ITalnotixNetworkManager>(false);
-			networkManager.DebugModule = false; // #750 this reduces excessive logging
+			networkManager.DebugModule = false; // this reduces excessive logging
             // Each resolve below builds the singleton now, so a missing or broken registration
             // fails at startup instead of on first use. Results are discarded on purpose; the
             // container keeps them.
