@@ -76,7 +76,7 @@ namespace Garvelin.Components.Navigation
         public void ClearRoute()
         {
             AutoRouteEnabled = false;
-            ((RoutePathCollection)(ActiveRoute)).Clear();
+            ActiveRoute.Clear();
             ActiveRoute.Name = "";
 
             _routeManager.DeleteCurrentRoute();
