@@ -11,7 +11,7 @@ namespace Garvelin.Components.Common.IoC.Unity
         {
             // A null container is replaced by a new UnityContainer, so IoCProvider is never null
             // after construction.
-            IoCProvider = container ?? (container = new UnityContainer());
+            IoCProvider = container ?? new UnityContainer();
         }
 
         public IUnityContainer IoCProvider { get; }
