@@ -15,13 +15,13 @@ namespace Garvelin.IO.Validation
             using (var file = new FileStream(path, FileMode.Open, FileAccess.Read))
             using (var md5 = new MD5CryptoServiceProvider())
             {
-                byte[] retVal = md5.ComputeHash(file);
-                var str = new StringBuilder();
-                for (int i = 0; i < retVal.Length; i++)
+                byte[] hash = md5.ComputeHash(file);
+                var hex = new StringBuilder();
+                for (int i = 0; i < hash.Length; i++)
                 {
-                    str.Append(retVal[i].ToString("x2"));
+                    hex.Append(hash[i].ToString("x2"));
                 }
-                return str.ToString();
+                return hex.ToString();
             }
         }
     }
