@@ -21,10 +21,10 @@ namespace Garvelin.IO
         public void Add([NotNull] byte[] bytes)
         {
             // An empty array still writes a prefix of 0.
-            var content = BitConverter.GetBytes(bytes.Length);
+            var lengthPrefix = BitConverter.GetBytes(bytes.Length);
             for (var i = 0; i < 4; ++i)
             {
-                _bytes.Add(content[i]);
+                _bytes.Add(lengthPrefix[i]);
             }
             for (var i = 0; i < bytes.Length; ++i)
             {
