@@ -147,7 +147,7 @@ namespace Garvelin.IO
 
             fixed (byte* p = &buffer[0])
             {
-                for (int i = startIndex, io = startIndex + length; i < io; i++)
+                for (int i = startIndex, end = startIndex + length; i < end; i++)
                 {
                     Marshal.StructureToPtr(structures[i], new IntPtr(p + offset), false);
                     offset += structSize;
@@ -190,7 +190,7 @@ namespace Garvelin.IO
 
             fixed (byte* p = &buffer[0])
             {
-                for (int i = itemStartIndex, io = items.Length; i < io; i++)
+                for (int i = itemStartIndex, end = items.Length; i < end; i++)
                 {
                     Marshal.StructureToPtr(items[i], new IntPtr(p + offset), false);
                     offset += structSize;

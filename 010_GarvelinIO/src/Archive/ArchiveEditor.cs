@@ -24,7 +24,7 @@ namespace Garvelin.IO.Archive
             {
                 using (var reader = IndexedArchiveReader.OpenRead(archivePath, false))
                 {
-                    for (int i = 0, io = reader.ContentsCount; i < io; i++)
+                    for (int i = 0, count = reader.ContentsCount; i < count; i++)
                     {
                         if (i != fileIndex)
                         {
