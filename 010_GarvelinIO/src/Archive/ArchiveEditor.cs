@@ -8,7 +8,7 @@ namespace Garvelin.IO.Archive
     public class ArchiveEditor : IDisposable
     {
         private ArchiveContentHeader[] _contentHeaders;
-        private ArchiveHeader _originalHeader;
+        private ArchiveHeader _header;
         private readonly Stream _writeStream;
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace Garvelin.IO.Archive
             using (var reader = ArchiveReader.OpenRead(path, false))
             {
                 _contentHeaders = reader.GetContentHeaders();
-                _originalHeader = reader.Header;
+                _header = reader.Header;
             }
 
             _writeStream = File.OpenWrite(path);
@@ -80,7 +80,7 @@ namespace Garvelin.IO.Archive
                 ValueTypeHelper.StructToBuffer(contentHeader, data, 0);
                 // Table entries are fixed-size and in index order, so entry index sits at
                 // ContentTableOffset + index * entry size.
-                var offsetOfOffsetInArchive = _originalHeader.ContentTableOffset +
+                var offsetOfOffsetInArchive = _header.ContentTableOffset +
                                               index*sizeof (ArchiveContentHeader);
                 _writeStream.Seek(offsetOfOffsetInArchive, SeekOrigin.Begin);
                 _writeStream.Write(data, 0, sizeof (ArchiveContentHeader));
@@ -99,24 +99,24 @@ namespace Garvelin.IO.Archive
         /// </summary>
         private unsafe void AppendStream(int index, Stream replacement)
         {
-            _writeStream.Seek(_originalHeader.ContentTableOffset, SeekOrigin.Begin);
+            _writeStream.Seek(_header.ContentTableOffset, SeekOrigin.Begin);
             StreamHelper.Copy(replacement, 0, replacement.Length, _writeStream);
-            _contentHeaders[index] = new ArchiveContentHeader(_originalHeader.ContentTableOffset,
+            _contentHeaders[index] = new ArchiveContentHeader(_header.ContentTableOffset,
                 (uint) replacement.Length);
-            var newTableOffset = (uint) (_originalHeader.ContentTableOffset + replacement.Length);
+            var newTableOffset = (uint) (_header.ContentTableOffset + replacement.Length);
             _writeStream.Seek(newTableOffset, SeekOrigin.Begin);
             var buffer = ValueTypeHelper.StructArrayToBuffer(_contentHeaders);
             _writeStream.Write(buffer, 0, buffer.Length);
-            _originalHeader = ArchiveHeader.Create(newTableOffset);
+            _header = ArchiveHeader.Create(newTableOffset);
             _writeStream.Seek(0, SeekOrigin.Begin);
-            _writeStream.Write(ValueTypeHelper.StructToBuffer(_originalHeader), 0, sizeof (ArchiveHeader));
+            _writeStream.Write(ValueTypeHelper.StructToBuffer(_header), 0, sizeof (ArchiveHeader));
         }
 
         public void AppendChunk(Stream stream)
         {
             // AppendStream overwrites this placeholder entry with the same offset and length.
             Array.Resize(ref _contentHeaders, _contentHeaders.Length + 1);
-            _contentHeaders[_contentHeaders.Length - 1] = new ArchiveContentHeader(_originalHeader.ContentTableOffset, (uint)stream.Length);
+            _contentHeaders[_contentHeaders.Length - 1] = new ArchiveContentHeader(_header.ContentTableOffset, (uint)stream.Length);
             AppendStream(_contentHeaders.Length - 1, stream);
         }
     }
