@@ -54,16 +54,16 @@ namespace Garvelin.IO.Archive
         public int AddBytes([NotNull] byte[] bytes, int start, int length)
         {
             // The offset is taken before writing, so it is the current end of the output.
-            var h = new ArchiveContentHeader((uint) _outputStream.Length, (uint) length);
+            var contentHeader = new ArchiveContentHeader((uint) _outputStream.Length, (uint) length);
             _outputStream.Write(bytes, start, length);
-            return AddHeader(h);
+            return AddHeader(contentHeader);
         }
 
         public int AddStream([NotNull] Stream stream)
         {
-            var h = new ArchiveContentHeader((uint) _outputStream.Length, (uint) stream.Length);
+            var contentHeader = new ArchiveContentHeader((uint) _outputStream.Length, (uint) stream.Length);
             StreamHelper.Copy(stream, 0, stream.Length, _outputStream);
-            return AddHeader(h);
+            return AddHeader(contentHeader);
         }
 
         public int AddString([NotNull] string content)
