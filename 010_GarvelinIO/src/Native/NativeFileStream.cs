@@ -60,7 +60,7 @@ namespace Garvelin.IO.Native
                 if (disposing && !_disposed)
                 {
                     _disposed = true;
-                    var success = NativeFile.CloseHandle(_handle);
+                    NativeFile.CloseHandle(_handle);
                 }
             }
             catch (Exception e)
