@@ -50,8 +50,8 @@ namespace Garvelin.IO
         public void CopyTo(T[] array, int arrayIndex)
         {
             var bytes = StreamHelper.ReadAllBytes(_stream);
-            var array2 = ValueTypeHelper.BufferToStructArray<T>(bytes, 0);
-            Array.Copy(array2, 0, array, arrayIndex, array2.Length);
+            var items = ValueTypeHelper.BufferToStructArray<T>(bytes, 0);
+            Array.Copy(items, 0, array, arrayIndex, items.Length);
         }
 
         public bool Remove(T item)
