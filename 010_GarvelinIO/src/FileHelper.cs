@@ -269,7 +269,7 @@ namespace Garvelin.IO {
             int i = 0;
             // Values are truncated by integer division. Exactly 1024 stays in Bytes because the
             // comparison is strict, for example 1536 becomes "1 Kb".
-            while ((ulong)size > 1024)
+            while (size > 1024)
             {
                 size = size / 1024;
                 ++i;
