@@ -194,9 +194,9 @@ namespace Garvelin.IO {
             WriteBytes(outputStream, ValueTypeHelper.StructToBuffer(toWrite));
         }
 
-        public static T ReadStruct<T>(Stream outputStream) where T : struct
+        public static T ReadStruct<T>(Stream inputStream) where T : struct
         {
-            return ValueTypeHelper.ReadStructFromStream<T>(outputStream);
+            return ValueTypeHelper.ReadStructFromStream<T>(inputStream);
         }
     }
 }
