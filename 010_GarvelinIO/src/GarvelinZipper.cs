@@ -233,18 +233,17 @@ namespace Garvelin.IO
 
         public static string UnGzipContent(byte[] bytes)
         {
-            using (Stream inObject = new MemoryStream(bytes))
-            using (var gzipInStream = new GZipInputStream(inObject))
-            using (var outObject = new MemoryStream())
+            using (Stream input = new MemoryStream(bytes))
+            using (var gzipInStream = new GZipInputStream(input))
+            using (var output = new MemoryStream())
             {
-                var writeData = new byte[BUFFER_SIZE];
-                StreamUtils.Copy(gzipInStream, outObject, writeData);
-                outObject.Position = 0;
+                var buffer = new byte[BUFFER_SIZE];
+                StreamUtils.Copy(gzipInStream, output, buffer);
+                output.Position = 0;
                 // Text is decoded by StreamReader's default, UTF-8 unless a byte order mark says
                 // otherwise.
-                var sr = new StreamReader(outObject);
-                string content = sr.ReadToEnd();
-                return content;
+                var reader = new StreamReader(output);
+                return reader.ReadToEnd();
             }
         }
     }
