@@ -164,13 +164,13 @@ namespace Garvelin.IO
             using (var inStream = new MemoryStream(input))
             using (var output = new MemoryStream())
             {
-                var zipFile = new ZipInputStream(inStream) { IsStreamOwner = false };
+                var zipInputStream = new ZipInputStream(inStream) { IsStreamOwner = false };
                 if (!string.IsNullOrEmpty(password))
                 {
-                    zipFile.Password = password;
+                    zipInputStream.Password = password;
                 }
 
-                ZipEntry entry = zipFile.GetNextEntry();
+                ZipEntry entry = zipInputStream.GetNextEntry();
                 // Throws if the data holds no entry, because GetNextEntry then returns null; only
                 // the first entry's name is reported.
                 entryName = entry.Name;
@@ -179,8 +179,8 @@ namespace Garvelin.IO
                 // comes back concatenated.
                 while (entry != null)
                 {
-                    Copy(zipFile, output);
-                    entry = zipFile.GetNextEntry();
+                    Copy(zipInputStream, output);
+                    entry = zipInputStream.GetNextEntry();
                 }
 
                 output.Position = 0;
