@@ -45,9 +45,9 @@ namespace Garvelin.Components.Authentication.Services
 
             // The expiry comes from the access token's exp claim, not from a field in the
             // response.
-            DateTime expiryTofetch = GetExpiryTime(response.AccessToken);
+            DateTime expiresAt = GetExpiryTime(response.AccessToken);
 
-            return new KeycloakTokenSet(response.IdToken, response.AccessToken, response.RefreshToken, expiryTofetch);
+            return new KeycloakTokenSet(response.IdToken, response.AccessToken, response.RefreshToken, expiresAt);
         }
 
         private IObbetixHttpWebRequest CreateRequest(string authorityUrl, string entraToken)
