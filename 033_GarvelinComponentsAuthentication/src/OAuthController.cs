@@ -219,7 +219,7 @@ namespace Garvelin.Components.Authentication
             if (_isDisabled)
                 return false; // shutting down
 
-            bool retVal = false;
+            bool succeeded = false;
             try
             {
                 // Check for existing credentials
@@ -241,14 +241,14 @@ namespace Garvelin.Components.Authentication
                         null, nameof(ResetOAuthCredentials));
 
                     // If we get an exception on logout, we still cannot continue
-                    retVal = await service.Logout(credentials.IdentityToken, cancellationToken, credentials);
+                    succeeded = await service.Logout(credentials.IdentityToken, cancellationToken, credentials);
                     _logger.LogDebug(this, "OAuthController.ResetOAuthCredentials Credentials reset successful", 
                         null, nameof(ResetOAuthCredentials));
                 }
                 else
                 {
                     // Nothing to reset
-                    retVal = true;
+                    succeeded = true;
                 }
             }
             catch (InvalidOperationException ieex)
@@ -278,7 +278,7 @@ namespace Garvelin.Components.Authentication
                         null, nameof(ResetOAuthCredentials));
             }
             // False means either shutting down or that something failed; it does not tell which.
-            return retVal;
+            return succeeded;
         }
 
         /// <summary>
