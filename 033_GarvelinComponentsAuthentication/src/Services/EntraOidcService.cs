@@ -346,9 +346,7 @@ namespace Garvelin.Components.Authentication.Services
 
             // The cp1 capability set above lets the directory send claims challenges, which are
             // answered through CheckClaimsChallenge.
-            var clientApplication = builder.Build();
-
-            return clientApplication;
+            return builder.Build();
         }
 
         private object? ParentActivityOrWindowFunc() => _webBrowserParent.GetParentActivityOrWindowFunction();
