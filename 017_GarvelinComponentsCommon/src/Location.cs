@@ -661,7 +661,7 @@ namespace Garvelin.Components.Common
             // + 0.0083) = -0.125.
             double dResult = degrees;
             dResult = dResult + (minutes) / (60.0);
-            dResult = dResult + (double)(seconds) / 3600.0;
+            dResult = dResult + seconds / 3600.0;
             if (direction == CompassPoint.West || direction == CompassPoint.South)
             {
                 dResult = dResult * -1;
