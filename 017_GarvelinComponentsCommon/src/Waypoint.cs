@@ -223,7 +223,7 @@ namespace Garvelin.Components.Common
             toWaypoint._frequency = _frequency;
             toWaypoint.Latitude = Latitude;
             toWaypoint.Longitude = Longitude;
-            toWaypoint.AltitudeMetres = (float) AltitudeMetres;
+            toWaypoint.AltitudeMetres = AltitudeMetres;
             toWaypoint._pathOrder = _pathOrder;
             toWaypoint._type = _type;
             toWaypoint.HourlyFuelBurn = HourlyFuelBurn;
