@@ -83,12 +83,12 @@ namespace Garvelin.Components.Common
         /// </summary>
         public bool IsReachable()
         {
-            var r = true;
+            var reachable = true;
             if (_reachabilityGetter != null)
             {
                 try
                 {
-                    r = _reachabilityGetter();
+                    reachable = _reachabilityGetter();
                 }
                 catch (Exception ex)
                 {
@@ -96,7 +96,7 @@ namespace Garvelin.Components.Common
                 }
             }
             
-            return r;
+            return reachable;
         }
         
         /// <summary>
@@ -358,9 +358,9 @@ namespace Garvelin.Components.Common
             {
                 try
                 {
-                    var enc2 = Encoding.GetEncoding(encStr);
-                    if (enc2 != null)
-                        enc = enc2;
+                    var charsetEncoding = Encoding.GetEncoding(encStr);
+                    if (charsetEncoding != null)
+                        enc = charsetEncoding;
                 }
                 catch (Exception ex)
                 {
