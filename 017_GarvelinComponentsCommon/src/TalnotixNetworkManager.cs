@@ -491,25 +491,25 @@ namespace Garvelin.Components.Common
                 var first = true;
                 // Keys are appended raw while values are URL encoded, e.g. a=1 and b=x y give
                 // "a=1&b=x+y".
-                foreach (var s in nvc.AllKeys)
+                foreach (var key in nvc.AllKeys)
                 {
-                    var first2 = true;
-                    var v = nvc.GetValues(s);
-                    foreach (var v2 in v)
+                    var firstValue = true;
+                    var values = nvc.GetValues(key);
+                    foreach (var value in values)
                     {
                         // A key with more than one value throws ArgumentException rather than
                         // being sent twice.
-                        if (!first2)
-                            throw new ArgumentException("duplicate param: "+s);
+                        if (!firstValue)
+                            throw new ArgumentException("duplicate param: "+key);
 
                         if (!first) 
                             sb.Append("&");
-                        sb.Append(s);
+                        sb.Append(key);
                         sb.Append("=");
-                        sb.Append(HttpUtility.UrlEncode(v2));
+                        sb.Append(HttpUtility.UrlEncode(value));
 
                         first = false;
-                        first2 = false;
+                        firstValue = false;
                     }
                 }
 
