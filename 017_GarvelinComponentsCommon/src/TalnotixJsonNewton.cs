@@ -28,8 +28,7 @@ namespace Garvelin.Components.Common
             {
                 try
                 {
-                    var result = JsonConvert.DeserializeObject<T>(json);
-                    return result;
+                    return JsonConvert.DeserializeObject<T>(json);
                 }
                 catch (JsonReaderException exc)
                 {
