@@ -170,9 +170,7 @@ namespace Garvelin.Components.Common
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static double LonToProjection(double lon)
         {
-            double x = (lon + 180.0) / 360 * 262144;
-
-            return x;
+            return (lon + 180.0) / 360 * 262144;
         }
 
         /// <summary>
