@@ -625,9 +625,9 @@ namespace Garvelin.Components.Common
             // Works on the magnitude and reapplies the sign afterwards. 5130.5 / 100 = 51.305,
             // floor 51, remainder 30.5 minutes / 60 = 0.5083. Zero stays zero.
             int sign = Math.Sign(decimalMinutesValue);
-            double temp2 = (Math.Abs(decimalMinutesValue) / 100.0);
-            double degreesValue = Math.Floor(temp2);
-            double minutesValue = ((temp2 - degreesValue) * 100.0) / 60;
+            double degreesWithMinutes = (Math.Abs(decimalMinutesValue) / 100.0);
+            double degreesValue = Math.Floor(degreesWithMinutes);
+            double minutesValue = ((degreesWithMinutes - degreesValue) * 100.0) / 60;
             return (degreesValue + minutesValue) * sign;
         }
 
