@@ -78,7 +78,7 @@ namespace Garvelin.Components.Common
         /// <summary>
         /// Not normalised: 90 stores -90, and Degrees reads it as 270.
         /// </summary>
-        public Bearing Reciprocal => this - new Bearing(180, BearingUnit.Degrees);
+        public Bearing Reciprocal => this - Degrees180;
         #endregion
 
         #region Conversion functions
