@@ -220,7 +220,7 @@ namespace Garvelin.Components.Common
         public RouteData CalculateRouteData(Speed cruiseSpeed, Volume cruiseFuelBurn, TimeSpan startupTaxiTakeoffTime)
         {
             var totalDistMetres = 0f;
-            var totalHours = 0d; // use doubles here because the method depends on divison which yeilds different values when using floats and doubles
+            var totalSeconds = 0d; // use doubles here because the method depends on divison which yeilds different values when using floats and doubles
             var totalFuel = 0f; // use float here because this doesn't cause differences in the calcs either way
             for (var i = 1; i < Count; i++)
             {
@@ -229,13 +229,11 @@ namespace Garvelin.Components.Common
 
                 var rData = CalculateLegData(wp1, wp2, cruiseSpeed, cruiseFuelBurn, startupTaxiTakeoffTime);
                 totalDistMetres += rData.Distance.Metres;
-                // Despite its name, totalHours collects seconds, and line 216 converts them with
-                // FromSeconds.
-                totalHours += rData.Time.TotalSeconds;
+                totalSeconds += rData.Time.TotalSeconds;
                 totalFuel += rData.FuelConsumed.Litres;
             }
 
-            var routeTime = TimeSpan.FromSeconds(totalHours);
+            var routeTime = TimeSpan.FromSeconds(totalSeconds);
             var distance = Distance.FromMeters(totalDistMetres);
             var fuel = Volume.FromLitres(totalFuel);
 
@@ -267,7 +265,7 @@ namespace Garvelin.Components.Common
         public RouteData CalculateLegData(Waypoint waypointA, Waypoint waypointB, Speed cruiseSpeed, Volume cruiseFuelBurn, TimeSpan startupTaxiTakeoffTime)
         {
             var distanceMetres = 0f;
-            var hours = 0d; // use doubles here because the method depends on divison which yeilds different values when using floats and doubles
+            var seconds = 0d; // use doubles here because the method depends on divison which yeilds different values when using floats and doubles
             var fuel = 0f; // use floats here because it doesn't seem to matter
             var distance = CalculationService.DistanceBetween(waypointA.Location, waypointB.Location).Metres;
             distanceMetres += distance;
@@ -282,14 +280,14 @@ namespace Garvelin.Components.Common
                 if (IsUsingAdvancedTiming && waypointA.WaypointTime != null && waypointB.WaypointTime != null)
                 {
                     // With advanced timing, the leg time is the scheduled gap minus A's hold, and
-                    // line 261 adds the hold back. Example: a 10-minute gap with a 2-minute hold
+                    // the sum below adds the hold back. Example: a 10-minute gap with a 2-minute hold
                     // gives 8 minutes of travel, then 10 minutes in total.
                     var ts = waypointB.WaypointTime.Time - waypointA.WaypointTime.Time;
                     ts -= waypointA.HoldTime;
                     time = (float)(ts).TotalSeconds;
                 }
 
-                hours += time + (float)waypointA.HoldTime.TotalSeconds;
+                seconds += time + (float)waypointA.HoldTime.TotalSeconds;
                 var burn = waypointA.HourlyFuelBurn ?? cruiseFuelBurn;
                 var travelFuelConsumed = (float)(time / 3600) * burn.Litres;
                 var holdBurn = waypointA.HoldHourlyFuelBurn.Litres;
@@ -300,7 +298,7 @@ namespace Garvelin.Components.Common
                 fuel += travelFuelConsumed + holdFuelConsumed;
             }
 
-			var routeTime = TimeSpan.FromSeconds(hours);
+			var routeTime = TimeSpan.FromSeconds(seconds);
 			var fuelConsumed = Volume.FromLitres(fuel);
 
 			return new RouteData(routeTime, Distance.FromMeters(distanceMetres), fuelConsumed);
@@ -309,7 +307,7 @@ namespace Garvelin.Components.Common
         public RouteData GetRouteDataFromWaypointToWaypoint(int fromWaypointIndex, int toWaypointIndex, Speed cruiseSpeed, Volume cruiseFuelBurn, TimeSpan startupTaxiTakeoffTime)
         {
 			var totalDistMetres = 0f;
-			var totalHours = 0d; // use doubles here because the method depends on divison yeilds different values when using floats and doubles
+			var totalSeconds = 0d; // use doubles here because the method depends on divison yeilds different values when using floats and doubles
 			var totalFuel = 0f; // use float here because this doesn't cause differences in results
 			// Covers the legs that arrive at from+1 through to; for example from 2, to 5 sums legs
 			// 2→3, 3→4 and 4→5. If from is not below to, or the indices are out of range, the
@@ -322,11 +320,11 @@ namespace Garvelin.Components.Common
                 var routeTo = this[i];
                 RouteData rData = CalculateLegData(routeFrom, routeTo, cruiseSpeed, cruiseFuelBurn, startupTaxiTakeoffTime);
                 totalDistMetres += rData.Distance.Metres;
-                totalHours += rData.Time.TotalSeconds;
+                totalSeconds += rData.Time.TotalSeconds;
                 totalFuel += rData.FuelConsumed.Litres;
 				
             }
-			var routeTime = TimeSpan.FromSeconds(totalHours);
+			var routeTime = TimeSpan.FromSeconds(totalSeconds);
 			var distance = Distance.FromMeters(totalDistMetres);
 			var fuel = Volume.FromLitres(totalFuel);
 
@@ -347,7 +345,7 @@ namespace Garvelin.Components.Common
         public RouteData CalculateRouteDataToWaypoint(Waypoint wp, Speed cruiseSpeed, Volume cruiseFuelBurn, TimeSpan startupTaxiTakeoffTime)
         {
 			var totalDistMetres = 0f;
-			var totalHours = 0d; // use doubles here because the method depends on divison which yeilds different values when using floats and doubles
+			var totalSeconds = 0d; // use doubles here because the method depends on divison which yeilds different values when using floats and doubles
 			var totalFuel = 0f; // use float here because this doesn't cause differences in the calcs either way
 
 			// When wp is the first waypoint the result is zero. When wp is not in the route, every
@@ -362,14 +360,14 @@ namespace Garvelin.Components.Common
 
                 var routeData = CalculateLegData(wp1, wp2, cruiseSpeed, cruiseFuelBurn, startupTaxiTakeoffTime);
                 totalDistMetres += routeData.Distance.Metres;
-                totalHours += routeData.Time.TotalSeconds;
+                totalSeconds += routeData.Time.TotalSeconds;
                 totalFuel += routeData.FuelConsumed.Litres;
 				// The comparison uses ==, so it matches the same waypoint instance, not just an
 				// equal position.
 				if (wp2 == wp)
 					break;
             }
-			var routeTime = TimeSpan.FromSeconds(totalHours);
+			var routeTime = TimeSpan.FromSeconds(totalSeconds);
 			var distance = Distance.FromMeters(totalDistMetres);
 			var fuel = Volume.FromLitres(totalFuel);
            
@@ -391,7 +389,7 @@ namespace Garvelin.Components.Common
         public RouteData CalculateRouteDataRemainingFromWaypoint(Waypoint wp, Speed cruiseSpeed, Volume cruiseFuelBurn, TimeSpan startupTaxiTakeoffTime)
         {
             var totalDistMetres = 0f;
-            var totalHours = 0d; // use doubles here because the method depends on divison which yeilds different values when using floats and doubles
+            var totalSeconds = 0d; // use doubles here because the method depends on divison which yeilds different values when using floats and doubles
             var totalFuel = 0f; // use float here because this doesn't cause differences in the calcs either way
 			bool waypointFound = false;
             for (var i = 1; i < Count; i++)
@@ -405,11 +403,11 @@ namespace Garvelin.Components.Common
 					var wp2 = this[i];
 					var routeData = CalculateLegData(wp1, wp2, cruiseSpeed, cruiseFuelBurn, startupTaxiTakeoffTime);
 					totalDistMetres += routeData.Distance.Metres;
-					totalHours += routeData.Time.TotalSeconds;
+					totalSeconds += routeData.Time.TotalSeconds;
 					totalFuel += routeData.FuelConsumed.Litres;
 				}
 			}
-			var routeTime = TimeSpan.FromSeconds(totalHours);
+			var routeTime = TimeSpan.FromSeconds(totalSeconds);
 			var distance = Distance.FromMeters(totalDistMetres);
 			var fuel = Volume.FromLitres(totalFuel);
 
