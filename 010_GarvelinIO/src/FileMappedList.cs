@@ -182,17 +182,17 @@ namespace Garvelin.IO
         /// </summary>
         public void Sort(Comparison<T> comparer)
         {
-            using (var bufferHigh = File.Create(FileHelper.GetTempFileName(), 4096, FileOptions.DeleteOnClose))
-            using (var bufferLow = File.Create(FileHelper.GetTempFileName(), 4096, FileOptions.DeleteOnClose))
+            using (var bufferLower = File.Create(FileHelper.GetTempFileName(), 4096, FileOptions.DeleteOnClose))
+            using (var bufferHigher = File.Create(FileHelper.GetTempFileName(), 4096, FileOptions.DeleteOnClose))
             using (var bufferEqual = File.Create(FileHelper.GetTempFileName(), 4096, FileOptions.DeleteOnClose))
             {
-                // Despite the names, bufferHigh receives items comparing below the pivot and comes
-                // first, so the result is ascending by comparer.
-                Sort(comparer, 0, (int)(_stream.Length / SizeOfT), _stream, bufferHigh, bufferLow, bufferEqual);
+                // bufferLower receives items comparing below the pivot and comes first, so the
+                // result is ascending by comparer.
+                Sort(comparer, 0, (int)(_stream.Length / SizeOfT), _stream, bufferLower, bufferHigher, bufferEqual);
             }
         }
 
-        private static void Sort(Comparison<T> comparer, int startIndex, int count, [NotNull] FileStream dataStream, [NotNull] FileStream bufferHigh, [NotNull] FileStream bufferLow, FileStream bufferEqual)
+        private static void Sort(Comparison<T> comparer, int startIndex, int count, [NotNull] FileStream dataStream, [NotNull] FileStream bufferLower, [NotNull] FileStream bufferHigher, FileStream bufferEqual)
         {
             // Zero or one item is already sorted.
             if (count <= 1)
@@ -200,8 +200,8 @@ namespace Garvelin.IO
                 return;
             }
 
-            bufferHigh.SetLength(0);
-            bufferLow.SetLength(0);
+            bufferLower.SetLength(0);
+            bufferHigher.SetLength(0);
             bufferEqual.SetLength(0);
 
 
@@ -221,7 +221,7 @@ namespace Garvelin.IO
 
                 int compareResult = comparer(currentValue, pivot);
 
-                FileStream buffer = compareResult < 0 ? bufferHigh : bufferLow;
+                FileStream buffer = compareResult < 0 ? bufferLower : bufferHigher;
 
                 if(compareResult == 0)
                 {
@@ -243,7 +243,7 @@ namespace Garvelin.IO
 
                 int compareResult = comparer(currentValue, pivot);
 
-                FileStream buffer = compareResult < 0 ? bufferHigh : bufferLow;
+                FileStream buffer = compareResult < 0 ? bufferLower : bufferHigher;
 
                 if (compareResult == 0)
                 {
@@ -260,20 +260,20 @@ namespace Garvelin.IO
 
             // Order after copy: smaller items, pivot, equal items, larger items, all within the
             // original range.
-            StreamHelper.Copy(bufferHigh, dataStream);
+            StreamHelper.Copy(bufferLower, dataStream);
             StreamHelper.WriteBytes(dataStream, ValueTypeHelper.StructToBuffer(pivot));
             StreamHelper.Copy(bufferEqual, dataStream);
-            StreamHelper.Copy(bufferLow, dataStream);
+            StreamHelper.Copy(bufferHigher, dataStream);
 
             // Counts are read before recursion, which clears the shared buffers.
-            int highElemCount = (int)(bufferHigh.Length/SizeOfT);
-            int equalElemCount = (int)(bufferEqual.Length/SizeOfT);
-            int lowElemCount = (int)(bufferLow.Length/SizeOfT);
+            int lowerCount = (int)(bufferLower.Length/SizeOfT);
+            int equalCount = (int)(bufferEqual.Length/SizeOfT);
+            int higherCount = (int)(bufferHigher.Length/SizeOfT);
 
-            Sort(comparer, startIndex, highElemCount, dataStream, bufferHigh, bufferLow, bufferEqual);
+            Sort(comparer, startIndex, lowerCount, dataStream, bufferLower, bufferHigher, bufferEqual);
             // Equal items and the pivot are already in place, so only the larger group is sorted
             // next.
-            Sort(comparer, startIndex + highElemCount + 1 + equalElemCount, lowElemCount, dataStream, bufferHigh, bufferLow, bufferEqual);
+            Sort(comparer, startIndex + lowerCount + 1 + equalCount, higherCount, dataStream, bufferLower, bufferHigher, bufferEqual);
         }
 
         #endregion

@@ -166,25 +166,25 @@ namespace Garvelin.IO
         public void Sort(Comparison<T> comparer)
         {
             // Three buffers are reused and cleared at every recursion level.
-            using (var bufferHigh = new MemoryStream())
-            using (var bufferLow = new MemoryStream())
+            using (var bufferLower = new MemoryStream())
+            using (var bufferHigher = new MemoryStream())
             using (var bufferEqual = new MemoryStream())
             {
-                // bufferHigh takes items comparing below the pivot and is written first, so the
+                // bufferLower takes items comparing below the pivot and is written first, so the
                 // order is ascending.
-                Sort(comparer, 0, (int)(_stream.Length / SizeOfT), _stream, bufferHigh, bufferLow, bufferEqual);
+                Sort(comparer, 0, (int)(_stream.Length / SizeOfT), _stream, bufferLower, bufferHigher, bufferEqual);
             }
         }
 
-        private static void Sort(Comparison<T> comparer, int startIndex, int count, [NotNull] MemoryStream dataStream, [NotNull] MemoryStream bufferHigh, [NotNull] MemoryStream bufferLow, MemoryStream bufferEqual)
+        private static void Sort(Comparison<T> comparer, int startIndex, int count, [NotNull] MemoryStream dataStream, [NotNull] MemoryStream bufferLower, [NotNull] MemoryStream bufferHigher, MemoryStream bufferEqual)
         {
             if (count <= 1)
             {
                 return;
             }
 
-            bufferHigh.SetLength(0);
-            bufferLow.SetLength(0);
+            bufferLower.SetLength(0);
+            bufferHigher.SetLength(0);
             bufferEqual.SetLength(0);
 
 
@@ -204,7 +204,7 @@ namespace Garvelin.IO
 
                 int compareResult = comparer(currentValue, pivot);
 
-                MemoryStream buffer = compareResult < 0 ? bufferHigh : bufferLow;
+                MemoryStream buffer = compareResult < 0 ? bufferLower : bufferHigher;
 
                 if (compareResult == 0)
                 {
@@ -226,7 +226,7 @@ namespace Garvelin.IO
 
                 int compareResult = comparer(currentValue, pivot);
 
-                MemoryStream buffer = compareResult < 0 ? bufferHigh : bufferLow;
+                MemoryStream buffer = compareResult < 0 ? bufferLower : bufferHigher;
 
                 if (compareResult == 0)
                 {
@@ -242,19 +242,19 @@ namespace Garvelin.IO
             dataStream.Seek((long)startIndex * SizeOfT, SeekOrigin.Begin);
 
             // Range becomes: smaller items, pivot, equal items, larger items.
-            StreamHelper.Copy(bufferHigh, dataStream);
+            StreamHelper.Copy(bufferLower, dataStream);
             StreamHelper.WriteBytes(dataStream, ValueTypeHelper.StructToBuffer(pivot));
             StreamHelper.Copy(bufferEqual, dataStream);
-            StreamHelper.Copy(bufferLow, dataStream);
+            StreamHelper.Copy(bufferHigher, dataStream);
 
             // Counts are taken now because recursion clears the shared buffers.
-            int highElemCount = (int)(bufferHigh.Length / SizeOfT);
-            int equalElemCount = (int)(bufferEqual.Length / SizeOfT);
-            int lowElemCount = (int)(bufferLow.Length / SizeOfT);
+            int lowerCount = (int)(bufferLower.Length / SizeOfT);
+            int equalCount = (int)(bufferEqual.Length / SizeOfT);
+            int higherCount = (int)(bufferHigher.Length / SizeOfT);
 
-            Sort(comparer, startIndex, highElemCount, dataStream, bufferHigh, bufferLow, bufferEqual);
+            Sort(comparer, startIndex, lowerCount, dataStream, bufferLower, bufferHigher, bufferEqual);
             // Pivot and equal items are skipped; only the larger group is sorted next.
-            Sort(comparer, startIndex + highElemCount + 1 + equalElemCount, lowElemCount, dataStream, bufferHigh, bufferLow, bufferEqual);
+            Sort(comparer, startIndex + lowerCount + 1 + equalCount, higherCount, dataStream, bufferLower, bufferHigher, bufferEqual);
         }
 
         #endregion
