@@ -122,14 +122,14 @@ namespace PRITEDEX.Freedom.UI.Drawing
 					}
 					pixelCount++;
 				}
-				var indexByte2 = (ushort)(colorIndex.IndexOf(val) << (0x10 - this._indexShift));
-				var final2 = (ushort)(indexByte2 + pixelCount);
-				retWords[count++] = final2;
+				var lastIndexByte = (ushort)(colorIndex.IndexOf(val) << (0x10 - this._indexShift));
+				var lastWord = (ushort)(lastIndexByte + pixelCount);
+				retWords[count++] = lastWord;
 			}
-			var ret2 = new byte[count * 2];
-			System.Array.Copy(bytes, ret2, ret2.Length);
+			var trimmedBytes = new byte[count * 2];
+			System.Array.Copy(bytes, trimmedBytes, trimmedBytes.Length);
 
-			return ret2;
+			return trimmedBytes;
 		}
 
 		public override int RawSize
@@ -149,28 +149,28 @@ namespace PRITEDEX.Freedom.UI.Drawing
 		protected override unsafe void CopyToPointer(byte* pointer)
 		{
 			short* output = (short*)pointer;
-			fixed(byte* pamPtr = _compressedBytes)
+			fixed(byte* compressedPtr = _compressedBytes)
 			fixed(short* pLookup = _colorIndex)
 			{
-				ushort* pamPtr2 = (ushort*)pamPtr;
+				ushort* word = (ushort*)compressedPtr;
 				int length = _compressedBytes.Length >> 1;
 				int dShift = 16 - _indexShift;
 				ushort cmpMask = _countFilter;
-				ushort* pamPtr3 = pamPtr2 + length;
+				ushort* wordsEnd = word + length;
 				short* outputEnd = output + (Width * Height);
-				while(pamPtr2 < pamPtr3 && output < outputEnd)
+				while(word < wordsEnd && output < outputEnd)
 				{
-					short* pOutTo = output + (*pamPtr2 & cmpMask);
+					short* pOutTo = output + (*word & cmpMask);
 					if(pOutTo > outputEnd)
 					{
 						pOutTo = outputEnd;
 					}
-					short color = pLookup[(*pamPtr2 >> dShift)];
+					short color = pLookup[(*word >> dShift)];
 					do
 					{
 						*output++ = color;
 					} while(output < pOutTo);
-					pamPtr2++;
+					word++;
 				}
 			}
 		}
