@@ -10,7 +10,7 @@ namespace PRITEDEX.Freedom.UI.Drawing
 		{
 			var bytes = new byte[bmp.Width * bmp.Height * bmp.BytesPerPixel];
 
-			Marshal.Copy((IntPtr)bmp.PointerToBytes.ToPointer(), bytes, 0, bytes.Length);
+			Marshal.Copy(bmp.PointerToBytes, bytes, 0, bytes.Length);
 			var h = new HuffmanEncoder(bytes);
 
 			_data = h.Encode();

@@ -150,7 +150,7 @@ namespace PRITEDEX.Freedom.UI.Drawing
                     throw new ArgumentException("Image must be 16bpp");
                 }
 
-                short* p = (short*)(void*)(IntPtr)bitmap.PointerToBytes;
+                short* p = (short*)(void*)bitmap.PointerToBytes;
                 int length = bitmap.Width * bitmap.Height;
                 int collectibleColours = 0;
                 List<ColourInfo> colourList;
@@ -565,14 +565,14 @@ namespace PRITEDEX.Freedom.UI.Drawing
         {
             // XRGB 1555 to ARGB 8888
             uint argb8888 = (uint)rgb1555;
-            uint r = (uint)(argb8888 >> 10) & 0x1F;
-            uint g = (uint)(argb8888 >> 5) & 0x1F;
-            uint b = (uint)(argb8888) & 0x1F;
+            uint r = (argb8888 >> 10) & 0x1F;
+            uint g = (argb8888 >> 5) & 0x1F;
+            uint b = argb8888 & 0x1F;
             // Restore reduced precision
             r = r << 3 | r >> 2;
             g = g << 3 | g >> 2;
             b = b << 3 | b >> 2;
-            return unchecked((uint)(int)0xFF000000) | r << 16 | g << 8 | b;
+            return 0xFF000000 | r << 16 | g << 8 | b;
         }
 
         /// <summary>
