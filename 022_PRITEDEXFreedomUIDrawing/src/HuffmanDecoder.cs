@@ -58,10 +58,10 @@ namespace PRITEDEX.Freedom.UI.Drawing
 		private static unsafe void Decode(LightHuffmanNode root, short* shortPtr, int lengthBits,
 			short* uncompressedShortPtr)
 		{
-			var num = lengthBits >> 4;
+			var wholeWords = lengthBits >> 4;
 			var current = root;
 
-			for(var i = 0; i < num; i++)
+			for(var i = 0; i < wholeWords; i++)
 			{
 				var val = *shortPtr++;
 				current = current.Branches[((val >> 15) & 1)];

@@ -45,8 +45,8 @@ namespace PRITEDEX.Freedom.UI.Drawing
 		{
 			get
 			{
-				var i = Width * Height * BytesPerPixel;
-				return 1.25f + ((float)_dataLength) / i;
+				var uncompressedLength = Width * Height * BytesPerPixel;
+				return 1.25f + ((float)_dataLength) / uncompressedLength;
 			}
 		}
 	}
