@@ -90,7 +90,6 @@ namespace PRITEDEX.Freedom.UI.Drawing
                     while (rowOffset < endRowOffset)
                     {
                         Marshal.Copy(this._bytes, rowOffset, (IntPtr)(pDest + y), copyWidth);
-                        Marshal.Copy(this._bytes, rowOffset, (IntPtr)(pDest + y), copyWidth);
 
                         rowOffset += srcRowSkipBytes;
                         y += destRowSkipBytes;
