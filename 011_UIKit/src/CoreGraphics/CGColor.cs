@@ -14,7 +14,7 @@ namespace CoreGraphics
 		private nfloat[] _components;
 		private CGColorSpace patternColorSpace;
 		private CGPattern pattern;
-		private nfloat[] p;
+		private nfloat[] patternComponents;
 		private CGColor backgroundColour;
 		private nfloat alpha;
 		#endregion
@@ -44,11 +44,11 @@ namespace CoreGraphics
 		/// Sets no components, so Red, Green, Blue, Alpha and ToGdiColour throw for colours built
 		/// this way.
 		/// </summary>
-		public CGColor(CGColorSpace patternColorSpace, CGPattern pattern, nfloat[] p)
+		public CGColor(CGColorSpace patternColorSpace, CGPattern pattern, nfloat[] patternComponents)
 		{
 			this.patternColorSpace = patternColorSpace;
 			this.pattern = pattern;
-			this.p = p;
+			this.patternComponents = patternComponents;
 		}
 		public CGColor(CGColor backgroundColour, nfloat alpha)
 		{

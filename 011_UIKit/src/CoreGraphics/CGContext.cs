@@ -328,7 +328,7 @@ namespace CoreGraphics
             }
         }
 
-        public void FillEllipseInRect(CGRect rectangleF)
+        public void FillEllipseInRect(CGRect rect)
         {
             if (_currentState.Pattern != null)
             {
@@ -336,7 +336,7 @@ namespace CoreGraphics
                 // own accumulated path.
                 using (var p = new GraphicsPath())
                 {
-                    p.AddEllipse((RectangleF) rectangleF);
+                    p.AddEllipse((RectangleF) rect);
                     _currentState.Pattern.FillPattern(this, p);
                     FillPath();
                 }                
@@ -345,7 +345,7 @@ namespace CoreGraphics
             {
                 using (var brush = new SolidBrush(_currentState.FillColor.ToGdiColour()))
                 {
-                    _graphics.FillEllipse(brush, (RectangleF) rectangleF);
+                    _graphics.FillEllipse(brush, (RectangleF) rect);
                 }
             }
         }
@@ -373,11 +373,11 @@ namespace CoreGraphics
 	    /// <summary>
 	    /// ResetClip removes every clip afterwards, including one that was active before this call.
 	    /// </summary>
-	    public void ClearRect(CGRect rectangleF)
+	    public void ClearRect(CGRect rect)
         {
             using (var path = new GraphicsPath())
             {
-                path.AddRectangle((RectangleF) rectangleF);
+                path.AddRectangle((RectangleF) rect);
                 _graphics.SetClip(path);
                 _graphics.Clear(Color.Transparent);
 				_graphics.ResetClip();
@@ -388,10 +388,10 @@ namespace CoreGraphics
 	    /// The array is kept by reference, and its lengths are in user units. A null array switches
 	    /// back to solid strokes.
 	    /// </summary>
-	    public void SetLineDash(nfloat p1, nfloat[] p2)
+	    public void SetLineDash(nfloat phase, nfloat[] lengths)
 	    {
-            _currentState.StrokePenDashPhase = p1;
-            _currentState.StrokePenDashLengths = p2;
+            _currentState.StrokePenDashPhase = phase;
+            _currentState.StrokePenDashLengths = lengths;
         }
 
 	    /// <summary>
@@ -414,7 +414,7 @@ namespace CoreGraphics
             return new SolidBrush(_currentState.FillColor.ToGdiColour());
         }
 
-        public void SetPatternPhase(CGSize sizeF)
+        public void SetPatternPhase(CGSize phase)
         {
             
         }
@@ -425,7 +425,7 @@ namespace CoreGraphics
         }
 
         [Obsolete]
-        public void SetFontSize(float p)
+        public void SetFontSize(float size)
         {
         }
 
@@ -459,12 +459,12 @@ namespace CoreGraphics
             _path.AddRect(r);
         }
 
-        public void SetLineCap(CGLineCap cGLineCap)
+        public void SetLineCap(CGLineCap cap)
         {
             
         }
 
-        public void SetFillPattern(CGPattern pattern, nfloat[] p)
+        public void SetFillPattern(CGPattern pattern, nfloat[] components)
         {
             _currentState.Pattern = pattern;
         }
@@ -476,7 +476,7 @@ namespace CoreGraphics
 
         public CGPoint TextPosition { get; set; }
 
-        public void SetLineJoin(CGLineJoin cGLineJoin)
+        public void SetLineJoin(CGLineJoin join)
         {
             
         }
@@ -494,7 +494,7 @@ namespace CoreGraphics
             SetFillColor(components[0],components[1],components[2],components[3]);
         }
 
-		public void SetLineDash(nfloat p1, nfloat[] p2, int p3)
+		public void SetLineDash(nfloat phase, nfloat[] lengths, int count)
 		{
 
 		}

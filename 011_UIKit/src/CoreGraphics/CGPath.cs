@@ -166,10 +166,10 @@ namespace CoreGraphics
 		    _currentPath.AddEllipse(rect);
         }
 
-	    public static CGPath FromRoundedRect(CGRect rectangleF, nfloat width, nfloat height)
+	    public static CGPath FromRoundedRect(CGRect rect, nfloat width, nfloat height)
 	    {
             var p = new CGPath();
-		    CreateRoundedRect(p._currentPath, (float) rectangleF.X,(float) rectangleF.Y, (float) rectangleF.Width, (float) rectangleF.Height, (float) height);
+		    CreateRoundedRect(p._currentPath, (float) rect.X,(float) rect.Y, (float) rect.Width, (float) rect.Height, (float) height);
 		    return p;
 	    }
 

@@ -20,7 +20,7 @@ namespace Foundation
 		/// The second argument is ignored. On failure err carries the exception and nothing is
 		/// thrown.
 		/// </summary>
-		public void Save (string filename, bool p, out NSError err)
+		public void Save (string filename, bool auxiliaryFile, out NSError err)
 		{
 			try
 			{

@@ -42,17 +42,17 @@ namespace UIKit
             UIGraphics.GetCurrentContext().DrawImage(rect, _image);
         }
 
-        public void Draw(CGPoint pointF)
+        public void Draw(CGPoint point)
         {
-            UIGraphics.GetCurrentContext().DrawImage(new CGRect((CGPoint)pointF, this.Size), _image);
+            UIGraphics.GetCurrentContext().DrawImage(new CGRect(point, this.Size), _image);
         }
 
         /// <summary>
         /// Blend mode and scale are ignored; the image is drawn at its natural size.
         /// </summary>
-        public void Draw(CGPoint pointF, CGBlendMode cGBlendMode, float scale)
+        public void Draw(CGPoint point, CGBlendMode blendMode, float scale)
         {
-            UIGraphics.GetCurrentContext().DrawImage(new CGRect((CGPoint)pointF, this.Size), _image);
+            UIGraphics.GetCurrentContext().DrawImage(new CGRect(point, this.Size), _image);
         }
 
         public static UIImage FromBundle(string path)

@@ -8,15 +8,15 @@ namespace UIKit
     {
         public bool ApportionsSegmentWidthsByContent { get; set; }
 
-        public UISegmentedControl(CGRect rectangleF)
+        public UISegmentedControl(CGRect frame)
         {
-            this.Frame = rectangleF;
+            this.Frame = frame;
         }
 
         /// <summary>
         /// Does nothing; segments are not stored.
         /// </summary>
-        public void InsertSegment(string p1, int i, bool p2)
+        public void InsertSegment(string title, int position, bool animated)
         {
         }
 
