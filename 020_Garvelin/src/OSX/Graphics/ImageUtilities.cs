@@ -52,7 +52,7 @@ namespace Garvelin.OSX.Graphics
                     new[]{0f,   0f,    0f,    0, 1}});
             
 
-            var bitmap = (System.Drawing.Bitmap)(object)sourceImage.Image;
+            var bitmap = (System.Drawing.Bitmap)sourceImage.Image;
 
             var ia = new ImageAttributes();
             ia.SetColorMatrix(greyMatrix); //Set the Color Matrix for the ImageAttributes
@@ -88,7 +88,7 @@ namespace Garvelin.OSX.Graphics
                     new[]{0f,   0f,    0f,    0, 1}});
 
 
-            var bitmap = (System.Drawing.Bitmap)(object)sourceImage.Image;
+            var bitmap = (System.Drawing.Bitmap)sourceImage.Image;
 
             var ia = new ImageAttributes();
 
@@ -184,7 +184,7 @@ namespace Garvelin.OSX.Graphics
             // ColorTint takes blue, green, red in that order, hence the swapped arguments. The 0
             // to 1 fractions are scaled to 0 to 255. Any pixel with alpha above 0 takes the colour
             // and keeps its alpha, so soft edges stay soft.
-            return new UIImage(new Image(ColorTint((Bitmap)(object)cGImage.Image, b * 255, g * 255, r * 255,
+            return new UIImage(new Image(ColorTint((Bitmap)cGImage.Image, b * 255, g * 255, r * 255,
                              (ra, ga, ba, aa) => aa > 0)));
         }
 
@@ -220,7 +220,7 @@ namespace Garvelin.OSX.Graphics
 		/// </summary>
 		public static UIImage DropShadow(UIImage image, float scale)
 		{
-			var result = DropShadowHelper.CreateShadow((Bitmap)(object)image.CGImage.Image, 1, 0.75f);
+			var result = DropShadowHelper.CreateShadow((Bitmap)image.CGImage.Image, 1, 0.75f);
 			using (var gfx = System.Drawing.Graphics.FromImage(result))
 			{
 				gfx.DrawImageUnscaled(image.CGImage.Image, 0, 0);
