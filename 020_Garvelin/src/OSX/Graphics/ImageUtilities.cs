@@ -179,12 +179,12 @@ namespace Garvelin.OSX.Graphics
 			return icon;
 		}
 
-        public static UIImage ColourMatrix2(Image cGImage, float r, float g, float b, float scale)
+        public static UIImage ColourMatrix2(Image sourceImage, float r, float g, float b, float scale)
         {
             // ColorTint takes blue, green, red in that order, hence the swapped arguments. The 0
             // to 1 fractions are scaled to 0 to 255. Any pixel with alpha above 0 takes the colour
             // and keeps its alpha, so soft edges stay soft.
-            return new UIImage(new Image(ColorTint((Bitmap)cGImage.Image, b * 255, g * 255, r * 255,
+            return new UIImage(new Image(ColorTint((Bitmap)sourceImage.Image, b * 255, g * 255, r * 255,
                              (ra, ga, ba, aa) => aa > 0)));
         }
 
@@ -401,8 +401,8 @@ namespace Garvelin.OSX.Graphics
                     context.SetFillColor(0.9f, 1, 1, 1);
                 }
 
-                var size2 = CoreGraphicsHelper.MeasureBoldString(context, 24, number);
-                var oldHeight = size2.Height;
+                var textSize = CoreGraphicsHelper.MeasureBoldString(context, 24, number);
+                var oldHeight = textSize.Height;
 
                 using (new CoreGraphicsTextTransform(context, oldHeight))
                 {
