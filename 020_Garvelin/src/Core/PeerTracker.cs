@@ -487,19 +487,19 @@ namespace Garvelin.Core
         {
             get
             {
-                int num = 0;
+                int connected = 0;
                 lock (this)
                 {
                     foreach (TrackedPeerInfo tpi in _trackedPeers.Values)
                     {
                         if (!tpi.IsDead && !tpi.IsObsolete)
                         {
-                            ++num;
+                            ++connected;
                         }
                     }
                 }
 
-                return num;
+                return connected;
             }
         }
 
