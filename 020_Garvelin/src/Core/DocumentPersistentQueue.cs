@@ -75,8 +75,7 @@ namespace Garvelin.Core
         {
             // The enumeration is lazy, so a Document is built only as the caller walks the queue.
             var toConvert = _persistentQueue.Select(i => TranslateBack(i));
-            var queue = toConvert.GetEnumerator();
-            return queue;
+            return toConvert.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator() => this.GetEnumerator();

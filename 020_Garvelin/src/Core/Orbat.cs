@@ -137,8 +137,7 @@ namespace Garvelin.Core
         public OrbatForce GetForce(byte forceType)
         {
             // Compares the enum's integer value with the byte.
-            var force = Forces.Where(f => (int)f.Type == forceType).FirstOrDefault();
-            return force;
+            return Forces.Where(f => (int)f.Type == forceType).FirstOrDefault();
         }
 
         public List<OrbatGroup> GetGroups()
