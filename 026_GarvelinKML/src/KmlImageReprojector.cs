@@ -42,13 +42,13 @@ namespace Garvelin.KML
             // Holds the decoded source as 4-byte RGBA pixels. The second buffer receives the
             // reprojected rows in the same layout.
             var bytes = new byte[image.Width * image.Height * 4];
-            var bytes2 = new byte[image.Width * image.Height * 4];
+            var reprojectedBytes = new byte[image.Width * image.Height * 4];
 
             using (var colorSpace = CGColorSpace.CreateDeviceRGB())
             {
                 using (var context = new CGBitmapContext(bytes, image.Width, image.Height, 8, 4*image.Width, colorSpace, CGBitmapFlags.PremultipliedLast | CGBitmapFlags.ByteOrder32Big))
                 {
-                    using(var context2 = new CGBitmapContext(bytes2, image.Width, image.Height, 8, 4*image.Width, colorSpace, CGBitmapFlags.PremultipliedLast | CGBitmapFlags.ByteOrder32Big))
+                    using(var reprojectedContext = new CGBitmapContext(reprojectedBytes, image.Width, image.Height, 8, 4*image.Width, colorSpace, CGBitmapFlags.PremultipliedLast | CGBitmapFlags.ByteOrder32Big))
                     {
                         context.DrawImage(new CGRect(0, 0, image.Width, image.Height), image);
 
@@ -69,19 +69,19 @@ namespace Garvelin.KML
 
                         float lat = topLatitude;
 
-                        fixed (byte* _data1 = bytes)
+                        fixed (byte* sourceBytesPtr = bytes)
                         {
-                            fixed (byte* _data2 = bytes2)
+                            fixed (byte* reprojectedBytesPtr = reprojectedBytes)
                             {
-                                var data1 = (int*)_data1;
-                                var data2 = (int*)_data2;
+                                var sourcePixel = (int*)sourceBytesPtr;
+                                var reprojectedPixels = (int*)reprojectedBytesPtr;
                                 int lasty = 0;
                                 int position = 0;
                                 for (int y = 0; y < height; y++)
                                 {
-                                    // v marks the end of the current source row, so the inner loop
-                                    // copies exactly one row.
-                                    var v = data1 + width;
+                                    // sourceRowEnd marks the end of the current source row, so the
+                                    // inner loop copies exactly one row.
+                                    var sourceRowEnd = sourcePixel + width;
                                     double lat2M = SphericalMercator.LatToProjection(lat);
                                     // This is the destination row where this source latitude lands
                                     // after projection. Mercator stretches rows unevenly, so y2
@@ -97,7 +97,7 @@ namespace Garvelin.KML
                                     for (int ay = lasty; ay <= y2; ay++)
                                     {
                                         float lon = leftLongitude;
-                                        for (; data1 < v; data1++)
+                                        for (; sourcePixel < sourceRowEnd; sourcePixel++)
                                         {
                                             double lon2M = SphericalMercator.LonToProjection(lon) - topLeftM.X;
                                             // Longitude maps linearly in Mercator, but x is still
@@ -105,16 +105,16 @@ namespace Garvelin.KML
                                             // column index.
                                             float x = (float)lon2M / widthM * width;
 
-                                            data2[ay * width + (int)x] = *data1;
+                                            reprojectedPixels[ay * width + (int)x] = *sourcePixel;
                                             lon += deltaLon;
                                         }
                                         // Rewinds to the start of the source row, so the next
                                         // destination row repeats it.
-                                        data1 -= width;
+                                        sourcePixel -= width;
                                     }
                                     // Only here does the source pointer advance to the next row,
                                     // after all repeats are written.
-                                    data1 += width;
+                                    sourcePixel += width;
                                     lat -= deltaLat;
                                     position += width;
                                     // The next source row starts filling just below the rows
@@ -124,7 +124,7 @@ namespace Garvelin.KML
                             }
                         }
                         bytes = null;
-                        return new UIImage(context2.ToImage());
+                        return new UIImage(reprojectedContext.ToImage());
                     }
                 }
             }
