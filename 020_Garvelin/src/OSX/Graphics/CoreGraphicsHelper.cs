@@ -103,7 +103,7 @@ namespace Garvelin.OSX.Graphics
 			var fontSize = f.GetHeight(graphics);
 			float CORRECTION = fontSize / 6f;
 
-			PointF pText = new PointF((float)((float)point.X - CORRECTION), (float)((float)point.Y - CORRECTION/2f));
+			PointF pText = new PointF((float)point.X - CORRECTION, (float)point.Y - CORRECTION/2f);
 
 			using (var b = new SolidBrush(colour))
 			{

@@ -283,7 +283,7 @@ namespace Garvelin.Desktop.MapEngine.NewEngine
                     // frame, so the next frame starts from the untransformed graphics.
                     var gState = graphics.Save();
                     graphics.TranslateTransform(point.X, point.Y);
-                    graphics.RotateTransform((float)georefVideoImage.ImageRotation * 180f / (float)Math.PI);
+                    graphics.RotateTransform(georefVideoImage.ImageRotation * 180f / (float)Math.PI);
                     graphics.ScaleTransform(coordinateConverter.Scale * 64f, coordinateConverter.Scale * 64f);
                     // The image is drawn centred on the origin, so the rotation turns it about its
                     // own centre.
@@ -436,8 +436,8 @@ namespace Garvelin.Desktop.MapEngine.NewEngine
 
                 _activeApproachPlate = value;
 
-                var topLeftPixel = _chartManager.LatitudeLongitudeToPixelF(value.ApproachPlateInfo.TopLatitude, (double)value.ApproachPlateInfo.LeftLongitude, true);
-                var bottomRightPixel = _chartManager.LatitudeLongitudeToPixelF(value.ApproachPlateInfo.BottomLatitude, (double)value.ApproachPlateInfo.RightLongitude, true);
+                var topLeftPixel = _chartManager.LatitudeLongitudeToPixelF(value.ApproachPlateInfo.TopLatitude, value.ApproachPlateInfo.LeftLongitude, true);
+                var bottomRightPixel = _chartManager.LatitudeLongitudeToPixelF(value.ApproachPlateInfo.BottomLatitude, value.ApproachPlateInfo.RightLongitude, true);
 
                 _activeApproachPlateGlobalPixelBounds = new RectangleF(topLeftPixel, new SizeF(bottomRightPixel.X - topLeftPixel.X, bottomRightPixel.Y - topLeftPixel.Y));
 
@@ -568,9 +568,9 @@ namespace Garvelin.Desktop.MapEngine.NewEngine
             // stays under the cursor.
             PointF mouseWorldLocation = ScreenToWorld(mouseLocation);
             if (zoomIn)
-                Scale += Scale * (float)(float)DisplaySettings.Current.MouseZoomMultiplier;
+                Scale += Scale * (float)DisplaySettings.Current.MouseZoomMultiplier;
             else
-                Scale = Math.Max(MIN_ZOOM, Scale - Scale * (float)(float)DisplaySettings.Current.MouseZoomMultiplier);
+                Scale = Math.Max(MIN_ZOOM, Scale - Scale * (float)DisplaySettings.Current.MouseZoomMultiplier);
 
             Scale = Math.Min(MAX_ZOOM, Scale);
 
