@@ -1656,11 +1656,11 @@ namespace Garvelin.Core
                     if (doc.Status == DocumentStatus.UploadFailed || doc.Status == DocumentStatus.NotUploaded)
                     {
                         //Only Upload the file if it's a geofence or if the user owns it
-                        bool condition1 = string.Equals(doc.Category, "Geofences", StringComparison.OrdinalIgnoreCase);
+                        bool isGeofence = string.Equals(doc.Category, "Geofences", StringComparison.OrdinalIgnoreCase);
                         // SharedBy empty or equal to the current user (any case) counts as the
                         // user's own document.
-                        bool condition2 = (string.IsNullOrEmpty(doc.SharedBy) || (string.Equals(doc.SharedBy, _settingsManager.Username, StringComparison.CurrentCultureIgnoreCase)));
-                        if (condition1 || condition2)
+                        bool isOwnDocument = (string.IsNullOrEmpty(doc.SharedBy) || (string.Equals(doc.SharedBy, _settingsManager.Username, StringComparison.CurrentCultureIgnoreCase)));
+                        if (isGeofence || isOwnDocument)
                         {
                             if (doc.Category == "SubscriptionDocuments" || Path.GetExtension(doc.FileName).ToLower() == ".tmp")
                             {
