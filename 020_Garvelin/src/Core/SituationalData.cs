@@ -203,8 +203,8 @@ namespace Garvelin.Core
                     break;
                 case ThunderCloud.LiveComms.CommsPacket.PacketType.DeleteMeasure:
                     Console.WriteLine("Got DeleteMeasure update");
-                    var nkt = pkt as ThunderCloud.LiveComms.CommsPacket.AwesControlMeasureDeletePacket;
-                    DeleteControlMeasures(nkt.PlanId);
+                    var deletePacket = pkt as ThunderCloud.LiveComms.CommsPacket.AwesControlMeasureDeletePacket;
+                    DeleteControlMeasures(deletePacket.PlanId);
                     break;
                 case ThunderCloud.LiveComms.CommsPacket.PacketType.IndirectFire:
                     Console.WriteLine("Got IndirectFire update");
