@@ -464,9 +464,9 @@ namespace PRITEDEX.Freedom.UI.Drawing
 
         public virtual NativeBitmap ToNativeBitmap(bool reverseLineOrder)
         {
-            NativeBitmap cmb = NativeBitmap.FromScreen(Width, Height);
-            CopyToImage(cmb, reverseLineOrder);
-            return cmb;
+            NativeBitmap bitmap = NativeBitmap.FromScreen(Width, Height);
+            CopyToImage(bitmap, reverseLineOrder);
+            return bitmap;
         }
 
         public virtual float CompressionThresholdMultiplier

@@ -61,26 +61,26 @@ namespace Garvelin.Core
                         if (e.ReadFromText(lines[i]))
                         {
 
-                            var fce = GetForce(e.Force);
-                            if (fce == null)
+                            var force = GetForce(e.Force);
+                            if (force == null)
                             {
                                 // A force is created the first time its name appears, typed by the
                                 // forceType passed in for the whole file.
-                                fce = new OrbatForce(e.Force, forceType);
-                                Forces.Add(fce);
+                                force = new OrbatForce(e.Force, forceType);
+                                Forces.Add(force);
                             }
                             // Players attach to a group already in the force, so their group row
                             // must come earlier in the file.
                             if (e.IsPlayer)
                             {
                                 OrbatManager.Instance.UpdateEntityDisId(e);
-                                fce.AddPlayer(e);
+                                force.AddPlayer(e);
                             }
                             else
                             {
                                 // A row that fails to parse marks the load failed, but the rows
                                 // already added stay.
-                                fce.AddGroup(e);
+                                force.AddGroup(e);
                             }
                         }
                         else

@@ -379,20 +379,20 @@ namespace Garvelin.Core
 		/// </summary>
 		public void PlayerDisconnected(int id)
 		{
-			TrackedPeerInfo po = null;
+			TrackedPeerInfo peer = null;
 			lock (this)
 			{
 				if (_trackedPeers.ContainsKey(id))
 				{
-					po = _trackedPeers[id];
+					peer = _trackedPeers[id];
 				}
 			}
-			if (po != null)
+			if (peer != null)
 			{
-				po.IsObsolete = true;
+				peer.IsObsolete = true;
 				if (PeerWasRemoved != null)
 				{
-					PeerWasRemoved(this, new EventArgs<TrackedPeerInfo>(po));
+					PeerWasRemoved(this, new EventArgs<TrackedPeerInfo>(peer));
 				}
 			}
 		}
