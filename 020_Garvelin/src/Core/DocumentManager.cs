@@ -1027,14 +1027,14 @@ namespace Garvelin.Core
         {
             var fileName = Path.GetFileName(localFile?.FullPath);
             if (string.IsNullOrEmpty(fileName) ||
-                !fileName.EndsWith(".geofence.xml", StringComparison.OrdinalIgnoreCase))
+                !fileName.EndsWith(Geofence.FileExtension, StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }
 
             // Example: "3f2504e0-4f89-11d3-9a0c-0305e82c3301.geofence.xml" gives a GUID part that
             // parses, so the method returns true.
-            var geofenceIdPart = fileName.Substring(0, fileName.Length - ".geofence.xml".Length);
+            var geofenceIdPart = fileName.Substring(0, fileName.Length - Geofence.FileExtension.Length);
             return Guid.TryParse(geofenceIdPart, out _);
         }
 
