@@ -469,7 +469,7 @@ namespace Garvelin.KML
 				try
 				{
 					// Each icon fetch is cancelled after 7 seconds.
-					var nstoken = new CancellationTokenSource(TimeSpan.FromMilliseconds(7000));
+					var timeout = new CancellationTokenSource(TimeSpan.FromMilliseconds(7000));
 					if (url.ToLower().StartsWith("http://"))
 					{
                         url = url.ToLower().Replace("http://", "https://");
@@ -477,7 +477,7 @@ namespace Garvelin.KML
 					var request = _webClient.CreateRequest(url, null);
 					request.Method = "GET";
 					request.AddHeader("User-Agent", "GoogleEarth/5.1.3533.1731(X11;Linux (2.6.31.0);en-US;kml:2.2;client:Free;type:default)");
-					var bytes = await _webClient.SendRequest(request, nstoken.Token, null).ConfigureAwait(false);
+					var bytes = await _webClient.SendRequest(request, timeout.Token, null).ConfigureAwait(false);
 					var img = new UIImage(Foundation.NSData.FromArray(bytes));
 
 					if (postDownloadAction != null)
