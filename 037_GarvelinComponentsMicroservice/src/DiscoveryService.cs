@@ -119,8 +119,8 @@ namespace Garvelin.Components.Microservice
                 // IsReady is still set even if nothing was cached.
                 if (_microserviceConfigCache.Count == 0)
                 {
-                    var configDTOs = await GetMicroserviceConfigs(cancellationToken);
-                    foreach (var config in configDTOs)
+                    var configs = await GetMicroserviceConfigs(cancellationToken);
+                    foreach (var config in configs)
                     {
                         // Names compare case-insensitively, and the first config for a name wins.
                         if (!_microserviceConfigCache.ContainsKey(config.Name.ToLowerInvariant()))
@@ -227,7 +227,7 @@ namespace Garvelin.Components.Microservice
             // Call service-discovery to query list of resolved endpoints. We want it always
             // to throw exception on errors to avoid hiding of network issues or service failures.
             var response = _networkManager.SendRequest(discoveryServiceUrl, null, HttpMethod.Get, 
-                (flag) => { return Task.Run(() => GetLegacyAuthHolder(cancellationToken)).ConfigureAwait(false).GetAwaiter().GetResult(); });
+                (forceRefresh) => { return Task.Run(() => GetLegacyAuthHolder(cancellationToken)).ConfigureAwait(false).GetAwaiter().GetResult(); });
             if (string.IsNullOrEmpty(response))
             {
                 _logger.LogError<DiscoveryService>("Failed to get microservice configs due to unexpected response from discovery service", null, nameof(GetMicroserviceConfigs));
