@@ -91,7 +91,7 @@ namespace Garvelin.ThunderCloud.Client
 
 					// The altitude is narrowed to short before widening to float; values above
 					// 32767 come out negative.
-					var peerUpdate = new PeerUpdateData(peer.UserId, peer.Latitude, peer.Longitude, (short)peer.Altitude, peer.Heading, peer.SpeedMetresPerSecond, (int)peer.Colour);
+					var peerUpdate = new PeerUpdateData(peer.UserId, peer.Latitude, peer.Longitude, (short)peer.Altitude, peer.Heading, peer.SpeedMetresPerSecond, peer.Colour);
 					_peerLocationUpdateReceiver.PeerLocationUpdated( peerUpdate);
 					break;
 				case CommsPacket.PacketType.GarvelinTrackerLocation:
