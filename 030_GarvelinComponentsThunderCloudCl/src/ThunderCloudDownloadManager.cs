@@ -156,7 +156,7 @@ namespace Garvelin.Components.ThunderCloud.Client
                 // opening the stream failed.
                 if (info != null)
                 {
-                    var info2 =
+                    var fileDetails =
                        $"Exists: {info.Exists}\n" +
                        $"Read Only: {info.IsReadOnly}\n" +
                        $"Attributes: {info.Attributes}\n" +
@@ -165,7 +165,7 @@ namespace Garvelin.Components.ThunderCloud.Client
                        $"Last Write Time: {info.LastWriteTime}\n" +
                        $"Size: {info.Length} bytes\n";
 
-                    _logger.LogInformation<ThunderCloudDownloadManager>(info2, null, "GetMd5HashFromFile");
+                    _logger.LogInformation<ThunderCloudDownloadManager>(fileDetails, null, "GetMd5HashFromFile");
                 }
 
                 return string.Empty;
@@ -188,12 +188,12 @@ namespace Garvelin.Components.ThunderCloud.Client
                 if (_queuedDownloads.Contains(download))
                 {
                     // sadly we can't simply remove - we can only dequeue - remove all - and add all except...
-                    var tmp = _queuedDownloads.ToList();
+                    var remaining = _queuedDownloads.ToList();
                     // Rebuilding keeps the remaining items in their original order.
-                    if (tmp.Remove(download))
+                    if (remaining.Remove(download))
                     {
                         _queuedDownloads.Clear();
-                        foreach (var d in tmp)
+                        foreach (var d in remaining)
                             _queuedDownloads.Enqueue(d);
                     }
                 }
