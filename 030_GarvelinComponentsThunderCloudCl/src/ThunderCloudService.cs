@@ -1146,8 +1146,8 @@ namespace Garvelin.Components.ThunderCloud.Client
                     // The request asks for compress=true, so the body is unzipped before parsing.
                     var xml = ZipUtility.UnzipContent(result.Data);
 
-                    var ret = _xmlSerialisationService.DeserialiseFromString<GroupMembership>(xml);
-                    resultCallback?.Invoke(ret);
+                    var membership = _xmlSerialisationService.DeserialiseFromString<GroupMembership>(xml);
+                    resultCallback?.Invoke(membership);
                 }
                 catch (Exception ex)
                 {
@@ -2092,7 +2092,7 @@ namespace Garvelin.Components.ThunderCloud.Client
 
         public bool Ping()
         {
-            bool ret = false;
+            bool succeeded = false;
 
             try
             {
@@ -2108,14 +2108,14 @@ namespace Garvelin.Components.ThunderCloud.Client
                 // newline or any other text makes this return false, as does any exception.
                 if (string.Compare(Encoding.UTF8.GetString(result), "ping", true) == 0)
                 {
-                    ret = true;
+                    succeeded = true;
                 }
             }
             catch (Exception ex)
             {
                 _logManager.LogError<ThunderCloudService>("Ping failed", ex, "Ping");
             }
-            return ret;
+            return succeeded;
         }
         /// <summary>
         /// The path is appended with no separator, so BaseServerUrl must end with a slash. Without
@@ -2137,8 +2137,8 @@ namespace Garvelin.Components.ThunderCloud.Client
                 var data = xhttpResponse.Data;
 
                 var xmlText = Encoding.UTF8.GetString(data);
-                var ret =  _xmlSerialisationService.DeserialiseFromString<AnonymousFeeds>(xmlText);
-                return ret.Feeds;
+                var anonymousFeeds =  _xmlSerialisationService.DeserialiseFromString<AnonymousFeeds>(xmlText);
+                return anonymousFeeds.Feeds;
 
             }
             catch (Exception ex)
