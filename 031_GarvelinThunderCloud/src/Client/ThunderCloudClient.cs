@@ -936,7 +936,7 @@ namespace Garvelin.ThunderCloud.Client
             // permanentFail is set only for "File already shared". Network and other failures
             // leave it false, so the caller may try again.
             permanentFail = false;
-            bool bRes = false;
+            bool succeeded = false;
             try
             {
                 string serviceUrl = s_serviceUrl + @"ShareFile.ashx";
@@ -960,11 +960,11 @@ namespace Garvelin.ThunderCloud.Client
                 if (response.Contains(@"File already shared"))
                 {
                     permanentFail = true;
-                    bRes = false;
+                    succeeded = false;
                 }
                 else
                 {
-                    bRes = true;
+                    succeeded = true;
                 }
             }
             catch (WebException webException)
@@ -976,7 +976,7 @@ namespace Garvelin.ThunderCloud.Client
                 Logging.Instance.LogError(@"ThunderCloudClient.ShareUserFile()", e);
             }
 
-            return bRes;
+            return succeeded;
         }
 
         /// <summary>
@@ -1532,7 +1532,7 @@ namespace Garvelin.ThunderCloud.Client
         public static bool MoveUserFile(string username, string password, string category,
                                         string categoryLocation, string filename, string newPath)
         {
-            bool bRes = false;
+            bool succeeded = false;
             try
             {
                 string serviceUrl = s_serviceUrl + @"MoveFile.ashx";
@@ -1548,7 +1548,7 @@ namespace Garvelin.ThunderCloud.Client
                 // The reply body is ignored. Any request that does not throw counts as a
                 // successful move.
                 ObbetixWebClient.ObbetixDownloadData(serviceUrl, postParams);
-                bRes = true;
+                succeeded = true;
             }
             catch (WebException webException)
             {
@@ -1561,7 +1561,7 @@ namespace Garvelin.ThunderCloud.Client
                 Logging.Instance.LogError(@"ThunderCloudClient.MoveUserFile()", e);
             }
 
-            return bRes;
+            return succeeded;
         }
 
         /// <summary>
@@ -2853,7 +2853,7 @@ namespace Garvelin.ThunderCloud.Client
 
         public static bool Ping()
         {
-            bool bRes = false;
+            bool succeeded = false;
 
             try
             {
@@ -2864,7 +2864,7 @@ namespace Garvelin.ThunderCloud.Client
                 // any exception, gives false.
                 if (string.Compare(Encoding.UTF8.GetString(bytes), @"ping", true) == 0)
                 {
-                    bRes = true;
+                    succeeded = true;
                 }
             }
             catch (Exception e)
@@ -2872,7 +2872,7 @@ namespace Garvelin.ThunderCloud.Client
                 Logging.Instance.LogError(@"Ping failed: ", e.Message);
             }
 
-            return bRes;
+            return succeeded;
         }
 
         /// <summary>
