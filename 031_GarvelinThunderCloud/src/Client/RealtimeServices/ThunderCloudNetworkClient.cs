@@ -412,13 +412,13 @@ namespace Garvelin.ThunderCloud.Client.RealtimeServices
             }
             else if (packet is AckPacket)
             {
-                var ap = (AckPacket)packet;
+                var ackPacket = (AckPacket)packet;
 
                 lock (_packetsAwaitingAcknowledgment)
                 {
-                    if (_packetsAwaitingAcknowledgment.ContainsKey(ap.AckId))
+                    if (_packetsAwaitingAcknowledgment.ContainsKey(ackPacket.AckId))
                     {
-                        _packetsAwaitingAcknowledgment.Remove(ap.AckId);
+                        _packetsAwaitingAcknowledgment.Remove(ackPacket.AckId);
 
                         if (_cachePackets)
                         {
