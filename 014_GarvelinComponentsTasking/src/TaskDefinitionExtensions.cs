@@ -39,10 +39,10 @@ namespace Garvelin.Components.Tasking
                 result.Add(new Tuple<string, string>("Description", dto.Description));
             }
 
-            var serializedAdditionInfo = DeserializeAdditionalInfo(dto.AdditionalInfo, jsonSerializer);
-            if (serializedAdditionInfo.Any())
+            var additionalInfoPairs = DeserializeAdditionalInfo(dto.AdditionalInfo, jsonSerializer);
+            if (additionalInfoPairs.Any())
             {
-                result.AddRange(serializedAdditionInfo);
+                result.AddRange(additionalInfoPairs);
             }
 
             return result;
