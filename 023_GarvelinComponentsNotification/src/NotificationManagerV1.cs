@@ -12,8 +12,8 @@ using System.Threading.Tasks;
 namespace Garvelin.Components.Notification
 {
     /// <summary>
-    /// Keeps one push connection. State moves NONE → INIT → START → RUNNING, or to ERROR. The retry
-    /// loops run only while state is INIT or START and the app is not Inactive.
+    /// Keeps one push connection. State moves NotReady → GettingReady → Connecting → Ready, or to Failed. The retry
+    /// loops run only while state is GettingReady or Connecting and the app is not Deactivated.
     /// </summary>
     public class NotificationManagerV1 : ITalnotixNotificationManager
     {
@@ -101,9 +101,9 @@ namespace Garvelin.Components.Notification
             {
                 Init(userId, organisationId, operationId);
 
-                // Init leaves state INIT when the network is unreachable, the token is null or an
+                // Init leaves state GettingReady when the network is unreachable, the token is null or an
                 // exception was swallowed. It is retried every 2–4 s until state changes or the
-                // app goes Inactive.
+                // app is Deactivated.
                 while (_state == State.GettingReady && _appLifecycle.CurrentState != AppLifecycleState.Deactivated)
                 {
                     // Next(2, 5) yields 2, 3 or 4, so the wait is 2–4 seconds.
@@ -156,7 +156,7 @@ namespace Garvelin.Components.Notification
                     ChangeState(State.GettingReady);
                 }
 
-                // When unreachable, state stays INIT so the EnsureInit loop tries again.
+                // When unreachable, state stays GettingReady so the EnsureInit loop tries again.
                 if (_actx.GetNetManager().IsReachable())
                 {
                     try
@@ -177,21 +177,21 @@ namespace Garvelin.Components.Notification
                                 }
 
                                 // Order matters: the connection must exist and state must be
-                                // START, because TryConnect returns at once unless state is START.
+                                // Connecting, because TryConnect returns at once unless state is Connecting.
                                 CreateConnection(url, credentials.AccessToken, userId, organisationId, operationId); //NOTE: this creates the SignalR Connection instance
                                 ChangeState(State.Connecting);
                                 TryConnect();                                                                        //this tries the connection and launches a task which retries
                             }
                             else
                             {
-                                // State stays INIT, so the EnsureInit loop retries.
+                                // State stays GettingReady, so the EnsureInit loop retries.
                                 _actx.Error("GetAuth failed to validate info", Tag);
                             }
                         }
                         else
                         {
                             _actx.Error("no url available", Tag);
-                            // ERROR ends the EnsureInit loop; only a new EnsureInit call after
+                            // Failed ends the EnsureInit loop; only a new EnsureInit call after
                             // Shutdown starts over.
                             ChangeState(State.Failed);
                         }
@@ -220,7 +220,7 @@ namespace Garvelin.Components.Notification
         }
 
         /// <summary>
-        /// INIT, ERROR and NONE all let Init build a new connection.
+        /// GettingReady, Failed and NotReady all let Init build a new connection.
         /// </summary>
         private bool CheckActive()
         {
@@ -238,8 +238,8 @@ namespace Garvelin.Components.Notification
                 $"{url}?userId={userId}&operationId={operationId}&organisationId={organisationId}",
                 () => Task.FromResult(token));
 
-            // Waits 2–4 s, blocking the callback thread, then reconnects only if still RUNNING. A
-            // failed start, or a Shutdown that has already set NONE, does not reconnect.
+            // Waits 2–4 s, blocking the callback thread, then reconnects only if still Ready. A
+            // failed start, or a Shutdown that has already set NotReady, does not reconnect.
             _connectionWrapper.Closed += e =>
             {
                 int delay = new Random().Next(2, 5) * 1000;
@@ -264,8 +264,8 @@ namespace Garvelin.Components.Notification
         }
 
         /// <summary>
-        /// Starts one retry loop. It ends when a start succeeds (RUNNING), state changes, or the
-        /// app goes Inactive.
+        /// Starts one retry loop. It ends when a start succeeds (Ready), state changes, or the
+        /// app is Deactivated.
         /// </summary>
         private void TryConnect()
         {
@@ -426,7 +426,7 @@ namespace Garvelin.Components.Notification
         }
 
         /// <summary>
-        /// NONE also ends the retry loops, which run only in INIT or START.
+        /// NotReady also ends the retry loops, which run only in GettingReady or Connecting.
         /// </summary>
         private void Shutdown()
         {
@@ -444,7 +444,7 @@ namespace Garvelin.Components.Notification
 
                 try
                 {
-                    // Init sets ERROR without building a connection, so there is nothing to stop.
+                    // Init sets Failed without building a connection, so there is nothing to stop.
                     if (_state != State.Failed)
                     {
                         DestroyConnection();
