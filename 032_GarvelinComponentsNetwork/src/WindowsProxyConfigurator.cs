@@ -90,7 +90,7 @@ namespace Garvelin.Components.Network
 
         private IWebProxy GetProxy()
         {
-            return (IWebProxy)ProxyInUse ?? WebRequest.GetSystemWebProxy();
+            return ProxyInUse ?? WebRequest.GetSystemWebProxy();
         }
     }
 }
