@@ -233,7 +233,7 @@ namespace Garvelin.Components.Network
                 byte[] streamBuffer = new byte[STREAM_BUFFER_SIZE];
                 int bytesRead = 0;
 
-                byte[] newBuffer = Encoding.UTF8.GetBytes("\r\n");
+                byte[] lineBreakBytes = Encoding.UTF8.GetBytes("\r\n");
                 using (MemoryStream memStream = new MemoryStream())
                 {
                     foreach (MimePart mimePost in mimeFormParts)
@@ -247,7 +247,7 @@ namespace Garvelin.Components.Network
                         // Each part stream is disposed once copied. The catch block disposes them
                         // again if building fails midway.
                         mimePost.Data.Dispose();
-                        memStream.Write(newBuffer, 0, newBuffer.Length);
+                        memStream.Write(lineBreakBytes, 0, lineBreakBytes.Length);
                     }
 
                     // Add the end of the request.
@@ -297,12 +297,12 @@ namespace Garvelin.Components.Network
                 int bytesDownloaded = 0;
                 while (bytesDownloaded < bytesToDownload)
                 {
-                    int getBytes = await responseStream.ReadAsync(result, bytesDownloaded, result.Length - bytesDownloaded, cancellationToken);
-                    if (getBytes == 0)
+                    int bytesRead = await responseStream.ReadAsync(result, bytesDownloaded, result.Length - bytesDownloaded, cancellationToken);
+                    if (bytesRead == 0)
                     {
                         throw new ArgumentException("Downloaded size does not match content length");
                     }
-                    bytesDownloaded += getBytes;
+                    bytesDownloaded += bytesRead;
                     progressCallback?.Invoke(bytesToDownload, bytesDownloaded);
                 }
                 
