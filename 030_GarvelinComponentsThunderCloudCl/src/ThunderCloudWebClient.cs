@@ -262,18 +262,18 @@ namespace Garvelin.Components.ThunderCloud.Client
             var request = CreateRequest(url, null, requestParams, paramsOnUrl);
             await PostRequestSetup(isAnonymous, request, null, cancellationToken);
 
-            int totalsize;
-            var fullsize =(int) await _webClient.GetContentSize(request, cancellationToken);
+            int rangedSize;
+            var fullSize =(int) await _webClient.GetContentSize(request, cancellationToken);
 
 
             await PreRequestSetup(isAnonymous, url, requestParams, null, cancellationToken);
-            var newrequest = CreateRequest(url, null, requestParams, paramsOnUrl);
-            await PostRequestSetup(isAnonymous, newrequest, null, cancellationToken);
+            var rangedRequest = CreateRequest(url, null, requestParams, paramsOnUrl);
+            await PostRequestSetup(isAnonymous, rangedRequest, null, cancellationToken);
 
-            newrequest.AddRange(8);
-            totalsize = (int) await _webClient.GetContentSize(newrequest, cancellationToken);
+            rangedRequest.AddRange(8);
+            rangedSize = (int) await _webClient.GetContentSize(rangedRequest, cancellationToken);
 
-            return new Tuple<bool, int>(fullsize > totalsize, fullsize);
+            return new Tuple<bool, int>(fullSize > rangedSize, fullSize);
         }
 
 
