@@ -98,7 +98,7 @@ namespace Garvelin.ThunderCloud.Client.Whiteboard
 					break;
 					
 				case PacketType.Delete:
-					DeletePacket deletePacket = (DeletePacket)DeletePacket.FromBytes(data);
+					DeletePacket deletePacket = DeletePacket.FromBytes(data);
 					if (DeleteReceived != null)
 						DeleteReceived(this, new Common.EventArgs<DeletePacket>(deletePacket));
 					break;
