@@ -62,10 +62,10 @@ namespace Garvelin.Core
 			var split = message.Split(',');
 			if (split.Length > 0)
 			{
-				int itype = 0;
-				if (Int32.TryParse(split[0], out itype))
+				int typeNumber = 0;
+				if (Int32.TryParse(split[0], out typeNumber))
 				{
-					type = (TextMessageType)itype;
+					type = (TextMessageType)typeNumber;
 				}
 			}
 			return type;
