@@ -118,8 +118,8 @@ namespace Garvelin.ThunderCloud.Client
             // Points are x,y pairs; an odd-length array throws IndexOutOfRange on the last x.
             for (var i = 0; i < points.Length; i += 2)
             {
-                var x = (float)points[i];
-                var y = (float)points[i + 1];
+                var x = points[i];
+                var y = points[i + 1];
                 annotationPoints.Add(new AnnotationPoint(x, y));
             }
 
