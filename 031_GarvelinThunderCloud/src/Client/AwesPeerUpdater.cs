@@ -27,8 +27,8 @@ namespace Garvelin.ThunderCloud.Client
         /// <summary>
         /// Constructor.
         /// </summary>
-        public AwesPeerUpdater(string ip, int port, IPlayerStatusUpdateReceiver peerLocationUpdateReceiver, int thunderCloudUserId)
-            : base(ip, port, peerLocationUpdateReceiver, thunderCloudUserId)
+        public AwesPeerUpdater(string ip, int port, IPlayerStatusUpdateReceiver playerStatusUpdateReceiver, int thunderCloudUserId)
+            : base(ip, port, playerStatusUpdateReceiver, thunderCloudUserId)
         {
             // Enabled follows the feed setting, but AllowUpdates starts false, so no message is
             // handled until a caller switches updates on.

@@ -16,8 +16,8 @@ namespace Garvelin.ThunderCloud.Client
         public event EventHandler OrbatAvailable;
         public event EventHandler<Common.EventArgs<Packet>> PacketReceived;
 
-        public TorvavanPeerUpdater(string ip, int port, IPlayerStatusUpdateReceiver peerLocationUpdateReceiver, int thunderCloudUserId)
-            : base(ip, port, peerLocationUpdateReceiver, thunderCloudUserId)
+        public TorvavanPeerUpdater(string ip, int port, IPlayerStatusUpdateReceiver playerStatusUpdateReceiver, int thunderCloudUserId)
+            : base(ip, port, playerStatusUpdateReceiver, thunderCloudUserId)
         {
             // Enabled follows the TORVAVAN feed setting as it stands at construction.
             Enabled = SettingsManager.EnableAwesFeed;
