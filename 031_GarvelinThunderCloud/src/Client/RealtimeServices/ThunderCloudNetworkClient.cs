@@ -111,7 +111,7 @@ namespace Garvelin.ThunderCloud.Client.RealtimeServices
             {
 				// Every received message, pongs included, resets this clock, so the ping below
 				// keeps a live link from timing out.
-				if ((DateTime.Now - _lastReceiveTime).TotalSeconds > (double)30)
+				if ((DateTime.Now - _lastReceiveTime).TotalSeconds > 30)
                 {
                     Console.WriteLine("*** Connection timer elapsed for {1} - last recieved {0}", (DateTime.Now - _lastReceiveTime).TotalSeconds, _thunderCloudUserId);
 					Reconnect();
@@ -122,7 +122,7 @@ namespace Garvelin.ThunderCloud.Client.RealtimeServices
             // is then false.
             if (Enabled && _reconnectIfLost)
             {
-				if ((DateTime.Now - _lastPingTime).TotalSeconds > (double)10)
+				if ((DateTime.Now - _lastPingTime).TotalSeconds > 10)
                 {
                     SendCommandPacket(global::Garvelin.ThunderCloud.LiveComms.CommsPacket.Command.Ping);
                     _lastPingTime = DateTime.Now;
