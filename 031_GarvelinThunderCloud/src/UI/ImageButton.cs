@@ -297,8 +297,8 @@ namespace Garvelin.ThunderCloud.UI
 
 				// Assumes 32bpp ARGB, with 4 bytes per pixel and rows Stride bytes apart. Points
 				// on the last row or column lie inside the locked area.
-				int myInt = Marshal.ReadInt32( bitmapData.Scan0, bitmapData.Stride * iY + 4 * iX );
-				Color color = Color.FromArgb( myInt );
+				int pixelArgb = Marshal.ReadInt32( bitmapData.Scan0, bitmapData.Stride * iY + 4 * iX );
+				Color color = Color.FromArgb( pixelArgb );
 
 				if( color.A > 10 ) bFound = true;
 			
