@@ -75,11 +75,11 @@ namespace PRITEDEX.Freedom.Domain {
         public Bearing CalculateWindCorrectedHeading(Bearing crs, Speed groundspeed) {
             // A zero ground speed would divide by zero below.
             if (groundspeed.MetresPerSecond == 0) return new Bearing(0);
-            var idk = 180 + Direction.Degrees - crs.Degrees;
-            var idk2 = Speed.MetresPerSecond * Math.Sin(DegreesToRadians(idk));
-            var idk3 = idk2 / groundspeed.MetresPerSecond;
+            var windToCourseAngle = 180 + Direction.Degrees - crs.Degrees;
+            var crosswindSpeed = Speed.MetresPerSecond * Math.Sin(DegreesToRadians(windToCourseAngle));
+            var correctionAngleSine = crosswindSpeed / groundspeed.MetresPerSecond;
             // Math.Asin returns NaN once the ratio leaves -1 to 1.
-            return new Bearing(crs.Radians - (float) Math.Asin(idk3), BearingUnit.Radians);
+            return new Bearing(crs.Radians - (float) Math.Asin(correctionAngleSine), BearingUnit.Radians);
         }
 
         /// <summary>
