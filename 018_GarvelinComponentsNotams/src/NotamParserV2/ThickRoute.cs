@@ -224,14 +224,14 @@ namespace Garvelin.Components.Notams.NotamParserV2
 			double g2 = CalculationService.Gradient((PrecisionPoint)l2a, (PrecisionPoint)l2b);
 			double c1 = ((PrecisionPoint)l1a).Y - (g1 * ((PrecisionPoint)l1a).X);
 			double c2 = ((PrecisionPoint)l2a).Y - (g2 * ((PrecisionPoint)l2a).X);
-			double dn = g2 - g1;
-			double ans = (c1 - c2) / dn;
-			double x = (g1 * ans) + c1;
-			double y = (g2 * ans) + c2;
+			double gradientDifference = g2 - g1;
+			double intersectX = (c1 - c2) / gradientDifference;
+			double intersectYA = (g1 * intersectX) + c1;
+			double intersectYB = (g2 * intersectX) + c2;
 			double precisionDifference = 0.00001;
 			// Both line equations must give the same value within 0.00001 for the point to count
 			// as an intersection.
-			if ((y - precisionDifference < x) && (y + precisionDifference > x))
+			if ((intersectYB - precisionDifference < intersectYA) && (intersectYB + precisionDifference > intersectYA))
 			{
 				double minx, maxx;
 				if (((PrecisionPoint)l1a).X < ((PrecisionPoint)l1b).X)
@@ -257,11 +257,10 @@ namespace Garvelin.Components.Notams.NotamParserV2
 					maxy = ((PrecisionPoint)l1a).Y;
 				}
 
-				if ((ans >= minx && ans <= maxx) && (x >= miny && x <= maxy))
+				if ((intersectX >= minx && intersectX <= maxx) && (intersectYA >= miny && intersectYA <= maxy))
 				{
-					// The solved x and y are passed to the Location constructor in swapped order,
-					// ans first.
-					return new Location(x, ans);
+					// Location takes the latitude, the y value, first.
+					return new Location(intersectYA, intersectX);
 				}
 			}
 			return null;
