@@ -330,7 +330,7 @@ namespace Garvelin.Components.Notams
 		/// </summary>
 		private static bool LocationsMatch(Location loc1, Location loc2)
 		{
-			return Math.Abs(((PrecisionPoint)loc1).X - ((PrecisionPoint)loc2).X) < 0.00003 && Math.Abs(((PrecisionPoint)loc1).Y - ((PrecisionPoint)loc2).Y) < 0.00003;
+			return Math.Abs(loc1.X - loc2.X) < 0.00003 && Math.Abs(loc1.Y - loc2.Y) < 0.00003;
 		}
 
 		public enum EdgeLabel
@@ -380,7 +380,7 @@ namespace Garvelin.Components.Notams
 		/// </summary>
 		private static int FindSmallestXIndex(List<Location> points)
 		{
-			double smallest = ((PrecisionPoint)points[0]).X;
+			double smallest = points[0].X;
 			var smallestIndex = 0;
 
 			for (var i = 1; i < points.Count; i++)
@@ -482,8 +482,8 @@ namespace Garvelin.Components.Notams
 			var l1GradDivisor = CalculationService.Gradient(l1a, l1b);
 			var l2GradDivisor = CalculationService.Gradient(l2a, l2b);
 
-			var l1Diff = ((PrecisionPoint)l1a).Y - (l1GradDivisor * ((PrecisionPoint)l1a).X);
-			var l2Diff = ((PrecisionPoint)l2a).Y - (l2GradDivisor * ((PrecisionPoint)l2a).X);
+			var l1Diff = l1a.Y - (l1GradDivisor * l1a.X);
+			var l2Diff = l2a.Y - (l2GradDivisor * l2a.X);
 
 			var divisor = l2GradDivisor - l1GradDivisor;
 			var x = (l1Diff - l2Diff) / divisor;
@@ -496,27 +496,27 @@ namespace Garvelin.Components.Notams
 			{
 				double l1MinX;
 				double l1MaxX;
-				if (((PrecisionPoint)l1a).X < ((PrecisionPoint)l1b).X)
+				if (l1a.X < l1b.X)
 				{
-					l1MinX = ((PrecisionPoint)l1a).X;
-					l1MaxX = ((PrecisionPoint)l1b).X;
+					l1MinX = l1a.X;
+					l1MaxX = l1b.X;
 				}
 				else
 				{
-					l1MinX = ((PrecisionPoint)l1b).X;
-					l1MaxX = ((PrecisionPoint)l1a).X;
+					l1MinX = l1b.X;
+					l1MaxX = l1a.X;
 				}
 				double l1MinY;
 				double l1MaxY;
-				if (((PrecisionPoint)l1a).Y < ((PrecisionPoint)l1b).Y)
+				if (l1a.Y < l1b.Y)
 				{
-					l1MinY = ((PrecisionPoint)l1a).Y;
-					l1MaxY = ((PrecisionPoint)l1b).Y;
+					l1MinY = l1a.Y;
+					l1MaxY = l1b.Y;
 				}
 				else
 				{
-					l1MinY = ((PrecisionPoint)l1b).Y;
-					l1MaxY = ((PrecisionPoint)l1a).Y;
+					l1MinY = l1b.Y;
+					l1MaxY = l1a.Y;
 				}
 
 				if (x >= l1MinX && x <= l1MaxX && y1 >= l1MinY && y1 <= l1MaxY)

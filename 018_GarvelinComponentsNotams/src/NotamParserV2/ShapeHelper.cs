@@ -111,7 +111,7 @@ namespace Garvelin.Components.Notams.NotamParserV2
 		private static bool LocationsMatch(Location pointA1, Location pointA2)
 		{
 			// Points within 0.00003 on both axes count as the same point.
-			return Math.Abs(((PrecisionPoint)pointA1).X - ((PrecisionPoint)pointA2).X) < 0.00003 && Math.Abs(((PrecisionPoint)pointA1).Y - ((PrecisionPoint)pointA2).Y) < 0.00003;
+			return Math.Abs(pointA1.X - pointA2.X) < 0.00003 && Math.Abs(pointA1.Y - pointA2.Y) < 0.00003;
 		}
 
 		/// <summary>
@@ -140,13 +140,13 @@ namespace Garvelin.Components.Notams.NotamParserV2
 
 		private static int FindSmallestXIndex(List<Location> points)
 		{
-			double minX = ((PrecisionPoint)points[0]).X;
+			double minX = points[0].X;
 			int result = 0;
 			for (int i = 1; i < points.Count; i++)
 			{
-				if (((PrecisionPoint)points[i]).X < minX)
+				if (points[i].X < minX)
 				{
-					minX = ((PrecisionPoint)points[i]).X;
+					minX = points[i].X;
 					result = i;
 				}
 			}

@@ -220,10 +220,10 @@ namespace Garvelin.Components.Notams.NotamParserV2
 		/// </summary>
 		private static Location FindPointOfIntersection(Location l1a, Location l1b, Location l2a, Location l2b)
 		{
-			double g1 = CalculationService.Gradient((PrecisionPoint)l1a, (PrecisionPoint)l1b);
-			double g2 = CalculationService.Gradient((PrecisionPoint)l2a, (PrecisionPoint)l2b);
-			double c1 = ((PrecisionPoint)l1a).Y - (g1 * ((PrecisionPoint)l1a).X);
-			double c2 = ((PrecisionPoint)l2a).Y - (g2 * ((PrecisionPoint)l2a).X);
+			double g1 = CalculationService.Gradient(l1a, l1b);
+			double g2 = CalculationService.Gradient(l2a, l2b);
+			double c1 = l1a.Y - (g1 * l1a.X);
+			double c2 = l2a.Y - (g2 * l2a.X);
 			double gradientDifference = g2 - g1;
 			double intersectX = (c1 - c2) / gradientDifference;
 			double intersectYA = (g1 * intersectX) + c1;
@@ -234,27 +234,27 @@ namespace Garvelin.Components.Notams.NotamParserV2
 			if ((intersectYB - precisionDifference < intersectYA) && (intersectYB + precisionDifference > intersectYA))
 			{
 				double minx, maxx;
-				if (((PrecisionPoint)l1a).X < ((PrecisionPoint)l1b).X)
+				if (l1a.X < l1b.X)
 				{
-					minx = ((PrecisionPoint)l1a).X;
-					maxx = ((PrecisionPoint)l1b).X;
+					minx = l1a.X;
+					maxx = l1b.X;
 				}
 				else
 				{
-					minx = ((PrecisionPoint)l1b).X;
-					maxx = ((PrecisionPoint)l1a).X;
+					minx = l1b.X;
+					maxx = l1a.X;
 				}
 
 				double miny, maxy;
-				if (((PrecisionPoint)l1a).Y < ((PrecisionPoint)l1b).Y)
+				if (l1a.Y < l1b.Y)
 				{
-					miny = ((PrecisionPoint)l1a).Y;
-					maxy = ((PrecisionPoint)l1b).Y;
+					miny = l1a.Y;
+					maxy = l1b.Y;
 				}
 				else
 				{
-					miny = ((PrecisionPoint)l1b).Y;
-					maxy = ((PrecisionPoint)l1a).Y;
+					miny = l1b.Y;
+					maxy = l1a.Y;
 				}
 
 				if ((intersectX >= minx && intersectX <= maxx) && (intersectYA >= miny && intersectYA <= maxy))
