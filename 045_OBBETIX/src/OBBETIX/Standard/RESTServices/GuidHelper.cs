@@ -7,11 +7,9 @@ namespace OBBETIX.Standard.RESTServices
 
         public static Guid BuildOperationGuid(int tcGroupId)
         {
-            var groupId = tcGroupId;
-            var absGuid = Math.Abs(groupId).ToString();
-            var fm = absGuid.PadLeft(12, '0');
-            var g = Guid.Parse($"{"aa000005-0000-0000-0000-"}{fm}");
-            return g;
+            var absGroupId = Math.Abs(tcGroupId).ToString();
+            var paddedGroupId = absGroupId.PadLeft(12, '0');
+            return Guid.Parse($"aa000005-0000-0000-0000-{paddedGroupId}");
         }
 
         public static Guid BuildOperationGuid(string tcGroupId)
