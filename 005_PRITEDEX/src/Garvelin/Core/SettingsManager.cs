@@ -785,8 +785,7 @@ namespace Garvelin.Core
 		{
 			if (string.IsNullOrEmpty(str))
 				return new string[0];
-			var split = str.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
-			return split;
+			return str.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
 		}
 
 		/// <summary>
@@ -945,7 +944,7 @@ namespace Garvelin.Core
 
 		public static int GetInt(string key)
 		{
-			return (int)Settings.IntForKey(key);
+			return Settings.IntForKey(key);
 		}
 
 		public static void SetInt(string key, int val)
@@ -982,7 +981,7 @@ namespace Garvelin.Core
 		{
 			get
 			{
-				return (int)GetInt(SETTINGS_VERSION);
+				return GetInt(SETTINGS_VERSION);
 			}
 			set
 			{
