@@ -332,8 +332,8 @@ namespace Renmeza.ClientServices
             {
                 if (_credGetter != null)
                 {
-                    var tupl = _credGetter.Invoke();
-                    _info = _actx.GetTcClient().GetToken(tupl.Item1, tupl.Item2);
+                    var credentials = _credGetter.Invoke();
+                    _info = _actx.GetTcClient().GetToken(credentials.Item1, credentials.Item2);
                     if (_info != null)
                     {
                         if (!string.IsNullOrWhiteSpace(_info.ConfigDiscoveryUrl))
