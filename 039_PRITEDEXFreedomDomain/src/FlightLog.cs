@@ -113,10 +113,10 @@ namespace PRITEDEX.Freedom.Domain
             if (dataItems.Length == 0)
                 return null;
             var loc = (Location)dataItems[0];
-            var northride = loc.Latitude;
-            var southride = loc.Latitude;
-            var eastRide = loc.Longitude;
-            var westRide = loc.Longitude;
+            var northEdge = loc.Latitude;
+            var southEdge = loc.Latitude;
+            var eastEdge = loc.Longitude;
+            var westEdge = loc.Longitude;
 
             for (var i = 1; i < dataItems.Length; i++)
             {
@@ -124,19 +124,19 @@ namespace PRITEDEX.Freedom.Domain
 
                 // Else-if is enough: south never exceeds north, so one value cannot both raise
                 // north and lower south.
-                if (((Location)current).Latitude > northride)
-                    northride = ((Location)current).Latitude;
-                else if (((Location)current).Latitude < southride)
-                    southride = ((Location)current).Latitude;
+                if (((Location)current).Latitude > northEdge)
+                    northEdge = ((Location)current).Latitude;
+                else if (((Location)current).Latitude < southEdge)
+                    southEdge = ((Location)current).Latitude;
 
-                if (((Location)current).Longitude > eastRide)
-                    eastRide = ((Location)current).Longitude;
-                else if (((Location)current).Longitude < westRide)
-                    westRide = ((Location)current).Longitude;
+                if (((Location)current).Longitude > eastEdge)
+                    eastEdge = ((Location)current).Longitude;
+                else if (((Location)current).Longitude < westEdge)
+                    westEdge = ((Location)current).Longitude;
             }
             // Region arguments are ordered west, north, east, south. A single point gives a
             // zero-size box.
-            return new Region(westRide, northride, eastRide, southride);
+            return new Region(westEdge, northEdge, eastEdge, southEdge);
         }
 
     }
