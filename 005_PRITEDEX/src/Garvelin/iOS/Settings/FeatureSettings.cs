@@ -87,15 +87,15 @@ namespace Garvelin.iOS.Settings
                         case "ToolbarLaunchButtonFeature":
                             // FromXElement throws on XML that doesn't match the type, and that
                             // aborts the whole parse rather than skipping just this entry.
-                            var toobarButtonFeature = element.FromXElement<ToolbarLaunchButtonFeature>();
-                            if (toobarButtonFeature != null)
+                            var toolbarButtonFeature = element.FromXElement<ToolbarLaunchButtonFeature>();
+                            if (toolbarButtonFeature != null)
                             {
                                 // Contains uses the type's Equals, so unless AdvancedFeature
                                 // overrides it this only rejects the same instance, and two
                                 // identical XML entries both get added.
-                                if (!fSettings.SpecialFeatures.Contains(toobarButtonFeature))
+                                if (!fSettings.SpecialFeatures.Contains(toolbarButtonFeature))
                                 {
-                                    fSettings.SpecialFeatures.Add(toobarButtonFeature);
+                                    fSettings.SpecialFeatures.Add(toolbarButtonFeature);
                                 }
                             }
                             break;
@@ -112,12 +112,12 @@ namespace Garvelin.iOS.Settings
                             break;
 
                         case "LaunchUrlWithRouteFeature":
-                            var urlWithAttResult = element.FromXElement<LaunchUrlWithRouteFeature>();
-                            if (urlWithAttResult != null)
+                            var launchUrlFeature = element.FromXElement<LaunchUrlWithRouteFeature>();
+                            if (launchUrlFeature != null)
                             {
-                                if (!fSettings.SpecialFeatures.Contains(urlWithAttResult))
+                                if (!fSettings.SpecialFeatures.Contains(launchUrlFeature))
                                 {
-                                    fSettings.SpecialFeatures.Add(urlWithAttResult);
+                                    fSettings.SpecialFeatures.Add(launchUrlFeature);
                                 }
                             }
                             break;
