@@ -105,14 +105,14 @@ namespace PRITEDEX.Freedom.Domain
         }
 
         /// <summary>
-        /// Returns null for an empty array. Every element must cast to Location.
+        /// Returns null for an empty array.
         /// </summary>
         [CanBeNull]
         public static Region GetFlightLogBoundingRegion([NotNull] GpsData[] dataItems)
         {
             if (dataItems.Length == 0)
                 return null;
-            var loc = (Location)dataItems[0];
+            var loc = dataItems[0];
             var northEdge = loc.Latitude;
             var southEdge = loc.Latitude;
             var eastEdge = loc.Longitude;
@@ -124,15 +124,15 @@ namespace PRITEDEX.Freedom.Domain
 
                 // Else-if is enough: south never exceeds north, so one value cannot both raise
                 // north and lower south.
-                if (((Location)current).Latitude > northEdge)
-                    northEdge = ((Location)current).Latitude;
-                else if (((Location)current).Latitude < southEdge)
-                    southEdge = ((Location)current).Latitude;
+                if (current.Latitude > northEdge)
+                    northEdge = current.Latitude;
+                else if (current.Latitude < southEdge)
+                    southEdge = current.Latitude;
 
-                if (((Location)current).Longitude > eastEdge)
-                    eastEdge = ((Location)current).Longitude;
-                else if (((Location)current).Longitude < westEdge)
-                    westEdge = ((Location)current).Longitude;
+                if (current.Longitude > eastEdge)
+                    eastEdge = current.Longitude;
+                else if (current.Longitude < westEdge)
+                    westEdge = current.Longitude;
             }
             // Region arguments are ordered west, north, east, south. A single point gives a
             // zero-size box.
