@@ -151,14 +151,10 @@ namespace PRITEDEX.Freedom.Domain
 
         public int AirfieldId { get; set; }
 
-        /// <summary>
-        /// These four properties read and write the region corners through a cast to
-        /// PrecisionPoint, so a corner of any other type makes them throw.
-        /// </summary>
-        public double LongitudeLeft { get { return ((PrecisionPoint)_region.TopNorthWest).X; } set { ((PrecisionPoint)_region.TopNorthWest).X = value; } }
-        public double LongitudeRight { get { return ((PrecisionPoint)_region.BottomSouthEast).X; } set { ((PrecisionPoint)_region.BottomSouthEast).X = value; } }
-        public double LatitudeTop { get { return ((PrecisionPoint)_region.TopNorthWest).Y; } set { ((PrecisionPoint)_region.TopNorthWest).Y = value; } }
-        public double LatitudeBottom { get { return ((PrecisionPoint)_region.BottomSouthEast).Y; } set { ((PrecisionPoint)_region.BottomSouthEast).Y = value; } }
+        public double LongitudeLeft { get { return _region.TopNorthWest.X; } set { _region.TopNorthWest.X = value; } }
+        public double LongitudeRight { get { return _region.BottomSouthEast.X; } set { _region.BottomSouthEast.X = value; } }
+        public double LatitudeTop { get { return _region.TopNorthWest.Y; } set { _region.TopNorthWest.Y = value; } }
+        public double LatitudeBottom { get { return _region.BottomSouthEast.Y; } set { _region.BottomSouthEast.Y = value; } }
 
         public string CountryICAO { get; set; }
         public string AirfieldICAO { get; set; }

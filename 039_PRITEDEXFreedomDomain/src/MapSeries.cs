@@ -176,7 +176,7 @@ namespace PRITEDEX.Freedom.Domain
 
         IListableItem IListableItemList.this[int index]
         {
-            get { return (IListableItem)this[index]; }
+            get { return this[index]; }
         }
 
         int IListableItemList.Count

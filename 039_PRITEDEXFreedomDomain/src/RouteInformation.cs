@@ -118,19 +118,16 @@ namespace PRITEDEX.Freedom.Domain {
                 _waypoint.Location.AltitudeMetres = value;
             }
         }
-        /// <summary>
-        /// Throws InvalidCastException when the waypoint's Location is not a PrecisionPoint.
-        /// </summary>
         public double X {
-            get { return ((PrecisionPoint) _waypoint.Location).X; }
+            get { return _waypoint.Location.X; }
             set {
-                ((PrecisionPoint) _waypoint.Location).X = value;
+                _waypoint.Location.X = value;
             }
         }
         public double Y {
-            get { return ((PrecisionPoint) _waypoint.Location).Y; }
+            get { return _waypoint.Location.Y; }
             set {
-                ((PrecisionPoint) _waypoint.Location).Y = value;
+                _waypoint.Location.Y = value;
             }
         }
 
