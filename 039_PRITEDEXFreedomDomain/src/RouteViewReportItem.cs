@@ -37,7 +37,7 @@ namespace PRITEDEX.Freedom.Domain
             _longitude = longitude;
             // The bearing is rounded to the nearest whole degree: 89.5 rounds to 90 but 90.5 to
             // 90, as Math.Round uses banker's rounding by default.
-            _bearingDegrees = (int)Math.Round((double)bearing.Degrees);
+            _bearingDegrees = (int)Math.Round(bearing.Degrees);
             // Both distances are stored as given with no unit conversion; Distance is to the
             // previous position and DistanceRemaining to the end of the route.
             _distance = distance;
