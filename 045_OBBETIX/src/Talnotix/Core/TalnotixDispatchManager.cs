@@ -78,8 +78,7 @@ namespace Talnotix.Core
 					}
 				}
 
-			string s = $"{Tag} Summary: Async: {cAsync} RunLast: {cRunLast} Periodic: {cPeriodic}";
-			return s;
+			return $"{Tag} Summary: Async: {cAsync} RunLast: {cRunLast} Periodic: {cPeriodic}";
 			}
 
 		public string GetDetailsStr()
@@ -95,8 +94,7 @@ namespace Talnotix.Core
 					}
 				}
 
-			string s = sb.ToString();
-			return s;
+			return sb.ToString();
 			}
 
 		#endregion

@@ -73,9 +73,7 @@ namespace OBBETIX.Standard.RESTServices.Utilities
 		{
 			var pathList = ResolvePathWithTraversalCheck(relativePath);
 
-			var resolved = pathList != null ? Path.Combine(pathList.ToArray()) : null;
-
-			return resolved;
+			return pathList != null ? Path.Combine(pathList.ToArray()) : null;
 		}
 
 		public static List<string> ResolvePathWithTraversalCheck(string relativePath)
