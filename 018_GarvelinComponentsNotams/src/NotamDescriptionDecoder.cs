@@ -628,11 +628,11 @@ KHz".Split('\n');
 
             for (int i = 0; i < this._postSentenceCaseConvertAbbreviations.Count; i++)
             {
-                string t = this._postSentenceCaseConvertAbbreviations[i];
+                string abbreviation = this._postSentenceCaseConvertAbbreviations[i];
                 // Replacing a value with itself under a case-insensitive search rewrites any
                 // casing to the listed form, e.g. "vor" becomes "VOR". Matches are found anywhere,
                 // including inside longer words.
-                text = ReplaceString(text, t, t, StringComparison.InvariantCultureIgnoreCase);
+                text = ReplaceString(text, abbreviation, abbreviation, StringComparison.InvariantCultureIgnoreCase);
             }
 
             return text;
@@ -674,7 +674,7 @@ KHz".Split('\n');
         {
             // The description comes from the decoded copy, while the danger-area search below uses
             // the raw upper-case text so that "AREA" still matches.
-            var dn = new DecodedNotam(notamText, DecodeDescription(notamText));
+            var decodedNotam = new DecodedNotam(notamText, DecodeDescription(notamText));
 
             Match m;
 
@@ -683,11 +683,11 @@ KHz".Split('\n');
             {
                 // Rewrites the generic prefix, e.g. "AREA D123" becomes "EG D123". Only the first
                 // match is kept, and DangerArea is left unset when nothing matches.
-                dn.DangerArea = m.Groups[1].Value.Replace("AREA", "EG");
+                decodedNotam.DangerArea = m.Groups[1].Value.Replace("AREA", "EG");
             }
 
             
-            return dn;
+            return decodedNotam;
         }
 
         /// <summary>
