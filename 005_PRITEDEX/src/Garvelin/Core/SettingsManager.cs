@@ -185,7 +185,7 @@ namespace Garvelin.Core
 		    s_nearbyNotamsRadius = Distance.FromMeters(GetFloat(NEARBY_NOTAMS_RADIUS));
             s_weatherRouteBriefWidth = Distance.FromMeters(GetFloat(WEATHER_ROUTE_BRIEF_WIDTH));
             s_nearbyWeatherRadius = Distance.FromMeters(GetFloat(NEARBY_WEATHER_RADIUS));
-		    s_windSpeedOfflineMetersKonts = GetFloat(WIND_SPEED_OFFLINE);
+		    s_windSpeedOfflineKnots = GetFloat(WIND_SPEED_OFFLINE);
             // The wind direction is stored as a float number of degrees.
             s_windDirectionOffline = Bearing.FromDegrees(GetFloat(WIND_DIRECTION_OFFLINE));
 		    s_hideNavigationExpiryWarning = GetBoolean(HIDE_NAVIGATION_EXPIRY_WARNING);
@@ -3538,14 +3538,14 @@ namespace Garvelin.Core
         }
 
         private const string WIND_SPEED_OFFLINE = "NEARBY_WIND_SPEED_OFFLINE";
-        private static float s_windSpeedOfflineMetersKonts;
+        private static float s_windSpeedOfflineKnots;
         /// <summary>
         /// A float number of knots.
         /// </summary>
         public static float WindSpeedOfflineInKnot
         {
-            get { return s_windSpeedOfflineMetersKonts; }
-            set { SetFloat(WIND_SPEED_OFFLINE, s_windSpeedOfflineMetersKonts = value); }
+            get { return s_windSpeedOfflineKnots; }
+            set { SetFloat(WIND_SPEED_OFFLINE, s_windSpeedOfflineKnots = value); }
         }
 
 		public static Speed WindSpeedOffline
