@@ -50,9 +50,9 @@ namespace PRITEDEX.Freedom.Domain
             }
         }
 
-        private bool HasLock(int lockTocken)
+        private bool HasLock(int lockToken)
         {
-            return IsLocked && lockTocken == _lockToken;
+            return IsLocked && lockToken == _lockToken;
         }
 
         public bool IsLocked { get { return (_lockedThreadId != 0); } }
