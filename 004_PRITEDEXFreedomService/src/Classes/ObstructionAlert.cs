@@ -257,7 +257,7 @@ namespace PRITEDEX.Freedom.Service.Classes
                 float height = list.Max((Garvelin.Components.Common.Function<VectorWrapper<ObstructionDefinition2>, VectorWrapper<ObstructionDefinition2>, VectorWrapper<ObstructionDefinition2>>)((a, b) => a.WrappedEntity.TopMetres > b.WrappedEntity.TopMetres ? a : b)).WrappedEntity.TopMetres;
                 if ((double)(locA.AltitudeMetres > locB.AltitudeMetres ? locB.AltitudeMetres : locA.AltitudeMetres) - verticalProximity.Metres < (double)height)
                 {
-                    obstructions.AddRange((IEnumerable<VectorWrapper<ObstructionDefinition2>>)list);
+                    obstructions.AddRange(list);
                 }
             }
         }
@@ -283,7 +283,7 @@ namespace PRITEDEX.Freedom.Service.Classes
                 Distance height = instance.HighestPointBetween(locA, locB);
                 if ((double)(locA.AltitudeMetres > locB.AltitudeMetres ? locB.AltitudeMetres : locA.AltitudeMetres) - verticalProximity.Metres < (double)height.Metres)
                 {
-                    obstructions.AddRange((IEnumerable<VectorWrapper<ObstructionDefinition2>>)list);
+                    obstructions.AddRange(list);
                 }
             }
         }
@@ -308,7 +308,7 @@ namespace PRITEDEX.Freedom.Service.Classes
             Distance distance = new Distance(checkWidth.Metres / 2f, DistanceUnit.Metres);
             // A width below 2 m falls back to a 500 m half-width, which makes a 1000 m wide
             // corridor.
-            if ((double)distance.Metres < 1.0)
+            if (distance.Metres < 1.0)
                 distance = new Distance(500f, DistanceUnit.Metres);
             Bearing degrees90 = Bearing.Degrees90;
             // The corners are ordered around the rectangle so the polygon does not cross itself.
@@ -319,7 +319,7 @@ namespace PRITEDEX.Freedom.Service.Classes
                 CalculationService.PointAtBearingFrom(location1, forwardBearing + degrees90, distance),
                 CalculationService.PointAtBearingFrom(location2, backwardBearing - degrees90, distance)
             };
-            IList<PrecisionPoint> points1 = (IList<PrecisionPoint>)new List<PrecisionPoint>(4);
+            IList<PrecisionPoint> points1 = new List<PrecisionPoint>(4);
             foreach (Location location3 in pointArray)
                 points1.Add(SphericalMercator.LatLonToProjection(location3.Latitude, location3.Longitude, true));
             this.RouteBounds.Add(pointArray);
@@ -330,17 +330,17 @@ namespace PRITEDEX.Freedom.Service.Classes
                 Type = ObstructionType.Any
             };
             List<PrecisionPoint> points2 = new List<PrecisionPoint>(4);
-            IList<VectorWrapper<ObstructionDefinition2>> list = (IList<VectorWrapper<ObstructionDefinition2>>)new List<VectorWrapper<ObstructionDefinition2>>(8);
-            this._obstructionReader.GetData(area, (VectorFilters<ObstructionDefinition2>)filters, list);
-            foreach (VectorWrapper<ObstructionDefinition2> vectorWrapper in (IEnumerable<VectorWrapper<ObstructionDefinition2>>)list)
+            IList<VectorWrapper<ObstructionDefinition2>> list = new List<VectorWrapper<ObstructionDefinition2>>(8);
+            this._obstructionReader.GetData(area, filters, list);
+            foreach (VectorWrapper<ObstructionDefinition2> vectorWrapper in list)
             {
                 RectangleF shapeExtent = vectorWrapper.WrappedEntity.ShapeExtent;
                 points2.Clear();
-                points2.Add(new PrecisionPoint((double)shapeExtent.Location.X, (double)shapeExtent.Location.Y));
-                points2.Add(new PrecisionPoint((double)(shapeExtent.X + shapeExtent.Width), (double)shapeExtent.Y));
-                points2.Add(new PrecisionPoint((double)(shapeExtent.X + shapeExtent.Width), (double)(shapeExtent.Y + shapeExtent.Height)));
-                points2.Add(new PrecisionPoint((double)shapeExtent.X, (double)(shapeExtent.Y + shapeExtent.Height)));
-                if ((double)vectorWrapper.WrappedEntity.TopMetres - (double)vectorWrapper.WrappedEntity.BottomMetres > (double)minObstructionHeight.Metres && ShapeHelper.DetectIntersection(points2, points1) && ShapeHelper.PolygonIntersectsOrContainsLine(points1, vectorWrapper.GetSmcPoints()))
+                points2.Add(new PrecisionPoint(shapeExtent.Location.X, shapeExtent.Location.Y));
+                points2.Add(new PrecisionPoint(shapeExtent.X + shapeExtent.Width, shapeExtent.Y));
+                points2.Add(new PrecisionPoint(shapeExtent.X + shapeExtent.Width, shapeExtent.Y + shapeExtent.Height));
+                points2.Add(new PrecisionPoint(shapeExtent.X, shapeExtent.Y + shapeExtent.Height));
+                if (vectorWrapper.WrappedEntity.TopMetres - vectorWrapper.WrappedEntity.BottomMetres > minObstructionHeight.Metres && ShapeHelper.DetectIntersection(points2, points1) && ShapeHelper.PolygonIntersectsOrContainsLine(points1, vectorWrapper.GetSmcPoints()))
                     obstructions.Add(vectorWrapper);
             }
         }
