@@ -250,14 +250,14 @@ namespace PRITEDEX.Freedom.Service.Classes
           Distance checkWidth,
           Distance minObstructionHeight)
         {
-            List<VectorWrapper<ObstructionDefinition2>> list = new List<VectorWrapper<ObstructionDefinition2>>(32);
-            EvaluateRouteLeg(list, locA, locB, endExtensionDistance, checkWidth, minObstructionHeight);
-            if (list.Count > 0)
+            List<VectorWrapper<ObstructionDefinition2>> legObstructions = new List<VectorWrapper<ObstructionDefinition2>>(32);
+            EvaluateRouteLeg(legObstructions, locA, locB, endExtensionDistance, checkWidth, minObstructionHeight);
+            if (legObstructions.Count > 0)
             {
-                float height = list.Max((Garvelin.Components.Common.Function<VectorWrapper<ObstructionDefinition2>, VectorWrapper<ObstructionDefinition2>, VectorWrapper<ObstructionDefinition2>>)((a, b) => a.WrappedEntity.TopMetres > b.WrappedEntity.TopMetres ? a : b)).WrappedEntity.TopMetres;
+                float height = legObstructions.Max((Garvelin.Components.Common.Function<VectorWrapper<ObstructionDefinition2>, VectorWrapper<ObstructionDefinition2>, VectorWrapper<ObstructionDefinition2>>)((a, b) => a.WrappedEntity.TopMetres > b.WrappedEntity.TopMetres ? a : b)).WrappedEntity.TopMetres;
                 if ((double)(locA.AltitudeMetres > locB.AltitudeMetres ? locB.AltitudeMetres : locA.AltitudeMetres) - verticalProximity.Metres < (double)height)
                 {
-                    obstructions.AddRange(list);
+                    obstructions.AddRange(legObstructions);
                 }
             }
         }
@@ -275,15 +275,15 @@ namespace PRITEDEX.Freedom.Service.Classes
      Distance checkWidth,
      Distance minObstructionHeight)
         {
-            List<VectorWrapper<ObstructionDefinition2>> list = new List<VectorWrapper<ObstructionDefinition2>>(32);
-            EvaluateRouteLeg(list, locA, locB, endExtensionDistance, checkWidth, minObstructionHeight);
-            TerrainMapper instance = TerrainMapper.Instance;
-            if (list.Count > 0)
+            List<VectorWrapper<ObstructionDefinition2>> legObstructions = new List<VectorWrapper<ObstructionDefinition2>>(32);
+            EvaluateRouteLeg(legObstructions, locA, locB, endExtensionDistance, checkWidth, minObstructionHeight);
+            TerrainMapper terrainMapper = TerrainMapper.Instance;
+            if (legObstructions.Count > 0)
             {
-                Distance height = instance.HighestPointBetween(locA, locB);
+                Distance height = terrainMapper.HighestPointBetween(locA, locB);
                 if ((double)(locA.AltitudeMetres > locB.AltitudeMetres ? locB.AltitudeMetres : locA.AltitudeMetres) - verticalProximity.Metres < (double)height.Metres)
                 {
-                    obstructions.AddRange(list);
+                    obstructions.AddRange(legObstructions);
                 }
             }
         }
@@ -303,44 +303,44 @@ namespace PRITEDEX.Freedom.Service.Classes
         {
             Bearing forwardBearing = CalculationService.GetBearing(locA, locB);
             Bearing backwardBearing = forwardBearing.Reciprocal;
-            Location location1 = CalculationService.PointAtBearingFrom(locB, forwardBearing, endExtensionDistance);
-            Location location2 = CalculationService.PointAtBearingFrom(locA, backwardBearing, endExtensionDistance);
-            Distance distance = new Distance(checkWidth.Metres / 2f, DistanceUnit.Metres);
+            Location extendedEnd = CalculationService.PointAtBearingFrom(locB, forwardBearing, endExtensionDistance);
+            Location extendedStart = CalculationService.PointAtBearingFrom(locA, backwardBearing, endExtensionDistance);
+            Distance halfWidth = new Distance(checkWidth.Metres / 2f, DistanceUnit.Metres);
             // A width below 2 m falls back to a 500 m half-width, which makes a 1000 m wide
             // corridor.
-            if (distance.Metres < 1.0)
-                distance = new Distance(500f, DistanceUnit.Metres);
+            if (halfWidth.Metres < 1.0)
+                halfWidth = new Distance(500f, DistanceUnit.Metres);
             Bearing degrees90 = Bearing.Degrees90;
             // The corners are ordered around the rectangle so the polygon does not cross itself.
-            Location[] pointArray = new Location[4]
+            Location[] corners = new Location[4]
             {
-                CalculationService.PointAtBearingFrom(location2, backwardBearing + degrees90, distance),
-                CalculationService.PointAtBearingFrom(location1, forwardBearing - degrees90, distance),
-                CalculationService.PointAtBearingFrom(location1, forwardBearing + degrees90, distance),
-                CalculationService.PointAtBearingFrom(location2, backwardBearing - degrees90, distance)
+                CalculationService.PointAtBearingFrom(extendedStart, backwardBearing + degrees90, halfWidth),
+                CalculationService.PointAtBearingFrom(extendedEnd, forwardBearing - degrees90, halfWidth),
+                CalculationService.PointAtBearingFrom(extendedEnd, forwardBearing + degrees90, halfWidth),
+                CalculationService.PointAtBearingFrom(extendedStart, backwardBearing - degrees90, halfWidth)
             };
-            IList<PrecisionPoint> points1 = new List<PrecisionPoint>(4);
-            foreach (Location location3 in pointArray)
-                points1.Add(SphericalMercator.LatLonToProjection(location3.Latitude, location3.Longitude, true));
-            this.RouteBounds.Add(pointArray);
-            ObstructionAlert.Bounds boundingRegion = this.GetBoundingRegion(pointArray);
+            IList<PrecisionPoint> corridorSmc = new List<PrecisionPoint>(4);
+            foreach (Location corner in corners)
+                corridorSmc.Add(SphericalMercator.LatLonToProjection(corner.Latitude, corner.Longitude, true));
+            this.RouteBounds.Add(corners);
+            ObstructionAlert.Bounds boundingRegion = this.GetBoundingRegion(corners);
             RectangleF area = new RectangleF(boundingRegion.Left, boundingRegion.Bottom, boundingRegion.Right - boundingRegion.Left, boundingRegion.Top - boundingRegion.Bottom);
             ObstructionFilters filters = new ObstructionFilters()
             {
                 Type = ObstructionType.Any
             };
-            List<PrecisionPoint> points2 = new List<PrecisionPoint>(4);
-            IList<VectorWrapper<ObstructionDefinition2>> list = new List<VectorWrapper<ObstructionDefinition2>>(8);
-            this._obstructionReader.GetData(area, filters, list);
-            foreach (VectorWrapper<ObstructionDefinition2> vectorWrapper in list)
+            List<PrecisionPoint> obstructionArea = new List<PrecisionPoint>(4);
+            IList<VectorWrapper<ObstructionDefinition2>> candidates = new List<VectorWrapper<ObstructionDefinition2>>(8);
+            this._obstructionReader.GetData(area, filters, candidates);
+            foreach (VectorWrapper<ObstructionDefinition2> vectorWrapper in candidates)
             {
                 RectangleF shapeExtent = vectorWrapper.WrappedEntity.ShapeExtent;
-                points2.Clear();
-                points2.Add(new PrecisionPoint(shapeExtent.Location.X, shapeExtent.Location.Y));
-                points2.Add(new PrecisionPoint(shapeExtent.X + shapeExtent.Width, shapeExtent.Y));
-                points2.Add(new PrecisionPoint(shapeExtent.X + shapeExtent.Width, shapeExtent.Y + shapeExtent.Height));
-                points2.Add(new PrecisionPoint(shapeExtent.X, shapeExtent.Y + shapeExtent.Height));
-                if (vectorWrapper.WrappedEntity.TopMetres - vectorWrapper.WrappedEntity.BottomMetres > minObstructionHeight.Metres && ShapeHelper.DetectIntersection(points2, points1) && ShapeHelper.PolygonIntersectsOrContainsLine(points1, vectorWrapper.GetSmcPoints()))
+                obstructionArea.Clear();
+                obstructionArea.Add(new PrecisionPoint(shapeExtent.Location.X, shapeExtent.Location.Y));
+                obstructionArea.Add(new PrecisionPoint(shapeExtent.X + shapeExtent.Width, shapeExtent.Y));
+                obstructionArea.Add(new PrecisionPoint(shapeExtent.X + shapeExtent.Width, shapeExtent.Y + shapeExtent.Height));
+                obstructionArea.Add(new PrecisionPoint(shapeExtent.X, shapeExtent.Y + shapeExtent.Height));
+                if (vectorWrapper.WrappedEntity.TopMetres - vectorWrapper.WrappedEntity.BottomMetres > minObstructionHeight.Metres && ShapeHelper.DetectIntersection(obstructionArea, corridorSmc) && ShapeHelper.PolygonIntersectsOrContainsLine(corridorSmc, vectorWrapper.GetSmcPoints()))
                     obstructions.Add(vectorWrapper);
             }
         }
