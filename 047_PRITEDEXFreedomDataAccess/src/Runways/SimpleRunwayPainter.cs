@@ -57,11 +57,11 @@ namespace PRITEDEX.Freedom.DataAccess.Runways
             var points = new RunwayPoints(drawPoints);
             // Invalid points or a non-runway entity draw nothing and return false.
             if (!points.IsValid ||
-                !((object)entity is RunwayDefinition))
+                !(entity is RunwayDefinition))
             {
                 return false;
             }
-            var runway = (RunwayDefinition)((object)entity);
+            var runway = (RunwayDefinition)entity;
             DrawRunway(g, runway, points.RunwayCenter);
             return true;
         }
