@@ -405,7 +405,6 @@ namespace Garvelin.iOS.MapEngine
             }
             img.Draw(new CGPoint(img.Size.Width / -2.0F, img.Size.Height / -2.0F));
 
-            // #TFS 13113
             if (img != null && peerImageData != null && peerImageData.NoRotate)
             {
               var c = TrackerColourManager.Instance.GetColour(tpi.ColourIndex);
