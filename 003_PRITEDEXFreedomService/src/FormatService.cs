@@ -216,12 +216,12 @@ namespace PRITEDEX.Freedom.Service
         /// </summary>
         static string FormatIcaoFlightPlanCoordinate(Location coordinate)
         {
-            Tuple<int, int> degMin = GetIcaoFlightPlanCoordinatePart(coordinate.Latitude);
-            Tuple<int, int> degMin2 = GetIcaoFlightPlanCoordinatePart(coordinate.Longitude);
+            Tuple<int, int> latDegMin = GetIcaoFlightPlanCoordinatePart(coordinate.Latitude);
+            Tuple<int, int> lonDegMin = GetIcaoFlightPlanCoordinatePart(coordinate.Longitude);
 
             return string.Format("{0:00}{1:00}{2}{3:000}{4:00}{5}", 
-                                    degMin.Item1, degMin.Item2, coordinate.Latitude < 0 ? 'S' : 'N',
-                                    degMin2.Item1, degMin2.Item2, coordinate.Longitude < 0 ? 'W' : 'E');
+                                    latDegMin.Item1, latDegMin.Item2, coordinate.Latitude < 0 ? 'S' : 'N',
+                                    lonDegMin.Item1, lonDegMin.Item2, coordinate.Longitude < 0 ? 'W' : 'E');
         }
 
         /// <summary>
