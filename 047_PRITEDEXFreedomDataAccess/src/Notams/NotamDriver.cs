@@ -62,8 +62,7 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
             {
                 // Any read failure gives a default entity instead of an exception: Id 0, and Code
                 // and Description null.
-                NotamDefinition noObject = default(NotamDefinition);
-                return noObject;
+                return default(NotamDefinition);
             }
         }
 
