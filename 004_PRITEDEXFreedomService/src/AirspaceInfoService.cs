@@ -1028,9 +1028,9 @@ namespace PRITEDEX.Freedom.Service
 			Waypoint curWaypoint = null;
 
 			//check the airspaces against the flight path
-			foreach (Waypoint currentWaypoint2 in route)
+			foreach (Waypoint waypoint in route)
 			{
-				curWaypoint = currentWaypoint2;
+				curWaypoint = waypoint;
 
 				foreach (AirspaceInfo rawAirspace in rawAirspaces)
 				{
