@@ -1079,7 +1079,7 @@ namespace PRITEDEX.Freedom.Service
 					}
 				}
 
-				preWaypoint = curWaypoint as Waypoint;
+				preWaypoint = curWaypoint;
 			}
 
 			return enRouteAirspaces;
