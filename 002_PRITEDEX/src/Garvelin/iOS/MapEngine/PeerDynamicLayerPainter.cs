@@ -541,16 +541,16 @@ namespace Garvelin.iOS.MapEngine
         return null;
       var indexString = keyName.Substring(keyName.Length - 2);
       var baseImageName = keyName.Substring(0, keyName.Length - 2) + ".png";
-      var baseImageTintName = keyName.Substring(0, keyName.Length - 2) + ".notint";   // same base name as the .png, with the .notint extension
+      var baseImageNoTintName = keyName.Substring(0, keyName.Length - 2) + ".notint";   // same base name as the .png, with the .notint extension
       if (!int.TryParse(indexString, out int index))
         return null;
 
       TrackerColour col = TrackerColourManager.Instance.GetColour(index);
       string imgPath = System.IO.Path.Combine("Images", "AircraftIcons", baseImageName);
-      string imgPath2 = System.IO.Path.Combine("Images", "AircraftIcons", baseImageTintName);
+      string noTintImgPath = System.IO.Path.Combine("Images", "AircraftIcons", baseImageNoTintName);
       // If no ".notint" file exists, the base image is tinted with the peer's colour; if one does
       // exist, the image is shown untinted and is not rotated.
-      bool useNonTintImage = (!System.IO.File.Exists(System.IO.Path.Combine(Foundation.NSBundle.MainBundle.ResourcePath, imgPath2)));
+      bool tintImage = (!System.IO.File.Exists(System.IO.Path.Combine(Foundation.NSBundle.MainBundle.ResourcePath, noTintImgPath)));
 
       UIImage img = null;
       var peerImageData = new PeerImageData();
@@ -558,13 +558,13 @@ namespace Garvelin.iOS.MapEngine
       {//! imgPath must be relative to resources folder e.g. Resource/Images/AircraftIcons/c7-04.png
         img = UIImage.FromFile(imgPath);
 
-        if (useNonTintImage)
+        if (tintImage)
           img = ImageUtilities.ColourMatrix(img.CGImage, col.Rf, col.Gf, col.Bf, 1f);  // NOT cubic-04.notint.png, apply tint          
 
         img = ImageUtilities.Resize(img, false, 48f, 48f); //- set to 72.0f for bigger icon sizes. We don't know right now.
         peerImageData.Image = img;
-        peerImageData.NoTint = !useNonTintImage;
-        peerImageData.NoRotate = !useNonTintImage;//--for fixed images AKA cubic4a.notint etc (NO tint & No rotation - stationary "cubic" icon appears at 0 degrees.)
+        peerImageData.NoTint = !tintImage;
+        peerImageData.NoRotate = !tintImage;//--for fixed images AKA cubic4a.notint etc (NO tint & No rotation - stationary "cubic" icon appears at 0 degrees.)
         AddImage(keyName, peerImageData);
       }
       catch (Exception ex)
