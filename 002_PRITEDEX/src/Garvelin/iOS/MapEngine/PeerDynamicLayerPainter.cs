@@ -258,10 +258,10 @@ namespace Garvelin.iOS.MapEngine
             for (int j = locations.Count - 1; j > 0; j--)
             {
               if (tpi is GarvelinTrackerPeerInfo)
-              	context.SetFillColor(1F, 0.25F, 0.15F, 1.0F / ((float)j * 1.25F));
+              	context.SetFillColor(1F, 0.25F, 0.15F, 1.0F / (j * 1.25F));
 
               else if (tpi is SierraTrackerPeerInfo)
-              	context.SetFillColor(0.51F, 0.25F, 1F, 1.0F / ((float)j * 1.25F));
+              	context.SetFillColor(0.51F, 0.25F, 1F, 1.0F / (j * 1.25F));
 
               else if (TrackerColourManager.Instance.ContainsIndex(tpi.ColourIndex))
               {
@@ -278,16 +278,16 @@ namespace Garvelin.iOS.MapEngine
                   }
                 }
                 TrackerColour col = TrackerColourManager.Instance.GetColour(tpi.ColourIndex);
-                context.SetFillColor(col.Rf, col.Gf, col.Bf, alphaFade / ((float)j * 1.25F));
+                context.SetFillColor(col.Rf, col.Gf, col.Bf, alphaFade / (j * 1.25F));
               }
               else
-                context.SetFillColor(0.15F, 0.25F, 1F, 1.0F / ((float)j * 1.25F));
+                context.SetFillColor(0.15F, 0.25F, 1F, 1.0F / (j * 1.25F));
 
               PointF screenPoint = coordinateConvertor.ToCanvasCoordinate(locations[j]);
               if (coordinateConvertor.IsPointOnCanvas(screenPoint, 100))
               {
                 // Rate of fading
-                var size = ((10F - (float)j)) / rateOfFading;
+                var size = ((10F - j)) / rateOfFading;
                 var posX = screenPoint.X - size;
                 var posY = screenPoint.Y - size;
                 context.FillEllipseInRect(new RectangleF(posX, posY, (size * 2.0F), (size * 2.0F)));
