@@ -94,7 +94,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airfields
 		{
 			get
 			{
-				return _icaoCode.ToString().TrimEnd(Array.Empty<char>());
+				return _icaoCode.ToString().TrimEnd();
 			}
 			set
 			{
