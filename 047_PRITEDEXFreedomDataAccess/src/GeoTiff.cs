@@ -63,7 +63,7 @@ namespace PRITEDEX.Freedom.DataAccess
 			var byteOrder = _br.ReadInt16();
 			var tiffVersion = _br.ReadInt16();
 			var offset = _br.ReadUInt32();
-			var x2 = _fs.Seek(offset, SeekOrigin.Begin);
+			_fs.Seek(offset, SeekOrigin.Begin);
 			var tagCount = _br.ReadInt16();
 			for (var i = 0; i < tagCount; i++)
 			{
