@@ -492,11 +492,11 @@ namespace Garvelin.iOS.MapEngine
     {
       // Works out the bounds of a square with a circle circumferenced within that square
       Distance halfSide = new Distance((float)Math.Sqrt((radius * radius) * 2), DistanceUnit.Metres);
-      Location location1 = CalculationService.PointAtBearingFrom(location, new Bearing(315, BearingUnit.Degrees), halfSide);
-      Location location2 = CalculationService.PointAtBearingFrom(location, new Bearing(135, BearingUnit.Degrees), halfSide);
+      Location northWest = CalculationService.PointAtBearingFrom(location, new Bearing(315, BearingUnit.Degrees), halfSide);
+      Location southEast = CalculationService.PointAtBearingFrom(location, new Bearing(135, BearingUnit.Degrees), halfSide);
 
-      CGPoint screenPoint1 = (CGPoint)coordinateConvertor.ToCanvasCoordinate(location1);
-      CGPoint screenPoint2 = (CGPoint)coordinateConvertor.ToCanvasCoordinate(location2);
+      CGPoint screenPoint1 = (CGPoint)coordinateConvertor.ToCanvasCoordinate(northWest);
+      CGPoint screenPoint2 = (CGPoint)coordinateConvertor.ToCanvasCoordinate(southEast);
       return new CGRect(screenPoint1, new CGSize(screenPoint2.X - screenPoint1.X, screenPoint2.Y - screenPoint1.Y));
     
     }
