@@ -13,21 +13,21 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers {
 
 		/// <summary>
 		/// Reads the same setting as SYNC_TRANSFER_GET_COM_PORT, but qualified with the DeviceRoute
-		/// schema so it hits the database opened on destPath2.
+		/// schema so it hits the database opened on devicePath.
 		/// </summary>
 		private static readonly string SYNC_TRANSFER_GET_COM_PORT_DEVICE			= String.Format("SELECT {1} FROM DeviceRoute.{0} WHERE {2} = '{3}' ", DEVICE_TABLE_SYSTEM_SETTINGS, SETTING_VALUE, SETTING_KEY, "COM_PORT");
 		private static readonly string SYNC_TRANSFER_GET_COM_PORT						= String.Format("SELECT {1} FROM {0} WHERE {2} = '{3}' ", DEVICE_TABLE_SYSTEM_SETTINGS, SETTING_VALUE, SETTING_KEY, "COM_PORT");
 
-		public static DeviceVersion GetDeviceType(string destPath2) {
+		public static DeviceVersion GetDeviceType(string devicePath) {
 			DeviceType deviceType = DeviceType.Unknown;
 			string comPort = string.Empty;
 
 			//read device type from device database
 			try {
-				using (GarvelinDataTransaction transaction2 = DatabaseConnector.BeginTransaction(DataType.DEVICE, "DeviceRoute", destPath2)) {
+				using (GarvelinDataTransaction transaction = DatabaseConnector.BeginTransaction(DataType.DEVICE, "DeviceRoute", devicePath)) {
 					// ToString on a null scalar throws; the catch then leaves comPort empty, so
 					// the default database is tried.
-					comPort = transaction2.ExecuteScalar(SYNC_TRANSFER_GET_COM_PORT_DEVICE).ToString();
+					comPort = transaction.ExecuteScalar(SYNC_TRANSFER_GET_COM_PORT_DEVICE).ToString();
 				}
 			} catch (Exception e) {
 				Logging.Instance.LogError("Error querying device type on database.", e);
