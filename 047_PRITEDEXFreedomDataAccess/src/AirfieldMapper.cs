@@ -415,8 +415,8 @@ public class AirfieldMapper : MapperBase
                     // with the next row.
                     try
                     {
-                        var location = new Waypoint(Convert.ToInt32(reader[0]), Convert.ToString(reader[1]),
-                            Convert.ToDouble(reader[2]), Convert.ToDouble(reader[3]), Convert.ToInt32(reader[4]),
+                        var location = new Waypoint(Convert.ToInt32(reader[Columns.ARF_ID]), Convert.ToString(reader[Columns.ARF_NAME]),
+                            Convert.ToDouble(reader[Columns.ARF_LATITUDE]), Convert.ToDouble(reader[Columns.ARF_LONGITUDE]), Convert.ToInt32(reader[Columns.ARF_ALTITUDE]),
                             -1, WaypointType.Standard).Location;
 
                         res.Add(location);
@@ -475,15 +475,15 @@ public class AirfieldMapper : MapperBase
     private static Airfield GetAirfield(IDataReader reader)
     {
         return new Airfield(
-            (int)reader[0],
-            reader.GetString(1),
-            Convert.ToDouble(reader[2]),
-            Convert.ToDouble(reader[3]),
-            Convert.ToInt32(reader[4]),
-            Convert.ToString(reader[5]),
+            (int)reader[Columns.ARF_ID],
+            reader.GetString(Columns.ARF_NAME),
+            Convert.ToDouble(reader[Columns.ARF_LATITUDE]),
+            Convert.ToDouble(reader[Columns.ARF_LONGITUDE]),
+            Convert.ToInt32(reader[Columns.ARF_ALTITUDE]),
+            Convert.ToString(reader[Columns.ARF_CHART_FILE]),
             -1,
             WaypointType.Airfield,
-            Convert.ToString(reader[6]),
+            Convert.ToString(reader[Columns.ARF_AIRPORT_CODE]),
             -1f,
             string.Empty,
             '\0');
@@ -508,17 +508,17 @@ public class AirfieldMapper : MapperBase
                 try
                 {
                     airfield = DomainFactory.GetAirfield(
-                        Convert.ToInt32(reader[0]),
-                        Convert.ToString(reader[1]),
-                        Convert.ToDouble(reader[2]),
-                        Convert.ToDouble(reader[3]),
-                        Convert.ToInt32(reader[4]),
-                        Convert.ToString(reader[5]),
+                        Convert.ToInt32(reader[Columns.ARF_ID]),
+                        Convert.ToString(reader[Columns.ARF_NAME]),
+                        Convert.ToDouble(reader[Columns.ARF_LATITUDE]),
+                        Convert.ToDouble(reader[Columns.ARF_LONGITUDE]),
+                        Convert.ToInt32(reader[Columns.ARF_ALTITUDE]),
+                        Convert.ToString(reader[Columns.ARF_CHART_FILE]),
                         -1,
-                        Convert.ToString(reader[6]),
-                        Convert.ToSingle(reader[10]),
-                        Convert.ToString(reader[7]),
-                        Convert.ToChar(reader[9]));
+                        Convert.ToString(reader[Columns.ARF_AIRPORT_CODE]),
+                        Convert.ToSingle(reader[Columns.ARF_MAGNETIC_VAR]),
+                        Convert.ToString(reader[Columns.ARF_NEAR_CITY]),
+                        Convert.ToChar(reader[Columns.ARF_PMI_ID]));
                 }
                 catch (ThreadAbortException)
                 {
@@ -659,17 +659,17 @@ public class AirfieldMapper : MapperBase
                 try
                 {
                     var airfield = DomainFactory.GetAirfield(
-                        Convert.ToInt32(reader[0]),
-                        Convert.ToString(reader[1]),
-                        Convert.ToDouble(reader[2]),
-                        Convert.ToDouble(reader[3]),
-                        Convert.ToInt32(reader[4]),
-                        Convert.ToString(reader[5]),
+                        Convert.ToInt32(reader[Columns.ARF_ID]),
+                        Convert.ToString(reader[Columns.ARF_NAME]),
+                        Convert.ToDouble(reader[Columns.ARF_LATITUDE]),
+                        Convert.ToDouble(reader[Columns.ARF_LONGITUDE]),
+                        Convert.ToInt32(reader[Columns.ARF_ALTITUDE]),
+                        Convert.ToString(reader[Columns.ARF_CHART_FILE]),
                         -1,
-                        Convert.ToString(reader[6]),
-                        Convert.ToSingle(reader[10]),
-                        Convert.ToString(reader[7]),
-                        Convert.ToChar(reader[9]));
+                        Convert.ToString(reader[Columns.ARF_AIRPORT_CODE]),
+                        Convert.ToSingle(reader[Columns.ARF_MAGNETIC_VAR]),
+                        Convert.ToString(reader[Columns.ARF_NEAR_CITY]),
+                        Convert.ToChar(reader[Columns.ARF_PMI_ID]));
                     airfields.Add(airfield);
                 }
                 catch (ThreadAbortException)
@@ -885,10 +885,10 @@ public class AirfieldMapper : MapperBase
                     {
                         do
                         {
-                            result.Add(DomainFactory.GetAirfield(Convert.ToInt32(reader[0]), Convert.ToString(reader[1]),
-                                Convert.ToDouble(reader[2]), Convert.ToDouble(reader[3]), Convert.ToInt32(reader[4]),
-                                Convert.ToString(reader[5]), -1, Convert.ToString(reader[6]),
-                                Convert.ToSingle(reader[10])));
+                            result.Add(DomainFactory.GetAirfield(Convert.ToInt32(reader[Columns.ARF_ID]), Convert.ToString(reader[Columns.ARF_NAME]),
+                                Convert.ToDouble(reader[Columns.ARF_LATITUDE]), Convert.ToDouble(reader[Columns.ARF_LONGITUDE]), Convert.ToInt32(reader[Columns.ARF_ALTITUDE]),
+                                Convert.ToString(reader[Columns.ARF_CHART_FILE]), -1, Convert.ToString(reader[Columns.ARF_AIRPORT_CODE]),
+                                Convert.ToSingle(reader[Columns.ARF_MAGNETIC_VAR])));
                             reads++;
                         } while (reader.Read() && reads < maxReads);
                     }
