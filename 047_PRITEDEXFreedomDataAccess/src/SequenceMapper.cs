@@ -154,8 +154,8 @@ namespace PRITEDEX.Freedom.DataAccess
                         {
                             // Add each record as it is found
                             _cache.Add(
-                                Convert.ToString(reader[(int)Columns.SEQ_TABLE]),
-                                Convert.ToInt32(reader[(int)Columns.SEQ_NEXT_VALUE])
+                                Convert.ToString(reader[Columns.SEQ_TABLE]),
+                                Convert.ToInt32(reader[Columns.SEQ_NEXT_VALUE])
                                 );
                         }
                         catch (System.Threading.ThreadAbortException)
