@@ -76,14 +76,14 @@ namespace PRITEDEX.Freedom.DataAccess.Airfields
 			AirfieldWrapper result = null;
 			// Starts at the largest distance so the first airfield checked always becomes the
 			// first candidate.
-			Distance value = Distance.MaxValue;
+			Distance closestDistance = Distance.MaxValue;
 			for (int i = 0; i < data.Count; i++)
 			{
 				AirfieldWrapper airfieldWrapper = new AirfieldWrapper(data[i]);
 				Distance distance = CalculationService.DistanceBetween(location, airfieldWrapper.CenterLocation);
-				if (distance < value)
+				if (distance < closestDistance)
 				{
-					value = distance;
+					closestDistance = distance;
 					result = airfieldWrapper;
 				}
 			}
@@ -95,21 +95,21 @@ namespace PRITEDEX.Freedom.DataAccess.Airfields
 		{
 			IList<VectorWrapper<AirfieldDefinition>> data = new List<VectorWrapper<AirfieldDefinition>>(32);
 			GetData(new RectangleF((float)location.Longitude - 0.75f, (float)location.Latitude - 0.75f, 1.5f, 1.5f), null, data);
-			List<AirfieldWrapperToDistance> list = new List<AirfieldWrapperToDistance>(data.Count);
+			List<AirfieldWrapperToDistance> airfields = new List<AirfieldWrapperToDistance>(data.Count);
 			if (data.Count == 0)
 			{
-				return list;
+				return airfields;
 			}
 			for (int i = 0; i < data.Count; i++)
 			{
 				AirfieldWrapper airfieldWrapper = new AirfieldWrapper(data[i]);
 				Distance distance = CalculationService.DistanceBetween(location, airfieldWrapper.CenterLocation);
-				list.Add(new AirfieldWrapperToDistance(data[i], distance));
+				airfields.Add(new AirfieldWrapperToDistance(data[i], distance));
 			}
 			// Sorts nearest first. The difference is scaled by 1000 before it is cut to an int, so
 			// a 0.4 m gap becomes 400 and is not lost as 0.
-			list.Sort((AirfieldWrapperToDistance x, AirfieldWrapperToDistance y) => (int)((x.Distance.Metres - y.Distance.Metres) * 1000f));
-			return list;
+			airfields.Sort((AirfieldWrapperToDistance x, AirfieldWrapperToDistance y) => (int)((x.Distance.Metres - y.Distance.Metres) * 1000f));
+			return airfields;
 		}
 
 		[NotNull]
@@ -123,7 +123,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airfields
 		[NotNull]
 		public IList<AirfieldWrapper> GetAirfieldsInRectangle(RectangleF rect)
 		{
-            IList<AirfieldWrapper> list = new List<AirfieldWrapper>();
+            IList<AirfieldWrapper> airfields = new List<AirfieldWrapper>();
 			IList<VectorWrapper<AirfieldDefinition>> data = new List<VectorWrapper<AirfieldDefinition>>(32);
 			GetData(rect, null, data);
 
@@ -154,7 +154,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airfields
                     }
 
                     AirfieldWrapper airfieldWrapper = new AirfieldWrapper(data[i]);
-                    list.Add(airfieldWrapper);
+                    airfields.Add(airfieldWrapper);
                 }
                 catch (Exception ex)
                 {
@@ -162,7 +162,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airfields
                 }
             }
 
-			return list;
+			return airfields;
 		}
 
 		public Airfield GetAirfield(uint id)
