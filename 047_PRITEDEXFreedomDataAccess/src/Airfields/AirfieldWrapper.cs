@@ -32,12 +32,12 @@ namespace PRITEDEX.Freedom.DataAccess.Airfields
 			get
 			{
 				// Builds a new list on every read, copying each stored frequency up to Count.
-				List<Frequency> list = new List<Frequency>(_airfieldDefinition.Frequencies.Count);
+				List<Frequency> frequencies = new List<Frequency>(_airfieldDefinition.Frequencies.Count);
 				for (int i = 0; i < _airfieldDefinition.Frequencies.Count; i++)
 				{
-					list.Add(_airfieldDefinition.Frequencies.Get(i));
+					frequencies.Add(_airfieldDefinition.Frequencies.Get(i));
 				}
-				return list;
+				return frequencies;
 			}
 		}
 
