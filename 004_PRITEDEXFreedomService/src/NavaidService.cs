@@ -95,7 +95,7 @@ namespace PRITEDEX.Freedom.Service
         /// <summary>
         /// Natural search over navaids, delegated to the navaid reader.
         /// </summary>
-        public IList<NavaidWrapper> Search2(string search, int max)
+        public IList<NavaidWrapper> SearchNavaids(string search, int max)
         {
             return NavaidReader.Default.GetNavaids(search, max);
         }

@@ -13,7 +13,7 @@ namespace Garvelin.RoutePlan.Search {
 		#region ISearcher Members
 
 		public IList<SearchResult> Search(string searchStr, Location currentLocation, Distance maximumSearchRadius) {
-            var allFreedomNavaids = _navaidService.Search2(searchStr, 50);
+            var allFreedomNavaids = _navaidService.SearchNavaids(searchStr, 50);
 			allFreedomNavaids = allFreedomNavaids.OrderBy(navaid => CalculationService.DistanceBetween(currentLocation, navaid.CenterLocation).Metres).ToList();
 			if(allFreedomNavaids.Count > 0) {
 				IList<SearchResult> results = new List<SearchResult>();
