@@ -132,9 +132,9 @@ namespace PRITEDEX.Freedom.Service
         {
             // Builds a square box around the location by adding and subtracting FIFTEEN_SECONDS on
             // both latitude and longitude. The altitude is set to zero.
-            Location northEast = new Location(location.Latitude - FIFTEEN_SECONDS, location.Longitude + FIFTEEN_SECONDS, 0f);
-            Location southWest = new Location(location.Latitude + FIFTEEN_SECONDS, location.Longitude - FIFTEEN_SECONDS, 0f);
-            return GetAirports(new Region(southWest, northEast));
+            Location southEast = new Location(location.Latitude - FIFTEEN_SECONDS, location.Longitude + FIFTEEN_SECONDS, 0f);
+            Location northWest = new Location(location.Latitude + FIFTEEN_SECONDS, location.Longitude - FIFTEEN_SECONDS, 0f);
+            return GetAirports(new Region(northWest, southEast));
         }
 
         private Airfield AirfieldFromWrapper(AirfieldWrapper airfieldWrapper)
