@@ -472,13 +472,10 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
                                                " AND MAP_Longitude_Left_Outer <= " + currentExtent.BottomSouthEast.Longitude.ToString(CultureInfo.InvariantCulture) +
                                                " AND MAP_Longitude_Right_Outer >= " + currentExtent.TopNorthWest.Longitude.ToString(CultureInfo.InvariantCulture);
             var mapTiles = new MapTileList();
-            // These four locals carry names that do not match their contents. Read them by what is
-            // assigned, not by name, and keep them in step with the comparison in the cached loop
-            // below.
-            double swNorthLat = currentExtent.TopNorthWest.Latitude;
-            double swEastLon = currentExtent.BottomSouthEast.Latitude;
-            double neNorthLat = currentExtent.TopNorthWest.Longitude;
-            double neWestLon = currentExtent.BottomSouthEast.Longitude;
+            double northLat = currentExtent.TopNorthWest.Latitude;
+            double southLat = currentExtent.BottomSouthEast.Latitude;
+            double westLon = currentExtent.TopNorthWest.Longitude;
+            double eastLon = currentExtent.BottomSouthEast.Longitude;
 
             // A group that is too large to cache, or one whose fill threw, is read from the
             // database on each call. Otherwise the cached bounds are filtered in memory.
@@ -522,14 +519,11 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
                 {
                     var metaData = mapTileMetaData[i];
 
-                    // The cached path compares against values taken from the extent: swEastLon
-                    // holds the south-east latitude, swNorthLat the north-west latitude, neWestLon
-                    // the south-east longitude and neNorthLat the north-west longitude. This makes
-                    // it the same overlap test as the SQL path: the tile's outer top must be at or
-                    // above the view's bottom, and its outer bottom must be at or below the view's
-                    // top. Likewise, the outer left must be at or left of the view's right, and
-                    // the outer right must be at or right of the view's left.
-                    if (metaData.LatTopOuter >= swEastLon && metaData.LatBottomOuter <= swNorthLat && metaData.LonLeftOuter <= neWestLon && metaData.LonRightOuter >= neNorthLat)
+                    // The cached path makes the same overlap test as the SQL path: the tile's outer
+                    // top must be at or above the view's bottom, and its outer bottom must be at or
+                    // below the view's top. Likewise, the outer left must be at or left of the view's
+                    // right, and the outer right must be at or right of the view's left.
+                    if (metaData.LatTopOuter >= southLat && metaData.LatBottomOuter <= northLat && metaData.LonLeftOuter <= eastLon && metaData.LonRightOuter >= westLon)
                     {
                         var mapTile = new MapTile(
                                        metaData.MapTileId,
