@@ -190,8 +190,8 @@ namespace PRITEDEX.Freedom.Connection
 
 			try
 			{
-				var builder = _connectionSettings.GetProtectedDbConnectionString(path, !isProtected, true);
-				using var connection = new SQLiteConnection(builder);
+				var connectionString = _connectionSettings.GetProtectedDbConnectionString(path, !isProtected, true);
+				using var connection = new SQLiteConnection(connectionString);
 				connection.Open();
 				connection.Close();
 			}
@@ -539,8 +539,8 @@ namespace PRITEDEX.Freedom.Connection
 		{
 			try
 			{
-				var builder = _connectionSettings.GetProtectedDbConnectionString(databasePath, true, false, false);
-				using (var connection = new SQLiteConnection(builder))
+				var connectionString = _connectionSettings.GetProtectedDbConnectionString(databasePath, true, false, false);
+				using (var connection = new SQLiteConnection(connectionString))
 				{
 					connection.Open();
 
@@ -573,8 +573,8 @@ namespace PRITEDEX.Freedom.Connection
 			Exception firstAttemptException = null;
 			try
 			{
-				var builder = _connectionSettings.GetProtectedDbConnectionString(databasePath, false, false, false);
-				using (var connection = new SQLiteConnection(builder))
+				var connectionString = _connectionSettings.GetProtectedDbConnectionString(databasePath, false, false, false);
+				using (var connection = new SQLiteConnection(connectionString))
 				{
 					connection.Open();
 					connection.ChangePassword(ConnectionSettings.DEFAULT_PASSWORD);
@@ -592,8 +592,8 @@ namespace PRITEDEX.Freedom.Connection
 			{
 				// These settings flags differ from the first attempt. If they also fail, the file
 				// is checked for existence and for special attributes.
-				var builder = _connectionSettings.GetProtectedDbConnectionString(databasePath, true, false, false);
-				using (var connection = new SQLiteConnection(builder))
+				var connectionString = _connectionSettings.GetProtectedDbConnectionString(databasePath, true, false, false);
+				using (var connection = new SQLiteConnection(connectionString))
 				{
 					connection.Open();
 					connection.ChangePassword(ConnectionSettings.DEFAULT_PASSWORD);
@@ -662,8 +662,8 @@ namespace PRITEDEX.Freedom.Connection
 				try
 				{
 					Logging.Instance.LogVerbose("Unlocking database...", verbosity);
-					var builder = _connectionSettings.GetProtectedDbConnectionString(sPath, false, false, true, true);
-					using (var sql = new SQLiteConnection(builder))
+					var connectionString = _connectionSettings.GetProtectedDbConnectionString(sPath, false, false, true, true);
+					using (var sql = new SQLiteConnection(connectionString))
 					{
 						sql.Open();
 						sql.ChangePassword(password);
