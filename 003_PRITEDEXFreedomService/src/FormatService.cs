@@ -770,8 +770,7 @@ namespace PRITEDEX.Freedom.Service
                     // in before the two minute figures.
                     return new Location(ParseCoordinatePart(latitude.Insert(latitude.Length - 3, " ")), ParseCoordinatePart(longitude.Insert(longitude.Length - 3, " ")), 0);
                 case CoordinateFormat.OSGB:
-                    var wgs84 = OrdnanceSurveyGridConvertor.Wgs84LatLonFromOsGridRef(latitude);
-                    return wgs84;
+                    return OrdnanceSurveyGridConvertor.Wgs84LatLonFromOsGridRef(latitude);
                 case CoordinateFormat.MGRS:
                     var latLng = new MGRSRef(latitude).ToLatLng();
                     return new Location(latLng.Latitude, latLng.Longitude, 0);
