@@ -259,8 +259,7 @@ namespace PRITEDEX.Freedom.Service
         {
             //only parses parameters of enum type
             var type = typeof(T);
-            var typeIsEnum = type.IsEnum;
-            if (typeIsEnum)
+            if (type.IsEnum)
             {
                 // must have the Flags attribute to use bitmasks
                 var isBitmask = (FlagsAttribute)type.GetCustomAttributes(false).Find(attr => attr is FlagsAttribute) != null;
