@@ -263,10 +263,10 @@ namespace Garvelin.Vector.Internal
          {
             if (_doublePrecisionPoints)
             {
-               return (VectorPoint[])_pointsStream.GetStructureArray<VectorPoint>((uint)entity.PointsIndex.Start, entity.PointsIndex.Length);
+               return _pointsStream.GetStructureArray<VectorPoint>((uint)entity.PointsIndex.Start, entity.PointsIndex.Length);
             }
 
-            var singlePoints = (VectorPointSingle[])_pointsStream.GetStructureArray<VectorPointSingle>((uint)entity.PointsIndex.Start, entity.PointsIndex.Length);
+            var singlePoints = _pointsStream.GetStructureArray<VectorPointSingle>((uint)entity.PointsIndex.Start, entity.PointsIndex.Length);
             var points = new VectorPoint[singlePoints.Length];
             for (int i = 0; i < singlePoints.Length; i++)
             {
@@ -351,7 +351,7 @@ namespace Garvelin.Vector.Internal
             searchLength = maxResults*3;
          }
 
-         var indexes = (SearchIndex[])searchStream.GetStructureArray<SearchIndex>((uint) seekIndex, (int) searchLength);
+         var indexes = searchStream.GetStructureArray<SearchIndex>((uint) seekIndex, searchLength);
 
          searchTerm = SearchIndex.NormalizeSearchString(searchTerm);
          for (uint i = 0; i < indexes.Length && results.Count < maxResults; i++)
