@@ -129,7 +129,7 @@ namespace Garvelin.Weather.Grib2
                 _gridDefinitionSection3.OptionalNumberOfPoints = *current++;
                 _gridDefinitionSection3.NumberOfPointsDefinition = *current++;
                 _gridDefinitionSection3.GridDefinitionTemplateNumber =
-                    (ushort) (Endian.Swap(*(ushort*) current));
+                    Endian.Swap(*(ushort*) current);
                 current += 2;
 
                 if (_gridDefinitionSection3.GridDefinitionTemplateNumber == 0)
@@ -229,7 +229,7 @@ namespace Garvelin.Weather.Grib2
                 template.Section = section;
                 template.NumberOfDataPoints = Endian.Swap(*(uint*) current);
                 current += 4;
-                template.DataRepresentationTemplateNumber = (ushort) Endian.Swap(*(ushort*) current);
+                template.DataRepresentationTemplateNumber = Endian.Swap(*(ushort*) current);
                 current += 2;
                 var templateBytes = new byte[section.Bytes.Length - ((int) (current - source))];
                 Array.Copy(section.Bytes, ((int) (current - source)), templateBytes, 0, templateBytes.Length);
@@ -373,7 +373,7 @@ namespace Garvelin.Weather.Grib2
                 }
                 else
                 {
-                    if (values.Length != ((long) (ulong) numberOfPoints))
+                    if (values.Length != numberOfPoints)
                     {
                         pvals = null;
                         return null;
