@@ -411,7 +411,7 @@ namespace Garvelin.RoutePlan
         fuelLitres += aircraft.StartupTaxiTakeoffFuel.Litres;
 
       LegTime = System.TimeSpan.FromSeconds(timeSeconds);
-      FuelConsumed = Volume.FromLitres((float) fuelLitres);
+      FuelConsumed = Volume.FromLitres(fuelLitres);
 
       FromWaypointHoldData = new HoldWaypointData(fromWaypoint);
       ToWaypointHoldData = new HoldWaypointData(toWaypoint);

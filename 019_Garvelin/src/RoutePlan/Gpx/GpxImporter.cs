@@ -99,7 +99,7 @@ namespace Garvelin.RoutePlan.Gpx
 				if (timed[i].Element(gpx + "course") != null)
 					course = (float)(double)timed[i].Element(gpx + "course");
 
-				fixes[i] = new GpsData(times[i], places[i].Latitude, places[i].Longitude, (float)places[i].AltitudeMetres, knots, course);
+				fixes[i] = new GpsData(times[i], places[i].Latitude, places[i].Longitude, places[i].AltitudeMetres, knots, course);
 			}
 			return fixes;
 		}
