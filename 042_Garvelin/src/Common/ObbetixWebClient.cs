@@ -262,9 +262,9 @@ namespace Garvelin.Common
                             // Content-Length of a range response covers only the remaining part.
                             if (rangeStart == 0)
                             {
-                                var z = response.Content.Headers.ContentLength; // if ranes are requested, this is size of download (not full size)
-                                if (z == null) { throw new ArgumentException("content length null 2"); }
-                                fullSize = z.GetValueOrDefault();
+                                var contentLen = response.Content.Headers.ContentLength; // if ranes are requested, this is size of download (not full size)
+                                if (contentLen == null) { throw new ArgumentException("content length null 2"); }
+                                fullSize = contentLen.GetValueOrDefault();
                             }
 
                             using (Stream contentStream = await response.Content.ReadAsStreamAsync())
@@ -557,9 +557,9 @@ namespace Garvelin.Common
                     {
                         response.EnsureSuccessStatusCode();
 
-                        var z = response.Content.Headers.ContentLength;
-                        if (z == null) { throw new ArgumentException("content length null 5"); }
-                        fullSize = z.GetValueOrDefault();
+                        var contentLen = response.Content.Headers.ContentLength;
+                        if (contentLen == null) { throw new ArgumentException("content length null 5"); }
+                        fullSize = contentLen.GetValueOrDefault();
                     }
                 }
             }
@@ -577,9 +577,9 @@ namespace Garvelin.Common
                     {
                         response.EnsureSuccessStatusCode();
                         
-                        var z = response.Content.Headers.ContentLength; // response to range request has file size 
-                        if (z == null) { throw new ArgumentException("content length null 6"); }
-                        partialSize = z.GetValueOrDefault();
+                        var contentLen = response.Content.Headers.ContentLength; // response to range request has file size 
+                        if (contentLen == null) { throw new ArgumentException("content length null 6"); }
+                        partialSize = contentLen.GetValueOrDefault();
                     }
                 }
             }
