@@ -51,24 +51,24 @@ namespace Garvelin.Common
         public static HttpWebRequest CreateRequest(string url, int timeoutMS = 30 * 1000)
         {
             var uri = new Uri(url);
-            var w = (HttpWebRequest) WebRequest.Create(url);
-            w.Timeout = timeoutMS;
+            var request = (HttpWebRequest) WebRequest.Create(url);
+            request.Timeout = timeoutMS;
             // Check for proxies specifying 127.0.0.1:$port. IE will set that for localhost which actually causes errors on loopback calls.
-            Uri p = w.Proxy.GetProxy(uri);
-            if (p != null && !p.Equals(uri))
+            Uri proxyUri = request.Proxy.GetProxy(uri);
+            if (proxyUri != null && !proxyUri.Equals(uri))
             {
-                if (p.Host.ToLower() == "localhost")
+                if (proxyUri.Host.ToLower() == "localhost")
                 {
-                    WebProxy webProxy = new WebProxy( new Uri( String.Format("http://127.0.0.1:{0}/", p.Port)), false)
+                    WebProxy webProxy = new WebProxy( new Uri( String.Format("http://127.0.0.1:{0}/", proxyUri.Port)), false)
                     {
                         UseDefaultCredentials = true
                     };
                     
-                    w.Proxy = null;
-                    w.Proxy = webProxy;
+                    request.Proxy = null;
+                    request.Proxy = webProxy;
                 }
             }
-            return w;
+            return request;
         }
 
         public static void ObbetixDownloadDataAsync(string url, System.Collections.Specialized.NameValueCollection requestParams, object userState,
@@ -87,8 +87,8 @@ namespace Garvelin.Common
             Byte[] data = null;
             try
             {
-                var w = SetupRequest(url, requestParams, paramsOnUrl);
-                using (var response = w.GetResponse())
+                var request = SetupRequest(url, requestParams, paramsOnUrl);
+                using (var response = request.GetResponse())
                 {
                     using (var resStream = response.GetResponseStream())
                     {
@@ -170,8 +170,8 @@ namespace Garvelin.Common
                 if (do_download)
                 {
                     Logging.Instance.LogInformation("ObbetixDownloadFile: DownloadFile: start: " + bytesDownloaded.ToString() + " URL: " + url + " filename: " + filename);
-                    var w = SetupRequest(url, requestParams, paramsOnUrl, bytesDownloaded);
-                    using (var response = w.GetResponse())
+                    var request = SetupRequest(url, requestParams, paramsOnUrl, bytesDownloaded);
+                    using (var response = request.GetResponse())
                     {
                         using (var resStream = response.GetResponseStream())
                         {
@@ -245,36 +245,36 @@ namespace Garvelin.Common
             try
             {
                 byte[] outputBytes;
-                HttpWebRequest w;
+                HttpWebRequest request;
                 // The POST path wraps the parameters and data in a multipart body. The other path
                 // puts the parameters on the query string and sends the data raw as a zip.
                 if (paramsOnUrl == false || (paramsOnUrl == null && UsePOSTAlways))
                 {
-                    w = CreateRequest(url);
+                    request = CreateRequest(url);
                     MultiPartFormUpload m = new MultiPartFormUpload();
                     String boundry;
                     outputBytes = m.SetupMultipartRequest(requestParams, data, out boundry);
-                    w.ContentType = "multipart/form-data; boundary=" + boundry;
+                    request.ContentType = "multipart/form-data; boundary=" + boundry;
                 }
                 else
                 {
                     String paramsStr = ObbetixWebClientOld.GetParamsStr(requestParams);
-                    w = CreateRequest(url + "?" + paramsStr);
-                    w.ContentType = "application/zip";
+                    request = CreateRequest(url + "?" + paramsStr);
+                    request.ContentType = "application/zip";
                     outputBytes = data;
                 }
 
-                w.Method = "POST";
+                request.Method = "POST";
                 // ContentLength must be set before GetRequestStream, because the request is sent
                 // with that fixed length.
-                w.ContentLength = outputBytes.Length;
+                request.ContentLength = outputBytes.Length;
 
-                using (System.IO.Stream requestStream = w.GetRequestStream())
+                using (System.IO.Stream requestStream = request.GetRequestStream())
                 {
                     WriteToStream(requestStream, outputBytes, userState, callback_progress);
                 }
 
-                using (var response = w.GetResponse())
+                using (var response = request.GetResponse())
                 {
                     using (var resStream = response.GetResponseStream())
                     {
@@ -324,23 +324,23 @@ namespace Garvelin.Common
 
         private static HttpWebRequest SetupRequest(string url, System.Collections.Specialized.NameValueCollection requestParams, bool? paramsOnUrl, int rangeFrom = 0)
         {
-            HttpWebRequest w;
+            HttpWebRequest request;
             if (paramsOnUrl == false || (paramsOnUrl == null && UsePOSTAlways))
             {
-                w = CreateRequest(url);
+                request = CreateRequest(url);
                 if (rangeFrom > 0)
-                    w.AddRange(rangeFrom);
-                w.Method = "POST";
+                    request.AddRange(rangeFrom);
+                request.Method = "POST";
                 //params in body format
                 String paramsStr = GetParamsStr(requestParams);
                 Byte[] bytesToSend = System.Text.Encoding.UTF8.GetBytes(paramsStr);
 
-                w.ContentType = "application/x-www-form-urlencoded";
-                w.ContentLength = (long)bytesToSend.Length;
+                request.ContentType = "application/x-www-form-urlencoded";
+                request.ContentLength = (long)bytesToSend.Length;
 
                 // For POST the form body is written here, before the caller adds anything. Callers
                 // cannot add headers or change the body afterwards, so a Range is applied above.
-                using (System.IO.Stream requestStream = w.GetRequestStream())
+                using (System.IO.Stream requestStream = request.GetRequestStream())
                 {
                     WriteToStream(requestStream, bytesToSend);
                 }
@@ -348,13 +348,13 @@ namespace Garvelin.Common
             else
             {
                 String paramsStr = GetParamsStr(requestParams);
-                w = CreateRequest(url + "?" + paramsStr);
+                request = CreateRequest(url + "?" + paramsStr);
                 // In GET mode the parameters travel only in the URL, and no body is sent.
-                w.Method = "GET";
+                request.Method = "GET";
                 if (rangeFrom > 0)
-                    w.AddRange(rangeFrom);
+                    request.AddRange(rangeFrom);
             }
-            return w;
+            return request;
         }
 
         private static Byte[] ReadFromStream(System.IO.Stream stream, int length, object userState = null, Action<object, int, int> callback_progress = null)
@@ -417,8 +417,8 @@ namespace Garvelin.Common
                 fullsize = (int)response.ContentLength;
             }
             //Get size of the range starting at byte 8 => if server accepts ranges it will be shorter than the full size
-            var w = SetupRequest(url, requestParams, paramsOnUrl, 8);
-            using (var response = w.GetResponse())
+            var request = SetupRequest(url, requestParams, paramsOnUrl, 8);
+            using (var response = request.GetResponse())
             {
                 partsize = (int)response.ContentLength;
             }
