@@ -336,7 +336,7 @@ namespace Garvelin.Common
                 Byte[] bytesToSend = System.Text.Encoding.UTF8.GetBytes(paramsStr);
 
                 request.ContentType = "application/x-www-form-urlencoded";
-                request.ContentLength = (long)bytesToSend.Length;
+                request.ContentLength = bytesToSend.Length;
 
                 // For POST the form body is written here, before the caller adds anything. Callers
                 // cannot add headers or change the body afterwards, so a Range is applied above.
