@@ -592,8 +592,8 @@ namespace Garvelin.Vector.Internal
                             var deltaY = firstPoint.Y - point.Y;
                             // This is the squared length; taking the square root afterwards gives
                             // the true edge length used for comparison.
-                            var tricky = deltaX * deltaX + deltaY * deltaY;
-                            var length = (float)Math.Sqrt(tricky);
+                            var squaredLength = deltaX * deltaX + deltaY * deltaY;
+                            var length = (float)Math.Sqrt(squaredLength);
                             if (length > firstLongest)
                             {
                                 // A new longest edge pushes the previous longest down to second
