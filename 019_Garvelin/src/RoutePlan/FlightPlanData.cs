@@ -724,8 +724,8 @@ namespace Garvelin.RoutePlan
             var EET = $"{minEETdistance / 60:00}{minEETdistance % 60:00}";
 
             // compose FP, replace names with ZZZZ's if names are empty
-            string ad = string.IsNullOrEmpty(Route.First.Identification) || (Route.First.Identification.ToUpper().Trim() == "EGZZ") ? "ZZZZ" : Route.First.Identification;
-            string ddd = string.IsNullOrEmpty(Route.Last.Identification) || (Route.Last.Identification.ToUpper().Trim() == "EGZZ") ? "ZZZZ" : Route.Last.Identification;
+            string departureAirfield = string.IsNullOrEmpty(Route.First.Identification) || (Route.First.Identification.ToUpper().Trim() == "EGZZ") ? "ZZZZ" : Route.First.Identification;
+            string destinationAirfield = string.IsNullOrEmpty(Route.Last.Identification) || (Route.Last.Identification.ToUpper().Trim() == "EGZZ") ? "ZZZZ" : Route.Last.Identification;
             string tactype = string.IsNullOrEmpty(Aircraft.IcaoTypeName) ? "ZZZZ" : NormaliseText(Aircraft.IcaoTypeName);
             string speed = Aircraft.CruiseSpeed.Knots.ToString("0000");
             // For VFR the level stays as "VFR" with no F prefix. Example: 100 kt at FL045 gives
@@ -738,7 +738,7 @@ namespace Garvelin.RoutePlan
             // Spaces are removed from the aircraft name before normalising. If nothing is left,
             // the identification becomes ZZZZ.
             return $"(FPL-{(string.IsNullOrEmpty(Aircraft.Name.Replace(" ", "")) ? "ZZZZ" : NormaliseText(Aircraft.Name.Replace(" ", "")))}-{FlightRulesString + TypeOfFlightString}\n" +
-                $"-{tactype + "/" + WakeTurbulenceCategoryString}-{EquipmentString}\n-{ad}{DepartureTimeLocal.ToUniversalTime():HHmm}\n-{fl + FlightPlanRoute}\n-{ddd + EET}{altnString}\n" +
+                $"-{tactype + "/" + WakeTurbulenceCategoryString}-{EquipmentString}\n-{departureAirfield}{DepartureTimeLocal.ToUniversalTime():HHmm}\n-{fl + FlightPlanRoute}\n-{destinationAirfield + EET}{altnString}\n" +
                 $"-{Field18ToText(Field18)})";
         }
 
@@ -751,13 +751,13 @@ namespace Garvelin.RoutePlan
             var EET = $"{minEETdistance / 60:00}{minEETdistance % 60:00}";
 
             // compose FP, replace names with ZZZZ's if names are empty
-            string ad = string.IsNullOrEmpty(Route.First.Identification) || (Route.First.Identification.ToUpper().Trim() == "EGZZ") ? "ZZZZ" : Route.First.Identification;
-            string ddd = string.IsNullOrEmpty(Route.Last.Identification) || (Route.Last.Identification.ToUpper().Trim() == "EGZZ") ? "ZZZZ" : Route.Last.Identification;
+            string departureAirfield = string.IsNullOrEmpty(Route.First.Identification) || (Route.First.Identification.ToUpper().Trim() == "EGZZ") ? "ZZZZ" : Route.First.Identification;
+            string destinationAirfield = string.IsNullOrEmpty(Route.Last.Identification) || (Route.Last.Identification.ToUpper().Trim() == "EGZZ") ? "ZZZZ" : Route.Last.Identification;
 
             // The format has six placeholders but only five are filled in order, so the alternates
             // land in the field 18 position.
             return string.Format("(SPL-{0}-{1}\n-{2}{3}\n-{4}\n-{5})", string.IsNullOrEmpty(Aircraft.Name.Replace(" ", "")) ? "ZZZZ" : NormaliseText(Aircraft.Name.Replace(" ", "")),
-            ad + DepartureTimeLocal.ToUniversalTime().ToString("HHmm"), ddd + EET, GetAlternativeAerodromes(), Field18ToText(Field18), SupplementalInformation);
+            departureAirfield + DepartureTimeLocal.ToUniversalTime().ToString("HHmm"), destinationAirfield + EET, GetAlternativeAerodromes(), Field18ToText(Field18), SupplementalInformation);
         }
 
         public string CancelFlightPlanText()
