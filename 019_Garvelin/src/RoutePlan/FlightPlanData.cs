@@ -81,25 +81,25 @@ namespace Garvelin.RoutePlan
         public string Validate()
         {
 
-            StringBuilder v = new StringBuilder();
+            StringBuilder errors = new StringBuilder();
 
             if (string.IsNullOrEmpty(ContactNumber))
             {
-                v.AppendLine("A contact number must be specified");
+                errors.AppendLine("A contact number must be specified");
             }
             else if (ContactNumber == "+44")
             {
-                v.AppendLine("A contact number must be specified");
+                errors.AppendLine("A contact number must be specified");
             }
 
             if (string.IsNullOrEmpty(PilotInCommandName))
             {
-                v.AppendLine("Pilot in command name must be specified");
+                errors.AppendLine("Pilot in command name must be specified");
             }
 
             if (Aircraft == null)
             {
-                v.AppendLine("An aircraft must be specified");
+                errors.AppendLine("An aircraft must be specified");
             }
 
             // Alternate 1 fails only with a length of 2 or 3, while Alternate 2 also fails with a
@@ -107,22 +107,22 @@ namespace Garvelin.RoutePlan
             if (!String.IsNullOrEmpty(Alternate1)
                 && (Alternate1.Length > 1) && Alternate1.Length < 4)
             {
-                v.AppendLine("Alternate 1 must have a valid ICAO code");
+                errors.AppendLine("Alternate 1 must have a valid ICAO code");
             }
 
             if (!String.IsNullOrEmpty(Alternate2)
                 && (Alternate2.Length > 0) && Alternate2.Length < 4)
             {
-                v.AppendLine("Alternate 2 must have a valid ICAO code");
+                errors.AppendLine("Alternate 2 must have a valid ICAO code");
             }
 
             if (Aircraft == null)
             {
-                v.AppendLine("Please setup aircraft first.");
+                errors.AppendLine("Please setup aircraft first.");
             }
             else if ( Aircraft.CruiseSpeed.Knots < 1)
             {
-                v.AppendLine("Aircraft cruise speed is too small.");
+                errors.AppendLine("Aircraft cruise speed is too small.");
             }
 
 
@@ -130,24 +130,24 @@ namespace Garvelin.RoutePlan
             {
                 if (String.IsNullOrEmpty(Aircraft.IcaoTypeName) || Aircraft.IcaoTypeName.Length > 4)
                 {
-                    v.AppendLine(VocabularyService.Instance.GetText("Aircraft ICAO Type validation error"));
+                    errors.AppendLine(VocabularyService.Instance.GetText("Aircraft ICAO Type validation error"));
                 }
             }
 
             if (Aircraft != null && Aircraft.ComNavEquipment.HasFlag(ComNavEquipment.Gnss) && string.IsNullOrEmpty(Field18.Navigation))
             {
-                v.AppendLine("If GNSS is specified in aircraft equipment, you must specify additional augmentation in the Navigation field");
+                errors.AppendLine("If GNSS is specified in aircraft equipment, you must specify additional augmentation in the Navigation field");
             }
             
             // A null result means the plan passed. Otherwise the result lists one message per
             // line.
-            if (v.Length == 0)
+            if (errors.Length == 0)
             {
                 return null;
             }
             else
             {
-                return v.ToString();
+                return errors.ToString();
             }
         }
 
