@@ -266,7 +266,7 @@ namespace Garvelin.RoutePlan
                 // and never the caller's route.
                 _route = (Route) value.Clone();
 
-                NavaidService ns = new NavaidService();
+                NavaidService navaidService = new NavaidService();
 
                 DepartureOnAirfield = false;
                 DestinationOnAirfield = false;
@@ -282,22 +282,22 @@ namespace Garvelin.RoutePlan
                         waypointRange = 20;
                     }
 
-                    Waypoint w = _route[i];
+                    Waypoint waypoint = _route[i];
                     
-                    NavaidWrapper navaid = ns.GetClosestNavaidTo(w.Location, Distance.FromMeters(waypointRange));
+                    NavaidWrapper navaid = navaidService.GetClosestNavaidTo(waypoint.Location, Distance.FromMeters(waypointRange));
                     if (navaid != null && navaid.NavaidType == NAVAIDType.Vrp)
                     {
-                        w.Identification = navaid.Name;
+                        waypoint.Identification = navaid.Name;
                     }
 
                     // The airfield check runs after the navaid check, so an airfield in range
                     // overrides a reporting-point name.
-                    AirfieldWrapper airfield = AirfieldService.Instance.GetClosestAirfield(w.Location);
+                    AirfieldWrapper airfield = AirfieldService.Instance.GetClosestAirfield(waypoint.Location);
                     if (airfield != null)
                     {
-                        if (CalculationService.DistanceBetween(airfield.CenterLocation, w.Location).Metres < waypointRange)
+                        if (CalculationService.DistanceBetween(airfield.CenterLocation, waypoint.Location).Metres < waypointRange)
                         {
-                            w.Identification = airfield.Icao;
+                            waypoint.Identification = airfield.Icao;
 
                             // Only the first and last waypoints set these flags. Both are reset to
                             // false before the loop, so a new route never inherits the old values.
