@@ -694,15 +694,15 @@ namespace Garvelin.RoutePlan
             // is trimmed.
             for (int i = 1; i < route.Count - 1; i++)
             {
-                var w = route[i];
+                var waypoint = route[i];
                 // Waypoints with no name, or a name ending in ZZ, are written as coordinates.
-                if (!string.IsNullOrEmpty(w.Identification) && !w.Identification.ToUpper().EndsWith("ZZ"))
+                if (!string.IsNullOrEmpty(waypoint.Identification) && !waypoint.Identification.ToUpper().EndsWith("ZZ"))
                 {
-                    fpRoute.Append(w.Identification);
+                    fpRoute.Append(waypoint.Identification);
                 }
                 else
                 {
-                    fpRoute.Append(FormatService.FormatCoordinate(CoordinateFormat.DegreesMinutesSeconds_2, 11, w.Location));
+                    fpRoute.Append(FormatService.FormatCoordinate(CoordinateFormat.DegreesMinutesSeconds_2, 11, waypoint.Location));
                 }
 
                 fpRoute.Append(" DCT ");
