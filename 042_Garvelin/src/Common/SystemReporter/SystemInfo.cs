@@ -327,16 +327,16 @@ namespace Garvelin.Common.SystemReporter
                     var exclusionList = new List<string>(excludeText.Split(','));
                     var fullList = new List<string>(GetInstalledApplications());
 
-                    var tmpA = String.Empty;
-                    var tmpB = String.Empty;
+                    var applicationName = String.Empty;
+                    var prefix = String.Empty;
 
                     for (var i = 0; i < fullList.Count; i++)
                     {
-                        tmpA = fullList[i].ToLower();
+                        applicationName = fullList[i].ToLower();
                         for (var j = 0; j < exclusionList.Count; j++)
                         {
-                            tmpB = exclusionList[j].ToLower();
-                            if (tmpA.StartsWith(tmpB))
+                            prefix = exclusionList[j].ToLower();
+                            if (applicationName.StartsWith(prefix))
                                 if (!myArrayList.Contains(fullList[i]))
                                     myArrayList.Add(fullList[i]);
                         }
