@@ -742,13 +742,13 @@ namespace Garvelin.Vector
 
             tris[tessIndex] = new Triangle(workingPoint[1], workingPoint[2], workingPoint[0]);
 
-            var tris2 = new Triangle[tessIndex + 1];
+            var triangles = new Triangle[tessIndex + 1];
             for (int i = 0; i <= tessIndex; i++)
             {
-                tris2[i] = tris[i];
+                triangles[i] = tris[i];
             }
 
-            return tris2;
+            return triangles;
         }
 
         public static IList<Triangle> TriangulatePolygon(IList<PointF> points)
@@ -816,13 +816,13 @@ namespace Garvelin.Vector
 
             tris[tessIndex] = new Triangle(workingPoint[1], workingPoint[2], workingPoint[0]);
 
-            var tris2 = new Triangle[tessIndex + 1];
+            var triangles = new Triangle[tessIndex + 1];
             for (int i = 0; i <= tessIndex; i++)
             {
-                tris2[i] = tris[i];
+                triangles[i] = tris[i];
             }
 
-            return tris2;
+            return triangles;
         }
 
         private static bool IsEar(int i, IList<PointF> points)
