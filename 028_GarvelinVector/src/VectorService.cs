@@ -307,23 +307,23 @@ namespace Garvelin.Vector
             var i = 0;
             foreach (var d in data)
             {
-                var x = getCentrePoint(d);
+                var centrePoint = getCentrePoint(d);
 
-                // This is the intercept c of the route line y = m*x + c. Likewise xGrad is the
+                // This is the intercept c of the route line y = m*x + c. Likewise perpendicularIntercept is the
                 // intercept of the perpendicular through the centre point. Setting m1*x + c1 =
                 // m2*x + c2 gives x = (c1 - c2)/(m2 - m1).
-                var locAGrad = locA.Y - gradient * locA.X;
-                var xGrad = x.Y - gradientPerp * x.X;
+                var routeIntercept = locA.Y - gradient * locA.X;
+                var perpendicularIntercept = centrePoint.Y - gradientPerp * centrePoint.X;
 
                 // Solve the line equations to resolve the intersection point
-                var yMinusYIntersection = gradientPerp - gradient;
+                var gradientDifference = gradientPerp - gradient;
 
-                var up = (locAGrad - xGrad);
-                var intersectionX = up / yMinusYIntersection;
-                var intersectionY = gradient * intersectionX + locAGrad;
+                var interceptDifference = (routeIntercept - perpendicularIntercept);
+                var intersectionX = interceptDifference / gradientDifference;
+                var intersectionY = gradient * intersectionX + routeIntercept;
 
-                var pI = SphericalMercator.ProjectionToLatLon(intersectionX, intersectionY, true);
-                var dist = CalculationService.DistanceBetween(SphericalMercator.ProjectionToLatLon(locA.X, locA.Y, true), pI);
+                var intersection = SphericalMercator.ProjectionToLatLon(intersectionX, intersectionY, true);
+                var dist = CalculationService.DistanceBetween(SphericalMercator.ProjectionToLatLon(locA.X, locA.Y, true), intersection);
 
                 dataWTL[i++] = new Tuple<Distance, VectorWrapper<T>>(dist, d);
             }
@@ -345,8 +345,8 @@ namespace Garvelin.Vector
             return OrderDataAlongRouteSegment(shapes.Values, locA.ToSphericalMercator(), locB.ToSphericalMercator(),
                 (i) =>
                 {
-                    var cP = i.WrappedEntity.ShapeExtent.CentrePoint;
-                    return new PrecisionPoint(cP.X, cP.Y);
+                    var centre = i.WrappedEntity.ShapeExtent.CentrePoint;
+                    return new PrecisionPoint(centre.X, centre.Y);
                 });
         }
 
