@@ -428,14 +428,14 @@ namespace Garvelin.Vector
 
             Bearing ninety = Bearing.Degrees90;
 
-            var locA1 = CalculationService.PointAtBearingFrom(locF, bearingB + ninety, adjustment);
+            var locF2 = CalculationService.PointAtBearingFrom(locF, bearingB + ninety, adjustment);
             var locE1 = CalculationService.PointAtBearingFrom(locE, bearingA - ninety, adjustment);
             var locE2 = CalculationService.PointAtBearingFrom(locE, bearingA + ninety, adjustment);
             var locF1 = CalculationService.PointAtBearingFrom(locF, bearingB - ninety, adjustment);
 
             // The corners run F-left, E-right, E-left, F-right, which walks the rectangle
             // perimeter in order. The polygon tests further down depend on this point order.
-            Location[] searchShape = {locA1, locE1, locE2, locF1};
+            Location[] searchShape = {locF2, locE1, locE2, locF1};
             List<PrecisionPoint> searchShapeSmc = new List<PrecisionPoint>(4);
             foreach (var s in searchShape)
                 searchShapeSmc.Add(s.ToSphericalMercator());
