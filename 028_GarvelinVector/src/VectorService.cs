@@ -499,9 +499,9 @@ namespace Garvelin.Vector
             var pointB = CalculationService.PointAtBearingFrom(location, Bearing.Degrees90, radius);
 
             var centrePoint = SphericalMercator.LatLonToProjection(location.Latitude, location.Longitude, true);
-            var circleMid = SphericalMercator.LatLonToProjection(pointB.Latitude, pointB.Longitude, true);
+            var circleEdge = SphericalMercator.LatLonToProjection(pointB.Latitude, pointB.Longitude, true);
 
-            List<PointF> polyList = new Circle(centrePoint.ToPointF(), (float)(circleMid.X - centrePoint.X)).ToPolygon(16).Points;
+            List<PointF> polyList = new Circle(centrePoint.ToPointF(), (float)(circleEdge.X - centrePoint.X)).ToPolygon(16).Points;
             IList<PrecisionPoint> polyListPrec = polyList.Convert(p => new PrecisionPoint(p.X, p.Y));
 
             float left, right, top, bottom;
@@ -553,9 +553,9 @@ namespace Garvelin.Vector
             var pointB = CalculationService.PointAtBearingFrom(location, Bearing.Degrees90, radius);
 
             var centrePoint = SphericalMercator.LatLonToProjection(location.Latitude, location.Longitude, true);
-            var circleMid = SphericalMercator.LatLonToProjection(pointB.Latitude, pointB.Longitude, true);
+            var circleEdge = SphericalMercator.LatLonToProjection(pointB.Latitude, pointB.Longitude, true);
 
-            List<PointF> polyList = new Circle(centrePoint.ToPointF(), (float)(circleMid.X - centrePoint.X)).ToPolygon(16).Points;
+            List<PointF> polyList = new Circle(centrePoint.ToPointF(), (float)(circleEdge.X - centrePoint.X)).ToPolygon(16).Points;
             IList<PrecisionPoint> polyListPrec = polyList.Convert(p => new PrecisionPoint(p.X, p.Y));
             
             float left, right, top, bottom;
