@@ -64,20 +64,20 @@ namespace Garvelin.Weather
             WeatherIconType clouds = WeatherIconType.Sunny;
             foreach (var group in groups.TakeWhile(g => g != "RMK" && g != "TEMPO" && g != "BECMG"))
             {
-                var w = s_weather.Match(group);
-                if (w.Success && w.Groups[1].Value != "VC")
+                var weatherMatch = s_weather.Match(group);
+                if (weatherMatch.Success && weatherMatch.Groups[1].Value != "VC")
                 {
-                    var icon = WeatherIcon(w.Groups[1].Value, w.Groups[2].Value, w.Groups[3].Value);
+                    var icon = WeatherIcon(weatherMatch.Groups[1].Value, weatherMatch.Groups[2].Value, weatherMatch.Groups[3].Value);
                     if (weather == null || Severity(icon) > Severity(weather.Value))
                     {
                         weather = icon;
                     }
                 }
 
-                var c = s_cloud.Match(group);
-                if (c.Success)
+                var cloudMatch = s_cloud.Match(group);
+                if (cloudMatch.Success)
                 {
-                    var cover = c.Groups[1].Value == "FEW" || c.Groups[1].Value == "SCT" ? WeatherIconType.SunnySpells : WeatherIconType.Overcast;
+                    var cover = cloudMatch.Groups[1].Value == "FEW" || cloudMatch.Groups[1].Value == "SCT" ? WeatherIconType.SunnySpells : WeatherIconType.Overcast;
                     if (cover == WeatherIconType.Overcast || clouds == WeatherIconType.Sunny)
                     {
                         clouds = cover;
