@@ -115,16 +115,16 @@ namespace Garvelin.Weather
 
         protected async Task<IList<Grib2Entry>> GetEntries(string level)
         {
-            string p = await Grib2Manager.GetGrib2(new string[] { level }, GetRequiredGribParameters()).ConfigureAwait(false);
+            string path = await Grib2Manager.GetGrib2(new string[] { level }, GetRequiredGribParameters()).ConfigureAwait(false);
             LastDownloadedDate = DateTime.Now;
             try
             {
-                return GetData(p);
+                return GetData(path);
             }
             catch (FormatException ex)
             {
                 Logging.Instance.LogError("Grib2Service<T>.GetEntries(string)", ex);
-                File.Delete(p);
+                File.Delete(path);
                 return new List<Grib2Entry>();
             }
         }
