@@ -659,15 +659,15 @@ namespace Garvelin.RoutePlan
 							cellText = String.Concat(routeBriefingData.Distance.GetValue(distanceUnit).ToString("0.0"), distanceSuffix);
 							break;
 						case RouteBriefingLegColumnType.Time:
-							var bt = routeBriefingData.RouteTime;
+							var routeTime = routeBriefingData.RouteTime;
 							// A negative route time is shown as unknown rather than formatted.
-							if (bt.Ticks < 0)
+							if (routeTime.Ticks < 0)
 							{
 								cellText = "--:--:--";
 							}
 							else
 							{
-								cellText = bt.RoundSeconds().ToFormattedString(true, false);
+								cellText = routeTime.RoundSeconds().ToFormattedString(true, false);
 							}
 							break;
 						case RouteBriefingLegColumnType.FuelConsumed:
@@ -888,15 +888,15 @@ namespace Garvelin.RoutePlan
 			if (holdWaypoint.HoldTime != TimeSpan.Zero)
 			{
 				TimeSpan holdSpan = TimeSpan.FromSeconds((float)holdWaypoint.HoldTime.TotalSeconds);
-				Volume v = holdWaypoint.HoldHourlyFuelBurn;
+				Volume hourlyFuelBurn = holdWaypoint.HoldHourlyFuelBurn;
 				// A hold with no burn rate of its own uses the vehicle's hourly fuel.
-				if (v.Litres == 0)
+				if (hourlyFuelBurn.Litres == 0)
 				{
-					v = _vehicle.HourlyFuel;
+					hourlyFuelBurn = _vehicle.HourlyFuel;
 				}
 
 				// Hold fuel is in litres. Example: 40 L/h × 0.5 h = 20 L.
-				float fuel = v.Litres * (float)holdWaypoint.HoldTime.TotalHours;
+				float fuel = hourlyFuelBurn.Litres * (float)holdWaypoint.HoldTime.TotalHours;
 				List<RouteBriefingCellData> holdCells = new List<RouteBriefingCellData>();
 				holdCells.Add(new RouteBriefingCellData(RouteBriefingLegColumnType.LegNumber, ""));
 				holdCells.Add(new RouteBriefingCellData(RouteBriefingLegColumnType.LegName, "Hold"));
@@ -921,7 +921,7 @@ namespace Garvelin.RoutePlan
 							cellText = string.Format("{0:0.0} {1}", new Volume(fuel, VolumeUnit.Litres).GetValue(_vehicle.FuelUnits), Vocab.GetEnumText(this._vehicle.FuelUnits));
 							break;
 						case RouteBriefingLegColumnType.FuelPerHour:
-							cellText = string.Format("{0} {1}", v.GetValue(this._vehicle.FuelUnits).ToString("0"), Vocab.GetEnumText(this._vehicle.FuelUnits));
+							cellText = string.Format("{0} {1}", hourlyFuelBurn.GetValue(this._vehicle.FuelUnits).ToString("0"), Vocab.GetEnumText(this._vehicle.FuelUnits));
 							break;
 						case RouteBriefingLegColumnType.ArrivalTimeAtWaypoint:
 							if (_targetArrivalTime == null)
@@ -936,7 +936,7 @@ namespace Garvelin.RoutePlan
 						case RouteBriefingLegColumnType.RemainingFuel:
 							// As with legs, hold fuel is only deducted when the RemainingFuel
 							// column is present. Example: 40 L/h for a 30 min hold takes 20 L.
-							_currentFuelLoad -= v.GetValue(this._vehicle.FuelUnits) * (float)holdWaypoint.HoldTime.TotalHours;
+							_currentFuelLoad -= hourlyFuelBurn.GetValue(this._vehicle.FuelUnits) * (float)holdWaypoint.HoldTime.TotalHours;
 							if (_currentFuelLoad < 0)
 							{
 								cellText = "---";
