@@ -69,10 +69,10 @@ namespace Garvelin.iOS.UI {
 				var serializer = new DataContractJsonSerializer(typeof(GoogleGeoCodeResponse));
 				
 				using (var ms = new MemoryStream(rawResult)) {
-					var s = (GoogleGeoCodeResponse)serializer.ReadObject(ms);
+					var geocodeResponse = (GoogleGeoCodeResponse)serializer.ReadObject(ms);
 					// Only the first result is used; any others are discarded.
-					if (s.results.Length > 0)
-						return s.results[0].formatted_address;
+					if (geocodeResponse.results.Length > 0)
+						return geocodeResponse.results[0].formatted_address;
 				}
 								
 			} catch (Exception ex) {
@@ -146,9 +146,9 @@ namespace Garvelin.iOS.UI {
 
 				var serializer = new DataContractJsonSerializer(typeof(GoogleRoutesApiResponse));
 				using (var ms = new MemoryStream(response.Content)) {
-					var s = (GoogleRoutesApiResponse)serializer.ReadObject(ms);
-					if (s?.routes != null && s.routes.Length >0)
-						return DecodePolyLine(s.routes[0].polyline.encodedPolyline);
+					var routesResponse = (GoogleRoutesApiResponse)serializer.ReadObject(ms);
+					if (routesResponse?.routes != null && routesResponse.routes.Length >0)
+						return DecodePolyLine(routesResponse.routes[0].polyline.encodedPolyline);
 				}
 			} catch (WebException we) when (we.Response is HttpWebResponse response) {
 					using (response) {
