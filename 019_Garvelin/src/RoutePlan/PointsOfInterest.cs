@@ -153,14 +153,14 @@ namespace Garvelin.RoutePlan
       if (!SettingsAreValid())
         return;
 
-      var temp = FromFile(filename);
+      var loadedStore = FromFile(filename);
       // This locks the instance, not _saveLock, so Add and Delete running at the same time are not
       // excluded.
       lock (this)
       {
         // Soft-deleted points are dropped on load, and each loaded point is cloned into the
         // current group before it is appended.
-        foreach (var poi in temp.PointsOfInterest.Where(p => !p.Deleted))
+        foreach (var poi in loadedStore.PointsOfInterest.Where(p => !p.Deleted))
           PointsOfInterest.Add(poi.CloneWithCurrentGroup());
       }
     }
@@ -394,10 +394,10 @@ namespace Garvelin.RoutePlan
     /// <param name="filename">The filename.</param>
     public void Load(string filename)
     {
-      var temp = FromFile(filename);
+      var loadedStore = FromFile(filename);
       lock (this)
       {
-        foreach (var poi in temp.PointsOfInterest)
+        foreach (var poi in loadedStore.PointsOfInterest)
         {
           // Every loaded point is re-stamped as modified now, so its original modified date is
           // lost.
