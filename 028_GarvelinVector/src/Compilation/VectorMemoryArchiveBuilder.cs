@@ -93,10 +93,10 @@ namespace Garvelin.Vector.Compilation {
             // Point offsets, shape indices and the indexer must advance together, so concurrent
             // callers are serialised on this instance.
             lock (this) {
-                int i1 = _pointDump.Count;
+                int pointsStart = _pointDump.Count;
                 // The shape records where its points begin in the staging dump; ReOrderPoints
                 // later rewrites this to the final position.
-                shape.PointsIndex = new ResourceIndex(i1, vectorPoints.Length);
+                shape.PointsIndex = new ResourceIndex(pointsStart, vectorPoints.Length);
 
                 // This index is read before the shape is added, so it equals the shape's position
                 // in _shapeDump and is what the indexer uses to look the shape up again.
