@@ -67,10 +67,10 @@ namespace Garvelin.Vector.Compilation
             // example, 1000 leaves become 250, then 63, then 16, then 4.
             while (vectorNodes.Count > 4)
             {
-                var parentNodes =  vectorNodes;
+                var childNodes =  vectorNodes;
                 vectorNodes = new List<VectorNode>();
-                for (var i = 0; i < parentNodes.Count; i += 4)
-                    vectorNodes.Add(new VectorNode(parentNodes, i));
+                for (var i = 0; i < childNodes.Count; i += 4)
+                    vectorNodes.Add(new VectorNode(childNodes, i));
             }
 
             var rootNode = new VectorNode(vectorNodes, 0);

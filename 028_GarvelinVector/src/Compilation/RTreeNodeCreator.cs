@@ -157,10 +157,10 @@ namespace Garvelin.Vector.Compilation {
 
             //now convert the lower order nodes into a tree format - reduce the number of nodes by combining groups of 4 nodes
             while (rootNodes.Count > 4) {
-                List<VectorNode> temp = rootNodes;
+                List<VectorNode> childNodes = rootNodes;
                 rootNodes = new List<VectorNode>();
-                for (int i = 0; i < temp.Count; i += 4) {
-                    rootNodes.Add(new VectorNode(temp, i));
+                for (int i = 0; i < childNodes.Count; i += 4) {
+                    rootNodes.Add(new VectorNode(childNodes, i));
                 }
             }
 
@@ -190,10 +190,10 @@ namespace Garvelin.Vector.Compilation {
             }
 
             while (rootNodes.Count > 4) {
-                List<VectorNode> temp = rootNodes;
+                List<VectorNode> childNodes = rootNodes;
                 rootNodes = new List<VectorNode>();
-                for (int i = 0; i < temp.Count; i += 4) {
-                    rootNodes.Add(new VectorNode(temp, i));
+                for (int i = 0; i < childNodes.Count; i += 4) {
+                    rootNodes.Add(new VectorNode(childNodes, i));
                 }
             }
 
