@@ -56,10 +56,10 @@ namespace Garvelin.Vector.Compilation
             var vectorNodes = new List<VectorNode>();
             // Each leaf covers 64 consecutive sorted shapes and records where its shapes begin in
             // the shape stream. For example, 200 shapes make leaves of 64, 64, 64 and 8.
-            for (var i = 0; i < ShapeData.Count; i += 64)
+            for (var i = 0; i < ShapeData.Count; i += VectorNode.SHAPES_PER_TILE)
             {
                 vectorNodes.Add(new VectorNode(ShapeData, i, (uint)shapesOutputStream.Position));
-                for (var j = i; j < i + 64 && j < ShapeData.Count; j++)
+                for (var j = i; j < i + VectorNode.SHAPES_PER_TILE && j < ShapeData.Count; j++)
                     entityReader.WriteEntity(shapesOutputStream, shapes[(int)ShapeData[j].EntityId]);
             }
 

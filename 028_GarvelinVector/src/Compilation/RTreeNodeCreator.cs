@@ -113,7 +113,7 @@ namespace Garvelin.Vector.Compilation {
 
                 // A node holds the seed shape plus up to 63 more unused shapes, each chosen as the
                 // one giving the smallest grown extent.
-                for (; count < 64; count++) {
+                for (; count < VectorNode.SHAPES_PER_TILE; count++) {
                     int bestIndex = -1;
                     float bestArea = float.MaxValue;
 
@@ -180,11 +180,11 @@ namespace Garvelin.Vector.Compilation {
             List<VectorNode> rootNodes = new List<VectorNode>();
             // Every run of 64 sorted shapes becomes one leaf, and the node records the stream
             // position before those shapes are written.
-            for (int i = 0; i < ShapeData.Count; i += 64) {
+            for (int i = 0; i < ShapeData.Count; i += VectorNode.SHAPES_PER_TILE) {
                 rootNodes.Add(new VectorNode(ShapeData, i, (uint)shapesOutputStream.Position));
                 // The last leaf may hold fewer than 64 shapes; the reader leaves the rest of its
                 // slots at their defaults.
-                for (int j = i; j < i + 64 && j < ShapeData.Count; j++) {
+                for (int j = i; j < i + VectorNode.SHAPES_PER_TILE && j < ShapeData.Count; j++) {
                     entityReader.WriteEntity(shapesOutputStream, shapes[(int)ShapeData[j].EntityId]);
                 }
             }
