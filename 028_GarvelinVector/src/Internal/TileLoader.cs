@@ -214,8 +214,8 @@ namespace Garvelin.Vector.Internal
 		{
 			lock (s_tileLock)
 			{
-				T vDef = _dataSource.Value.GetShape(vectorId);
-				return new VectorWrapper<T>(vectorId, vDef, _dataSource.Value.GetShapePoints(vDef));
+				T shape = _dataSource.Value.GetShape(vectorId);
+				return new VectorWrapper<T>(vectorId, shape, _dataSource.Value.GetShapePoints(shape));
 			}
 		}
 
