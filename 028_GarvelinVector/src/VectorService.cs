@@ -300,7 +300,7 @@ namespace Garvelin.Vector
             if (locA.Y == locB.Y)
                 locB.Y += 0.0001;
 
-            var dataWTL = new Tuple<Distance, VectorWrapper<T>>[data.Count];
+            var dataWithDistances = new Tuple<Distance, VectorWrapper<T>>[data.Count];
             var gradient = CalculationService.Gradient(locA, locB);
             var gradientPerp = CalculationService.PerpendicularGradient(locA, locB);
 
@@ -325,13 +325,13 @@ namespace Garvelin.Vector
                 var intersection = SphericalMercator.ProjectionToLatLon(intersectionX, intersectionY, true);
                 var dist = CalculationService.DistanceBetween(SphericalMercator.ProjectionToLatLon(locA.X, locA.Y, true), intersection);
 
-                dataWTL[i++] = new Tuple<Distance, VectorWrapper<T>>(dist, d);
+                dataWithDistances[i++] = new Tuple<Distance, VectorWrapper<T>>(dist, d);
             }
 
             // The comparer casts the metre difference to int, so two items less than one metre
             // apart compare as equal and keep no defined order.
-            Array.Sort(dataWTL, (a, b) => (int) (a.Item1.Metres - b.Item1.Metres));
-            return dataWTL;
+            Array.Sort(dataWithDistances, (a, b) => (int) (a.Item1.Metres - b.Item1.Metres));
+            return dataWithDistances;
         }
 
         /// <summary>
