@@ -115,21 +115,21 @@ namespace Garvelin.Common.SystemReporter
         {
             public static string GetAvailableMemory()
             {
-                double memKb = 0;
+                double memBytes = 0;
                 double memGb = 0;
 
                 try
                 {
-                    var query = new ManagementObjectSearcher
+                    var searcher = new ManagementObjectSearcher
                     {
                         Query = new ObjectQuery("SELECT TotalPhysicalMemory FROM Win32_ComputerSystem")
                     };
-                    foreach (var mgntObject in query.Get())
+                    foreach (var mgntObject in searcher.Get())
                     {
                         var managementObject = (ManagementObject) mgntObject;
-                        memKb = Convert.ToDouble(managementObject["TotalPhysicalMemory"]);
+                        memBytes = Convert.ToDouble(managementObject["TotalPhysicalMemory"]);
                     }
-                    memGb = memKb/1024/1024/1024;
+                    memGb = memBytes/1024/1024/1024;
                     return memGb.ToString("N2") + @" GB";
                 }
                 catch (Exception ex)
@@ -146,13 +146,13 @@ namespace Garvelin.Common.SystemReporter
                     var scope = new ManagementScope(ManagementPath.DefaultPath);
                     scope.Connect();
 
-                    var q = new SelectQuery
+                    var query = new SelectQuery
                     {
                         QueryString = "Select * from win32_Printer"
                     };
 
-                    var s = new ManagementObjectSearcher(scope, q);
-                    foreach (ManagementObject mObj in s.Get())
+                    var searcher = new ManagementObjectSearcher(scope, query);
+                    foreach (ManagementObject mObj in searcher.Get())
                         printerList.Add(mObj["Name"].ToString().ToUpper());
 
                     printerList.Sort();
