@@ -83,7 +83,7 @@ namespace Garvelin.Common
                 {
                     AsyncHelpers.RunSync(async () =>
                     {
-                        await DownloadData_1(request, rh, userState, callback_progress, timeoutMS);
+                        await DownloadDataAsync(request, rh, userState, callback_progress, timeoutMS);
                     });
                 }
 
@@ -102,7 +102,7 @@ namespace Garvelin.Common
             return rh.Result;
         }
         
-        private static async Task DownloadData_1(HttpRequestMessage request, ResultHolder rh, object userState, Action<object, int, int> callback_progress, int timeoutMS)
+        private static async Task DownloadDataAsync(HttpRequestMessage request, ResultHolder rh, object userState, Action<object, int, int> callback_progress, int timeoutMS)
         {
             using (var ct = new CancellationTokenSource())
             {
@@ -156,7 +156,7 @@ namespace Garvelin.Common
             {
                 AsyncHelpers.RunSync(async () =>
                 {
-                    await DownloadFile_1(rh, url, filename, requestParams, userState, callback_progress, callback_complete, paramsOnUrl, resumable, get_cancel, timeoutMS, headers);
+                    await DownloadFileAsync(rh, url, filename, requestParams, userState, callback_progress, callback_complete, paramsOnUrl, resumable, get_cancel, timeoutMS, headers);
                 });
 
                 // IsComplete is false when the stream ended before fullSize bytes arrived. That
@@ -186,7 +186,7 @@ namespace Garvelin.Common
         /// Optionally resumes a partial file. The server is probed first, then the remaining bytes
         /// are requested with a Range header and appended to the file.
         /// </summary>
-        private static async Task DownloadFile_1(ResultHolder rh, string url, string filename, NameValueCollection requestParams, object userState, Action<object, int, int> callback_progress, Action<object, Exception, bool, byte[]> callback_complete, bool? paramsOnUrl, bool resumable, Func<object, bool> get_cancel, int timeoutMS, NameValueCollection headers)
+        private static async Task DownloadFileAsync(ResultHolder rh, string url, string filename, NameValueCollection requestParams, object userState, Action<object, int, int> callback_progress, Action<object, Exception, bool, byte[]> callback_complete, bool? paramsOnUrl, bool resumable, Func<object, bool> get_cancel, int timeoutMS, NameValueCollection headers)
         {
             long position = 0;
             long fullSize = 0;
@@ -373,7 +373,7 @@ namespace Garvelin.Common
             {
                 AsyncHelpers.RunSync(async () =>
                 {
-                    await UploadData_1(rh, url, requestParams, data, userState, callback_progress, callback_complete, paramsOnUrl, headers);
+                    await UploadDataAsync(rh, url, requestParams, data, userState, callback_progress, callback_complete, paramsOnUrl, headers);
                 });
                 callback_complete?.Invoke(userState, null, false, rh.Result);
             }
@@ -390,7 +390,7 @@ namespace Garvelin.Common
             return rh.Result;
         }
         
-        private static async Task UploadData_1(ResultHolder rh, string url, NameValueCollection requestParams, byte[] data, object userState, Action<object, int, int> callback_progress, Action<object, Exception, bool, byte[]> callback_complete, bool? paramsOnUrl, NameValueCollection headers)
+        private static async Task UploadDataAsync(ResultHolder rh, string url, NameValueCollection requestParams, byte[] data, object userState, Action<object, int, int> callback_progress, Action<object, Exception, bool, byte[]> callback_complete, bool? paramsOnUrl, NameValueCollection headers)
         {
             using (HttpRequestMessage request = SetupRequestForUpload(url, requestParams, data, userState, callback_progress, paramsOnUrl, headers))
             {
