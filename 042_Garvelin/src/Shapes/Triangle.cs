@@ -52,31 +52,31 @@ namespace Garvelin.Shapes
                L2EndPoint, out double L1IntersectPos, out double L2IntersectPos)
         {
             IntersectPoint = new ADrawing.PointF();
-            float x, y, denomperator;
+            float x, y, L1interPos;
 
-            float ldx = L2EndPoint.X - L2StartPoint.X;
-            float ldy = L2EndPoint.Y - L2StartPoint.Y;
+            float L2dx = L2EndPoint.X - L2StartPoint.X;
+            float L2dy = L2EndPoint.Y - L2StartPoint.Y;
             float L1dx = L1EndPoint.X - L1StartPoint.X;
             float L1dy = L1EndPoint.Y - L1StartPoint.Y;
-            float denomp = L1dx * ldy - L1dy * ldx;
+            float denominator = L1dx * L2dy - L1dy * L2dx;
 
             L1IntersectPos = 0;
             L2IntersectPos = 0;
 
-            if (Math.Abs(denomp) < 0.01) return false;
+            if (Math.Abs(denominator) < 0.01) return false;
 
             x = L1StartPoint.X - L2StartPoint.X;
             y = L1StartPoint.Y - L2StartPoint.Y;
-            denomperator = (y * ldx - x * ldy) / denomp;
-            float L2interPos = (y * L1dx - x * L1dy) / denomp;
+            L1interPos = (y * L2dx - x * L2dy) / denominator;
+            float L2interPos = (y * L1dx - x * L1dy) / denominator;
 
-            float ix = L1StartPoint.X + denomperator * L1dx;
-            float iy = L1StartPoint.Y + denomperator * L1dy;
+            float ix = L1StartPoint.X + L1interPos * L1dx;
+            float iy = L1StartPoint.Y + L1interPos * L1dy;
 
             IntersectPoint.X = ix;
             IntersectPoint.Y = iy;
 
-            L1IntersectPos = denomperator;
+            L1IntersectPos = L1interPos;
             L2IntersectPos = L2interPos;
 
             return true;
