@@ -72,8 +72,8 @@ namespace Garvelin.JourneyLog
 		{
 			get
 			{
-				var p = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-				return Path.Combine(p, "JourneyLog" + Log.FileExtension);
+				var documentsFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+				return Path.Combine(documentsFolder, "JourneyLog" + Log.FileExtension);
 			}
 		}
 
