@@ -15,22 +15,22 @@ namespace Garvelin.RoutePlan.Search
     {
         public IList<SearchResult> Search(string searchStr, Location currentLocation, Distance maximumSearchRadius)
         {
-            List<PointOfInterest> poi = new List<PointOfInterest>();
+            List<PointOfInterest> pointsOfInterest = new List<PointOfInterest>();
             var lookUpLocationTask = Task.Run(async () => {
 
-                List<PointOfInterest> p = await GoogleApiAccess.LookUpLocation(searchStr, currentLocation, maximumSearchRadius);
+                List<PointOfInterest> addresses = await GoogleApiAccess.LookUpLocation(searchStr, currentLocation, maximumSearchRadius);
                 // Both tasks add to the same list, so each add holds the lock.
-                lock (poi)
+                lock (pointsOfInterest)
                 {
-                    poi.AddRange(p);
+                    pointsOfInterest.AddRange(addresses);
                 }
             });
             var lookUpPlaceTask = Task.Run(async () => {
 
-                List<PointOfInterest> p = await GoogleApiAccess.LookUpPlaces(searchStr, currentLocation, maximumSearchRadius);
-                lock (poi)
+                List<PointOfInterest> places = await GoogleApiAccess.LookUpPlaces(searchStr, currentLocation, maximumSearchRadius);
+                lock (pointsOfInterest)
                 {
-                    poi.AddRange(p);
+                    pointsOfInterest.AddRange(places);
                 }
             });
             // Blocks the calling thread until both lookups finish. If either one throws, WaitAll
@@ -40,7 +40,7 @@ namespace Garvelin.RoutePlan.Search
             IList<SearchResult> results = new List<SearchResult>();
             try
             {
-                results = poi.Convert(p => new SearchResult(p.Title, p.Location, p));
+                results = pointsOfInterest.Convert(p => new SearchResult(p.Title, p.Location, p));
             }
             catch (Exception e) { Logging.Instance.LogError("GoogleAddressSearcher.Search() failed to create google search " , e); }
             // Returns an empty list, never null, even when nothing was found.
