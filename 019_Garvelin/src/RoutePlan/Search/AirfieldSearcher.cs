@@ -19,7 +19,7 @@ namespace Garvelin.RoutePlan.Search {
 			IList<AirfieldWrapper> airfields = _airfieldService.SearchForAirfieldVectorWrappers(searchStr, 50);
 
 
-			// #8999 ignore duplicates
+			// ignore duplicates
 			List<AirfieldWrapper> noDups =
 						airfields.Where(x => x.Icao.ToUpper() != "EGZZ").GroupBy(x => x.Icao).Select(grp => Enumerable.First(grp)).ToList();
 
