@@ -85,7 +85,7 @@ namespace Garvelin.Vector.Internal
 				{
 					// Always 64 slots, matching SHAPES_PER_TILE. A tile with fewer shapes may
 					// leave default entries, whose extents are still tested.
-					T[] shapes = new T[64];
+					T[] shapes = new T[VectorNode.SHAPES_PER_TILE];
 					_dataSource.Value.GetShapes(node, shapes);
 					byte[] allPoints = new byte[0];
 					// A single read covers the whole tile, starting at the first shape's point
