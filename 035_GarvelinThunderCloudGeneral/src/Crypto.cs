@@ -45,7 +45,7 @@ namespace Garvelin.ThunderCloud.General
         {
             string data = s1 + "SALT_PLACEHOLDER";
 
-            // per AT 3517 remove potentionally non UTF8 compliant dash character
+            // remove potentionally non UTF8 compliant dash character
             data = data.Replace("-", string.Empty);
 
             byte[] dataBytes = Encoding.UTF8.GetBytes(data);

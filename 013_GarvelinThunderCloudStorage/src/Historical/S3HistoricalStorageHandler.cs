@@ -103,7 +103,7 @@ namespace Garvelin.ThunderCloud.Storage.Historical
                 throw new InvalidOperationException($"File path contains parent directory traversal: '{filePath}'");
             }
 
-            // R.HQ-2548: user feed files to s3 cannot have leading slashes
+            // user feed files to s3 cannot have leading slashes
             string relativeKey;
             try
             {
@@ -120,7 +120,7 @@ namespace Garvelin.ThunderCloud.Storage.Historical
             // first segment.
             string resolvedKey = relativeKey.Replace('\\', '/').TrimStart('/');
 
-            // R.HQ-2529: S3 key characters disallowed, preventing writes
+            // S3 key characters disallowed, preventing writes
             if (!RegexHelper.S3KeyValidatorRegex.IsMatch(resolvedKey))
             {
                 throw new ValidationException($"Key contains invalid characters: '{resolvedKey}'");
