@@ -41,9 +41,9 @@ namespace Garvelin.ThunderCloud.General
         // Hashes purely from the password but with a secret SALT
         // Ideally a Salt would be stored against the user so that a hash out of one system 
         // can not be used by another
-        public static string CustomHash(string s1)
+        public static string CustomHash(string password)
         {
-            string data = s1 + "SALT_PLACEHOLDER";
+            string data = password + "SALT_PLACEHOLDER";
 
             // remove potentionally non UTF8 compliant dash character
             data = data.Replace("-", string.Empty);
