@@ -243,20 +243,20 @@ namespace Garvelin.Components.Secrets
                 throw new SecretsServiceException("response content empty");
             }
             
-            var obj = _json.DeserializeObject<SecretsServiceResponse>(jsonContent);
+            var secrets = _json.DeserializeObject<SecretsServiceResponse>(jsonContent);
 
-            if (obj == null)
+            if (secrets == null)
             {
                 throw new SecretsServiceException("response did not parse: " + jsonContent);
             }
 
             // An empty list is a failure, so an empty cache is never marked prepared.
-            if (obj.Count == 0)
+            if (secrets.Count == 0)
             {
                 throw new SecretsServiceException("response has no entries: " + jsonContent);
             }
 
-            foreach (var pair in obj)
+            foreach (var pair in secrets)
             {
                 if (string.IsNullOrEmpty(pair?.Key) || string.IsNullOrEmpty(pair?.Value))
                 {
