@@ -305,19 +305,19 @@ namespace Garvelin.ThunderCloud.LiveComms
 
         public void Display(string s, bool noLog = false)
         {
-            var s2 = string.Format("{0:dd/MM/yyyy HH:mm:ss} - {1}", DateTime.Now, s);
-            Console.WriteLine(s2);
+            var line = string.Format("{0:dd/MM/yyyy HH:mm:ss} - {1}", DateTime.Now, s);
+            Console.WriteLine(line);
 
             if (UpdateLog != null)
             {
-                UpdateLog(this, new EventArgs<string>(s2));
+                UpdateLog(this, new EventArgs<string>(line));
             }
             if (!noLog) { _log.Log(s); }
         }
 
-        public void DisplayFormat(string data1, params object[] param)
+        public void DisplayFormat(string format, params object[] param)
         {
-            Display(string.Format(data1, param));
+            Display(string.Format(format, param));
         }
 
         public void Display(Exception ex)
@@ -805,9 +805,9 @@ namespace Garvelin.ThunderCloud.LiveComms
 
         public static long GeneratePacketId()
         {
-            var id = DateTime.Now;
-            id = id.ToUniversalTime();
-            return id.Ticks;
+            var now = DateTime.Now;
+            now = now.ToUniversalTime();
+            return now.Ticks;
         }
 
         private bool RemoveClientFromDictionary(SocketClient client)
@@ -817,8 +817,8 @@ namespace Garvelin.ThunderCloud.LiveComms
                 return true;
             }
 
-            int tmp;
-            return (_clientList.TryRemove(client, out tmp));
+            int userId;
+            return (_clientList.TryRemove(client, out userId));
         }
 
         public static void SendPacket(SocketClient client, Packet pkt)
@@ -886,12 +886,12 @@ namespace Garvelin.ThunderCloud.LiveComms
 
         public void SendPacketsToAll(SocketClient originator, List<Packet> pkts, bool includeSender = false)
         {
-            var datal = new List<byte>();
+            var wrappedBytes = new List<byte>();
             foreach (var pkt in pkts)
             {
-                datal.AddRange(SocketClient.WrapMessage(pkt.ToBytes()));
+                wrappedBytes.AddRange(SocketClient.WrapMessage(pkt.ToBytes()));
             }
-            var data = datal.ToArray();
+            var data = wrappedBytes.ToArray();
             
             var clientsToSend = new List<SocketClient>();
             var groupId = GetClientGroupId(originator);
