@@ -155,7 +155,7 @@ namespace Garvelin.ThunderCloud.LiveComms
 
                     if (certs.Count > 0)
                     {
-                        _serverCertificate = (X509Certificate)certs.Cast<X509Certificate>().OrderByDescending(c => DateTime.Parse(c.GetExpirationDateString())).FirstOrDefault();
+                        _serverCertificate = certs.Cast<X509Certificate>().OrderByDescending(c => DateTime.Parse(c.GetExpirationDateString())).FirstOrDefault();
                         _log.LogFormat("Certificate expires " + _serverCertificate.GetExpirationDateString());
                     }
                     else
@@ -714,10 +714,8 @@ namespace Garvelin.ThunderCloud.LiveComms
                 try
                 {
                     Display("Active connections:");
-                    var connected = _clientList;
-                    if (connected.Count > 0)
+                    if (_clientList.Count > 0)
                     {
-                        var sb = new StringBuilder();
                         foreach (var client in _clientList.Keys.OrderBy(c => c.UserId).ToList())
                         {
                             var ts = DateTime.UtcNow - client.LastUsed;
@@ -830,7 +828,6 @@ namespace Garvelin.ThunderCloud.LiveComms
         {
             var data = SocketClient.WrapMessage(pkt.ToBytes());
 
-            var clientsToSend = new List<SocketClient>();
             var groupId = GetClientGroupId(originator);
 
             var recipients = new List<SocketClient>();
@@ -893,7 +890,6 @@ namespace Garvelin.ThunderCloud.LiveComms
             }
             var data = wrappedBytes.ToArray();
             
-            var clientsToSend = new List<SocketClient>();
             var groupId = GetClientGroupId(originator);
 
             var recipients = new List<SocketClient>();
