@@ -30,13 +30,13 @@ namespace Garvelin.ThunderCloud.General
             { }
         }
 
-        public void Log(string data1, string data2)
+        public void Log(string name, string value)
         {
             try
             {
                 using (StreamWriter sw = new StreamWriter(_filename, _append))
                 {
-                    LogInternal(sw, data1, data2);
+                    LogInternal(sw, name, value);
                     sw.Flush();
                     sw.Close();
                 }
@@ -45,13 +45,13 @@ namespace Garvelin.ThunderCloud.General
             { }
         }
 
-        public void LogFormat(string data1, params object[] param)
+        public void LogFormat(string format, params object[] param)
         {
             try
             {
                 using (StreamWriter sw = new StreamWriter(_filename, _append))
                 {
-                    LogFormatInternal(sw, data1, param);
+                    LogFormatInternal(sw, format, param);
                     sw.Flush();
                     sw.Close();
                 }
@@ -89,9 +89,9 @@ namespace Garvelin.ThunderCloud.General
             sw.WriteLine("{0} - {1}", DateTime.Now.ToString("G"), data);
         }
 
-        private void LogInternal(StreamWriter sw, string data1, string data2)
+        private void LogInternal(StreamWriter sw, string name, string value)
         {
-            sw.WriteLine("{0} - {1} = '{2}'", DateTime.Now.ToString("G"), data1, data2);
+            sw.WriteLine("{0} - {1} = '{2}'", DateTime.Now.ToString("G"), name, value);
         }
 
         private void LogFormatInternal(StreamWriter sw, string fmt, params object[] param)
