@@ -128,17 +128,17 @@ namespace Garvelin.ThunderCloud.LiveComms
         /// <returns></returns>
         public bool IsClientInGroup(SocketClient client, int groupId)
         {
-            bool inGvm = false;
+            bool inGroup = false;
             int groupIdResult;
 
             // A client that is not registered is reported as not in the group rather than causing
             // an error.
             if (_clientGroupDic.TryGetValue(client, out groupIdResult))
             {
-                inGvm = (groupIdResult == groupId);
+                inGroup = (groupIdResult == groupId);
             }
 
-            return inGvm;
+            return inGroup;
         }
 
         /// <summary>
