@@ -40,9 +40,9 @@ namespace Garvelin.ThunderCloud.LiveComms
                 // The existing dictionary is emptied in place, so readers see it shrink and refill
                 // during the rebuild.
                 _userSupergroup.Clear();
-                foreach (int u in userList)
+                foreach (int userId in userList)
                 {
-                    AddUserGroupClassData(u, ae);
+                    AddUserGroupClassData(userId, ae);
                 }
             }
             
@@ -68,8 +68,8 @@ namespace Garvelin.ThunderCloud.LiveComms
             bool result = false;
             // Only the first supergroup row is used; a user with no row is not cached and the
             // method returns false.
-            var sgu = ae.SupergroupUsers.Where(sg => sg.UserId == userId).FirstOrDefault();
-            if (sgu!=null)
+            var supergroupUser = ae.SupergroupUsers.Where(sg => sg.UserId == userId).FirstOrDefault();
+            if (supergroupUser!=null)
             {
                 int userLevel = 0;
                 // Users without a UserLevels row are cached with level 0, so they are never
@@ -81,7 +81,7 @@ namespace Garvelin.ThunderCloud.LiveComms
                 }
                 // TryAdd keeps the first entry, so adding an already cached user returns false and
                 // leaves the old data unchanged.
-                result = _userSupergroup.TryAdd(userId, new UserGroupClassData(userId, sgu.ClassId, sgu.SupergroupId, userLevel));
+                result = _userSupergroup.TryAdd(userId, new UserGroupClassData(userId, supergroupUser.ClassId, supergroupUser.SupergroupId, userLevel));
             }
             return result;
         }
