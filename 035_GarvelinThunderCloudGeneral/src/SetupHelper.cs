@@ -358,10 +358,10 @@ namespace Garvelin.ThunderCloud.General
         /// </summary>
         public static List<int> GetUsersFromSupergroupsSharedClasses(Garvelin2Entities ae, int supergroupId)
         {
-            return ae.SharedClasses.Where(obj => obj.ToSupergroupId == supergroupId)
-                           .SelectMany(x =>
-                                x.Supergroup.SupergroupUsers.Where(y => y.ClassId == x.FromSupergroupClassId)
-                           ).Select(z => z.UserId).ToList();
+            return ae.SharedClasses.Where(sharedClass => sharedClass.ToSupergroupId == supergroupId)
+                           .SelectMany(sharedClass =>
+                                sharedClass.Supergroup.SupergroupUsers.Where(su => su.ClassId == sharedClass.FromSupergroupClassId)
+                           ).Select(su => su.UserId).ToList();
         }
     }
 
