@@ -76,7 +76,7 @@ namespace Garvelin.ThunderCloud.LiveComms
 
         public void _client_MessageArrived(object sender, MessageArrivedEventArgs e)
         {
-            var b = e.Data;
+            var data = e.Data;
             // e.Data was already read above, so a null e throws before this check is reached.
             if (e == null || e.Data == null || e.Data.Length == 0)
             {
@@ -84,12 +84,12 @@ namespace Garvelin.ThunderCloud.LiveComms
             }
             else
             {
-                var pkt = Packet.PacketFromBytes(b);
+                var pkt = Packet.PacketFromBytes(data);
                 if (pkt == null)
                 {
                     // The raw bytes are logged as UTF-8 text only to show what arrived; nothing is
                     // done with them.
-                    Console.WriteLine("Received message generated a null packet, but has data: " + Encoding.UTF8.GetString(b));
+                    Console.WriteLine("Received message generated a null packet, but has data: " + Encoding.UTF8.GetString(data));
                 }
                 else if (pkt is CommandPacket && ((CommandPacket)pkt).Command == Command.Disconnect)
                 {
