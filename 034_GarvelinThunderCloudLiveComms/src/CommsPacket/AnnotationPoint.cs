@@ -57,13 +57,13 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
 			if (annotationPoints == null)
 				return null;
 
-			int num = annotationPoints.Count;
+			int count = annotationPoints.Count;
 
-			byte[] ret = new byte[(num*4)*2];
+			byte[] ret = new byte[(count*4)*2];
 
 			int offset = 0;
 
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < count; i++)
 			{
 				BitConverter.GetBytes(annotationPoints[i].X).CopyTo(ret, offset);
 				offset += 4;
