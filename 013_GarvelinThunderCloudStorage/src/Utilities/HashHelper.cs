@@ -30,7 +30,7 @@ public static class HashHelper
             using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 fileBytes = new byte[fileStream.Length];
-                fileStream.Read(fileBytes, 0, (int)fileBytes.Length);
+                fileStream.Read(fileBytes, 0, fileBytes.Length);
                 fileChecksum = GetMD5Hash(fileBytes);
             }
         }
