@@ -269,8 +269,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
             long packetId = GetPacketId(buffer);
             var fireData = AwesIndirectFireData.FromBytes(buffer, ref offset);
 
-            var result = new AwesIndirectFirePacket(packetId, fireData);
-            return result;
+            return new AwesIndirectFirePacket(packetId, fireData);
         }
     }
 

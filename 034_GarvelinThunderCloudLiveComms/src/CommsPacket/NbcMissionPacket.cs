@@ -223,8 +223,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
             long packetId = GetPacketId(buffer);
             var nbcData = AwesNbcMissionData.FromBytes(buffer, ref offset);
 
-            var result = new AwesNbcMissionPacket(packetId, nbcData);
-            return result;
+            return new AwesNbcMissionPacket(packetId, nbcData);
         }
     }
     #endregion
