@@ -62,7 +62,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         public static LinePacket FromBytes(byte[] bytes) 
 		{
 			int offset = Packet.GetBaseSize();
-			long pid = GetPacketId(bytes);
+			long packetId = GetPacketId(bytes);
 			
 			int id = BitConverter.ToInt32(bytes, offset);
 			offset += 4;
@@ -102,7 +102,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
 			IList<LinePoint> points = LinePoint.ListFromBytes(bytes, ref offset, pointCount);
 			
 			
-            return new LinePacket(pid, id, 
+            return new LinePacket(packetId, id, 
 									brush, colour, zoomScale, top, bottom, left, right, pointCount, points);
 		}        
 		

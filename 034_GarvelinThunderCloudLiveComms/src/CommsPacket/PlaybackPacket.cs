@@ -18,11 +18,11 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
 		{
 			int offset = Packet.GetBaseSize();
 			
-			long pid = GetPacketId(bytes);
+			long packetId = GetPacketId(bytes);
 			
 			int count = BitConverter.ToInt32(bytes, offset);
 					
-			return new PlaybackPacket(pid, count);
+			return new PlaybackPacket(packetId, count);
 		}
 
         public override int GetSize() 

@@ -84,7 +84,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         public static SierraPacket FromBytes(byte[] bytes)
         {
             int offset = Packet.GetBaseSize();
-			long pid = GetPacketId(bytes);
+			long packetId = GetPacketId(bytes);
 			
 		    int id = BitConverter.ToInt32(bytes, offset);
             offset += 4;
@@ -109,7 +109,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
             offset += 4;
             
             
-			return new SierraPacket(pid, id, imeiBytes, latitude, longitude, altitude, heading, speed);
+			return new SierraPacket(packetId, id, imeiBytes, latitude, longitude, altitude, heading, speed);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         public static TextPacket FromBytes(byte[] bytes) 
 		{
 			int offset = Packet.GetBaseSize();
-			long pid = GetPacketId(bytes);
+			long packetId = GetPacketId(bytes);
 			
             int    id  = BitConverter.ToInt32(bytes, offset);
 		    offset += 4;
@@ -31,7 +31,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
 		    Char[] chars = new Char[bytecount / 2];
             Buffer.BlockCopy(bytes, offset, chars, 0, bytecount);
 					
-			return new TextPacket(pid, id, new string(chars));
+			return new TextPacket(packetId, id, new string(chars));
 		}
 
 

@@ -31,7 +31,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         public static TextPacket2 FromBytes(byte[] bytes) 
 		{
 			int offset = Packet.GetBaseSize();
-			long pid = GetPacketId(bytes);
+			long packetId = GetPacketId(bytes);
 			
             int userid = BitConverter.ToInt32(bytes, offset);
 		    offset += 4;
@@ -42,7 +42,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
 		    Char[] chars = new Char[bytecount / 2];
             Buffer.BlockCopy(bytes, offset, chars, 0, bytecount);
 					
-			return new TextPacket2(pid, userid, recipientid, new string(chars));
+			return new TextPacket2(packetId, userid, recipientid, new string(chars));
 		}
 
         public override int GetSize() 
