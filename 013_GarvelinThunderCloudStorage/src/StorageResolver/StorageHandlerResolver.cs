@@ -45,7 +45,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver
 			string userFilesStorageLocation,
 			string downloadableContentStorageLocation,
 			IArchiveManifestGenerator archiveManifestGenerator,
-			IFileExtensionValidator fev,
+			IFileExtensionValidator fileExtensionValidator,
 			IFileExtensionValidator archiveFileExtensionValidator,
 			IFileExtensionValidator auditFileExtensionValidator,
 			ILogger logger,
@@ -55,7 +55,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver
 				ParseStorageLocation(userFilesStorageLocation),
 				ParseStorageLocation(downloadableContentStorageLocation),
 				archiveManifestGenerator,
-				fev,
+				fileExtensionValidator,
 				archiveFileExtensionValidator,
 				auditFileExtensionValidator,
 				logger,
@@ -68,7 +68,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver
 			StorageLocation userFilesStorageLocation,
 			StorageLocation downloadableContentStorageLocation,
 			IArchiveManifestGenerator archiveManifestGenerator,
-			IFileExtensionValidator fev,
+			IFileExtensionValidator fileExtensionValidator,
 			IFileExtensionValidator archiveFileExtensionValidator,
 			IFileExtensionValidator auditFileExtensionValidator,
 			ILogger logger,
@@ -82,7 +82,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver
 			_userFilesStorageLocation = userFilesStorageLocation;
 			_downloadableContentStorageLocation = downloadableContentStorageLocation;
 			_archiveManifestGenerator = archiveManifestGenerator;
-			_fileExtensionValidator = fev;
+			_fileExtensionValidator = fileExtensionValidator;
 			_archiveFileExtensionValidator = archiveFileExtensionValidator;
 			_auditFileExtensionValidator = auditFileExtensionValidator;
 			_logger = logger;
@@ -133,7 +133,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver
 		/// </summary>
 		public StorageHandlerResolver(
 			IArchiveManifestGenerator archiveManifestGenerator,
-			IFileExtensionValidator fev,
+			IFileExtensionValidator fileExtensionValidator,
 			IFileExtensionValidator archiveFileExtensionValidator,
 			IFileExtensionValidator auditFileExtensionValidator,
 			ILogger logger,
@@ -142,7 +142,7 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver
 				StorageLocation.OnPrem,
 				StorageLocation.OnPrem,
 				archiveManifestGenerator,
-				fev,
+				fileExtensionValidator,
 				archiveFileExtensionValidator,
 				auditFileExtensionValidator,
 				logger,
@@ -155,12 +155,12 @@ namespace Garvelin.ThunderCloud.Storage.StorageResolver
 		/// Shortcut for a fully cloud setup. The local config function is passed as null, so no
 		/// local paths are needed.
 		/// </summary>
-		public StorageHandlerResolver(IArchiveManifestGenerator archiveManifestGenerator, IFileExtensionValidator fev, IFileExtensionValidator archiveFileExtensionValidator, IFileExtensionValidator auditFileExtensionValidator, ILogger logger, Func<S3StorageConfig> s3StorageConfigFunc)
+		public StorageHandlerResolver(IArchiveManifestGenerator archiveManifestGenerator, IFileExtensionValidator fileExtensionValidator, IFileExtensionValidator archiveFileExtensionValidator, IFileExtensionValidator auditFileExtensionValidator, ILogger logger, Func<S3StorageConfig> s3StorageConfigFunc)
 			: this(
 				StorageLocation.Cloud,
 				StorageLocation.Cloud,
 				archiveManifestGenerator,
-				fev,
+				fileExtensionValidator,
 				archiveFileExtensionValidator,
 				auditFileExtensionValidator,
 				logger,
