@@ -170,7 +170,7 @@ namespace Garvelin.ThunderCloud.LiveComms
             {
                 if (socket.Connected)
                 {
-                    return socket.BeginReceive(_buffer, 0, _buffer.Length, 0, OnRecievedData, _socket);
+                    return socket.BeginReceive(_buffer, 0, _buffer.Length, SocketFlags.None, OnRecievedData, _socket);
                 }
             }
             catch (Exception e)
@@ -330,7 +330,7 @@ namespace Garvelin.ThunderCloud.LiveComms
         {
             LastUsed = DateTime.UtcNow;
             Console.WriteLine("Sending {0} bytes", data.Length);
-            return _socket.BeginSend(data, 0, data.Length, 0, OnSendCompleted, data);
+            return _socket.BeginSend(data, 0, data.Length, SocketFlags.None, OnSendCompleted, data);
         }
 
         private void OnSendCompleted(IAsyncResult ar)
