@@ -319,12 +319,12 @@ namespace Garvelin.Common.SystemReporter
                 return myArrayList;
             }
 
-            public static List<String> GetInstalledApplications(string excludeText)
+            public static List<String> GetInstalledApplications(string includeText)
             {
                 var myArrayList = new List<string>();
                 try
                 {
-                    var exclusionList = new List<string>(excludeText.Split(','));
+                    var inclusionList = new List<string>(includeText.Split(','));
                     var fullList = new List<string>(GetInstalledApplications());
 
                     var applicationName = String.Empty;
@@ -333,9 +333,9 @@ namespace Garvelin.Common.SystemReporter
                     for (var i = 0; i < fullList.Count; i++)
                     {
                         applicationName = fullList[i].ToLower();
-                        for (var j = 0; j < exclusionList.Count; j++)
+                        for (var j = 0; j < inclusionList.Count; j++)
                         {
-                            prefix = exclusionList[j].ToLower();
+                            prefix = inclusionList[j].ToLower();
                             if (applicationName.StartsWith(prefix))
                                 if (!myArrayList.Contains(fullList[i]))
                                     myArrayList.Add(fullList[i]);
