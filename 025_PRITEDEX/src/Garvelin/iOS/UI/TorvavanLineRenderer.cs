@@ -173,7 +173,7 @@ namespace Garvelin.iOS.UI
 							float ah = 16.0f;
 							// The fill colour is set after SaveState, so the RestoreState below
 							// puts the caller's fill back.
-							ctx.SetFillColor((float)_colour.R, (float)_colour.G, (float)_colour.B, 0.9f);
+							ctx.SetFillColor(_colour.R, _colour.G, _colour.B, 0.9f);
 							using (CGPath arrowHead = new CGPath())
 							{
 								arrowHead.MoveToPoint(length, 0);
@@ -436,7 +436,7 @@ namespace Garvelin.iOS.UI
 					{
 						// Filling consumes the current path, so the base edge is added again and
 						// stroked after the fill.
-						ctx.SetFillColor((float)_colour.R, (float)_colour.G, (float)_colour.B, 0.9f);
+						ctx.SetFillColor(_colour.R, _colour.G, _colour.B, 0.9f);
 						ctx.FillPath();
 						ctx.MoveTo(i + 0, 0);
 						ctx.AddLineToPoint(i + Width, 0);
@@ -479,7 +479,7 @@ namespace Garvelin.iOS.UI
 
 				ctx.MoveTo(0, 0);
 
-				ctx.SetFillColor((float)_colour.R, (float)_colour.G, (float)_colour.B, 0.9f);
+				ctx.SetFillColor(_colour.R, _colour.G, _colour.B, 0.9f);
 
 				float i = 0.0f;
 				for (int p = 0; p < numTriangles; p++)
@@ -673,7 +673,7 @@ namespace Garvelin.iOS.UI
 		{
 			// Each repeat is a peak two thirds of Width wide and about 2w high, followed by a flat
 			// third.
-			float w = (float)Width / 3;
+			float w = Width / 3;
 			float l = GetLength(ptStart, ptEnd);
 			int numTriangles = (int)(l / Width);
 
