@@ -380,12 +380,12 @@ namespace Garvelin.Windows.UI
 
                 // Families are listed alphabetically. The initial text is the first key in
                 // dictionary order, which may not be the first one listed.
-                foreach (var f in families.Keys.OrderBy(k => k))
+                foreach (var familyName in families.Keys.OrderBy(k => k))
                 {
-                    var family = new ToolStripMenuItem(f);
+                    var family = new ToolStripMenuItem(familyName);
                     stack.Items.Add(family);
 
-                    foreach (var chart in families[f])
+                    foreach (var chart in families[familyName])
                     {
                         family.DropDownItems.Add(chart.MapSeries.Code);
                     }
@@ -400,10 +400,10 @@ namespace Garvelin.Windows.UI
                         // The chosen family is moved to the front of the saved display order so it
                         // draws on top. If the family is not in that order, RemoveFamily returns
                         // null and only the tile layer is refreshed.
-                        ChartFamilyDisplayOrder fam = displayOrder.RemoveFamily(family);
-                        if (fam != null)
+                        ChartFamilyDisplayOrder familyOrder = displayOrder.RemoveFamily(family);
+                        if (familyOrder != null)
                         {
-                            displayOrder.ChartFamilyOrders.Insert(0, fam);
+                            displayOrder.ChartFamilyOrders.Insert(0, familyOrder);
                             mapTab.Map.MapEngine.ChartManager.OrderCharts(displayOrder);
                         }
                         mapTab.Map.MapEngine.RefreshTileLayer();
