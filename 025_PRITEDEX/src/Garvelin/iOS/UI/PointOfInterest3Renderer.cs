@@ -90,14 +90,13 @@ namespace Garvelin.iOS.UI
 		{
 			// The first point is repeated at the end so that AddLines closes the outline for
 			// stroking.
-			var points = new CGPoint[]{
+			return new CGPoint[]{
 				new CGPoint(r.Left + r.Width/2, r.Top),
 				new CGPoint(r.Right, r.Top + r.Height/2),
 				new CGPoint(r.Left + r.Width/2, r.Bottom),
 				new CGPoint(r.Left, r.Top + r.Height/2),
 				new CGPoint(r.Left + r.Width/2, r.Top),
 			};
-			return points;
 		}
 
 		public static void CreateDiamondIcon(CGContext context, CGSize size, int imageId, bool invertImage, string text, UIColor fgColour, UIColor bgColour)
@@ -161,13 +160,12 @@ namespace Garvelin.iOS.UI
 			// The triangle is inset one tenth of the height top and bottom, so the rounded stroke
 			// is not clipped.
 			var edge = r.Height / 10;
-			var points = new CGPoint[]{
+			return new CGPoint[]{
 				new CGPoint(r.Left + r.Width/2, r.Top + edge),
 				new CGPoint(r.Right, r.Bottom - edge),
 				new CGPoint(r.Left, r.Bottom - edge),
 				new CGPoint(r.Left + r.Width/2, r.Top + edge),
 			};
-			return points;
 		}
 
 		public static void CreateTriangleIcon(CGContext context, CGSize size, int imageId, bool invertImage, string text, UIColor fgColour, UIColor bgColour)
