@@ -380,8 +380,8 @@ namespace Garvelin.iOS.UI
                 // Rec. 709 luma of the background: above 0.5 the text is black, otherwise white.
                 // This assumes bgColour has at least three RGB components; a grayscale colour
                 // would have only two.
-                float c = (float)(bgColour.CGColor.Components[0] * 0.2126f + bgColour.CGColor.Components[1] * 0.7152f + bgColour.CGColor.Components[2] * 0.0722f > 0.5 ? 0 : 1);
-                using (var color = new CGColor(c, c, c, 1.0f))
+                float textGrey = (bgColour.CGColor.Components[0] * 0.2126f + bgColour.CGColor.Components[1] * 0.7152f + bgColour.CGColor.Components[2] * 0.0722f > 0.5 ? 0 : 1);
+                using (var color = new CGColor(textGrey, textGrey, textGrey, 1.0f))
                 {
 					var fontSize = 16;
                     CGRect boundingBox = CoreGraphicsHelper.MeasureBoldString(context, fontSize, text);
