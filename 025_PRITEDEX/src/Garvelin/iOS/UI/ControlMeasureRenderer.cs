@@ -108,9 +108,9 @@ namespace Garvelin.iOS.UI
             renderer.Context.SetStrokeColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, (nfloat)0.9f);
 
             // Command 2 draws with line type 1001. Command 1 draws with 1000.
-            int line_type = bigArrow == true ? 1001 : 1000;
+            int lineType = bigArrow == true ? 1001 : 1000;
 
-            AwesLineRenderer2 lineRenderer = new AwesLineRenderer2(renderer.CoordinateConvertor, line_type, 0, measure.LineBuffer);
+            AwesLineRenderer2 lineRenderer = new AwesLineRenderer2(renderer.CoordinateConvertor, lineType, 0, measure.LineBuffer);
             lineRenderer.Draw(renderer.Context, points, colour, false, false);
             renderer.Context.StrokePath();
         }
@@ -149,8 +149,8 @@ namespace Garvelin.iOS.UI
                 renderer.Context.SaveState();
                 try
                 {
-                    OrbatColour ourFillColor = OrbatManager.Instance.GetColour(measure.FillColour);
-                    renderer.SetFillPattern2(renderer.Context, measure.FillType, ourFillColor, bounds);
+                    OrbatColour fillColor = OrbatManager.Instance.GetColour(measure.FillColour);
+                    renderer.SetFillPattern2(renderer.Context, measure.FillType, fillColor, bounds);
                     // FillPath consumes the current path. The outline is therefore rebuilt by
                     // lineRenderer.Draw before the stroke.
                     renderer.Context.FillPath();
@@ -366,11 +366,11 @@ namespace Garvelin.iOS.UI
                 // Rotation is in degrees here and is negated like the other shapes: 90 gives about
                 // -1.5708 radians.
                 float radians = (float)(-measure.Rotation * (Math.PI / 180.0));
-                OrbatColour orbatColour = OrbatManager.Instance.GetColour(measure.FillColour);
+                OrbatColour fillColor = OrbatManager.Instance.GetColour(measure.FillColour);
                 renderer.Context.SetStrokeColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, (nfloat)0.9f);
                 renderer.Context.SetLineWidth((nfloat)measure.LineWidth);
 
-                renderer.SetFillPattern2(renderer.Context, measure.FillType, orbatColour, rect);
+                renderer.SetFillPattern2(renderer.Context, measure.FillType, fillColor, rect);
 
                 List<CGPoint> rotatedPath = GetRotatedPath(rect, radians);
 
@@ -378,7 +378,7 @@ namespace Garvelin.iOS.UI
                 foreach (CGPoint point in rotatedPath)
                     renderer.Context.AddLineToPoint(point.X, point.Y);
 
-                renderer.SetFillPattern2(renderer.Context, measure.FillType, orbatColour, rect);
+                renderer.SetFillPattern2(renderer.Context, measure.FillType, fillColor, rect);
                 renderer.Context.FillPath();
                 renderer.Context.SetFillColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, (nfloat)0.9f);
 
