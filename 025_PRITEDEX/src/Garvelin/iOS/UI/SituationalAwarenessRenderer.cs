@@ -222,7 +222,7 @@ namespace Garvelin.iOS.UI
 
                 using (var baseSpace = CGColorSpace.CreatePattern(null))
                 {
-                    _colouredPatternColour = new CGColor(baseSpace, pattern, (nfloat[])new nfloat[] {(nfloat)1F});
+                    _colouredPatternColour = new CGColor(baseSpace, pattern, new nfloat[] {(nfloat)1F});
                 }
             }
 
@@ -474,7 +474,7 @@ namespace Garvelin.iOS.UI
                 {
                     Location locCentre = new Location(nbc.Lat, -nbc.Lon, (float)0.0);
 
-                    var colour = OrbatManager.Instance.GetColour((int)nbc.Colour);
+                    var colour = OrbatManager.Instance.GetColour(nbc.Colour);
 
                     _context.SaveState();
                     try
