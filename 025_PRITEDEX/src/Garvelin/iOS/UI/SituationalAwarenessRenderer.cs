@@ -124,7 +124,7 @@ namespace Garvelin.iOS.UI
         /// Sets a 32 point tiled pattern, scaled for the screen, as the fill; any failure is
         /// swallowed and the fill colour is left as it was.
         /// </summary>
-        public void SetFillPattern(CGContext context, int id, OrbatColour c, CGRect phase)
+        public void SetFillPattern(CGContext context, int id, OrbatColour colour, CGRect phase)
         {
 
             CGRect patternCellSize = new CGRect(0, 0, 32 * _screenScale, 32 * _screenScale);
@@ -147,7 +147,7 @@ namespace Garvelin.iOS.UI
                                                                // draws a cell, so a new pattern renderer is created
                                                                // per cell draw.
                                                                AwesPatternRenderer renderer = new AwesPatternRenderer(id);
-                                                               renderer.Render(ctx, patternCellSize, c);
+                                                               renderer.Render(ctx, patternCellSize, colour);
                                                            }
                                                           ))
                     {
@@ -162,7 +162,7 @@ namespace Garvelin.iOS.UI
             }
         }
 
-        public void SetFillPattern2(CGContext context, int id, OrbatColour c, CGRect phase)
+        public void SetFillPattern2(CGContext context, int id, OrbatColour colour, CGRect phase)
         {
 
             CGRect patternCellSize = new CGRect(0, 0, 32 * _screenScale, 32 * _screenScale);
@@ -182,7 +182,7 @@ namespace Garvelin.iOS.UI
                                                            (ctx) =>
                                                            {
                                                                AwesPatternRenderer2 renderer = new AwesPatternRenderer2(id);
-                                                               renderer.Render(ctx, patternCellSize, c);
+                                                               renderer.Render(ctx, patternCellSize, colour);
                                                            }
                                                           ))
                     {
@@ -200,7 +200,7 @@ namespace Garvelin.iOS.UI
         /// Same cell as the fill pattern but rotated by 0.7 radians, set as the stroke colour; the
         /// colour is kept in a field so the last one built is the one applied.
         /// </summary>
-        public void SetLinePattern(CGContext context, int id, OrbatColour c, CGRect phase)
+        public void SetLinePattern(CGContext context, int id, OrbatColour colour, CGRect phase)
         {
 
             CGRect patternCellSize = new CGRect(0, 0, 32 * _screenScale, 32 * _screenScale);
@@ -214,7 +214,7 @@ namespace Garvelin.iOS.UI
                                                    (ctx) =>
                                                    {
                                                        AwesPatternRenderer renderer = new AwesPatternRenderer(id);
-                                                       renderer.Render(ctx, patternCellSize, c);
+                                                       renderer.Render(ctx, patternCellSize, colour);
                                                    }
                                                   ))
             {
@@ -396,8 +396,8 @@ namespace Garvelin.iOS.UI
 
                             var targetP = locationDic[(int)element.TargetId];
 
-                            var c = OrbatManager.Instance.GetColour(player.Colour);
-                            _context.SetStrokeColor((nfloat)c.R, (nfloat)c.G, (nfloat)c.B, (nfloat)0.8f);
+                            var colour = OrbatManager.Instance.GetColour(player.Colour);
+                            _context.SetStrokeColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, (nfloat)0.8f);
 
                             if (this._drawRect.Contains(shooter) || this._drawRect.Contains(targetP))
                             {
@@ -420,7 +420,7 @@ namespace Garvelin.iOS.UI
                                 // has solid edges.
                                 _context.SetLineDash(0f, null);
 
-                                _context.SetFillColor((nfloat)c.R, (nfloat)c.G, (nfloat)c.B, (nfloat)0.8f);
+                                _context.SetFillColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, (nfloat)0.8f);
 
                                 _context.SaveState();
 
@@ -493,7 +493,7 @@ namespace Garvelin.iOS.UI
         /// Draws an NBC polygon only if its vertex bounds touch the draw rectangle, filled then
         /// stroked with the same path, plus a fixed 20 point crosshair at the centre.
         /// </summary>
-        void DrawItem(NbcMission nbc, Location locCentre, OrbatColour c)
+        void DrawItem(NbcMission nbc, Location locCentre, OrbatColour colour)
         {
             var points = new List<CGPoint>();
 
@@ -508,8 +508,8 @@ namespace Garvelin.iOS.UI
             {
                 CGPoint p = (CGPoint)_coordinateConvertor.ToCanvasCoordinate(locCentre);
 
-                _context.SetFillColor((nfloat)c.R, (nfloat)c.G, (nfloat)c.B, (nfloat)0.4f);
-                _context.SetStrokeColor((nfloat)c.R, (nfloat)c.G, (nfloat)c.B, (nfloat)0.9f);
+                _context.SetFillColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, (nfloat)0.4f);
+                _context.SetStrokeColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, (nfloat)0.9f);
                 _context.SetLineWidth((nfloat)3f);
 
                 using (CGPath path = new CGPath())
@@ -565,7 +565,7 @@ namespace Garvelin.iOS.UI
 
 
                 if (_showLabels)
-                    CoreGraphicsHelper.DrawString(_context, _font, new CGColor((nfloat)c.R, (nfloat)c.G, (nfloat)c.B), new CGPoint(p.X + 10, p.Y - 10), nbc.CloudId.ToString());
+                    CoreGraphicsHelper.DrawString(_context, _font, new CGColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B), new CGPoint(p.X + 10, p.Y - 10), nbc.CloudId.ToString());
             }
         }
 
