@@ -387,8 +387,8 @@ namespace Garvelin.Windows.UI.UsersAndGroups
                     }
                     else
                     {
-                        Notification n = new Notification("Mission " + _mission.Name, "Failed to add all members to " + _vocab.GetText("Supergroup.Mission") + " : '" + _mission.Name + "' " + response.Error, DateTime.Now);
-                        NotificationManager.Instance.AddNotification(n);
+                        Notification notification = new Notification("Mission " + _mission.Name, "Failed to add all members to " + _vocab.GetText("Supergroup.Mission") + " : '" + _mission.Name + "' " + response.Error, DateTime.Now);
+                        NotificationManager.Instance.AddNotification(notification);
                     }
                 });
             }
@@ -413,8 +413,8 @@ namespace Garvelin.Windows.UI.UsersAndGroups
                     }
                     else
                     {
-                        Notification n = new Notification(_vocab.GetText("Supergroup.Mission") + " " + _mission.Name, "Failed to remove all members from " + _vocab.GetText("Supergroup.Mission") + ": '" + _mission.Name + "' " + response.Error, DateTime.Now);
-                        NotificationManager.Instance.AddNotification(n);
+                        Notification notification = new Notification(_vocab.GetText("Supergroup.Mission") + " " + _mission.Name, "Failed to remove all members from " + _vocab.GetText("Supergroup.Mission") + ": '" + _mission.Name + "' " + response.Error, DateTime.Now);
+                        NotificationManager.Instance.AddNotification(notification);
                     }
                 });
             }
@@ -516,9 +516,9 @@ namespace Garvelin.Windows.UI.UsersAndGroups
         /// whose default class is different shows "B:Alpha". Members of shared classes are prefixed
         /// with their source supergroup and class. It returns empty when the user is in no mission.
         /// </summary>
-        private static string GetClassMissionName(GroupMember item, ISupergroupClass originClass, IReadOnlyDictionary<int, SupergroupMission> missionByUserId)
+        private static string GetClassMissionName(GroupMember member, ISupergroupClass originClass, IReadOnlyDictionary<int, SupergroupMission> missionByUserId)
         {
-            missionByUserId.TryGetValue(item.Id, out var missionForUser);
+            missionByUserId.TryGetValue(member.Id, out var missionForUser);
 
             if (missionForUser == null)
             {
@@ -532,7 +532,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
             {
                 return "Shared from '" + originClass.SupergroupName + "','" + originClass.Name + "':" + missionForUser.Name;
             }
-            if (missionForUser.DefaultClassId != item.ClassId)
+            if (missionForUser.DefaultClassId != member.ClassId)
             {
                 return originClass.Name + ":" + missionForUser.Name;
             }
