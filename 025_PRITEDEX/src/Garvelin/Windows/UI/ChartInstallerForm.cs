@@ -104,13 +104,13 @@ namespace Garvelin.Windows.UI
             _canClose = false;
 			while (_feedItemsToInstall.Count > 0 && !_cancelled)
 			{
-				InstallerItem i = _feedItemsToInstall.Dequeue();
+				InstallerItem installerItem = _feedItemsToInstall.Dequeue();
 				
-				_currentItem = new ListViewItem(i.Name);
+				_currentItem = new ListViewItem(installerItem.Name);
 				_currentItem.SubItems.Add("Copying...");
 				AddItemToList(_currentItem);
 				
-				CopyStatus status = CopyFolder(i.Source, i.Dest);
+				CopyStatus status = CopyFolder(installerItem.Source, installerItem.Dest);
 
 				// Cancelled is checked before the status because CopyStream returns normally when
 				// cancelled, so CopyFolder still reports Success.
@@ -208,17 +208,17 @@ namespace Garvelin.Windows.UI
 					Directory.CreateDirectory(dest);
 				}
 				
-				foreach (string f in Directory.GetFiles(src))
+				foreach (string file in Directory.GetFiles(src))
 				{
 					if (_cancelled) break;
-					String outfile = Path.Combine(dest, Path.GetFileName(f));
-					FileInfo srcFi = new FileInfo(f);
+					String outfile = Path.Combine(dest, Path.GetFileName(file));
+					FileInfo srcFi = new FileInfo(file);
 					FileInfo dstFi = new FileInfo(outfile);
 					// A file is copied only when it is missing from the destination or its source
 					// has a later write time. Only top-level files are copied, not subfolders.
 					if (!dstFi.Exists || srcFi.LastWriteTime > dstFi.LastWriteTime)
 					{
-						CopyStream(f, outfile);
+						CopyStream(file, outfile);
 						status = CopyStatus.Success;
 					}
 					else
@@ -298,17 +298,17 @@ namespace Garvelin.Windows.UI
 			listView1.Items.Clear();
 			_feedItemsToInstall.Clear();
 			
-			foreach (String d in new List<String>(Directory.GetDirectories(_srcFolder)))
+			foreach (String directory in new List<String>(Directory.GetDirectories(_srcFolder)))
 			{
 				// Suffix matching ignores case, so any folder name ending in "charts" or "terrain"
 				// is picked up.
-				if (d.ToLower().EndsWith("charts"))
+				if (directory.ToLower().EndsWith("charts"))
 				{
-					ScanForCharts(d);
+					ScanForCharts(directory);
 				}
-				else if (d.ToLower().EndsWith("terrain"))
+				else if (directory.ToLower().EndsWith("terrain"))
 				{
-					ScanTerrainFolder(d);
+					ScanTerrainFolder(directory);
 				}
 			}
 			
@@ -329,9 +329,9 @@ namespace Garvelin.Windows.UI
 				// The folder name relative to the chosen parent. The +1 skips the separator, so
 				// "D:\Data\Charts" under "D:\Data" gives "Charts".
 				String type = srcFolder.Substring(_srcFolder.Length + 1);
-				foreach (String d in dirs)
+				foreach (String directory in dirs)
 				{
-					ScanChartFolder(type, d);
+					ScanChartFolder(type, directory);
 				}
 			}
 		}
