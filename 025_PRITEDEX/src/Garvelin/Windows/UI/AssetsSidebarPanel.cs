@@ -169,9 +169,9 @@ namespace Garvelin.Windows.UI
 
             // Selected rows use HighlightText to contrast with the highlight background from
             // DrawBackground.
-            Brush lineColor = (e.State & DrawItemState.Selected) == DrawItemState.Selected ? SystemBrushes.HighlightText : SystemBrushes.ControlText;
+            Brush textBrush = (e.State & DrawItemState.Selected) == DrawItemState.Selected ? SystemBrushes.HighlightText : SystemBrushes.ControlText;
             // Text starts after the status image, at left + 5 + image width.
-            e.Graphics.DrawString(asset.DisplayName, this.Font, lineColor, e.Bounds.Left + MARGIN + _connectionStatusUnknownImage.Width, e.Bounds.Top + MARGIN);
+            e.Graphics.DrawString(asset.DisplayName, this.Font, textBrush, e.Bounds.Left + MARGIN + _connectionStatusUnknownImage.Width, e.Bounds.Top + MARGIN);
 
             e.DrawFocusRectangle();
         }
@@ -200,9 +200,9 @@ namespace Garvelin.Windows.UI
 
                 lbxAssets.Items.Clear();
 
-                foreach (Asset a in _assetsModel.Assets)
+                foreach (Asset asset in _assetsModel.Assets)
                 {
-                    lbxAssets.Items.Add(a);
+                    lbxAssets.Items.Add(asset);
                 }
 
                 lbxAssets.EndUpdate();
