@@ -273,9 +273,9 @@ namespace Garvelin.iOS.UI
       {
         int index = 0;
         List<Task> tasks = new List<Task>();
-        foreach (int i in _intervals)
+        foreach (int hourOffset in _intervals)
         {
-          tasks.Add(DownloadImage(index, i));
+          tasks.Add(DownloadImage(index, hourOffset));
           index++;
         }
 
