@@ -264,10 +264,10 @@ namespace Garvelin.Windows.UI
             {
                 InvokeOnMainThread(() =>
                 {
-                    var tmp = this.ObstructionWarningDeactivated;
-                    if (tmp != null)
+                    var handler = this.ObstructionWarningDeactivated;
+                    if (handler != null)
                     {
-                        tmp(this, EventArgs.Empty);
+                        handler(this, EventArgs.Empty);
                     }
                 });
             }
@@ -275,10 +275,10 @@ namespace Garvelin.Windows.UI
 
         void ShowObstructionsWarning()
         {
-            var tmp = this.ObstructionWarningActivated;
-            if (tmp != null)
+            var handler = this.ObstructionWarningActivated;
+            if (handler != null)
             {
-                tmp(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
         }
 
