@@ -812,9 +812,9 @@ namespace Garvelin.Windows.UI.UsersAndGroups
             {
                 DataTable table;
 
-                if (checkBox.Tag is string x)
+                if (checkBox.Tag is string tag)
                 {
-                    switch (x)
+                    switch (tag)
                     {
                         case "SelectAllSharedUsers":
                             table = sharedDataTable;
@@ -863,8 +863,8 @@ namespace Garvelin.Windows.UI.UsersAndGroups
             var button = (RoundedButton)sender;
             DataTable table;
 
-            var x = button.Tag as string;
-            switch (x)
+            var tag = button.Tag as string;
+            switch (tag)
             {
                 case "clearSelectionSharedUsers":
                     table = sharedDataTable;
