@@ -38,11 +38,11 @@ namespace Garvelin.iOS.UI
             // the outline is drawn, so the outline stays on top.
             if (_fillType != 1)
             {
-                using (CGPath p = GetFillPath(ptCentre, radius, startAngle, endAngle))
+                using (CGPath fillPath = GetFillPath(ptCentre, radius, startAngle, endAngle))
                 {
                     // Sets the fill pattern on the context before the path is added and filled.
                     renderer.SetFillPattern2(renderer.Context, _fillType, fillColour, new CGRect(0, 0, 10, 10));
-                    renderer.Context.AddPath(p);
+                    renderer.Context.AddPath(fillPath);
                     renderer.Context.FillPath();
                 }
             }
@@ -123,18 +123,18 @@ namespace Garvelin.iOS.UI
         /// </summary>
         private CGPath GetFillPath(CGPoint ptCentre, nfloat radius, nfloat startAngle, nfloat endAngle)
         {
-            CGPath p = new CGPath();
+            CGPath path = new CGPath();
             CGPoint pt1 = new CGPoint(ptCentre.X + (Math.Cos(startAngle) * radius), ptCentre.Y + (Math.Sin(startAngle) * radius));
-            p.MoveToPoint(ptCentre.X, ptCentre.Y);
-            p.AddLineToPoint(pt1.X, pt1.Y);
+            path.MoveToPoint(ptCentre.X, ptCentre.Y);
+            path.AddLineToPoint(pt1.X, pt1.Y);
 
-            p.AddArc(ptCentre.X, ptCentre.Y, radius, startAngle, endAngle, true);
+            path.AddArc(ptCentre.X, ptCentre.Y, radius, startAngle, endAngle, true);
 
             CGPoint pt2 = new CGPoint(ptCentre.X + (Math.Cos(endAngle) * radius), ptCentre.Y + (Math.Sin(endAngle) * radius));
-            p.AddLineToPoint(pt2.X, pt2.Y);
-            p.AddLineToPoint(ptCentre.X, ptCentre.Y);
+            path.AddLineToPoint(pt2.X, pt2.Y);
+            path.AddLineToPoint(ptCentre.X, ptCentre.Y);
 
-            return p;
+            return path;
         }
 
         private List<CGPoint> CalculatePointsAlongArc(CGPoint ptCentre, nfloat radius, nfloat startAngle, nfloat endAngle, int count)
