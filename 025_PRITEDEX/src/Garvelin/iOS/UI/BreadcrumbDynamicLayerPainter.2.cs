@@ -37,8 +37,8 @@ namespace Garvelin.iOS.UI
 
 			// Scale is clamped to 0.0005..0.12, so scalePc runs from about 1.002 to 1.5 and the
 			// marker grows at most by half.
-			var scale = (float)Math.Max (coordinateConvertor.Scale, 0.0005f);
-			scale = (float)Math.Min (scale, 0.12f);
+			var scale = Math.Max (coordinateConvertor.Scale, 0.0005f);
+			scale = Math.Min (scale, 0.12f);
 			var scalePc = 1 + scale / 0.24f;
 			// Minimum canvas spacing in points between drawn crumbs; static crumbs sit closer
 			// together (40) than live ones (80).
