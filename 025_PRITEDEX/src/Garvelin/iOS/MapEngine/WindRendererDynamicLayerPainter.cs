@@ -43,9 +43,9 @@ namespace Garvelin.iOS.MapEngine
 					if (value && _windBarbImages.Count == 0)
 					{
 						// Each file name must parse as an integer speed key, or int.Parse throws.
-						foreach (string f in Directory.GetFiles(Path.Combine(SystemSettings.Current.ImageDirectory, "windbarbs"), "*.png"))
+						foreach (string file in Directory.GetFiles(Path.Combine(SystemSettings.Current.ImageDirectory, "windbarbs"), "*.png"))
 						{
-							_windBarbImages.Add(int.Parse(Path.GetFileNameWithoutExtension(f)), UIImage.FromFile(f));
+							_windBarbImages.Add(int.Parse(Path.GetFileNameWithoutExtension(file)), UIImage.FromFile(file));
 						}
 					}
 					if (!value)
