@@ -165,9 +165,7 @@ namespace Garvelin.iOS.MapEngine
 				speedForImage -= 5;
 			}
 
-			var windBarb = _windBarbImages[speedForImage];
-
-			return windBarb;
+			return _windBarbImages[speedForImage];
 		}
 	}
 }
