@@ -42,8 +42,8 @@ namespace Garvelin.Windows.UI.MissionLogging
                     Assembly assembly = Assembly.GetExecutingAssembly();
                     // The resource name must match the edition chosen for _buttonsPath, so the
                     // copied defaults and the user file belong to the same edition.
-                    string id = SettingsManager.AppScope == Components.Common.AppScope.YodaProfessional ? "Garvelin.Windows.UI.JourneyLogButtons.xml" : "Garvelin.Windows.UI.MissionLogButtons.xml";
-                    using (Stream stream = assembly.GetManifestResourceStream(id))
+                    string resourceName = SettingsManager.AppScope == Components.Common.AppScope.YodaProfessional ? "Garvelin.Windows.UI.JourneyLogButtons.xml" : "Garvelin.Windows.UI.MissionLogButtons.xml";
+                    using (Stream stream = assembly.GetManifestResourceStream(resourceName))
                     {
                         using (StreamReader reader = new StreamReader(stream))
                         {
