@@ -67,8 +67,8 @@ namespace Garvelin.iOS.UI
       // Backdating by five seconds makes the first peer update pass the 500 ms throttle at once.
       _lastUpdate = DateTime.Now - new TimeSpan(0, 0, 5);
 
-      const bool _mockLog = true;
-      _peerTracker.Setup(base.MapSceneManager.CurrentLocationManager, SettingsManager.ThunderCloudUserId, (byte)GetCurrentVehicle().TrackingColourIndex, _mockLog);
+      const bool mockLog = true;
+      _peerTracker.Setup(base.MapSceneManager.CurrentLocationManager, SettingsManager.ThunderCloudUserId, (byte)GetCurrentVehicle().TrackingColourIndex, mockLog);
      
 
       // Tracker events may arrive off the UI thread, so handling is marshalled to the main thread
