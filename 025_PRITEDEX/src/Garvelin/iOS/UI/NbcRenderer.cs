@@ -27,10 +27,10 @@ namespace Garvelin.iOS.UI
                 {
                     // Status 0 to 3 are each hidden by their own flag; any other status value is
                     // never filtered out here.
-                    if (nbc.Status == 0 && !OrbatManager.Instance.Filter.NbcDeleted) continue; //If it's deleted and we shouldn't show deleted's continue
-                    if (nbc.Status == 1 && !OrbatManager.Instance.Filter.NbcPlanned) continue; //If it's planned and we shouldn't show planned continue
-                    if (nbc.Status == 2 && !OrbatManager.Instance.Filter.NbcActive) continue; //If it's active and we shouldn't show active continue
-                    if (nbc.Status == 3 && !OrbatManager.Instance.Filter.NbcCompleted) continue; //if it's completed and we shouldn't show completed continue
+                    if (nbc.Status == (int)ENbcStatus.Deleted && !OrbatManager.Instance.Filter.NbcDeleted) continue; //If it's deleted and we shouldn't show deleted's continue
+                    if (nbc.Status == (int)ENbcStatus.Incoming && !OrbatManager.Instance.Filter.NbcPlanned) continue; //If it's planned and we shouldn't show planned continue
+                    if (nbc.Status == (int)ENbcStatus.Active && !OrbatManager.Instance.Filter.NbcActive) continue; //If it's active and we shouldn't show active continue
+                    if (nbc.Status == (int)ENbcStatus.Completed && !OrbatManager.Instance.Filter.NbcCompleted) continue; //if it's completed and we shouldn't show completed continue
 
                     if (!nbc.Visible) continue;
 
@@ -80,7 +80,7 @@ namespace Garvelin.iOS.UI
                                 renderer.Context.FillPath();
                                 // Status 1 (planned) gets a 10-on, 10-off dashed outline; every
                                 // other status is drawn solid.
-                                if (nbc.Status == 1)
+                                if (nbc.Status == (int)ENbcStatus.Incoming)
                                 {
                                     renderer.Context.SetLineDash(0, new nfloat[] { 10, 10 });
                                 }
