@@ -37,7 +37,7 @@ namespace Garvelin.iOS.UI
                     // The longitude is negated before conversion. Vertices below must use the same
                     // sign, or the centre cross and the outline will not line up.
                     var location = new Garvelin.Components.Common.Location(nbc.Lat, -nbc.Lon, 0);
-                    var tankColour = OrbatManager.Instance.GetColour(nbc.Colour);
+                    var colour = OrbatManager.Instance.GetColour(nbc.Colour);
                     var boundingBox = (CGRect)nbc.GetBoundingRect();
 
                     // Skip areas whose bounding box falls outside the region being redrawn.
@@ -51,8 +51,8 @@ namespace Garvelin.iOS.UI
 
                             // The fill is 40% opaque so the map stays visible under the area; the
                             // outline is 90% opaque.
-                            renderer.Context.SetFillColor((nfloat)tankColour.R, (nfloat)tankColour.G, (nfloat)tankColour.B, 0.4f);
-                            renderer.Context.SetStrokeColor((nfloat)tankColour.R, (nfloat)tankColour.G, (nfloat)tankColour.B, 0.9f);
+                            renderer.Context.SetFillColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, 0.4f);
+                            renderer.Context.SetStrokeColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B, 0.9f);
 
                             renderer.Context.SetLineWidth(3);
 
@@ -108,7 +108,7 @@ namespace Garvelin.iOS.UI
                             {
                                 // The identifier is drawn 10 units right of and 10 units above the
                                 // centre, in the area's colour.
-                                CoreGraphicsHelper.DrawString(renderer.Context, renderer.Font, new CGColor((nfloat)tankColour.R, (nfloat)tankColour.G, (nfloat)tankColour.B), new CGPoint(point.X + 10, point.Y - 10), nbc.CloudId.ToString()
+                                CoreGraphicsHelper.DrawString(renderer.Context, renderer.Font, new CGColor((nfloat)colour.R, (nfloat)colour.G, (nfloat)colour.B), new CGPoint(point.X + 10, point.Y - 10), nbc.CloudId.ToString()
                                 );
                             }
                         }
