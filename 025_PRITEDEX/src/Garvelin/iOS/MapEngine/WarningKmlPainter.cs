@@ -63,7 +63,7 @@ namespace Garvelin.iOS.MapEngine
 			}
 		}
 		public bool HideWhenZoomedOut => false;
-		public void LoadWarningObstructions(CurrentLocationManager currentLocationManger)
+		public void LoadWarningObstructions(CurrentLocationManager currentLocationManager)
 		{
 			// Skips the call while a load is already running, so overlapping callers do not run it
 			// twice.
@@ -76,10 +76,10 @@ namespace Garvelin.iOS.MapEngine
 			{
 			// The out argument replaces the field directly, so Draw may see the new list as soon
 			// as this returns.
-			KmlManager.Instance.GetObstaclesInPath(currentLocationManger.LastLocationGpsData.Location, 
-			                                       ((Location)currentLocationManger.LastLocationGpsData).AltitudeDistance, 
-			                                       currentLocationManger.LastLocationGpsData.TrackingBearing, 
-			                                       currentLocationManger.LastLocationGpsData.Speed, out _warningShapes);
+			KmlManager.Instance.GetObstaclesInPath(currentLocationManager.LastLocationGpsData.Location, 
+			                                       ((Location)currentLocationManager.LastLocationGpsData).AltitudeDistance, 
+			                                       currentLocationManager.LastLocationGpsData.TrackingBearing, 
+			                                       currentLocationManager.LastLocationGpsData.Speed, out _warningShapes);
 			}
 			finally
 			{
