@@ -18,12 +18,12 @@ namespace Garvelin.iOS.UI
 		/// </summary>
 		public override void Setup()
 		{
-			AwesSituationalAwarenessPainter _torvavanSpotRepPainter = new AwesSituationalAwarenessPainter();
+			AwesSituationalAwarenessPainter torvavanSpotRepPainter = new AwesSituationalAwarenessPainter();
 
-			PostVectorScenePainters.Add(_torvavanSpotRepPainter);
+			PostVectorScenePainters.Add(torvavanSpotRepPainter);
 
-			iOS.MapEngine.TorvavanPeerDynamicLayerPainter _torvavanPeerDynamicLayerPainter = new iOS.MapEngine.TorvavanPeerDynamicLayerPainter(_torvavanPeerTracker);
-			PostVectorScenePainters.Add(_torvavanPeerDynamicLayerPainter);
+			iOS.MapEngine.TorvavanPeerDynamicLayerPainter torvavanPeerDynamicLayerPainter = new iOS.MapEngine.TorvavanPeerDynamicLayerPainter(_torvavanPeerTracker);
+			PostVectorScenePainters.Add(torvavanPeerDynamicLayerPainter);
 
 		}
 
