@@ -226,7 +226,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
         /// Recomputes a select-all box from its table. The box ends ticked only when every row,
         /// hidden ones included, is selected. For an empty table it stays true.
         /// </summary>
-        private void CheckBoxSelectAll(string userList, IClassMember classMember, bool rowCheckBox)
+        private void CheckBoxSelectAll(string userList, IClassMember classMember, bool rowChecked)
         {
             var isChecked = true;
             Logging.Instance.LogInformation("MoveUsersForm: IsFullListChecked: " + userList);
@@ -268,7 +268,7 @@ namespace Garvelin.Windows.UI.UsersAndGroups
                 // Use the checkbox state of the row we interacted with
                 if ((IClassMember)row["ClassMember"] == classMember)
                 {
-                    isRowChecked = rowCheckBox;
+                    isRowChecked = rowChecked;
                 }
                 else
                 {
@@ -564,9 +564,9 @@ namespace Garvelin.Windows.UI.UsersAndGroups
         /// the id from one set to the other. Shared and external rows only go in or out of the
         /// invite set. Their removals are worked out at save time from _originalTickedInvitables.
         /// </summary>
-        private void RowCheckedChanged(bool addRemove, IClassMember classMember, bool useInvites)
+        private void RowCheckedChanged(bool isChecked, IClassMember classMember, bool useInvites)
         {
-            if (addRemove)
+            if (isChecked)
             {
                 if (!useInvites)
                 {
