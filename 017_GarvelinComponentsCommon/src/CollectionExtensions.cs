@@ -81,12 +81,12 @@ namespace Garvelin.Components.Common
         {
             foreach (var item in c1)
             {
-                var item2 = typeConvertor(item);
-                if (c2.Contains(item2))
+                var converted = typeConvertor(item);
+                if (c2.Contains(converted))
                 {
                     continue;
                 }
-                c2.Add(item2);
+                c2.Add(converted);
             }
         }
 
@@ -156,16 +156,16 @@ namespace Garvelin.Components.Common
                 else
                 {
                     var idx = 0;
-                    var newArg = new List<T>(count);
+                    var items = new List<T>(count);
                     foreach (var item in arg)
                     {
                         // The check runs before adding, so exactly count items are copied and the
                         // loop stops at index count.
                         if (idx++ == count)
                             break;
-                        newArg.Add(item);
+                        items.Add(item);
                     }
-                    return newArg;
+                    return items;
                 }
             }
             else
@@ -194,15 +194,15 @@ namespace Garvelin.Components.Common
             // Walks the whole sequence to reach the end, even when it is an indexed list.
             if (arg != null)
             {
-                T rhs;
-                rhs = default(T);
+                T last;
+                last = default(T);
 
                 foreach (var item in arg)
                 {
-                    rhs = item;
+                    last = item;
                 }
 
-                return rhs;
+                return last;
             }
             else
             {
@@ -419,11 +419,11 @@ namespace Garvelin.Components.Common
         public static List<T> CombineAll<T>(params ICollection<T>[] args)
         {
             // The first pass sums the counts so the list is allocated once at full size.
-            var l = 0;
+            var count = 0;
             for (var i = 0; i < args.Length; i++)
-                l += args[i].Count;
+                count += args[i].Count;
 
-            var newList = new List<T>(l);
+            var newList = new List<T>(count);
 
             for (var i = 0; i < args.Length; i++)
                 newList.AddRange(args[i]);
@@ -451,11 +451,11 @@ namespace Garvelin.Components.Common
         public static void AddRange<T, T1>([NotNull] ICollection<T> addTo, [NotNull] IEnumerable<T1> listToAdd)
                 where T1 : T
         {
-            var ator = listToAdd.GetEnumerator();
+            var enumerator = listToAdd.GetEnumerator();
 
-            while (ator.MoveNext())
+            while (enumerator.MoveNext())
             {
-                addTo.Add(ator.Current);
+                addTo.Add(enumerator.Current);
             }
         }
 
@@ -464,15 +464,15 @@ namespace Garvelin.Components.Common
         {
             // Each added item is visible to the next Contains, so duplicates within listToAdd are
             // dropped too and the first occurrence wins.
-            var ator = listToAdd.GetEnumerator();
+            var enumerator = listToAdd.GetEnumerator();
 
-            while (ator.MoveNext())
+            while (enumerator.MoveNext())
             {
-                var rhs = ator.Current;
+                var item = enumerator.Current;
 
-                if (!addTo.Contains(rhs))
+                if (!addTo.Contains(item))
                 {
-                    addTo.Add(rhs);
+                    addTo.Add(item);
                 }
             }
         }
@@ -664,9 +664,9 @@ namespace Garvelin.Components.Common
             // the inner order.
             var l = new List<TOut>(items.Count * 2);
 
-            foreach (var i in items)
+            foreach (var innerItems in items)
             {
-                foreach (var item in i)
+                foreach (var item in innerItems)
                 {
                     l.Add(getValue(item));
                 }

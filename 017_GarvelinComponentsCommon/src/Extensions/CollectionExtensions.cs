@@ -54,10 +54,10 @@ namespace Garvelin.Components.Common.Extensions
         {
             foreach (var item in c1)
             {
-                var t2 = typeConvertor(item);
-                if (!c2.Contains(t2))
+                var converted = typeConvertor(item);
+                if (!c2.Contains(converted))
                 {
-                    c2.Add(t2);
+                    c2.Add(converted);
                 }
             }
         }
@@ -254,14 +254,14 @@ namespace Garvelin.Components.Common.Extensions
         [NotNull]
         public static List<T> CombineAll<T>(params ICollection<T>[] args)
         {
-            var c = 0;
+            var count = 0;
 
             for (var i = 0; i < args.Length; i++)
             {
-                c += args[i].Count;
+                count += args[i].Count;
             }
 
-            var result = new List<T>(c);
+            var result = new List<T>(count);
             for (var i = 0; i < args.Length; i++)
             {
                 result.AddRange(args[i]);
@@ -464,11 +464,11 @@ namespace Garvelin.Components.Common.Extensions
             ICollection<ICollection<TIn>> items, Function<TIn, TOut> getValue)
         {
             var list = new List<TOut>(items.Count * 2);
-            foreach (var item in items)
+            foreach (var innerItems in items)
             {
-                foreach (var item2 in item)
+                foreach (var item in innerItems)
                 {
-                    list.Add(getValue(item2));
+                    list.Add(getValue(item));
                 }
             }
 
