@@ -156,10 +156,10 @@ namespace PRITEDEX.Freedom.Desktop.UI
             }
 
             // restore the node expansion
-            foreach (var node in expandedNodes)
+            foreach (var nodeName in expandedNodes)
             {
                 // The `?.` covers nodes that no longer exist after the rebuild.
-                _treeViewLayers.Nodes[node]?.Expand();
+                _treeViewLayers.Nodes[nodeName]?.Expand();
             }
 
             // Setting Checked below still raises AfterCheck, but with TreeViewAction.Unknown, so
@@ -172,9 +172,9 @@ namespace PRITEDEX.Freedom.Desktop.UI
             weatherNode.Tag = EntityType.Weather;
             weatherNode.Checked = SettingsManager.ShowWeatherOnMap;
 
-            var weatherFirstOption = weatherNode.Nodes.Add("Airfield Weather");
-            weatherFirstOption.Tag = SidebarWeatherType.Airfield;
-            weatherFirstOption.Checked = SettingsManager.ShowAirfieldWeatherOnMap;
+            var airfieldWeatherOption = weatherNode.Nodes.Add("Airfield Weather");
+            airfieldWeatherOption.Tag = SidebarWeatherType.Airfield;
+            airfieldWeatherOption.Checked = SettingsManager.ShowAirfieldWeatherOnMap;
 
             var windOption = weatherNode.Nodes.Add("Wind");
             windOption.Tag = SidebarWeatherType.Wind;
