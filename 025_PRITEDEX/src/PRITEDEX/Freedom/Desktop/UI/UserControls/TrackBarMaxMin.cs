@@ -398,53 +398,53 @@ namespace PRITEDEX.Freedom.Desktop.UI.UserControls
 			CalculatePixelPositions();
 
 			//a double click moves the nearest slider straight to the clicked value
-			int t = (PixelToScale(e.Y));
+			int clickedValue = PixelToScale(e.Y);
 			// A double click moves a handle at once and starts no drag, so no change event is
 			// raised on release.
 			if (e.Clicks > 1)
 			{
-				if (t < LowerRange)
+				if (clickedValue < LowerRange)
 				{
-					LowerRange = t;
+					LowerRange = clickedValue;
 				}
-				else if (t > UpperRange)
+				else if (clickedValue > UpperRange)
 				{
-					UpperRange = t;
+					UpperRange = clickedValue;
 				}
-				else if (t > LowerRange && t < UpperRange)
+				else if (clickedValue > LowerRange && clickedValue < UpperRange)
 				{
-					int d1 = Math.Abs(t - LowerRange);
-					int d2 = Math.Abs(t - UpperRange);
+					int lowerDistance = Math.Abs(clickedValue - LowerRange);
+					int upperDistance = Math.Abs(clickedValue - UpperRange);
 					// On a tie the upper handle wins.
-					if (d1 < d2)
+					if (lowerDistance < upperDistance)
 					{
-						LowerRange = t;
+						LowerRange = clickedValue;
 					}
-					else UpperRange = t;
+					else UpperRange = clickedValue;
 				}
 			}
 			else if (dragv1)
 			{
-				LowerRange = t;
+				LowerRange = clickedValue;
 			}
 			else if (dragv2)
 			{
-				UpperRange = t;
+				UpperRange = clickedValue;
 			}
-			else if (t < LowerRange)
+			else if (clickedValue < LowerRange)
 			{
 				dragv1 = true;
 			}
-			else if (t > UpperRange)
+			else if (clickedValue > UpperRange)
 			{
 				dragv2 = true;
 			}
-			else if (t > LowerRange && t < UpperRange)
+			else if (clickedValue > LowerRange && clickedValue < UpperRange)
 			{
-				int d1 = Math.Abs(t - LowerRange);
-				int d2 = Math.Abs(t - UpperRange);
+				int lowerDistance = Math.Abs(clickedValue - LowerRange);
+				int upperDistance = Math.Abs(clickedValue - UpperRange);
 
-				if (d1 < d2)
+				if (lowerDistance < upperDistance)
 				{
 					dragv1 = true;
 				}
