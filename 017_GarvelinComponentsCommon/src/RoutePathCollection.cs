@@ -125,11 +125,10 @@ namespace Garvelin.Components.Common
 			}
 			set
 			{
-				var wp = value;
 				// The setter raises no event, which is why Swap and the duplicate removal via
 				// RemoveAt differ in notifications.
-				wp.PathOrder = index;
-				_path[index] = wp;
+				value.PathOrder = index;
+				_path[index] = value;
 			    UpdatePathOrder();
 			}
 		}
