@@ -335,12 +335,12 @@ namespace PRITEDEX.Freedom.Desktop.UI
             bool active = tabIndex == SelectedIndex;
 
             // Corner radius in pixels.
-            int cr = 4;
+            int cornerRadius = 4;
             
             using (GraphicsPath gp = new GraphicsPath())
             {
                 // Draw start corners
-                Rectangle round = new Rectangle(0, tabBounds.Top, cr * 2, cr * 2);
+                Rectangle round = new Rectangle(0, tabBounds.Top, cornerRadius * 2, cornerRadius * 2);
                 round.X = tabBounds.Left;
                 gp.AddArc(round, 180, 90);
 
@@ -351,8 +351,8 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
                 if (!active)
                 {
-                    gp.AddLine(new Point(tabBounds.Right, tabBounds.Top + cr), new Point(tabBounds.Right, tabBounds.Bottom));
-                    gp.AddLine(new Point(tabBounds.Left, tabBounds.Bottom), new Point(tabBounds.Left, tabBounds.Bottom - cr));
+                    gp.AddLine(new Point(tabBounds.Right, tabBounds.Top + cornerRadius), new Point(tabBounds.Right, tabBounds.Bottom));
+                    gp.AddLine(new Point(tabBounds.Left, tabBounds.Bottom), new Point(tabBounds.Left, tabBounds.Bottom - cornerRadius));
                 }
                 else
                 {
@@ -363,7 +363,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
                     gp.AddArc(round, 180, -90);
                     if (tabIndex == 0)
                     {
-                        gp.AddLine(new Point(tabBounds.Left, tabBounds.Bottom), new Point(tabBounds.Left, tabBounds.Bottom - cr));
+                        gp.AddLine(new Point(tabBounds.Left, tabBounds.Bottom), new Point(tabBounds.Left, tabBounds.Bottom - cornerRadius));
                     }
                     else
                     {
