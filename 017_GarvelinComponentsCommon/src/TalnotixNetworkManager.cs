@@ -326,20 +326,20 @@ namespace Garvelin.Components.Common
             // copied here.
             if (response.Headers != null)
             {
-                var nv = new CompatNameValueCollection();
+                var headers = new CompatNameValueCollection();
                 foreach (var header in response.Headers)
                 {
                     var first = true;
                     foreach (var value in header.Value)
                     {
-                        if (first) nv.Add(header.Key, value);
+                        if (first) headers.Add(header.Key, value);
                         else _actx.Warn($"response has duplicate header, ignored: {header.Key}", Tag);
                         
                         first = false;
                     }
                 }
 
-                extras.Headers = nv;
+                extras.Headers = headers;
             }
         }
 
@@ -353,18 +353,18 @@ namespace Garvelin.Components.Common
             var enc = Encoding.UTF8;
                 
             // ReSharper disable once PossibleNullReferenceException
-            var encStr = response?.Content?.Headers?.ContentType?.CharSet;
-            if (!string.IsNullOrWhiteSpace(encStr))
+            var charset = response?.Content?.Headers?.ContentType?.CharSet;
+            if (!string.IsNullOrWhiteSpace(charset))
             {
                 try
                 {
-                    var charsetEncoding = Encoding.GetEncoding(encStr);
+                    var charsetEncoding = Encoding.GetEncoding(charset);
                     if (charsetEncoding != null)
                         enc = charsetEncoding;
                 }
                 catch (Exception ex)
                 {
-                    _actx.Warn("Bad charset: " + encStr + ", using UTF8. " + ex.Message, Tag);
+                    _actx.Warn("Bad charset: " + charset + ", using UTF8. " + ex.Message, Tag);
                 }
             }
 
@@ -385,7 +385,7 @@ namespace Garvelin.Components.Common
         private ITalnotixHttpClient GetOrCreateHttpClient(string url)
         {
             // Returns null when the URL cannot be parsed and the context handles the exception.
-            ITalnotixHttpClient hc = null;
+            ITalnotixHttpClient httpClient = null;
             try
             {
                 // This will throw an Exception if the URL is invalid.
@@ -393,15 +393,15 @@ namespace Garvelin.Components.Common
                 var host = uri.Host.ToLowerInvariant();
                 lock (_hostClientsLock)
                 {
-                    if (!_hostClients.TryGetValue(host, out hc))
+                    if (!_hostClients.TryGetValue(host, out httpClient))
                     {
                         // The factory runs inside the lock, so two threads can never create
                         // clients for the same host.
-                        hc = _httpClientGetter();
+                        httpClient = _httpClientGetter();
                         // Every new client sends no-cache on all its requests.
-                        hc.SetCacheHeader(true);
+                        httpClient.SetCacheHeader(true);
 
-                        _hostClients.Add(host, hc);
+                        _hostClients.Add(host, httpClient);
 
                         _actx.Info($"new HttpClient for '{host}', count: {_hostClients.Count}", Tag);
                     }
@@ -412,7 +412,7 @@ namespace Garvelin.Components.Common
                 if (!_actx.HandleUnexpected(nameof(GetOrCreateHttpClient), ex, Tag)) throw;
             }
 
-            return hc;
+            return httpClient;
         }
 
         // Separate this out from the API requests for simplicity/readability
@@ -464,17 +464,17 @@ namespace Garvelin.Components.Common
 
             if (headers != null && headers.Count>0)
             {
-                foreach (var s in headers.AllKeys)
+                foreach (var name in headers.AllKeys)
                 {
                     // Each header is added with its comma-joined value from the collection,
                     // unvalidated. A content-type header goes on the body's headers.
-                    if (request.Content != null && string.Equals(s, "content-type", StringComparison.OrdinalIgnoreCase))
+                    if (request.Content != null && string.Equals(name, "content-type", StringComparison.OrdinalIgnoreCase))
                     {
-                        request.Content.Headers.Remove(s);
-                        request.Content.Headers.TryAddWithoutValidation(s, headers[s]);
+                        request.Content.Headers.Remove(name);
+                        request.Content.Headers.TryAddWithoutValidation(name, headers[name]);
                     }
                     else
-                        request.Headers.TryAddWithoutValidation(s, headers[s]);
+                        request.Headers.TryAddWithoutValidation(name, headers[name]);
                 }
             }
             
@@ -770,17 +770,17 @@ namespace Garvelin.Components.Common
 
             if (requestHeaders != null && requestHeaders.Count > 0)
             {
-                foreach (string s in requestHeaders.Keys)
+                foreach (string name in requestHeaders.Keys)
                 {
                     // If we have a content type header,
                     // app it to the content-headers.
-                    if (s.ToLowerInvariant().Equals("content-type"))
+                    if (name.ToLowerInvariant().Equals("content-type"))
                     {
                         if (request.Content != null)
-                            request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(requestHeaders[s]);
+                            request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(requestHeaders[name]);
                     }
                     else
-                        request.Headers.TryAddWithoutValidation(s, requestHeaders[s]);
+                        request.Headers.TryAddWithoutValidation(name, requestHeaders[name]);
                 }
             }
 
