@@ -39,7 +39,7 @@ namespace Garvelin.Components.Common
 
             retVal.Add(curRow);
 
-            var str = new List<char>(255);
+            var field = new List<char>(255);
 
             var inQuotes = false;
             for (var i = 0; i < text.Length; i++)
@@ -50,7 +50,7 @@ namespace Garvelin.Components.Common
                 {
                     if ((PeekNext(text, i, '\"')) && (inQuotes) && (!PeekNext(text, i, delimiter)))
                     {
-                        str.Add('\"');
+                        field.Add('\"');
                         i++;
                         continue;
                     }
@@ -62,15 +62,15 @@ namespace Garvelin.Components.Common
                 if ((!inQuotes) && (ch == delimiter))
                 {
                     // Surrounding spaces are trimmed, including spaces that were inside quotes.
-                    curRow.Add(new string(str.ToArray()).Trim());
-                    str.Clear();
+                    curRow.Add(new string(field.ToArray()).Trim());
+                    field.Clear();
                     continue;
                 }
 
                 if (!inQuotes && ((ch == '\r') || (ch == '\n')))
                 {
-                    curRow.Add(new string(str.ToArray()).Trim());
-                    str.Clear();
+                    curRow.Add(new string(field.ToArray()).Trim());
+                    field.Clear();
 
                     // CR LF counts as one break; a lone CR or a lone LF also ends a row.
                     if ((ch == '\r') && PeekNext(text, i, '\n'))
@@ -82,11 +82,11 @@ namespace Garvelin.Components.Common
                     continue;
                 }
 
-                str.Add(text[i]);
+                field.Add(text[i]);
             }
-            if (str.Count > 0 || curRow.Count > 0 || text.EndsWith("\"", StringComparison.Ordinal))
+            if (field.Count > 0 || curRow.Count > 0 || text.EndsWith("\"", StringComparison.Ordinal))
             {
-                curRow.Add(new string(str.ToArray()).Trim());
+                curRow.Add(new string(field.ToArray()).Trim());
             }
 
             return retVal;
@@ -130,7 +130,7 @@ namespace Garvelin.Components.Common
 
             retVal.Add(curRow);
 
-            var str = new List<char>(255);
+            var field = new List<char>(255);
 
             var inQuotes = false;
 
@@ -142,7 +142,7 @@ namespace Garvelin.Components.Common
                 {
                     if ((PeekNext(text, i, '\"')) && (inQuotes) && (!PeekNext(text, i, m_delimiter)))
                     {
-                        str.Add('\"');
+                        field.Add('\"');
                         i++;
                         continue;
                     }
@@ -153,15 +153,15 @@ namespace Garvelin.Components.Common
 
                 if ((!inQuotes) && (ch == m_delimiter))
                 {
-                    curRow.Add(new string(str.ToArray()).Trim());
-                    str.Clear();
+                    curRow.Add(new string(field.ToArray()).Trim());
+                    field.Clear();
                     continue;
                 }
 
                 if ((!inQuotes && ((ch == '\r') || (ch == '\n'))))
                 {
-                    curRow.Add(new string(str.ToArray()).Trim());
-                    str.Clear();
+                    curRow.Add(new string(field.ToArray()).Trim());
+                    field.Clear();
 
                     if ((ch == '\r') && PeekNext(text, i, '\n'))
                     {
@@ -172,12 +172,12 @@ namespace Garvelin.Components.Common
                     continue;
                 }
 
-                str.Add(text[i]);
+                field.Add(text[i]);
             }
 
-            if (str.Count > 0 || curRow.Count > 0 || text.EndsWith("\"", StringComparison.Ordinal))
+            if (field.Count > 0 || curRow.Count > 0 || text.EndsWith("\"", StringComparison.Ordinal))
             {
-                curRow.Add(new string(str.ToArray()).Trim());
+                curRow.Add(new string(field.ToArray()).Trim());
             }
 
             var array = new string[retVal.Count][];
