@@ -93,9 +93,9 @@ namespace Garvelin.Components.Common
             {
                 try
                 {
-                    var obj = JObject.Parse(json);
+                    var root = JObject.Parse(json);
                     // Case-insensitive, so "Name" and "name" both match.
-                    var prop = obj.Property(fieldName, StringComparison.OrdinalIgnoreCase);
+                    var prop = root.Property(fieldName, StringComparison.OrdinalIgnoreCase);
                     if (prop != null)
                     {
                         result = GetFieldValue(prop);
