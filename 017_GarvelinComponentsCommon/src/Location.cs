@@ -45,23 +45,23 @@ namespace Garvelin.Components.Common
                 }
                 // Measured from the last kept point, not the previous input point, so a gentle
                 // curve builds up until it passes 1 degree.
-                var curBearingObj = Garvelin.Components.Common.CalculationService.GetBearing(lastLocation, location);
+                var curBearing = Garvelin.Components.Common.CalculationService.GetBearing(lastLocation, location);
 
                 // The second point only seeds the reference bearing and is not kept by the loop
                 // itself.
                 if (prevBearing == null)
                 {
-                    prevBearing = curBearingObj;
+                    prevBearing = curBearing;
                 }
                 else
                 {
-                    var bearingChange = curBearingObj - prevBearing.Value;
+                    var bearingChange = curBearing - prevBearing.Value;
                     // A turn of more than 1 degree either way keeps the point and resets both
                     // references.
                     if (Math.Abs(bearingChange.Degrees) > 1f)
                     {
                         lastLocation = location;
-                        prevBearing = curBearingObj;
+                        prevBearing = curBearing;
                         inputTracks.Add(location);
                     }
                 }
@@ -728,14 +728,14 @@ namespace Garvelin.Components.Common
         {
             // Builds a format such as "0.000" for 3 places. A negative count throws from the
             // StringBuilder constructor.
-            var str = new StringBuilder(decimalPlaces);
+            var zeros = new StringBuilder(decimalPlaces);
             for (int i = 0; i < decimalPlaces; i++)
             {
-                str.Append('0');
+                zeros.Append('0');
             }
 
-            string s = str.ToString();
-            return string.Format("Lat(Y)={0:0." + s + "}, Lon(X)={1:0." + s + "}", Latitude, Longitude) + (appendAltitude ? string.Format(", Alt(Z)={0:0." + s + "}", AltitudeMetres) : "");
+            string zeroDigits = zeros.ToString();
+            return string.Format("Lat(Y)={0:0." + zeroDigits + "}, Lon(X)={1:0." + zeroDigits + "}", Latitude, Longitude) + (appendAltitude ? string.Format(", Alt(Z)={0:0." + zeroDigits + "}", AltitudeMetres) : "");
         }
 
         /// <summary>
