@@ -78,16 +78,16 @@ namespace PRITEDEX.Freedom.Desktop.UI
         {
             if (_shortcutCommands.ContainsKey(keys))
             {
-                MenuAction ma = _shortcutCommands[keys];
+                MenuAction action = _shortcutCommands[keys];
                 // Disabled and Hidden actions still have shortcut entries, so the state check
                 // stops their shortcuts from running. For a Hidden action, Available is already
                 // false.
-                if (ma.Available)
-                    if (ma.State == States.Normal || ma.State == States.Selected)
+                if (action.Available)
+                    if (action.State == States.Normal || action.State == States.Selected)
                     {
                         // The null sender matches a click, so toggle buttons switch state the same
                         // way they do with the mouse.
-                        ma.ButtonClick(null, EventArgs.Empty);
+                        action.ButtonClick(null, EventArgs.Empty);
                         return true;
                     }
             }
