@@ -60,10 +60,10 @@ namespace PRITEDEX.Freedom.Desktop.UI
         #region Constructors
 
 
-        public OrbatSidebarPanel(IMapSceneManager mapViewController, Orbat orbat)
+        public OrbatSidebarPanel(IMapSceneManager mapSceneManager, Orbat orbat)
         {
             _orbat = orbat;
-            _mapSceneManager = mapViewController;
+            _mapSceneManager = mapSceneManager;
             InitializeComponent();
 
             // *** The new timer is used to wait a little bit before processing the orbat updated event. ***
