@@ -95,7 +95,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
             // The TAF is fetched and decoded on a pool thread; only the text box update runs on
             // the UI thread.
-            var task = System.Threading.Tasks.Task.Factory.StartNew(() =>
+            System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 var taf = WeatherDataManager.GetTaf(_airfield.Code);
                 if (!String.IsNullOrEmpty(taf))
