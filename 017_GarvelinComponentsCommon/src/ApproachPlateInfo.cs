@@ -284,7 +284,7 @@ namespace Garvelin.Components.Common
         {
             get
             {
-                return (double)(RightLongitude - LeftLongitude);
+                return RightLongitude - LeftLongitude;
             }
         }
 
@@ -296,7 +296,7 @@ namespace Garvelin.Components.Common
         {
             get
             {
-                return (double)(TopLatitude - BottomLatitude);
+                return TopLatitude - BottomLatitude;
             }
         }
 
