@@ -38,13 +38,13 @@ namespace PRITEDEX.Freedom.Desktop.UI
 			_sins = new double[POINTS_IN_CIRCLE];
 			_cosines = new double[POINTS_IN_CIRCLE];
 
-			double d;
+			double angle;
 			for (int i = 0; i < POINTS_IN_CIRCLE; i++)
 			{
-				// Each step is 360/36 = 10 degrees, so i = 9 gives d = PI/2.
-				d = 2 * Math.PI * ((double)i / (double)POINTS_IN_CIRCLE);
-				_sins[i] = Math.Sin(d);
-				_cosines[i] = Math.Cos(d);
+				// Each step is 360/36 = 10 degrees, so i = 9 gives angle = PI/2.
+				angle = 2 * Math.PI * ((double)i / (double)POINTS_IN_CIRCLE);
+				_sins[i] = Math.Sin(angle);
+				_cosines[i] = Math.Cos(angle);
 			}
 		}
 
@@ -298,16 +298,16 @@ namespace PRITEDEX.Freedom.Desktop.UI
 		public void DrawIcons(string imagePath, IEnumerable<Point> points)
 		{
 			// Unlike DrawImage, a missing file makes this constructor throw.
-			using (Bitmap tmp = new Bitmap(imagePath))
+			using (Bitmap iconBitmap = new Bitmap(imagePath))
 			{
-				// Use of the tmp Image here is to ensure that the Icon is taken as Source-Over ARGB.
+				// Use of the iconBitmap Image here is to ensure that the Icon is taken as Source-Over ARGB.
 				// The GDI+ Graphics::DrawImage method would avail of the alpha in a Icon, but would not
 				// support transparency amongst overlaying icons without this trick.
 				foreach (Point point in points)
 				{
 					// Each icon is scaled to 40x40 and centred on its point, which is why 20 is
 					// subtracted.
-					_graphics.DrawImage(tmp, new Rectangle(point.X - 20, point.Y - 20, 40, 40));
+					_graphics.DrawImage(iconBitmap, new Rectangle(point.X - 20, point.Y - 20, 40, 40));
 				}
 			}
 		}
