@@ -341,8 +341,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
 		public void FillEllipse(Rectangle bounds, Color color, Byte transparency)
 		{
 			// Transparency replaces the colour's own alpha: 255 is opaque and 0 is invisible.
-			var tempColor = Color.FromArgb((int)transparency, color);
-			this.FillEllipse(bounds, tempColor);
+			this.FillEllipse(bounds, Color.FromArgb(transparency, color));
 		}
 
 		/// <summary>
