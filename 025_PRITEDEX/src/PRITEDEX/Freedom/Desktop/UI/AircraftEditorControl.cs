@@ -254,11 +254,11 @@ namespace PRITEDEX.Freedom.Desktop.UI
             _aircraft.Model = _txtModel.Text;
             _aircraft.Registration = _txtRegistration.Text;
 
-            int tempInt;
+            int parsedValue;
             // A year that is not an integer leaves the stored year unchanged.
-            if (int.TryParse(_txtYear.Text, out tempInt))
+            if (int.TryParse(_txtYear.Text, out parsedValue))
             {
-                _aircraft.Year = tempInt;
+                _aircraft.Year = parsedValue;
             }
 
             // With no picture shown, ImageBytes is left as it was rather than cleared.
@@ -285,19 +285,19 @@ namespace PRITEDEX.Freedom.Desktop.UI
 
             // Speeds are parsed as whole numbers. Text that does not parse, such as "120.5" or an
             // empty box, keeps the previously stored speed.
-            if (int.TryParse(_txtSpeedNeverExceed.Text, out tempInt))
+            if (int.TryParse(_txtSpeedNeverExceed.Text, out parsedValue))
             {
-                _aircraft.NeverExeedSpeed = new Speed(tempInt, _aircraft.SpeedUnits);
+                _aircraft.NeverExeedSpeed = new Speed(parsedValue, _aircraft.SpeedUnits);
             }
 
-            if (int.TryParse(_txtBestClimbSpeed.Text, out tempInt))
+            if (int.TryParse(_txtBestClimbSpeed.Text, out parsedValue))
             {
-                _aircraft.BestClimbSpeed = new Speed(tempInt, _aircraft.SpeedUnits);
+                _aircraft.BestClimbSpeed = new Speed(parsedValue, _aircraft.SpeedUnits);
             }
 
-            if (int.TryParse(_txtCruiseSpeed.Text, out tempInt))
+            if (int.TryParse(_txtCruiseSpeed.Text, out parsedValue))
             {
-                _aircraft.CruiseSpeed = new Speed(tempInt, _aircraft.SpeedUnits);
+                _aircraft.CruiseSpeed = new Speed(parsedValue, _aircraft.SpeedUnits);
             }
 
             // This cast needs a selected item. Populate provides one only if the aircraft's fuel
@@ -411,16 +411,16 @@ namespace PRITEDEX.Freedom.Desktop.UI
             {
             }
 
-            public WeightBalanceArmEdit(WeightBalanceArm wba, DistanceUnit distanceUnit, WeightUnit weightUnit)
+            public WeightBalanceArmEdit(WeightBalanceArm weightBalanceArm, DistanceUnit distanceUnit, WeightUnit weightUnit)
             {
-                Description = wba.Description;
-                Arm = wba.Arm.GetValue(distanceUnit);
-                DefaultWeight = wba.DefaultWeight.GetValue(weightUnit);
+                Description = weightBalanceArm.Description;
+                Arm = weightBalanceArm.Arm.GetValue(distanceUnit);
+                DefaultWeight = weightBalanceArm.DefaultWeight.GetValue(weightUnit);
                 // Consumption per hour is a weight per hour, so it is converted with the weight
                 // unit, not a volume unit.
-                ConsumptionPerHour = wba.ConsumptionPerHour.GetValue(weightUnit);
-                IsVaryingWeight = wba.IsVaryingWeight;
-                IsFixedDefaultTakeoffWeight = wba.IsFixedDefaultTakeoffWeight;
+                ConsumptionPerHour = weightBalanceArm.ConsumptionPerHour.GetValue(weightUnit);
+                IsVaryingWeight = weightBalanceArm.IsVaryingWeight;
+                IsFixedDefaultTakeoffWeight = weightBalanceArm.IsFixedDefaultTakeoffWeight;
             }
 
             [VocabularyDisplayName("WeightBalanceArmEdit.DescriptionTitle")]
