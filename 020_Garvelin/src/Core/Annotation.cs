@@ -81,7 +81,7 @@ namespace Garvelin.Core
         {
             get
             {
-                return (float)Red / 255f;
+                return Red / 255f;
             }
         }
         
@@ -89,7 +89,7 @@ namespace Garvelin.Core
         {
             get
             {
-                return (float)Green / 255f;
+                return Green / 255f;
             }
         }
         
@@ -97,7 +97,7 @@ namespace Garvelin.Core
         {
             get
             {
-                return (float)Blue / 255f;
+                return Blue / 255f;
             }
         }
         
@@ -113,7 +113,7 @@ namespace Garvelin.Core
         {
             get
             {
-                return (float)Alpha / 255f;
+                return Alpha / 255f;
             }
         }
         

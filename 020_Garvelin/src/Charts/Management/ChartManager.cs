@@ -293,7 +293,7 @@ namespace Garvelin.Charts.Management
 			// This must run after the loop above, because it reads the level-20 TilePixelSize.
 			WorldPixelSize = CalculateWorldPixelSize();
 
-			WorldPixelSizeF = new SizeF ((float)WorldPixelSize.Width, (float)WorldPixelSize.Height);
+			WorldPixelSizeF = new SizeF (WorldPixelSize.Width, WorldPixelSize.Height);
           
             foreach (ZoomLevelInfo zoomLevelInfo in _zoomLevelCharts.Values)
             {
