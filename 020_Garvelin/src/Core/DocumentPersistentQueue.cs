@@ -41,14 +41,14 @@ namespace Garvelin.Core
         #region IPersistentQueue
 
         /// <summary>
-        /// Count, SyncRoot and IsSynchronized come from the inner queue cast to ICollection, so
-        /// that queue must implement it or these throw.
+        /// Count, SyncRoot and IsSynchronized come from the inner queue, which is an ICollection as
+        /// every IPersistentQueue is.
         /// </summary>
-        public int Count => ((ICollection)_persistentQueue).Count;
+        public int Count => _persistentQueue.Count;
 
-        public object SyncRoot => ((ICollection)_persistentQueue).SyncRoot;
+        public object SyncRoot => _persistentQueue.SyncRoot;
 
-        public bool IsSynchronized => ((ICollection)_persistentQueue).IsSynchronized;
+        public bool IsSynchronized => _persistentQueue.IsSynchronized;
 
         public void CopyTo(Array array, int index)
         {
