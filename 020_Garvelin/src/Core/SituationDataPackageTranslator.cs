@@ -21,12 +21,12 @@ namespace Garvelin.Core
         {
             ControlMeasure Result = new ControlMeasure();
             Result.PlanId = packet.ControlMeasureData.PlanId;
-            Result.Command = (int)packet.ControlMeasureData.Command;
-            Result.PointCount = (int)packet.ControlMeasureData.PointCount;
-            Result.LineWidth = (int)packet.ControlMeasureData.LineWidth;
-            Result.Rotation = (int)packet.ControlMeasureData.Rotation;
-            Result.LineType = (int)packet.ControlMeasureData.LineType;
-            Result.FillType = (int)packet.ControlMeasureData.FillType;
+            Result.Command = packet.ControlMeasureData.Command;
+            Result.PointCount = packet.ControlMeasureData.PointCount;
+            Result.LineWidth = packet.ControlMeasureData.LineWidth;
+            Result.Rotation = packet.ControlMeasureData.Rotation;
+            Result.LineType = packet.ControlMeasureData.LineType;
+            Result.FillType = packet.ControlMeasureData.FillType;
             Result.FillColour = packet.ControlMeasureData.FillColour;
             Result.Colour = packet.ControlMeasureData.Colour;
             Result.FontType = packet.ControlMeasureData.FontType;
@@ -59,14 +59,14 @@ namespace Garvelin.Core
             Result.ForceName = Encoding.UTF8.GetString(packet.IndirectFireData.ForceName).Trim();
             Result.ForceColour = packet.IndirectFireData.Colour;
             Result.DisplayId = Encoding.UTF8.GetString(packet.IndirectFireData.DisplayId);
-            Result.Status = (int)packet.IndirectFireData.Status;
-            Result.Ordnance = (int)packet.IndirectFireData.OrdnanceKind;
-            Result.AreaType = (int)packet.IndirectFireData.AreaType;
+            Result.Status = packet.IndirectFireData.Status;
+            Result.Ordnance = packet.IndirectFireData.OrdnanceKind;
+            Result.AreaType = packet.IndirectFireData.AreaType;
             // Same fixed scale as the vertices: the wire value divided by 10,000,000 gives
             // degrees.
             Result.Lat = (float)packet.IndirectFireData.Lat / 10000000;
             Result.Lon = (float)packet.IndirectFireData.Lon / 10000000;
-            Result.Orientation = (int)packet.IndirectFireData.Orientation;
+            Result.Orientation = packet.IndirectFireData.Orientation;
             // V1 and V2 are copied unscaled, unlike the coordinate pairs.
             Result.V1 = packet.IndirectFireData.V1;
             Result.V2 = packet.IndirectFireData.V2;
@@ -78,10 +78,10 @@ namespace Garvelin.Core
         {
             NbcMission Result = new NbcMission();
             Result.CloudId = packet.NbcData.Id;
-            Result.Status = (int)packet.NbcData.Status;
-            Result.Agent = (int)packet.NbcData.Agent;
+            Result.Status = packet.NbcData.Status;
+            Result.Agent = packet.NbcData.Agent;
             Result.Colour = packet.NbcData.Colour;
-            Result.ContourType = (int)packet.NbcData.ContourType;
+            Result.ContourType = packet.NbcData.ContourType;
             Result.Lat = (float)packet.NbcData.Lat / 10000000;
             Result.Lon = (float)packet.NbcData.Lon / 10000000;
             // Cloud outline vertices use the same degree scaling and keep the packet order.
@@ -100,12 +100,12 @@ namespace Garvelin.Core
             Result.ForceName = Encoding.UTF8.GetString(packet.ObstacleData.ForceName).Trim();
             Result.ForceColour = packet.ObstacleData.ForceColour;
             Result.DisplayId = Encoding.UTF8.GetString(packet.ObstacleData.DisplayId);
-            Result.Status = (int)packet.ObstacleData.Status;
-            Result.ObstacleType = (int)packet.ObstacleData.ObstacleType;
-            Result.AreaType = (int)packet.ObstacleData.AreaType;
+            Result.Status = packet.ObstacleData.Status;
+            Result.ObstacleType = packet.ObstacleData.ObstacleType;
+            Result.AreaType = packet.ObstacleData.AreaType;
             Result.Lat = (float)packet.ObstacleData.Lat / 10000000;
             Result.Lon = (float)packet.ObstacleData.Lon / 10000000;
-            Result.Orientation = (int)packet.ObstacleData.Orientation;
+            Result.Orientation = packet.ObstacleData.Orientation;
             Result.V1 = packet.ObstacleData.V1;
             Result.V2 = packet.ObstacleData.V2;
             // The V3 to V7 pairs are coordinates and take the 10,000,000 divisor; V1 and V2 above
@@ -151,10 +151,10 @@ namespace Garvelin.Core
                         // The as cast gives null if the extension is of another type, and the next
                         // line would then throw a NullReferenceException.
                         ControlMeasureExtensionArc Extension = data.Extension as ControlMeasureExtensionArc;
-                        Result.StartAngle = (int)Extension.StartAngle;
-                        Result.EndAngle = (int)Extension.EndAngle;
+                        Result.StartAngle = Extension.StartAngle;
+                        Result.EndAngle = Extension.EndAngle;
                         Result.Radius = Extension.Radius;
-                        Result.ShowRadii = (int)Extension.ShowRadii;
+                        Result.ShowRadii = Extension.ShowRadii;
                         break;
                     }
                 // Fans and circles share the circle extension and carry only a radius.
@@ -186,7 +186,7 @@ namespace Garvelin.Core
                 case ControlMeasureCommands.SYMBOL:
                     {
                         ControlMeasureExtensionSymbol Extension = data.Extension as ControlMeasureExtensionSymbol;
-                        Result.Symbol = (int)Extension.Symbol;
+                        Result.Symbol = Extension.Symbol;
                         break;
                     }
                 case ControlMeasureCommands.MEASUREDTEXT:
