@@ -177,20 +177,19 @@ namespace Garvelin.Core
 				lock (this)
 				{
 
-					// PuId is narrowed to int to match the dictionary key.
-					if (_trackedPeers.ContainsKey((int)playerData.PuId))
+					if (_trackedPeers.ContainsKey(playerData.PuId))
 					{
-						_trackedPeers[(int)playerData.PuId].Username = FormatPeerName(playerData);
-						_trackedPeers[(int)playerData.PuId].Orphaned = false;
+						_trackedPeers[playerData.PuId].Username = FormatPeerName(playerData);
+						_trackedPeers[playerData.PuId].Orphaned = false;
 					}
 					else
 					{
 						// A new peer starts with InactiveTimeout 90 and keeps the ORBAT player as
 						// its Tag.
-						_trackedPeers.Add((int)playerData.PuId, new TrackedPeerInfo(playerData.PuId)
+						_trackedPeers.Add(playerData.PuId, new TrackedPeerInfo(playerData.PuId)
 							{ InactiveTimeout = 90, Tag = playerData });
 
-						_trackedPeers[(int)playerData.PuId].Username = FormatPeerName(playerData);
+						_trackedPeers[playerData.PuId].Username = FormatPeerName(playerData);
 					}
 				}
 
