@@ -49,9 +49,9 @@ namespace PRITEDEX.Freedom.DataAccess.Airfields
 			// The name is stored in upper case, matching what AirfieldDefinition.Name returns.
 			Name = _airfieldDefinition.Name.ToUpperInvariant();
 			Icao = _airfieldDefinition.IcaoCode;
-			Altitude = new Distance((float)_airfieldDefinition.Altitude, DistanceUnit.Metres);
+			Altitude = new Distance(_airfieldDefinition.Altitude, DistanceUnit.Metres);
 			// Pattern altitude is read as feet, while Altitude above uses a different unit.
-			PatternAltitude = new Distance((float)_airfieldDefinition.PatternAltitude, DistanceUnit.Feet);
+			PatternAltitude = new Distance(_airfieldDefinition.PatternAltitude, DistanceUnit.Feet);
 		}
 
 		[NotNull]

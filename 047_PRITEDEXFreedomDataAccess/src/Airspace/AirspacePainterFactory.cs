@@ -59,7 +59,7 @@ namespace PRITEDEX.Freedom.DataAccess.Airspace
 
                 g.DrawEllipse(_iconPen, point.X - GliderSectorIconSize, point.Y - GliderSectorIconSize, GliderSectorIconSize * 2f, GliderSectorIconSize * 2f);
 
-                Distance d = new Distance((float)atsd.TopAltitudeMetres, DistanceUnit.Metres);
+                Distance d = new Distance(atsd.TopAltitudeMetres, DistanceUnit.Metres);
                 string text = ((int)d.GetValue(_altitudeUnit)).ToString() + " " + _altitudeUnits;
 
                 SizeF size = g.MeasureString(text, VectorManager.DefaultFont);
