@@ -633,7 +633,7 @@ namespace PRITEDEX.Freedom.DataAccess
 
                     // Points between the ends are rounded to whole numbers. The end point is added
                     // exactly.
-                    Add(new PointF((float)Convert.ToInt32(x), (float)Convert.ToInt32(y)));
+                    Add(new PointF(Convert.ToInt32(x), Convert.ToInt32(y)));
                 }
 
                 Add(end);

@@ -112,7 +112,7 @@ namespace PRITEDEX.Freedom.DataAccess.Charts
         {
             // The first byte gives the number of extents; all bytes after the extents are the
             // bitmap, so its length comes from the total length.
-            byte[] zoomExtentBytes = new byte[(int)keyBytes[0] * ZoomExtent.Size];
+            byte[] zoomExtentBytes = new byte[keyBytes[0] * ZoomExtent.Size];
             Array.Copy(keyBytes, 1, zoomExtentBytes, 0, zoomExtentBytes.Length);
             _zoomExtents = ValueTypeHelper.BufferToStructArray<ZoomExtent>(zoomExtentBytes, 0);
 

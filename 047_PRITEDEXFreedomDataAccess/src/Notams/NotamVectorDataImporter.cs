@@ -52,7 +52,7 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
                         Bottom = notam.Bottom,
                         CancelNumber = notam.CancelNumber,
                         CancelSeries = notam.CancelSeries.HasValue
-                             ? (NOTAMSeries)notam.CancelSeries.Value
+                             ? notam.CancelSeries.Value
                              : NOTAMSeries.None,
                         CancelYear = notam.CancelYear,
                         Code = notam.Code,

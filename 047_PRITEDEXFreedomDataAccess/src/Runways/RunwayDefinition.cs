@@ -54,7 +54,7 @@ namespace PRITEDEX.Freedom.DataAccess.Runways
         public Bearing TrueBearing
         {
             get { return new Bearing(_trueBearing); }
-            set { _trueBearing = (float)value.Degrees; }
+            set { _trueBearing = value.Degrees; }
         }
 
         public string EndA
