@@ -58,17 +58,17 @@ namespace Garvelin.OSX.Graphics
             ia.SetColorMatrix(greyMatrix); //Set the Color Matrix for the ImageAttributes
 
             var processedBitmap = new Bitmap(bitmap.Width, bitmap.Height);
-            System.Drawing.Graphics g1 = System.Drawing.Graphics.FromImage(processedBitmap);
+            System.Drawing.Graphics processedGraphics = System.Drawing.Graphics.FromImage(processedBitmap);
             Rectangle rectangle = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
-            g1.DrawImage(bitmap, rectangle, 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, ia); //Draw the image onto new bitmap using our settings from the ImageAttributes
+            processedGraphics.DrawImage(bitmap, rectangle, 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, ia); //Draw the image onto new bitmap using our settings from the ImageAttributes
 
             // SetColorMatrix replaces the grey matrix, so it must come after the first DrawImage
             // has already used it.
             ia.SetColorMatrix(colourMatrix);
 
             var finalBitmap = new Bitmap(bitmap.Width, bitmap.Height);
-            var g2 = System.Drawing.Graphics.FromImage(finalBitmap);
-            g2.DrawImage(processedBitmap, rectangle, 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, ia);
+            var finalGraphics = System.Drawing.Graphics.FromImage(finalBitmap);
+            finalGraphics.DrawImage(processedBitmap, rectangle, 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, ia);
 
             return new UIImage(new Image(finalBitmap));
         }
@@ -95,10 +95,10 @@ namespace Garvelin.OSX.Graphics
             ia.SetColorMatrix(colourMatrix);
 
             var finalBitmap = new Bitmap(bitmap.Width, bitmap.Height);
-            var g2 = System.Drawing.Graphics.FromImage(finalBitmap);
+            var finalGraphics = System.Drawing.Graphics.FromImage(finalBitmap);
             var rectangle = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
 
-            g2.DrawImage(bitmap, rectangle , 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, ia);
+            finalGraphics.DrawImage(bitmap, rectangle , 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, ia);
 
             return new UIImage(new Image(finalBitmap));
         }
