@@ -78,22 +78,22 @@ namespace Garvelin.Core
             // For example, 7514 seconds gives "2h 5m 14s". The output starts with a space when
             // there is no hour part. Zero or negative gives "".
             var strDisplay = new System.Text.StringBuilder(16);
-            var tmp = Length;
+            var remainingSeconds = Length;
             // The tests are strict, so exactly 3600 falls through to " 60m" and exactly 60 gives "
             // 60s".
-            if (tmp > 3600)
+            if (remainingSeconds > 3600)
             {
-                strDisplay.AppendFormat("{0}h", tmp / 3600);
-                tmp %= 3600; // modulo operator
+                strDisplay.AppendFormat("{0}h", remainingSeconds / 3600);
+                remainingSeconds %= 3600; // modulo operator
             }
-            if (tmp > 60)
+            if (remainingSeconds > 60)
             {
-                strDisplay.AppendFormat(" {0}m", tmp / 60);
-                tmp %= 60; // modulo operator
+                strDisplay.AppendFormat(" {0}m", remainingSeconds / 60);
+                remainingSeconds %= 60; // modulo operator
             }
-            if (tmp > 0)
+            if (remainingSeconds > 0)
             {
-                strDisplay.AppendFormat(" {0}s", tmp);
+                strDisplay.AppendFormat(" {0}s", remainingSeconds);
             }
 
             return strDisplay.ToString();
