@@ -2051,18 +2051,18 @@ namespace Garvelin.Core
                     Logging.Instance.LogError("Upload error for " + upload.Document.RelativeFile, eError.Message);
                     upload.Document.Status = DocumentStatus.UploadFailed;
                     // Updated the failed count
-                    var p = upload.Document.RelativeFile;
+                    var relativeFile = upload.Document.RelativeFile;
 
                     int count;
                     // Counts failures by relative file. Cancellations are not counted, so TooBig
                     // files never use up attempts.
-                    if (!_sessionUploadFails.TryGetValue(p, out count))
+                    if (!_sessionUploadFails.TryGetValue(relativeFile, out count))
                     {
-                        _sessionUploadFails.Add(p, 1);
+                        _sessionUploadFails.Add(relativeFile, 1);
                     }
                     else
                     {
-                        _sessionUploadFails[p] = count + 1;
+                        _sessionUploadFails[relativeFile] = count + 1;
                     }
                 }
 
