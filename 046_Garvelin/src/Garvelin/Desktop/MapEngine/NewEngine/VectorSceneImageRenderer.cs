@@ -42,11 +42,11 @@ namespace Garvelin.Desktop.MapEngine.NewEngine
                 graphics.Clear(Color.Transparent);
                 // The canvas corners give the top-left and bottom-right locations, passed to
                 // Region as longitude, latitude pairs.
-                var l = coordinateConvertor.ToLocation(PointF.Empty);
-                var r = coordinateConvertor.ToLocation(new PointF(coordinateConvertor.CanvasSize.Width, coordinateConvertor.CanvasSize.Height));
+                var topLeft = coordinateConvertor.ToLocation(PointF.Empty);
+                var bottomRight = coordinateConvertor.ToLocation(new PointF(coordinateConvertor.CanvasSize.Width, coordinateConvertor.CanvasSize.Height));
 
                 _vectorScenePainter.PaintVectorScene(
-                    new Garvelin.Components.Common.Region(l.Longitude, l.Latitude, r.Longitude, r.Latitude),
+                    new Garvelin.Components.Common.Region(topLeft.Longitude, topLeft.Latitude, bottomRight.Longitude, bottomRight.Latitude),
                     new Rectangle(Point.Empty, new Size((int)coordinateConvertor.CanvasSize.Width, (int)coordinateConvertor.CanvasSize.Height)), graphics, coordinateConvertor);
             }
             catch (Exception e)
