@@ -529,9 +529,9 @@ namespace Garvelin.Core
                     }
                 }
 
-                var queryP = PlanNames.Data.Where((PlanName p) => p.Id == planId);
-                PlanName pn = queryP.FirstOrDefault();
-                if (pn != null) PlanNames.Remove(pn);
+                var planQuery = PlanNames.Data.Where((PlanName p) => p.Id == planId);
+                PlanName planName = planQuery.FirstOrDefault();
+                if (planName != null) PlanNames.Remove(planName);
             }
             if (SituationalDataUpdated != null) SituationalDataUpdated(this, EventArgs.Empty);
         }
