@@ -151,7 +151,7 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
                         ? File.ReadAllText(Filename.Control)
                         : String.Format("{0:x8}", 0);
 
-                var last_update = (File.Exists(Filename.Current))
+                var lastUpdate = (File.Exists(Filename.Current))
                         ? File.GetLastWriteTime(Filename.Current).ToString(DATE_TIME_FORMAT)
                         : String.Empty;
 
@@ -172,7 +172,7 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
                     String.Format("{0}\r\n{1}\r\n{2}",
                         "info@notams.example",
                         version,
-                        last_update))));
+                        lastUpdate))));
 
                 WebClient client = new WebClient();
                 client.DownloadProgressChanged += NotifyUpdateProgress;
