@@ -375,7 +375,7 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
                 }
             }
 
-            var optmizedMetaData = new List<MapTileMetaData>(128);
+            var optimizedMetaData = new List<MapTileMetaData>(128);
             using (var command = DatabaseConnector.CreateCommand(DataType.System, "select MAP_Longitude_Left, MAP_Longitude_Right, MAP_Latitude_Top, MAP_Latitude_Bottom, MAP_File_Path, MAP_Map_Id, MAP_Longitude_Left_Outer, MAP_Longitude_Right_Outer, MAP_Latitude_Top_Outer, MAP_Latitude_Bottom_Outer\r\n                from\tMAP\r\n                join    MAP_GROUP_MAP on MAP.MAP_Map_Id = MAP_GROUP_MAP.MGM_Map_Id\r\n                where   MGM_MPG_GROUP_ID = " + mapGroupId.ToString(), false))
             {
                 using (IDataReader reader = command.ExecuteReader())
@@ -386,7 +386,7 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
                         // coordinates as decimal. Any other type throws InvalidCastException.
                         // Converting to float loses precision, for example 51.123456789 becomes
                         // about 51.12346.
-                        optmizedMetaData.Add(
+                        optimizedMetaData.Add(
                             new MapTileMetaData((int)(long)reader["MAP_Map_Id"],
                                                  (string)reader["MAP_File_Path"],
                                                  (float)(decimal)reader["MAP_Longitude_Left"],
@@ -402,11 +402,11 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
             }
             // The rows have already been read at this point. An oversized group costs one full
             // read each time it is requested, because its result is never stored.
-            if (optmizedMetaData.Count > MAX_TILES_TO_CACHE)
+            if (optimizedMetaData.Count > MAX_TILES_TO_CACHE)
             {
                 return false;
             }
-            _cachedMapTileMetaData.Add(mapGroupId, optmizedMetaData);
+            _cachedMapTileMetaData.Add(mapGroupId, optimizedMetaData);
             return true;
         }
 
