@@ -86,14 +86,14 @@ namespace PRITEDEX.Freedom.DataAccess
 			// Get Offset values for each line
 			_stripOffsets = new uint[_tags[TiffTagId.StripOffsets].count];
 			// Seek to position specified in tag
-			var x = _fs.Seek(_tags[TiffTagId.StripOffsets].data, SeekOrigin.Begin);
+			_fs.Seek(_tags[TiffTagId.StripOffsets].data, SeekOrigin.Begin);
 			for (var iStripOffset = 0; iStripOffset < _stripOffsets.Length; iStripOffset++)
 			{
 				_stripOffsets[iStripOffset] = _br.ReadUInt32();
 			}
 
 			// Get GeoValues
-			x = _fs.Seek(_tags[TiffTagId.GeoKeyDirectoryTag].data, SeekOrigin.Begin);
+			_fs.Seek(_tags[TiffTagId.GeoKeyDirectoryTag].data, SeekOrigin.Begin);
 
 			var keyDirectoryVersion = _br.ReadUInt16();
 			var keyRevision = _br.ReadUInt16();
@@ -111,7 +111,7 @@ namespace PRITEDEX.Freedom.DataAccess
 
 			//Get Geo tie points values
 			_tiePoint = new Double[6];
-			x = _fs.Seek(_tags[TiffTagId.GeoTiePoints].data, SeekOrigin.Begin);
+			_fs.Seek(_tags[TiffTagId.GeoTiePoints].data, SeekOrigin.Begin);
 			for (var iTiePoint = 0; iTiePoint < _tags[TiffTagId.GeoTiePoints].count; iTiePoint++)
 			{
 
@@ -120,7 +120,7 @@ namespace PRITEDEX.Freedom.DataAccess
 
 			//Get Geo pixel scale values
 			_pixelScale = new Double[3];
-			x = _fs.Seek(_tags[TiffTagId.GeoPixelScale].data, SeekOrigin.Begin);
+			_fs.Seek(_tags[TiffTagId.GeoPixelScale].data, SeekOrigin.Begin);
 			for (var iPixelScale = 0; iPixelScale < _tags[TiffTagId.GeoPixelScale].count; iPixelScale++)
 			{
 
