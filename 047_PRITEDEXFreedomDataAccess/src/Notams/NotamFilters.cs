@@ -311,11 +311,11 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
 
 			int maxAltitude = AirspaceReader.Default.Filters.MaxAltitude;
 
-			float eTop = Top.Metres;
-			float eBottom = Bottom.Metres;
+			float filterTop = Top.Metres;
+			float filterBottom = Bottom.Metres;
 			// A negative lower limit is treated as ground level.
-			if (eBottom < 0)
-				eBottom = 0;
+			if (filterBottom < 0)
+				filterBottom = 0;
 
 			if (entity.NotamId is null)
 				Logging.Instance.LogError("NotamFilters:DoDisplay - entity NotamId is null");
@@ -329,8 +329,8 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
 
 				// Altitude bands overlap when each band's bottom is not above the other's top. For
 				// example, a filter of 0–3000 m accepts a notice spanning 2500–4000 m.
-				if (eBottom <= entity.Top.Metres 
-					&& eTop >= entity.Bottom.Metres 
+				if (filterBottom <= entity.Top.Metres 
+					&& filterTop >= entity.Bottom.Metres 
 					&& entity.Radius <= _radius
 					&& (entity.Type & _type) > 0 
 					&& (entity.Traffic & _traffic) > 0 
