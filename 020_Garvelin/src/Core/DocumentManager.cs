@@ -1003,7 +1003,7 @@ namespace Garvelin.Core
         /// content hash matches the server copy and they were created no later than the server
         /// delete time, so a local edit or a newer same-name file survives.
         /// </summary>
-        private bool ShouldDeleteLocalFile(Document localFile, UserFile f)
+        private bool ShouldDeleteLocalFile(Document localFile, UserFile serverFile)
         {
             if (string.Equals(localFile.Category, "Geofences", StringComparison.OrdinalIgnoreCase)
                 && IsGuidNamedGeofenceFile(localFile))
@@ -1012,12 +1012,12 @@ namespace Garvelin.Core
             }
 
             string localFileMd5 = localFile.GetMd5();
-            string serverFileMd5 = f.Md5;
+            string serverFileMd5 = serverFile.Md5;
             bool isMatch = localFileMd5 == serverFileMd5;
 
-            Console.WriteLine("{0} server update time = {1}", f.Name, f.Updated);
+            Console.WriteLine("{0} server update time = {1}", serverFile.Name, serverFile.Updated);
             FileInfo fileInfo = new FileInfo(localFile.FullPath);
-            bool isCreatedBeforeDeleteOnTc = fileInfo.CreationTimeUtc <= f.Updated;
+            bool isCreatedBeforeDeleteOnTc = fileInfo.CreationTimeUtc <= serverFile.Updated;
             Console.WriteLine("{0} creation time = {1}", fileInfo.Name, fileInfo.CreationTimeUtc);
 
             return isMatch && isCreatedBeforeDeleteOnTc;
