@@ -11,7 +11,7 @@ namespace Garvelin.Core
 
 	public delegate void RefreshVideosDelegate();
 
-	public delegate void NewVideoDelegate(string name, DateTime timestamp, TrackedPeerInfo id);
+	public delegate void NewVideoDelegate(string name, DateTime timestamp, TrackedPeerInfo peer);
 
 	public delegate void NewLiveVideoDelegate(VideoInfo videoinfo);
 
