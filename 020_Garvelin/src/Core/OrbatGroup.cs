@@ -191,11 +191,11 @@ namespace Garvelin.Core
             OrbatPlayer player = null;
             lock (_players)
             {
-                foreach (var ch in _players)
+                foreach (var p in _players)
                 {
-                    if (ch.PuId == id)
+                    if (p.PuId == id)
                     {
-                        player = ch;
+                        player = p;
                         break;
                     }
                 }
