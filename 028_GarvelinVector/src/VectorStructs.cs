@@ -84,8 +84,7 @@ namespace Garvelin.Vector
 			Encoding.UTF8.GetBytes(text, 0, text.Length, buffer, 0);
 			fixed (byte *b = buffer)
 			{
-				String128 retVal = *(String128*)b;
-				return retVal;
+				return *(String128*)b;
 			}
 		}
 
