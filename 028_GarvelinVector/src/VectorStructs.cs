@@ -94,9 +94,9 @@ namespace Garvelin.Vector
 		public unsafe override string ToString()
 		{
 			byte[] buffer = new byte[Size];
-			fixed (byte *validStatusBuffer = buffer)
+			fixed (byte *b = buffer)
 			{
-				*(String128*)validStatusBuffer = this;
+				*(String128*)b = this;
 			}
 
 			//trim the end of the character buffer where no characters are encoded.
