@@ -954,17 +954,17 @@ namespace Garvelin.Vector
             int nvert = points.Count;
             double testx = pt.X;
             double testy = pt.Y;
-            bool c = false;
+            bool isInsideShape = false;
 
             // j = i++ assigns the old i to j, so j always trails by one and starts at the closing
             // edge.
             for (int i = 0, j = nvert - 1; i < nvert; j = i++)
             {
                 if (((points[i].Y > testy) != (points[j].Y > testy) && (testx < (points[j].X - points[i].X)*(testy - points[i].Y)/(points[j].Y - points[i].Y) + points[i].X)) )
-                    c = !c;
+                    isInsideShape = !isInsideShape;
             }
 
-            return c;           
+            return isInsideShape;           
         }
 
         public static bool ContainsPoint(IList<PointF> points, PointF pt)
@@ -972,7 +972,7 @@ namespace Garvelin.Vector
             int nvert = points.Count;
             float testx = pt.X;
             float testy = pt.Y;
-            bool c = false;
+            bool isInsideShape = false;
 
             for (int i = 0, j = nvert - 1; i < nvert; j = i++)
             {
@@ -980,12 +980,12 @@ namespace Garvelin.Vector
                 {
                     if (testx < (points[j].X - points[i].X)*(testy - points[i].Y)/(points[j].Y - points[i].Y) + points[i].X)
                     {
-                        c = !c;
+                        isInsideShape = !isInsideShape;
                     }
                 }
             }
 
-            return c;
+            return isInsideShape;
         }
 
         static bool LinesIntersect(double p0_x, double p0_y, double p1_x, double p1_y, double p2_x, double p2_y, double p3_x, double p3_y)
