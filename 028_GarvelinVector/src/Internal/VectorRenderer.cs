@@ -306,10 +306,10 @@ namespace Garvelin.Vector.Internal
                     {
                         LoadVectorTile(vectorNode);
                     }
-                    var shapePoints = _cache[vectorNode.TileId].GetShapesForStyle(_entityStyleMappings[j].Value);
-                    for (var k = 0; k < shapePoints.Count; k++)
+                    var shapesForStyle = _cache[vectorNode.TileId].GetShapesForStyle(_entityStyleMappings[j].Value);
+                    for (var k = 0; k < shapesForStyle.Count; k++)
                     {
-                        var shape = shapePoints[k];
+                        var shape = shapesForStyle[k];
 						var shapePointsArray = TranslateVectorPointToPointF(shape);
 						// The query rectangle is expressed as a clockwise four-corner polygon so
 						// it can use the same polygon intersection test. A shape lying wholly
