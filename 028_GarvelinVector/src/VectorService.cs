@@ -386,9 +386,9 @@ namespace Garvelin.Vector
         /// array per leg, that is Count - 1 arrays. An empty route returns no arrays. A route with
         /// one point also yields zero legs.
         /// </summary>
-        public Tuple<Distance, VectorWrapper<T>>[][] GetDataAlongRouteOrdererd(Route route1, Distance checkWidth, Distance endExtensionDistance, [CanBeNull] VectorFilters<T> filter)
+        public Tuple<Distance, VectorWrapper<T>>[][] GetDataAlongRouteOrdererd(Route originalRoute, Distance checkWidth, Distance endExtensionDistance, [CanBeNull] VectorFilters<T> filter)
         {
-            var route = (Route)route1.Clone();
+            var route = (Route)originalRoute.Clone();
             if (route.Count == 0)
                 return new Tuple<Distance, VectorWrapper<T>>[0][];
 
