@@ -442,9 +442,9 @@ namespace Garvelin.Vector
 
             // Bounds treats Top as the largest Y, so the rectangle starts at Bottom and its height
             // is Top minus Bottom. This gives a positive height in projected units.
-            var TLBR = Bounds.GetBoundingRegion(searchShapeSmc);
-            RectangleF searchRegionSmc = new RectangleF(TLBR.Left, TLBR.Bottom,
-                                                        TLBR.Right - TLBR.Left, TLBR.Top - TLBR.Bottom);
+            var searchBounds = Bounds.GetBoundingRegion(searchShapeSmc);
+            RectangleF searchRegionSmc = new RectangleF(searchBounds.Left, searchBounds.Bottom,
+                                                        searchBounds.Right - searchBounds.Left, searchBounds.Top - searchBounds.Bottom);
 
             var searchList = new List<PrecisionPoint>(4);
             var nodes = new List<VectorNode>();
