@@ -395,18 +395,18 @@ namespace Garvelin.Vector.Internal
          // same order.
          while (left < right)
          {
-            int above = (left + right) / 2;
-            var indx = StreamHelper.ReadBytes(searchStream, (uint)(above*SearchIndex.Size), SearchIndex.Size).BufferToStruct<SearchIndex>(0);
+            int middle = (left + right) / 2;
+            var middleEntry = StreamHelper.ReadBytes(searchStream, (uint)(middle*SearchIndex.Size), SearchIndex.Size).BufferToStruct<SearchIndex>(0);
 
-            string value = indx.IndexValue.ToString();
+            string value = middleEntry.IndexValue.ToString();
 
             if (searchTerm.CompareTo(value) > 0)
             {
-               left = above + 1;
+               left = middle + 1;
             }
             else if (searchTerm.CompareTo(value) <= 0)
             {
-               right = above;
+               right = middle;
             }
          }
 
