@@ -152,15 +152,15 @@ namespace Garvelin.RoutePlan
 		
 		public void DeleteImages (Vehicle vehicle)
 		{
-			string file = GetTopImagePath (vehicle);
-			if (File.Exists (file))
+			string topImagePath = GetTopImagePath (vehicle);
+			if (File.Exists (topImagePath))
 			{
-				File.Delete (file);
+				File.Delete (topImagePath);
 			}
-			string file2 = GetSideImagePath (vehicle);
-			if (File.Exists (file2))
+			string sideImagePath = GetSideImagePath (vehicle);
+			if (File.Exists (sideImagePath))
 			{
-				File.Delete (file2);
+				File.Delete (sideImagePath);
 			}
 		}
 		
