@@ -90,11 +90,11 @@ namespace Garvelin.ThunderCloud.LiveComms
         public bool UsersInSameSupergroup(int user1, int user2)
         {
             bool result = false;
-            UserGroupClassData ug1;
-            UserGroupClassData ug2;
-            if (_userSupergroup.TryGetValue(user1, out ug1) && _userSupergroup.TryGetValue(user2, out ug2))
+            UserGroupClassData user1Group;
+            UserGroupClassData user2Group;
+            if (_userSupergroup.TryGetValue(user1, out user1Group) && _userSupergroup.TryGetValue(user2, out user2Group))
             {
-                if (ug1.SupergroupId == ug2.SupergroupId)
+                if (user1Group.SupergroupId == user2Group.SupergroupId)
                 {
                     result = true;
                 }
@@ -106,26 +106,26 @@ namespace Garvelin.ThunderCloud.LiveComms
         {
             // userId1 is the subordinate
             bool result = false;
-            UserGroupClassData ug1;
-            UserGroupClassData ug2;
+            UserGroupClassData user1Group;
+            UserGroupClassData user2Group;
             
             // A user is never their own subordinate; both users must be cached or the answer is
             // false.
-            if (userId1 != userId2 && _userSupergroup.TryGetValue(userId1, out ug1) && _userSupergroup.TryGetValue(userId2, out ug2) )
+            if (userId1 != userId2 && _userSupergroup.TryGetValue(userId1, out user1Group) && _userSupergroup.TryGetValue(userId2, out user2Group) )
             {
-                if (ug1.SupergroupId == ug2.SupergroupId)
+                if (user1Group.SupergroupId == user2Group.SupergroupId)
                 { // in the same supergroup
                     // Level 1 users receive the message from anyone in the same supergroup,
                     // regardless of class.
-                    if (ug1.UserLevel == 1)
+                    if (user1Group.UserLevel == 1)
                     { // user1 is level 1 , to get level 1 message, so he is subordinate
                         result = true;
                     }
-                    else if (ug1.UserLevel == 2)
+                    else if (user1Group.UserLevel == 2)
                     {
                         // Level 2 users receive it only from someone in their own class. Any other
                         // level, including 0 for users with no level row, gets false.
-                        if (ug1.ClassId == ug2.ClassId)
+                        if (user1Group.ClassId == user2Group.ClassId)
                         { // user1 is level 2 and is in same class as user2, to get level 2 message his is a subordinate
                             result = true;
                         }
