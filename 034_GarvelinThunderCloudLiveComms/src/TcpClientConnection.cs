@@ -148,17 +148,17 @@ namespace Garvelin.ThunderCloud.LiveComms
 
 			try
 			{
-				Int32 rcount = 0;
+				Int32 bytesRead = 0;
 				LastUsed = DateTime.UtcNow;
 
 				if (_client.Client.Connected)
 				{
-					rcount = state.stream.EndRead(ar);
-					// Only the rcount bytes actually read are passed on, not the whole 8192-byte
+					bytesRead = state.stream.EndRead(ar);
+					// Only the bytes actually read are passed on, not the whole 8192-byte
 					// buffer.
-					Byte[] newReceivedBuffer = new byte[rcount];
+					Byte[] newReceivedBuffer = new byte[bytesRead];
 
-					Array.Copy(state.buffer, newReceivedBuffer, rcount);
+					Array.Copy(state.buffer, newReceivedBuffer, bytesRead);
 					DataReceived(newReceivedBuffer);
 
 					// A zero-byte read means the peer closed the connection. DataReceived has
@@ -289,7 +289,7 @@ namespace Garvelin.ThunderCloud.LiveComms
 		public override IAsyncResult BeginSendData(byte[] data)
 		{
 			NetworkStream networkStream = _client.GetStream();
-			IAsyncResult ares;
+			IAsyncResult asyncResult;
 
 			if (networkStream.CanWrite)
 			{
@@ -299,12 +299,12 @@ namespace Garvelin.ThunderCloud.LiveComms
 
 				try
 				{
-					ares = networkStream.BeginWrite(data, 0, data.Length, OnSendCompleted, state);
+					asyncResult = networkStream.BeginWrite(data, 0, data.Length, OnSendCompleted, state);
 				}
 				catch (Exception e)
 				{
 					Log(string.Format("BeginSendData1 on {0} - {1}", _client.Client.RemoteEndPoint, e.Message));
-					ares = null;
+					asyncResult = null;
 				}
 			}
 			else
@@ -321,7 +321,7 @@ namespace Garvelin.ThunderCloud.LiveComms
 				return null;
 			}
 
-			return ares;
+			return asyncResult;
 		}
 
 		private void OnSendCompleted(IAsyncResult ar)
