@@ -44,7 +44,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
                 // of 3 bytes or fewer give 0.
                 for (int i = 1; i < Data.Length - 2; i++)
                 {
-                    vChecksum += (UInt16)(Data[i]);
+                    vChecksum += Data[i];
                 }
             }
             return vChecksum;
@@ -76,7 +76,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
             ub2 = buffer[offset++];
             ub3 = buffer[offset];
             // Big-endian: bytes 0x00, 0x00, 0x01, 0x02 give 258.
-            return (Int32)((ub0 << 24) + (ub1 << 16) + (ub2 << 8) + (ub3));
+            return (ub0 << 24) + (ub1 << 16) + (ub2 << 8) + (ub3);
         }
 
         public static void CopyTo(byte[] buffer, int offset, UInt16 value)
