@@ -35,7 +35,7 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
 
         public UInt16 CalculateChecksum()
         {
-            UInt16 vChecksum = 0;
+            UInt16 checksum = 0;
             //calculate checksum
             if (Data != null && Data.Length > 3)
             {
@@ -44,17 +44,17 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
                 // of 3 bytes or fewer give 0.
                 for (int i = 1; i < Data.Length - 2; i++)
                 {
-                    vChecksum += Data[i];
+                    checksum += Data[i];
                 }
             }
-            return vChecksum;
+            return checksum;
         }
 
         public void SetChecksum()
         {
-            UInt16 vChecksum = CalculateChecksum();
+            UInt16 checksum = CalculateChecksum();
             // Must run after all other bytes are filled, since the sum covers them.
-            CopyTo(Data, this.Data.Length - 2, vChecksum);
+            CopyTo(Data, this.Data.Length - 2, checksum);
         }
 
         #region utility Functions
@@ -99,37 +99,37 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         /// </summary>
         public static int CopyToBuffer(byte[] buffer, ref int offset, object obj)
         {
-            int sz = 0;
+            int size = 0;
             if (obj is Byte)
             {
                 Byte val = (Byte)obj;
                 buffer[offset] = val;
-                sz = 1;
+                size = 1;
             }
             else if (obj is UInt16)
             {
                 UInt16 val = (UInt16)obj;
                 CopyTo(buffer, offset, val);
-                sz = 2;
+                size = 2;
             }
             else if (obj is Int32)
             {
                 Int32 val = (Int32)obj;
                 CopyTo(buffer, offset, val);
-                sz = 4;
+                size = 4;
             }
             else if (obj is Byte[])
             {
                 Byte[] val = (Byte[])obj;
                 Buffer.BlockCopy(val, 0, buffer, offset, val.Length);
-                sz = val.Length;
+                size = val.Length;
             }
             else
             {
                 throw new ApplicationException("Unsupported data type " + obj.GetType());
             }
-            offset += sz;
-            return sz;
+            offset += size;
+            return size;
         }
 
         public static Byte[] GetByteArray(string s, int size)
