@@ -23,9 +23,9 @@ namespace Garvelin.ThunderCloud.LiveComms.CommsPacket
         public static AwesInitPacket FromBytes(byte[] bytes)
         {
             var pos = GetBaseSize();
-            var pktId = GetPacketId(bytes);
+            var packetId = GetPacketId(bytes);
             var count = BitConverter.ToInt32(bytes, pos);
-            return new AwesInitPacket(pktId, count);
+            return new AwesInitPacket(packetId, count);
         }
 
         public override int GetSize()
