@@ -248,8 +248,8 @@ namespace Garvelin.ThunderCloud.LiveComms
             var pruneCandidates = new List<SocketClient>();
             foreach (var client in _clientList.Keys.ToList())
             {
-                var ts = DateTime.UtcNow - client.LastUsed;
-                if (ts.TotalSeconds > 40)
+                var idleTime = DateTime.UtcNow - client.LastUsed;
+                if (idleTime.TotalSeconds > 40)
                 {
                     pruneCandidates.Add(client);
                 }
@@ -260,8 +260,8 @@ namespace Garvelin.ThunderCloud.LiveComms
                 Display("Housekeeping... ", false);
                 foreach (var client in pruneCandidates)
                 {
-                    var ts = DateTime.UtcNow - client.LastUsed;
-                    DisplayFormat(" - Removing client {0} Last used {1:0.0}s", client.OriginalEndPoint, ts.TotalSeconds);
+                    var idleTime = DateTime.UtcNow - client.LastUsed;
+                    DisplayFormat(" - Removing client {0} Last used {1:0.0}s", client.OriginalEndPoint, idleTime.TotalSeconds);
                     DisconnectClient(client);
                 }
             }
@@ -718,15 +718,15 @@ namespace Garvelin.ThunderCloud.LiveComms
                     {
                         foreach (var client in _clientList.Keys.OrderBy(c => c.UserId).ToList())
                         {
-                            var ts = DateTime.UtcNow - client.LastUsed;
-                            var txt = (ts.TotalSeconds > 60) ? "***" : "";
+                            var idleTime = DateTime.UtcNow - client.LastUsed;
+                            var staleMarker = (idleTime.TotalSeconds > 60) ? "***" : "";
                             if (client.IsConnected)
                             {
-                                DisplayFormat("  {0} on {1} ({2:0.00} sec {3})", client.FormattedId, client.OriginalEndPoint, ts.TotalSeconds, txt);
+                                DisplayFormat("  {0} on {1} ({2:0.00} sec {3})", client.FormattedId, client.OriginalEndPoint, idleTime.TotalSeconds, staleMarker);
                             }
                             else
                             {
-                                DisplayFormat("  Disconnected socket for {0} on {1} ({2:0.00} sec {3})", client.FormattedId, client.OriginalEndPoint, ts.TotalSeconds, txt);
+                                DisplayFormat("  Disconnected socket for {0} on {1} ({2:0.00} sec {3})", client.FormattedId, client.OriginalEndPoint, idleTime.TotalSeconds, staleMarker);
                             }
                         }
                     }
