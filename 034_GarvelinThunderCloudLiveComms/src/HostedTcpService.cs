@@ -175,9 +175,9 @@ namespace Garvelin.ThunderCloud.LiveComms
         {
             var store = new X509Store(storeName, storeLocation);
             store.Open(OpenFlags.ReadOnly);
-            var certCol = store.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, subjectName, true);
+            var certificates = store.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, subjectName, true);
             store.Close();
-            return certCol;
+            return certificates;
         }
 
         void _clientGroupManager_StatusReported(object sender, EventArgs<string> e)
