@@ -202,9 +202,9 @@ namespace Garvelin.ThunderCloud.LiveComms
         /// </summary>
         public static long GeneratePacketId()
         {
-            var dt = DateTime.Now;
-            dt = dt.ToUniversalTime();
-            long ticks = dt.Ticks;
+            var now = DateTime.Now;
+            now = now.ToUniversalTime();
+            long ticks = now.Ticks;
             while (true)
             {
                 long last = System.Threading.Interlocked.Read(ref _lastPacketId);
