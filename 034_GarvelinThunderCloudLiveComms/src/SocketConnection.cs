@@ -190,24 +190,24 @@ namespace Garvelin.ThunderCloud.LiveComms
             try
             {
                 LastUsed = DateTime.UtcNow;
-                var recv = 0;
+                var bytesRead = 0;
                 if (socket.Connected)
                 {
                     try
                     {
                         LastUsed = DateTime.UtcNow;
-                        recv = socket.EndReceive(ar);
+                        bytesRead = socket.EndReceive(ar);
                     }
                     catch (Exception)
                     {
                     }
                 }
 
-                var datareceived = new byte[recv];
-                Array.Copy(_buffer, datareceived, recv);
-                DataReceived(datareceived);
+                var receivedData = new byte[bytesRead];
+                Array.Copy(_buffer, receivedData, bytesRead);
+                DataReceived(receivedData);
 
-                if (datareceived.Length == 0)
+                if (receivedData.Length == 0)
                     return;
 
                 // As the server is keepng the client connected, 
