@@ -159,17 +159,17 @@ namespace Garvelin.Components.ThunderCloud.Client
     	/// </summary>
     	public int GenerateUniqueId()
     	{
-    		XmlSerializer serial = new XmlSerializer(GetType());
-    		int rtn = 0;
+    		XmlSerializer serializer = new XmlSerializer(GetType());
+    		int uniqueId = 0;
     		using (StringWriter textWriter = new StringWriter())
     		{
-    			serial.Serialize(textWriter, this);
+    			serializer.Serialize(textWriter, this);
     			// String.GetHashCode is not stable across processes on every runtime, so this
     			// value should not be persisted or compared between runs.
-    			rtn = textWriter.ToString().GetHashCode();
+    			uniqueId = textWriter.ToString().GetHashCode();
     		}
 
-		    return rtn;
+		    return uniqueId;
     	}
     }
 
