@@ -72,10 +72,10 @@ namespace Garvelin.Vector.Structure
 		{
 			int i = 0;
 			_subNodes = new VectorNode[SUBNODE_COUNT];
-			RectangleF info = subNodes[startIndex].Extent;
+			RectangleF extent = subNodes[startIndex].Extent;
 			// Starts with all bits set and ANDs each child's TileId in, so the result keeps only
 			// the bits the children share. For example, 4 AND 5 AND 6 AND 7 gives 4.
-			uint idx = uint.MaxValue;
+			uint tileId = uint.MaxValue;
 
 			
 
@@ -84,11 +84,11 @@ namespace Garvelin.Vector.Structure
 			for (int j = startIndex; j < startIndex + SUBNODE_COUNT && j < subNodes.Count; j++)
 			{
 				_subNodes[i++] = subNodes[j];
-				info.ExpandTo(subNodes[j].Extent);
-				idx &= subNodes[j].TileId;
+				extent.ExpandTo(subNodes[j].Extent);
+				tileId &= subNodes[j].TileId;
 			}
 
-			_info = new VectorNodeInfo(info, false, idx, 0, 0);
+			_info = new VectorNodeInfo(extent, false, tileId, 0, 0);
 		}
 
 		public VectorNode([NotNull]IList<EntityCompilationData> shapeExtents, int startIndex, uint shapeStartIndex)
@@ -99,19 +99,19 @@ namespace Garvelin.Vector.Structure
 			
 			
 			_subNodes = new VectorNode[0];
-			RectangleF info = shapeExtents[startIndex].Extent;
-			uint pts = 0;
+			RectangleF extent = shapeExtents[startIndex].Extent;
+			uint pointsOnTile = 0;
 
 			
 			
 			// The last tile may hold fewer than 64 shapes, so the loop also stops at the list end.
 			for (int j = startIndex; j < startIndex + SHAPES_PER_TILE && j < shapeExtents.Count; j++)
 			{
-				info.ExpandTo(shapeExtents[j].Extent);
-				pts += shapeExtents[j].PointCount;
+				extent.ExpandTo(shapeExtents[j].Extent);
+				pointsOnTile += shapeExtents[j].PointCount;
 			}
 
-			_info = new VectorNodeInfo(info, true, startTile, pts, shapeStartIndex);
+			_info = new VectorNodeInfo(extent, true, startTile, pointsOnTile, shapeStartIndex);
 		}
 
 		public VectorNode(RectangleF areaOfTile, uint tileId, uint pointsOnTile, uint shapeStartIndex) :
