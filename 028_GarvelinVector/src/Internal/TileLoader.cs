@@ -104,21 +104,21 @@ namespace Garvelin.Vector.Internal
 						if (shape.ShapeExtent.IntersectsWith(searchRegion) || searchRegion.Contains(shape.ShapeExtent))
 							if (filter == null || filter.DoLoad(shape))
 							{
-								VectorWrapper<T> vect;
+								VectorWrapper<T> wrapper;
 								if (GenerateVectorWrapper == null)
-									vect = new VectorWrapper<T>((uint)(node.TileId * VectorNode.SHAPES_PER_TILE + i), shape, _dataSource.Value.GetPointsFromBuffer(allPoints, startIndex, shape.PointsIndex.Length));
+									wrapper = new VectorWrapper<T>((uint)(node.TileId * VectorNode.SHAPES_PER_TILE + i), shape, _dataSource.Value.GetPointsFromBuffer(allPoints, startIndex, shape.PointsIndex.Length));
 								else
 								{
 									// The delegate receives the point loader lazily; a null result
 									// falls back to the default wrapper, which loads the points
 									// immediately.
 									int shapeStart = startIndex;
-									vect = GenerateVectorWrapper.Invoke((uint)(node.TileId * VectorNode.SHAPES_PER_TILE + i), shape, () => _dataSource.Value.GetPointsFromBuffer(allPoints, shapeStart, shape.PointsIndex.Length));
-									if (vect == null)
-										vect = new VectorWrapper<T>((uint)(node.TileId * VectorNode.SHAPES_PER_TILE + i), shape, _dataSource.Value.GetPointsFromBuffer(allPoints, startIndex, shape.PointsIndex.Length));
+									wrapper = GenerateVectorWrapper.Invoke((uint)(node.TileId * VectorNode.SHAPES_PER_TILE + i), shape, () => _dataSource.Value.GetPointsFromBuffer(allPoints, shapeStart, shape.PointsIndex.Length));
+									if (wrapper == null)
+										wrapper = new VectorWrapper<T>((uint)(node.TileId * VectorNode.SHAPES_PER_TILE + i), shape, _dataSource.Value.GetPointsFromBuffer(allPoints, startIndex, shape.PointsIndex.Length));
 								}
 
-								output.Add(vect);
+								output.Add(wrapper);
 							}
 
 						// Advances for every shape, including ones that are skipped, so later
