@@ -741,7 +741,7 @@ namespace Garvelin.Windows.UI
                         if (item is ToolStripSeparator)
                             oldItems.Add(item);
                         // Dynamic entries are recognised by the Checklist stored in their
-                        // MenuAction Tag, which is set at line 683.
+                        // MenuAction Tag, which the loop below sets.
                         if (item.Tag is MenuAction && (item.Tag as MenuAction).Tag is Checklist)
                             oldItems.Add(item);
                     }
