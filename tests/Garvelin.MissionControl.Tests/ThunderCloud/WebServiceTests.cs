@@ -221,9 +221,11 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                     Assert.EndsWith("Invite from 'pilot1' to join 'Exercise' was accepted by 'pilot2'", text.Text);
 
                     // the board asks for its playback a second after connecting; once the server has
-                    // acknowledged it, the cache of unacknowledged packets (which the next client sends) is gone
+                    // acknowledged it, the cache of unacknowledged packets (which the next client sends) is gone.
+                    // DeleteAll is raised just before the playback packet is queued and written to that cache.
                     Assert.True(playedBack.Wait(10000));
                     var cache = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), Garvelin.ThunderCloud.Client.PacketSerialiser._file);
+                    for (var i = 0; i < 10 && !File.Exists(cache); i++) Thread.Sleep(100);
                     for (var i = 0; i < 50 && File.Exists(cache); i++) Thread.Sleep(100);
                     Assert.False(File.Exists(cache));
                 }
