@@ -137,5 +137,13 @@ namespace Garvelin.MissionControl.Tests.Settings
             Assert.Equal(DateTime.Today.AddDays(-1), SettingsManager.NavigationExpiryDate);
             Assert.False(SettingsManager.NavigationValid);
         }
+
+        [Fact]
+        public void TheUpperAirspacePlanningAltitudeIsReadBackInMetres()
+        {
+            SettingsManager.UpperAirspacePlanningAltitudeMetres = DistanceConversions.FeetToMeters(6000.0f);
+
+            Assert.Equal(6000.0f, SettingsManager.UpperAirspacePlanningAltitude.Feet, 1);
+        }
     }
 }

@@ -2540,7 +2540,7 @@ namespace Garvelin.Core
 		{
 			get
 			{
-                return new Distance(s_upperAirspaceAlitudeMetres, DistanceUnit.FlightLevel);
+                return new Distance(s_upperAirspaceAlitudeMetres, DistanceUnit.Metres);
 			}
 			set
 			{
