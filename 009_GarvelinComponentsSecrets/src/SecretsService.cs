@@ -33,11 +33,16 @@ namespace Garvelin.Components.Secrets
         private readonly Dictionary<string, string> _cache;
 
         /// <summary>
-        /// Set while a load or its retry delay is pending, so repeated calls start no second load.
+        /// Set while a load is running, so repeated calls start no second load.
         /// </summary>
         private volatile bool _isPreparing;
         private volatile bool _isPrepared;
         public bool IsPrepared => _isPrepared;
+
+        /// <summary>
+        /// Counts the loads started; a retry goes on only if no newer load began during its wait.
+        /// </summary>
+        private volatile int _loadsStarted;
 
         private readonly object _prepareLock = new object();
 
@@ -132,6 +137,7 @@ namespace Garvelin.Components.Secrets
         
         private void EnsureCache()
         {
+            var load = ++_loadsStarted;
             _taskLauncher.LaunchTask(async () => {
 
                     if (await LoadCache())
@@ -145,10 +151,13 @@ namespace Garvelin.Components.Secrets
                     else
                     {
                         // Cleared before the delay so a Prepare call during the 30 s wait can
-                        // start a fresh attempt; the retry then finds the flag set and returns.
+                        // start a fresh attempt; that attempt then retries in place of this one.
                         _isPreparing = false;
                         await Task.Delay(RetryIntervalMs);
-                        PrepareInternal();
+                        if (load == _loadsStarted)
+                        {
+                            PrepareInternal();
+                        }
                     }
                 });
         }

@@ -63,5 +63,27 @@ namespace Garvelin.MissionControl.Tests.Secrets
                 Assert.Equal("Bearer t1", auth);
             }
         }
+
+        [Fact]
+        public async Task LookUpsWhileOfflineLeaveOneRetryGoing()
+        {
+            var loads = 0;
+            var network = new Mock<INetworkStatusService>();
+            network.Setup(n => n.IsConnected).Returns(() => Interlocked.Increment(ref loads) < 0);
+            var logger = Mock.Of<ITalnotixLogManager>();
+            var secrets = new SecretsService(logger, new NullAppLifecycleEventsSource(), Mock.Of<IDiscoveryService>(), network.Object,
+                Mock.Of<IObbetixWebClient>(), Mock.Of<IOidcCredentialsStorage>(), new TaskLauncherService(Mock.Of<IMainThreadDispatcher>(), null),
+                new TalnotixJsonNewton(new TalnotixCoreContext()));
+
+            // Each look-up in the wait after a failed load starts a fresh load at once.
+            Assert.Equal("", secrets.GetSecret("AES_EncryptionKey"));
+            await Task.Delay(500);
+            Assert.Equal("", secrets.GetSecret("AES_EncryptionKey"));
+            Assert.Equal(2, loads);
+
+            // Only the latest load is retried after the 30 s wait.
+            await Task.Delay(31000);
+            Assert.Equal(3, loads);
+        }
     }
 }
