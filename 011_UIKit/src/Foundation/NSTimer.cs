@@ -56,9 +56,9 @@ namespace Foundation
 		{
 			// Ticks already queued may still run after this.
 			_timer.Dispose ();
-			IsValid = true;
+			IsValid = false;
 		}
 
-		public bool IsValid { get; private set; }
+		public bool IsValid { get; private set; } = true;
 	}
 }
