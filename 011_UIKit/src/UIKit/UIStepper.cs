@@ -18,6 +18,7 @@ namespace UIKit
 
         public UIStepper(CoreGraphics.CGRect r)
         {
+            this.Frame = r;
         }
 
         private void InitializeComponent()

@@ -1,4 +1,6 @@
+using CoreGraphics;
 using Foundation;
+using UIKit;
 using Xunit;
 
 namespace Garvelin.MissionControl.Tests.UIKit
@@ -13,6 +15,15 @@ namespace Garvelin.MissionControl.Tests.UIKit
 
             timer.Invalidate();
             Assert.False(timer.IsValid);
+        }
+
+        [Fact]
+        public void AStepperTakesTheFrameItIsCreatedWith()
+        {
+            using (var stepper = new UIStepper(new CGRect(10, 20, 94, 29)))
+            {
+                Assert.Equal(new CGRect(10, 20, 94, 29), stepper.Frame);
+            }
         }
     }
 }
