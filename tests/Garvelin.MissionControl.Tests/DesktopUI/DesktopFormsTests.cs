@@ -83,6 +83,27 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
             Assert.False(MenuAction.HandleKeyPress(Keys.Control | Keys.F11));
         }
 
+        [Fact]
+        public void TheWeatherPanelsAltitudeSliderStartsAtTheDefaultWaypointAltitudeInTheAltitudeUnit()
+        {
+            var (unit, altitude) = (UnitSettings.Current.AltitudeUnit, ApplicationSettings.Current.DefaultRouteWaypointAltitude);
+            UnitSettings.Current.AltitudeUnit = DistanceUnit.Metres;
+            ApplicationSettings.Current.DefaultRouteWaypointAltitude = new Distance(2000, DistanceUnit.Feet);
+            try
+            {
+                using (var panel = new WeatherSidebarPanel(null, null))
+                {
+                    // 2000 ft is 610 m, on a slider of 0 to 2438 m
+                    Assert.Equal(610, AllControls(panel).OfType<TrackBar>().Single(t => t.Name == "_forecastAltitudeTrackBar").Value);
+                    Assert.Equal("610", AllControls(panel).OfType<TextBox>().Single().Text);
+                }
+            }
+            finally
+            {
+                (UnitSettings.Current.AltitudeUnit, ApplicationSettings.Current.DefaultRouteWaypointAltitude) = (unit, altitude);
+            }
+        }
+
         private static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
         {
             foreach (Control child in parent.Controls)

@@ -56,7 +56,7 @@ namespace PRITEDEX.Freedom.Desktop.UI
             _forecastAltitudeTrackBar.Maximum = (int)Math.Round(new Distance(8000, DistanceUnit.Feet).GetValue(UnitSettings.Current.AltitudeUnit));
             // Setting this text fires _txtAltitude_TextChanged, which moves the altitude slider to
             // match.
-            _txtAltitude.Text = ApplicationSettings.Current.DefaultRouteWaypointAltitude.GetValue(DistanceUnit.Feet).ToString("0");
+            _txtAltitude.Text = ApplicationSettings.Current.DefaultRouteWaypointAltitude.GetValue(UnitSettings.Current.AltitudeUnit).ToString("0");
 
             _windDataDownloadProgress.Visible = false;
 
