@@ -39,12 +39,12 @@ namespace Garvelin.MissionControl.Tests.Notification
             }
 
             public Task StartAsync() => Task.CompletedTask;
-            public Task StartAsync(CancellationToken token) => Task.CompletedTask;
+            public Task Start = Task.CompletedTask;
+            public Task StartAsync(CancellationToken token) => Start;
             public Task StopAsync() => Task.CompletedTask;
         }
 
-        [Fact]
-        public async Task PushedAssetAddedMessageBecomesToastAndAssetAddedEvent()
+        private static TalnotixUnityContext Context()
         {
             var context = new TalnotixUnityContext();
             var container = context.IoCProvider;
@@ -57,6 +57,13 @@ namespace Garvelin.MissionControl.Tests.Notification
                 d.ResolveEndpointUrl("garvelin.notificationmanager", "inform", CancellationToken.None) == Task.FromResult("https://127.0.0.1:9/inform/inform")));
             container.RegisterInstance(Mock.Of<IOAuthController>(c =>
                 c.GetOAuthCredentials(CancellationToken.None) == Task.FromResult(Mock.Of<IOAuthCredentials>(o => o.AccessToken == "t1"))));
+            return context;
+        }
+
+        [Fact]
+        public async Task PushedAssetAddedMessageBecomesToastAndAssetAddedEvent()
+        {
+            var context = Context();
             var hub = new HubConnection();
             var toast = new Mock<IToastProvider>();
             var manager = new NotificationManagerV1(context, hub);
@@ -77,6 +84,29 @@ namespace Garvelin.MissionControl.Tests.Notification
             Assert.Equal("op-1", model.OperationId);
             Assert.Equal("ops", model.ChangedBy);
             toast.Verify(t => t.ShowToastShort("Asset 'Van 7' has been added to your Operation"));
+        }
+
+        [Fact]
+        public async Task StartThatSucceedsAfterShutdownLeavesTheManagerShutAndAbleToConnectAgain()
+        {
+            var hub = new HubConnection();
+            var start = new TaskCompletionSource<bool>();
+            hub.Start = start.Task;
+            var manager = new NotificationManagerV1(Context(), hub);
+            var states = new List<State>();
+            manager.OnStateChange = states.Add;
+
+            // No synchronization context here, so the connect loop resumes inside SetResult.
+            await Task.Run(() =>
+            {
+                manager.EnsureInit("user-1", "org-1", "op-1", Mock.Of<IToastProvider>());
+                manager.EnsureShutdown();
+                start.SetResult(true);
+                hub.Start = Task.CompletedTask;
+                manager.EnsureInit("user-1", "org-1", "op-1", Mock.Of<IToastProvider>());
+            });
+
+            Assert.Equal(new List<State> { State.GettingReady, State.Connecting, State.NotReady, State.GettingReady, State.Connecting, State.Ready }, states);
         }
     }
 }
