@@ -79,7 +79,7 @@ namespace PRITEDEX.Freedom.Connection
 			{
 				lock (typeof(DatabaseConnector))
 				{
-					if (_lockTimeOut > Environment.TickCount)
+					if (_lockTimeOut < Environment.TickCount)
 					{
 						_connectionsClosed = 0;
 
@@ -115,7 +115,7 @@ namespace PRITEDEX.Freedom.Connection
 			{
 				lock (typeof(DatabaseConnector))
 				{
-					if (_lockTimeOut > Environment.TickCount)
+					if (_lockTimeOut < Environment.TickCount)
 					{
 						_connectionsClosed = 0;
 

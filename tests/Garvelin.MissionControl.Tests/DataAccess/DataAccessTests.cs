@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Threading.Tasks;
 using Garvelin.Components.Common;
 using Garvelin.IO;
 using Garvelin.Vector.Compilation;
@@ -51,6 +52,17 @@ namespace Garvelin.MissionControl.Tests.DataAccess
             DataStoreFixture.Execute(DataType.DEVICE, "INSERT INTO SystemSettings (key, value) VALUES ('COM_PORT', 'COM2')");
             DataStoreSchema.CreateMissingStores();
             Assert.Equal("COM2", DatabaseConnector.ExecuteScalar(DataType.DEVICE, "SELECT value FROM SystemSettings", false));
+        }
+
+        [Fact]
+        public async Task ACommandAskedForWhileConnectionsArePausedWaitsUntilTheyReopen()
+        {
+            DatabaseConnector.CloseAllConnections();
+            var command = Task.Run(() => DatabaseConnector.CreateCommand(DataType.Desktop, "SELECT 1", false));
+            try { Assert.NotSame(command, await Task.WhenAny(command, Task.Delay(1000))); }
+            finally { DatabaseConnector.ReopenConnections(); }
+            Assert.Same(command, await Task.WhenAny(command, Task.Delay(10000)));
+            (await command).Dispose();
         }
 
         [Fact]
