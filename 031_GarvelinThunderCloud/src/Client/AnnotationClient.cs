@@ -36,9 +36,9 @@ namespace Garvelin.ThunderCloud.Client
         {
             // step 1, calculate MD5 hash from input
             var md5 = System.Security.Cryptography.MD5.Create();
-            // ASCII turns each non-ASCII character into '?', so filenames differing only in such
-            // characters hash alike.
-            var inputBytes = System.Text.Encoding.ASCII.GetBytes(input);
+            // UTF-8 gives an ASCII filename the same bytes (and hash) as ASCII did, and keeps
+            // filenames differing only in non-ASCII characters apart.
+            var inputBytes = System.Text.Encoding.UTF8.GetBytes(input);
             var hash = md5.ComputeHash(inputBytes);
 
             // step 2, convert byte array to hex string

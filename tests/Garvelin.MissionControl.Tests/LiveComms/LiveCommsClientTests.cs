@@ -96,6 +96,13 @@ namespace Garvelin.MissionControl.Tests.LiveComms
         }
 
         [Fact]
+        public void DocumentsWhoseNamesDifferOnlyInAccentsGetDifferentHashes()
+        {
+            Assert.Equal("3858F62230AC3C915F300C664312C63F", AnnotationClient.CalculateMD5Hash("foobar"));
+            Assert.NotEqual(AnnotationClient.CalculateMD5Hash("UserDocuments/café.pdf"), AnnotationClient.CalculateMD5Hash("UserDocuments/cafè.pdf"));
+        }
+
+        [Fact]
         public void ConnectionResetByTheServerRaisesDisconnected()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
