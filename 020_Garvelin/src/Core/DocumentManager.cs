@@ -1380,16 +1380,20 @@ namespace Garvelin.Core
         }
 
         /// <summary>
-        /// An exception from DownloadFile is only logged. The download then never reaches
-        /// FinishAndDownloadAnother, so its slot is not freed on that path.
+        /// An exception from DownloadFile is only logged, then FinishAndDownloadAnother frees the
+        /// download's slot.
         /// </summary>
         async Task<bool> Download(DocumentDownload download)
         {
             Console.WriteLine("DocumentManager:Download - {0}", download.Document.FileName);
             // When the user is logged out or traffic is disabled this returns before any status
-            // change, and the download stays in _activeDownloads.
+            // change, and the download leaves _activeDownloads.
             if (!UserLoggedIn || SettingsManager.DisableNetworkTraffic)
             {
+                lock (_activeDownloads)
+                {
+                    _activeDownloads.Remove(download);
+                }
                 return false;
             }
             download.Document.Status = DocumentStatus.Downloading;
@@ -1403,6 +1407,7 @@ namespace Garvelin.Core
             catch (Exception ex)
             {
                 Logging.Instance.LogError("DocumentManager.Download()", ex);
+                FinishAndDownloadAnother(download);
             }
             return true;
         }
@@ -1800,6 +1805,10 @@ namespace Garvelin.Core
         {
             if (!UserLoggedIn)
             {
+                lock (_activeUploads)
+                {
+                    _activeUploads.Remove(upload);
+                }
                 return;
             }
             Console.WriteLine("DocumentManager:Upload - {0}", upload.Document.RelativeFile);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Garvelin.Components.Common;
 using Garvelin.Core;
@@ -97,6 +98,27 @@ namespace Garvelin.MissionControl.Tests.Core
                     manager.DocumentDeleted -= onDelete;
                 }
             }
+        }
+
+        [Fact]
+        public void ADownloadAndAnUploadStartedWhileLoggedOutGiveUpTheirSlots()
+        {
+            var manager = DocumentManager.Instance;
+            manager.UserLoggedIn = false;
+            var documents = Directory.CreateDirectory(Path.Combine(manager.DataDirectory, "UserDocuments")).FullName;
+            File.WriteAllText(Path.Combine(documents, "draft.txt"), "draft");
+
+            // started off the test thread, as a sync starts them, so their tasks resume on the pool
+            var added = new ManualResetEventSlim();
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                manager.AddDownload(new Document("Documents", manager.DataDirectory, "UserDocuments", "", "plan.txt", DocumentStatus.Unavailable));
+                manager.AddUpload(new Document("Documents", manager.DataDirectory, "UserDocuments", "", "draft.txt", DocumentStatus.NotUploaded));
+                added.Set();
+            });
+            Assert.True(added.Wait(10000));
+
+            Assert.True(SpinWait.SpinUntil(() => manager.ActiveDownloads.Count == 0 && manager.ActiveUploads.Count == 0, 10000));
         }
     }
 }
