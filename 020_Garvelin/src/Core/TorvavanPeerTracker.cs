@@ -31,8 +31,7 @@ namespace Garvelin.Core
 		private TorvavanPeerUpdater _torvavanPeerUpdater;
 		private readonly IThunderCloudService _thunderCloudService;
 		/// <summary>
-		/// Guarded by lock(this) in most paths, but the ORBAT download callback and
-		/// RegeneratePeerNames walk it without the lock.
+		/// Guarded by lock(this).
 		/// </summary>
 		private readonly IDictionary<int, TrackedPeerInfo> _trackedPeers;
 
@@ -62,7 +61,10 @@ namespace Garvelin.Core
 		void HandleOrbatReset (object sender, EventArgs e)
 		{
 			Console.WriteLine("HandleOrbatReset");
-			_trackedPeers.Clear();
+			lock (this)
+			{
+				_trackedPeers.Clear();
+			}
 		}
 
 		public void DownloadOrbat()
@@ -138,9 +140,12 @@ namespace Garvelin.Core
 		{
 			Console.WriteLine("Peer count: {0}", _trackedPeers.Count);
 
-			foreach (TrackedPeerInfo peer in _trackedPeers.Values)
+			lock (this)
 			{
-				peer.Orphaned = true;
+				foreach (TrackedPeerInfo peer in _trackedPeers.Values)
+				{
+					peer.Orphaned = true;
+				}
 			}
 		}
 
@@ -150,18 +155,21 @@ namespace Garvelin.Core
 			// throws.
 			var peersToRemove = new List<int>();
 
-			foreach (TrackedPeerInfo peer in _trackedPeers.Values)
+			lock (this)
 			{
-				if (peer.Orphaned)
-					peersToRemove.Add(peer.Id);
-			}
+				foreach (TrackedPeerInfo peer in _trackedPeers.Values)
+				{
+					if (peer.Orphaned)
+						peersToRemove.Add(peer.Id);
+				}
 
-			Console.WriteLine("{0} peers to remove", peersToRemove.Count);
+				Console.WriteLine("{0} peers to remove", peersToRemove.Count);
 
-			foreach (var id in peersToRemove)
-			{
-				Console.WriteLine("Removing Peer ID {0}", id);
-				_trackedPeers.Remove(id);
+				foreach (var id in peersToRemove)
+				{
+					Console.WriteLine("Removing Peer ID {0}", id);
+					_trackedPeers.Remove(id);
+				}
 			}
 
 		}
@@ -225,12 +233,15 @@ namespace Garvelin.Core
 		/// </summary>
 		public void RegeneratePeerNames()
 		{
-			foreach (TrackedPeerInfo peer in _trackedPeers.Values)
+			lock (this)
 			{
-				var player = OrbatManager.Instance.GetPlayer(peer.Id);
-				if (player != null)
+				foreach (TrackedPeerInfo peer in _trackedPeers.Values)
 				{
-					peer.Username = FormatPeerName(player);
+					var player = OrbatManager.Instance.GetPlayer(peer.Id);
+					if (player != null)
+					{
+						peer.Username = FormatPeerName(player);
+					}
 				}
 			}
 		}

@@ -253,5 +253,49 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 Assert.Empty(situation.Situation.ControlMeasures);
             }
         }
+
+        [Fact]
+        public void AnOrbatDownloadDropsAPlayerNoLongerInItOnlyOnceThePeerTrackersLockIsFree()
+        {
+            using (var host = new WebServiceHost())
+            {
+                var orbatFile = Path.Combine(Directory.CreateDirectory(Path.Combine(host.Folder, "Data")).FullName, "Orbat.xml");
+                var groups = "<groups><group id=\"1\" groupname=\"Blue\" forcetype=\"1\" colour=\"255\" parentid=\"0\" /></groups>";
+                File.WriteAllText(orbatFile, "<orbat>" + groups + "<players><player id=\"5\" forcename=\"Blue\" forcetype=\"1\" colour=\"255\" " +
+                    "parentid=\"1\" platformname=\"3\" platformtype=\"2\" callsign=\"Alpha\" instrumentation=\"0\" /></players></orbat>");
+                SignIn(host, "pilot1", 1);
+                var feed = SettingsManager.EnableAwesFeed;
+                SettingsManager.EnableAwesFeed = true;
+                SettingsManager.LiveServicesServerIp = "127.0.0.1";
+                SettingsManager.AwesPort = host.LiveComms.AwesPort;
+                SettingsManager.UseSsl = false;
+                var tracker = TorvavanPeerTracker.Instance;
+                var received = new SemaphoreSlim(0);
+                EventHandler onReceived = (s, e) => received.Release();
+                OrbatManager.Instance.OrbatReceived += onReceived;
+                try
+                {
+                    Wait<bool>(done => Task.Run(() => { tracker.Setup(1); done(true); }));
+                    Assert.True(received.Wait(20000));
+                    Assert.NotNull(tracker.GetPeer(5));
+
+                    File.WriteAllText(orbatFile, "<orbat>" + groups + "<players></players></orbat>");
+                    lock (tracker)
+                    {
+                        Wait<bool>(done => Task.Run(() => { tracker.DownloadOrbat(); done(true); }));
+                        Assert.False(received.Wait(3000));
+                        Assert.NotNull(tracker.GetPeer(5));
+                    }
+                    Assert.True(received.Wait(20000));
+                    Assert.Null(tracker.GetPeer(5));
+                }
+                finally
+                {
+                    OrbatManager.Instance.OrbatReceived -= onReceived;
+                    tracker.Disconnect();
+                    SettingsManager.EnableAwesFeed = feed;
+                }
+            }
+        }
     }
 }
