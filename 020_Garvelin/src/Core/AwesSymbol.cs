@@ -135,7 +135,7 @@ namespace Garvelin.Core
 
         /// <summary>
         /// Reads a comma-separated file, skipping the header row; column 5 maps to column 1, and
-        /// column 4 names column 1's id.
+        /// column 4 names column 5's id.
         /// </summary>
         public void LoadLookup(string file)
         {
@@ -159,9 +159,9 @@ namespace Garvelin.Core
                             }
                             // Skips empty names and a repeated header text.
                             if (sl[4].Length > 0 && sl[4] != "Platform name" &&
-                                !_platformNameLookup.ContainsKey(pid))
+                                !_platformNameLookup.ContainsKey(mid))
                             {
-                                _platformNameLookup.Add(pid, sl[4]);
+                                _platformNameLookup.Add(mid, sl[4]);
                             }
                         }
                     }

@@ -169,10 +169,9 @@ namespace Garvelin.Core
 								_lookup.Add(platformId, symbolId);
 							}
 
-							if ((fields[4].Length > 0) && (fields[4] != "Platform name") && (!_platformNameLookup.ContainsKey(symbolId)))
+							if ((fields[4].Length > 0) && (fields[4] != "Platform name") && (!_platformNameLookup.ContainsKey(platformId)))
 							{
-								// The name is keyed by symbol id, not platform id.
-								_platformNameLookup.Add(symbolId, fields[4]);
+								_platformNameLookup.Add(platformId, fields[4]);
 							}
 						}
 					}

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Garvelin.Core;
@@ -79,6 +80,22 @@ namespace Garvelin.MissionControl.Tests.Core
             OrbatManager.Instance.GetGroup(platoonId).FilterState = TriState.True;
 
             Assert.Equal(TriState.True, OrbatManager.Instance.GetGroup(companyId).FilterState);
+        }
+
+        [Fact]
+        public void ThePlatformLookupNamesEachPlatformThatSharesASymbol()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllLines(file, new[] { "Code,Symbol,Kind,Role,Platform name,Platform", "V,12,Land,Recce,Jackal,301", "V,12,Land,Recce,Foxhound,302" });
+            var awes = new AwesSymbolLibrary();
+            var torvavan = new TorvavanSymbolLibrary();
+            awes.LoadLookup(file);
+            torvavan.LoadLookup(file);
+            File.Delete(file);
+
+            Assert.Equal("Foxhound", awes.GetPlatformName(302));
+            Assert.Equal("Foxhound", torvavan.GetPlatformName(302));
+            Assert.Equal("Jackal", torvavan.GetPlatformName(301));
         }
     }
 }
