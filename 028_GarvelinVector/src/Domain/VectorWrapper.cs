@@ -121,8 +121,9 @@ namespace Garvelin.Vector.Domain
 
         public bool Contains( [NotNull] Location point)
         {
-            // No projection is applied here. X and Y are only cast to float before the test.
-            return Contains(new PointF((float)point.X, (float)point.Y));
+            // The location is projected as the points are, then tested against them.
+            var projected = SphericalMercator.LatLonToProjection(point.Latitude, point.Longitude, true);
+            return Contains(new PointF((float)projected.X, (float)projected.Y));
         }
 
         public EntityCompilationData GetCompilationData()

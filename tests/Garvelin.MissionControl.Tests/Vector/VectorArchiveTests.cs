@@ -53,6 +53,28 @@ namespace Garvelin.MissionControl.Tests.Vector
         }
 
         [Fact]
+        public void AReadBackAreaContainsALocationInsideItAndNotOneOutside()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            var io = new StructEntityReader<VectorShape>(new EnumWrapper(typeof(VectorShape.VectorDataType), false));
+            string archivePath;
+            using (var builder = new VectorArchiveBuilder<VectorShape>(dir, io))
+            {
+                archivePath = builder.OutputPath;
+                builder.AddShape(Shape("Oxford", VectorShape.VectorDataType.BigTown), new List<Location>
+                    { new Location(51.7, -1.3, 0), new Location(51.8, -1.3, 0), new Location(51.8, -1.2, 0), new Location(51.7, -1.2, 0), new Location(51.7, -1.3, 0) });
+            }
+
+            using (var reader = new VectorArchiveReader<VectorShape>(io, archivePath, Path.Combine(dir, "VectorShape"), false))
+            {
+                var area = reader.GetWrappedShape(0);
+                Assert.True(area.Contains(new Location(51.75, -1.25, 0)));
+                Assert.False(area.Contains(new Location(52.5, -1.25, 0)));
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void SimplificationDropsPointsOnTheLineAndKeepsTheEndPoints()
         {
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
