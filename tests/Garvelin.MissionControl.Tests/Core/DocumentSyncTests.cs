@@ -119,6 +119,7 @@ namespace Garvelin.MissionControl.Tests.Core
             Assert.True(added.Wait(10000));
 
             Assert.True(SpinWait.SpinUntil(() => manager.ActiveDownloads.Count == 0 && manager.ActiveUploads.Count == 0, 10000));
+            File.Delete(Path.Combine(documents, "draft.txt"));
         }
     }
 }
