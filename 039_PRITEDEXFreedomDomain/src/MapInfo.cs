@@ -76,9 +76,9 @@ namespace PRITEDEX.Freedom.Domain
 		public MapSeries ToMapSeries()
 		{
             MapGroupList groupList = new MapGroupList(Id);
-            groupList.Sort((g1, g2) => g1.PixelWidthInMetres.CompareTo(g2.PixelWidthInMetres));
 
   			Groups.CopyCollectionToCollection(groupList, mgi => mgi.ToMapGroup(Id));
+            groupList.Sort((g1, g2) => g1.PixelWidthInMetres.CompareTo(g2.PixelWidthInMetres));
 
 			// Projection must be set or this throws. Expiry is placed 100 years ahead, Code
 			// doubles as the description and the scale is empty.

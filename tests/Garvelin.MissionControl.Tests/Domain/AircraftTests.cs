@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Garvelin.Components.Common;
 using PRITEDEX.Freedom.Domain;
 using Garvelin.MissionControl.Tests.Settings;
@@ -44,6 +45,26 @@ namespace Garvelin.MissionControl.Tests.Domain
             Assert.Equal(76000f, moment, 1);
             Assert.Equal(720f, weight.Kgs, 3);
             Assert.Equal(105.56f, new Distance(moment / weight.Kgs, DistanceUnit.Centimetres).GetValue(DistanceUnit.Centimetres), 2);
+        }
+
+        [Fact]
+        public void AChartSeriesReadWithItsGroupsOutOfOrderListsItsZoomLevelsByPixelWidth()
+        {
+            var info = new MapInfo
+            {
+                Code = "TST-Zooms-Ed1",
+                Projection = new MapProjectionInfo { Code = "SMC", ProjectionType = SphericalMercator.PROJECTION_TYPE },
+                Groups = new List<MapGroupInfo>
+                {
+                    new MapGroupInfo { Id = 1, PixelHeightInMetres = 40, PixelWidthInMetres = 40, ZoomLevel = 8 },
+                    new MapGroupInfo { Id = 2, PixelHeightInMetres = 10, PixelWidthInMetres = 10, ZoomLevel = 10 },
+                    new MapGroupInfo { Id = 3, PixelHeightInMetres = 20, PixelWidthInMetres = 20, ZoomLevel = 9 }
+                }
+            };
+
+            var series = info.ToMapSeries();
+
+            Assert.Equal(new[] { 10, 9, 8 }, series.ZoomLevels.Select(g => g.ZoomLevel));
         }
     }
 }
