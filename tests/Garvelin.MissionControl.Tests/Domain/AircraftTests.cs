@@ -66,5 +66,14 @@ namespace Garvelin.MissionControl.Tests.Domain
 
             Assert.Equal(new[] { 10, 9, 8 }, series.ZoomLevels.Select(g => g.ZoomLevel));
         }
+
+        [Fact]
+        public void TheGeoidHeightAtEightySouthAndOneHundredAndSeventyEastIsMinusFiftyTwoMetresLikeItsNeighbours()
+        {
+            // rows run from 90 north down to 90 south and columns from 180 west, ten degrees apart
+            var geoid = new WGS84();
+
+            Assert.Equal(-52, geoid.GetValue(17, 35));
+        }
     }
 }
