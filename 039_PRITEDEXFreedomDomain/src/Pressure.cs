@@ -133,8 +133,8 @@ namespace PRITEDEX.Freedom.Domain
 		{
 			// Inverse of FromAltitude, using slightly different constants, so a round trip is not
 			// exact; the result is narrowed to float. Example: 696.8 mb against 1013.25 gives
-			// about 10000, and equal pressures give 0.
-			return new Distance((float)((Math.Pow( (double)10.0,(Math.Log10((MilliBar/pressureSeaLevel.MilliBar))/5.2558797))-1)/ (-6.8755856 * (.0001 / 100))), DistanceUnit.Metres);
+			// about 10000 ft, and equal pressures give 0.
+			return new Distance((float)((Math.Pow( (double)10.0,(Math.Log10((MilliBar/pressureSeaLevel.MilliBar))/5.2558797))-1)/ (-6.8755856 * (.0001 / 100))), DistanceUnit.Feet);
 		}
 
 		public Distance ToAltitude()
