@@ -127,7 +127,8 @@ namespace PRITEDEX.Freedom.DataAccess.Charts
         {
             get
             {
-                // Keys come out zoom by zoom, x outer and y inner.
+                // Keys come out zoom by zoom, y outer and x inner: the row-major order of the
+                // indices.
                 OsmIndex[] indices = new OsmIndex[KeyCount];
                 int currKey = 0;
                 for (int zoomIndex = 0; zoomIndex < _zoomExtents.Length; zoomIndex++)
@@ -135,9 +136,9 @@ namespace PRITEDEX.Freedom.DataAccess.Charts
                     ZoomExtent ze = _zoomExtents[zoomIndex];
                     if (ze.IsValid)
                     {
-                        for (int x = ze.FirstX; x <= ze.LastX; x++)
+                        for (int y = ze.FirstY; y <= ze.LastY; y++)
                         {
-                            for (int y = ze.FirstY; y <= ze.LastY; y++)
+                            for (int x = ze.FirstX; x <= ze.LastX; x++)
                             {
                                 indices[currKey++] = new OsmIndex(ze.ZoomLevel, x, y);
                             }

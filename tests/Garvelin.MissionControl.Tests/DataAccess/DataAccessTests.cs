@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Garvelin.Components.Common;
 using Garvelin.IO;
+using Garvelin.Security.ArchiveReader;
 using Garvelin.Vector.Compilation;
 using Garvelin.Vector.Domain;
 using Garvelin.Vector.Internal;
@@ -224,6 +225,21 @@ namespace Garvelin.MissionControl.Tests.DataAccess
 
             Assert.Equal(new long[] { 1, 2, 3 }, tiles.Select(t => t.Index).OrderBy(i => i));
             Assert.All(tiles, t => Assert.Equal(Path.Combine(root, "TST.abxa"), t.Filename));
+        }
+
+        [Fact]
+        public void AChartArchiveBuiltInTheOrderOfItsKeysReadsEachTileBackUnderItsOwnKey()
+        {
+            // two by two tiles at zoom 8, each holding its own column and row
+            var keys = new ChartArchiveKeyProvider();
+            keys.SetupZoomExtents(new List<ZoomExtent> { new ZoomExtent(8, 126, 84, 127, 85) });
+            var path = Path.Combine(_stores.Folder, "keys.abxa");
+            using (var archive = SecuredArchiveFactory.CreateKeyedArchive(path, keys))
+                foreach (var key in keys.UnorderedKeys)
+                    archive.AddBytes(key, new[] { (byte)key.X, (byte)key.Y });
+
+            using (var archive = SecuredArchiveFactory.OpenKeyedArchive(path, new ChartArchiveKeyProvider()))
+                Assert.Equal(new byte[] { 127, 84 }, archive.GetStream(new OsmIndex(8, 127, 84)).GetBytes());
         }
 
         [Fact]
