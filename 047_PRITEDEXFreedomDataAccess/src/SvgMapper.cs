@@ -242,7 +242,7 @@ namespace PRITEDEX.Freedom.DataAccess
                                         offset.Y -= float.Parse(reader.Value.Trim(new char[] { 'p', 'x' })) / 2.0f;
                                         break;
 
-                                    case "_path": // This is where the real data is
+                                    case "path": // This is where the real data is
                                         if (!reader.MoveToAttribute("d")) break;
 
                                         // Paths can hold multiple shapes (separated by Z)

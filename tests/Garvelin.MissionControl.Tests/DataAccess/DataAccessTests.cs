@@ -243,6 +243,29 @@ namespace Garvelin.MissionControl.Tests.DataAccess
         }
 
         [Fact]
+        public void TheShapesOfAnSvgImageIncludeItsPaths()
+        {
+            var shape = Assert.Single(SvgShapes("<path d=\"M0 0 L10 0 L10 10 Z\" fill=\"red\" />"));
+            Assert.Equal(new[] { new PointF(-10, -10), new PointF(0, -10), new PointF(0, 0) }, shape.Points);
+        }
+
+        /// <summary>The shapes SvgMapper reads from a 20 by 20 image in the images folder holding the given elements.</summary>
+        private IList<ISvgShape> SvgShapes(string elements)
+        {
+            var images = SystemSettings.Current.ImageDirectory;
+            SystemSettings.Current.ImageDirectory = Directory.CreateDirectory(Path.Combine(_stores.Folder, "Images")).FullName;
+            try
+            {
+                File.WriteAllText(Path.Combine(SystemSettings.Current.ImageDirectory, "shape.svg"), "<svg width=\"20\" height=\"20\">" + elements + "</svg>");
+                return SvgMapper.Instance.GetShapes("shape");
+            }
+            finally
+            {
+                SystemSettings.Current.ImageDirectory = images;
+            }
+        }
+
+        [Fact]
         public void TerrainProfileHoldsItsEndPointAlsoOnTheTilesEastEdge()
         {
             // a 2 x 2 elevation tile from 52N 2W, a degree a pixel: rows 100 200 and 300 900
