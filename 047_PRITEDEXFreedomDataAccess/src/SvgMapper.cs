@@ -488,7 +488,7 @@ namespace PRITEDEX.Freedom.DataAccess
 
                         case 'V':
                         case 'v':
-                            points.HLineTo(
+                            points.VLineTo(
                                 Convert.ToSingle(dataValues[valIndex++]),
                                 code == 'v'
                             );

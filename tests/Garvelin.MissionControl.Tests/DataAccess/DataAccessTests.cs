@@ -249,6 +249,13 @@ namespace Garvelin.MissionControl.Tests.DataAccess
             Assert.Equal(new[] { new PointF(-10, -10), new PointF(0, -10), new PointF(0, 0) }, shape.Points);
         }
 
+        [Fact]
+        public void AVerticalLineInAnSvgPathMovesDownNotAcross()
+        {
+            var shape = Assert.Single(SvgShapes("<path d=\"M0 0 V10 L10 10 Z\" fill=\"red\" />"));
+            Assert.Equal(new[] { new PointF(-10, -10), new PointF(-10, 0), new PointF(0, 0) }, shape.Points);
+        }
+
         /// <summary>The shapes SvgMapper reads from a 20 by 20 image in the images folder holding the given elements.</summary>
         private IList<ISvgShape> SvgShapes(string elements)
         {
