@@ -683,9 +683,9 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
             StringBuilder activeGroupCodes = new StringBuilder();
             for (int i = 0; i < folders.Length; i++)
             {
-                // Folder names are quoted and have single quotes doubled, for example O'Hare
-                // becomes 'O''Hare'.
-                activeGroupCodes.Append("'" + Path.GetFileName(folders[i]).Replace("'", "''") + "'");
+                // Each folder name, the code of an installed chart series, goes in as a parameter:
+                // @code0, @code1, ...
+                activeGroupCodes.Append("@code" + i);
 
                 activeGroupCodes.Append(',');
             }
@@ -693,20 +693,29 @@ namespace PRITEDEX.Freedom.DataAccess.Mappers
             {
                 activeGroupCodes.Length--;
             }
-            // The format string has no placeholders, so activeGroupCodes is not used. Both tables
-            // are emptied in full.
-            string query = string.Format(" DELETE FROM MAP;\r\n                                                        DELETE FROM MAP_GROUP_MAP;", activeGroupCodes);
+            // The links of the groups of every series without a folder go, then the tiles that no
+            // group links to any more; tiles of installed series stay.
+            string query = string.Format(" DELETE FROM MAP_GROUP_MAP WHERE MGM_MPG_GROUP_ID IN (SELECT MPG_GROUP_ID FROM MAP_GROUP JOIN MAP_SERIES ON MPG_MPS_ID = MPS_ID WHERE MPS_CODE NOT IN ({0}));\r\n                                                        {1}", activeGroupCodes, Queries.DELETE_UNUSED_TILES);
 
             Logging.Instance.LogInformation(query);
 
             // A null path targets the system database. Otherwise the given database file is used.
+            GarvelinDataCommand command;
             if (generalDatabasePath == null)
             {
-                DatabaseConnector.ExecuteNonQuery(DataType.System, query, false);
+                command = DatabaseConnector.CreateCommand(DataType.System, query, true);
             }
             else
             {
-                DatabaseConnector.ExecuteNonQuery(generalDatabasePath, query, true, false);
+                command = DatabaseConnector.CreateCommand(generalDatabasePath, query, true, false);
+            }
+            using (command)
+            {
+                for (int i = 0; i < folders.Length; i++)
+                {
+                    command.AddParameter("@code" + i, Path.GetFileName(folders[i]));
+                }
+                command.ExecuteNonQuery();
             }
             ClearTileCache();
         }

@@ -228,6 +228,21 @@ namespace Garvelin.MissionControl.Tests.DataAccess
         }
 
         [Fact]
+        public void DeletingUnusedMapTilesKeepsTheTilesOfTheSeriesWhoseChartFolderIsInstalled()
+        {
+            Directory.CreateDirectory(Path.Combine(SystemSettings.Current.ChartsDirectory, "TST-Kept"));
+            DataStoreFixture.Execute(DataType.System, "INSERT INTO MAP_SERIES VALUES (71, 'TST-Kept'), (72, 'TST-Gone')");
+            DataStoreFixture.Execute(DataType.System, "INSERT INTO MAP_GROUP (MPG_GROUP_ID, MPG_MPS_ID) VALUES (81, 71), (82, 72)");
+            DataStoreFixture.Execute(DataType.System, "INSERT INTO MAP (MAP_Map_Id, MAP_File_Path) VALUES (91, 'TST-Kept\\1.bmp'), (92, 'TST-Gone\\1.bmp')");
+            DataStoreFixture.Execute(DataType.System, "INSERT INTO MAP_GROUP_MAP VALUES (81, 91), (82, 92)");
+
+            TileMapper.DeleteUnusedMapTiles(null);
+
+            Assert.Equal("91", DatabaseConnector.ExecuteScalar(DataType.System, "SELECT group_concat(MAP_Map_Id) FROM MAP WHERE MAP_Map_Id IN (91, 92)", false));
+            Assert.Equal("81", DatabaseConnector.ExecuteScalar(DataType.System, "SELECT group_concat(MGM_MPG_GROUP_ID) FROM MAP_GROUP_MAP WHERE MGM_MAP_ID IN (91, 92)", false));
+        }
+
+        [Fact]
         public void AChartArchiveBuiltInTheOrderOfItsKeysReadsEachTileBackUnderItsOwnKey()
         {
             // two by two tiles at zoom 8, each holding its own column and row
