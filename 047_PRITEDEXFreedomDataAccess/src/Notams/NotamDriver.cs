@@ -142,7 +142,7 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
             [FieldOffset(84)]
             private readonly RectangleF shapeExtent;
             [FieldOffset(100)]
-            private readonly int _unused;
+            private readonly int centreIcon;
 
             public NotamMeta(NotamDefinition entity)
             {
@@ -167,8 +167,9 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
                 radius = entity.Radius;
                 pointsIndex = entity.PointsIndex;
                 shapeExtent = entity.ShapeExtent;
-                // Kept zero so the trailing four bytes are always the same.
-                _unused = 0;
+                // The icon is stored one up, so the zero that records without one hold reads back as
+                // no icon.
+                centreIcon = entity.CentreIcon.HasValue ? (int)entity.CentreIcon.Value + 1 : 0;
             }
 
             public NotamDefinition ToNotamDefinition(string nof, string notamId, string fir, string code, string location, string description)
@@ -199,6 +200,7 @@ namespace PRITEDEX.Freedom.DataAccess.Notams
                 def.Year = year;
                 def.PointsIndex = pointsIndex;
                 def.ShapeExtent = shapeExtent;
+                def.CentreIcon = centreIcon == 0 ? null : (NotamCentreIcon?)(centreIcon - 1);
 
                 return def;
             }

@@ -182,6 +182,16 @@ namespace Garvelin.MissionControl.Tests.DataAccess
             Assert.Equal(new[] { "A1/24" }, shown.Select(n => n.WrappedEntity.NotamId));
         }
 
+        [Fact]
+        public void ANotamsCentreIconIsReadBackAsItWasWritten()
+        {
+            var driver = new NotamDriver();
+            var notam = new NotamDefinition { NOF = "EGGN", NotamId = "A9/24", FIR = "EGTT", Code = "WPLW", Location = "EGTK", Description = "PJE",
+                CentreIcon = NotamCentreIcon.Parachute };
+
+            Assert.Equal(NotamCentreIcon.Parachute, driver.ReadInEntity(driver.WriteOutEntity(notam)).CentreIcon);
+        }
+
         private static void InsertNotam(int id, string code, string text, DateTime from)
         {
             DataStoreFixture.Execute(DataType.General, "INSERT INTO NOTAM (NTM_ID, NTM_NOF, NTM_SERIES, NTM_NUMBER, NTM_YEAR, NTM_TYPE, NTM_FIR, " +
