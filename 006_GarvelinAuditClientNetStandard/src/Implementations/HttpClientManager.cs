@@ -111,14 +111,14 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
             var lowerUrl = _auditClientOptions.ProxyUrl?.ToLowerInvariant() ?? string.Empty;
             var proxy = CreateProxy(lowerUrl);
             // An empty WebProxy has no Address, so "" and "none" both end in no proxy being passed
-            // to the builder.
-            var hasProxy = !string.IsNullOrEmpty(proxy?.Address?.AbsoluteUri);
+            // to the builder; the system proxy of "auto" is passed as it is.
+            var hasProxy = proxy is WebProxy webProxy ? !string.IsNullOrEmpty(webProxy.Address?.AbsoluteUri) : proxy != null;
             return _auditClientOptions.HttpClientBuilder!.Build(hasProxy ? proxy : null);
         }
 
-        private WebProxy? CreateProxy(string proxyUrl)
+        private IWebProxy? CreateProxy(string proxyUrl)
         {
-            WebProxy? proxy = null;
+            IWebProxy? proxy = null;
             try
             {
                 switch (proxyUrl)
@@ -127,9 +127,9 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
                         proxy = new WebProxy();
                         break;
                     case "auto":
-                        // The system proxy is often not a WebProxy, in which case this yields null
-                        // and no proxy is used.
-                        proxy = WebRequest.GetSystemWebProxy() as WebProxy;
+                        // The system proxy is often not a WebProxy; it is used through IWebProxy,
+                        // which picks the proxy (or none) for each address.
+                        proxy = WebRequest.GetSystemWebProxy();
                         break;
                     default:
                     {
@@ -148,7 +148,7 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
             }
 
             if (proxy != null)
-                _auditClientOptions.LogInformation($"GetAuthenticationToken.Proxy: {proxy.Address?.AbsoluteUri}");
+                _auditClientOptions.LogInformation($"GetAuthenticationToken.Proxy: {(proxy as WebProxy)?.Address?.AbsoluteUri}");
             return proxy;
         }
 
