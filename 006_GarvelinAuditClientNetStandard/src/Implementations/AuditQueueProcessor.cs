@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Garvelin.Audit.Client.NetStandard.State;
+using Garvelin.Audit.Contracts.Models;
 
 namespace Garvelin.Audit.Client.NetStandard.Implementations
 {
@@ -145,9 +147,9 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
             var trySendEntryResult = await _requestProcessor.TrySendEntryRequest(auditEntry!);
             if (trySendEntryResult == RequestSendResult.ServerUnavailable)
             {
-                // Re-enqueue takes the permit just released by the dequeue, so it does not block
-                // on the limit.
-                _queue.EnqueueAddAuditEntry(auditEntry!);
+                // Put back as a load is, without waiting for a permit: a producer blocked on the
+                // full queue may have taken the one the dequeue released.
+                _queue.LoadFromState(new AuditQueueState(new List<CreateAuditEntryRequest> { auditEntry! }, null));
                 return RequestSendResult.ServerUnavailable;
             }
             
@@ -159,7 +161,7 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
 
             if (trySendEntryResult == RequestSendResult.UnknownError)
             {
-                _queue.EnqueueAddAuditEntry(auditEntry!);
+                _queue.LoadFromState(new AuditQueueState(new List<CreateAuditEntryRequest> { auditEntry! }, null));
                 return RequestSendResult.UnknownError;
             }
 
@@ -174,13 +176,13 @@ namespace Garvelin.Audit.Client.NetStandard.Implementations
             switch (trySendEventResult)
             {
                 case RequestSendResult.ServerUnavailable:
-                    _queue.EnqueueAddAuditEvent(auditEvent!);
+                    _queue.LoadFromState(new AuditQueueState(null, new List<CreateAuditEventRequest> { auditEvent! }));
                     break;
                 case RequestSendResult.InvalidRequest:
                     _queue.AddUnprocessableEvent(auditEvent!);
                     break;
                 case RequestSendResult.UnknownError:
-                    _queue.EnqueueAddAuditEvent(auditEvent!);
+                    _queue.LoadFromState(new AuditQueueState(null, new List<CreateAuditEventRequest> { auditEvent! }));
                     break;
                 case RequestSendResult.Ok:
                     break;

@@ -94,5 +94,35 @@ namespace Garvelin.MissionControl.Tests.Audit
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void FullQueueWithAWaitingProducerKeepsEveryEntryAndStopsWhileTheServerRefusesIt()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "audit-" + Guid.NewGuid().ToString("N"));
+            using (var server = new LocalHttpServer(context => LocalHttpServer.Reply(context.Response, 503, "")))
+            {
+                var options = new AuditClientOptions
+                {
+                    AuditServerBaseAddress = server.Url + "api/audit",
+                    BaseAuditDirectory = dir,
+                    LogInformation = message => { },
+                    LogError = (ex, message) => { }
+                };
+
+                var client = AuditClientFactory.CreateAuditClient(options);
+                for (var i = 0; i < 10000; i++)
+                    client.EnqueueAuditEntryRequest(new CreateAuditEntryRequest { Value = "plans/route.pdf" });
+                var producer = Task.Run(() => client.EnqueueAuditEntryRequest(new CreateAuditEntryRequest { Value = "plans/route.pdf" }));
+                Thread.Sleep(200);
+                client.StartQueueProcessing();
+                Assert.True(producer.Wait(TimeSpan.FromSeconds(10)));
+                Thread.Sleep(1000);
+                var stop = Task.Run(() => client.StopQueueProcessing());
+
+                Assert.True(stop.Wait(TimeSpan.FromSeconds(10)));
+                Assert.Equal(10001, stop.Result.Entries.Count);
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }
