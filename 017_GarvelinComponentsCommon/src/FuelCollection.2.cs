@@ -9,9 +9,9 @@ namespace Garvelin.Components.Common {
 		{
 			string retVal = string.Empty;
 			foreach (var fuel in this) {
-				// Only fuel types with numeric values 0 to 3 are listed; others are left out of
-				// the text.
-				if (System.Convert.ToInt32(fuel.Type) <= 3) //Just use types 0,1,2,3
+				// Only the fuels below JetFuel (Avgas100LL, Avtur, Mogas) are listed; others are
+				// left out of the text.
+				if (System.Convert.ToInt32(fuel.Type) < (int)FuelType.JetFuel)
 				{
 					retVal = retVal + fuel.Type.ToString() + ", ";
 				}

@@ -11,9 +11,9 @@ namespace Garvelin.Components.Common
 
             foreach (var f in this)
             {
-                // Only types whose underlying value is 3 or less are listed. The rest are left out
-                // of the text.
-                if (Convert.ToInt32(f.Type) <= 3)
+                // Only the fuels below JetFuel (Avgas100LL, Avtur, Mogas) are listed. The rest are
+                // left out of the text.
+                if (Convert.ToInt32(f.Type) < (int)FuelType.JetFuel)
                 {
                     str += f.Type.ToString() + ", ";
                 }

@@ -28,6 +28,14 @@ namespace Garvelin.MissionControl.Tests.Common
         }
 
         [Fact]
+        public void FuelListNamesAvgasAndMogasButLeavesOutJetFuel()
+        {
+            var fuels = new FuelCollection { new Fuel(FuelType.Avgas100LL, false), new Fuel(FuelType.Mogas, false), new Fuel(FuelType.JetFuel, false) };
+
+            Assert.Equal("Avgas100LL, Mogas", fuels.ToString());
+        }
+
+        [Fact]
         public void BearingAndDistanceBetweenLocations()
         {
             var london = new Location(51.5074, -0.1278);
