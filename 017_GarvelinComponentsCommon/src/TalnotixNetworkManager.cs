@@ -100,8 +100,8 @@ namespace Garvelin.Components.Common
         }
         
         /// <summary>
-        /// Blocks until the request finishes, returning decoded text on 200, an empty string when
-        /// extras are filled, and null on any other outcome.
+        /// Blocks until the request finishes, returning decoded text on a success (2xx) reply, an
+        /// empty string when extras are filled, and null on any other outcome.
         /// </summary>
         public string SendRequest(string url,
             NameValueCollection requestParams = null, HttpMethod verb = null,
@@ -155,7 +155,7 @@ namespace Garvelin.Components.Common
                                 
                                 switch (response.StatusCode)
                                 {
-                                    case HttpStatusCode.OK:
+                                    case HttpStatusCode _ when response.IsSuccessStatusCode:
                                         var bytes = await response.Content.ReadAsByteArrayAsync();
                                         var enc = GetEncoding(response);
                                         if (extras == null)
@@ -201,8 +201,8 @@ namespace Garvelin.Components.Common
                                         break;
                                 }
                                 
-                                // Any status other than 200, including 401 without a getter,
-                                // counts as a failed attempt and is retried until maxTries.
+                                // Any status other than a success, including 401 without a
+                                // getter, counts as a failed attempt and is retried until maxTries.
                                 if (count > 0)
                                 {
                                     _actx.Warn($"bad response, try: {count}, status: {response.StatusCode}, url: {url}", Tag);

@@ -88,6 +88,24 @@ namespace Garvelin.MissionControl.Tests.Microservice
         }
 
         [Fact]
+        public void ASendRequestTheServerAnswersWithCreatedIsSentOnceAndReturnsTheReply()
+        {
+            var posts = 0;
+            using (var server = new LocalHttpServer(context =>
+            {
+                Interlocked.Increment(ref posts);
+                LocalHttpServer.Reply(context.Response, 201, "{\"id\":\"42\"}");
+            }))
+            {
+                var body = new TalnotixNetworkManager(new TalnotixCoreContext()).SendRequest(server.Url + "assets", null, HttpMethod.Post,
+                    bodyText: "{\"name\":\"Alpha\"}");
+
+                Assert.Equal("{\"id\":\"42\"}", body);
+                Assert.Equal(1, posts);
+            }
+        }
+
+        [Fact]
         public void ARequestBodyGoesOutWithTheContentTypeTheCallerGives()
         {
             string contentType = null;

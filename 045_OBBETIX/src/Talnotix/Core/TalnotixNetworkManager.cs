@@ -316,9 +316,8 @@ namespace Talnotix.Core
                                 {
                                     switch (response.StatusCode)
                                     {
-                                        case HttpStatusCode.OK:
-                                            // Only 200 counts as success here; other 2xx codes are
-                                            // treated as bad responses and retried.
+                                        case HttpStatusCode _ when response.IsSuccessStatusCode:
+                                            // Any success (2xx) reply is read and returned.
                                             var data = await response.Content.ReadAsByteArrayAsync();
                                             var enc = GetEncoding(response);
 
