@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 namespace Garvelin.Components.Common
 {
     /// <summary>
-    /// HTTP transport used by the network layer. Auth and cache settings are set separately from
-    /// each send.
+    /// HTTP transport used by the network layer. Auth is set on each request, the cache setting
+    /// once on the client.
     /// </summary>
     public interface ITalnotixHttpClient
     {
@@ -25,8 +25,9 @@ namespace Garvelin.Components.Common
         /// <summary>
         /// Process an Http Request using the auth holder
         /// </summary>
+        /// <param name="request">The Http Request to send the credentials with</param>
         /// <param name="auth">The auth holder with credentials or token</param>
-        void ProcessAuth(TalnotixAuthHolder auth);
+        void ProcessAuth(HttpRequestMessage request, TalnotixAuthHolder auth);
 
         /// <summary>
         /// Sets cache header.

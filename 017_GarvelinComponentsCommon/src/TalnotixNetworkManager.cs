@@ -133,19 +133,18 @@ namespace Garvelin.Components.Common
                         // A null client from a bad URL skips the loop entirely and returns null.
                         while (count > 0 && httpClient != null)
                         {
-                            if (auth != null)
-                            {
-                                // Credentials go on the shared host client's default headers, so
-                                // they apply to every request made through that client.
-                                httpClient.ProcessAuth(auth);
-                            }
-                            
                             try
                             {
                                 // timeoutMs of -1 means no cancellation; the token covers sending
                                 // and reading headers for this one attempt.
                                 using var ct = new CancellationTokenSource(timeoutMs);
                                 using var request = SetupRequestForDownload(url, requestParams, verb, paramsInBody, headers, bodyText);
+                                if (auth != null)
+                                {
+                                    // Credentials go on this request only: the host's client is
+                                    // shared by every caller of that host.
+                                    httpClient.ProcessAuth(request, auth);
+                                }
                                 
                                 // ResponseHeadersRead returns once headers arrive; the body is
                                 // then read in full below.
@@ -569,16 +568,15 @@ namespace Garvelin.Components.Common
                 var count = 1;
                 while (count>0)
                 {
-                    if (auth != null)
-                    {
-                        httpClient.ProcessAuth(auth);
-                    }
-
                     try
                     {
                         using (var ct = new CancellationTokenSource(timeoutMs))
                         {
                             using var request = CreateApiRequest(httpMethod, url, requestParams, headers, body);
+                            if (auth != null)
+                            {
+                                httpClient.ProcessAuth(request, auth);
+                            }
                             using var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, ct.Token);
 
                             var contentBytes = await response.Content.ReadAsByteArrayAsync();
@@ -713,11 +711,11 @@ namespace Garvelin.Components.Common
 
         private class RealHttpClient : HttpClient, ITalnotixHttpClient
         {
-            public void ProcessAuth(TalnotixAuthHolder auth)
+            public void ProcessAuth(HttpRequestMessage request, TalnotixAuthHolder auth)
             {
                 if (auth.Kind == TalnotixAuthKind.Bearer)
                 {
-                    DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", auth.BearerToken);
+                    request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", auth.BearerToken);
                     return;
                 }
 
@@ -727,7 +725,7 @@ namespace Garvelin.Components.Common
                     var creds64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(creds));
                     // The scheme is sent as "BASIC"; user and password are joined with a colon and
                     // Base64 encoded as UTF8.
-                    DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("BASIC", creds64);
+                    request.Headers.Authorization = new AuthenticationHeaderValue("BASIC", creds64);
                 }
             }
 

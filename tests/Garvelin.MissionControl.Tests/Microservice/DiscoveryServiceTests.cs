@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Net.Http;
@@ -102,6 +103,24 @@ namespace Garvelin.MissionControl.Tests.Microservice
 
                 Assert.Equal("{\"id\":\"42\"}", body);
                 Assert.Equal(1, posts);
+            }
+        }
+
+        [Fact]
+        public void ACallersTokenGoesOutOnItsOwnRequestOnlyNotOnALaterCallToTheSameHost()
+        {
+            var auths = new List<string>();
+            using (var server = new LocalHttpServer(context =>
+            {
+                auths.Add(context.Request.Headers["Authorization"]);
+                LocalHttpServer.Reply(context.Response, 200, "{}");
+            }))
+            {
+                var manager = new TalnotixNetworkManager(new TalnotixCoreContext());
+                manager.SendRequest(server.Url + "assets", authGetter: refresh => new TalnotixAuthHolder(TalnotixAuthKind.Bearer, "a1"));
+                manager.SendRequest(server.Url + "news");
+
+                Assert.Equal(new[] { "Bearer a1", null }, auths);
             }
         }
 

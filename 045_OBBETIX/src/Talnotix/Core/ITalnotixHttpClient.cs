@@ -11,7 +11,7 @@ namespace Talnotix.Core
 	{
 		Task<HttpResponseMessage> SendAsync( HttpRequestMessage request, HttpCompletionOption completionOption, CancellationToken cancellationToken );
 
-		void ProcessAuth( TalnotixAuthHolder auth );
+		void ProcessAuth( HttpRequestMessage request, TalnotixAuthHolder auth );
 
 		void SetCacheHeader( bool noCache );
 	}

@@ -103,15 +103,14 @@ namespace Talnotix.Core
         private class RealHttpClient : HttpClient, ITalnotixHttpClient
         {
             /// <summary>
-            /// Auth is set on the shared client's default headers, so it applies to every later
-            /// request to that host until replaced; an auth of any other kind leaves the previous
-            /// header in place.
+            /// Auth is set on the one request, not on the client shared by every caller of the
+            /// host; an auth of any other kind sends no Authorization header.
             /// </summary>
-            public void ProcessAuth(TalnotixAuthHolder auth)
+            public void ProcessAuth(HttpRequestMessage request, TalnotixAuthHolder auth)
             {
                 if (auth.Kind == TalnotixAuthKind.Bearer)
                 {
-                    DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", auth.BearerToken);
+                    request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", auth.BearerToken);
                 }
                 else if (auth.Kind == TalnotixAuthKind.Basic)
                 {
@@ -119,7 +118,7 @@ namespace Talnotix.Core
                     // "a:b" becomes "YTpi".
                     var plainTextBytes = System.Text.Encoding.UTF8.GetBytes($"{auth.BasicV1}:{auth.BasicV2}");
                     var base64 = Convert.ToBase64String(plainTextBytes);
-                    DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("BASIC", base64);
+                    request.Headers.Authorization = new AuthenticationHeaderValue("BASIC", base64);
                 }
             }
 
@@ -303,17 +302,17 @@ namespace Talnotix.Core
                         // the result stays null.
                         while (tryCount > 0 && httpClient != null)
                         {
-                            if (auth != null)
-                            {
-                                httpClient.ProcessAuth(auth);
-                            }
-
                             try
                             {
                                 using (var ct = new CancellationTokenSource(timeoutMs))
                                 using (var request = SetupRequestForDownload(url, requestParams, verb, paramsInBody, headers, bodyText))
-                                using (var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, ct.Token))
                                 {
+                                    if (auth != null)
+                                    {
+                                        httpClient.ProcessAuth(request, auth);
+                                    }
+
+                                    using var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, ct.Token);
                                     switch (response.StatusCode)
                                     {
                                         case HttpStatusCode _ when response.IsSuccessStatusCode:
@@ -597,17 +596,17 @@ namespace Talnotix.Core
                 int tryCount = 1;
                 while (tryCount > 0)
                 {
-                    if (auth != null)
-                    {
-                        httpClient.ProcessAuth(auth);
-                    }
-                    
                     try
                     {
                         using (var ct = new CancellationTokenSource(timeoutMs))
                         using (var request = CreateApiRequest(httpMethod, url, requestParams, headers, body))
-                        using (var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, ct.Token))
                         {
+                            if (auth != null)
+                            {
+                                httpClient.ProcessAuth(request, auth);
+                            }
+
+                            using var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, ct.Token);
                             // get the response
                             var reloaded = await response.Content.ReadAsByteArrayAsync();
                             var encoding = GetEncoding(response);
