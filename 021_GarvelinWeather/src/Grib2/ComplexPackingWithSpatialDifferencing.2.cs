@@ -97,7 +97,7 @@ namespace Garvelin.Weather.Grib2
             //            X1 and NB
             /////////////////////////////////////////////////////////////////
             int[] X1 = new int[NG];
-            int nb = _template.NumberOfBitsUsedForGroupWidths;
+            int nb = _template.BitDepth;
             _sw.WriteLine("DS nb=" + nb);
            
             bitPos = 0;
