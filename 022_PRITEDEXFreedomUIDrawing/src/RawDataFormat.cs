@@ -36,6 +36,7 @@ namespace PRITEDEX.Freedom.UI.Drawing
             if (pBytes != IntPtr.Zero)
             {
                 Marshal.Copy(pBytes, _bytes, 0, _count);
+                bmp.UnlockBits();
             }
         }
 

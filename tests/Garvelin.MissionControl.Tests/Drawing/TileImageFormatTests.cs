@@ -63,6 +63,19 @@ namespace Garvelin.MissionControl.Tests.Drawing
         }
 
         [Fact]
+        public void ABitmapReadIntoARawTileCanBeDrawnOnAndReadAgainAfterwards()
+        {
+            var type = typeof(ImageFormat).Assembly.GetType("PRITEDEX.Freedom.UI.Drawing.RawDataFormat");
+            using (var bitmap = Bitmap(TilePixels()))
+            {
+                Activator.CreateInstance(type, bitmap);
+                using (var graphics = System.Drawing.Graphics.FromImage(bitmap.ToManagedBitmap()))
+                    graphics.Clear(System.Drawing.Color.Black);
+                Assert.Equal(new short[Width * Height], Pixels(bitmap));
+            }
+        }
+
+        [Fact]
         public void BestFormatIsChosenForATileAndDecodesToTheSamePixels()
         {
             var pixels = TilePixels();
