@@ -99,6 +99,7 @@ namespace Garvelin.Vector.Compilation {
                 }
 
                 //write it to the shapeoutput stream..
+                long filePosition = shapesOutputStream.Position;
                 entityReader.WriteEntity(shapesOutputStream, shapes[(int)smallestShape.EntityId]);
 
                 var extent = smallestShape.Extent;
@@ -108,7 +109,6 @@ namespace Garvelin.Vector.Compilation {
                 smallestShape.Used = true;
 
                 ShapeData[i] = smallestShape;
-                long filePosition = shapesOutputStream.Position;
 
 
                 // A node holds the seed shape plus up to 63 more unused shapes, each chosen as the

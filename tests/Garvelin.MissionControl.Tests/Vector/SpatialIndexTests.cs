@@ -1,7 +1,12 @@
 using System.Collections.Generic;
 using System.IO;
+using Garvelin.Components.Common;
 using Garvelin.Vector;
+using Garvelin.Vector.Compilation;
+using Garvelin.Vector.Domain;
+using Garvelin.Vector.Internal;
 using Garvelin.Vector.Structure;
+using PRITEDEX.Freedom.Domain;
 using PRITEDEX.Freedom.Drawing;
 using Xunit;
 
@@ -51,6 +56,30 @@ namespace Garvelin.MissionControl.Tests.Vector
             stream.Position = 0;
 
             Assert.Equal(new[] { leaf.Extent }, Leaves(VectorNode.FromStream(stream), new RectangleF(105, 105, 0, 0)));
+        }
+
+        [Fact]
+        public void AnO2IndexedNodeStartsAtItsSmallestShapeInTheShapeStream()
+        {
+            var io = new StructEntityReader<VectorShape>(new EnumWrapper(typeof(VectorShape.VectorDataType), false));
+            var shapes = new List<VectorShape>
+            {
+                new VectorShape { Name = String128.GetString128("Thames") },
+                new VectorShape { Name = String128.GetString128("Oxford") },
+            };
+            var indexer = new RTreeNodeCreator<VectorShape>(RTreeNodeCreator<VectorShape>.RTTreeNodeCreatorType.O2SpatialIndex);
+            indexer.AddShape(new EntityCompilationData(0, new RectangleF(0, 0, 10, 10), 3));
+            indexer.AddShape(new EntityCompilationData(1, new RectangleF(2, 2, 1, 1), 2));
+            var index = new MemoryStream();
+            var shapeStream = new MemoryStream();
+            indexer.CreateNodeTree(index, shapes, shapeStream, io);
+            indexer.Dispose();
+            index.Position = 0;
+
+            var nodes = new List<VectorNode>();
+            VectorNode.FromStream(index).GetLeafNodes(nodes, new RectangleF(0, 0, 10, 10));
+            shapeStream.Position = nodes[0].FirstShapeFileIndex;
+            Assert.Equal("Oxford", io.ReadEntity(shapeStream).GetDescription());
         }
 
         private static List<RectangleF> Leaves(VectorNode root, RectangleF region)
