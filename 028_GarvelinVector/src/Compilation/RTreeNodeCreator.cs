@@ -103,7 +103,7 @@ namespace Garvelin.Vector.Compilation {
                 entityReader.WriteEntity(shapesOutputStream, shapes[(int)smallestShape.EntityId]);
 
                 var extent = smallestShape.Extent;
-                uint pointCount = 0;
+                uint pointCount = smallestShape.PointCount;
                 int count = 1;
 
                 smallestShape.Used = true;

@@ -82,6 +82,23 @@ namespace Garvelin.MissionControl.Tests.Vector
             Assert.Equal("Oxford", io.ReadEntity(shapeStream).GetDescription());
         }
 
+        [Fact]
+        public void AnO2IndexedNodeCountsThePointsOfItsSmallestShapeToo()
+        {
+            var io = new StructEntityReader<VectorShape>(new EnumWrapper(typeof(VectorShape.VectorDataType), false));
+            var shapes = new List<VectorShape> { new VectorShape { Name = String128.GetString128("Oxford") } };
+            var indexer = new RTreeNodeCreator<VectorShape>(RTreeNodeCreator<VectorShape>.RTTreeNodeCreatorType.O2SpatialIndex);
+            indexer.AddShape(new EntityCompilationData(0, new RectangleF(2, 2, 1, 1), 2));
+            var index = new MemoryStream();
+            indexer.CreateNodeTree(index, shapes, new MemoryStream(), io);
+            indexer.Dispose();
+            index.Position = 0;
+
+            var nodes = new List<VectorNode>();
+            VectorNode.FromStream(index).GetLeafNodes(nodes, new RectangleF(0, 0, 10, 10));
+            Assert.Equal(2U, Assert.Single(nodes).PointsOnTile);
+        }
+
         private static List<RectangleF> Leaves(VectorNode root, RectangleF region)
         {
             var nodes = new List<VectorNode>();
