@@ -30,6 +30,10 @@ namespace Garvelin.Components.Notification
         /// </summary>
         private bool _alreadyLoggedInitFailure = false;
         private bool _alreadyLoggedConnectFailure = false;
+        /// <summary>
+        /// Counts the retry loops TryConnect has started; only the latest one may go on.
+        /// </summary>
+        private int _connectLoop;
 
         /// <summary>
         /// A connectionWrapper can be passed in so a test double replaces the real SignalR
@@ -215,8 +219,8 @@ namespace Garvelin.Components.Notification
         }
 
         /// <summary>
-        /// Starts a background loop that retries StartAsync until connected, shut down or the
-        /// context terminates.
+        /// Starts a background loop that retries StartAsync until connected, shut down, a later
+        /// TryConnect starts another loop or the context terminates.
         /// </summary>
         private void TryConnect()
         {
@@ -225,9 +229,10 @@ namespace Garvelin.Components.Notification
                 return; // hold up, state has been changed since we asked to run this method
             }
 
+            var loop = ++_connectLoop;
             Task.Run(async () =>
             {
-                while ((_state == State.ACTIVE) && !_actx.IsTerminating)
+                while ((loop == _connectLoop) && (_state == State.ACTIVE) && !_actx.IsTerminating)
                 {
                     var delay = 0;
                     try
@@ -237,7 +242,7 @@ namespace Garvelin.Components.Notification
                             await _connectionWrapper.StartAsync();
                             lock (_stateLock)
                             {
-                                if (_state == State.ACTIVE)
+                                if ((loop == _connectLoop) && (_state == State.ACTIVE))
                                 {
                                     _actx.Info("Connect OK", Tag);
                                     ChangeState(State.CONNECTED);
@@ -271,7 +276,7 @@ namespace Garvelin.Components.Notification
                             delay = new Random().Next(2, 5) * 1000;
                         }
                         // Delay over 2-5 seconds to avoid a potential burst.
-                        Task.Delay(delay).Wait();
+                        await Task.Delay(delay);
                     }
                 }
             });

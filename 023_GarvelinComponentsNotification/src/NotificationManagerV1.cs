@@ -36,6 +36,11 @@ namespace Garvelin.Components.Notification
         bool _alreadyLoggedInitFailure;
         bool _alreadyLoggedConnectFailure;
 
+        /// <summary>
+        /// Counts the retry loops TryConnect has started; only the latest one may go on.
+        /// </summary>
+        int _connectLoop;
+
         public string Tag { get; }
         public bool DebugModule { get; set; }
 
@@ -264,8 +269,8 @@ namespace Garvelin.Components.Notification
         }
 
         /// <summary>
-        /// Starts one retry loop. It ends when a start succeeds (Ready), state changes, or the
-        /// app is Deactivated.
+        /// Starts one retry loop. It ends when a start succeeds (Ready), state changes, a later
+        /// TryConnect starts another loop, or the app is Deactivated.
         /// </summary>
         private void TryConnect()
         {
@@ -274,9 +279,10 @@ namespace Garvelin.Components.Notification
                 return;
             }
 
+            int loop = ++_connectLoop;
             _taskLauncherService.LaunchTask(async () =>
             {
-                while (_state == State.Connecting && _appLifecycle.CurrentState != AppLifecycleState.Deactivated)
+                while (loop == _connectLoop && _state == State.Connecting && _appLifecycle.CurrentState != AppLifecycleState.Deactivated)
                 {
                     int delay = 0;
                     try
@@ -289,7 +295,7 @@ namespace Garvelin.Components.Notification
                             await _connectionWrapper.StartAsync(cts.Token);
                             lock (_stateLock)
                             {
-                                if (_state == State.Connecting)
+                                if (loop == _connectLoop && _state == State.Connecting)
                                 {
                                     _actx.Info("Connect OK", Tag);
                                     ChangeState(State.Ready);
@@ -328,7 +334,7 @@ namespace Garvelin.Components.Notification
                             delay = new Random().Next(2, 5) * 1000;
                         }
 
-                        Task.Delay(delay).Wait();
+                        await Task.Delay(delay);
                     }
                 }
             });

@@ -40,7 +40,8 @@ namespace Garvelin.MissionControl.Tests.Notification
 
             public Task StartAsync() => Task.CompletedTask;
             public Task Start = Task.CompletedTask;
-            public Task StartAsync(CancellationToken token) => Start;
+            public int Starts;
+            public Task StartAsync(CancellationToken token) { Interlocked.Increment(ref Starts); return Start; }
             public Task StopAsync() => Task.CompletedTask;
         }
 
@@ -107,6 +108,28 @@ namespace Garvelin.MissionControl.Tests.Notification
             });
 
             Assert.Equal(new List<State> { State.GettingReady, State.Connecting, State.NotReady, State.GettingReady, State.Connecting, State.Ready }, states);
+        }
+
+        [Fact]
+        public async Task ARetryWaitingOutItsBackOffAcrossShutdownAndANewEnsureInitEndsWithoutStartingTheNewConnection()
+        {
+            var refused = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var hub = new HubConnection { Start = refused.Task };
+            var manager = new NotificationManagerV1(Context(), hub);
+
+            await Task.Run(async () =>
+            {
+                manager.EnsureInit("user-1", "org-1", "op-1", Mock.Of<IToastProvider>());
+                // The first start fails, so its loop waits 2–4 s before it tries again.
+                refused.SetException(new Exception("Connection refused"));
+                await Task.Delay(500);
+                manager.EnsureShutdown();
+                hub.Start = new TaskCompletionSource<bool>().Task;
+                manager.EnsureInit("user-1", "org-1", "op-1", Mock.Of<IToastProvider>());
+                await Task.Delay(5000);
+            });
+
+            Assert.Equal(2, hub.Starts);
         }
     }
 }
