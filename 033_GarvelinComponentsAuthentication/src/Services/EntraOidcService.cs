@@ -176,12 +176,12 @@ namespace Garvelin.Components.Authentication.Services
                 .ExecuteAsync(cancellationToken);
 
             var jwtHandler = new JwtSecurityTokenHandler();
-            // When the ID token is near expiry, sign in interactively only if the identity server
-            // access token has under 5 minutes left; otherwise return the old credentials
-            // unchanged. oldCredentials must be non-null whenever this branch is reached.
+            // When the ID token is near expiry, sign in interactively if there are no old
+            // credentials or their identity server access token has under 5 minutes left;
+            // otherwise return the old credentials unchanged.
             if (jwtHandler.ReadJwtToken(refreshResult.IdToken).ValidTo - DateTimeOffset.UtcNow < TimeSpan.FromSeconds(30))
             {
-                if (jwtHandler.ReadJwtToken(oldCredentials!.AccessToken).ValidTo - DateTimeOffset.UtcNow < TimeSpan.FromMinutes(5))
+                if (oldCredentials == null || jwtHandler.ReadJwtToken(oldCredentials.AccessToken).ValidTo - DateTimeOffset.UtcNow < TimeSpan.FromMinutes(5))
                 {
                     refreshResult = await AcquireTokenInteractive(cancellationToken);
                 }

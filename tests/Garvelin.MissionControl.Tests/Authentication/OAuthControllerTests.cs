@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Garvelin.Components.Authentication;
@@ -8,6 +9,7 @@ using Garvelin.Components.Common;
 using Garvelin.Components.Common.Services;
 using Garvelin.Components.Network;
 using IdentityModel.OidcClient.Browser;
+using Microsoft.Identity.Client;
 using Moq;
 using Moq.Protected;
 using Xunit;
@@ -113,6 +115,35 @@ namespace Garvelin.MissionControl.Tests.Authentication
                 await Assert.ThrowsAsync<AuthenticationException>(() => controller.GetOAuthCredentials(new CancellationTokenSource(200).Token));
             }
             service.Verify(s => s.Authenticate(It.IsAny<CancellationToken>()), Times.Exactly(2));
+        }
+
+        /// <summary>
+        /// The directory's cached ID token has 10 s left and no old credentials are given, so the
+        /// refresh asks the user to sign in (here the user closes the window).
+        /// </summary>
+        [Fact]
+        public async Task EntraRefreshWithoutOldCredentialsAndAnIdTokenAboutToExpireAsksTheUserToSignIn()
+        {
+            Func<string, string> b64 = text => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            string tenant = "11111111-2222-3333-4444-555555555555", account = $"\"home_account_id\":\"u1.{tenant}\",\"environment\":\"login.microsoftonline.com\",\"realm\":\"{tenant}\"";
+            string idToken = b64("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + b64($"{{\"aud\":\"app-1\",\"oid\":\"u1\",\"tid\":\"{tenant}\",\"preferred_username\":\"pilot@example.org\",\"exp\":{now + 10}}}") + ".";
+            // MSAL's token cache: the signed-in account, its ID token and a valid access token.
+            string cache = $"{{\"Account\":{{\"a\":{{{account},\"local_account_id\":\"u1\",\"username\":\"pilot@example.org\",\"authority_type\":\"MSSTS\"}}}}," +
+                $"\"IdToken\":{{\"i\":{{{account},\"credential_type\":\"IdToken\",\"client_id\":\"app-1\",\"secret\":\"{idToken}\"}}}}," +
+                $"\"RefreshToken\":{{\"r\":{{{account},\"credential_type\":\"RefreshToken\",\"client_id\":\"app-1\",\"secret\":\"rt1\"}}}}," +
+                $"\"AccessToken\":{{\"t\":{{{account},\"credential_type\":\"AccessToken\",\"client_id\":\"app-1\",\"secret\":\"at1\",\"target\":\"user.read\"," +
+                $"\"cached_at\":\"{now}\",\"expires_on\":\"{now + 3600}\",\"extended_expires_on\":\"{now + 3600}\"}}}}}}";
+            var msal = PublicClientApplicationBuilder.Create("app-1").WithAuthority(AzureCloudInstance.AzurePublic, tenant).WithInstanceDiscovery(false).Build();
+            msal.UserTokenCache.SetBeforeAccess(args => args.TokenCache.DeserializeMsalV3(Encoding.UTF8.GetBytes(cache)));
+            var closedWindow = new Mock<IWebBrowserParent>();
+            closedWindow.Setup(w => w.GetParentActivityOrWindowFunction()).Throws(new MsalClientException(MsalError.AuthenticationCanceledError, "closed"));
+            var service = new EntraOidcService(Mock.Of<IOAuthServiceProfile>(p => p.Scope == "User.Read"), new LoginMode(), Mock.Of<IObbetixWebClient>(),
+                Mock.Of<ITalnotixLogManager>(), closedWindow.Object) { MsalClient = msal };
+
+            var error = await Assert.ThrowsAsync<MsalClientException>(() => service.RefreshToken("r1", CancellationToken.None));
+
+            Assert.Equal(MsalError.AuthenticationCanceledError, error.ErrorCode);
         }
     }
 }
