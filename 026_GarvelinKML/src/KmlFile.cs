@@ -712,33 +712,32 @@ namespace Garvelin.KML
                                 try
                                 {
                                     await _kmlDownloader.DownloadKmlFileAsync(url, this);
+
+                                    Console.WriteLine("Finished download of network link content for {0}", url);
+                                    if (NetworkDataDownloaded != null)
+                                    {
+                                        NetworkDataDownloaded(this, EventArgs.Empty);
+                                    }
                                 }
                                 catch (Exception e)
                                 {
                                     Logging.Instance.LogError("KmlFile DownloadKmlFileAsync error2: " + e.Message);
                                 }
+                                finally
+                                {
+                                    // The URL is released once the download has ended, in all
+                                    // cases, so a later refresh can claim it again.
+                                    lock (_inProgressLock)
+                                    {
+                                        _inProgress.Remove(url);
+                                    }
+                                }
                             });
-
-                            Console.WriteLine("Finished download of network link content for {0}", url);
-                            if (NetworkDataDownloaded != null)
-                            {
-                                NetworkDataDownloaded(this, EventArgs.Empty);
-                            }
-
                         }
                         catch (Exception ex)
                         {
                             Console.WriteLine("KML timer fail: {0} , error: {1}", url,  ex);
                             Logging.Instance.LogError($"KML interval timer has been disposed for: {url}");
-                        }
-                        finally
-                        {
-                            // The URL is released in all cases so a later refresh can claim it
-                            // again.
-                            lock (_inProgressLock)
-                            {
-                                _inProgress.Remove(url);
-                            }
                         }
 
 

@@ -1,9 +1,12 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Garvelin.KML;
 using Garvelin.MissionControl.Tests.Settings;
 using KMLib;
+using Moq;
 using PRITEDEX.Freedom.Settings;
 using Xunit;
 
@@ -67,6 +70,34 @@ namespace Garvelin.MissionControl.Tests.KML
             Assert.Equal(-1.25, box.TopNorthWest.Longitude);
             Assert.Equal(51.0, box.BottomSouthEast.Latitude);
             Assert.Equal(-0.5, box.BottomSouthEast.Longitude);
+        }
+
+        [Fact]
+        public void AnIntervalNetworkLinkReportsItsContentDownloadedOnlyOnceTheDownloadHasFinished()
+        {
+            SystemSettings.Current.LocalUserDataDirectory = Path.Combine(_folder, "Data");
+            ClientContext.Ensure();
+            var download = new TaskCompletionSource<bool>();
+            var downloader = new Mock<IKmlDownloader>();
+            downloader.Setup(d => d.DownloadKmlFileAsync("https://127.0.0.1:9/live.kml", It.IsAny<KmlFile>())).Returns(download.Task);
+            var kml = new KmlFile(@"<kml xmlns=""http://www.opengis.net/kml/2.2""><Document><NetworkLink><name>Live</name>
+  <Link><href>https://127.0.0.1:9/live.kml</href><refreshMode>onInterval</refreshMode><refreshInterval>60</refreshInterval></Link>
+</NetworkLink></Document></kml>", KmlManager.Instance, null);
+            // the link's content comes from the downloader above, on a machine that is online
+            typeof(KmlFile).GetField("_kmlDownloader", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(kml, downloader.Object);
+            var online = typeof(Reachability2).GetField("_networkIsAvailable", BindingFlags.Instance | BindingFlags.NonPublic);
+            var wasOnline = online.GetValue(Reachability2.Instance);
+            var downloadEndedBeforeTheEvent = new TaskCompletionSource<bool>();
+            kml.NetworkDataDownloaded += (s, e) => downloadEndedBeforeTheEvent.TrySetResult(download.Task.IsCompleted);
+
+            online.SetValue(Reachability2.Instance, true);
+            kml.Read(false);
+            online.SetValue(Reachability2.Instance, wasOnline);
+            Assert.True(SpinWait.SpinUntil(() => downloader.Invocations.Count == 1, 5000));
+            download.SetResult(true);
+
+            Assert.True(downloadEndedBeforeTheEvent.Task.Wait(5000));
+            Assert.True(downloadEndedBeforeTheEvent.Task.Result);
         }
     }
 }
