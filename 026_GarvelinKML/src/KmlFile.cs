@@ -741,7 +741,7 @@ namespace Garvelin.KML
                         }
 
 
-                        kmlManager.UpdateFeedRefreshTime(this, refreshInterval, url, DateTime.UtcNow);
+                        kmlManager.UpdateFeedRefreshTime(this, refreshInterval, url, DateTime.Now);
                     }
 					else
 					{
