@@ -145,5 +145,13 @@ namespace Garvelin.MissionControl.Tests.Settings
 
             Assert.Equal(6000.0f, SettingsManager.UpperAirspacePlanningAltitude.Feet, 1);
         }
+
+        [Fact]
+        public void TheAlertMaxSpeedIsReadBackAsTheSpeedThatWasSet()
+        {
+            SettingsManager.AlertMaxSpeed = new Speed(120.0f, SpeedUnit.Knots);
+
+            Assert.Equal(120.0f, SettingsManager.AlertMaxSpeed.Knots, 1);
+        }
     }
 }

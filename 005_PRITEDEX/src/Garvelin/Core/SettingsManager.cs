@@ -2667,7 +2667,7 @@ namespace Garvelin.Core
 		{
 			get
 			{
-                return new Speed(AlertMaxSpeedMetresPerSecond, SpeedUnit.Kph);
+                return new Speed(AlertMaxSpeedMetresPerSecond, SpeedUnit.Mps);
 			}
 			set
 			{
