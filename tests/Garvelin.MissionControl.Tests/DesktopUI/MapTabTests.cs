@@ -226,6 +226,18 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
             }
         }
 
+        [Fact]
+        public void TheMapTooltipsAreDueWhenTheMouseRestsAfterADiagonalMove()
+        {
+            var map = _mapTab.Map;
+            Raise(map, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 100, 100, 0));
+            Raise(map, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 110, 110, 0));
+
+            // the timer that shows the tooltips once the mouse has rested half a second runs
+            var timer = (Timer)typeof(MapToolTipManager).GetField("_mouseMoveTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map.ToolTipManager);
+            Assert.True(timer.Enabled);
+        }
+
         private static Bitmap Paint(Garvelin.Desktop.MapEngine.NewEngine.MapEngine engine)
         {
             var bitmap = new Bitmap(engine.ScreenSize.Width, engine.ScreenSize.Height);

@@ -652,12 +652,12 @@ namespace PRITEDEX.Freedom.Desktop.UI.UserControls
 				handled = MapMouseMoveEvent( e );
 			}
 
+			_toolTipManager.MapMouseMove( e );
+
 			if( MousePositionChanged != null )
 			{
 				MousePositionChanged( this, e );
 			}
-
-			_toolTipManager.MapMouseMove( e );
 
 			if( handled || e.Button != MouseButtons.Left || !_mouseDown )
 				return;
