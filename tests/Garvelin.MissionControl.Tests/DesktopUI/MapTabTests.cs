@@ -238,6 +238,47 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
             Assert.True(timer.Enabled);
         }
 
+        [Fact]
+        public void AWaypointInsertedFromTheRoutePanelAfterItsRouteWasClearedIsTheRoutesOnlyWaypoint()
+        {
+            var route = RouteManager.Instance.ActiveRoute;
+            var kept = route.ToList();
+            route.Clear();
+            for (int i = 0; i < 3; i++)
+                route.Add(new Waypoint(51.5, -1.5 + i * 0.1, Distance.Zero));
+            RouteManager.Instance.SaveCurrentRoute();
+            try
+            {
+                // the mouse passes over the third waypoint, then Clear route and Insert waypoint
+                var panel = ModalDialogs.AllControls(_mapTab.SideBar).OfType<RouteSidebarPanel>().Single();
+                var grid = ModalDialogs.Find<DataGridView>(panel, "_dgvRouteWaypoints");
+                typeof(DataGridView).GetMethod("OnCellMouseEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new DataGridViewCellEventArgs(0, 2) });
+                var menu = grid.ContextMenuStrip.Items.Cast<ToolStripItem>();
+                menu.Single(i => i.Name == "_mnuClearRoute").PerformClick();
+                using (var dialogs = new ModalDialogs(form =>
+                {
+                    if (!(form is WaypointSearchForm))
+                        return false;
+                    ModalDialogs.AllControls(form).OfType<WaypointSearch>().Single().Results(new WaypointCollection { new Waypoint(51.2, -1.2, Distance.Zero) });
+                    ModalDialogs.Find<DataGridView>(form, "_dgvResults").Rows[0].Selected = true;
+                    ModalDialogs.Find<Button>(form, "_btnConfirm").PerformClick();
+                    return true;
+                }))
+                {
+                    menu.Single(i => i.Name == "_mnuInsertWaypoint").PerformClick();
+                    Assert.True(dialogs.AllDone);
+                }
+
+                Assert.Equal(51.2, route.Single().Location.Latitude, 6);
+            }
+            finally
+            {
+                route.Clear();
+                kept.ForEach(route.Add);
+                RouteManager.Instance.SaveCurrentRoute();
+            }
+        }
+
         private static Bitmap Paint(Garvelin.Desktop.MapEngine.NewEngine.MapEngine engine)
         {
             var bitmap = new Bitmap(engine.ScreenSize.Width, engine.ScreenSize.Height);

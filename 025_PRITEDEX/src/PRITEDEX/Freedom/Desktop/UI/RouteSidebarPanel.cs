@@ -116,8 +116,10 @@ namespace PRITEDEX.Freedom.Desktop.UI
         private void InitialiseRoute()
         {
             // A new presenter is created on every refresh so the grid reads the route as it is
-            // now, not a list captured earlier.
+            // now, not a list captured earlier. The row the mouse last passed over belongs to the
+            // old list, so it is forgotten until the mouse enters a row again.
             _routePresenter = new RouteInformationPresenter();
+            _sidebarSelectedRouteWaypoint = null;
 
             // Bindings are reset before the data source is swapped so the grid drops rows from the
             // old list before the new one is attached.
