@@ -93,11 +93,19 @@ namespace Garvelin.MissionControl.Tests.KML
             online.SetValue(Reachability2.Instance, true);
             kml.Read(false);
             online.SetValue(Reachability2.Instance, wasOnline);
-            Assert.True(SpinWait.SpinUntil(() => downloader.Invocations.Count == 1, 5000));
-            download.SetResult(true);
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => downloader.Invocations.Count == 1, 5000));
+                download.SetResult(true);
 
-            Assert.True(downloadEndedBeforeTheEvent.Task.Wait(5000));
-            Assert.True(downloadEndedBeforeTheEvent.Task.Result);
+                Assert.True(downloadEndedBeforeTheEvent.Task.Wait(5000));
+                Assert.True(downloadEndedBeforeTheEvent.Task.Result);
+            }
+            finally
+            {
+                // the manager's timer would otherwise fetch the link for real in later tests
+                typeof(KmlManager).GetMethod("RemoveKml", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(KmlManager.Instance, new object[] { kml });
+            }
         }
     }
 }
