@@ -86,9 +86,9 @@ namespace Garvelin.Weather.Taf {
 
                 PrintLines(lines);
 
-                // When the text does not start with "TAF", the first line is taken as a header and
-                // skipped; it must still have one token.
-                int lineIdx = (tokensDict[0][0] == "TAF") ? 0 : 1;
+                // When the text starts with neither "TAF" nor a four-letter station code, the first
+                // line is taken as a header and skipped; it must still have one token.
+                int lineIdx = (tokensDict[0][0] == "TAF" || Regex.IsMatch(tokensDict[0][0], "^[A-Z]{4}$")) ? 0 : 1;
 
                 // Lines are tried until one yields a station and issue time; if none does, the
                 // index runs past the end and the exception makes Parse return null.

@@ -70,5 +70,21 @@ namespace Garvelin.MissionControl.Tests.Weather
             Assert.Equal(6000, from.ProbabilitySection.VisibilityMetres);
             Assert.Equal(CloudCoverageType.Broken, from.ProbabilitySection.CloudCoverageLevels.Single().Type);
         }
+
+        [Fact]
+        public void ATafThatStartsWithTheStationCodeKeepsItsFirstLine()
+        {
+            var dd = DateTime.Now.ToString("dd");
+            var taf = $"EGLL {dd}0500Z {dd}06/{dd}18 24015KT 9999 SCT030\n" +
+                      $"BECMG {dd}08/{dd}10 27010KT";
+
+            var forecast = TafDecoder.Decode(taf);
+
+            Assert.Equal("EGLL", forecast.IcaoCode);
+            Assert.Equal(5, forecast.Issued.Hour);
+            Assert.Equal(new[] { ForecastSectionType.Initial, ForecastSectionType.Becoming },
+                forecast.Sections.Select(s => s.SectionType).ToArray());
+            Assert.Equal(240, forecast.Sections[0].WindInformation.Direction);
+        }
     }
 }
