@@ -104,7 +104,7 @@ namespace Garvelin.Components.Common
                 {
                     longitude = longitude * -1;
                 }
-                return new PrecisionPoint(latitude, longitude);
+                return new PrecisionPoint(longitude, latitude);
             }
 
             // Neither format matched, so callers must check for null.

@@ -65,6 +65,18 @@ namespace Garvelin.MissionControl.Tests.Common
         }
 
         [Fact]
+        public void APointParsedFromDecimalTextHoldsLongitudeInXLikeOneParsedFromDegreesMinutesSeconds()
+        {
+            var fromDecimal = PrecisionPoint.FromDMS("S51.5 W0.125");
+            Assert.Equal(-0.125, fromDecimal.X, 6);
+            Assert.Equal(-51.5, fromDecimal.Y, 6);
+
+            var fromDms = PrecisionPoint.FromDMS("513000S0000730W");
+            Assert.Equal(fromDms.X, fromDecimal.X, 6);
+            Assert.Equal(fromDms.Y, fromDecimal.Y, 6);
+        }
+
+        [Fact]
         public void RouteHasOneLegPerWaypointPairAndSumsThem()
         {
             var route = new Route();
