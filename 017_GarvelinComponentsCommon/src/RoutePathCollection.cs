@@ -81,14 +81,14 @@ namespace Garvelin.Components.Common
 			if (index + 1 > Count)
 			{
 				Add(wp);
+				if (WaypointInserted != null)
+					WaypointInserted(this, new WaypointEventArgs(wp));
 			}
 			else
 			{
 				Insert(index + 1, wp);
 			}
 			UpdatePathOrder();
-			if (WaypointInserted != null)
-				WaypointInserted(this, new WaypointEventArgs(wp));
 			
 		}
         #region Collection members

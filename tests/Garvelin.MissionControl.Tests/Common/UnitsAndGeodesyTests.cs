@@ -107,5 +107,24 @@ namespace Garvelin.MissionControl.Tests.Common
             route.Add(new Waypoint(new Location(0, 170)));
             Assert.False(route.DoesCross180);
         }
+
+        [Fact]
+        public void AWaypointInsertedAfterAnotherIsAnnouncedOnce()
+        {
+            var route = new Route();
+            route.Add(new Waypoint(new Location(0, 0)));
+            route.Add(new Waypoint(new Location(0, 1)));
+            int inserted = 0;
+            route.WaypointInserted += (s, e) => inserted++;
+
+            var middle = new Waypoint(new Location(0, 0.5));
+            route.InsertAfter(0, middle);
+            Assert.Same(middle, route[1]);
+            Assert.Equal(1, inserted);
+
+            route.InsertAfter(2, new Waypoint(new Location(0, 2)));
+            Assert.Equal(4, route.Count);
+            Assert.Equal(2, inserted);
+        }
     }
 }
