@@ -206,11 +206,10 @@ namespace Garvelin.RoutePlan
 			get {
 				return _currentFuel;
 			}
-			// Every assignment also writes the level in litres to the settings, so setting it from
-			// null throws, and even setting it on a copy changes the global value.
+			// The level in litres goes to the settings only when the vehicle is made active (see
+			// VehicleManager.ActiveVehicle), so loading or copying vehicles leaves it alone.
 			set {
 				_currentFuel = value;
-				Core.SettingsManager.CurrentFuelInLitre = value.Litres;
 			}
 		}
 		
@@ -239,7 +238,7 @@ namespace Garvelin.RoutePlan
 		
 		/// <summary>
 		/// Copies only base Vehicle fields; aircraft-only fields such as equipment or registration
-		/// are not carried across. Assigning CurrentFuel here also updates the settings.
+		/// are not carried across.
 		/// </summary>
 		public void CopyTo(Vehicle that)
 		{

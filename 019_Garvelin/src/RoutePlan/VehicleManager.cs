@@ -204,8 +204,10 @@ namespace Garvelin.RoutePlan
 				return vehicle == null && this.VehicleCount > 0 ? this.Vehicles[0] : vehicle;
 			}
 			set {
-				// Setting null throws, and each set saves to disk.
+				// Setting null throws, and each set saves to disk and stores the vehicle's current
+				// fuel in the settings.
 				_data.ActiveVehicleId = value.Id;
+				Core.SettingsManager.CurrentFuelInLitre = value.CurrentFuel.Litres;
 				Save();
 			}
 		}

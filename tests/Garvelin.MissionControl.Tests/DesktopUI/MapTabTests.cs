@@ -205,6 +205,30 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
         }
 
         [Fact]
+        public void TheStoredCurrentFuelStaysThatOfTheActiveVehicleWhenAnotherIsCopied()
+        {
+            var vehicles = _mapTab.VehicleManager;
+            var active = vehicles.ActiveVehicle;
+            var other = active.Copy();
+            other.Id = Guid.NewGuid();
+            other.CurrentFuel = Volume.FromLitres(40);
+            vehicles.AddVehicle(other);
+            try
+            {
+                vehicles.ActiveVehicle = other;
+                Assert.Equal(40f, SettingsManager.CurrentFuelInLitre, 1);
+
+                active.CopyTo(other.Copy());
+                Assert.Equal(40f, SettingsManager.CurrentFuelInLitre, 1);
+            }
+            finally
+            {
+                vehicles.ActiveVehicle = active;
+                vehicles.DeleteVehicle(other);
+            }
+        }
+
+        [Fact]
         public void RangeRingsAppearAroundTheBaseAsSoonAsTheRangeIsSet()
         {
             // over the Irish Sea, away from the chart
