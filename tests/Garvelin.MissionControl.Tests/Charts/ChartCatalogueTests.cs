@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Garvelin.Charts.Management;
+using Garvelin.Components.Common;
 using Garvelin.MissionControl.Tests.DesktopUI;
 using Garvelin.Windows.UI;
 using Garvelin.MissionControl.Tests.DataAccess;
@@ -91,6 +92,46 @@ namespace Garvelin.MissionControl.Tests.Charts
             place = convertor.ToLocation(canvas);
             Assert.Equal(51.5, place.Latitude, 0.0001);
             Assert.Equal(-1.25, place.Longitude, 0.0001);
+        }
+
+        [Fact]
+        public void EachZoomLevelKeepsTheProjectedCornersOfItsOwnTilesWhenChartsSpanSeveralLevels()
+        {
+            var charts = SystemSettings.Current.ChartsDirectory;
+            if (!MapSeriesReader.ChartDirectories.Contains(charts))
+                MapSeriesReader.AddChartDirectory(charts);
+            var root = Directory.CreateDirectory(Path.Combine(charts, "TST-Levels-Ed1")).FullName;
+            try
+            {
+                File.WriteAllText(Path.Combine(root, "Info.xml"),
+                    "<MapInfo><TopLatitude>53</TopLatitude><BottomLatitude>50</BottomLatitude><LeftLongitude>-4</LeftLongitude><RightLongitude>2</RightLongitude>" +
+                    "<Projection><Code>SMC</Code><ProjectionType>SMC</ProjectionType></Projection><Code>TST-Levels-Ed1</Code><StartupZoom>8</StartupZoom>" +
+                    "<Groups /><ChartProvider>Osm</ChartProvider></MapInfo>");
+                // four tiles at zoom 8 around Oxford, and at zoom 9 the same place with a zoom-8 tile more on each side
+                var keys = new ChartArchiveKeyProvider();
+                keys.SetupZoomExtents(new List<ZoomExtent> { new ZoomExtent(8, 126, 84, 127, 85), new ZoomExtent(9, 250, 166, 257, 173) });
+                using (var archive = SecuredArchiveFactory.CreateKeyedArchive(Path.Combine(root, "TST-Levels-Ed1.abxa"), keys))
+                    for (int i = 0; i < keys.KeyCount; i++)
+                        archive.AddBytes(keys.GetKeyForIndex(i), new byte[] { 1, 2, 3 });
+
+                ChartManager.Rebuild(false);
+
+                foreach (var zoom in new[] { 8, 9 })
+                {
+                    var level = ChartManager.Instance.GetZoomLevelCharts(zoom);
+                    var topLeft = SphericalMercator.GetProjectedCoordinate(new OsmIndex(zoom, level.Bounds.FirstX, level.Bounds.FirstY));
+                    var bottomRight = SphericalMercator.GetProjectedCoordinate(new OsmIndex(zoom, level.Bounds.FirstX + level.Bounds.Width, level.Bounds.FirstY + level.Bounds.Height));
+                    Assert.Equal(topLeft.X, level.ProjectedTopLeft.X, 3);
+                    Assert.Equal(topLeft.Y, level.ProjectedTopLeft.Y, 3);
+                    Assert.Equal(bottomRight.X, level.ProjectedBottomRight.X, 3);
+                    Assert.Equal(bottomRight.Y, level.ProjectedBottomRight.Y, 3);
+                }
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+                ChartManager.Rebuild(false);
+            }
         }
 
         /// <summary>The folder browser's OK, on the folder it was opened on.</summary>

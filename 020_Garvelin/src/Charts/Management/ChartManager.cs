@@ -220,9 +220,8 @@ namespace Garvelin.Charts.Management
 				}
             }
 
-			// Running union of every level's projected bounds, seeded from the first level
-			// visited. The seed is the same object as that level's ProjectedTopLeft, so later
-			// updates also change that level's point.
+			// Running union of every level's projected bounds, seeded from copies of the first
+			// level's points, so later updates leave that level's own points as they are.
 			PrecisionPoint pred_topLeft = null;
 			PrecisionPoint pred_bottomRight = null;
             foreach (ZoomLevelInfo zli in _zoomLevelCharts.Values)
@@ -232,8 +231,8 @@ namespace Garvelin.Charts.Management
 
 				if (pred_topLeft == null)
                 {
-					pred_topLeft = zli.ProjectedTopLeft;
-					pred_bottomRight = zli.ProjectedBottomRight;
+					pred_topLeft = new PrecisionPoint(zli.ProjectedTopLeft.X, zli.ProjectedTopLeft.Y);
+					pred_bottomRight = new PrecisionPoint(zli.ProjectedBottomRight.X, zli.ProjectedBottomRight.Y);
                 }
 
                 zli.PixelWidth = SphericalMercator.GetPixelWidth(zli.ZoomLevel);
