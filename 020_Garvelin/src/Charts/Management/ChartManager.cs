@@ -280,9 +280,8 @@ namespace Garvelin.Charts.Management
                 {
                     zoomLevelInfo = _zoomLevelCharts[i];
                 }
-                // Tile pixel size grows as a power of the tile side per level below the most
-                // zoomed-in level, computed with FastMaths.Pow. At level 20 the exponent is 1,
-                // giving 256x256.
+                // Tile pixel size doubles per level below the most zoomed-in level, computed
+                // with FastMaths.Pow. At level 20 the exponent is 1, giving 256x256.
                 zoomLevelInfo.TilePixelSize = new Size(FastMaths.Pow(TileSize.Width, (_maxZoomInLevel - zoomLevelInfo.ZoomLevel) + 1),
                     FastMaths.Pow(TileSize.Height, (_maxZoomInLevel - zoomLevelInfo.ZoomLevel) + 1));
                 zoomLevelInfo.TotalPixelSize = new Size(zoomLevelInfo.TilePixelSize.Width*zoomLevelInfo.Bounds.Width,
