@@ -2244,9 +2244,11 @@ namespace Garvelin.Core
                         continue;
                     }
 
-                    // Special case - if we've paused downloads, pretend there's nothing to delete
+                    // Special case - if we've paused downloads, pretend there's nothing to delete,
+                    // and queue this document again with the failed ones
                     if (SettingsManager.DisableNetworkTraffic)
                     {
+                        failedDeletes.Add(doc);
                         break;
                     }
                     if (!await DeleteDocument(doc))

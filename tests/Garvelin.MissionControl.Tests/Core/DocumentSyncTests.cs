@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Garvelin.Components.Common;
+using Garvelin.Components.Storage.Queues;
 using Garvelin.Core;
 using Garvelin.MissionControl.Tests.Settings;
 using PRITEDEX.Freedom.Settings;
@@ -97,6 +99,39 @@ namespace Garvelin.MissionControl.Tests.Core
                     manager.UploadCompleted -= onUpload;
                     manager.DocumentDeleted -= onDelete;
                 }
+            }
+        }
+
+        [Fact]
+        public void ADeleteQueuedWhileNetworkTrafficIsDisabledStaysQueuedForLater()
+        {
+            var manager = DocumentManager.Instance;
+            var completed = new ManualResetEventSlim();
+            EventHandler onCompleted = (s, e) => completed.Set();
+            manager.OnDeleteAllCompleted += onCompleted;
+            SettingsManager.DisableNetworkTraffic = true;
+            try
+            {
+                manager.EnqueueForDeletion(new Document("Documents", manager.DataDirectory, "UserDocuments", "", "held.txt", DocumentStatus.Available));
+
+                manager.DeleteAll();
+
+                Assert.True(completed.Wait(10000));
+                Assert.Contains(manager.DeletedShares, d => d.FileName == "held.txt");
+            }
+            finally
+            {
+                SettingsManager.DisableNetworkTraffic = false;
+                manager.OnDeleteAllCompleted -= onCompleted;
+                // the delete is not sent by the other tests' syncs
+                var queue = (IPersistentQueue<Document>)typeof(DocumentManager).GetField("_queuedDeletes", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+                lock (queue.SyncRoot)
+                    for (int i = queue.Count; i > 0; i--)
+                    {
+                        var doc = queue.Dequeue();
+                        if (doc.FileName != "held.txt")
+                            queue.Enqueue(doc);
+                    }
             }
         }
 
