@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Garvelin.Charts.Management;
@@ -297,6 +298,25 @@ namespace Garvelin.MissionControl.Tests.MapEngine
                 UserTrackingFilter.Instance.Reset();
                 SettingsManager.ShowUserLabels = labels;
                 PeerTracker.Instance.RemovePeer(peer.Id);
+            }
+        }
+
+        [Fact]
+        public void DemoModeSwitchesOnBeforeTheFirstFixWithNoLastLocationSaved()
+        {
+            var saved = (string)typeof(CurrentLocationManager).GetField("s_lastLocationFilePath", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            File.Delete(saved);
+            var locations = new CurrentLocationManager();
+            Assert.Null(locations.LastLocation);
+
+            locations.EnableDemoMode = true;
+            try
+            {
+                Assert.True(locations.EnableDemoMode);
+            }
+            finally
+            {
+                locations.EnableDemoMode = false;
             }
         }
 

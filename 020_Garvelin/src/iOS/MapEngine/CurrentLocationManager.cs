@@ -382,11 +382,14 @@ namespace Garvelin.iOS.MapEngine
             {
                 if (value == true)
                 {
-                    // Enabling demo mode needs a LastLocation; it is seeded at the current
-                    // position, heading along the true heading at 100 knots.
-                    this.DemoModeLocationManager.SetLastLocation(this.LastLocation.Coordinate.Latitude,
-                        this.LastLocation.Coordinate.Longitude,
-                        this.LastLocation.Altitude, 0, this._demoModeLocationManager.Speed);
+                    // The simulated track is seeded at the current position, when there is one,
+                    // heading along the true heading at 100 knots; with none it does not move.
+                    if (this.LastLocation != null)
+                    {
+                        this.DemoModeLocationManager.SetLastLocation(this.LastLocation.Coordinate.Latitude,
+                            this.LastLocation.Coordinate.Longitude,
+                            this.LastLocation.Altitude, 0, this._demoModeLocationManager.Speed);
+                    }
                     DemoModeLocationManager.HeadingDegrees = TrueHeading;
                     DemoModeLocationManager.Speed = new Speed(100, SpeedUnit.Knots);
 
