@@ -619,9 +619,17 @@ namespace Garvelin.KML
 					// example, "map.kml" with "img/t.jpg" gives "<cache>/map.kml_t.png".
 					string cachedImageFilePath = GenerateCachePathForFileName(System.IO.Path.GetFileName(groundOverlay.Icon.href));
 
+					// An image already held under this href (read before a reload, or shared by
+					// another overlay) is kept. Background downloads add icons too, hence the lock.
 					if (File.Exists(cachedImageFilePath))
 					{
-						_icons.Add(groundOverlay.Icon.href, UIImage.FromFile(cachedImageFilePath));
+						lock(_icons)
+						{
+							if (!_icons.ContainsKey(groundOverlay.Icon.href))
+							{
+								_icons.Add(groundOverlay.Icon.href, UIImage.FromFile(cachedImageFilePath));
+							}
+						}
 						Console.WriteLine("Using cached image file");
 					}
 					else

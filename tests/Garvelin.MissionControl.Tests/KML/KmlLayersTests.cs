@@ -1,3 +1,5 @@
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -70,6 +72,36 @@ namespace Garvelin.MissionControl.Tests.KML
             Assert.Equal(-1.25, box.TopNorthWest.Longitude);
             Assert.Equal(51.0, box.BottomSouthEast.Latitude);
             Assert.Equal(-0.5, box.BottomSouthEast.Longitude);
+        }
+
+        const string OverlayKml = @"<kml xmlns=""http://www.opengis.net/kml/2.2""><Document>
+  <GroundOverlay><name>Relief</name><Icon><href>{0}</href></Icon><LatLonBox><north>52</north><south>51</south><east>0</east><west>-1</west></LatLonBox></GroundOverlay>
+  <Placemark><name>Mast</name><Point><coordinates>-0.5,51.5,0</coordinates></Point></Placemark>
+</Document></kml>";
+
+        [Fact]
+        public void AGroundOverlayWhoseImageIsCachedIsReadAgainWhenItsFileIsReloaded()
+        {
+            SystemSettings.Current.LocalUserDataDirectory = Path.Combine(_folder, "Data");
+            ClientContext.Ensure();
+            var text = string.Format(OverlayKml, "https://127.0.0.1:9/relief.png");
+            var kml = new KmlFile(text, KmlManager.Instance, null) { Path = Path.Combine(_folder, "CachedRelief.kml") };
+            var cached = Path.Combine(KmlManager.KmlImageCachePath, "CachedRelief.kml_relief.png");
+            using (var image = new Bitmap(8, 8))
+                image.Save(cached, ImageFormat.Png);
+            try
+            {
+                kml.Read(false);
+                kml.ReloadKml(text);
+
+                Assert.Single(kml.GroundOverlays);
+                Assert.Equal("Mast", kml.Placemarks.Single().name);
+                Assert.NotNull(kml.GetIcon("https://127.0.0.1:9/relief.png"));
+            }
+            finally
+            {
+                File.Delete(cached);
+            }
         }
 
         [Fact]
