@@ -420,6 +420,10 @@ namespace Garvelin.KML
 					else if (File.Exists(url))
 					{
 						var img = UIImage.FromFile(url);
+						if (postDownloadAction != null)
+						{
+							img = postDownloadAction.Invoke(img);
+						}
 						lock(_icons)
 						{
 							if (!_icons.ContainsKey(url))

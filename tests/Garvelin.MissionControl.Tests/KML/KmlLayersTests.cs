@@ -105,6 +105,29 @@ namespace Garvelin.MissionControl.Tests.KML
         }
 
         [Fact]
+        public void AGroundOverlayBesideItsFileIsReprojectedAndCached()
+        {
+            SystemSettings.Current.LocalUserDataDirectory = Path.Combine(_folder, "Data");
+            ClientContext.Ensure();
+            Directory.CreateDirectory(_folder);
+            using (var image = new Bitmap(8, 8))
+                image.Save(Path.Combine(_folder, "relief.png"), ImageFormat.Png);
+            var kml = new KmlFile(string.Format(OverlayKml, "relief.png"), KmlManager.Instance, null) { Path = Path.Combine(_folder, "LocalRelief.kml") };
+            var cached = Path.Combine(KmlManager.KmlImageCachePath, "LocalRelief.kml_relief.png");
+            try
+            {
+                kml.Read(false);
+
+                Assert.NotNull(kml.GetIcon("relief.png"));
+                Assert.True(File.Exists(cached));
+            }
+            finally
+            {
+                File.Delete(cached);
+            }
+        }
+
+        [Fact]
         public void AnIntervalNetworkLinkReportsItsContentDownloadedOnlyOnceTheDownloadHasFinished()
         {
             SystemSettings.Current.LocalUserDataDirectory = Path.Combine(_folder, "Data");
