@@ -16,6 +16,7 @@ using Garvelin.Windows.UI.RoutePlanner;
 using Garvelin.Windows.UI.RangePlanning;
 using Garvelin.Windows.UI.Sidebar;
 using PRITEDEX.Freedom.Connection;
+using PRITEDEX.Freedom.DataAccess.Airspace;
 using PRITEDEX.Freedom.DataAccess.Runways;
 using PRITEDEX.Freedom.Desktop.UI;
 using PRITEDEX.Freedom.Domain;
@@ -260,6 +261,21 @@ namespace Garvelin.MissionControl.Tests.DesktopUI
             // the timer that shows the tooltips once the mouse has rested half a second runs
             var timer = (Timer)typeof(MapToolTipManager).GetField("_mouseMoveTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map.ToolTipManager);
             Assert.True(timer.Enabled);
+        }
+
+        [Fact]
+        public void TheMapTooltipsDisposeTheItemsOfTheirLastShowingWhenTheyAreClearedForTheNext()
+        {
+            var manager = _mapTab.Map.ToolTipManager;
+            var layout = (FlowLayoutPanel)typeof(MapToolTipManager).GetField("_toolTipLayout", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+            typeof(MapToolTipManager).GetMethod("LayoutAdd", BindingFlags.Instance | BindingFlags.NonPublic).MakeGenericMethod(typeof(AirspaceDefinition))
+                .Invoke(manager, new object[] { "(D) LEIPZIG CTR", "Control zone", null });
+            var item = layout.Controls[0];
+
+            typeof(MapToolTipManager).GetMethod("LayoutClear", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(manager, null);
+
+            Assert.Empty(layout.Controls);
+            Assert.True(item.IsDisposed);
         }
 
         [Fact]

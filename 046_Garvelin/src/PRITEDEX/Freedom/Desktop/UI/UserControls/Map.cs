@@ -764,7 +764,13 @@ namespace PRITEDEX.Freedom.Desktop.UI.UserControls
 
 		private void LayoutClear()
 		{
+			// The removed items are disposed, so each showing releases the last one's window
+			// handles and handlers.
+			var items = new Control[_toolTipLayout.Controls.Count];
+			_toolTipLayout.Controls.CopyTo( items, 0 );
 			_toolTipLayout.Controls.Clear();
+			foreach( var item in items )
+				item.Dispose();
 		}
 
 		private void LayoutAdd<T>( string title, string message, VectorWrapper<T> wrappedEntity ) where T : IVectorDefinition
