@@ -476,7 +476,7 @@ namespace Garvelin.KML
 					var timeout = new CancellationTokenSource(TimeSpan.FromMilliseconds(7000));
 					if (url.ToLower().StartsWith("http://"))
 					{
-                        url = url.ToLower().Replace("http://", "https://");
+                        url = "https://" + url.Substring("http://".Length);
 					}
 					var request = _webClient.CreateRequest(url, null);
 					request.Method = "GET";
@@ -534,7 +534,7 @@ namespace Garvelin.KML
 					string url = tmp[0];
                     if (url.ToLower().StartsWith("http://"))
                     {
-                        url = url.ToLower().Replace("http://", "https://");
+                        url = "https://" + url.Substring("http://".Length);
                     }
 
                     string styleName = tmp[1];

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using Garvelin.Components.Network;
 using Garvelin.KML;
 using Garvelin.MissionControl.Tests.Settings;
 using KMLib;
@@ -125,6 +126,30 @@ namespace Garvelin.MissionControl.Tests.KML
             {
                 File.Delete(cached);
             }
+        }
+
+        [Fact]
+        public void AnIconOnAPlainHttpAddressIsFetchedOverHttpsWithItsPathAsWritten()
+        {
+            SystemSettings.Current.LocalUserDataDirectory = Path.Combine(_folder, "Data");
+            ClientContext.Ensure();
+            var web = new Mock<IObbetixWebClient>();
+            var requested = new TaskCompletionSource<string>();
+            web.Setup(w => w.CreateRequest(It.IsAny<string>(), null)).Returns(Mock.Of<IObbetixHttpWebRequest>())
+                .Callback<string, System.Collections.Generic.IDictionary<string, string>>((url, p) => requested.TrySetResult(url));
+            var kml = new KmlFile(@"<kml xmlns=""http://www.opengis.net/kml/2.2""><Document>
+  <Style id=""tower""><IconStyle><Icon><href>http://127.0.0.1:9/Icons/RadioTower.png</href></Icon></IconStyle></Style>
+</Document></kml>", KmlManager.Instance, null);
+            typeof(KmlFile).GetField("_webClient", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(kml, web.Object);
+            var online = typeof(Reachability2).GetField("_networkIsAvailable", BindingFlags.Instance | BindingFlags.NonPublic);
+            var wasOnline = online.GetValue(Reachability2.Instance);
+
+            online.SetValue(Reachability2.Instance, true);
+            kml.Read(false);
+            online.SetValue(Reachability2.Instance, wasOnline);
+
+            Assert.True(requested.Task.Wait(5000));
+            Assert.Equal("https://127.0.0.1:9/Icons/RadioTower.png", requested.Task.Result);
         }
 
         [Fact]
