@@ -76,8 +76,8 @@ namespace Garvelin.Vector.Domain
 
         protected void WriteLongString(List<byte> bytes, string toBeWritten)
         {
-            // A null string writes nothing, not even the length prefix.
-            if (toBeWritten == null) return;
+            // A null string is written as an empty one, so its length prefix is still there to read.
+            if (toBeWritten == null) toBeWritten = string.Empty;
             if (toBeWritten.Length > ushort.MaxValue) toBeWritten = toBeWritten.Substring(0, ushort.MaxValue);
 
             var stringBytes = _encoding.GetBytes(toBeWritten);

@@ -192,6 +192,19 @@ namespace Garvelin.MissionControl.Tests.DataAccess
             Assert.Equal(NotamCentreIcon.Parachute, driver.ReadInEntity(driver.WriteOutEntity(notam)).CentreIcon);
         }
 
+        [Fact]
+        public void ANotamWithoutAFirIsReadBackWithTheFieldsThatFollowIt()
+        {
+            var driver = new NotamDriver();
+            var notam = new NotamDefinition { NOF = "EGGN", NotamId = "A9/24", Code = "WPLW", Location = "EGTK", Description = "PJE" };
+
+            var read = driver.ReadInEntity(driver.WriteOutEntity(notam));
+            Assert.Equal("A9/24", read.NotamId);
+            Assert.Equal("WPLW", read.Code);
+            Assert.Equal("EGTK", read.Location);
+            Assert.Equal("PJE", read.Description);
+        }
+
         private static void InsertNotam(int id, string code, string text, DateTime from)
         {
             DataStoreFixture.Execute(DataType.General, "INSERT INTO NOTAM (NTM_ID, NTM_NOF, NTM_SERIES, NTM_NUMBER, NTM_YEAR, NTM_TYPE, NTM_FIR, " +
