@@ -653,19 +653,19 @@ namespace PRITEDEX.Freedom.DataAccess
                 }
 
                 // When the previous command was not a cubic curve, the first control point falls
-                // back to the given second control point.
+                // back to the current point.
                 if (_lastBezierLength != Count)
                 {
-                    _lastBezierPoint = control2;
+                    _lastBezierPoint = MakeRelative(PointF.Empty);
                 }
 
                 PointF control1 = _lastBezierPoint;
 
                 PointF start = MakeRelative(PointF.Empty);
-                // This expression works out to control1 itself.
+                // The previous curve's second control point, reflected about the current point.
                 control1 = new PointF(
-                    start.X + (control1.X - start.X),
-                    start.Y + (control1.Y - start.Y)
+                    start.X + (start.X - control1.X),
+                    start.Y + (start.Y - control1.Y)
                 );
 
                 BezierCurve(control1, control2, end, false);

@@ -294,6 +294,16 @@ namespace Garvelin.MissionControl.Tests.DataAccess
             Assert.Equal(new[] { new PointF(-10, -10), new PointF(-10, 0), new PointF(0, 0) }, shape.Points);
         }
 
+        [Fact]
+        public void ASmoothCurveInAnSvgPathDrawsAsTheCubicCurveItStandsFor()
+        {
+            // after a curve: its last control point mirrored about the current point; after none: the current point
+            Assert.Equal(Assert.Single(SvgShapes("<path d=\"M0 0 C0 10 10 10 10 0 C10 -10 20 -10 20 0\" fill=\"red\" />")).Points,
+                Assert.Single(SvgShapes("<path d=\"M0 0 C0 10 10 10 10 0 S20 -10 20 0\" fill=\"red\" />")).Points);
+            Assert.Equal(Assert.Single(SvgShapes("<path d=\"M0 0 C0 0 10 10 20 0\" fill=\"red\" />")).Points,
+                Assert.Single(SvgShapes("<path d=\"M0 0 S10 10 20 0\" fill=\"red\" />")).Points);
+        }
+
         /// <summary>The shapes SvgMapper reads from a 20 by 20 image in the images folder holding the given elements.</summary>
         private IList<ISvgShape> SvgShapes(string elements)
         {
