@@ -48,13 +48,9 @@ namespace Garvelin.Components.ThunderCloud.Client
 
     public class UserGroup
     {
-        /// <summary>
-        /// The items are typed as UserFile, so each user element is read with UserFile's
-        /// attributes, not User's.
-        /// </summary>
         [XmlArray("users")]
         [XmlArrayItem("user")]
-        public List<UserFile> Users { get; set; }
+        public List<User> Users { get; set; }
 
         [XmlArray("groups")]
         [XmlArrayItem("group")]

@@ -39,7 +39,7 @@ namespace Garvelin.Components.ThunderCloud.Client {
 	public class UserGroup {
 		[XmlArray ("users")]
 		[XmlArrayItem ("user")]
-		public List<UserFile> Users { get; set; }
+		public List<User> Users { get; set; }
 
 		//list of child groups
 		[XmlArray ("groups")]

@@ -87,5 +87,28 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                     group.GroupMembers.ConvertAll(m => m.FormattedAliasWithName()));
             }
         }
+
+        [Fact]
+        public async Task TheUsersOfAGroupCollectionAreReadWithTheirIdsAndNames()
+        {
+            var xml = "<root><group id=\"4\" name=\"Crew\"><users>" +
+                      "<user id=\"7\" uid=\"0c9d3a1e-5b2f-4c6d-8e7f-123456789abc\" username=\"alice\" /></users></group></root>";
+            using (var server = new LocalHttpServer(context =>
+            {
+                var zipped = ZipUtility.ZipContent(xml, "reply.xml");
+                context.Response.ContentLength64 = zipped.Length;
+                context.Response.OutputStream.Write(zipped, 0, zipped.Length);
+            }))
+            {
+                var done = new TaskCompletionSource<UserGroupCollection>();
+                Service(server.Url).GetUserGroupCollectionAsync(null, done.SetResult);
+                var groups = await done.Task;
+
+                var user = Assert.IsType<User>(Assert.Single(groups.RootGroup.Users));
+                Assert.Equal(7, user.Id);
+                Assert.Equal("0c9d3a1e-5b2f-4c6d-8e7f-123456789abc", user.Uid);
+                Assert.Equal("alice", user.UserName);
+            }
+        }
     }
 }
