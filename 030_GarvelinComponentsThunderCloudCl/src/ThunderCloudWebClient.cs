@@ -88,9 +88,8 @@ namespace Garvelin.Components.ThunderCloud.Client
                 await PostRequestSetup(isAnonymous, request, userState, cancellationToken);
 
 
-                // Byte offset to resume from. It is an int, so resume positions and sizes are
-                // limited to int range.
-                var start = 0;
+                // Byte offset to resume from.
+                long start = 0;
                 if (resumable && File.Exists(filename))
                 {
                     // This sends two extra requests before the real one, each running the setup
@@ -104,7 +103,7 @@ namespace Garvelin.Components.ThunderCloud.Client
                         // Example: with 4000 bytes on disk and an expected size of 10000, the
                         // request asks for a range starting at 4000. At 10000 the download is
                         // reported as done; at 0 or above 10000 the file is deleted.
-                        start = (int)fileInfo.Length;
+                        start = fileInfo.Length;
                         if (start <= 0  || start > expectedSize)
                         {
                             _logger.LogInformation<ThunderCloudWebClient>("Download cannot be continued, has invalid size for url=" + url);
@@ -116,7 +115,7 @@ namespace Garvelin.Components.ThunderCloud.Client
                             _logger.LogInformation<ThunderCloudWebClient>("Download has finished already for url=" + url);
                             // A single progress report with Current equal to Total, so callers see
                             // completion even though nothing was sent.
-                            progressCallback?.Invoke(new ThunderCloudWebClientProgress { UserState = userState, Total = start, Current = start});
+                            progressCallback?.Invoke(new ThunderCloudWebClientProgress { UserState = userState, Total = (int) start, Current = (int) start});
                             // Data stays null here: the file is already complete on disk.
                             return new ThunderCloudWebClientResponse
                             {
@@ -254,7 +253,7 @@ namespace Garvelin.Components.ThunderCloud.Client
         /// 1000 against 992. Returns that flag together with the full size, which is used as the
         /// expected file length.
         /// </summary>
-        private async Task<Tuple<bool, int>> CheckUrlAcceptRanges(bool isAnonymous, string url, NameValueCollection requestParams, bool paramsOnUrl, CancellationToken cancellationToken)
+        private async Task<Tuple<bool, long>> CheckUrlAcceptRanges(bool isAnonymous, string url, NameValueCollection requestParams, bool paramsOnUrl, CancellationToken cancellationToken)
         {
             // Each probe request goes through both setup hooks so it is authenticated like the
             // real download.
@@ -262,8 +261,8 @@ namespace Garvelin.Components.ThunderCloud.Client
             var request = CreateRequest(url, null, requestParams, paramsOnUrl);
             await PostRequestSetup(isAnonymous, request, null, cancellationToken);
 
-            int rangedSize;
-            var fullSize =(int) await _webClient.GetContentSize(request, cancellationToken);
+            long rangedSize;
+            var fullSize = await _webClient.GetContentSize(request, cancellationToken);
 
 
             await PreRequestSetup(isAnonymous, url, requestParams, null, cancellationToken);
@@ -271,9 +270,9 @@ namespace Garvelin.Components.ThunderCloud.Client
             await PostRequestSetup(isAnonymous, rangedRequest, null, cancellationToken);
 
             rangedRequest.AddRange(8);
-            rangedSize = (int) await _webClient.GetContentSize(rangedRequest, cancellationToken);
+            rangedSize = await _webClient.GetContentSize(rangedRequest, cancellationToken);
 
-            return new Tuple<bool, int>(fullSize > rangedSize, fullSize);
+            return new Tuple<bool, long>(fullSize > rangedSize, fullSize);
         }
 
 

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Garvelin.Components.Authentication;
@@ -108,6 +111,38 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 Assert.Equal(7, user.Id);
                 Assert.Equal("0c9d3a1e-5b2f-4c6d-8e7f-123456789abc", user.Uid);
                 Assert.Equal("alice", user.UserName);
+            }
+        }
+
+        [Fact]
+        public async Task ADownloadOfAFileLargerThanTwoGigabytesResumesWhereItsPartialFileEnds()
+        {
+            const long fullSize = 3L << 30, onDisk = 5L << 29;
+            var logger = Mock.Of<ITalnotixLogManager>();
+            var probe = Mock.Of<IObbetixHttpWebRequest>();
+            var rangedProbe = Mock.Of<IObbetixHttpWebRequest>();
+            var download = new Mock<IObbetixHttpWebRequest>();
+            var transport = new Mock<IObbetixWebClient>();
+            transport.SetupSequence(t => t.CreateRequest(It.IsAny<string>(), It.IsAny<IDictionary<string, string>>()))
+                .Returns(download.Object).Returns(probe).Returns(rangedProbe);
+            transport.Setup(t => t.GetContentSize(probe, It.IsAny<CancellationToken>())).ReturnsAsync(fullSize);
+            transport.Setup(t => t.GetContentSize(rangedProbe, It.IsAny<CancellationToken>())).ReturnsAsync(fullSize - 8);
+            transport.Setup(t => t.SendRequest(download.Object, It.IsAny<CancellationToken>(), It.IsAny<Action<long, long>>())).ReturnsAsync(new byte[0]);
+            // the part downloaded before, as a sparse file
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".part");
+            using (var partial = File.Create(path)) partial.SetLength(onDisk);
+            try
+            {
+                var response = await new OidcThunderCloudWebClient(Mock.Of<IOAuthController>(), transport.Object, logger)
+                    .ObbetixAnonymousDownloadFile("http://127.0.0.1/feed.zip", path, new NameValueCollection(), null, false, true, CancellationToken.None, null);
+
+                Assert.Null(response.Exception);
+                Assert.True(File.Exists(path));
+                download.Verify(r => r.AddRange(onDisk));
+            }
+            finally
+            {
+                File.Delete(path);
             }
         }
     }
