@@ -673,6 +673,12 @@ namespace PRITEDEX.Freedom.DataAccess
 
             public void QuadraticBezierCurve(PointF control1, PointF end, bool relative)
             {
+                if (relative)
+                {
+                    control1 = MakeRelative(control1);
+                    end = MakeRelative(end);
+                }
+
                 // Only the end point is added. No points are interpolated along the curve.
                 _lastQuadBezierPoint = control1;
                 _lastQuadBezierLength = Count;

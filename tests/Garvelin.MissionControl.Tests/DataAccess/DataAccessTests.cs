@@ -304,6 +304,13 @@ namespace Garvelin.MissionControl.Tests.DataAccess
                 Assert.Single(SvgShapes("<path d=\"M0 0 S10 10 20 0\" fill=\"red\" />")).Points);
         }
 
+        [Fact]
+        public void ARelativeQuadraticCurveInAnSvgPathEndsWhereItsOffsetLeadsFromTheCurrentPoint()
+        {
+            var shape = Assert.Single(SvgShapes("<path d=\"M0 0 L10 0 q5 5 0 10 Z\" fill=\"red\" />"));
+            Assert.Equal(new[] { new PointF(-10, -10), new PointF(0, -10), new PointF(0, 0) }, shape.Points);
+        }
+
         /// <summary>The shapes SvgMapper reads from a 20 by 20 image in the images folder holding the given elements.</summary>
         private IList<ISvgShape> SvgShapes(string elements)
         {
