@@ -16,6 +16,17 @@ namespace Garvelin.MissionControl.Tests.Audit
     [Collection(BlockingCallsCollection.Name)]
     public class AuditClientTests
     {
+        private static AuditClientOptions Options(string serverUrl, string dir)
+        {
+            return new AuditClientOptions
+            {
+                AuditServerBaseAddress = serverUrl + "api/audit",
+                BaseAuditDirectory = dir,
+                LogInformation = message => { },
+                LogError = (ex, message) => { }
+            };
+        }
+
         [Fact]
         public void EntryRefusedByTheServerIsPersistedAndSentAfterARestart()
         {
@@ -32,13 +43,7 @@ namespace Garvelin.MissionControl.Tests.Audit
                 LocalHttpServer.Reply(context.Response, status, "");
             }))
             {
-                var options = new AuditClientOptions
-                {
-                    AuditServerBaseAddress = server.Url + "api/audit",
-                    BaseAuditDirectory = dir,
-                    LogInformation = message => { },
-                    LogError = (ex, message) => { }
-                };
+                var options = Options(server.Url, dir);
                 var fileId = Guid.NewGuid();
                 var queueFile = Path.Combine(dir, "audit", "audit_queue.json");
 
@@ -73,13 +78,7 @@ namespace Garvelin.MissionControl.Tests.Audit
             var dir = Path.Combine(Path.GetTempPath(), "audit-" + Guid.NewGuid().ToString("N"));
             using (var server = new LocalHttpServer(context => LocalHttpServer.Reply(context.Response, 503, "")))
             {
-                var options = new AuditClientOptions
-                {
-                    AuditServerBaseAddress = server.Url + "api/audit",
-                    BaseAuditDirectory = dir,
-                    LogInformation = message => { },
-                    LogError = (ex, message) => { }
-                };
+                var options = Options(server.Url, dir);
                 Directory.CreateDirectory(Path.Combine(dir, "audit"));
                 File.WriteAllText(Path.Combine(dir, "audit", "audit_queue.json"),
                     "{\"Entries\":[" + string.Join(",", Enumerable.Repeat("{\"Value\":\"plans/route.pdf\"}", 10001)) + "],\"Events\":[]}");
@@ -101,13 +100,7 @@ namespace Garvelin.MissionControl.Tests.Audit
             var dir = Path.Combine(Path.GetTempPath(), "audit-" + Guid.NewGuid().ToString("N"));
             using (var server = new LocalHttpServer(context => LocalHttpServer.Reply(context.Response, 503, "")))
             {
-                var options = new AuditClientOptions
-                {
-                    AuditServerBaseAddress = server.Url + "api/audit",
-                    BaseAuditDirectory = dir,
-                    LogInformation = message => { },
-                    LogError = (ex, message) => { }
-                };
+                var options = Options(server.Url, dir);
 
                 var client = AuditClientFactory.CreateAuditClient(options);
                 for (var i = 0; i < 10000; i++)

@@ -38,6 +38,16 @@ namespace Garvelin.MissionControl.Tests.KML
             _folder = store.Folder;
         }
 
+        // Reads the file as a machine that is online would, then puts the network state back.
+        static void ReadWhileOnline(KmlFile kml)
+        {
+            var online = typeof(Reachability2).GetField("_networkIsAvailable", BindingFlags.Instance | BindingFlags.NonPublic);
+            var wasOnline = online.GetValue(Reachability2.Instance);
+            online.SetValue(Reachability2.Instance, true);
+            kml.Read(false);
+            online.SetValue(Reachability2.Instance, wasOnline);
+        }
+
         [Fact]
         public void KmlWithAPlacemarkALineAndAPolygonIsLoadedAsALayer()
         {
@@ -141,12 +151,7 @@ namespace Garvelin.MissionControl.Tests.KML
   <Style id=""tower""><IconStyle><Icon><href>http://127.0.0.1:9/Icons/RadioTower.png</href></Icon></IconStyle></Style>
 </Document></kml>", KmlManager.Instance, null);
             typeof(KmlFile).GetField("_webClient", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(kml, web.Object);
-            var online = typeof(Reachability2).GetField("_networkIsAvailable", BindingFlags.Instance | BindingFlags.NonPublic);
-            var wasOnline = online.GetValue(Reachability2.Instance);
-
-            online.SetValue(Reachability2.Instance, true);
-            kml.Read(false);
-            online.SetValue(Reachability2.Instance, wasOnline);
+            ReadWhileOnline(kml);
 
             Assert.True(requested.Task.Wait(5000));
             Assert.Equal("https://127.0.0.1:9/Icons/RadioTower.png", requested.Task.Result);
@@ -165,14 +170,10 @@ namespace Garvelin.MissionControl.Tests.KML
 </NetworkLink></Document></kml>", KmlManager.Instance, null);
             // the link's content comes from the downloader above, on a machine that is online
             typeof(KmlFile).GetField("_kmlDownloader", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(kml, downloader.Object);
-            var online = typeof(Reachability2).GetField("_networkIsAvailable", BindingFlags.Instance | BindingFlags.NonPublic);
-            var wasOnline = online.GetValue(Reachability2.Instance);
             var downloadEndedBeforeTheEvent = new TaskCompletionSource<bool>();
             kml.NetworkDataDownloaded += (s, e) => downloadEndedBeforeTheEvent.TrySetResult(download.Task.IsCompleted);
 
-            online.SetValue(Reachability2.Instance, true);
-            kml.Read(false);
-            online.SetValue(Reachability2.Instance, wasOnline);
+            ReadWhileOnline(kml);
             try
             {
                 Assert.True(SpinWait.SpinUntil(() => downloader.Invocations.Count == 1, 5000));

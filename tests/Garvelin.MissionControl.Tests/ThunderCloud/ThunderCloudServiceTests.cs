@@ -36,6 +36,16 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             return new ThunderCloudService(InstallationId, webClient, new XmlSerialisationService(logger), settings, logger);
         }
 
+        private static LocalHttpServer ZippedReplyServer(string xml)
+        {
+            return new LocalHttpServer(context =>
+            {
+                var zipped = ZipUtility.ZipContent(xml, "reply.xml");
+                context.Response.ContentLength64 = zipped.Length;
+                context.Response.OutputStream.Write(zipped, 0, zipped.Length);
+            });
+        }
+
         [Fact]
         public void UserFilesListIsPostedWithTokenAndRead()
         {
@@ -71,12 +81,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                       "<user id=\"1\" name=\"alice\" alias=\"Eagle\" userpiactive=\"true\" />" +
                       "<user id=\"2\" name=\"carol\" userpiactive=\"true\" />" +
                       "<user id=\"3\" name=\"bob\" alias=\"Ace\" /></users></group></groups></root>";
-            using (var server = new LocalHttpServer(context =>
-            {
-                var zipped = ZipUtility.ZipContent(xml, "reply.xml");
-                context.Response.ContentLength64 = zipped.Length;
-                context.Response.OutputStream.Write(zipped, 0, zipped.Length);
-            }))
+            using (var server = ZippedReplyServer(xml))
             {
                 var done = new TaskCompletionSource<GroupMembership>();
                 Service(server.Url).GetGroupMembershipAsync("10", done.SetResult);
@@ -96,12 +101,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         {
             var xml = "<root><group id=\"4\" name=\"Crew\"><users>" +
                       "<user id=\"7\" uid=\"0c9d3a1e-5b2f-4c6d-8e7f-123456789abc\" username=\"alice\" /></users></group></root>";
-            using (var server = new LocalHttpServer(context =>
-            {
-                var zipped = ZipUtility.ZipContent(xml, "reply.xml");
-                context.Response.ContentLength64 = zipped.Length;
-                context.Response.OutputStream.Write(zipped, 0, zipped.Length);
-            }))
+            using (var server = ZippedReplyServer(xml))
             {
                 var done = new TaskCompletionSource<UserGroupCollection>();
                 Service(server.Url).GetUserGroupCollectionAsync(null, done.SetResult);
