@@ -769,6 +769,25 @@ namespace Garvelin.RoutePlan
 						}
 					}
 				}
+				else if (SettingsManager.Product == Product.AtlasPilot)
+				{
+					_thunderCloudService.UploadUserPointsOfInterestXmlAsync2(XmlSerialisationSupport.SerialiseToString(_store), response =>
+					{
+						if (!string.IsNullOrEmpty(response.Error))
+						{
+							Logging.Instance.LogError("PointOfInterestManager:UploadPois() - error uploading POIs: " + response.Error);
+						}
+						else
+						{
+							// Deleted POIs are purged only once the upload has carried their deletion.
+							RemoveDeletedPointsOfInterest();
+						}
+						if (SendToServerComplete != null)
+						{
+							SendToServerComplete(this, EventArgs.Empty);
+						}
+					});
+				}
 			}
 			else if(ServerUnavailable != null)
 			{
