@@ -231,15 +231,21 @@ namespace PRITEDEX.Freedom.DataAccess
                                 switch (reader.Name)
                                 {
                                     case "svg":
-                                        reader.MoveToAttribute("width");
                                         // Both ends of the value are trimmed of 'p' and 'x', so
                                         // "200px" reads as 200. With a width of 200 and a height
                                         // of 100 the offset becomes (-100, -50), which centres the
                                         // shapes on the image. The offset is subtracted, so a
-                                        // nested svg element moves it further.
-                                        offset.X -= float.Parse(reader.Value.Trim(new char[] { 'p', 'x' })) / 2.0f;
-                                        reader.MoveToAttribute("height");
-                                        offset.Y -= float.Parse(reader.Value.Trim(new char[] { 'p', 'x' })) / 2.0f;
+                                        // nested svg element moves it further. A width or height
+                                        // that is missing or no number, such as "100%", leaves
+                                        // its part of the offset as it is.
+                                        if (reader.MoveToAttribute("width") && float.TryParse(reader.Value.Trim(new char[] { 'p', 'x' }), out float width))
+                                        {
+                                            offset.X -= width / 2.0f;
+                                        }
+                                        if (reader.MoveToAttribute("height") && float.TryParse(reader.Value.Trim(new char[] { 'p', 'x' }), out float height))
+                                        {
+                                            offset.Y -= height / 2.0f;
+                                        }
                                         break;
 
                                     case "path": // This is where the real data is

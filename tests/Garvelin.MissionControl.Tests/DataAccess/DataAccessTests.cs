@@ -311,14 +311,21 @@ namespace Garvelin.MissionControl.Tests.DataAccess
             Assert.Equal(new[] { new PointF(-10, -10), new PointF(0, -10), new PointF(0, 0) }, shape.Points);
         }
 
-        /// <summary>The shapes SvgMapper reads from a 20 by 20 image in the images folder holding the given elements.</summary>
-        private IList<ISvgShape> SvgShapes(string elements)
+        [Fact]
+        public void AnSvgImageSizedInPercentStillGivesItsShapes()
+        {
+            var shape = Assert.Single(SvgShapes("<path d=\"M0 0 L10 0 L10 10 Z\" fill=\"red\" />", "width=\"100%\" height=\"100%\""));
+            Assert.Equal(new[] { new PointF(0, 0), new PointF(10, 0), new PointF(10, 10) }, shape.Points);
+        }
+
+        /// <summary>The shapes SvgMapper reads from an image in the images folder of the given size (20 by 20 unless told) holding the given elements.</summary>
+        private IList<ISvgShape> SvgShapes(string elements, string size = "width=\"20\" height=\"20\"")
         {
             var images = SystemSettings.Current.ImageDirectory;
             SystemSettings.Current.ImageDirectory = Directory.CreateDirectory(Path.Combine(_stores.Folder, "Images")).FullName;
             try
             {
-                File.WriteAllText(Path.Combine(SystemSettings.Current.ImageDirectory, "shape.svg"), "<svg width=\"20\" height=\"20\">" + elements + "</svg>");
+                File.WriteAllText(Path.Combine(SystemSettings.Current.ImageDirectory, "shape.svg"), "<svg " + size + ">" + elements + "</svg>");
                 return SvgMapper.Instance.GetShapes("shape");
             }
             finally
