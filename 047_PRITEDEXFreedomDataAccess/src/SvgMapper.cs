@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 using System.Drawing;
 using System.IO;
@@ -118,7 +119,7 @@ namespace PRITEDEX.Freedom.DataAccess
                             result.Outline = PRITEDEX.Freedom.Domain.ColorSupport.StringToColor(dataValues[i + 1]);
                             break;
                         case "stroke-width":
-                            result.PenWidth = (int)Math.Round(double.Parse(dataValues[i + 1]));
+                            result.PenWidth = (int)Math.Round(double.Parse(dataValues[i + 1], CultureInfo.InvariantCulture));
                             break;
                     }
                 }
@@ -180,7 +181,7 @@ namespace PRITEDEX.Freedom.DataAccess
                 }
                 if (reader.MoveToAttribute("stroke-width"))
                 {
-                    imageStyle.PenWidth = (int)Math.Round(double.Parse(reader.Value));
+                    imageStyle.PenWidth = (int)Math.Round(double.Parse(reader.Value, CultureInfo.InvariantCulture));
                 }
 
                 return imageStyle;
@@ -238,11 +239,11 @@ namespace PRITEDEX.Freedom.DataAccess
                                         // nested svg element moves it further. A width or height
                                         // that is missing or no number, such as "100%", leaves
                                         // its part of the offset as it is.
-                                        if (reader.MoveToAttribute("width") && float.TryParse(reader.Value.Trim(new char[] { 'p', 'x' }), out float width))
+                                        if (reader.MoveToAttribute("width") && float.TryParse(reader.Value.Trim(new char[] { 'p', 'x' }), NumberStyles.Float, CultureInfo.InvariantCulture, out float width))
                                         {
                                             offset.X -= width / 2.0f;
                                         }
-                                        if (reader.MoveToAttribute("height") && float.TryParse(reader.Value.Trim(new char[] { 'p', 'x' }), out float height))
+                                        if (reader.MoveToAttribute("height") && float.TryParse(reader.Value.Trim(new char[] { 'p', 'x' }), NumberStyles.Float, CultureInfo.InvariantCulture, out float height))
                                         {
                                             offset.Y -= height / 2.0f;
                                         }
@@ -303,15 +304,15 @@ namespace PRITEDEX.Freedom.DataAccess
                                             // A circle is passed as the two corners of its
                                             // bounding box. With cx 10, r 5 and offset.X -100, X
                                             // runs from -95 to -85.
-                                            centerX = Convert.ToSingle(reader.Value) + offset.X;
+                                            centerX = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture) + offset.X;
                                         }
                                         if (reader.MoveToAttribute("cy"))
                                         {
-                                            centerY = Convert.ToSingle(reader.Value) + offset.Y;
+                                            centerY = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture) + offset.Y;
                                         }
                                         if (reader.MoveToAttribute("r"))
                                         {
-                                            radiusX = Convert.ToSingle(reader.Value);
+                                            radiusX = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                                         }
                                         shapes.Add(DomainFactory.SvgShape(
                                             currentStyle.Fill,
@@ -328,19 +329,19 @@ namespace PRITEDEX.Freedom.DataAccess
                                     case "ellipse":
                                         if (reader.MoveToAttribute("cx"))
                                         {
-                                            centerX = Convert.ToSingle(reader.Value) + offset.X;
+                                            centerX = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture) + offset.X;
                                         }
                                         if (reader.MoveToAttribute("cy"))
                                         {
-                                            centerY = Convert.ToSingle(reader.Value) + offset.Y;
+                                            centerY = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture) + offset.Y;
                                         }
                                         if (reader.MoveToAttribute("rx"))
                                         {
-                                            radiusX = Convert.ToSingle(reader.Value);
+                                            radiusX = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                                         }
                                         if (reader.MoveToAttribute("ry"))
                                         {
-                                            radiusY = Convert.ToSingle(reader.Value);
+                                            radiusY = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                                         }
                                         shapes.Add(DomainFactory.SvgShape(
                                             currentStyle.Fill,
@@ -424,41 +425,41 @@ namespace PRITEDEX.Freedom.DataAccess
                         case 'M':
                         case 'm':
                             points.Start(new PointF(
-                                Convert.ToSingle(dataValues[valIndex++]),
-                                Convert.ToSingle(dataValues[valIndex++])
+                                Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture),
+                                Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)
                             ), code == 'm');
                             break;
 
                         case 'L':
                         case 'l':
                             points.LineTo(new PointF(
-                                Convert.ToSingle(dataValues[valIndex++]),
-                                Convert.ToSingle(dataValues[valIndex++])
+                                Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture),
+                                Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)
                             ), code == 'l');
                             break;
 
                         case 'A':
                         case 'a':
                             points.AbsoluteCurve(new PointF(
-                                Convert.ToSingle(dataValues[valIndex++]),
-                                Convert.ToSingle(dataValues[valIndex++])
+                                Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture),
+                                Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)
                             ), code == 'a');
                             break;
 
                         case 'C':
                         case 'c':
                             points.BezierCurve(
-                                new PointF(Convert.ToSingle(dataValues[valIndex++]), Convert.ToSingle(dataValues[valIndex++])),
-                                new PointF(Convert.ToSingle(dataValues[valIndex++]), Convert.ToSingle(dataValues[valIndex++])),
-                                new PointF(Convert.ToSingle(dataValues[valIndex++]), Convert.ToSingle(dataValues[valIndex++])),
+                                new PointF(Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture), Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)),
+                                new PointF(Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture), Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)),
+                                new PointF(Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture), Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)),
                                 code == 'c'
                             );
                             break;
                         case 'S':
                         case 's':
                             points.BezierCurve(
-                                new PointF(Convert.ToSingle(dataValues[valIndex++]), Convert.ToSingle(dataValues[valIndex++])),
-                                new PointF(Convert.ToSingle(dataValues[valIndex++]), Convert.ToSingle(dataValues[valIndex++])),
+                                new PointF(Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture), Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)),
+                                new PointF(Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture), Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)),
                                 code == 's'
                             );
                             break;
@@ -471,15 +472,15 @@ namespace PRITEDEX.Freedom.DataAccess
                         case 'Q':
                         case 'q':
                             points.QuadraticBezierCurve(
-                                new PointF(Convert.ToSingle(dataValues[valIndex++]), Convert.ToSingle(dataValues[valIndex++])),
-                                new PointF(Convert.ToSingle(dataValues[valIndex++]), Convert.ToSingle(dataValues[valIndex++])),
+                                new PointF(Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture), Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)),
+                                new PointF(Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture), Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)),
                                 code == 'q'
                             );
                             break;
                         case 'T':
                         case 't':
                             points.QuadraticBezierCurve(
-                                new PointF(Convert.ToSingle(dataValues[valIndex++]), Convert.ToSingle(dataValues[valIndex++])),
+                                new PointF(Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture), Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)),
                                 code == 't'
                             );
                             break;
@@ -487,7 +488,7 @@ namespace PRITEDEX.Freedom.DataAccess
                         case 'H':
                         case 'h':
                             points.HLineTo(
-                                Convert.ToSingle(dataValues[valIndex++]),
+                                Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture),
                                 code == 'h'
                             );
                             break;
@@ -495,7 +496,7 @@ namespace PRITEDEX.Freedom.DataAccess
                         case 'V':
                         case 'v':
                             points.VLineTo(
-                                Convert.ToSingle(dataValues[valIndex++]),
+                                Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture),
                                 code == 'v'
                             );
                             break;

@@ -312,6 +312,22 @@ namespace Garvelin.MissionControl.Tests.DataAccess
         }
 
         [Fact]
+        public void SvgDecimalsAreReadWithAPointAlsoWhereTheCultureWritesAComma()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var shape = Assert.Single(SvgShapes("<circle cx=\"12.5\" cy=\"10\" r=\"2.5\" fill=\"red\" />"));
+                Assert.Equal(new[] { new PointF(0, -2.5f), new PointF(5, 2.5f) }, shape.Points);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void AnSvgImageSizedInPercentStillGivesItsShapes()
         {
             var shape = Assert.Single(SvgShapes("<path d=\"M0 0 L10 0 L10 10 Z\" fill=\"red\" />", "width=\"100%\" height=\"100%\""));
