@@ -440,6 +440,8 @@ namespace PRITEDEX.Freedom.DataAccess
 
                         case 'A':
                         case 'a':
+                            // The radii, the rotation and the two flags come before the end point.
+                            valIndex += 5;
                             points.AbsoluteCurve(new PointF(
                                 Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture),
                                 Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)
@@ -718,7 +720,7 @@ namespace PRITEDEX.Freedom.DataAccess
 
             public void AbsoluteCurve(PointF end, bool relative)
             {
-                // Only the value pair is used, and it is added as an end point.
+                // Only the arc's end point is used, and it is added. No points are interpolated along the arc.
                 Add(end);
             }
         }
