@@ -720,7 +720,10 @@ namespace PRITEDEX.Freedom.DataAccess
 
             public void AbsoluteCurve(PointF end, bool relative)
             {
-                // Only the arc's end point is used, and it is added. No points are interpolated along the arc.
+                if (relative) end = MakeRelative(end);
+
+                // Only the arc's end point is used, and it is added. No points are interpolated
+                // along the arc.
                 Add(end);
             }
         }

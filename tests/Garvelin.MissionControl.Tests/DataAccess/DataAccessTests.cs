@@ -319,6 +319,13 @@ namespace Garvelin.MissionControl.Tests.DataAccess
         }
 
         [Fact]
+        public void ARelativeArcInAnSvgPathEndsWhereItsOffsetLeadsFromTheCurrentPoint()
+        {
+            var shape = Assert.Single(SvgShapes("<path d=\"M0 0 L10 0 a5 5 0 0 1 0 10 Z\" fill=\"red\" />"));
+            Assert.Equal(new[] { new PointF(-10, -10), new PointF(0, -10), new PointF(0, 0) }, shape.Points);
+        }
+
+        [Fact]
         public void SvgDecimalsAreReadWithAPointAlsoWhereTheCultureWritesAComma()
         {
             var culture = System.Globalization.CultureInfo.CurrentCulture;
