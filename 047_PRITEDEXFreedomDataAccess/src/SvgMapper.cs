@@ -525,9 +525,9 @@ namespace PRITEDEX.Freedom.DataAccess
 
             private PointF MakeRelative(PointF point)
             {
-                // On an empty shape this returns (0,0) whatever the argument is.
+                // On an empty shape the point is taken from (0,0), so it is returned as it is.
                 // MakeRelative(PointF.Empty) gives the last point.
-                if (Count == 0) return PointF.Empty;
+                if (Count == 0) return point;
                 return new PointF(point.X + this[Count - 1].X, point.Y + this[Count - 1].Y);
             }
 

@@ -326,6 +326,13 @@ namespace Garvelin.MissionControl.Tests.DataAccess
         }
 
         [Fact]
+        public void AnSvgPathStartingWithARelativeMoveStartsAtItsCoordinates()
+        {
+            var shape = Assert.Single(SvgShapes("<path d=\"m10 10 L10 0 L0 0 Z\" fill=\"red\" />"));
+            Assert.Equal(new[] { new PointF(0, 0), new PointF(0, -10), new PointF(-10, -10) }, shape.Points);
+        }
+
+        [Fact]
         public void SvgDecimalsAreReadWithAPointAlsoWhereTheCultureWritesAComma()
         {
             var culture = System.Globalization.CultureInfo.CurrentCulture;
