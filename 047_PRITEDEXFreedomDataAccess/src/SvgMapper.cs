@@ -428,6 +428,8 @@ namespace PRITEDEX.Freedom.DataAccess
                                 Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture),
                                 Convert.ToSingle(dataValues[valIndex++], CultureInfo.InvariantCulture)
                             ), code == 'm');
+                            // The pairs after the first are lines to each point in turn.
+                            code = code == 'm' ? 'l' : 'L';
                             break;
 
                         case 'L':

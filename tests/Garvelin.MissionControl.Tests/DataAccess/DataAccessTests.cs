@@ -333,6 +333,13 @@ namespace Garvelin.MissionControl.Tests.DataAccess
         }
 
         [Fact]
+        public void PairsAfterAMoveInAnSvgPathAreLines()
+        {
+            var shape = Assert.Single(SvgShapes("<path d=\"M0 0 10 0 10 10 Z\" fill=\"red\" />"));
+            Assert.Equal(new[] { new PointF(-10, -10), new PointF(0, -10), new PointF(0, 0) }, shape.Points);
+        }
+
+        [Fact]
         public void SvgDecimalsAreReadWithAPointAlsoWhereTheCultureWritesAComma()
         {
             var culture = System.Globalization.CultureInfo.CurrentCulture;
