@@ -144,7 +144,7 @@ namespace PRITEDEX.Freedom.DataAccess
                         dataValues[i] = dataValues[i].Trim();
                         if (dataValues[i].Length > 0)
                         {
-                            if (className == null)
+                            if (i % 2 == 0)
                             {
                                 className = dataValues[i].Substring(1);
                             }

@@ -326,6 +326,13 @@ namespace Garvelin.MissionControl.Tests.DataAccess
         }
 
         [Fact]
+        public void EachClassRuleInAnSvgStyleElementStylesItsOwnClass()
+        {
+            var shapes = SvgShapes("<style>.a{fill:red}.b{fill:blue}</style> <path class=\"a\" d=\"M0 0 L10 0 L10 10 Z\" /> <path class=\"b\" d=\"M0 0 L10 0 L10 10 Z\" />");
+            Assert.Equal(new[] { Color.Red.ToArgb(), Color.Blue.ToArgb() }, shapes.Select(x => x.Fill.ToArgb()));
+        }
+
+        [Fact]
         public void AnSvgPathStartingWithARelativeMoveStartsAtItsCoordinates()
         {
             var shape = Assert.Single(SvgShapes("<path d=\"m10 10 L10 0 L0 0 Z\" fill=\"red\" />"));
