@@ -135,8 +135,9 @@ namespace PRITEDEX.Freedom.DataAccess
                     // The contents of a style element alternate between a selector and its body
                     // once split on braces. Substring(1) drops the leading '.', so ".a{fill:red}"
                     // stores class "a". The element itself draws nothing, so an empty style is
-                    // returned.
-                    var dataValues = reader.ReadElementContentAsString().Split(new char[] { '{', '}' });
+                    // returned. The reader is left on its end tag, so the caller's next read
+                    // reaches the element after it.
+                    var dataValues = reader.ReadString().Split(new char[] { '{', '}' });
 
                     string className = null;
                     for (int i = 0; i < dataValues.Length; i++)

@@ -333,6 +333,13 @@ namespace Garvelin.MissionControl.Tests.DataAccess
         }
 
         [Fact]
+        public void AnSvgElementRightAfterTheStyleElementTakesItsClassStyle()
+        {
+            var shape = Assert.Single(SvgShapes("<style>.a{fill:red}</style><path class=\"a\" d=\"M0 0 L10 0 L10 10 Z\" />"));
+            Assert.Equal(Color.Red.ToArgb(), shape.Fill.ToArgb());
+        }
+
+        [Fact]
         public void AnSvgPathStartingWithARelativeMoveStartsAtItsCoordinates()
         {
             var shape = Assert.Single(SvgShapes("<path d=\"m10 10 L10 0 L0 0 Z\" fill=\"red\" />"));
