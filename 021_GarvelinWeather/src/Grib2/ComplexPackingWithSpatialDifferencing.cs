@@ -43,9 +43,9 @@ namespace Garvelin.Weather.Grib2
             _sw.WriteLine("DS pmv=" + primaryMissingValueSubstitute);
             var numberOfGroupsNG = _template.NumberOfGroupsOfDataValues;
             _sw.WriteLine("DS NG=" + numberOfGroupsNG);
-            // Output size is fixed. Group lengths that add up past it make the method return null
-            // instead of writing out of range.
-            const int dataPointCount = 65160;
+            // Output size is the number of data points of section 5. Group lengths that add up
+            // past it make the method return null instead of writing out of range.
+            var dataPointCount = (int) _drs.NumberOfDataPoints;
             // NG must be at least 1 because the last group is read at index NG-1.
             if (numberOfGroupsNG < 1 || numberOfGroupsNG > dataPointCount)
             {

@@ -71,17 +71,37 @@ namespace Garvelin.MissionControl.Tests.Weather
             }
         }
 
-        /// <summary>
-        /// One GRIB2 message on the grid: template 3.0, product 4.0, data representation 5.3
-        /// (complex packing, spatial differencing of the given order, a group per row), no bitmap,
-        /// on the isobaric level of these pascals. Values are tenths offset by the reference value
-        /// R = -4.0 m/s (D = 1, E = 0, or E = binaryScale, zero or less, with the packed values
-        /// scaled up to match).
-        /// </summary>
-        internal static byte[] Message(byte category, byte number, Func<int, int, int> tenths, int order, int pascals = 85000, int binaryScale = 0)
+        [Fact]
+        public void AGridOfTwoRowsDecodesToItsOwnNumberOfPoints()
         {
-            var f = new int[Ni * Nj];
-            for (int row = 0; row < Nj; row++)
+            var path = Path.Combine(Path.GetTempPath(), "gfs-" + Guid.NewGuid().ToString("N") + ".grib2");
+            try
+            {
+                File.WriteAllBytes(path, Message(2, 2, UTenths, 2, rows: 2));
+
+                var u = Grib2Reader.Decode(path).Single();
+
+                Assert.Equal(2 * Ni, u.DataF.Length);
+                Assert.Equal(UTenths(1, 10) / 10f, u.GetValueF(89, 10), 3);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>
+        /// One GRIB2 message on the grid, or on its first rows: template 3.0, product 4.0, data
+        /// representation 5.3 (complex packing, spatial differencing of the given order, a group
+        /// per row, group lengths in lengthBits bits), no bitmap, on the isobaric level of these
+        /// pascals. Values are tenths offset by the reference value R = -4.0 m/s (D = 1, E = 0, or
+        /// E = binaryScale, zero or less, with the packed values scaled up to match). With a
+        /// missing value, missing value management is 1 with that substitute.
+        /// </summary>
+        internal static byte[] Message(byte category, byte number, Func<int, int, int> tenths, int order, int pascals = 85000, int binaryScale = 0, int rows = Nj, float? missingValue = null, int lengthBits = 1)
+        {
+            var f = new int[Ni * rows];
+            for (int row = 0; row < rows; row++)
                 for (int col = 0; col < Ni; col++)
                     f[row * Ni + col] = (tenths(row, col) + 40) << -binaryScale;
 
@@ -92,9 +112,9 @@ namespace Garvelin.MissionControl.Tests.Weather
             for (int n = order; n < f.Length; n++)
                 g[n] -= minsd;
 
-            var x1 = new int[Nj];
-            var widths = new int[Nj];
-            for (int i = 0; i < Nj; i++)
+            var x1 = new int[rows];
+            var widths = new int[rows];
+            for (int i = 0; i < rows; i++)
             {
                 var group = g.Skip(i * Ni).Take(Ni).ToArray();
                 x1[i] = group.Min();
@@ -111,24 +131,24 @@ namespace Garvelin.MissionControl.Tests.Weather
             data.Align();
             foreach (var w in widths) data.Write(w - refWidth, widthBits);
             data.Align();
-            for (int i = 0; i < Nj; i++) data.Write(0, 1); // every group Ni long
+            for (int i = 0; i < rows; i++) data.Write(0, lengthBits); // every group Ni long
             data.Align();
-            for (int i = 0; i < Nj; i++)
+            for (int i = 0; i < rows; i++)
                 for (int j = 0; j < Ni; j++)
                     data.Write(g[i * Ni + j] - x1[i], widths[i]);
             data.Align();
 
             var s = new List<byte>();
             Section(s, 1, Bytes(7, 2), Bytes(0, 2), new byte[] { 2, 1, 1 }, Bytes(2024, 2), new byte[] { 5, 16, 0, 0, 0, 0, 1 });
-            Section(s, 3, new byte[] { 0 }, Bytes(Ni * Nj, 4), new byte[] { 0, 0 }, Bytes(0, 2),
+            Section(s, 3, new byte[] { 0 }, Bytes(Ni * rows, 4), new byte[] { 0, 0 }, Bytes(0, 2),
                 new byte[] { 6, 0 }, Bytes(0, 4), new byte[] { 0 }, Bytes(0, 4), new byte[] { 0 }, Bytes(0, 4),
-                Bytes(Ni, 4), Bytes(Nj, 4), Bytes(0, 4), Bytes(0, 4), Bytes(90000000, 4), Bytes(0, 4), new byte[] { 48 },
-                Bytes(0x80000000L | 90000000, 4), Bytes(359000000, 4), Bytes(1000000, 4), Bytes(1000000, 4), new byte[] { 0 });
+                Bytes(Ni, 4), Bytes(rows, 4), Bytes(0, 4), Bytes(0, 4), Bytes(90000000, 4), Bytes(0, 4), new byte[] { 48 },
+                Bytes(rows > 91 ? 0x80000000L | (rows - 91) * 1000000L : (91 - rows) * 1000000L, 4), Bytes(359000000, 4), Bytes(1000000, 4), Bytes(1000000, 4), new byte[] { 0 });
             Section(s, 4, Bytes(0, 2), Bytes(0, 2), new byte[] { category, number, 2, 0, 96 }, Bytes(0, 2), new byte[] { 0, 1 },
                 Bytes(3, 4), new byte[] { 100, 0 }, Bytes(pascals, 4), new byte[] { 255, 0 }, Bytes(0, 4));
-            Section(s, 5, Bytes(Ni * Nj, 4), Bytes(3, 2), Float(-40f), Bytes(binaryScale < 0 ? 0x8000 | -binaryScale : 0, 2), Bytes(1, 2),
-                new byte[] { (byte)x1Bits, 0, 1, 0 }, Float(0), Float(0), Bytes(Nj, 4),
-                new byte[] { (byte)refWidth, (byte)widthBits }, Bytes(Ni, 4), new byte[] { 1 }, Bytes(Ni, 4), new byte[] { 1, (byte)order, 2 });
+            Section(s, 5, Bytes(Ni * rows, 4), Bytes(3, 2), Float(-40f), Bytes(binaryScale < 0 ? 0x8000 | -binaryScale : 0, 2), Bytes(1, 2),
+                new byte[] { (byte)x1Bits, 0, 1, (byte)(missingValue == null ? 0 : 1) }, Float(missingValue ?? 0), Float(0), Bytes(rows, 4),
+                new byte[] { (byte)refWidth, (byte)widthBits }, Bytes(Ni, 4), new byte[] { 1 }, Bytes(Ni, 4), new byte[] { (byte)lengthBits, (byte)order, 2 });
             Section(s, 6, new byte[] { 255 });
             Section(s, 7, data.ToArray());
             s.AddRange(new byte[] { 55, 55, 55, 55 });
