@@ -175,7 +175,7 @@ namespace Garvelin.Weather.Grib2
                         }
                         else if (mvm == 1)
                         {
-                            data[count++] = pmv;
+                            data[count++] = X1[i] == bitsmv1[_template.BitDepth] ? pmv : X1[i];
                         }
                     }
                     else
@@ -219,7 +219,7 @@ namespace Garvelin.Weather.Grib2
                     }
                     else if (mvm == 1)
                     {
-                        data[count++] = pmv;
+                        data[count++] = X1[NG - 1] == bitsmv1[_template.BitDepth] ? pmv : X1[NG - 1];
                     }
                 }
                 else

@@ -206,7 +206,8 @@ namespace Garvelin.Weather.Grib2
                         return null;
                     }
                     // A zero-width group stores no bits: every point equals the group reference,
-                    // or the substitute when missing value management is 1.
+                    // or the substitute when missing value management is 1 and the reference is
+                    // all ones.
                     if (NB[i] == 0)
                     {
                         if (missingValueManagement == 0)
@@ -214,7 +215,7 @@ namespace Garvelin.Weather.Grib2
                             data[count++] = X1[i];
                         } else if (missingValueManagement == 1)
                         {
-                            data[count++] = primaryMissingValueSubstitute;
+                            data[count++] = X1[i] == bitsmv1[_template.BitDepth] ? primaryMissingValueSubstitute : X1[i];
                         }
 
                     }
@@ -256,7 +257,7 @@ namespace Garvelin.Weather.Grib2
                         data[count++] = X1[(int) numberOfGroupsNG - 1];
                     } else if (missingValueManagement == 1)
                     {
-                        data[count++] = primaryMissingValueSubstitute;
+                        data[count++] = X1[(int) numberOfGroupsNG - 1] == bitsmv1[_template.BitDepth] ? primaryMissingValueSubstitute : X1[(int) numberOfGroupsNG - 1];
                     }
                 }
                 else

@@ -90,13 +90,32 @@ namespace Garvelin.MissionControl.Tests.Weather
             }
         }
 
+        [Fact]
+        public void AConstantRowWithMissingValueManagementKeepsItsValue()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "gfs-" + Guid.NewGuid().ToString("N") + ".grib2");
+            try
+            {
+                File.WriteAllBytes(path, Message(2, 2, (row, col) => row < 90 ? 50 : col % 7, 1, missingValue: 9999));
+
+                var u = Grib2Reader.Decode(path).Single();
+
+                Assert.Equal(5f, u.GetValueF(51, -1), 3);
+                Assert.Equal(0.3f, u.GetValueF(-10, 10), 3);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         /// <summary>
         /// One GRIB2 message on the grid, or on its first rows: template 3.0, product 4.0, data
         /// representation 5.3 (complex packing, spatial differencing of the given order, a group
         /// per row, group lengths in lengthBits bits), no bitmap, on the isobaric level of these
         /// pascals. Values are tenths offset by the reference value R = -4.0 m/s (D = 1, E = 0, or
         /// E = binaryScale, zero or less, with the packed values scaled up to match). With a
-        /// missing value, missing value management is 1 with that substitute.
+        /// missing value, missing value management is 1 with that substitute, and no point missing.
         /// </summary>
         internal static byte[] Message(byte category, byte number, Func<int, int, int> tenths, int order, int pascals = 85000, int binaryScale = 0, int rows = Nj, float? missingValue = null, int lengthBits = 1)
         {
@@ -112,16 +131,17 @@ namespace Garvelin.MissionControl.Tests.Weather
             for (int n = order; n < f.Length; n++)
                 g[n] -= minsd;
 
+            int spare = missingValue == null ? 0 : 1; // keeps free the all-ones values and references, which mark missing points
             var x1 = new int[rows];
             var widths = new int[rows];
             for (int i = 0; i < rows; i++)
             {
                 var group = g.Skip(i * Ni).Take(Ni).ToArray();
                 x1[i] = group.Min();
-                widths[i] = Bits(group.Max() - x1[i]);
+                widths[i] = Bits(group.Max() - x1[i] + (group.Max() > x1[i] ? spare : 0));
             }
             int refWidth = widths.Min();
-            int x1Bits = Math.Max(1, Bits(x1.Max()));
+            int x1Bits = Math.Max(1, Bits(x1.Max() + spare));
             int widthBits = Math.Max(1, Bits(widths.Max() - refWidth));
 
             var data = new BitWriter();
