@@ -485,7 +485,7 @@ namespace Garvelin.Weather.Grib2
             int mask = nb;
             int combo = 0;
 
-            if (bitPos == 0)
+            if (bitPos == 0 && nb > 0)
             {
                 bitBuf = (int)raf.ReadByte();
                 bitPos = 8;

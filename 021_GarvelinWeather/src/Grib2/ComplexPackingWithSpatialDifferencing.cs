@@ -524,7 +524,7 @@ namespace Garvelin.Weather.Grib2
             var nBits = nb;
             
             var returnValue = 0;
-            if (bitPos == 0)
+            if (bitPos == 0 && nb > 0)
             {
                 bitBuf = raf.ReadByte();
                 bitPos = 8;

@@ -109,6 +109,24 @@ namespace Garvelin.MissionControl.Tests.Weather
             }
         }
 
+        [Fact]
+        public void GroupLengthsPackedInNoBitsLeaveThePackedValuesInPlace()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "gfs-" + Guid.NewGuid().ToString("N") + ".grib2");
+            try
+            {
+                File.WriteAllBytes(path, Message(2, 2, UTenths, 2, lengthBits: 0));
+
+                var u = Grib2Reader.Decode(path).Single();
+
+                Assert.Equal(UTenths(39, 359) / 10f, u.GetValueF(51, -1), 3);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         /// <summary>
         /// One GRIB2 message on the grid, or on its first rows: template 3.0, product 4.0, data
         /// representation 5.3 (complex packing, spatial differencing of the given order, a group
