@@ -668,6 +668,7 @@ namespace PRITEDEX.Freedom.Connection
 						sql.Open();
 						sql.ChangePassword(password);
 						sql.Close();
+						_connectionSettings = new(password);
 						return true;
 					}
 				}
