@@ -383,8 +383,10 @@ namespace PRITEDEX.Freedom.Connection
 
 				throw;
 			}
-
-			ReopenConnections();
+			finally
+			{
+				ReopenConnections();
+			}
 		}
 
 		public static bool RestoreDatabase()

@@ -67,6 +67,16 @@ namespace Garvelin.MissionControl.Tests.DataAccess
         }
 
         [Fact]
+        public void ABackupThatFailsLeavesConnectionsOpen()
+        {
+            var data = SystemSettings.Current.DataDirectory;
+            SystemSettings.Current.DataDirectory = Path.Combine(_stores.Folder, "NoData");
+            try { Assert.ThrowsAny<IOException>(() => DatabaseConnector.BackupDatabase()); }
+            finally { SystemSettings.Current.DataDirectory = data; }
+            Assert.True(Task.Run(() => DatabaseConnector.CanConnect()).Wait(5000));
+        }
+
+        [Fact]
         public void AirfieldAndRunwayReadersReadWhatTheirImportersBuiltFromTheAviationDatabase()
         {
             DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO AIRFIELD (ARF_ID, ARF_NAME, ARF_LATITUDE, ARF_LONGITUDE, ARF_ALTITUDE, " +
