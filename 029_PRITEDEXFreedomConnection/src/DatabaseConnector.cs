@@ -404,6 +404,7 @@ namespace PRITEDEX.Freedom.Connection
 				if (!directory.Exists)
 				{
 					Logging.Instance.LogError("Data directory does not exist.", directory, verbosity);
+					ReopenConnections();
 
 					return false;
 				}
@@ -412,6 +413,7 @@ namespace PRITEDEX.Freedom.Connection
 				if (files == null || files.Length == 0)
 				{
 					Logging.Instance.LogError("Data directory contains no backups.", verbosity);
+					ReopenConnections();
 
 					return false;
 				}

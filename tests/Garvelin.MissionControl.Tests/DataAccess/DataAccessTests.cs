@@ -77,6 +77,13 @@ namespace Garvelin.MissionControl.Tests.DataAccess
         }
 
         [Fact]
+        public void ARestoreWithNoBackupsLeavesConnectionsOpen()
+        {
+            Assert.False(DatabaseConnector.RestoreDatabase());
+            Assert.True(Task.Run(() => DatabaseConnector.CanConnect()).Wait(5000));
+        }
+
+        [Fact]
         public void AirfieldAndRunwayReadersReadWhatTheirImportersBuiltFromTheAviationDatabase()
         {
             DataStoreFixture.Execute(DataType.Airspace_Data, "INSERT INTO AIRFIELD (ARF_ID, ARF_NAME, ARF_LATITUDE, ARF_LONGITUDE, ARF_ALTITUDE, " +
