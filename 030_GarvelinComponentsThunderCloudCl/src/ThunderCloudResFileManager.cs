@@ -79,7 +79,7 @@ namespace Garvelin.Components.ThunderCloud.Client
             Download download = args.Download;
             _numberOfFilesExtracting++;
             // Runs in the background so the download manager's event is not held up; failures are
-            // only logged inside ProccessDownloadedFeed.
+            // logged and reported through ExtractionFailed inside ProccessDownloadedFeed.
             Task.Run(() => ProccessDownloadedFeed(download));
         }
 
@@ -135,7 +135,7 @@ namespace Garvelin.Components.ThunderCloud.Client
                 {
                     case SubscriptionInfo.FeedType.Chart:
                         // Chart archives must contain a "Charts" folder; if it is absent,
-                        // GetDirectories throws and the outer catch only logs it.
+                        // GetDirectories throws and the outer catch logs it and raises ExtractionFailed.
                         foreach (string chartDirectory in Directory.GetDirectories(Path.Combine(extractToPath, "Charts")))
                         {
                             string targetChartDirectory = Path.Combine(isDemoChart ? _demoDataManager.DemoChartsDirectoryPath : _settingsManager.ChartsDirectory, Path.GetFileName(chartDirectory));
@@ -187,6 +187,7 @@ namespace Garvelin.Components.ThunderCloud.Client
             catch (Exception ex)
             {
                 _logger.LogError<ThunderCloudResFileManager>("Failed", ex);
+                ExtractionFailed?.Invoke(this, new DownloadProgressEventArgs(0, 0, Path.GetFileNameWithoutExtension(download.FilePath)) { Path = download.FilePath, Feed = download.Feed });
             }
             finally
             {

@@ -461,9 +461,14 @@ namespace Garvelin.Components.ThunderCloud.Client
             }
             catch (Exception ex)
             {
-                // Every failure in processing ends here. No event reports it to listeners beyond
-                // ExtractionFailed for extraction errors.
+                // Every other failure in processing ends here. It is logged and reported to
+                // listeners through ExtractionFailed, like an extraction error.
                 _logger.LogError<ThunderCloudResFileManager>("Failed", ex);
+                ExtractionFailed?.Invoke(this, new DownloadProgressEventArgs(0, 0, Path.GetFileNameWithoutExtension(download.FilePath))
+                {
+                    Path = download.FilePath,
+                    Feed = download.Feed
+                });
             }
             finally
             {

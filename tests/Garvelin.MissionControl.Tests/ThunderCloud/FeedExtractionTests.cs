@@ -72,6 +72,44 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
         }
 
         [Fact]
+        public void ChartThatCannotBeMovedIntoPlaceIsReportedFailed()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "feeds-" + Guid.NewGuid().ToString("N"));
+            var charts = Path.Combine(root, "Charts");
+            Directory.CreateDirectory(root);
+            File.WriteAllText(charts, "a file where the charts folder should be");
+            var zipPath = Path.Combine(root, "chartfeed-" + Guid.NewGuid().ToString("N") + ".zip");
+            WriteChartFeed(zipPath);
+            try
+            {
+                var downloads = new Mock<IThunderCloudDownloadManager>();
+                var settings = Mock.Of<ITalnotixSettingsManager>(s => s.ChartsDirectory == charts);
+                var manager = new ThunderCloudResFileManager(downloads.Object, Mock.Of<IThunderCloudDemoDataManager>(),
+                    new ResFileHandlerWrapper(), settings, Mock.Of<ITalnotixLogManager>());
+                var failed = new BlockingCollection<DownloadProgressEventArgs>();
+                manager.ExtractionFailed += (s, e) => failed.Add(e);
+
+                var feed = new Feed { TypeId = (int)FeedType.Chart, Manifest = new FeedManifest { Files = new List<ManifestFile>() } };
+                var download = new Download("http://127.0.0.1/FeedHandler.ashx", null)
+                {
+                    FileName = Path.GetFileName(zipPath), FilePath = zipPath, Feed = feed
+                };
+                downloads.Raise(d => d.DownloadCompleted += null, new DownloadEventArgs(download));
+
+                DownloadProgressEventArgs failure;
+                Assert.True(failed.TryTake(out failure, 10000));
+                Assert.Same(feed, failure.Feed);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+                var extractTo = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(zipPath)) + "_tmp";
+                if (Directory.Exists(extractTo))
+                    Directory.Delete(extractTo, true);
+            }
+        }
+
+        [Fact]
         public void CorruptArchiveIsKeptAndNotReportedInstalled()
         {
             var root = Path.Combine(Path.GetTempPath(), "feeds-" + Guid.NewGuid().ToString("N"));
