@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Xml.Serialization;
 
 namespace Foundation
@@ -197,15 +198,22 @@ namespace Foundation
         #region Deserialise Methods
         public T DeserialiseFromFile<T>(string path)
         {
-            try
+            for (var attempt = 1; ; attempt++)
             {
-                // A missing file gives null, so Load leaves Items unchanged.
-                return File.Exists(path) ? DeserialiseFromString<T>(File.ReadAllText(path)) : default;
-            }
-            catch (IOException)
-            {
-                // Occurs if the file is in use(either by the services or another user)
-                return default;
+                try
+                {
+                    // A missing file gives null, so Load leaves Items unchanged.
+                    return File.Exists(path) ? DeserialiseFromString<T>(File.ReadAllText(path)) : default;
+                }
+                catch (IOException)
+                {
+                    // Occurs if the file is in use(either by the services or another user). It is read
+                    // again for up to two seconds, as loading no settings would have the next Save
+                    // write over them.
+                    if (attempt == 20)
+                        return default;
+                    Thread.Sleep(100);
+                }
             }
         }
 

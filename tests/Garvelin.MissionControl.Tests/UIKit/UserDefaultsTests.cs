@@ -75,6 +75,20 @@ namespace Garvelin.MissionControl.Tests.UIKit
             Assert.Equal("kept", again.Values["Plain"]);
         }
 
+        [Fact]
+        public void SettingsFileBrieflyInUseIsReadOnceItIsFree()
+        {
+            var store = new NSUserDefaultsStore(new RejectingProvider(_folder));
+            store.Values["Plain"] = "kept";
+            store.Save();
+
+            var reloaded = new NSUserDefaultsStore(new RejectingProvider(_folder));
+            var inUse = new FileStream(reloaded.SettingsPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+            System.Threading.Tasks.Task.Delay(300).ContinueWith(t => inUse.Dispose());
+            reloaded.Load<NSUserDefaultsStore>();
+            Assert.Equal("kept", reloaded.Values["Plain"]);
+        }
+
         private class RejectingProvider : IStoreProvider
         {
             private readonly string _root;
