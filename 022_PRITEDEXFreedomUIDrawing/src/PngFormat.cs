@@ -53,10 +53,8 @@ namespace PRITEDEX.Freedom.UI.Drawing
 
 		public override NativeBitmap ToNativeBitmap(bool reverseLineOrder)
 		{
-			using(var strm = new MemoryStream(_data, 0, _dataLength))
-			{
-				return NativeBitmap.FromStream(strm);
-			}
+			// The bitmap reads from its stream for as long as it lives, so the stream is left open.
+			return NativeBitmap.FromStream(new MemoryStream(_data, 0, _dataLength));
 		}
 	}
 }
