@@ -122,9 +122,10 @@ namespace PRITEDEX.Freedom.UI.Drawing
 			{
 				// Locked once until UnlockBits: a second LockBits on a locked bitmap fails.
 				if (_bitmapData != null)
-					return s_convertPixels ? _convertedPixels : _bitmapData.Scan0;
+					return _convertedPixels != IntPtr.Zero ? _convertedPixels : _bitmapData.Scan0;
                 Rectangle area = new Rectangle(0, 0, Width, Height);
-				if (s_convertPixels)
+				// A 16-bit row of odd width is padded to four bytes, so it takes the packed copy too.
+				if (s_convertPixels || Width % 2 != 0)
 					return LockConverted(area);
                 // Locking as Format16bppRgb555 gives two bytes per pixel, matching BytesPerPixel;
                 // _bitmapData is kept so UnlockBits can release this lock.
