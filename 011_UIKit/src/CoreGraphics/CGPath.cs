@@ -130,7 +130,7 @@ namespace CoreGraphics
         {
             var temp = (float) startAngle*180f/(float) Math.PI;
             float sweep;
-            if (!clockwise)
+            if (clockwise)
                 sweep = -GetSweep(endAngle, startAngle)*180f/(float) Math.PI;
             else
                 sweep = GetSweep(startAngle, endAngle) * 180f / (float)Math.PI;

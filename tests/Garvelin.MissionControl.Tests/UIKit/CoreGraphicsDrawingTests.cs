@@ -56,6 +56,23 @@ namespace Garvelin.MissionControl.Tests.UIKit
         }
 
         [Fact]
+        public void ArcInARectangleRunsTheSameWayAsAnArcAboutItsCentre()
+        {
+            using (var context = NewContext())
+            {
+                context.SetStrokeColor(1f, 0f, 0f, 1f);
+                context.SetLineWidth(4);
+                context.AddArc(new CGRect(10, 10, 40, 40), 0, (float)(System.Math.PI / 2), false);
+                context.StrokePath();
+
+                // Not clockwise, as about a centre, runs from the right through the lower right to the bottom.
+                var bitmap = (Bitmap)context.ToImage().Image;
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(44, 44).ToArgb());
+                Assert.Equal(0, bitmap.GetPixel(30, 10).A);
+            }
+        }
+
+        [Fact]
         public void RestoreStateUndoesTranslationAndColour()
         {
             using (var context = NewContext())
