@@ -136,6 +136,10 @@ namespace CoreGraphics
                 sweep = GetSweep(startAngle, endAngle) * 180f / (float)Math.PI;
 
             _currentPath.AddArc(rect, temp, sweep);
+
+            // The next line or curve starts from where the arc ended.
+            if (_currentPath.PointCount > 0)
+                _previousPoint = new CGPoint(_currentPath.GetLastPoint().X, _currentPath.GetLastPoint().Y);
         }
 
         /// <summary>

@@ -73,6 +73,23 @@ namespace Garvelin.MissionControl.Tests.UIKit
         }
 
         [Fact]
+        public void LineAfterAnArcInARectangleStartsWhereTheArcEnds()
+        {
+            using (var context = NewContext())
+            {
+                context.SetStrokeColor(1f, 0f, 0f, 1f);
+                context.SetLineWidth(4);
+                context.AddArc(new CGRect(10, 10, 40, 40), 0, (float)(System.Math.PI / 2), false);
+                context.AddLineToPoint(30, 58);
+                context.StrokePath();
+
+                var bitmap = (Bitmap)context.ToImage().Image;
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(30, 55).ToArgb());
+                Assert.Equal(0, bitmap.GetPixel(15, 27).A);
+            }
+        }
+
+        [Fact]
         public void RestoreStateUndoesTranslationAndColour()
         {
             using (var context = NewContext())
