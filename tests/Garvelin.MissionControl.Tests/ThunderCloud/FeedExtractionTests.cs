@@ -30,6 +30,32 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             }
         }
 
+        // The program's resfile manager, on a download manager the test drives.
+        private static ThunderCloudResFileManager NewManager(Mock<IThunderCloudDownloadManager> downloads, ITalnotixSettingsManager settings)
+        {
+            return new ThunderCloudResFileManager(downloads.Object, Mock.Of<IThunderCloudDemoDataManager>(),
+                new ResFileHandlerWrapper(), settings, Mock.Of<ITalnotixLogManager>());
+        }
+
+        // The download manager reports the feed's archive at zipPath downloaded.
+        private static void CompleteDownload(Mock<IThunderCloudDownloadManager> downloads, string zipPath, Feed feed)
+        {
+            var download = new Download("http://127.0.0.1/FeedHandler.ashx", null)
+            {
+                FileName = Path.GetFileName(zipPath), FilePath = zipPath, Feed = feed
+            };
+            downloads.Raise(d => d.DownloadCompleted += null, new DownloadEventArgs(download));
+        }
+
+        // The test's folder, and the temp folder an extraction left behind.
+        private static void DeleteFolders(string root, string zipPath)
+        {
+            Directory.Delete(root, true);
+            var extractTo = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(zipPath)) + "_tmp";
+            if (Directory.Exists(extractTo))
+                Directory.Delete(extractTo, true);
+        }
+
         [Fact]
         public void CompletedChartDownloadIsUnpackedIntoTheChartsFolder()
         {
@@ -42,8 +68,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             {
                 var downloads = new Mock<IThunderCloudDownloadManager>();
                 var settings = Mock.Of<ITalnotixSettingsManager>(s => s.ChartsDirectory == charts);
-                var manager = new ThunderCloudResFileManager(downloads.Object, Mock.Of<IThunderCloudDemoDataManager>(),
-                    new ResFileHandlerWrapper(), settings, Mock.Of<ITalnotixLogManager>());
+                var manager = NewManager(downloads, settings);
 
                 var progress = new ConcurrentQueue<int>();
                 var completed = new BlockingCollection<DownloadProgressEventArgs>();
@@ -51,11 +76,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 manager.ExtractionCompleted += (s, e) => completed.Add(e);
 
                 var feed = new Feed { TypeId = (int)FeedType.Chart, Manifest = new FeedManifest { Files = new List<ManifestFile>() } };
-                var download = new Download("http://127.0.0.1/FeedHandler.ashx", null)
-                {
-                    FileName = Path.GetFileName(zipPath), FilePath = zipPath, Feed = feed
-                };
-                downloads.Raise(d => d.DownloadCompleted += null, new DownloadEventArgs(download));
+                CompleteDownload(downloads, zipPath, feed);
 
                 DownloadProgressEventArgs done;
                 Assert.True(completed.TryTake(out done, 10000));
@@ -84,17 +105,12 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             {
                 var downloads = new Mock<IThunderCloudDownloadManager>();
                 var settings = Mock.Of<ITalnotixSettingsManager>(s => s.ChartsDirectory == charts);
-                var manager = new ThunderCloudResFileManager(downloads.Object, Mock.Of<IThunderCloudDemoDataManager>(),
-                    new ResFileHandlerWrapper(), settings, Mock.Of<ITalnotixLogManager>());
+                var manager = NewManager(downloads, settings);
                 var failed = new BlockingCollection<DownloadProgressEventArgs>();
                 manager.ExtractionFailed += (s, e) => failed.Add(e);
 
                 var feed = new Feed { TypeId = (int)FeedType.Chart, Manifest = new FeedManifest { Files = new List<ManifestFile>() } };
-                var download = new Download("http://127.0.0.1/FeedHandler.ashx", null)
-                {
-                    FileName = Path.GetFileName(zipPath), FilePath = zipPath, Feed = feed
-                };
-                downloads.Raise(d => d.DownloadCompleted += null, new DownloadEventArgs(download));
+                CompleteDownload(downloads, zipPath, feed);
 
                 DownloadProgressEventArgs failure;
                 Assert.True(failed.TryTake(out failure, 10000));
@@ -102,10 +118,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             }
             finally
             {
-                Directory.Delete(root, true);
-                var extractTo = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(zipPath)) + "_tmp";
-                if (Directory.Exists(extractTo))
-                    Directory.Delete(extractTo, true);
+                DeleteFolders(root, zipPath);
             }
         }
 
@@ -124,8 +137,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             {
                 var downloads = new Mock<IThunderCloudDownloadManager>();
                 var settings = Mock.Of<ITalnotixSettingsManager>(s => s.VectorDataDirectory == vectors);
-                var manager = new ThunderCloudResFileManager(downloads.Object, Mock.Of<IThunderCloudDemoDataManager>(),
-                    new ResFileHandlerWrapper(), settings, Mock.Of<ITalnotixLogManager>());
+                var manager = NewManager(downloads, settings);
 
                 var failed = new BlockingCollection<DownloadProgressEventArgs>();
                 var completed = new BlockingCollection<DownloadProgressEventArgs>();
@@ -133,11 +145,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
                 manager.ExtractionCompleted += (s, e) => completed.Add(e);
 
                 var feed = new Feed { TypeId = (int)FeedType.VectorFiles };
-                var download = new Download("http://127.0.0.1/FeedHandler.ashx", null)
-                {
-                    FileName = Path.GetFileName(zipPath), FilePath = zipPath, Feed = feed
-                };
-                downloads.Raise(d => d.DownloadCompleted += null, new DownloadEventArgs(download));
+                CompleteDownload(downloads, zipPath, feed);
 
                 DownloadProgressEventArgs failure;
                 Assert.True(failed.TryTake(out failure, 10000));
@@ -150,10 +158,7 @@ namespace Garvelin.MissionControl.Tests.ThunderCloud
             }
             finally
             {
-                Directory.Delete(root, true);
-                var extractTo = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(zipPath)) + "_tmp";
-                if (Directory.Exists(extractTo))
-                    Directory.Delete(extractTo, true);
+                DeleteFolders(root, zipPath);
             }
         }
     }

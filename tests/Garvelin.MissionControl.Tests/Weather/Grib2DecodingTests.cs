@@ -56,70 +56,45 @@ namespace Garvelin.MissionControl.Tests.Weather
         [Fact]
         public void ANegativeBinaryScaleFactorHalvesThePackedValues()
         {
-            var path = Path.Combine(Path.GetTempPath(), "gfs-" + Guid.NewGuid().ToString("N") + ".grib2");
-            try
-            {
-                File.WriteAllBytes(path, Message(2, 2, UTenths, 2, binaryScale: -1));
+            var u = DecodeSingle(Message(2, 2, UTenths, 2, binaryScale: -1));
 
-                var u = Grib2Reader.Decode(path).Single();
-
-                Assert.Equal(UTenths(39, 359) / 10f, u.GetValueF(51, -1), 3);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            Assert.Equal(UTenths(39, 359) / 10f, u.GetValueF(51, -1), 3);
         }
 
         [Fact]
         public void AGridOfTwoRowsDecodesToItsOwnNumberOfPoints()
         {
-            var path = Path.Combine(Path.GetTempPath(), "gfs-" + Guid.NewGuid().ToString("N") + ".grib2");
-            try
-            {
-                File.WriteAllBytes(path, Message(2, 2, UTenths, 2, rows: 2));
+            var u = DecodeSingle(Message(2, 2, UTenths, 2, rows: 2));
 
-                var u = Grib2Reader.Decode(path).Single();
-
-                Assert.Equal(2 * Ni, u.DataF.Length);
-                Assert.Equal(UTenths(1, 10) / 10f, u.GetValueF(89, 10), 3);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            Assert.Equal(2 * Ni, u.DataF.Length);
+            Assert.Equal(UTenths(1, 10) / 10f, u.GetValueF(89, 10), 3);
         }
 
         [Fact]
         public void AConstantRowWithMissingValueManagementKeepsItsValue()
         {
-            var path = Path.Combine(Path.GetTempPath(), "gfs-" + Guid.NewGuid().ToString("N") + ".grib2");
-            try
-            {
-                File.WriteAllBytes(path, Message(2, 2, (row, col) => row < 90 ? 50 : col % 7, 1, missingValue: 9999));
+            var u = DecodeSingle(Message(2, 2, (row, col) => row < 90 ? 50 : col % 7, 1, missingValue: 9999));
 
-                var u = Grib2Reader.Decode(path).Single();
-
-                Assert.Equal(5f, u.GetValueF(51, -1), 3);
-                Assert.Equal(0.3f, u.GetValueF(-10, 10), 3);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            Assert.Equal(5f, u.GetValueF(51, -1), 3);
+            Assert.Equal(0.3f, u.GetValueF(-10, 10), 3);
         }
 
         [Fact]
         public void GroupLengthsPackedInNoBitsLeaveThePackedValuesInPlace()
         {
+            var u = DecodeSingle(Message(2, 2, UTenths, 2, lengthBits: 0));
+
+            Assert.Equal(UTenths(39, 359) / 10f, u.GetValueF(51, -1), 3);
+        }
+
+        /// <summary>The one entry Grib2Reader decodes from a file holding the message.</summary>
+        private static Grib2Entry DecodeSingle(byte[] message)
+        {
             var path = Path.Combine(Path.GetTempPath(), "gfs-" + Guid.NewGuid().ToString("N") + ".grib2");
             try
             {
-                File.WriteAllBytes(path, Message(2, 2, UTenths, 2, lengthBits: 0));
-
-                var u = Grib2Reader.Decode(path).Single();
-
-                Assert.Equal(UTenths(39, 359) / 10f, u.GetValueF(51, -1), 3);
+                File.WriteAllBytes(path, message);
+                return Grib2Reader.Decode(path).Single();
             }
             finally
             {
